@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AR_Off : MonoBehaviour {
+	
+	void Start () {
+	}
+	
+	void Update () {
+	}
+}

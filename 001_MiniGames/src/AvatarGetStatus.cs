@@ -1,0 +1,9 @@
+using Sfs2X.Entities.Data;
+using UnityEngine;
+
+public enum AvatarGetStatus
+{
+	Offline = 0,
+	Online = 1,
+	NotFound = 3
+}

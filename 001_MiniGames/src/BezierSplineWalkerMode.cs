@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum BezierSplineWalkerMode
+{
+	Once,
+	Loop,
+	PingPong
+}

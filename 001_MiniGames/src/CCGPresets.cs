@@ -1,0 +1,9 @@
+public enum CCGPresets
+{
+	Custom,
+	Red,
+	Blue,
+	Green,
+	Purple,
+	Yellow
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Clothing gift with four colors.
+/// </summary>
+public class ClothingGiftInfo : FourColorGiftInfo
+{
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Success only when field 2 is exactly "1".
+/// </summary>
+public class ClothingUseMessage : XtMessage, ISuccessMessage
+{
+	public ClothingUseMessage (string[] inData) : base (inData, true)
+	{
+		Success = (inData [2] == "1");
+	}
+
+	public bool Success {get; private set;}
+}

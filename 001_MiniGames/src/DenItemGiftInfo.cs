@@ -1,0 +1,6 @@
+/// <summary>
+/// Den item gift with four colors.
+/// </summary>
+public class DenItemGiftInfo : FourColorGiftInfo
+{
+}

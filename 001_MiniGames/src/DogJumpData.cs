@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// This type has no members.
+/// </summary>
+public class DogJumpData 
+{
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ExitScreenBoundary : MonoBehaviour
+{
+    void OnTriggerEnter(Collider other)
+    {
+        // The entering collider must carry a BalloonMover.
+        MiniGames.PopN.BalloonMover balloon = other.gameObject.GetComponent<MiniGames.PopN.BalloonMover>();
+        balloon.ExitScreen();
+    }
+}

@@ -1,0 +1,40 @@
+/// <summary>
+/// Grows a storage limit by a delta; it does not set a new absolute limit.
+/// </summary>
+public class FacilitatorInventorySizeIncreaseMessage : XtMessage
+{
+    public FacilitatorInventorySizeIncreaseMessage(string[] inData)
+        : base(inData, true)
+    {
+        int num = int.Parse(inData[3]);
+        string text = inData[2];
+        // An unrecognised inventory type string is ignored silently.
+        switch (text)
+        {
+            case InventoryType.Avatar:
+                // The limit is added to, so a repeated message grows the limit again.
+                UserInfo.Me.MaxAvatars += num;
+                break;
+            case InventoryType.Clothing:
+                UserInfo.Me.MaxClothingItems += num;
+                break;
+            case InventoryType.Den:
+                UserInfo.Me.MaxDenRooms += num;
+                break;
+            case InventoryType.DenItem:
+                UserInfo.Me.MaxDenItems += num;
+                break;
+        }
+    }
+
+    private static class InventoryType
+    {
+        public const string Avatar = "avatar";
+
+        public const string Clothing = "clothing";
+
+        public const string Den = "den";
+
+        public const string DenItem = "den_item";
+    }
+}

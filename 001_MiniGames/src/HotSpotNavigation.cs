@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// No members yet.
+/// </summary>
+public class HotSpotNavigation : ManagedBehaviour
+{
+
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Hotspot gift with four colors.
+/// </summary>
+public class HotspotGiftInfo : FourColorGiftInfo
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Chart for ImageDef rows; loading and lookup all come from the generic base.
+/// </summary>
+public class ImageChartData : ChartDataObject<ImageDef, ImageChartData>
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Signal only. It carries no data.
+/// </summary>
+public class JagListUpdatedMessage : Message
+{
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds only an Animator reference for the scene; it has no behaviour of its own.
+/// </summary>
+public class Ladybug_Script : MonoBehaviour {
+	public Animator _animator;
+	// Use this for initialization
+	void Start ()
+	{
+
+	}
+
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

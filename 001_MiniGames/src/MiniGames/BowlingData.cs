@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace MiniGames
+{
+	namespace Bowling
+	{
+		[System.Serializable]
+		public class BowlingData : MiniGameData
+		{
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using DG.Tweening;
+
+namespace MiniGames.HorseRace
+{
+	[Serializable]
+	public class HorseDerbyData : MiniGameData
+	{
+		public HorseDerbyData()
+		{
+		}
+	}
+}

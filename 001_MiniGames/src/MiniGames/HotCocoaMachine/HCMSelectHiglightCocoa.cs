@@ -1,0 +1,13 @@
+namespace MiniGames.HotCocoaMachine
+{
+	public class HCMSelectHiglightCocoa : HCMSelectHiglight
+	{
+		public HCMCocoaSelector.CocoaType cocoaType;
+
+		// ---------------------------------------------------
+		public override void Selected ()
+		{
+			HCMCocoaSelector.Instance.Selected (cocoaType);
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace MiniGames.HotCocoaMachine {
+/// <summary>
+/// Carries no fields of its own beyond MiniGameData.
+/// </summary>
+[System.Serializable]
+public class HotCocoaData : MiniGameData {
+}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty asset type for movie data.
+/// </summary>
+public class MovieData : ScriptableObject
+{
+}

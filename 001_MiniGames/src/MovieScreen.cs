@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty behaviour for a movie screen.
+/// </summary>
+public class MovieScreen : ManagedBehaviour
+{
+}

@@ -1,0 +1,7 @@
+public static class NodeHopXtHandler
+{
+    public static void RequestDrainNodeHop()
+    {
+        NetworkManager.MakeRequest("nd", new string[0]);
+    }
+}

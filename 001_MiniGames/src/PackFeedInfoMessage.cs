@@ -1,0 +1,12 @@
+public class PackFeedInfoMessage : XtMessage
+{
+    public PackFeedInfoMessage(string[] data)
+        : base(data, true)
+    {
+        int num = 2;
+        // Parses a single feed entry starting at index 2.
+        this.feed = PackFeedInfo.Parse(data, ref num);
+    }
+
+    public PackFeedInfo feed { get; private set; }
+}

@@ -1,0 +1,11 @@
+public class PackNameCheckMessage : XtMessage
+{
+    public PackNameCheckMessage(string[] data)
+        : base(data, true)
+    {
+        // Only a response code is sent.
+        this.PackResponse = (PackResponse)int.Parse(data[2]);
+    }
+
+    public PackResponse PackResponse { get; private set; }
+}

@@ -1,0 +1,16 @@
+public class PackSearchMessage : XtMessage
+{
+    public PackSearchMessage(string[] data)
+        : base(data, true)
+    {
+        int num = 2;
+        // The count at index 2 sets the array size. Records share the moving index.
+        this.Packs = new PackInfo[int.Parse(data[num++])];
+        for (int i = 0; i < this.Packs.Length; i++)
+        {
+            this.Packs[i] = new PackInfo(data, ref num);
+        }
+    }
+
+    public PackInfo[] Packs { get; private set; }
+}

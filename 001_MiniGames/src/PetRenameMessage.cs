@@ -1,0 +1,39 @@
+public class PetRenameMessage : XtMessage, ISuccessMessage, ITaggedMessage
+{
+    public PetRenameMessage(string[] inData)
+        : base(inData, true)
+    {
+        this.Success = (inData[2] != "0");
+        if (this.Success)
+        {
+            // Index 2 serves as both the success flag and the user id, so an id of 0 means
+            // failure.
+            int sfsUserId = int.Parse(inData[2]);
+            int num = int.Parse(inData[3]);
+            UserInfo bySfsUserId = UserInfo.GetBySfsUserId(sfsUserId);
+            if (bySfsUserId == null)
+            {
+                return;
+            }
+            this.Username = bySfsUserId.GetUserName(false);
+            this.PetInfo = bySfsUserId.GetPetWithInvId(num, true);
+            if (this.PetInfo == null)
+            {
+                return;
+            }
+            // The new name is applied only if both the user and the pet are found.
+            this.PetInfo.LocalizedName = inData[4];
+        }
+    }
+
+    public bool Success { get; private set; }
+
+    public PetInfo PetInfo { get; private set; }
+
+    public string Username { get; private set; }
+
+    public string GetTag()
+    {
+        return this.Username;
+    }
+}

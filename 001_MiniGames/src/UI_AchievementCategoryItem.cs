@@ -1,0 +1,6 @@
+using FENSANOR.NGUI;
+
+[ManagedBehaviourManagerAttribute("AJPWWindowManager")]
+public class UI_AchievementCategoryItem : ManagedBehaviour
+{
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+[ManagedBehaviourManagerAttribute("AJPWWindowManager")]
+public class UI_Disable : ManagedBehaviour {
+
+
+
+	public void Disable()
+	{
+		gameObject.SetActive(false);
+	}
+
+}

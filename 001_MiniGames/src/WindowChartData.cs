@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Table of WindowDef rows. All lookup comes from ChartDataObject.
+/// </summary>
+public class WindowChartData : ChartDataObject<WindowDef, WindowChartData>
+{
+  public WindowChartData()
+  {
+  }
+}

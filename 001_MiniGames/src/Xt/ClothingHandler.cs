@@ -1,0 +1,271 @@
+using System;
+using System.Collections.Generic;
+
+namespace Xt
+{
+  /// <summary>
+  /// Receives parsed clothing replies and passes them on to CoreMessageManager listeners. For buys
+  /// and recycles it also publishes the new currency balance.
+  /// </summary>
+  internal static class ClothingHandler
+  {
+    /// <summary>
+    /// Keyed by avatar inventory id. A later list for the same id replaces the earlier one.
+    /// </summary>
+    private static Dictionary<int, ClothingInUseListMessage> _avatarClothingItemsInUseQueue = new Dictionary<int, ClothingInUseListMessage>();
+
+    public static void HandleClothingBuy(ClothingBuyMessage inMsg)
+    {
+      // Listeners hear the buy reply whether or not it succeeded. The currency update goes out
+      // only on success.
+      CoreMessageManager.SendMessage<ClothingBuyMessage>("Network.ib", inMsg, (string) null);
+      if (!inMsg.Success)
+        return;
+      CoreMessageManager.SendMessageOld("Network.cu", new object[4]
+      {
+        "currencyBalance",
+        (object) inMsg.CurrencyBalance,
+        "currencyType",
+        (object) inMsg.CurrencyType
+      });
+    }
+
+    public static void HandleInventory(ClothingInventoryMessage inMsg)
+    {
+      CoreMessageManager.SendMessage<ClothingInventoryMessage>("Network.ii", inMsg, (string) null);
+    }
+
+    public static void HandleClothingChangedList(ClothingChangedListMessage inMsg)
+    {
+      CoreMessageManager.SendTaggedMessage<ClothingChangedListMessage>("Network.ilc", inMsg);
+    }
+
+    public static void HandleClothingInUseList(ClothingInUseListMessage inMsg)
+    {
+      if (inMsg.AvatarInfo != null)
+      {
+        CoreMessageManager.SendTaggedMessage<ClothingInUseListMessage>("Network.ilu", inMsg);
+      }
+      else
+      {
+        ClothingHandler._avatarClothingItemsInUseQueue[inMsg.AvatarInfo.invId] = inMsg;
+        CoreMessageManager.RemoveListener<AvatarCreateMessage>("Network.ac", new Action<AvatarCreateMessage>(ClothingHandler.OnAvatarCreate), inMsg.AvatarInfo.invId.ToString());
+        CoreMessageManager.AddListener<AvatarCreateMessage>("Network.ac", new Action<AvatarCreateMessage>(ClothingHandler.OnAvatarCreate), inMsg.AvatarInfo.invId.ToString());
+      }
+    }
+
+    public static void HandleOutfitList(ClothingOutfitListMessage inMsg)
+    {
+      CoreMessageManager.SendMessage<ClothingOutfitListMessage>("Network.iol", inMsg, (string) null);
+    }
+
+    public static void HandleClothingRecycle(ClothingRecycleMessage inMsg)
+    {
+      // No success check here: the currency update is always sent after the recycle reply.
+      CoreMessageManager.SendMessage<ClothingRecycleMessage>("Network.ir", inMsg, (string) null);
+      CoreMessageManager.SendMessageOld("Network.cu", new object[4]
+      {
+        "currencyBalance",
+        (object) inMsg.CurrencyBalance,
+        "currencyType",
+        (object) inMsg.CurrencyType
+      });
+    }
+
+    public static void HandleClothingRecycleAll(ClothingRecycleAllMessage inMsg)
+    {
+      // Recycle-all only publishes currency, and only on success. No "Network." message is raised
+      // for it.
+      if (!inMsg.Success)
+        return;
+      CoreMessageManager.SendMessageOld("Network.cu", new object[4]
+      {
+        "currencyBalance",
+        (object) inMsg.CurrencyBalance,
+        "currencyType",
+        (object) inMsg.CurrencyType
+      });
+    }
+
+    public static void HandleClothingUse(ClothingUseMessage inMsg)
+    {
+      CoreMessageManager.SendMessage<ClothingUseMessage>("Network.iu", inMsg, (string) null);
+    }
+
+    public static void HandlePetClothingBuy(PetClothingBuyMessage inMsg)
+    {
+      CoreMessageManager.SendMessage<PetClothingBuyMessage>("Network.ipb", inMsg, (string) null);
+      if (!inMsg.Success)
+        return;
+      CoreMessageManager.SendMessageOld("Network.cu", new object[4]
+      {
+        "currencyBalance",
+        (object) inMsg.CurrencyBalance,
+        "currencyType",
+        (object) inMsg.CurrencyType
+      });
+    }
+
+    public static void HandlePetClothingChangedList(PetClothingChangedListMessage inMsg)
+    {
+      CoreMessageManager.SendTaggedMessage<PetClothingChangedListMessage>("Network.iplc", inMsg);
+    }
+
+    public static void HandlePetClothingInUseList(PetClothingInUseListMessage inMsg)
+    {
+      CoreMessageManager.SendTaggedMessage<PetClothingInUseListMessage>("Network.iplu", inMsg);
+    }
+
+    public static void HandlePetClothingInventory(PetClothingInventoryMessage inMsg)
+    {
+      CoreMessageManager.SendMessage<PetClothingInventoryMessage>("Network.ipi", inMsg, (string) null);
+    }
+
+    public static void HandlePetClothingUse(PetClothingUseMessage inMsg)
+    {
+      CoreMessageManager.SendMessage<PetClothingUseMessage>("Network.ipu", inMsg, (string) null);
+    }
+
+    public static void HandlePetClothingRecycle(PetClothingRecycleMessage inMsg)
+    {
+      CoreMessageManager.SendMessage<PetClothingRecycleMessage>("Network.ipr", inMsg, (string) null);
+      CoreMessageManager.SendMessageOld("Network.cu", new object[4]
+      {
+        "currencyBalance",
+        (object) inMsg.CurrencyBalance,
+        "currencyType",
+        (object) inMsg.CurrencyType
+      });
+    }
+
+    /// <summary>
+    /// Unregisters itself for this avatar's id before replaying any queued list, so each
+    /// registration fires at most once.
+    /// </summary>
+    private static void OnAvatarCreate(AvatarCreateMessage inMessage)
+    {
+      CoreMessageManager.RemoveListener<AvatarCreateMessage>("Network.ac", new Action<AvatarCreateMessage>(ClothingHandler.OnAvatarCreate), inMessage.AvatarInfo.invId.ToString());
+      ClothingInUseListMessage inMsg;
+      if (!ClothingHandler._avatarClothingItemsInUseQueue.TryGetValue(inMessage.AvatarInfo.invId, out inMsg))
+        return;
+      ClothingHandler.HandleClothingInUseList(inMsg);
+    }
+
+    /// <summary>
+    /// Reads inNumItems records from inData, starting at inOffset. Each record begins with six
+    /// fields: def id, inventory id, then four color def ids. Parsing advances inOffset only
+    /// locally; the caller's offset is unchanged.
+    /// </summary>
+    public static void CreateAvatarItemsFromData(string[] inData, int inNumItems, int inOffset, UserInfo userInfo, AvatarInfo avatarInfo = null)
+    {
+      // The existing list is cleared rather than replaced, so references to it see the new
+      // contents.
+      if (userInfo.avatarAccessories == null)
+        userInfo.avatarAccessories = new List<ClothingInfo>();
+      else
+        userInfo.avatarAccessories.Clear();
+      bool isLocalUser = userInfo == UserInfo.Me.User;
+      // For another player, avatarInfo must be non-null. Its equipped set is rebuilt from scratch
+      // from these records.
+      if (!isLocalUser)
+        avatarInfo.EquippedAccessories.Clear();
+      for (int index = 0; index < inNumItems; ++index)
+      {
+        string defId = inData[inOffset++];
+        // int.Parse throws on a malformed id, which abandons the remaining records.
+        int invId = int.Parse(inData[inOffset++]);
+        string inId1 = inData[inOffset++];
+        string inId2 = inData[inOffset++];
+        string inId3 = inData[inOffset++];
+        string inId4 = inData[inOffset++];
+        AvatarAccessoryDef def = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(defId, true);
+        // Records whose def id is not in the chart are not added or equipped.
+        if (def != null)
+        {
+          ClothingInfo inInfo = new ClothingInfo();
+          inInfo.def = def;
+          inInfo.invId = invId;
+          inInfo.color1DefID = inId1;
+          inInfo.color2DefID = inId2;
+          inInfo.color3DefID = inId3;
+          inInfo.color4DefID = inId4;
+          userInfo.avatarAccessories.Add(inInfo);
+          if (isLocalUser)
+          {
+            // Seventh field, local user only: "|"-separated inventory ids of the avatars wearing
+            // this item. Ids with no matching avatar are ignored.
+            HashSet<int> intSet = SharedUtils.StringToIntSet(inData[inOffset++], '|');
+            foreach (int avatarInvId in intSet)
+            {
+              AvatarInfo avatarByInvId = userInfo.GetAvatarByInvId(avatarInvId);
+              if (avatarByInvId != null)
+                avatarByInvId.SetEquipped(inInfo, true);
+            }
+          }
+          else
+            avatarInfo.SetEquipped(inInfo, true);
+        }
+      }
+      if (!isLocalUser)
+        return;
+      // Only the local user's list is sorted, ascending by inventory id.
+      userInfo.avatarAccessories.Sort((Comparison<ClothingInfo>) ((l, r) => l.invId.CompareTo(r.invId)));
+    }
+
+    /// <summary>
+    /// Same record layout as CreateAvatarItemsFromData, looked up in the pet accessory chart. For
+    /// the local user the seventh field lists pet inventory ids.
+    /// </summary>
+    public static void CreatePetItemsFromData(string[] inData, int inNumItems, int inOffset, UserInfo userInfo, PetInfo petInfo = null)
+    {
+      // With a null userInfo, no clothing list is stored. Items are still equipped on petInfo.
+      if (userInfo != null)
+      {
+        if (userInfo.petClothing == null)
+          userInfo.petClothing = new List<ClothingInfo>();
+        else
+          userInfo.petClothing.Clear();
+      }
+      bool isLocalUser = userInfo == UserInfo.Me.User;
+      if (!isLocalUser)
+        petInfo.EquippedAccessories.Clear();
+      for (int index = 0; index < inNumItems; ++index)
+      {
+        string defId = inData[inOffset++];
+        int invId = int.Parse(inData[inOffset++]);
+        string inId1 = inData[inOffset++];
+        string inId2 = inData[inOffset++];
+        string inId3 = inData[inOffset++];
+        string inId4 = inData[inOffset++];
+        AvatarAccessoryDef def = ChartDataObject<AvatarAccessoryDef, PetAccessoryChartData>.GetDefWithDefID(defId, true);
+        if (def != null)
+        {
+          ClothingInfo inInfo = new ClothingInfo();
+          inInfo.def = def;
+          inInfo.invId = invId;
+          inInfo.color1DefID = inId1;
+          inInfo.color2DefID = inId2;
+          inInfo.color3DefID = inId3;
+          inInfo.color4DefID = inId4;
+          if (userInfo != null)
+            userInfo.petClothing.Add(inInfo);
+          if (isLocalUser)
+          {
+            HashSet<int> intSet = SharedUtils.StringToIntSet(inData[inOffset++], '|');
+            foreach (int petInvId in intSet)
+            {
+              PetInfo withInvId = userInfo.GetPetWithInvId(petInvId, true);
+              if (withInvId != null)
+                withInvId.SetEquipped(inInfo, true);
+            }
+          }
+          else
+            petInfo.SetEquipped(inInfo, true);
+        }
+      }
+      if (!isLocalUser)
+        return;
+      userInfo.petClothing.Sort((Comparison<ClothingInfo>) ((l, r) => l.invId.CompareTo(r.invId)));
+    }
+  }
+}
