@@ -1,4 +1,3 @@
-using AOT;
 using FENSANOR.Core;
 using UnityEngine;
 

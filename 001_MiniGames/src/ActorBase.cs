@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
 using FENSANOR.NGUI;
 using UnityEngine;
 

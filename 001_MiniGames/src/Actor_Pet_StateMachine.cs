@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using BitStrap;
 using UnityEngine.AI;
 
 public class Actor_Pet_StateMachine : MonsterLove.StateMachine.StateBehaviour {

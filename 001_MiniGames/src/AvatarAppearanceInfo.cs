@@ -1,6 +1,4 @@
 using UnityEngine;
-using Core;
-using Core.Xml;
 
 /// <summary>
 /// Avatar Item Class

@@ -1,4 +1,3 @@
-using Sfs2X.Entities.Data;
 using UnityEngine;
 
 public enum AvatarGetStatus

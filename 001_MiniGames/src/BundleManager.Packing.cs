@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Ionic.Zlib;
-using skCore;
 using UnityEngine;
 
 [global::System.Serializable]

@@ -110,11 +110,11 @@ public class BundleManager2 : SingletonManagerBase<BundleManager2> {
         return enqueuedBundle;
     }
 
-    public override bool HasInit() {
+    public override bool HasInitCoroutine() {
         return true;
     }
 
-    public override IEnumerator Init() {
+    public override IEnumerator InitCoroutine() {
         foreach (BundleQueue cBundleQueue in Enum.GetValues(typeof(BundleQueue))) {
             downloadingBundleQueueList.Add(new BundleDownloadQueue { editorQueueName = cBundleQueue.ToString(), queue = cBundleQueue }); 
         }

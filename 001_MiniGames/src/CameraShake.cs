@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using BossBrawl;
 using UnityEngine.Serialization;
 using UnityEngine.Events;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MiniGames;
-using MiniGames.DuelingPiano;
 
 /// <summary>
 /// Lights the drop button by moving the texture offset to switch between the two halves of the

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CoreGameplay;
 
 public class CookoffCameraFacingBillboard : ManagedBehaviour
 {

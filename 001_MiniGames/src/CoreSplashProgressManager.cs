@@ -37,7 +37,7 @@ public class CoreSplashProgressManager : CoreManagerBase<CoreSplashProgressManag
 		_currentItemText = "INIT";
 
 		{
-			FieldInfo[] types = typeof(SplashCore).GetFields(BindingFlags.Static | BindingFlags.Public);
+			FieldInfo[] types = typeof(SplashCore).GetFields(BindingFlags.Instance | BindingFlags.Public);
 			for (int i = 0; i < types.Length; ++i)
 			{
 				if (!types[i].Name.Contains("Manager"))
@@ -54,7 +54,7 @@ public class CoreSplashProgressManager : CoreManagerBase<CoreSplashProgressManag
 		}
 
 		{
-			FieldInfo[] types = typeof(Core).GetFields(BindingFlags.Static | BindingFlags.Public);
+			FieldInfo[] types = typeof(Core).GetFields(BindingFlags.Instance | BindingFlags.Public);
 			for (int i = 0; i < types.Length; ++i)
 			{
 				if (!types[i].Name.Contains("Manager"))

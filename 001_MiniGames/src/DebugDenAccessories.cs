@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using TMPro;
 
 /// <summary>
 /// On-screen debug window that spawns den accessories from one store def in a grid, with an

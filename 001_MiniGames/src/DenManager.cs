@@ -1,4 +1,3 @@
-using com.ootii.Messages;
 using System.Collections.Generic;
 using UnityEngine;
 

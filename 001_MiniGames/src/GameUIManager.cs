@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using FENSANOR.NGUI;
 using CodeStage.AntiCheat.ObscuredTypes;
-using com.ootii.Messages;
 using UnityEngine.Events;
 using System.Linq;
 using UID = FensanorLib.UID;

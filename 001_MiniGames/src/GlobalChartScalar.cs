@@ -1,5 +1,3 @@
-using I2.Loc;
-using I2.Loc.SimpleJSON;
 using UnityEngine;
 
 public class GlobalChartScalar : ManagedBehaviour

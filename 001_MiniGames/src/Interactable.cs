@@ -1,11 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GoalC;
-using Middle;
 using UnityEngine;
-using Core;
-using Core.Systems;
 
 /// <summary>
 /// Placed furniture piece built up over several frames from its definition ID and color index.

@@ -1,5 +1,3 @@
-using GameDataCore;
-using VectorEngine;
 
 /// <summary>
 /// Base record for an item. CopyInto fills an existing instance, and each subclass calls base first

@@ -1,4 +1,3 @@
-using BelroRen;
 
 /// <summary>
 /// dataObj defaults to null, so callers may invoke this with no argument. Handlers must accept

@@ -2,8 +2,6 @@ using System;
 using FENSANOR.EventSystem;
 using System.Collections;
 using System.Collections.Generic;
-using GameDataCore;
-using VectorEngine;
 using UnityEngine;
 
 using FENSANOR.NGUI;

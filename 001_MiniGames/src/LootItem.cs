@@ -1,4 +1,3 @@
-using GameDataCore;
 
 public class PrizeInfo
 {

@@ -133,7 +133,7 @@ public static class MessageDispatcher
 
         MessageHandler handler;
         // A message type with no listeners is dropped without any warning.
-        if (_messageHandlers.TryGetValue(inMessage.type, out handler))
+        if (_messageHandlers.TryGetValue(inMessage.EventId, out handler))
         {
             if (handler != null)
             {

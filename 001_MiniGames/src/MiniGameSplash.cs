@@ -1,5 +1,3 @@
-using CoreExtensions;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 
 [ManagedBehaviourManager("AJPWWindowManager")]

@@ -1,5 +1,4 @@
 using System;
-using Server;
 
 /// <summary>
 /// Base feed entry; reads username, name status and timestamp from the shared data array and

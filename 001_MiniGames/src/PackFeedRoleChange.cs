@@ -1,4 +1,3 @@
-using Server;
 
 public class PackFeedRoleChange : PackFeedInfo
 {

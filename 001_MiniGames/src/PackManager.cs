@@ -3,10 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using I2.Loc;
 using UnityEngine;
-using UI;
-using ModularUI;
 
 public class PackManager : SingletonManagerBase<PackManager>
 {

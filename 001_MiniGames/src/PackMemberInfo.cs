@@ -1,5 +1,4 @@
 using System;
-using Server;
 
 [Serializable]
 public class PackMemberInfo 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using DG.Tweening;
 using FENSANOR.NGUI;
-using TORSATRO;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,4 @@
-using GoalC;
-using Middle;
 using UnityEngine;
-using Core;
-using Core.Systems;
 
 /// <summary>
 /// Makes every "attach" child a perch point, except those also matched by the "pet" name.

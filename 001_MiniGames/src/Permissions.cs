@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using Coffee.UIEffects;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;

@@ -1,5 +1,4 @@
 using System;
-using GameDataCore;
 using System.Text;
 using System.Collections.Generic;
 using System.IO;

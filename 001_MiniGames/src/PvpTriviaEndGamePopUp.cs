@@ -1,5 +1,4 @@
 using UnityEngine;
-using CoreSystem;
 
 /// <summary>
 /// Holds label references for the end popup and has no logic of its own.

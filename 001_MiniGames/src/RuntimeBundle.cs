@@ -1,7 +1,4 @@
 using System;
-using ModStuff;
-using skCore;
-using skCoreInterface;
 using UnityEngine;
 
 [global::System.Serializable]

@@ -13,12 +13,12 @@ public class SplashChartDataManager : SingletonManagerBase<SplashChartDataManage
     private static FieldInfo[] _fields;
     private List<string> _downloadingChartList = new List<string>();
 
-    public override bool HasInit()
+    public override bool HasInitCoroutine()
     {
         return true;
     }
 
-    public override IEnumerator Init()
+    public override IEnumerator InitCoroutine()
     {
         // Public instance fields are cached so every chart field is found by reflection, without a
         // hand-kept list.
@@ -95,12 +95,12 @@ public class SplashChartDataManager : SingletonManagerBase<SplashChartDataManage
         }
     }
 
-    public override bool HasFinish()
+    public override bool HasFinishCoroutine()
     {
         return true;
     }
 
-    public override IEnumerator Finish()
+    public override IEnumerator FinishCoroutine()
     {
         bool internetConnected = false;
         yield return GCR.instance.StartCoroutine(SharedUtils.InternetConnected(connected =>

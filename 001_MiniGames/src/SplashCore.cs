@@ -36,5 +36,5 @@ public class SplashCore : CoreBase<SplashCore>
 	/// <summary>
 	/// Manages the splash images to show
 	/// </summary>
-	public CoreSplashManager splashManager;
+	public SplashManager splashManager;
 }

@@ -47,12 +47,12 @@ public class SplashManager : SingletonManagerBase<SplashManager>
     public string 	btnOk									{ get; private set; }
     public string 	btnUpdate								{ get; private set; }
 
-    public override bool HasInit()
+    public override bool HasInitCoroutine()
     {
         return true;
     }
 
-    public override IEnumerator Init()
+    public override IEnumerator InitCoroutine()
     {
         Dbg.Log("SplashManager Init");
         // Runs on GCR instead of this object, so Init returns at once and the long wait below does
@@ -83,8 +83,8 @@ public class SplashManager : SingletonManagerBase<SplashManager>
 
         // Drops every listener, including any left from an earlier scene, before this manager
         // subscribes.
-        MessageDispatcher.ClearListeners();
-        MessageDispatcher.AddListener("CoreLoaded", CoreLoaded);
+        CoreMessageManager.ClearListeners();
+        CoreMessageManager.AddListener("CoreLoaded", CoreLoaded);
 
         // Leftover objects are destroyed and two end-of-frame waits pass before assets are
         // cleared.
@@ -184,7 +184,7 @@ public class SplashManager : SingletonManagerBase<SplashManager>
     {
         // Clears the singleton reference and removes the handler that MStartCoroutine added.
         _instance = null;
-        MessageDispatcher.RemoveListener("CoreLoaded", CoreLoaded);
+        CoreMessageManager.RemoveListener("CoreLoaded", CoreLoaded);
     }
 
     public void CoreLoaded(IMessage inMessage)

@@ -18,12 +18,12 @@ public class SplashProgressManager : SingletonManagerBase<SplashProgressManager>
 
     IEnumerator                 _progressBarRoutine;
 
-    public override bool HasInit()
+    public override bool HasInitCoroutine()
     {
         return true;
     }
 
-    public override IEnumerator Init()
+    public override IEnumerator InitCoroutine()
     {
         // Init only starts these routines on GCR and returns immediately.
         GCR.instance.StartCoroutine(SharedUtils.InternetConnectionTest());

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
-using AssemblyCSharp;
 using FENSANOR.NGUI;
 using DeInspektor.Attributes;
 using UnityEngine;

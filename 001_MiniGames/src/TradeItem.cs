@@ -1,4 +1,3 @@
-using GameDataCore;
 
 /// <summary>
 /// Trade payload: kind, def id, inventory id and up to four color ids.

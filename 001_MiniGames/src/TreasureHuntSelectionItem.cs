@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CollisionDetectors;
 using MiniGames.TreasureHunt;
 using FENSANOR.NGUI;
 using UnityEngine;

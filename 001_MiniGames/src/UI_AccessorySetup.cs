@@ -1,5 +1,4 @@
 using FENSANOR.NGUI;
-using GameDef;
 
 /// <summary>
 /// Spawns an avatar under the given parent with an identity local transform.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameDef;
 using FENSANOR.NGUI;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using FENSANOR.NGUI;
-using GameDef;
 using UnityEngine;
 
 /// <summary>

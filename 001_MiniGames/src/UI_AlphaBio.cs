@@ -1,4 +1,3 @@
-using GameDef;
 using FENSANOR.NGUI;
 
 [ManagedBehaviourManagerAttribute("AJPWWindowManager")]

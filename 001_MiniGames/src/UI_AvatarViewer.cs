@@ -1,4 +1,3 @@
-using CoreUtils;
 using UnityEngine;
 using System;
 using System.Collections;

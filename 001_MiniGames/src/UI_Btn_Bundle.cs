@@ -1,5 +1,3 @@
-using com.telbera.services;
-using com.ootii.Messages;
 using UnityEngine;
 
 public class UI_Btn_Bundle : MonoBehaviour

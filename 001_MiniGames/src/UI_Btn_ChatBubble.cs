@@ -1,6 +1,4 @@
-using Multiplayer;
 
-using ND;
 using System;
 using UnityEngine;
 

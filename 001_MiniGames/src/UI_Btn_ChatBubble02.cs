@@ -1,9 +1,6 @@
-using DefLoader;
 
 using DG.Tweening;
-using Multiplayer;
 
-using ND;
 using UnityEngine;
 
 [ManagedBehaviourManager("AJPWWindowManager")]

@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using UnityEngine;
-using GameEnums;
 using FENSANOR.NGUI;
 using FENSANOR.NGUI.AJPW;
 

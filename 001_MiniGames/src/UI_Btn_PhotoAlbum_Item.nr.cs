@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using UnityEngine;
-using GameEnums;
 using Object = UnityEngine.Object;
 using FENSANOR.NGUI.AJPW;
 

@@ -1,4 +1,3 @@
-using GameDef;
 using FENSANOR.NGUI;
 
 public class UI_Btn_PortalItem : UI_Buddy

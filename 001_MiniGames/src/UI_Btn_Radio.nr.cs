@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using GameEnums;
 using FENSANOR.NGUI.AJPW;
 
 /// <summary>

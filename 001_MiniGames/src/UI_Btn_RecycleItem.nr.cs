@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using GameEnums;
 using FENSANOR.NGUI.AJPW;
 
 /// <summary>

@@ -2,12 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DeInspektor.Attributes;
-using GameDataEditor;
-using KampaiResources;
 using MiniGames;
 using UnityEngine;
 using UnityEngine.Serialization;
-using EmbeddedImageData;
 using FENSANOR.NGUI;
 
 public class UI_BuddyCard : AJPWWindow

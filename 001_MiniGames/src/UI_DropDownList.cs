@@ -3,8 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using FENSANOR.NGUI;
 using System;
-using ParadoxNotion.Serialization;
-using ParadoxNotion;
 
 [ManagedBehaviourManager("AJPWWindowManager")]
 public class UI_DropDownList : ManagedBehaviour

@@ -1,4 +1,3 @@
-using DigitalOpus.MB.Core;
 using FENSANOR.NGUI;
 using System;
 using System.Collections;

@@ -3,10 +3,7 @@ using System;
 using System.Collections;
 using FENSANOR.Core;
 using FENSANOR.NGUI;
-using AJPWConstants;
 using DG.Tweening;
-using Query;
-using DarkTonic.MasterAudio;
 
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using FENSANOR.Core;
 using FENSANOR.NGUI;
-using Query;
 
 [ManagedBehaviourManager("AJPWWindowManager")]
 public class UI_InteractiveButtonSecretArea : UI_InteractiveButton

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using ScionEngine;
 
 /*
  * Purpose of this object is to simply provide reference data in the editor for the new keyboard by holding the languages in one place. 

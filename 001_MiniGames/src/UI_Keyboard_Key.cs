@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using DG.Tweening;
-using CoreLib;
 
 /// <summary>
 /// One key on the touch keyboard: visuals, press animation, shift label, popup keys and optionally

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ScionEngine;
 
 [System.Serializable]
 public class KeyboardSkinEntry {

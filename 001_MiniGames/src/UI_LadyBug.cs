@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ScionEngine;
 
 [ManagedBehaviourManager("AJPWWindowManager")]
 public class UI_LadyBug : ManagedBehaviour

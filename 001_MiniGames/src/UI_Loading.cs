@@ -1,4 +1,3 @@
-using ScionEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ScionEngine;
 
 [ManagedBehaviourManager("AJPWWindowManager")]
 public class UI_LookAtCamera : ManagedBehaviour 

@@ -1,4 +1,3 @@
-using ScionEngine;
 using UnityEngine;
 
 [ManagedBehaviourManager("AJPWWindowManager")]

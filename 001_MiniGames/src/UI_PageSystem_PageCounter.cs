@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleSpritesMaster;
 
 public class UI_PageSystem_PageCounter : ManagedBehaviour {
     private UILabel _label;

@@ -1,11 +1,9 @@
 using DG.Tweening;
-using GameUtils;
 using UnityEngine;
 using System.Text;
 using FENSANOR.GACommon;
 using System.Collections;
 using System.Collections.Generic;
-using CoreUtils;
 
 using FENSANOR.NGUI;
 public class UI_Popup_SendAnim : UIPopup {

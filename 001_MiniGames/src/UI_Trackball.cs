@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using SmartLocalization;
 
 [ManagedBehaviourManager("AJPWWindowManager")]
 public class UI_Trackball : ManagedBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using SmartLocalization;
 
 /// <summary>
 /// A tappable chest that plays its opening animation and shows the gem effect.

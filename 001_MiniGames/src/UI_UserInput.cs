@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using SmartLocalization;
 
 /// <summary>
 /// Wraps either NGUI's UIInput or the custom UIInputAJ field, adding yes, no and loading status,

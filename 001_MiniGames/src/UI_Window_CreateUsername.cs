@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using DIA;
 using FENSANOR.NGUI;
 using UnityEngine;
 

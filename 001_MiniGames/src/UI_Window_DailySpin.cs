@@ -1,10 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Avatar;
-using GameData;
 using FENSANOR.NGUI;
-using Network;
 using UnityEngine;
 using UnityEngine.Events;
 

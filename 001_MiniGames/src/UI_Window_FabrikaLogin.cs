@@ -1,6 +1,5 @@
 using UnityEngine;
 using FENSANOR.NGUI;
-using SpookyTheCatPackage.Fabrika.Core;
 
 /// <summary>
 /// Passes the typed credentials straight to Fabrika.login; there is no validation here.

@@ -4,7 +4,6 @@ using System;
 using UnityEngine;
 using FENSANOR;
 using FENSANOR.NGUI;
-using Arena.Packet.Messages;
 
 //------------------------------------------
 public class UI_Window_FittingRoom : AJPWWindow

@@ -10,7 +10,6 @@ using DG.Tweening;
 using FENSANOR.NGUI;
 using FENSANOR.NGUI.Animation;
 using DeInspektor.Attributes;
-using GStores;
 
 public class UI_Window_IAP_Details : AJPWWindow
 {

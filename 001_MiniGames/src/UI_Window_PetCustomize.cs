@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Avatar;
-using GameData;
 using FENSANOR.NGUI;
-using Network;
 using UnityEngine;
 
 public class UI_Window_PetCustomize : UIWindow {

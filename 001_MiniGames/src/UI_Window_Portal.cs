@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FENSANOR.NGUI;
-using GameDef;
 using UnityEngine;
 
 /// <summary>

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Avatar;
-using GameData;
 using FENSANOR.NGUI;
-using Mix.Conversation;
 using UnityEngine;
 
 [ManagedBehaviourManager("WindowManager")]

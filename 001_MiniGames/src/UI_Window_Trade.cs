@@ -4,10 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using FENSANOR.NGUI;
 using FENSANOR.Networking.XtHandlers;
-using Apparel;
-using Den;
-using Pet.Clothing;
-using Region;
 
 public class UI_Window_Trade : AJPWWindow
 {

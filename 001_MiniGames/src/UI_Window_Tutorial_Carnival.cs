@@ -1,4 +1,3 @@
-using PraxisCore;
 using FENSANOR.NGUI;
 using UnityEngine;
 

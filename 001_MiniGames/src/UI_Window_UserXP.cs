@@ -3,7 +3,6 @@ using DG.Tweening;
 using UnityEngine;
 
 /* using declarations */
-using AJP;
 using FENSANOR.NGUI;
 /* member declarations */
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 /* using declarations */
-using AJP;
 using FENSANOR.NGUI;
 /* member declarations */
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using DataController;
-using Server;
 using System.Collections.Generic;
 
 namespace MiniGames

@@ -1,5 +1,4 @@
 using UnityEngine;
-using skCommon;
 using System.Collections.Generic;
 
 namespace MiniGames

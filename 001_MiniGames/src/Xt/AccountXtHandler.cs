@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Core.Serialization;
 
 /// <summary>
 /// Naming choices for a new guest account. RequestCreateGuestAccount sends avDefID first, then the

@@ -1,8 +1,5 @@
 using UnityEngine;
 using System ;
-using XX.Localization;
-using Core.Serialization;
-using Core;
 
 /// <summary>
 /// AchievementXTHandler class that handles interpreting all incoming messages from

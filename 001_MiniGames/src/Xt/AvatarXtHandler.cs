@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Core;
-using Core.Net;
-using Core.Xml;
-using Core.Serialization;
 
 /// <summary>
 /// One queued avatar update. MessageParams turns it into the field list of an "au" request.

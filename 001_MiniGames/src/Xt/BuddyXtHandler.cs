@@ -1,8 +1,5 @@
-using Core;
-using Core.Net;
 using System.Collections.Generic;
 using UnityEngine;
-using Core.Serialization;
 using Xt;
 
 /// <summary>

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using XX.Localization;
-using Core.Serialization;
-using Core;
-using Core.Xml;
 
 public static class SpecialEmoteID
 {

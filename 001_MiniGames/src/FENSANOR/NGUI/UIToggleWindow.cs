@@ -36,7 +36,7 @@ namespace FENSANOR.NGUI
 
 		public UIToggle				Button { get; private set; }
 
-		public CALRELIAWindow			Window { get; private set; }
+		public AJPWWindow				Window { get; private set; }
 
 		public override void MStart()
 		{
@@ -97,7 +97,7 @@ namespace FENSANOR.NGUI
 		/// <summary>
 		/// A one-shot listener. It skips opening if another toggle became active during the wait.
 		/// </summary>
-		public void OpenAfterClose(CALRELIAWindow window)
+		public void OpenAfterClose(AJPWWindow window)
 		{
 			window.OnCloseCompleteEvent.RemoveListener(OpenAfterClose);
 			if (Group == null || Group.ActiveToggle == this)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Bedrock.Anim;
 using System;
 using System.Collections;
 using System.Diagnostics.CodeAnalysis;

@@ -1,19 +1,5 @@
 using System;
 using System.Collections;
-using CharacterCreation;
-using Midas;
-using Midas.ABTesting;
-using Midas.ABTesting.Data;
-using Midas.Core;
-using Midas.Core.General;
-using Midas.Features.SoftCurrency;
-using Midas.Presentation.Data;
-using Midas.Presentation.UI;
-using Midas.Quests;
-using MiGameShare;
-using MiniGames.MiniGamesXt.ABTestChallengers;
-using mw.Ui;
-using Team;
 using UnityEngine;
 
 namespace MiniGames.Bowling

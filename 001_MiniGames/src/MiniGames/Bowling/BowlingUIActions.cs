@@ -1,7 +1,5 @@
 using UnityEngine;
-using IxneRia;
 using DG.Tweening;
-using FT;
 
 namespace MiniGames.Bowling
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BrideVik;
 
 namespace MiniGames.Breakout
 {

@@ -1,6 +1,5 @@
 using MiniGames.Breakout;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using static MiniGames.Breakout.BreakoutData;
 

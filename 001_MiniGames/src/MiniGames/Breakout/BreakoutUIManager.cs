@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 
-using CoreLib;
 
 namespace MiniGames.Breakout
 {

@@ -1,4 +1,3 @@
-using CoreChart;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using DG.DeInspektor.Attributes;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 

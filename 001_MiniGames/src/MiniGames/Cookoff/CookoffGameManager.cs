@@ -1,8 +1,6 @@
 using DG.DeInspektor.Attributes;
 using DG.Tweening;
-using MiniGames.BucketBrigade;
 using MiniGames.Cookoff;
-using MiniGames.WingFlamingo;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using PelroTix.UI;
 
 /// ### The game manager class handles game logic
 namespace MiniGames.FourGem

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PelroTix.UI;
 
 namespace MiniGames.FourGem
 {

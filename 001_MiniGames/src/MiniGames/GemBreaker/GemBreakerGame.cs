@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CoreSystems.Platform;
 using DG.Tweening;
 using FENSANOR.NGUI;
 using UnityEngine;

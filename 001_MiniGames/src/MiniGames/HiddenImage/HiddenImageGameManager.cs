@@ -4,8 +4,6 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using FENSANOR.NGUI;
-using UICore;
-using Wizard.MiniGame.HiddenImage;
 using UnityEngine;
 	
 #endregion //Usings

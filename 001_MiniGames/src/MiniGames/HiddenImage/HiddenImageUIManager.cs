@@ -1,5 +1,4 @@
 using System.Collections;
-using CoreAudio;
 using UnityEngine;
 
 namespace MiniGames.HiddenImage

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CoreAudio;
 
 namespace MiniGames.HorseRace
 {

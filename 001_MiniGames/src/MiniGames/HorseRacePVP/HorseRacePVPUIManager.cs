@@ -1,9 +1,6 @@
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using DeferredPixel.Helpers;
 using MiniGames.HorseRace;
-using TransformMatrix;
 
 namespace MiniGames.HorseRacePVP {
 /// <summary>

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using GAF;
-using GAF.Core;
 
 namespace MiniGames.JourneysMineSweeper
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using MiniGames.LongShot;
-using GameLocalization;
 
 namespace MiniGames.LongShot
 {

@@ -2,12 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using DRADERIA.Items;
-using DRADERIA.PVP;
 using MiniGames.Marbles;
 using MiniGames.Marbles.DPhysics;
 using MiniGames.Marbles.DPhysics.Numeric;
-using skCollisionDetectors;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MiniGames.Painting;
-using LORNETIA;
 using UnityEngine.SceneManagement;
 
 namespace MiniGames.Painting

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using AnimationOrTween;
 using MiniGames.UI;
-using TMPro;
 
 namespace MiniGames.PhantomBlast
 {

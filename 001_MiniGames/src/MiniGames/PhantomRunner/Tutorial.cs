@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using DeInspektor.Attributes;
-using Fendelix;
-using Fendelix.Communication.GameDefinition.Contract.Attributes;
 using UnityEngine;
 
 namespace MiniGames.PhantomRunner

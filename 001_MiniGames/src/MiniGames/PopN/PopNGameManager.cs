@@ -3,7 +3,6 @@ namespace MiniGames.PopN {
 	using System.Collections;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using GameChart;
 	
 	/// <summary>
 	/// Client side of a two-player match. The server owns the start, the scores and the winner.

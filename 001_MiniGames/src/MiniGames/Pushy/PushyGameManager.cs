@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Core;
 using DG.Tweening;
-using GameAudio;
 
 namespace MiniGames.Pushy
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using MiniGames.Pushy;
-using TelroLia;
 
 namespace MiniGames.Pushy
 {

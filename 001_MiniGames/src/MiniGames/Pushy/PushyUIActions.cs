@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using TelroLia;
 
 namespace MiniGames.Pushy
 {

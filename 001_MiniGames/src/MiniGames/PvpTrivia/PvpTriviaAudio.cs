@@ -1,5 +1,4 @@
 using UnityEngine;
-using CoreSystem;
 
 #pragma warning disable 0618
 

@@ -1,11 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CoreBiz;
-using CoreNet;
 using UnityEngine;
-using CoreSystem;
-using GameNetworking;
 using SmartFoxClientAPI;
 
 namespace MiniGames.PvpTrivia

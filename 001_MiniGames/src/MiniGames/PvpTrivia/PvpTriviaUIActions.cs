@@ -1,5 +1,4 @@
 using UnityEngine;
-using CoreSystem;
 
 namespace MiniGames.PvpTrivia
 {

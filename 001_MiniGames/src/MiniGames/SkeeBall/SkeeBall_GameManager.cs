@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Awards;
-using CoreGame;
-using CoreGame.Analytics;
 
 namespace MiniGames.SkeeBall {
     /// <summary>

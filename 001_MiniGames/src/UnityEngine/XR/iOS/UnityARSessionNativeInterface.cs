@@ -1,6 +1,5 @@
 #pragma warning disable 649
 using UnityEngine;
-using AOT;
 using System;
 
 namespace UnityEngine.XR.iOS

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// Global coroutine runner: an object kept across scene loads, so coroutines started on it outlive
+/// the object that started them. Made the first time it is asked for.
+/// </summary>
+public class GCR : MonoBehaviour
+{
+	private static GCR _instance;
+
+	public static GCR instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				GameObject runner = new GameObject("GCR");
+				DontDestroyOnLoad(runner);
+				_instance = runner.AddComponent<GCR>();
+			}
+			return _instance;
+		}
+	}
+}
