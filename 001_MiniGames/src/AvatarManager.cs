@@ -203,7 +203,7 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
             network.Action(actionDef);
         }
 
-        if (inMessage.EnvEffect != EnvironmentalEffectType.Blank) {
+        if (inMessage.EnvEffect != ActorMoverEnvironmentalEffect.None) {
             // pass through environment effect
             GCR.instance.StartCoroutine(network.Mover.QueueSetEnvironmentalEffect(inMessage.EnvEffect, inMessage.EnvEffectAlpha));
         }

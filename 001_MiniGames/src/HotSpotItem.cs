@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TransformExtensions = CustomExtensions.TransformExtensions;
 
 /// <summary>
 /// A placed den item: loads its model under this object, joins the den's wallpaper and floor lists,

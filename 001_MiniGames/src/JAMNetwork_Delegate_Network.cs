@@ -1,4 +1,4 @@
-
+using WyrmTale;
 /// <summary>
 /// dataObj defaults to null, so callers may invoke this with no argument. Handlers must accept
 /// null.

@@ -55,6 +55,8 @@ public enum LoginStatus
     Error_ClientVersionMismatch = -24,        // Client version mismatch.  The player's client is not set with the right version to login, and we'll send an error to show a popup to prompt them to redownload the client. 
     Error_AccountExpired = -25,               // Player could not login, because the account is expired
     Error_AccountDisabled = -26,              // Player could not login, because the account is disabled
+    Error_AccountNotFound = -27,              // The web login knows no such account (HTTP 401).
+    Error_AccountBanned = -28,                // The web login refused a banned account (HTTP 401 "BANNED").
 
     /// <summary>
     /// -500 lies far outside the -9 to -26 range of the other errors.

@@ -12,6 +12,7 @@ public class ManagedBehaviour : MonoBehaviour
 	[NonSerialized] private bool _managedAwake;
 	[NonSerialized] private bool _managedStarted;
 	[NonSerialized] private bool _engineStarted;
+	[NonSerialized] private bool _engineEnabled;
 	[NonSerialized] private bool _destroyed;
 
 	/// <summary>
@@ -74,6 +75,7 @@ public class ManagedBehaviour : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
+		_engineEnabled = true;
 		if (_managedAwake)
 		{
 			MOnEnable();
@@ -82,6 +84,7 @@ public class ManagedBehaviour : MonoBehaviour
 
 	public virtual void OnDisable()
 	{
+		_engineEnabled = false;
 		if (_managedAwake)
 		{
 			MOnDisable();
@@ -115,7 +118,8 @@ public class ManagedBehaviour : MonoBehaviour
 			}
 			_managedAwake = true;
 			MAwake();
-			if (isActiveAndEnabled)
+			// When the engine has not called OnEnable yet, OnEnable itself calls MOnEnable.
+			if (_engineEnabled && isActiveAndEnabled)
 			{
 				MOnEnable();
 			}

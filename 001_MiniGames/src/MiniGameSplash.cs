@@ -42,8 +42,8 @@ public class MiniGameSplash : ManagedBehaviour
             yield return null;
         }
 
-		MiniGameDef miniGameDef = MiniGameDef.GetDefWithDefID(miniGameID);
-		LevelDef unlockLevelDef = LevelDef.GetDefWithDefID(miniGameDef.levelRef);
+		MiniGameDef miniGameDef = MiniGameChartData.GetDefWithDefID(miniGameID);
+		LevelDef unlockLevelDef = LevelChartData.GetDefWithDefID(miniGameDef.levelRef);
 
 		// A missing level def counts as unavailable. The splash then hides itself and shows the
 		// activeWhenNotAvailable objects instead.

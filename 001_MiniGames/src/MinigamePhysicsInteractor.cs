@@ -1,3 +1,4 @@
+using CoreExtensions;
 using UnityEngine;
 using UnityEngine.Events;
 using MiniGames;

@@ -34,6 +34,9 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 	private const string ENDPOINT_UPDATE_PARENT_EMAIL = "game_account/{0}/user/{1}";
 	
 	public static bool AutoLogin = true;
+	public const string NETWORK_MESSAGE = "Network.";
+	public bool debugVerbose;
+	public bool DebugVerbose { get { return debugVerbose; } }
 	private ServerEnvironment _serverEnvironment;
 	
 	// Server environment (dev, stage, and prod)
@@ -1369,7 +1372,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 
 
         {
-		    WWW www = new WWW("http://www.google.com");
+		    WWW www = new WWW(ServerSettings.ReachabilityURL);
 		    yield return www;
 		    bEnabled = www.error.IsNullOrEmpty();
 		    if (bEnabled)
@@ -1379,7 +1382,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
             }
         }
 
-		WWW www2 = new WWW("http://www.amazon.com");
+		WWW www2 = new WWW(ServerSettings.ReachabilityURL);
 		yield return www2;
 		bEnabled = www2.error.IsNullOrEmpty();
 		if(bEnabled)
@@ -1514,7 +1517,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 	{
 		serverTier = inTier;
 		
-		_serverEnvironment = GetServerEnvironmentFromTier(inTier);
+		_serverEnvironment = ServerSettings.Apply(GetServerEnvironmentFromTier(inTier));
 		
 		_webAPIURL = _serverEnvironment.webAPIURL;
 	}

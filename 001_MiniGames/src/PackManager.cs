@@ -4,6 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
+using UI;
+using ModularUI;
 
 public class PackManager : SingletonManagerBase<PackManager>
 {

@@ -1,4 +1,5 @@
 using System;
+using GameDataCore;
 using System.Text;
 using System.Collections.Generic;
 using System.IO;

@@ -19,7 +19,7 @@ namespace WyrmTale
         /// <summary>The object as JSON text; setting it replaces all fields with those parsed from the text.</summary>
         public string serialized
         {
-            get { return JsonSerializer.Serialize(fields); }
+            get { return JsonSerializer.Serialize(Plain(this)); }
             set
             {
                 fields.Clear();
@@ -34,6 +34,26 @@ namespace WyrmTale
         }
 
         public override string ToString() { return serialized; }
+
+        // Nested JSON objects become plain dictionaries (and arrays stay arrays) for writing.
+        private static object Plain(object value)
+        {
+            var json = value as JSON;
+            if (json != null)
+            {
+                var d = new Dictionary<string, object>();
+                foreach (var kv in json.fields) d[kv.Key] = Plain(kv.Value);
+                return d;
+            }
+            var array = value as object[];
+            if (array != null)
+            {
+                var a = new object[array.Length];
+                for (int i = 0; i < a.Length; i++) a[i] = Plain(array[i]);
+                return a;
+            }
+            return value;
+        }
 
         private static object Convert(JsonElement e)
         {

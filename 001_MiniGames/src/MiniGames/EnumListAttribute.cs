@@ -7,7 +7,7 @@ namespace MiniGames
 	/// Inspector attribute that describes an enum type for a list field; enumNames is filled only
 	/// when the given type really is an enum.
 	/// </summary>
-	public class EnumListAttribute : PropertyAttribute
+	public partial class EnumListAttribute : PropertyAttribute
 	{
 		public readonly Type enumType;
 

@@ -285,7 +285,7 @@ public class MiniGameBase : ManagedBehaviour
 
 		// UI cleanup runs only in BundleMode.Always, where minigame assets come from bundles that
 		// must be released.
-		if (GlobalSettingsManager.instance != null && GlobalSettingsManager.instance.bundleMode == BundleMode.Always)
+		if (GlobalSettingsManager.instance != null && GlobalSettingsManager.instance.bundleMode == ASBundleMode.UseUpdatedBundles)
 		{
 			int minigameUILayer = GetLayer.MiniGameUI(false);
 
@@ -350,7 +350,7 @@ public class MiniGameBase : ManagedBehaviour
 		Time.timeScale = 1.0f;
 	}
 
-	public virtual void GameOver(MiniGameBase.EWinCondition inWinCondition)
+	public virtual void GameOver(EWinCondition inWinCondition)
 	{
 		_winCondition = inWinCondition;
 
@@ -574,7 +574,7 @@ public class MiniGameBase : ManagedBehaviour
 		}
 		if(avInfo == null || avInfo.HasData == false) // We can't create an av without userinfo
 		{
-			AvatarXtHandler.RequestAvatarGet(_gameAvatarInfo[inGameAvIndex].userName);
+			AvatarXtHandler.RequestAvatarGet(_gameAvatarInfo[inGameAvIndex].userName, false);
 			Action<AvatarGetMessage> callback = null;
 			callback = (AvatarGetMessage inMessage) =>
 			{
@@ -593,7 +593,7 @@ public class MiniGameBase : ManagedBehaviour
 			ActorBase actor = AvatarManager.CreateAvatarNow(_gameAvatarInfo[inGameAvIndex].avatarActorDefID,
 			                                                   avInfo,
 			                                                   _gameAvatarInfo[inGameAvIndex].avatarTransform.position,
-			                                                   _gameAvatarInfo[inGameAvIndex].avatarTransform.rotation);
+			                                                   _gameAvatarInfo[inGameAvIndex].avatarTransform.rotation, null);
 		
 			finishLoadOtherAvatar(inGameAvIndex, actor);
 		}
@@ -1004,7 +1004,7 @@ public class MGConsoleCommandAttribute : PropertyAttribute
 		cmdStrings = new string[]{ inCmdString};
 	}
 	
-	public MGConsoleCommandAttribute(string[] inCmdStrings)
+	public MGConsoleCommandAttribute(params string[] inCmdStrings)
 	{
 		cmdStrings = inCmdStrings;
 	}

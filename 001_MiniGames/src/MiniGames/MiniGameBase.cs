@@ -2,7 +2,7 @@ namespace MiniGames {
     public class MiniGameBase<T, U> : MiniGameBase where T : MiniGameBase<T, U> where U : MiniGameData, new()
     {
         [UnityEngine.SerializeField]
-        private U _miniGameData;
+        private U _miniGameData = new U();
 
         public static T instance
         {

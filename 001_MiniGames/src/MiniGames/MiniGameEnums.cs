@@ -21,6 +21,7 @@ namespace MiniGames
         SUCCESS,
         FAILURE,
         TIE,
+        ALWAYS,
     }
 
     public enum MiniGamePopupType

@@ -13,7 +13,7 @@ namespace MiniGames
 	{
         // these have to be defined here because de-serialized PVPGameBases have their protected fields reset to default,
         // so the post-pvp fields wouldn't be set (but can't be protected in MiniGameBase)
-		private MiniGameBase.MiniGameAvatarInfo _opponentInfo = null;
+		private MiniGameBase.MiniGameAvatarInfo _opponentInfo;
         private bool _opponentQuit = false;
 		private bool _gameHasEnded = false;
 		private bool _opponentLeft = false;

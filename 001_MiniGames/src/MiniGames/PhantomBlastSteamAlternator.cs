@@ -1,4 +1,5 @@
 using UnityEngine;
+using skCommon;
 using System.Collections.Generic;
 
 namespace MiniGames

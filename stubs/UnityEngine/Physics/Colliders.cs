@@ -36,6 +36,8 @@ namespace UnityEngine
     public struct ContactPoint
     {
         internal Vector3 p, n; internal Collider self, other; internal float sep;
+        // For the start and tests, which raise collision messages themselves.
+        public ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider) { p = point; n = normal; self = thisCollider; other = otherCollider; sep = 0f; }
         public Vector3 point => p;
         public Vector3 normal => n;
         public Collider thisCollider => self;

@@ -36,6 +36,8 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         internal Vector2 p, n; internal Collider2D self, other; internal float sep;
+        // For the start and tests, which raise collision messages themselves.
+        public ContactPoint2D(Vector2 point, Vector2 normal, Collider2D collider, Collider2D otherCollider) { p = point; n = normal; other = collider; self = otherCollider; sep = 0f; }
         public Vector2 point => p;
         public Vector2 normal => n;
         public Collider2D collider => other;
@@ -47,6 +49,10 @@ namespace UnityEngine
     {
         internal ContactPoint2D[] contactList = new ContactPoint2D[0];
         public Collision2D() { }
+        public Collision2D(Collider2D collider, Collider2D otherCollider, Vector2 relativeVelocity, params ContactPoint2D[] contacts)
+        {
+            this.collider = collider; this.otherCollider = otherCollider; this.relativeVelocity = relativeVelocity; contactList = contacts ?? new ContactPoint2D[0];
+        }
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
         public Vector2 relativeVelocity { get; internal set; }

@@ -963,7 +963,7 @@ namespace MiniGames.BestDressed
 
 					case GameState.RESULTS_SHOW_WINNERS_STATE:
 						uiManager.showAndTheWinnersAre();
-						uiManager.hideInstructionsBanner();
+						uiManager.hideInstructionsBanner(false);
 						_stageTimer = 4.0f;
 						closeCurtains();
 						break;

@@ -1155,5 +1155,13 @@ namespace MiniGames.Bowling
 			GameState_SendPinsMessageSimulationComplete,
 			GameState_GameEnded
 		}
+
+		/// <summary>The values PlayerTurnState() returns.</summary>
+		public enum BowlingPlayerState
+		{
+			NONE,
+			POSITION_BALL,
+			WAITING_FOR_THROW
+		}
 	}
 }

@@ -1,6 +1,3 @@
-using SYBEVAN.Core.Attributes;
-using SYBEVAN.Core.Collections;
-using SYBEVAN.Core.Console;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -103,7 +100,7 @@ namespace MiniGames.CarnivalDarts
 				// stop coroutine on later frames.
 				if (_waitAndStopGameCoroutine == null && _activeProjectileCount <= 0 && _weapon.CurrentAmmo <= 0 && !_weapon.IsLoadedOrLoading)
 				{
-					_waitAndStopGameCoroutine = SYBEVAN.instance.StartCoroutine(WaitAndStopGame());
+					_waitAndStopGameCoroutine = GCR.instance.StartCoroutine(WaitAndStopGame());
 				}
 			}
 		}

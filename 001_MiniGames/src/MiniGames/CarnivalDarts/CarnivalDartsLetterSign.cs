@@ -1,5 +1,3 @@
-using SYBEVAN.Core.Collections;
-using SYBEVAN.Utils;
 using System.Collections.Generic;
 using UnityEngine;
 

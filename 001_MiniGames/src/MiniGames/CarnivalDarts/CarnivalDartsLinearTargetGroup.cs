@@ -1,4 +1,3 @@
-using SYBEVAN.Core.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 

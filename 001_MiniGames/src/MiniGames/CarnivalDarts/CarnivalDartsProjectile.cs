@@ -1,6 +1,4 @@
 using DG.Tweening;
-using SYBEVAN.Core.Collections;
-using SYBEVAN.Utils;
 using System.Collections;
 using UnityEngine;
 
@@ -47,7 +45,7 @@ namespace MiniGames.CarnivalDarts
                 // Cleanup clears _isFired, so this runs only once per flight.
                 if (_distTraveled > CarnivalDartsGameManager.instance.maxDartTravelDistance)
                 {
-                    SYBEVAN.instance.StartCoroutine(WaitAndDespawn());
+                    GCR.instance.StartCoroutine(WaitAndDespawn());
                     Cleanup();
                 }
             }
@@ -69,7 +67,7 @@ namespace MiniGames.CarnivalDarts
                 }
                 else
                 {
-                    SYBEVAN.instance.StartCoroutine(WaitAndDespawn());
+                    GCR.instance.StartCoroutine(WaitAndDespawn());
                 }
 
                 Cleanup();

@@ -1,4 +1,3 @@
-using SYBEVAN.Core.Collections;
 using System.Collections;
 using UnityEngine;
 
@@ -69,7 +68,7 @@ namespace MiniGames.CarnivalDarts
                 _isLoaded = false;
                 // Reload runs only after firing, gameplay start, or ammo collected while empty.
                 // With no ammo, the weapon stays empty.
-                SYBEVAN.instance.StartCoroutine(Reload());
+                GCR.instance.StartCoroutine(Reload());
             }
         }
         #endregion
@@ -204,7 +203,7 @@ namespace MiniGames.CarnivalDarts
             // is started.
             if (_currentAmmo == inAmmoToAdd)
             {
-                SYBEVAN.instance.StartCoroutine(Reload());
+                GCR.instance.StartCoroutine(Reload());
             }
         }
 
@@ -224,7 +223,7 @@ namespace MiniGames.CarnivalDarts
         private void OnGameplayStarted()
         {
             _gameplayStarted = true;
-            SYBEVAN.instance.StartCoroutine(Reload());
+            GCR.instance.StartCoroutine(Reload());
             CarnivalDartsGameManager.instance.OnGameplayStarted -= OnGameplayStarted;
         }
 

@@ -14,7 +14,7 @@ namespace MiniGames.Claw
 			transform.SplitAllMaterials();
 
 			// If no def matches denDefId, the item keeps its existing materials.
-			DenAccessoryDef citem = DenAccessoryDef.GetDefWithDefID(denDefId, true);
+			DenAccessoryDef citem = DenAccessoryChartData.GetDefWithDefID(denDefId, true);
 			if (citem != null)
 			{
 				// Range on ints excludes the upper bound, so this picks a valid colour index. An

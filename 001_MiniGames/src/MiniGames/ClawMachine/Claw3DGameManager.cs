@@ -669,11 +669,11 @@ namespace MiniGames.ClawMachine
             SharedUtils.SetActiveUI(winFX, false);
             if (_isWinner)
             {
-                GameOver(global::EWinCondition.SUCCESS);
+                GameOver(EWinCondition.SUCCESS);
             }
             else
             {
-                GameOver(global::EWinCondition.FAILURE);
+                GameOver(EWinCondition.FAILURE);
             }
         }
         public void GoTextFinished()

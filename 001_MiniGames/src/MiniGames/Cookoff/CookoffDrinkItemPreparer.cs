@@ -25,9 +25,9 @@ namespace MiniGames.Cookoff
             {
                 CookoffPreparableDrinkItem drink = inItem as CookoffPreparableDrinkItem;
 
-                if (drink.DrinkType == _drinkType || drink.DrinkType == CookoffDrinkType.Empty)
+                if (drink.DrinkType == _drinkType || drink.DrinkType == CookoffDrinkType.None)
                 {
-                    if (drink.DrinkType == CookoffDrinkType.Empty)
+                    if (drink.DrinkType == CookoffDrinkType.None)
                     {
                         // An empty cup takes on this machine's type, so it cannot later be filled
                         // at another machine.

@@ -22,7 +22,7 @@ namespace MiniGames.Cookoff
 			CookoffPreparableItem cookoffPreparableItem = inItem as CookoffPreparableItem;
 			// The cooking effects start only for a bucket that is not yet prepared. Dropping in
 			// finished popcorn stays quiet.
-			if (cookoffPreparableItem != null && cookoffPreparableItem.State == CookoffItemState.NotPrepared)
+			if (cookoffPreparableItem != null && cookoffPreparableItem.State == CookoffItemState.Unprepared)
 			{
 				_animator.SetTrigger("Cooking");
 				_steamFX.SetActive(true);

@@ -81,7 +81,7 @@ namespace MiniGames.Cookoff
 
         public void Modify(ModificationType inModificationType, GameObject inModifier)
         {
-            if (State == CookoffIngredientState.Raw)
+            if (State == CookoffItemState.Unprepared)
             {
                 // Ice and fruit can be added in either order; blending starts on whichever
                 // completes the pair.
@@ -185,7 +185,7 @@ namespace MiniGames.Cookoff
         public bool CanBeModifiedBy(ModificationType inModificationType, GameObject inModifier)
         {
             // Ice is accepted only once and only one fruit is accepted, both only before blending.
-            return State == CookoffIngredientState.Raw && (inModificationType == ModificationType.FruitIce && !_hasIce ||
+            return State == CookoffItemState.Unprepared && (inModificationType == ModificationType.FruitIce && !_hasIce ||
                     !_hasFruitBase && (inModificationType == ModificationType.FruitBanana ||
                                       inModificationType == ModificationType.FruitBlueberry || 
                                       inModificationType == ModificationType.FruitKiwi || 

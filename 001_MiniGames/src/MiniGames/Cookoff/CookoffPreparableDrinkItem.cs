@@ -28,7 +28,7 @@ namespace MiniGames.Cookoff
             
             // Colour is applied only when starting from Raw; an unset or unknown type leaves the
             // soda hidden.
-            if (inIsCooking && State == CookoffIngredientState.Raw)
+            if (inIsCooking && State == CookoffItemState.Unprepared)
             {
                 switch (_drinkType)
                 {

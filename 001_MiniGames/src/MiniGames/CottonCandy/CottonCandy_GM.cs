@@ -411,7 +411,7 @@ namespace MiniGames.CottonCandy
 				List<string> manifestDefIDs = bundleIDLists[i];
 				if(manifestDefIDs.Count <= 0) continue;
 
-				BundleIDDef emotePieceDef = BundleIDDef.GetDefWithDefID(manifestDefIDs[indicies[i]]);
+				BundleIDDef emotePieceDef = BundleIDChartData.GetDefWithDefID(manifestDefIDs[indicies[i]]);
 				if(emotePieceDef == null) continue;
 
 				GameObject emotePiece = null;

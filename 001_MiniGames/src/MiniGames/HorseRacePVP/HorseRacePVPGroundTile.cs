@@ -12,7 +12,7 @@ namespace MiniGames.HorseRacePVP
 		/// </summary>
 		public void OnPlaced()
 		{
-			DecorationSpawner[] decorationSpawners = transform.GetAllComponentsInChildren<DecorationSpawner>();
+			System.Collections.Generic.List<DecorationSpawner> decorationSpawners = transform.GetAllComponentsInChildren<DecorationSpawner>();
 			foreach (DecorationSpawner decorationSpawner in decorationSpawners)
 			{
             decorationSpawner.SpawnDecoration();

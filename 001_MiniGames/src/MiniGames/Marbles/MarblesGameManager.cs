@@ -5,6 +5,7 @@ using DG.Tweening;
 using MiniGames.Marbles;
 using MiniGames.Marbles.DPhysics;
 using MiniGames.Marbles.DPhysics.Numeric;
+using AJPWVector2Int = MiniGames.Marbles.DPhysics.Numeric.CALRELIAVector2Int;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 
