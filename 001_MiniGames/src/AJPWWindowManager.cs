@@ -70,6 +70,7 @@ public class AJPWWindowManager : SingletonManagerBase<AJPWWindowManager>
     // Public Properties
     //
     public AJPWWindow CurrentPopup { get; protected set; }
+    public bool DebugVerbose { get; set; }
     public string DownloadingPopupId { get; protected set; }
     //
     // Public Methods
@@ -523,6 +524,10 @@ public class AJPWWindowManager : SingletonManagerBase<AJPWWindowManager>
 			cWindowComponent = cWindowObj.GetComponent<T>();
 			if (cWindowComponent == null)
 			{
+				cWindowComponent = WindowClassMap.AddWindowClass<T>(cWindowObj);
+			}
+			if (cWindowComponent == null)
+			{
 				yield break;
 			}
 
@@ -597,13 +602,13 @@ public class AJPWWindowManager : SingletonManagerBase<AJPWWindowManager>
     /// </summary>
     /// <param name="id">Id.</param>
     /// <param name="inAnimate"></param>
-    public static void CloseWindow(string id, bool inAnimate = true)
+    public static void CloseWindow(string id, bool animating = true)
     {
         var window = GetWindow(id);
 
         if (window)
         {
-            window.Close(!inAnimate, inAnimate);
+            window.Close(!animating, animating);
         }
     }
 

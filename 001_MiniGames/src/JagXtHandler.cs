@@ -21,7 +21,7 @@ public static class JagXtHandler
     {
         if(!HasRequestedJagList)
         {
-            NetworkManager.MakeRequest("el");
+            NetworkManager.MakeRequest("el", new string[0]);
             HasRequestedJagList = true;
         }
     }

@@ -1641,6 +1641,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
         // is now plus 90 s.
         TimeSpan difference = jamaaTime - _now;
         _jamaaTimeOffsetSeconds = difference.TotalSeconds;
+        CoreDateUtils.ServerOffset = difference;
     }
 
     public double JamaaTimeInOffsetSeconds

@@ -1198,5 +1198,12 @@ public class PlayerCamera_Old : ManagedBehaviour
 
     private List<Shake> _shakes = new List<Shake>();
 
-    public override void MUpdate() { }
+    public override void MUpdate()
+    {
+        if (LevelBase.instance == null || _cachedParentTrans == null || _mode == PlayerCameraMode.Off) { return; }
+        UpdateDestinationTransform();
+        UpdateCameraTowardsDestinationTransform(SMOOTHVALUE);
+        snapNextUpdate = false;
+        ShakeUpdate();
+    }
 }

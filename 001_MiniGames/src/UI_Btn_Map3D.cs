@@ -424,7 +424,7 @@ public class UI_Btn_Map3D : ManagedBehaviour
 			tapHold = false;
 			// The bounce tween is played only when a hold was actually active, so repeated cancels
 			// do nothing.
-			UIUtils.PlayTweenGroup(gameObject, UITweener.Method.BounceOut, true, true);
+			UIUtils.PlayTweenGroup(gameObject, (int)UITweener.Method.BounceOut, true, true);
 		}
 	}
 	

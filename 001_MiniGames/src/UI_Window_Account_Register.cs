@@ -40,10 +40,10 @@ public class UI_Window_Account_Register : AJPWWindow
 
 		// Exactly one step indicator is lit: the first three follow the username window's section,
 		// the fourth shows only once that window has closed.
-		SharedUtils.SetActiveUI(steps[0], createUserName.sections.currentSection == UI_Window_CreateUsername.Sections.ESections.Birthday && createUserName.IsOpen);
+		SharedUtils.SetActiveUI(steps[0], createUserName.sections.currentSection == UI_Window_CreateUsername.Sections.ESections.BirthdayGender && createUserName.IsOpen);
 		SharedUtils.SetActiveUI(steps[1], createUserName.sections.currentSection == UI_Window_CreateUsername.Sections.ESections.Username && createUserName.IsOpen);
 		SharedUtils.SetActiveUI(steps[2], createUserName.sections.currentSection == UI_Window_CreateUsername.Sections.ESections.Password && createUserName.IsOpen);
-		SharedUtils.SetActiveUI(steps[3], parentEmail.sections.currentSection == UI_Window_ParentEmail.Sections.ESections.PRIMARY && !createUserName.IsOpen);
+		SharedUtils.SetActiveUI(steps[3], parentEmail.sections.currentSection == UI_Window_ParentEmail.Sections.ESections.ParentEmail && !createUserName.IsOpen);
 	}
 
 	protected override void OnOpen()
@@ -77,7 +77,7 @@ public class UI_Window_Account_Register : AJPWWindow
 	/// </summary>
 	protected override void OnBackButton()
 	{
-		if (createUserName.sections.currentSection == UI_Window_CreateUsername.Sections.ESections.Birthday && createUserName.IsOpen)
+		if (createUserName.sections.currentSection == UI_Window_CreateUsername.Sections.ESections.BirthdayGender && createUserName.IsOpen)
 		{
 			Close();
 		}

@@ -88,9 +88,9 @@ public class UI_Window_OfflineMode : AJPWWindow
             {
                 case OfflineModeMenu.Facts:
                     labelCurrentMenu.text = LocalizationChartData.GetString( sFacts );
-                    for(int i=0; i<FactsDef.instance.defList.Count; i++)
+                    for(int i=0; i<FactsChartData.instance.defList.Count; i++)
                     {
-                        FactsDef currDef = FactsDef.instance.defList[i];
+                        FactsDef currDef = FactsChartData.instance.defList[i];
                         UI_Btn_OfflineModeItem spawnedButton = SharedUtils.Instance(offlineModeButtonPrefab) as UI_Btn_OfflineModeItem;
                         spawnedButton.transform.parent = grid.transform;
                         spawnedButton.transform.localScale = CoreSharedUtils.One;
@@ -99,9 +99,9 @@ public class UI_Window_OfflineMode : AJPWWindow
                     break;
                 case OfflineModeMenu.Games:
                     labelCurrentMenu.text = LocalizationChartData.GetString( sGames);
-                    for (int i = 0; i < MiniGameDef.instance.defList.Count; i++)
+                    for (int i = 0; i < MiniGameChartData.instance.defList.Count; i++)
                     {
-                        MiniGameDef currDef = MiniGameDef.instance.defList[i];
+                        MiniGameDef currDef = MiniGameChartData.instance.defList[i];
                         UI_Btn_OfflineModeItem spawnedButton = SharedUtils.Instance(offlineModeButtonPrefab) as UI_Btn_OfflineModeItem;
                         spawnedButton.transform.parent = grid.transform;
                         spawnedButton.transform.localScale = CoreSharedUtils.One;

@@ -81,7 +81,7 @@ public class UI_Window_SoundMixer_Categories : ManagedBehaviour
 		// mixer window exists.
 		currentCategoryName = inSelectedButton.id;
 		
-		UIWindow window = WindowManager.GetWindow("UI_Window_SoundMixer");
+		UIWindow window = (UIWindow)WindowManager.GetWindow("UI_Window_SoundMixer");
 		window.GetComponent<UI_Window_SoundMixer>().BuildList();
 	}
 }

@@ -12,4 +12,5 @@ public enum UserNameStatus
     GuestJammer = 0,    // Still guest, username is default "Jammer123456"
     NewJammer	= 1,    // New user, username is new, but not validated.
     Moderated   = 2,    // Moderated (validated) user.  Can login via the classic login.
+    OffensiveUserName = 3,  // The name was refused as offensive; a stand-in name is shown instead.
 }

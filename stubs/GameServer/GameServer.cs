@@ -65,6 +65,9 @@ namespace GameServerStandIn
         int _nextDbId = 1000, _nextSfsId = 1, _nextGuest = 1;
         volatile bool _running;
 
+        /// <summary>The last exception a session ended on (for a test's diagnosis).</summary>
+        public Exception LastError { get; private set; }
+
         public int Port { get; private set; }
         public int WebPort { get; private set; }
         public string Host { get { return "127.0.0.1"; } }
@@ -296,7 +299,7 @@ namespace GameServerStandIn
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    string[] f = Frame.Decode(line);
+                    string[] f = Frame.Decode(line); if (Environment.GetEnvironmentVariable("GS_DEBUG") == "1") Console.Error.WriteLine("server got: " + line.Replace("\t", "|"));
                     lock (_lock)
                     {
                         if (f[0] == "L" && f.Length >= 4) HandleLogin(inSession, f[1], f[2], f[3]);
@@ -305,7 +308,7 @@ namespace GameServerStandIn
                     if (!inSession.Open) break;
                 }
             }
-            catch (Exception) { }
+            catch (Exception e) { LastError = e; }
             inSession.Close();
             lock (_lock) _sessions.Remove(inSession);
         }
@@ -362,7 +365,7 @@ namespace GameServerStandIn
 
         string[] Answer(string inCmd, params string[] inData)
         {
-            var r = new List<string> { inCmd, FROM_SERVER };
+            var r = new List<string> { "X", inCmd, FROM_SERVER };
             r.AddRange(inData);
             return r.ToArray();
         }

@@ -20,7 +20,7 @@ namespace Xt
         public static void HandleCurrencyUpdate(FacilitatorCurrencyUpdateMessage inMsg)
         {
             CoreMessageManager.SendMessageOld("Network.cu", new object[] { "currencyType", inMsg.CurrencyType, "currencyBalance", inMsg.CurrencyBalance });
-            if (inMsg.CurrencyGiftType != GiftCurrencyType.None && inMsg.CurrencyChange > 0)
+            if (inMsg.CurrencyGiftType != CurrencyGiftType.None && inMsg.CurrencyChange > 0)
             {
                 CoreMessageManager.SendMessage("OnCurrencyGifted", inMsg);
             }

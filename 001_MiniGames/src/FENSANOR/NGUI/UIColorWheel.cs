@@ -14,6 +14,7 @@ namespace FENSANOR.NGUI
 	[AddComponentMenu("FENSANOR/NGUI/Color Wheel (NGUI)")]
 	public class UIColorWheel : ManagedBehaviour
 	{
+		private UI_AvatarCustomizer Customizer { get { return UI_AvatarCustomizer.instance; } }
 		public enum EColorWheelType
 		{
 			BODY_PRIMARY	= 1,

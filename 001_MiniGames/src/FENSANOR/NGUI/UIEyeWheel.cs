@@ -6,6 +6,7 @@ namespace FENSANOR.NGUI
 {
 	public class UIEyeWheel : UIObjectWheel
 	{
+		private UI_AvatarCustomizer Customizer { get { return UI_AvatarCustomizer.instance; } }
 		private List<AvatarEyeDef> _eyes;
 
 		private UI_Btn_RingMenu[] 		mButtons;

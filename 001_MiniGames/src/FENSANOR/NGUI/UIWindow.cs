@@ -26,6 +26,7 @@ namespace FENSANOR.NGUI
         public string closeSoundID;
         [RootSelectorAttribute("Screen Emote ID", "AvatarEmoteChartData")]
         public string activeEmoteDefID;
+		[Serializable] public class UIWindowEvent : UnityEngine.Events.UnityEvent<UIWindow> { }
 		public UIWindowEvent OnOpenEvent;
         public UIWindowEvent OnOpenCompleteEvent;
 		public UIWindowEvent OnCloseEvent;
@@ -327,7 +328,7 @@ namespace FENSANOR.NGUI
 			
 			if (OnOpenEvent != null)
 			{
-				OnOpenEvent(this);
+				OnOpenEvent.Invoke(this);
 			}
 			if (mLongestOpenTween != null && mLongestOpenTween.duration > float.Epsilon)
 			{
@@ -414,7 +415,7 @@ namespace FENSANOR.NGUI
 		{
             if (OnOpenCompleteEvent != null)
 			{
-                OnOpenCompleteEvent(this);
+                OnOpenCompleteEvent.Invoke(this);
 			}
 		}
 
@@ -470,7 +471,7 @@ namespace FENSANOR.NGUI
 			
 				if (OnCloseEvent != null)
 				{
-					OnCloseEvent(this);
+					OnCloseEvent.Invoke(this);
 				}
 				// Without animation, or with a close tween of zero length, completion runs at
 				// once, popping the stack and hiding or destroying the window.
@@ -511,7 +512,7 @@ namespace FENSANOR.NGUI
 
                 if (OnCloseCompleteEvent != null)
                 {
-                    OnCloseCompleteEvent(this);
+                    OnCloseCompleteEvent.Invoke(this);
                 }
 
                 if (DestroyOnClose)

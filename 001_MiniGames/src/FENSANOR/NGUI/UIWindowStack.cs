@@ -44,6 +44,19 @@ public class UIWindowStack : ManagedBehaviour {
 		}
 	}
 	
+	/// <summary>
+	/// An older UIWindow draws one step above the top as well; it is not kept in the stack.
+	/// </summary>
+	public void Push(UIWindow window) {
+		window.transform.parent = this.transform;
+		window.transform.localPosition = Vector3.zero;
+		window.Depth = Top ? Top.Depth + WindowDepth : StartDepth;
+	}
+
+	public void Pop(UIWindow window) {
+		window.OnPop();
+	}
+
 	public void Pop(AJPWWindow window) {		   
 		// OnPop runs even when the window isn't in this stack; removal only happens if it is.
 		window.OnPop();

@@ -418,7 +418,7 @@ namespace MiniGames.Breakout
             return gemsEarned;
         }
 
-        void OnGiftPopupClosed(CALRELIAWindow window)
+        void OnGiftPopupClosed(AJPWWindow window)
         {
             window.OnCloseEvent.RemoveListener(OnGiftPopupClosed);
             _giftPopupOpen = false;
