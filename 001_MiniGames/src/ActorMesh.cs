@@ -647,7 +647,7 @@ public sealed partial class ActorMesh : ManagedBehaviour
 			// waiters do not spin forever. On success the loaded object goes into the cache for
 			// everyone.
 			if (this != null && loadedObject != null) {
-				CacheManager.instance.SetInstanceWithHash(CacheGroup.ActorAnimationGroup, animationGroupHash, loadedObject);
+				CacheManager.instance.SetInstanceWithHash(CacheGroup.ActorAnimationGroup, animationGroupHash, loadedObject, false);
 			}
 			else {
 				CacheManager.instance.RemovePendingWithHash(CacheGroup.ActorAnimationGroup, animationGroupHash);
@@ -805,7 +805,7 @@ public sealed partial class ActorMesh : ManagedBehaviour
 				yield break;
 			}
 			if(loadedObject != null) {
-				CacheManager.instance.SetInstanceWithHash(CacheGroup.ActorMesh, avatarHash, loadedObject);
+				CacheManager.instance.SetInstanceWithHash(CacheGroup.ActorMesh, avatarHash, loadedObject, false);
 			}
 			this._meshObject = CacheManager.instance.GetNewInstanceWithHash(CacheGroup.ActorMesh, avatarHash);
 		}

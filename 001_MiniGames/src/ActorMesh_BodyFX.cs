@@ -102,7 +102,7 @@ public sealed class ActorMesh_BodyFX : MonoBehaviour
             Vector3 groundNormal = Vector3.zero;
             // The ground point and normal are not used below; only the call itself is made before
             // the surface lookup.
-            Actor_Mover_World.RaycastToGround(BodyFXNode, Vector3.up, out groundPoint, out groundNormal);
+            Actor_Mover_World.RaycastToGround(BodyFXNode, Vector3.up, ref groundPoint, ref groundNormal);
             // Surface lookup uses the mover's current collision name, not the raycast result, so
             // unknown names yield null and stop the effect.
             WorldSurfaceDef surfaceDef = ChartDataObject<WorldSurfaceDef, WorldSurfaceChartData>.instance.SurfaceDict.GetExistingEntryOrNull(Actor_Mover_World.CurrentGroundCollisionName);
@@ -111,7 +111,7 @@ public sealed class ActorMesh_BodyFX : MonoBehaviour
                 activatedFX = true;
                 // Started, not awaited, so the loop keeps polling; the 0.1 s wait then paces how
                 // often PlayFXWithBundleID is restarted while the surface stays the same.
-                StartCoroutine(BodyAttachedFXController.PlayFXWithBundleID(surfaceDef.bodyFXBundleID));
+                StartCoroutine(BodyAttachedFXController.PlayFXWithBundleID(surfaceDef.bodyFXBundleID, true, true));
                 yield return new WaitForSeconds(0.1f);
             }
             else

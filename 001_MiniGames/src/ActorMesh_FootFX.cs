@@ -182,7 +182,7 @@ public sealed class ActorMesh_FootFX : MonoBehaviour
                     {
                         surfaceName = ActorMesh.ActiveAccessorySetDef.overrideGroundCollisionFX;
                     }
-                    Actor_Mover_World.RaycastToGround(cTrans, Vector3.up, out groundPoint, out groundNormal);
+                    Actor_Mover_World.RaycastToGround(cTrans, Vector3.up, ref groundPoint, ref groundNormal);
                     WorldSurfaceDef surfaceDef = ChartDataObject<WorldSurfaceDef, WorldSurfaceChartData>.instance.SurfaceDict.GetExistingEntryOrNull(surfaceName);
                     if (surfaceDef != null && !string.IsNullOrEmpty(surfaceDef.footFXBundleID))
                     {

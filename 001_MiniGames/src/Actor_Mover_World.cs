@@ -539,7 +539,7 @@ public sealed class Actor_Mover_World : ManagedBehaviour
 			_envEffect = ActorMoverEnvironmentalEffect.None;
 			if ( IsLocal )
 			{
-				AvatarXtHandler.RequestAvatarEnviornmentalEffect( _envEffect );
+				AvatarXtHandler.RequestAvatarEnviornmentalEffect( _envEffect, 0f );
 			}
 		}
 		

@@ -17,7 +17,7 @@ public class AvatarAccessoryInfo : PurchasedItemInfo
         // KeyNotFoundException.
         _avatarsEquippedOnByEnviroType = new Dictionary<EnvironmentType, HashSet<int>> ();
         _avatarsEquippedOnByEnviroType.Add (EnvironmentType.Land, new HashSet<int>());
-        _avatarsEquippedOnByEnviroType.Add (EnvironmentType.Ocean, new HashSet<int>());
+        _avatarsEquippedOnByEnviroType.Add (EnvironmentType.Water, new HashSet<int>());
 	}
 
     public void SetEquipped(int inAvatarInvId, EnvironmentType inEnvType, bool inSet)
@@ -39,7 +39,7 @@ public class AvatarAccessoryInfo : PurchasedItemInfo
 		// The passed sets are stored as given, not copied, so later changes by the caller change
 		// this item's equip state.
 		_avatarsEquippedOnByEnviroType[EnvironmentType.Land] = inLandAvatarsEquippedOn;
-		_avatarsEquippedOnByEnviroType[EnvironmentType.Ocean] = inOceanAvatarsEquippedOn;
+		_avatarsEquippedOnByEnviroType[EnvironmentType.Water] = inOceanAvatarsEquippedOn;
     }
 
 }

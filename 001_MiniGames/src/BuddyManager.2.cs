@@ -158,7 +158,7 @@ public class BuddyManager : SingletonManagerBase<BuddyManager>
     private void OnBuddyAddConfirm(BuddyAddConfirmMessage inMessage)
     {
         UserInfo userInfo = UserInfo.Create(inMessage.Username, inMessage.UserNameStatus, -1);
-        BuddyInfo buddyInfo = new BuddyInfo(userInfo, inMessage.IsOnline ? OnlineStatus.Online : OnlineStatus.Offline);
+        BuddyInfo buddyInfo = new BuddyInfo(userInfo, inMessage.IsOnline ? OnlineStatus.ONLINE : OnlineStatus.OFFLINE_ACTIVE);
         buddyInfo.dbUserId = inMessage.DbUserId;
         // Throws if this name is already tracked, for example after a LOGIN status created it.
         Buddies.Add(buddyInfo.UserName.ToLower(), buddyInfo);
@@ -197,7 +197,7 @@ public class BuddyManager : SingletonManagerBase<BuddyManager>
                 // An unknown user logging in is added as a buddy with no broadcast and no
                 // dbUserId.
                 UserInfo userInfo = UserInfo.Create(inMessage.Username, inMessage.UserNameStatus, -1);
-                buddyInfo = new BuddyInfo(userInfo, inMessage.IsOnline ? OnlineStatus.Online : OnlineStatus.Offline);
+                buddyInfo = new BuddyInfo(userInfo, inMessage.IsOnline ? OnlineStatus.ONLINE : OnlineStatus.OFFLINE_ACTIVE);
                 Buddies.Add(buddyInfo.UserName.ToLower(), buddyInfo);
             }
         }

@@ -7,7 +7,9 @@ using UnityEngine;
 public enum OnlineStatus {
     OFFLINE_ACTIVE = 0,
     ONLINE = 1,
-    INACTIVE = 2
+    INACTIVE = 2,
+    OFFLINE_ARCHIVED = -1,
+    OFFLINE_UNKNOWN = -2
 };
 
 [Serializable]

@@ -241,7 +241,7 @@ public class BundleManager2 : SingletonManagerBase<BundleManager2> {
     }
 
     private ManifestDef GetManifestDefForPathWithQualityLevel(string inPath, QualityLevel inQuality) {
-        QualityLevel cQualityLevel = inQuality == QualityLevel.Unknown ? SingletonManagerBase<GlobalSettingsManager>.instance.quality : inQuality;
+        QualityLevel cQualityLevel = inQuality == QualityLevel.Unknown ? (SingletonManagerBase<GlobalSettingsManager>.instance.quality == GlobalSettingsData.AssetQuality.Low ? QualityLevel.Low : QualityLevel.High) : inQuality;
 
         string[] postFixes;
 
@@ -380,7 +380,7 @@ public class BundleManager2 : SingletonManagerBase<BundleManager2> {
     }
 
     public IEnumerator LoadBundledAsset<T>(string inPath, Action<T> inResult, BundleLoadType inType = BundleLoadType.LoadAsset, BundleQueue inQueue = BundleQueue.Default, QualityLevel inQuality = QualityLevel.Unknown) where T:UnityEngine.Object {
-        if (SingletonManagerBase<GlobalSettingsManager>.instance.bundleMode == BundleManagerMode.LocalFiles) {
+        if (SingletonManagerBase<GlobalSettingsManager>.instance.bundleMode == ASBundleMode.UseIncludedBundles) {
             switch (inType) {
                 case BundleLoadType.DownloadAsset:
                 case BundleLoadType.Level:
@@ -577,7 +577,7 @@ public class BundleManager2 : SingletonManagerBase<BundleManager2> {
     }
 
     private T LoadLocalAsset<T>(string inPath, QualityLevel inQuality) where T:UnityEngine.Object {
-        return null;
+        return CoreBundleManager.LoadLocalBundleAsset<T>(inPath, inQuality);
     }
 
     public static SimplePlatform GetSimplePlatformFromBuildTarget() {

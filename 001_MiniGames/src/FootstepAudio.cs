@@ -190,7 +190,7 @@ public class FootstepSoundGroup : MonoBehaviour
 			{
 				foreach(FootstepSound currSound in sounds)
 				{
-					if(currSound.footstepType == FootstepSoundType.Default)
+					if(currSound.footstepType == FootstepSoundType.None)
 					{
 						_defaultSound = currSound;
 						break;
@@ -205,7 +205,7 @@ public class FootstepSoundGroup : MonoBehaviour
 	{
 		// Asking for Default itself always returns null, as does a type with no entry; only a
 		// matching entry with no clips falls back to DefaultSound.
-		if(inType != FootstepSoundType.Default)
+		if(inType != FootstepSoundType.None)
 		{
 			for(int count = 0; count < sounds.Count; count++)
 			{

@@ -90,7 +90,7 @@ public class InteractivePrizeWheel : MonoBehaviour
 		if (!BaseDef.isValidDefID(inPrizeInfo.prizeDefId)) return;
 
 		CoreSharedUtils.SetActive (klinker.gameObject, false);
-		PrizeDef prizeDef = PrizeDef.GetDefWithDefID (inPrizeInfo.prizeDefId);
+		PrizeDef prizeDef = ChartDataObject<PrizeDef, PrizeChartData>.GetDefWithDefID(inPrizeInfo.prizeDefId);
 		// Under two chests there is nothing to spin, so completion starts at once.
 		numberOfPegs = prizeDef.prizeChestRefArray.Count;
 		if (numberOfPegs < 2) {
@@ -119,7 +119,7 @@ public class InteractivePrizeWheel : MonoBehaviour
             prizes.Add(prize, accumulateAngle + offset);
 			accumulateAngle += dividerDegrees;
 
-            PrizeChestDef chestDef = PrizeChestDef.GetDefWithDefID(prizeDef.prizeChestRefArray[i]);
+            PrizeChestDef chestDef = ChartDataObject<PrizeChestDef, PrizeChestChartData>.GetDefWithDefID(prizeDef.prizeChestRefArray[i]);
 			if (chestDef != null)
 			{
 				prize.chest = chestDef;
@@ -133,7 +133,7 @@ public class InteractivePrizeWheel : MonoBehaviour
 			obj.transform.parent = wheel.transform;
 			obj.transform.localPosition = CoreSharedUtils.Zero;
 			obj.transform.localScale = CoreSharedUtils.One;
-			PrizeChestDef chestDef = PrizeChestDef.GetDefWithDefID(prizeDef.prizeChestRefArray[i]);
+			PrizeChestDef chestDef = ChartDataObject<PrizeChestDef, PrizeChestChartData>.GetDefWithDefID(prizeDef.prizeChestRefArray[i]);
 			if (chestDef != null)
 			{
 				// Scale π/(n/2): with 8 chests it is about 0.785.

@@ -11,7 +11,6 @@ public class InteractiveSocialObject : ManagedBehaviour
     /// Default duration when no animator clip length is known.
     /// </summary>
     const float originalTime = float.MaxValue;
-    [HideInInspector]
     public float Time
     {
         get

@@ -10,7 +10,7 @@ public class LevelManager : SingletonManagerBase<LevelManager>
 {
 	public const string MAIN_SCENE = "Main";
 
-	public static bool IsLoading { get; private set; }
+	public static bool IsLoading { get; protected set; }
 
 	public static bool mainSceneLoaded { get; private set; }
 
@@ -20,6 +20,27 @@ public class LevelManager : SingletonManagerBase<LevelManager>
 	public bool levelLoaded
 	{
 		get { return !IsLoading; }
+	}
+
+	/// <summary>
+	/// The level the player is in and the one before it; the room manager knows them.
+	/// </summary>
+	public virtual LevelDef currentLevelDef
+	{
+		get { return null; }
+	}
+
+	public virtual LevelDef previousLevelDef
+	{
+		get { return null; }
+	}
+
+	/// <summary>
+	/// Moves the player to a level by def id or name; the room manager does it.
+	/// </summary>
+	public virtual void TeleportToLevel(string inLevelDefIDOrName, bool inShowLoadScreen = false, bool inForce = false)
+	{
+		Dbg.LogWarning("LevelManager.TeleportToLevel: no room manager to load " + inLevelDefIDOrName);
 	}
 
 	public static void LoadLevelAdditive(string inSceneName)

@@ -14,6 +14,22 @@ public class ManagedBehaviour : MonoBehaviour
 	[NonSerialized] private bool _engineStarted;
 	[NonSerialized] private bool _engineEnabled;
 	[NonSerialized] private bool _destroyed;
+	[NonSerialized] private Transform _cachedTrans;
+
+	/// <summary>
+	/// The behaviour's transform, looked up once.
+	/// </summary>
+	public Transform CachedTrans
+	{
+		get
+		{
+			if (_cachedTrans == null)
+			{
+				_cachedTrans = transform;
+			}
+			return _cachedTrans;
+		}
+	}
 
 	/// <summary>
 	/// True once MAwake has run.

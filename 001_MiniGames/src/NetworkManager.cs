@@ -929,6 +929,10 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 		{
 			RealServerManager.instance.Disconnect();
 		}
+		else if(FakeServerManager.instance != null)
+		{
+			FakeServerManager.instance.Disconnect();
+		}
 	}
 	
 	public static void LoginToWorld(string inUserName, string inPassword)

@@ -49,14 +49,19 @@ public abstract class PurchasableDef : BundledDef
 	}
 
 	/// <summary>
-	/// Leaves the store within the chart's warning days (7 when the chart has none).
+	/// Days before leaving the store from which an item shows as leaving soon.
+	/// </summary>
+	public const int LEAVING_SOON_DAYS = 7;
+
+	/// <summary>
+	/// Leaves the store within LEAVING_SOON_DAYS.
 	/// </summary>
 	public bool IsLeavingSoon
 	{
 		get
 		{
 			int days = DaysUntilLeavesStore;
-			return days >= 0 && days <= GlobalChartData.GetIntWithDefID("31050", 7);
+			return days >= 0 && days <= LEAVING_SOON_DAYS;
 		}
 	}
 

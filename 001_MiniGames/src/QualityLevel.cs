@@ -11,6 +11,7 @@ public enum QualityLevel
 	/// Zero is what an unset field holds, so it acts as the fallback level.
 	/// </summary>
 	Default = 0,
+	Unknown = -1,
 	Low = 10,
 	Medium = 20,
 	High = 30

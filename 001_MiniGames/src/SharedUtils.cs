@@ -295,6 +295,14 @@ public partial class SharedUtils : CoreSharedUtils
 	}
 
 	/// <summary>
+	/// A random number from inMin to inMax.
+	/// </summary>
+	public static float Randomize(float inMin, float inMax)
+	{
+		return UnityEngine.Random.Range(inMin, inMax);
+	}
+
+	/// <summary>
 	/// A random entry of the list (default for an empty list).
 	/// </summary>
 	public static T Random<T>(IList<T> inList)

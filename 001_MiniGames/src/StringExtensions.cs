@@ -21,6 +21,11 @@ public static class StringExtensions
 		return inText.IndexOf(inValue, StringComparison.OrdinalIgnoreCase) >= 0;
 	}
 
+	public static bool IsNullOrEmpty(this string inText)
+	{
+		return string.IsNullOrEmpty(inText);
+	}
+
 	/// <summary>
 	/// The def with this id in the chart TChart (a ChartDataObject&lt;TDef, TChart&gt;), typed as
 	/// the chart's def; null when the id is not in the chart.

@@ -302,7 +302,7 @@ public class TutorialManager : ManagedBehaviour
         {
             // Kept so that the next press can cut this step short. The final step is started
             // without being kept, so it always plays to the end.
-            _uiDialogueRoutine = StartCoroutine(uiManager.DoPeckUIChat(customizeDialogue[_customizeCounter]));
+            _uiDialogueRoutine = StartCoroutine(uiManager.DoPeckUIChat(customizeDialogue[_customizeCounter], false));
         }
 
         switch (_customizeCounter)

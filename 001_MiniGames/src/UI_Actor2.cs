@@ -1237,7 +1237,7 @@ public class UI_Actor2 : ManagedBehaviour
         // the bubble.
         if (CachedSFSUserID == UserInfo.Me.User.sfsUserId)
         {
-            UserCommXtHandler.SendHostPvp(null);
+            ChatXtHandler.SendHostPvp(null);
         }
     }
 

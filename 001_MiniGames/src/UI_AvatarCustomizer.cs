@@ -619,7 +619,7 @@ public class UI_AvatarCustomizer : AJPWWindow
          {
             UI_AvatarViewer.instance.spawnedAvatar.info.SetEquipped(prevAccOnAttachPoint.info, false);
          }
-         UI_AvatarViewer.instance.spawnedAvatar.info.SetEquipped(info);
+         UI_AvatarViewer.instance.spawnedAvatar.info.SetEquipped(info, true);
          GCR.instance.StartCoroutine(UI_AvatarViewer.instance.spawnedPlayer.AttachAccessoryWithInfo(info, null, true));
       });
    }
@@ -657,7 +657,7 @@ public class UI_AvatarCustomizer : AJPWWindow
          {
             UI_AvatarViewer.instance.spawnedPetAvatar.info.SetEquipped(prevAccOnAttachPoint.info, false);
          }
-         UI_AvatarViewer.instance.spawnedPetAvatar.info.SetEquipped(info);
+         UI_AvatarViewer.instance.spawnedPetAvatar.info.SetEquipped(info, true);
          GCR.instance.StartCoroutine(UI_AvatarViewer.instance.spawnedPetMesh.AttachAccessoryWithInfo(info, null, true));
       });
    }

@@ -1,6 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
-using FENSANOR.NGUI.AJPW;
+using FENSANOR.NGUI;
 
 /// <summary>
 /// One suggestion button; Setup must run before a click, because OnClick uses the stored main

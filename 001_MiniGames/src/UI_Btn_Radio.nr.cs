@@ -1,6 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
-using FENSANOR.NGUI.AJPW;
+using FENSANOR.NGUI;
 
 /// <summary>
 /// One option in a radio group; the group script deselects all options, then this one marks itself

@@ -69,7 +69,7 @@ public class UI_FactsButton : ManagedBehaviour
             // runs for this frame.
             enabled = false;
 
-            CoreDebug.LogError("Failed to find UI Camera!!!", this);
+            Dbg.LogError("Failed to find UI Camera!!!", this);
 		}
 
         Vector3 trans = transform.position;

@@ -302,7 +302,7 @@ public class UI_Window_DailySpin : UIWindow{
 		{
 			Dbg.LogWarning("------------ REWARD START --------------- ");
 			
-			PrizeChestDef prizeChestDef = PrizeChestDef.GetDefWithDefID(_spinResult.prizeChestDefId);
+			PrizeChestDef prizeChestDef = PrizeChestChartData.GetDefWithDefID(_spinResult.prizeChestDefId);
 			// Gems is the base prize from the chest definition. The total shown further down is
 			// the server's figure, and it already includes the day multiplier.
 			int won = prizeChestDef.gems;

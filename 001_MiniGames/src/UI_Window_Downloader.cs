@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DownloadState = BundleManager.BundleDownloader.DownloadState;
 using FENSANOR.NGUI;
 
 /// <summary>

@@ -385,7 +385,7 @@ public class UI_Window_Map3D : AJPWWindow
             // available; in the editor every placeholder gets a button.
             if (!Application.isEditor)
             {
-                LevelDef currLevelDef = LevelDef.GetDefWithDefID(buttonPlaceholder.levelID, true);
+                LevelDef currLevelDef = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(buttonPlaceholder.levelID, true);
                 if (currLevelDef == null || currLevelDef.IsAvailable == false)
                 {
                     continue;

@@ -120,7 +120,7 @@ public class UI_Window_MiniGameRewards : AJPWWindow
         _rewards = new List<UI_MiniGameRewardGroup>();
         
         _rewardGroups = 
-            AchievementGroupDef.instance.GetAchievementGroupsForCategoryDefId(
+            AchievementGroupChartData.instance.GetAchievementGroupsForCategoryDefId(
                 "45974");
       
         // setup rewardgroups - sort them after setup.

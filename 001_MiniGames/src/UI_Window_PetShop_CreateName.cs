@@ -1,4 +1,5 @@
 using UnityEngine;
+using DG.Tweening;
 using System.Collections;
 using ICSharpCode.SharpZipLib.GZip;
 using System;

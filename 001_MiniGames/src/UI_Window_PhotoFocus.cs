@@ -1,4 +1,5 @@
 using UnityEngine;
+using FENSANOR.NGUI;
 
 public class UI_Window_PhotoFocus : AJPWWindow
 {

@@ -57,7 +57,7 @@ public class UI_Window_SoundMixer : ManagedBehaviour {
 		//if current zone has a music track, add it
 		if(SingletonManagerBase<LevelManager>.instance.currentLevelDef.musicTrackID != "-1")
 		{
-			AudioMusicDef musicDef = AudioMusicDef.GetDefWithDefID(SingletonManagerBase<LevelManager>.instance.currentLevelDef.musicTrackID);
+			AudioMusicDef musicDef = AudioMusicChartData.GetDefWithDefID(SingletonManagerBase<LevelManager>.instance.currentLevelDef.musicTrackID);
 			if(musicDef != null)
 			{
 				UI_SoundSlider newSlider = SharedUtils.Instance(soundSliderPrefab as Component) as UI_SoundSlider;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using FENSANOR.NGUI;
-using FENSANOR.AvatarViewer;
 
 [ManagedBehaviourManager("AJPWWindowManager")]
 public class UI_WorldButton : UI_InteractiveButton

@@ -27,7 +27,7 @@ public class XtHandlerBase : MonoBehaviour
 			// login menu.
 			return LevelManager.IsLoading && 
 				   SingletonManagerBase<LevelManager>.instance.previousLevelDef != null && 
-				   SingletonManagerBase<LevelManager>.instance.currentLevelDef.levelType != ELevelType.MENU_LOGIN;
+				   SingletonManagerBase<LevelManager>.instance.currentLevelDef.levelType != ELevelType.MAIN_MENU;
 		}
 	}
 	

@@ -107,6 +107,7 @@ namespace UnityEngine
     public class TouchScreenKeyboard
     {
         public static bool visible => false;
+        public bool active { get; set; }
     }
 
     public static class Handheld

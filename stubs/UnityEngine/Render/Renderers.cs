@@ -99,7 +99,10 @@ namespace UnityEngine
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public int positionCount { get => points.Length; set => System.Array.Resize(ref points, Mathf.Max(0, value)); }
+        public float widthMultiplier { get; set; } = 1f;
         public void SetPosition(int index, Vector3 position) => points[index] = position;
+        public Vector3 GetPosition(int index) => points[index];
+        public void SetPositions(Vector3[] positions) { positionCount = positions.Length; System.Array.Copy(positions, points, positions.Length); }
     }
 
     public class TrailRenderer : Renderer

@@ -323,7 +323,7 @@ namespace FENSANOR.NGUI
 			
 			if (!String.IsNullOrEmpty(activeEmoteDefID))
 			{
-				UserCommXtHandler.SendAvatarEmote(activeEmoteDefID);
+				ChatXtHandler.SendEmote(activeEmoteDefID);
 			}
 			
 			if (OnOpenEvent != null)
@@ -455,7 +455,7 @@ namespace FENSANOR.NGUI
 				
 				if (!string.IsNullOrEmpty(activeEmoteDefID))
 				{
-					UserCommXtHandler.SendAvatarEmote(SpecialEmoteID.RemoveActiveEmote);
+					ChatXtHandler.SendEmote(SpecialEmoteID.RemoveActiveEmote);
 
 					if (Avatar_Local.instance != null)
 					{
