@@ -587,7 +587,7 @@ public class BundleManager2 : SingletonManagerBase<BundleManager2> {
     public static SimplePlatform GetSimplePlatformFromRunTime() {
         switch (Application.platform) {
             case RuntimePlatform.WindowsPlayer:
-                return SimplePlatform.PC;
+                return SimplePlatform.WIN32;
             case RuntimePlatform.OSXPlayer:
                 return SimplePlatform.OSX;
             case RuntimePlatform.Android:
@@ -596,7 +596,7 @@ public class BundleManager2 : SingletonManagerBase<BundleManager2> {
                 return SimplePlatform.iOS;
             default:
                 Dbg.LogError("Application.platform: " + Application.platform + " not supported per case");
-                return SimplePlatform.PC;
+                return SimplePlatform.WIN32;
         }
     }
 

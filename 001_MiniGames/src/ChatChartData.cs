@@ -301,7 +301,7 @@ public class ChatChartData : ChartDataObject <ChatDef, ChatChartData>
 		/// </summary>
 		public bool IsValid( CommunicationMethod chatMethod )
 		{
-			if( chatMethod==CommunicationMethod.Typing )
+			if( chatMethod==CommunicationMethod.Chat )
 			{
 				return true;
 			}

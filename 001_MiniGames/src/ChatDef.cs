@@ -41,7 +41,7 @@ public class ChatDef : BaseDef
 	/// </summary>
 	public bool IsValid(CommunicationMethod inChatMethod)
 	{
-		if (inChatMethod == CommunicationMethod.CHAT)
+		if (inChatMethod == CommunicationMethod.Chat)
 			return true;
 
 		return !chatOnly;

@@ -398,7 +398,7 @@ public class ChatManager : FENSANORMonoSingleton<ChatManager>
 	{
 		// Other chat methods get a limit of 0 and so lose all text.
 		int maxLength = 0;
-		if (chatMethod == CommunicationMethod.XMPP)
+		if (chatMethod == CommunicationMethod.Chat)
 		{
 			maxLength = GlobalChartData.GetIntWithDefID("17457", 0);
 		}

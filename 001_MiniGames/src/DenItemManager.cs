@@ -1562,7 +1562,7 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 				}
 				quaternion.eulerAngles = eulerAngles3;
 			}
-			if (denAccessoryDef != null && (denAccessoryDef.itemLocation == DenAccessoryDef.EItemLocation.WALL || denAccessoryDef.itemLocation == DenAccessoryDef.EItemLocation.ANY) && inDenItem.storePivot != null)
+			if (denAccessoryDef != null && (denAccessoryDef.itemLocation == DenAccessoryDef.EItemLocation.WALL || denAccessoryDef.itemLocation == DenAccessoryDef.EItemLocation.ALL) && inDenItem.storePivot != null)
 			{
 				// Wall-capable items are pushed forward by the pivot depth so the model does not
 				// sink into the wall.

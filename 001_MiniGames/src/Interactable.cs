@@ -173,7 +173,7 @@ public class Interactable : ManagedBehaviour
     public static IEnumerator GetDenAccessoryDataObject(DenAccessoryDef inDenAccessoryDef, Action<DenAccessoryDataObject> denAccessoryDataObjectCallback)
     {
         DenAccessoryDataObject dataObject = null;
-        if (inDenAccessoryDef.DenAccDefHasData())
+        if (SharedUtils.DenAccDefHasData(inDenAccessoryDef))
         {
             // The data asset lives beside the model under the same bundle ID with a "Data" suffix.
             string dataPath = inDenAccessoryDef.fullBundleID + "Data";
@@ -220,7 +220,7 @@ public class Interactable : ManagedBehaviour
         _denAccessoryDataObject = null;
         // Parenting, material splitting and coloring happen only for defs that have data. A def
         // without data leaves the instance unparented at the root.
-        if (denAccDef.DenAccDefHasData())
+        if (SharedUtils.DenAccDefHasData(denAccDef))
         {
             string dataPath = denAccDef.fullBundleID + "Data";
             yield return StartCoroutine(ObjectCacheManager.instance.GetCachedObject<DenAccessoryDataObject>(dataPath, gameObject, BundleLoadType.LoadAsset, BundleQueue.DenItemData, delegate (DenAccessoryDataObject loadedObject)

@@ -37,7 +37,7 @@ public class PerchPoint : ManagedBehaviour
         // The avatar is checked again because navigation could have cleared it.
         if (Avatar_Local.instance != null)
         {
-            AvatarActionDef actDef = AvatarActionDef.GetDefWithDefID("1855");
+            AvatarActionDef actDef = AvatarActionChartData.GetDefWithDefID("1855");
             if (actDef != null) Avatar_Local.instance.Action(actDef, pos, yRot);
         }
     }

@@ -220,7 +220,7 @@ public class TravelingSalesman : ManagedBehaviour
 		Vector3 savedSpawnPosition = _travelingSalesmanDef.avatarLevelPosition;
 		Quaternion savedSpawnRotation = Quaternion.Euler(_travelingSalesmanDef.avatarLevelRotation);
 
-		salesman = AvatarManager.CreateAvatarNow(npcDef.actorRef, avatarInfo, savedSpawnPosition, savedSpawnRotation);
+		salesman = AvatarManager.CreateAvatarNow(npcDef.actorRef, avatarInfo, savedSpawnPosition, savedSpawnRotation, null);
 		salesman.ActorUI.DisableNameBar();
 
 		// The speech component reads npcDef through this back reference, so it must be set before

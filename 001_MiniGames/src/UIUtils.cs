@@ -68,7 +68,7 @@ public static class UIUtils
 		}
 	}
 
-	public static void StopTweenGroup( GameObject gameObject, int tweenGroup, bool resetToFrom )
+	public static void StopTweenGroup( GameObject gameObject, int tweenGroup, bool resetToFrom = false )
 	{
 		// Find the tweens
 		List<UITweener> allTweens = new List<UITweener>();

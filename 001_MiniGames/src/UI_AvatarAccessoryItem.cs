@@ -540,7 +540,7 @@ public class UI_AvatarAccessoryItem : ManagedBehaviour
             // Update petInfo
             UI_AvatarViewer.instance.spawnedPetAvatar.petInfo.SetEquipped(AccessoryInfo, false);
         }
-        else if (UI_AvatarCustomizer.instance.CurrentMode == UI_AvatarCustomizer.Mode.MyAvatar && UI_AvatarViewer.instance.spawnedPlayer != null)
+        else if (UI_AvatarCustomizer.instance.CurrentMode == UI_AvatarCustomizer.Mode.Avatar && UI_AvatarViewer.instance.spawnedPlayer != null)
         {
             UI_AvatarViewer.instance.spawnedPlayer.RemoveAttachedAccessory(_attachedAcc);
 

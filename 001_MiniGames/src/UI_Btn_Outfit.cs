@@ -180,7 +180,7 @@ public class UI_Btn_Outfit : ManagedBehaviour
 		// Only the "btn_yes" button deletes; any other button id leaves the outfit in place.
 		if( inButton == "btn_yes" )
 		{
-			_outfitWindow.DeleteOutfit( _index );
+			_outfitWindow.DeleteOutfit( _index, true );
 		}
 	}
 	

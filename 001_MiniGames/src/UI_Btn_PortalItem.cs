@@ -15,7 +15,7 @@ public class UI_Btn_PortalItem : UI_Buddy
 		denItem = inDenItemRef;
 		_window = inWindow;
 
-		SetBuddyInfo(inBuddyInfo);
+		SetBuddyInfo(inBuddyInfo, false);
 	}
 
 	public void Selected(bool inSelected)

@@ -408,7 +408,7 @@ public class UI_Btn_RecycleItem : ManagedBehaviour
 				Loading( true );
 			
 				// spawn the avatar
-				avatarSpawned = AvatarManager.CreateAvatarNow( "26494", actorInfo, Vector3.zero, Quaternion.identity );
+				avatarSpawned = AvatarManager.CreateAvatarNow( "26494", actorInfo, Vector3.zero, Quaternion.identity, null );
 			
 				// wait if it wasnt spawned instantly ( dont just poll the index )
 				while( avatarSpawned == null )

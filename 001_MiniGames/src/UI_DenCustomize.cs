@@ -319,7 +319,7 @@ public class UI_DenCustomize : AJPWWindow
         // managers exist and the home has loaded.
         bool denManagerAndUILoaded = (bool)UI_HUD.instance
             && (bool)SingletonManagerBase<DenManager>.instance
-            && SingletonManagerBase<DenManager>.instance.loaded
+            && SingletonManagerBase<DenManager>.instance.IsInitialized
             && (bool)SingletonManagerBase<DenItemManager>.instance
             && (bool)SingletonManagerBase<DenItemManager>.instance;
 

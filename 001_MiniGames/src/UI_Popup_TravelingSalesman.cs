@@ -47,7 +47,7 @@ public class UI_Popup_TravelingSalesman : FENSANOR.NGUI.AJPWWindow
 		UI_HUD.instance.Loading(true);
 
 		StoreManager2D storeManager = null;
-		storeManager = StoreManager2D.OpenNewStore(_storeDef.defID, StoreManager.GetStoreSkin(_storeDef.defID));
+		storeManager = StoreManager2D.OpenNewStore(_storeDef.defID, StoreManager.GetStoreSkin(_storeDef.defID), null);
 
 		// The local save flag is set only when a store actually opened, so a failed open can show
 		// this popup again.

@@ -160,7 +160,7 @@ public class UI_Shop : AJPWWindow
         // The sapphire info group appears only in the sapphire skin and only when the current
         // level is the one with def ID "1442".
         SharedUtils.SetActiveUI(groupSapphireStoreInfo, inSkin == EStoreSkin.SAPPHIRE
-            && RoomManager.instance.CurrentLevelDef == LevelDef.GetDefWithDefID("1442"));
+            && RoomManager.instance.CurrentLevelDef == LevelChartData.GetDefWithDefID("1442"));
 
         DisplayCurrency();
     }
@@ -212,7 +212,7 @@ public class UI_Shop : AJPWWindow
     {
         Loading(true);
 
-        var def = StoreDef.GetDefWithDefID(inStoreChartDefID);
+        var def = StoreChartData.GetDefWithDefID(inStoreChartDefID);
 
         string loc = string.Empty;
         if (def != null) {

@@ -345,7 +345,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 			}
 			// One frame lets the sort list apply its reset before the click re-sorts it.
 			yield return null;
-			sortListAccessories.ButtonClick();
+			sortListAccessories.ButtonClick(null);
 		}
 		UI_PageSystem.PageSystemInfo.CreatePageSystem(pageSystemInfo, cClothingInfos, avatarAccessoryPrefab.gameObject);
 		// Waits until the page system has built its clone and the viewer has spawned, so item

@@ -177,7 +177,7 @@ public class UI_Window_Chat : AJPWWindow
             CoreAudioManager.PlayUISound(textEnterSound);
             Close();
         }
-        else if (result == ChatAdjustResult.Naughty)
+        else if (result == ChatAdjustResult.Invalid)
         {
             //show popup that the chat they tried to submit was naughty
             chatInput.isSelected = false;

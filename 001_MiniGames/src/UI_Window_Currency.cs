@@ -1,4 +1,5 @@
 using UnityEngine;
+using FENSANOR.NGUI;
 using System.Collections;
 
 /// <summary>

@@ -73,11 +73,11 @@ public class UI_Window_CurrencyExchange : AJPWWindow
 	{
 		base.MStart();
 
-		ListDef list = ListDef.GetDefWithDefID("30250");
+		ListDef list = ListChartData.GetDefWithDefID("30250");
 
 		if (list != null)
 		{
-			_exchangeDefs = CurrencyExchangeDef.GetDefsWithDefIDs(list.refs);
+			_exchangeDefs = CurrencyExchangeChartData.GetDefsWithDefIDs(list.refs);
 
 			// With no defs, nothing is spawned and the from and to icons stay unset, leaving an
 			// empty list.

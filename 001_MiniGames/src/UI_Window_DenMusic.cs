@@ -112,7 +112,7 @@ public class UI_Window_DenMusic : FENSANOR.NGUI.AJPWWindow
 		// An entry that is not in the inventory is put first, so the default track 30209 is always
 		// listed.
 		DenAudioItemInfo fakeInfo = new DenAudioItemInfo();
-		fakeInfo.def = DenAudioDef.GetDefWithDefID("30209");
+		fakeInfo.def = DenAudioChartData.GetDefWithDefID("30209");
 		denAudio.Insert(0, fakeInfo);
 
 		// turn on internal search to show everything

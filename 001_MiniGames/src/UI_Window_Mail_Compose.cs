@@ -441,7 +441,7 @@ public class UI_Window_Mail_Compose : AJPWWindow
                         Loading(false);
                     }
                 }
-                else if (result == ChatAdjustResult.Unknown)
+                else if (result == ChatAdjustResult.Invalid)
                 {
                     AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("20426"), string.Empty, (string button) =>
                     {

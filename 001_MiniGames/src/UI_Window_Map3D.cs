@@ -267,7 +267,7 @@ public class UI_Window_Map3D : AJPWWindow
 
         if (AnalyticsManager.instance != null)
         {
-            AnalyticsDef tracker = AnalyticsDef.GetDefWithDefID("17476", true);
+            AnalyticsDef tracker = AnalyticsChartData.GetDefWithDefID("17476", true);
             AnalyticsManager.instance.AJEvent(tracker);
         }
     }

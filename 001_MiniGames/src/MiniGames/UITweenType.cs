@@ -17,8 +17,10 @@ namespace MiniGames
 		public const int BoostGrowAnimate = 108;
 		public const int SplashPerfectXp = 109;
 		public const int SplashResultPerfectRace = 110;
-		public const int SplashResultPosition = 111;
+		public const int SplashResultPosition1 = 111;
 		public const int ResultScreen = 112;
 		public const int ResultsScreenEnd = 113;
+		public const int SplashResultPosition2 = 114;
+		public const int SplashResultPosition3 = 115;
 	}
 }

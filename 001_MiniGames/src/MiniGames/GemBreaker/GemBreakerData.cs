@@ -58,5 +58,7 @@ namespace MiniGames.GemBreaker
 
         [Header("Board")]
 		public int rowsToAddAfterClear = 3;						// = 3
+		/// <summary>Radius a gem grows to once it sticks to the wall (the launched gem flies at 0.4).</summary>
+		public float gemWallRadius = 0.4f;
 	}
 }

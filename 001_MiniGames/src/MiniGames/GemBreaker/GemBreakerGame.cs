@@ -707,7 +707,7 @@ namespace MiniGames.GemBreaker
             // Successfully completing a level unlocks the next one.
             _levelsUnlocked = Mathf.Max(currentLevel + 1, _levelsUnlocked);
             MiniGameUserData.GemBreaker.SetHighestLevelUnLocked(_levelsUnlocked);
-            MiniGameBase<GemBreakerGame, GemBreakerData>.SendAchievementUpdate(_levelsUnlocked);
+            SendAchievementUpdate(_levelsUnlocked, false);
 
             if (uiManager)
             {

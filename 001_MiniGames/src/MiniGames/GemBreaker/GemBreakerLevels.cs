@@ -116,9 +116,9 @@ namespace MiniGames.GemBreaker
 					else
 					{
 						GemLevelItem  gemItem	= GetItemFromLabel( builder[i] );
-						// Only types ordered before BoomBurst count as colours; power-ups and
+						// Only types ordered before Rainbow count as colours; power-ups and
 						// later types never raise the colour count.
-						if(gemItem!=null && gemItem.gemType < GemColors.BoomBurst)
+						if(gemItem!=null && gemItem.gemType < GemColors.Rainbow)
 						{
 							gemColorMax = (GemColors)Mathf.Max((int)gemColorMax,(int)gemItem.gemType);
 						}
@@ -319,12 +319,12 @@ namespace MiniGames.GemBreaker
 				GemBreakerGem gem = GameObject.Instantiate(inGemPrefab) as GemBreakerGem;
 				if( gemItem.gemType == GemColors.RandomColor )
 				{
-					gem.SetRandomColorForGrid();
+					gem.SetRandomColorForGrid(0, 0);
 				}
 				else if( gemItem.gemType == GemColors.RandomPowerUp )
 				{
-					// A random power-up picks RainbowShuffler or BoomBurst with equal odds.
-					GemColors colorCol = Random.value>=0.5f ? GemColors.RainbowShuffler : GemColors.BoomBurst;
+					// A random power-up picks Rainbow or Bomb with equal odds.
+					GemColors colorCol = Random.value>=0.5f ? GemColors.Rainbow : GemColors.Bomb;
 					gem.SetColor(colorCol,true);
 				}
 				else

@@ -1003,7 +1003,7 @@ namespace MiniGames.HorseRace
         }
 
         bool jumpCommand = false;
-        if (_theGame._gameState < HorseRaceGameManager.GameState.INTRO_RACING)
+        if (_theGame._gameState < HorseRaceGameManager.GameState.RACING)
         {
           jumpCommand = _avatar.avatar.Mesh.SetAnimationTrigger(triggerIdleToHop);
         }

@@ -724,7 +724,7 @@ namespace MiniGames.HorseRacePVP {
 
 					bool doJump = false;
 					// Before the race starts, the racer only hops in place with no height tween.
-					if(_game.State < HorseRacePVPGameManager.GameState.START_RACE) {
+					if(_game.State < HorseRacePVPGameManager.GameState.RACING) {
 						doJump = _avatar.avatar.Mesh.SetAnimationTrigger(triggerIdleToHop);
 					} else {
 						if(fromNetwork) {

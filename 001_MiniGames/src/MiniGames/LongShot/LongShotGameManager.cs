@@ -159,7 +159,7 @@ namespace MiniGames.LongShot
 			// The stored record is loaded before play so MUpdate can compare against it every
 			// frame.
 			distanceRecord = MiniGameUserData.LongShot.GetHighScore();
-			MiniGameBalanceDef balanceDef = MiniGameBalanceDef.GetDefWithDefID("20353", true);
+			MiniGameBalanceDef balanceDef = MiniGameBalanceChartData.GetDefWithDefID("20353", true);
 			distanceMod = balanceDef.Float;
 		}
 

@@ -140,7 +140,7 @@ namespace MiniGames.LongShot
             }
             else
             {
-                if (gameManager.currentGroundType == GroundType.CEMENT)
+                if (gameManager.currentGroundType == GroundType.ASH)
                     bounceFXtoPlay = fxList[1];
                 else if (gameManager.currentGroundType == GroundType.DIRT)
                     bounceFXtoPlay = fxList[2];

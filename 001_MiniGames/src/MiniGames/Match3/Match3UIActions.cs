@@ -24,12 +24,12 @@ namespace MiniGames.Match3
 			switch(inType) {
                 // The retry-menu green button goes to level selection; every other popup type,
                 // unknown ones included, restarts on a random level.
-                case MiniGamePopupType.Alert_ChoiceRetryMenu: {
+                case MiniGamePopupType.AlertChoiceRetryMenu: {
                     _game.GoToLevelSelection();
                     break;
                 }
                 default:
-                case MiniGamePopupType.Alert_ChoiceRetryMenu_Retry: {
+                case MiniGamePopupType.AlertChoiceRetryMenuX: {
                     _game.RestartLevel();
                     break;
                 }

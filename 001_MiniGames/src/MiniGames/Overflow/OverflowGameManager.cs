@@ -334,7 +334,7 @@ namespace MiniGames.Overflow
 
             OverflowAudio.StopOFMusic();
             OverflowAudio.StopWaterLp();
-			GameOver(inSuccess? EWinCondition.SUCCESS : EWinCondition.FAIL);
+			GameOver(inSuccess? EWinCondition.SUCCESS : EWinCondition.FAILURE);
 
 			OverflowAudio.PlayMgfunfact();
 			MiniGamePopupUIManager.PopupResultSingleLevelFunFact();

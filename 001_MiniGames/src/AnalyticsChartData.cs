@@ -1,0 +1,6 @@
+/// <summary>
+/// Chart of AnalyticsDef rows.
+/// </summary>
+public class AnalyticsChartData : ChartDataObject<AnalyticsDef, AnalyticsChartData>
+{
+}
