@@ -6,4 +6,14 @@ using UnityEngine;
 public class EnableWhenDebug : ManagedBehaviour
 {
     public GameObject enableObj;
+
+    public override void MStart()
+    {
+        base.MStart();
+        // The debug object shows only in a development build.
+        if (enableObj != null)
+        {
+            enableObj.SetActive(GlobalSettingsManager.instance != null && GlobalSettingsManager.instance.IsDevMode);
+        }
+    }
 }   

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
-using UI;
-using ModularUI;
 
 public class PackManager : SingletonManagerBase<PackManager>
 {
@@ -205,8 +203,8 @@ public class PackManager : SingletonManagerBase<PackManager>
         if (!msg.Success)
             return;
 
-        AJPWWindowManager.CloseWindow(WindowType.UI_Window_Packs, true);
-        AJPWWindowManager.CloseWindow(WindowType.UI_Window_PackSearch, true);
+        AJPWWindowManager.CloseWindow(UIWindowId.Packs, true);
+        AJPWWindowManager.CloseWindow(UIWindowId.PackSearch, true);
         UserInfo userInfo = UserInfo.GetByUserName(msg.Member.username) as UserInfo;
         if (userInfo != null)
         {
@@ -526,7 +524,7 @@ public class PackManager : SingletonManagerBase<PackManager>
 
     public static void OnRemovedFromPack()
     {
-        AJPWWindowManager.CloseWindow(WindowType.UI_Window_Packs, true);
+        AJPWWindowManager.CloseWindow(UIWindowId.Packs, true);
 
         // Static, so it can be reached from anywhere. The cleanup runs only if the manager exists,
         // but the packs window is closed either way.
@@ -1171,7 +1169,7 @@ public class PackManager : SingletonManagerBase<PackManager>
     /// <summary>
     /// Search for a pack
     /// </summary>
-    public void SearchForPacks(PackAlpha inPackAlpha, string inPackName, bool inShowLocked, Action<PackInfo[]> inCallback = null)
+    public void SearchForPacks(PackAlpha inPackAlpha, string inPackName, bool inShowLocked = false, Action<PackInfo[]> inCallback = null)
     {
         Action<PackSearchMessage> packSearchCallback = null;
         packSearchCallback = (PackSearchMessage msg) => 
@@ -1234,7 +1232,7 @@ public class PackManager : SingletonManagerBase<PackManager>
         bool packsOn = GlobalChartData.GetBoolWithDefID("46990");
         if (packsOn)
         {
-            AJPWWindowManager.CloseWindow(WindowType.UI_Window_Packs, true);
+            AJPWWindowManager.CloseWindow(UIWindowId.Packs, true);
             string popupText = LocalizationChartData.GetString("46993");
             AJPWWindowManager.QueuePopupOK(popupText);
             return true;

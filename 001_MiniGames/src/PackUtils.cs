@@ -16,7 +16,7 @@ public static class PackUtils
 
 	public static void CreatePackName(PackInfo inPackInfo)
 	{
-		UI_Window_PackName.OpenWindow(inPackInfo);
+		UI_Window_PackName.OpenWindow(inPackInfo, false);
 	}
 
 	public static void CreatePackCrest(PackInfo inPackInfo)
@@ -453,7 +453,7 @@ public static class PackUtils
 		foreach (UI_MyPackWidgetAllegiance uI_MyPackWidgetAllegiance in array)
 		{
 			// Only widgets of COLOR type are updated, each with its own lighter and darker flags.
-			if (uI_MyPackWidgetAllegiance.type == UI_MyPackWidgetAllegiance.EMyPackWidgetType.COLOR)
+			if (uI_MyPackWidgetAllegiance.type == UI_MyPackWidgetAllegiance.Type.COLOR)
 			{
 				uI_MyPackWidgetAllegiance.SetColor(inAllegiance, uI_MyPackWidgetAllegiance.useLighterColor, uI_MyPackWidgetAllegiance.useDarkerColor);
 			}

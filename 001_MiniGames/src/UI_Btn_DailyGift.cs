@@ -414,7 +414,7 @@ public class UI_Btn_DailyGift : ManagedBehaviour
 	{
 		// Unsubscribes first so the handler fires once even if the popup is reused.
 		inWindow.OnCloseEvent.RemoveListener(OnGiftPopupClosed);
-		_dailyGiftWindow.Close(andOpenMyDen: true);
+		_dailyGiftWindow.Close();
 	}
 
 	private void ViewItem()

@@ -15,7 +15,7 @@ public class UI_Btn_JamaaCentral : ManagedBehaviour
         }
         else
         {
-            CoreDebug.LogError("GameManager is missing!");
+            Dbg.LogError("GameManager is missing!");
         }
     }
 

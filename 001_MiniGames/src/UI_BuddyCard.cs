@@ -677,7 +677,7 @@ public class UI_BuddyCard : AJPWWindow
         UpdateCanJag();
         UpdateCanTrade();
         EnableAddBuddyButton(true);
-        SharedUtils.SetActiveUI(groupAddButtonGuest_NotMe, userInfo.userNameStatus == UserNameStatus.AcceptedGuest && !UserInfo.Me.IsGuest);
+        SharedUtils.SetActiveUI(groupAddButtonGuest_NotMe, userInfo.userNameStatus == UserNameStatus.GuestJammer && !UserInfo.Me.IsGuest);
     }
 
     /**********************
@@ -1390,7 +1390,7 @@ public class UI_BuddyCard : AJPWWindow
     {
         if (userInfo != null)
         {
-            SharedUtils.SetActiveUI(groupCantTrade, UserInfo.Me.IsTradeAndGiftingSuspended || userInfo.userNameStatus == UserNameStatus.AcceptedGuest && !UserInfo.Me.IsGuest);
+            SharedUtils.SetActiveUI(groupCantTrade, UserInfo.Me.IsTradeAndGiftingSuspended || userInfo.userNameStatus == UserNameStatus.GuestJammer && !UserInfo.Me.IsGuest);
         }
         if (tradeList.tradeListOpen)
         {
@@ -1411,7 +1411,7 @@ public class UI_BuddyCard : AJPWWindow
     {
         if (userInfo != null)
         {
-            SharedUtils.SetActiveUI(groupIsGuest, userInfo.userNameStatus == UserNameStatus.AcceptedGuest && !UserInfo.Me.IsGuest);
+            SharedUtils.SetActiveUI(groupIsGuest, userInfo.userNameStatus == UserNameStatus.GuestJammer && !UserInfo.Me.IsGuest);
         }
     }
     /*********************
@@ -1553,7 +1553,7 @@ public class UI_BuddyCard : AJPWWindow
             {
                 AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("17902"));
             }
-            else if (userInfo.userNameStatus == UserNameStatus.AcceptedGuest)
+            else if (userInfo.userNameStatus == UserNameStatus.GuestJammer)
             {
                 AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("21026"));
             }
@@ -1618,7 +1618,7 @@ public class UI_BuddyCard : AJPWWindow
     public void BtnClicked_EnterDen()
     {
         // When the user's den is already the current room, the card just closes.
-        if (SingletonManagerBase<RoomManager>.instance.IsUsersDen(userInfo.GetUserName(false)))
+        if (SingletonManagerBase<RoomManager>.instance.IsDen && string.Equals(SingletonManagerBase<RoomManager>.instance.CurrentDenUserName, userInfo.GetUserName(false), System.StringComparison.OrdinalIgnoreCase))
         {
             Close();
             return;

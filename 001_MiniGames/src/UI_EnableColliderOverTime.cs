@@ -49,7 +49,7 @@ public class UI_EnableColliderOverTime : ManagedBehaviour
         }
         else
         {
-            CoreDebug.LogError("Collider is NULL!", this);
+            Dbg.LogError("Collider is NULL!", this);
         }
     }
 }

@@ -147,7 +147,7 @@ public class UI_Item_ChatHistory : ManagedBehaviour
 				inChatHistory.ResetChatHistory(_isMe);
 			}
 			
-			if(inChatHistory.mode == UI_ChatHistory.Mode.Group)
+			if(inChatHistory.mode == UI_ChatHistory.Mode.All)
 			{
 				inChatHistory.ResetChatHistory(_isMe);
 			}

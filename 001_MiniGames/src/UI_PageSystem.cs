@@ -571,7 +571,7 @@ public class UI_PageSystem : ManagedBehaviour
             }
 
 			if (desiredPageNumberIndex == -1) { 
-				CoreDebug.LogError("PageSystem Cannot find built page " + inDesiredPageIndex + "!");
+				Dbg.LogError("PageSystem Cannot find built page " + inDesiredPageIndex + "!");
 			}
             return desiredPageNumberIndex;
         }

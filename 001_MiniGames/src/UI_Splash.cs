@@ -70,6 +70,40 @@ public class UI_Splash : MonoBehaviour
     public void UpdateSlider(float inValue) {
         progressBar.value = inValue;
     }
+    /// <summary>
+    /// The splash error shown last and its text (from SplashManager's localized strings).
+    /// </summary>
+    public SplashError shownError { get; private set; }
+    public string shownErrorText { get; private set; }
+
+    public void ShowErrorPopup(SplashError inError) {
+        SplashManager splash = SplashManager.instance;
+        string text = null;
+        if(splash != null) {
+            switch(inError) {
+                case SplashError.NO_INTERNET: case SplashError.SLOW_INTERNET: text = splash.errorNoInternet; break;
+                case SplashError.WRONG_VERSION: text = splash.errorWrongVersion; break;
+                case SplashError.OUT_OF_SPACE: text = splash.errorOutOfSpace; break;
+                case SplashError.NO_CHARTS: text = splash.errorNoCharts; break;
+                case SplashError.UPDATING: text = splash.errorUpdating; break;
+                case SplashError.WRONG_UNITY: text = splash.errorWrongUnity; break;
+                case SplashError.UNENCRYPTED_CHART: text = splash.errorUnencryptedCharts; break;
+                case SplashError.TIMEOUT: text = splash.errorTimeout; break;
+                case SplashError.SUSPENDED: text = splash.errorSuspended; break;
+                case SplashError.SUSPENDED_PERMANENT: text = splash.errorSuspendedPermanent; break;
+                case SplashError.BUNDLE_INCOMPATIBLE: text = splash.errorBundleIncompatible; break;
+                default: text = splash.errorChart; break;
+            }
+        }
+        shownError = inError;
+        shownErrorText = (string.IsNullOrEmpty(text) || text == "-1") ? inError.ToString() : text;
+        // The stall timer stops, so the shown error is not replaced by a slow-internet reset.
+        _progressTimer = 0f;
+        if(labelProgressText != null) {
+            labelProgressText.text = shownErrorText;
+        }
+        Dbg.LogError("Splash error " + inError + ": " + shownErrorText);
+    }
     private IEnumerator ForceRotateScreen() {
         Screen.autorotateToPortrait = false;
         Screen.autorotateToPortraitUpsideDown = false;

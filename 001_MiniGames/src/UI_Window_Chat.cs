@@ -165,7 +165,7 @@ public class UI_Window_Chat : AJPWWindow
         ChatAdjustResult result = ChatManager.instance.AdjustText(chatInput, coloredLabel, true, CommunicationMethod.Chat);
         if (result == ChatAdjustResult.Valid) 
         {
-            Avatar_Local.instance.Chat(chatInput.value);
+            Avatar_Local.instance.Chat(chatInput.value, ChatType.Safe);
 
 
             //reset our chat input

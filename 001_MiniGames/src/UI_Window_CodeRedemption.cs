@@ -80,7 +80,7 @@ public class UI_Window_CodeRedemption : AJPWWindow
                     {
                         // parent email not verified
                         body = LocalizationChartData.GetString(UserInfo.Me.IsGuest ? "37219" : "37218");
-                        AJPWWindowManager.QueuePopup("UI_Window_ParentPermission", provider: body);
+                        AJPWWindowManager.QueuePopup("UI_Window_ParentPermission", message: body);
                     }
                     else
                     {
@@ -90,7 +90,7 @@ public class UI_Window_CodeRedemption : AJPWWindow
                 case "409":
                     // parents only gifts
                     body = LocalizationChartData.GetString(UserInfo.Me.IsGuest ? "37221" : "37220");
-                    AJPWWindowManager.QueuePopup("UI_Popup_OnlyOnAJ", provider: body);
+                    AJPWWindowManager.QueuePopup("UI_Popup_OnlyOnAJ", message: body);
                     break;
                 default:
                     // general 'unable to redeem gift' popup

@@ -195,7 +195,7 @@ public class UI_Window_CreateAName : AJPWWindow
         base.OnClose();
         if (UI_Window_AvatarCreate.instance != null)
         {
-            UI_Window_AvatarCreate.instance.TweenLogInOut();
+            UI_Window_AvatarCreate.instance.TweenLogInOut(true);
         }
 
         AJPWWindowManager.CloseWindow("UI_Window_CreateUsername");

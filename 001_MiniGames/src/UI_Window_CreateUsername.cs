@@ -378,7 +378,7 @@ public class UI_Window_CreateUsername : AJPWWindow
 	{
 		if (sections.currentSection == Sections.ESections.BirthdayGender)
 		{
-			UI_Window_Account_Register.instance.Close(true);
+			UI_Window_Account_Register.instance.Close(true, true);
 		}
 		else if (sections.currentSection == Sections.ESections.Password)
 		{

@@ -25,7 +25,7 @@ public class UI_Window_DailyGifts : FENSANOR.NGUI.AJPWWindow
 		{
 			// Defaults to 0 when the global def is missing.
 			int day = 0;
-			GlobalDef def = GlobalDef.GetDefWithDefID("28103");
+			GlobalDef def = GlobalChartData.GetDefWithDefID("28103");
 			
 			if (def != null)
 			{
@@ -42,7 +42,7 @@ public class UI_Window_DailyGifts : FENSANOR.NGUI.AJPWWindow
 		{
 			// Defaults to -1 when the global def is missing.
 			int day = -1;
-			GlobalDef def = GlobalDef.GetDefWithDefID ("35598");
+			GlobalDef def = GlobalChartData.GetDefWithDefID ("35598");
 
 			if (def != null) 
 			{
@@ -165,7 +165,7 @@ public class UI_Window_DailyGifts : FENSANOR.NGUI.AJPWWindow
 
 	private IEnumerator BuildGifts()
 	{
-		ListDef listDef = ListDef.GetDefWithDefID("27651");
+		ListDef listDef = ListChartData.GetDefWithDefID("27651");
 		// Model indices cycle. The index advances before it is used, so with three models the
 		// gifts get 1, 2, 0, 1, and so on. With a single model every gift gets 0.
 		int max = (giftModels.Length - 1);
@@ -208,7 +208,7 @@ public class UI_Window_DailyGifts : FENSANOR.NGUI.AJPWWindow
 
 			// assign data
 			UI_Btn_DailyGift.GiftInfo giftInfo = new UI_Btn_DailyGift.GiftInfo();
-			DailyGiftDef giftDef = DailyGiftDef.GetDefWithDefID(listDef.refs[i]);
+			DailyGiftDef giftDef = DailyGiftChartData.GetDefWithDefID(listDef.refs[i]);
 
 			// Skipped entries have already advanced the model index, so each model stays tied to
 			// its list position.

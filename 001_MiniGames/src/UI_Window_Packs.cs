@@ -538,7 +538,7 @@ public class UI_Window_Packs : AJPWWindow
 
     public void BtnClicked_JoinAPack()
     {
-        UI_HUD.instance.Loading();
+        UI_HUD.instance.Loading(true);
         AJPWWindowManager.OpenWindow<UI_Window_PackSearch>("UI_Window_PackSearch", (UI_Window_PackSearch window) =>
         {
             window.Setup(PackAlpha.ANY);
@@ -1463,7 +1463,7 @@ public class UI_Window_Packs : AJPWWindow
 
     public void BtnClicked_SearchPacks()
     {
-        UI_HUD.instance.Loading();
+        UI_HUD.instance.Loading(true);
         AJPWWindowManager.OpenWindow<UI_Window_PackSearch>("UI_Window_PackSearch", (UI_Window_PackSearch window) =>
         {
             window.Setup(PackAlpha.ANY);

@@ -55,9 +55,9 @@ public class UI_Window_SoundMixer : ManagedBehaviour {
 		#region Universe
 		
 		//if current zone has a music track, add it
-		if(SingletonManagerBase<LevelManager>.instance.currentLevelDef.musicTrackID != "-1")
+		if(SingletonManagerBase<LevelManager>.instance.currentLevelDef.MusicTrackID != "-1")
 		{
-			AudioMusicDef musicDef = AudioMusicChartData.GetDefWithDefID(SingletonManagerBase<LevelManager>.instance.currentLevelDef.musicTrackID);
+			AudioMusicDef musicDef = AudioMusicChartData.GetDefWithDefID(SingletonManagerBase<LevelManager>.instance.currentLevelDef.MusicTrackID);
 			if(musicDef != null)
 			{
 				UI_SoundSlider newSlider = SharedUtils.Instance(soundSliderPrefab as Component) as UI_SoundSlider;

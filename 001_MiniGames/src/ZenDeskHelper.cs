@@ -56,7 +56,7 @@ public class ZenDeskHelper
         // Custom fields are only attached for a signed-in user when the chart flag is on;
         // otherwise the ticket goes out with an empty custom_fields list.
         if (UserInfo.Me.User != null &&
-            GlobalChartData.GetBoolWithDefID("46953", inDefaultVal: false))
+            GlobalChartData.GetBoolWithDefID("46953", false))
         {
             // A language id of zero means no language is known, so the language field is left off
             // rather than sent with a blank value.

@@ -31,6 +31,8 @@ namespace SmartFoxClientAPI
         private readonly Queue<Action> _events = new Queue<Action>();
         private volatile bool _connected;
         private bool _closing;
+        // Each Connect starts a new generation; events of an older connection are dropped.
+        private int _generation;
 
         public bool IsConnected { get { return _connected; } }
         public string Host { get; private set; }
@@ -45,12 +47,14 @@ namespace SmartFoxClientAPI
             _closing = false;
             var tcp = new TcpClient();
             _tcp = tcp;
-            _reader = new Thread(() => Run(tcp, inHost, inPort)) { IsBackground = true, Name = "socket client" };
+            int generation = Interlocked.Increment(ref _generation);
+            _reader = new Thread(() => Run(tcp, inHost, inPort, generation)) { IsBackground = true, Name = "socket client" };
             _reader.Start();
         }
 
-        private void Run(TcpClient inTcp, string inHost, int inPort)
+        private void Run(TcpClient inTcp, string inHost, int inPort, int inGeneration)
         {
+            Action<Action> Enqueue = a => { if (inGeneration == _generation) this.Enqueue(a); };
             StreamReader reader;
             try
             {
@@ -61,6 +65,7 @@ namespace SmartFoxClientAPI
                 {
                     _writer = new StreamWriter(stream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
                 }
+                if (inGeneration != _generation) { inTcp.Close(); return; }
                 _connected = true;
                 Enqueue(() => { if (OnConnection != null) OnConnection(true, null); });
             }
@@ -92,8 +97,8 @@ namespace SmartFoxClientAPI
             catch (Exception)
             {
             }
-            bool wasConnected = _connected;
-            _connected = false;
+            bool wasConnected = _connected && inGeneration == _generation;
+            if (inGeneration == _generation) _connected = false;
             if (wasConnected)
             {
                 Enqueue(() => { if (OnConnectionLost != null) OnConnectionLost(_closing ? "manual" : "lost"); });

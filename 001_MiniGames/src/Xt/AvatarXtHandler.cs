@@ -268,7 +268,7 @@ public static class AvatarXtHandler
     ///  Given user name, requests avatar items for character creation or updating
     /// </summary>
     /// <param name="inUserName">Avatars Owner</param>
-    public static void RequestAvatarGet(string inUserName, bool inIsSearch)
+    public static void RequestAvatarGet(string inUserName, bool inIsSearch = false)
     {
         // Only the empty string is rejected; a null name still reaches MakeRequest.
         if (inUserName == string.Empty)

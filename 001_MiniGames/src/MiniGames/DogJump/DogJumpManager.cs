@@ -18,7 +18,7 @@ namespace MiniGames.DogJump
         public GameObject frisbee;
         public Collider endPlatform;
         public GameObject boost;
-        public DogJumpManager _myPlayer;
+        public DogJumpPlayer _myPlayer;
         public MiniGameBase.MiniGameAvatarInfo[] miniGameAvatarInfos;
         public GameObject playerPositions;
         public GameObject _layerPlayer;
