@@ -63,6 +63,7 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
         CoreMessageManager.AddListener("Network.OnSfsConnectionLost", OnLogout); // so we can clean up out bunch of avatars
         CoreMessageManager.AddListener<AvatarUpdateMessage>("Network.au", OnAvatarUpdate);
         CoreMessageManager.AddListener<AvatarSwitchMessage>("Network.as", OnAvatarSwitch);
+        CoreMessageManager.AddListener("LevelLoaded", OnLevelLoaded);
 
         // Two queue workers run side by side, so up to two avatars can load accessories at the
         // same time.
@@ -493,6 +494,18 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
 
     private void OnJoinRoomSuccess(RoomJoinSuccessMessage inMessage) {
         Clear();
+    }
+
+    // Entering a world, den, party or hideout level puts the local avatar on the level's spawn point.
+    private void OnLevelLoaded(Message inMessage) {
+        LevelDef level = RoomManager.instance != null ? RoomManager.instance.CurrentLevelDef : null;
+        UserInfo me = UserInfo.Me.User;
+        if (me.CurrentAvInfo == null) me.CurrentAvInfo = me.GetAvatarByInvId(me.AvatarInvId) ?? (me.AvatarList.Count > 0 ? me.AvatarList[0] : null);
+        if (level == null || LevelBase.instance == null || me.CurrentAvInfo == null) return;
+        if (level.levelType != ELevelType.WORLD && level.levelType != ELevelType.DEN && level.levelType != ELevelType.PARTY && level.levelType != ELevelType.HIDEOUT) return;
+        Transform spawn = LevelBase.instance.defaultSpawnPoint;
+        CreateLocal(spawn.position, spawn.rotation);
+        AvatarXtHandler.QueueTeleportUpdateNode(spawn.position, (int)spawn.eulerAngles.y);
     }
 
     private void OnLogout(Message inMessage) {

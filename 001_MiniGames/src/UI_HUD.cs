@@ -553,7 +553,7 @@ public class UI_HUD : FENSANOR.NGUI.AJPWWindow
         // opening or open. The checks are re-evaluated every frame.
         bool visible = true;
 
-        if (visible && SingletonManagerBase<HotSpotManager>.instance != null && SingletonManagerBase<HotSpotManager>.instance.currentHotSpotState != HotSpotManager.EState.NONE)
+        if (visible && SingletonManagerBase<HotSpotManager>.instance != null && SingletonManagerBase<HotSpotManager>.instance.currentHotSpotState != HotSpotManager.EHotSpotState.NONE)
         {
             visible = false;
         }

@@ -181,6 +181,7 @@ public class UI_Window_DailySpin : UIWindow{
 		if(!_autoSpin && !_rewarding && _spinsRemaining > 0)
 		{
 			MessageDispatcher.AddListener("Network.gs",OnSpinResponse);
+			NetworkManager.MakeRequest("gs", new string[0]);
     		// _autoSpin is still false at this point, so this call does nothing. The actual spin
     		// starts only when the server reply reaches OnSpinResponse.
     		AutoSpin();

@@ -527,6 +527,14 @@ namespace GameServerStandIn
                     s.Send(Answer("cu", currency.ToString(), balance.ToString()));
                     return;
                 }
+                case "fjt":
+                    // server time: seconds since the game's epoch (2015-01-01 UTC)
+                    s.Send(Answer("fjt", ((long)(DateTime.UtcNow - new DateTime(2015, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds).ToString()));
+                    return;
+                case "rjt":
+                    // the tutorial level (18713) the client joins next must be known
+                    s.Send(Answer("rjt", _levelIds.Contains("18713") ? "1" : "0"));
+                    return;
                 case "utc":
                     if (a != null) a.PendingFlags |= TUTORIAL_COMPLETED;
                     return;

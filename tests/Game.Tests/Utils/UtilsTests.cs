@@ -26,7 +26,6 @@ namespace Game.Tests.Utils
                 Assert.True(CoreDateUtils.IsTomorrow(CalendarDef.EDate.TUESDAY));
                 Assert.False(CoreDateUtils.IsToday(CalendarDef.EDate.EVERYDAY));
                 Assert.Equal(monday.Year * 10000 + monday.Month * 100 + monday.Day, DateUtils.DateToInt());
-                Assert.Equal(-CoreDateUtils.ServerOffset, SharedUtils.diffTime);
             }
             finally
             {

@@ -466,7 +466,7 @@ namespace FENSANOR.NGUI
             Close(false, true);
         }
 
-        public virtual void Close(bool inForceClose, bool inAnimate)
+        public virtual void Close(bool inForceClose, bool inAnimate = true)
         {
             if (inForceClose || CanClose)
             {

@@ -28,8 +28,8 @@ namespace MiniGames.JourneysMineSweeper
 
 			// Both network channels route to one handler, which then switches on the first message
 			// field.
-			MessageDispatcher.AddListener("Network.mm", new MessageHandler(OnMinigameMessage), null);
-			MessageDispatcher.AddListener("Network.ml", new MessageHandler(OnMinigameMessage), null);
+			CoreMessageManager.AddListener("Network.mm", OnMinigameMessage);
+			CoreMessageManager.AddListener("Network.ml", OnMinigameMessage);
 
 			this.Init();
 		}
@@ -190,8 +190,8 @@ namespace MiniGames.JourneysMineSweeper
 		{
 			// These must match the two listeners added in MStart, otherwise a later instance would
 			// still receive messages here.
-			MessageDispatcher.RemoveListener("Network.mm", new MessageHandler(OnMinigameMessage), null);
-			MessageDispatcher.RemoveListener("Network.ml", new MessageHandler(OnMinigameMessage), null);
+			CoreMessageManager.RemoveListener("Network.mm", OnMinigameMessage);
+			CoreMessageManager.RemoveListener("Network.ml", OnMinigameMessage);
 
 			// Ends the PlayGame loop on its next frame, which turns input off again.
 			this._gameFinished = true;
@@ -199,12 +199,11 @@ namespace MiniGames.JourneysMineSweeper
 			base.ExitGame();
 		}
 
-		void OnMinigameMessage(IMessage inMessage)
+		void OnMinigameMessage(Message inMessage)
 		{
-			DictionaryMessage dm = inMessage as DictionaryMessage;
 			// Field 0 is the channel and field 1 is skipped; parsing of the sub-command starts at
 			// index 2, and every later field is read in order through argIdx.
-			string[] msg = (string[])dm["message"];
+			string[] msg = inMessage.GetParam<string[]>("message");
 			string command = msg[0];
 
 			switch (command)

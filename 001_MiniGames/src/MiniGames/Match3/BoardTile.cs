@@ -463,7 +463,7 @@ namespace MiniGames.Match3
 		{
 			// The upper bound is + 1 because the int overload of Random.Range excludes its
 			// maximum.
-			return (BoardTileType)UnityEngine.Random.Range((int)BoardTileType.Red, (int)BoardTileType.Purple + 1);
+			return (BoardTileType)UnityEngine.Random.Range((int)BoardTileType.RedMushroom, (int)BoardTileType.OrangeSun + 1);
 		}
 
 		private void UpdateTileGfx()

@@ -25,6 +25,9 @@ namespace MiniGames.Match3
         GoldKey, //gold key.
 
         Blocker, //Big wooden box.
+
+        Score10, //bonus points tile.
+        Score50, //big bonus points tile.
     }
 
     /// <summary>
