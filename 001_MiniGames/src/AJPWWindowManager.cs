@@ -476,6 +476,10 @@ public class AJPWWindowManager : SingletonManagerBase<AJPWWindowManager>
 			// closed.
 			window.OpenOnStart = true;
 			window.DestroyOnClose = true;
+			if (window.IsManagedStarted && window.CanOpen)
+			{
+				window.Open();
+			}
 
 			if (inResultCallback != null)
 			{

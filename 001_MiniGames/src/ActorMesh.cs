@@ -2271,7 +2271,7 @@ public sealed partial class ActorMesh : ManagedBehaviour
 
 			Texture2D petEyesTexture = null;
 			yield return GCR.instance.StartCoroutine(ObjectCacheManager.instance.GetCachedObject<Texture2D>(
-				petEyesPath, this.gameObject as UnityEngine.Object, BundleLoadType.LoadAsset, BundleQueue.AvatarNetworkMesh,
+				petEyesPath, this.gameObject, BundleLoadType.LoadAsset, BundleQueue.AvatarNetworkMesh,
 				(Texture2D loadedTexture) => {
 				petEyesTexture = loadedTexture;
 				this._priorEyePath = petEyesPath;
@@ -2321,7 +2321,7 @@ public sealed partial class ActorMesh : ManagedBehaviour
 
 		Texture2D eyesTexture = null;
 		yield return GCR.instance.StartCoroutine(ObjectCacheManager.instance.GetCachedObject<Texture2D>(
-			eyesPath, this.gameObject as UnityEngine.Object, BundleLoadType.LoadAsset, BundleQueue.AvatarNetworkMesh,
+			eyesPath, this.gameObject, BundleLoadType.LoadAsset, BundleQueue.AvatarNetworkMesh,
 			(Texture2D loadedTexture) => {
 			eyesTexture = loadedTexture;
 			this._priorEyePath = eyesPath;
@@ -2390,7 +2390,7 @@ public sealed partial class ActorMesh : ManagedBehaviour
 
 		Texture2D patternTexture = null;
 		yield return GCR.instance.StartCoroutine(ObjectCacheManager.instance.GetCachedObject<Texture2D>(
-			patternPath, this.gameObject as UnityEngine.Object, BundleLoadType.LoadAsset, BundleQueue.AvatarNetworkMesh,
+			patternPath, this.gameObject, BundleLoadType.LoadAsset, BundleQueue.AvatarNetworkMesh,
 			(Texture2D loadedTexture) => {
 			patternTexture = loadedTexture;
 			this._priorBodyPatternPath = patternPath;

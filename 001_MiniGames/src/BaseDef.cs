@@ -12,6 +12,13 @@ public class BaseDef
 {
 	public string defID;
 	public string defName;
+	public string lowerDefName;
+
+	/// <summary>
+	/// The chart the def was read from, by name ("AvatarAccessoryChart" for AvatarAccessoryChartData).
+	/// </summary>
+	[NonSerialized]
+	public string parentChartName;
 
 	[NonSerialized]
 	private Dictionary<string, string> _entry;
@@ -25,6 +32,12 @@ public class BaseDef
 	{
 		defID = LoadString("DefID");
 		defName = LoadString("Name", string.Empty);
+		lowerDefName = defName.ToLowerInvariant();
+	}
+
+	protected static bool IsZero(int inValue)
+	{
+		return inValue == 0;
 	}
 
 	/// <summary>

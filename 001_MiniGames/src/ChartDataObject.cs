@@ -7,11 +7,18 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 /// <summary>
+/// What every chart is, whatever its defs: the reset keeps these alive.
+/// </summary>
+public abstract class ChartDataObject : ScriptableObject
+{
+}
+
+/// <summary>
 /// A chart: the defs of one CSV table, by def id. The table is the text asset "Charts/&lt;chart
 /// class name&gt;" that ships with the program; online it can be fetched from ChartServerURL
 /// first. The static members work on the shared instance, which loads itself on first use.
 /// </summary>
-public class ChartDataObject<TDef, TChart> : ScriptableObject
+public class ChartDataObject<TDef, TChart> : ChartDataObject
 	where TDef : BaseDef, new()
 	where TChart : ChartDataObject<TDef, TChart>
 {
@@ -137,6 +144,7 @@ public class ChartDataObject<TDef, TChart> : ScriptableObject
 			{
 				bundledDef.bundleRoot = BundleRoot;
 			}
+			def.parentChartName = typeof(TChart).Name.EndsWith("Data") ? typeof(TChart).Name.Substring(0, typeof(TChart).Name.Length - 4) : typeof(TChart).Name;
 			def.SetEntry(entry);
 			def.LoadEntry();
 			def.SetEntry(null);

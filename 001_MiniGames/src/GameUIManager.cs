@@ -6,7 +6,6 @@ using FENSANOR.NGUI;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine.Events;
 using System.Linq;
-using UID = FensanorLib.UID;
 using System;
 
 ///////////////////////////////////////////////////////////////////////////////

@@ -1,7 +1,5 @@
 using FENSANOR.NGUI;
 using UnityEngine;
-using FENSANOR.Serialization.Marshalling;
-using FENSANOR.Services;
 
 /// <summary>
 /// Shows either the stock UIInput fields or the UIInputAJ fields under this object, depending on

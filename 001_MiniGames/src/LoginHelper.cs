@@ -1,5 +1,4 @@
 using System;
-using FENSANOR.EventSystem;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

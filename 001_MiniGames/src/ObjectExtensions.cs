@@ -6,29 +6,25 @@ using UnityEngine;
 public static class ObjectExtensions
 {
 	/// <summary>
-	/// A copy of the prefab or asset, named like the original (without the engine's "(Clone)").
+	/// A copy of the prefab or asset (null for none), as the engine makes it.
 	/// </summary>
 	public static Object Instance(this Object inOriginal)
 	{
 		if (inOriginal == null)
 		{
+			Dbg.LogWarning("Instance of a missing object");
 			return null;
 		}
-
-		Object copy = Object.Instantiate(inOriginal);
-		copy.name = inOriginal.name;
-		return copy;
+		return Object.Instantiate(inOriginal);
 	}
 
 	public static Object Instance(this Object inOriginal, Vector3 inPosition, Quaternion inRotation)
 	{
 		if (inOriginal == null)
 		{
+			Dbg.LogWarning("Instance of a missing object");
 			return null;
 		}
-
-		Object copy = Object.Instantiate(inOriginal, inPosition, inRotation);
-		copy.name = inOriginal.name;
-		return copy;
+		return Object.Instantiate(inOriginal, inPosition, inRotation);
 	}
 }

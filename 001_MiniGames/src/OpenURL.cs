@@ -1,9 +1,5 @@
-using FENSANOR.Services;
 using FENSANOR.NGUI;
-using FENSANOR.GameEvents;
 using UnityEngine;
-using FENSANOR.IAP;
-using FENSANOR.Amazon;
 
 public class OpenURL : ManagedBehaviour
 {

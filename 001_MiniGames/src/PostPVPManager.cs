@@ -139,7 +139,7 @@ public class PostPVPManager : SingletonManagerBase<PostPVPManager> {
 					return;
 				}
 				// Buddy requests are refused while the opponent's username is still pending.
-				if (inOpponentInfo.userNameStatus == LU_USERNAME.E_USERNAME_STATUS.PENDING) {
+				if (inOpponentInfo.userNameStatus == UserNameStatus.NewJammer) {
 					AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("21026"));
 					return;
 				}

@@ -106,27 +106,27 @@ public partial class SharedUtils : CoreSharedUtils
 	/// <summary>
 	/// Activates a UI object only when its state changes, so widgets are not rebuilt needlessly.
 	/// </summary>
-	public static void SetActiveUI(GameObject inObject, bool inActive)
+	public static void SetActiveUI(GameObject inObject, bool isActive)
 	{
 		if (inObject == null)
 		{
 			return;
 		}
 
-		if (inObject.activeSelf != inActive)
+		if (inObject.activeSelf != isActive)
 		{
-			NGUITools.SetActive(inObject, inActive);
+			NGUITools.SetActive(inObject, isActive);
 		}
 	}
 
-	public static void SetActiveUI(Component inComponent, bool inActive)
+	public static void SetActiveUI(Component inComponent, bool isActive)
 	{
 		if (inComponent == null)
 		{
 			return;
 		}
 
-		SetActiveUI(inComponent.gameObject, inActive);
+		SetActiveUI(inComponent.gameObject, isActive);
 	}
 
 	/// <summary>

@@ -1,6 +1,4 @@
 using System.Collections;
-using GreenHill;
-using DataCollectionV2;
 using UnityEngine;
 using UnityEngine.Events;
 using FENSANOR.NGUI;

@@ -1,5 +1,3 @@
-using GreenHill;
-using DataCollectionV2;
 using UnityEngine;
 using FENSANOR.NGUI;
 

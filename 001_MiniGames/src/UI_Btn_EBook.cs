@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using DataCollectionV2;
 using FENSANOR.NGUI;
 
 [ManagedBehaviourManager("AJPWWindowManager")]

@@ -1,5 +1,4 @@
 using System.Collections;
-using GreenHill;
 using UnityEngine;
 using FENSANOR.NGUI;
 

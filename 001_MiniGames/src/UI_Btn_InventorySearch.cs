@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using DALTETEC.NGUI.Utilities.Aspects;
-using DALTETEC.NGUI.Core;
-using DALTETEC;
 
 /// <summary>
 /// Search box for a paged list; supports either a UIInputAJ or a plain UIInput on the same object,

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DALTETEC.NGUI.Core;
 
 /// <summary>
 /// Picks an image for mail being composed; both sounds play together on selection.

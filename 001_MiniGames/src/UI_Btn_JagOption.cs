@@ -1,6 +1,4 @@
 using UnityEngine;
-using DALTETEC.NGUI.Utilities.Aspects;
-using DALTETEC.NGUI.Core;
 using System;
 
 /// <summary>

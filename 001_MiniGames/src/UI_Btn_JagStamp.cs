@@ -1,5 +1,4 @@
 using UnityEngine;
-using DALTETEC.NGUI.Core;
 
 /// <summary>
 /// Picks a stamp for mail being composed.

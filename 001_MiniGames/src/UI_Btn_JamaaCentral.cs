@@ -1,4 +1,3 @@
-using DALTETEC.NGUI.Utilities.Aspects;
 using UnityEngine;
 
 [ManagedBehaviourManager("AJPWWindowManager")]

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using DALTETEC.NGUI.Utilities.Aspects;
 using UnityEngine;
-using DALTETEC.NGUI.Core;
 
 /// <summary>
 /// One journal tab: shows a date on the first tab and a downloaded icon on the others, with a "new"

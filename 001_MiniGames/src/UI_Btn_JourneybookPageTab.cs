@@ -1,5 +1,4 @@
 using UnityEngine;
-using DALTETEC.NGUI.Utilities.Aspects;
 using UnityEngine.EventSystems;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 using FENSANOR.NGUI;
-using FENSANOR.NGUI.AJPW;
 
 /// <summary>
 /// Party list button: Setup must run before the first MUpdate, which reads the party info with no

@@ -2,7 +2,6 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using FENSANOR.NGUI.AJPW;
 
 /// <summary>
 /// Photo album tile; index -1 marks a placeholder that loads no photo and can never be selected.

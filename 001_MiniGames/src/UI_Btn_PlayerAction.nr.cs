@@ -2,7 +2,6 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 using FENSANOR.NGUI;
-using FENSANOR.NGUI.AJPW;
 
 [ManagedBehaviourManagerAttribute( "AJPWWindowManager" )]
 public class UI_Btn_PlayerAction : ManagedBehaviour

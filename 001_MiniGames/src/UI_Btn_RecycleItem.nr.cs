@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using FENSANOR.NGUI.AJPW;
 
 /// <summary>
 /// Recycle list tile; Setup starts a coroutine that builds a 3D preview, marking the page item not

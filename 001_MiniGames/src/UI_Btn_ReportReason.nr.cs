@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using FENSANOR.NGUI.AJPW;
 
 [ManagedBehaviourManagerAttribute( "AJPWWindowManager" )]
 public class UI_Btn_ReportReason : ManagedBehaviour

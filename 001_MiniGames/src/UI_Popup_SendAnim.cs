@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using System.Text;
-using FENSANOR.GACommon;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using DG.Tweening;
-using FENSANOR.Animation;
 using FENSANOR.NGUI;
 
 public class UI_Window_CreateAName : AJPWWindow

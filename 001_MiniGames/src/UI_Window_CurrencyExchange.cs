@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using FENSANOR.NGUI;
-using OBMERA;
 
 /// <summary>
 /// Trade screen. It lists exchange offers from a list def, treats the centred offer as the current

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using OBMERA;
 
 /// <summary>
 /// Daily gift gallery. While it is open, MUpdate turns off the player and 3D cameras and hides the

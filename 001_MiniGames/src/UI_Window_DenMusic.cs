@@ -1,5 +1,4 @@
 using System.Collections;
-using OBMERA;
 using System.Collections.Generic;
 using UnityEngine;
 

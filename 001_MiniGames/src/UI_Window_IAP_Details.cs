@@ -8,7 +8,6 @@ using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
 using DG.Tweening;
 using FENSANOR.NGUI;
-using FENSANOR.NGUI.Animation;
 using DeInspektor.Attributes;
 
 public class UI_Window_IAP_Details : AJPWWindow

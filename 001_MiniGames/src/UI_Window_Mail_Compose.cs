@@ -2,13 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using FENSANOR.NGUI;
-using FENSANOR.Object;
-using FENSANOR.Shared;
-using FENSANOR.Translators;
 using UnityEngine;
 using System.Collections.Generic;
 using FENSANOR.NGUI;
-using FENSANOR.Shared;
 using UnityEngine;
 
 public class UI_Window_Mail_Compose : AJPWWindow

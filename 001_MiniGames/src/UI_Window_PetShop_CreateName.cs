@@ -4,7 +4,6 @@ using System.Collections;
 using ICSharpCode.SharpZipLib.GZip;
 using System;
 using FENSANOR.NGUI;
-using FENSANOR.Network;
 
 /// <summary>
 /// Lets the player build a pet name from two name-part selectors. CREATE mode feeds the pet shop

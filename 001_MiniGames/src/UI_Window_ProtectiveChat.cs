@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using FENSANOR.NGUI;
-using FENSANOR.Time;
-using FENSANOR.Tracking;
-using FENSANOR.Network;
 
 /// <summary>
 /// Chat-safety warning popup. Severe signs the player out after a delay, High blocks for

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using FENSANOR.NGUI;
-using FENSANOR.Networking.XtHandlers;
 
 public class UI_Window_Trade : AJPWWindow
 {

@@ -1,4 +1,3 @@
-using FENSANOR.LLC.Stores;
 using FENSANOR.NGUI;
 using System.Collections;
 using System.Collections.Generic;

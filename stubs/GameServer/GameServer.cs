@@ -58,6 +58,8 @@ namespace GameServerStandIn
         readonly Dictionary<string, string> _levelIdsByName = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         readonly HashSet<string> _levelIds = new HashSet<string>();
         readonly Dictionary<string, int> _userVarTypes = new Dictionary<string, int>();
+        readonly List<string> _denLevels = new List<string>();
+        readonly Dictionary<string, string> _partyLevels = new Dictionary<string, string>();
         readonly List<Session> _sessions = new List<Session>();
         readonly Random _random = new Random();
         TcpListener _tcp;
@@ -82,6 +84,10 @@ namespace GameServerStandIn
                     _levelIds.Add(row["DefID"]);
                     _levelIdsByName[row["Name"]] = row["DefID"];
                 }
+                foreach (var row in ReadCsv(Path.Combine(inChartsFolder, "DenChartData.csv")))
+                    if (row.ContainsKey("LevelRef")) _denLevels.Add(row["LevelRef"]);
+                foreach (var row in ReadCsv(Path.Combine(inChartsFolder, "PartyChartData.csv")))
+                    if (row.ContainsKey("LevelRef")) _partyLevels[row["DefID"]] = row["LevelRef"];
                 foreach (var row in ReadCsv(Path.Combine(inChartsFolder, "UserVarsChartData.csv")))
                 {
                     int t;
@@ -470,6 +476,25 @@ namespace GameServerStandIn
                     int roomId = Math.Abs((level + "#" + shard).GetHashCode() % 100000) + 1;
                     string avatarInvId = a != null && a.Avatars.Count > 0 ? a.Avatars[0].InvId.ToString() : "0";
                     s.Send(Answer("rj", "1", level + "#" + shard, defId, roomId.ToString(), level, "-1", avatarInvId));
+                    return;
+                }
+                case "dj":
+                {
+                    // room name "den" + owner: every account's den is the first den room's level
+                    string room = p.Length > 0 ? p[0] : string.Empty;
+                    Account owner = GetAccount(room.StartsWith("den") ? room.Substring(3) : room);
+                    if (owner == null || _denLevels.Count == 0 || !_levelIds.Contains(_denLevels[0])) { s.Send(Answer("rj", "0", "BSJ")); return; }
+                    int roomId = Math.Abs(("den" + owner.Name).GetHashCode() % 100000) + 1;
+                    string avatarInvId = a != null && a.Avatars.Count > 0 ? a.Avatars[0].InvId.ToString() : "0";
+                    s.Send(Answer("rj", "1", "den" + owner.Name, _denLevels[0], roomId.ToString(), owner.Name, "-1", avatarInvId));
+                    return;
+                }
+                case "sj":
+                {
+                    string level;
+                    if (p.Length == 0 || !_partyLevels.TryGetValue(p[0], out level) || !_levelIds.Contains(level)) { s.Send(Answer("rj", "0", "BSJ")); return; }
+                    string name = _levelIdsByName.FirstOrDefault(kv => kv.Value == level).Key ?? level;
+                    HandleXt(s, "rj", new[] { name.Replace('/', '.') + "#0", "0" });
                     return;
                 }
                 case "zg":

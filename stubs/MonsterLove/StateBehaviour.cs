@@ -26,7 +26,7 @@ namespace MonsterLove.StateMachine
         private int _changeId;
 
         /// <summary>Reads the state methods of this behaviour for every value of the enum T.</summary>
-        protected void Initialize<T>() where T : struct, IConvertible
+        public void Initialize<T>() where T : struct, IConvertible
         {
             Type enumType = typeof(T);
             if (!enumType.IsEnum) throw new ArgumentException(enumType.Name + " is not an enum");

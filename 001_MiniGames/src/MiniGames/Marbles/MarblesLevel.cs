@@ -12,6 +12,8 @@ namespace MiniGames.Marbles
     {
         [RootSelector("Level Name", "LocalizationChartData", false, false)]
         public string localizationDefID;
+        /// <summary>Picture of the level on its level select item.</summary>
+        public Texture levelImage;
         public int WorldIndex;
 
         public float startRotation = 0;

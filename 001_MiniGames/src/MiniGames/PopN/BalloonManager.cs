@@ -1,4 +1,3 @@
-using CyteraMobile.CoreUnitySystems;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using CyteraMobile.CoreUnitySystems;
 using UnityEngine;
 
 namespace MiniGames.PopN
