@@ -500,6 +500,7 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
     private void OnLevelLoaded(Message inMessage) {
         LevelDef level = RoomManager.instance != null ? RoomManager.instance.CurrentLevelDef : null;
         UserInfo me = UserInfo.Me.User;
+        if (me == null) return;
         if (me.CurrentAvInfo == null) me.CurrentAvInfo = me.GetAvatarByInvId(me.AvatarInvId) ?? (me.AvatarList.Count > 0 ? me.AvatarList[0] : null);
         if (level == null || LevelBase.instance == null || me.CurrentAvInfo == null) return;
         if (level.levelType != ELevelType.WORLD && level.levelType != ELevelType.DEN && level.levelType != ELevelType.PARTY && level.levelType != ELevelType.HIDEOUT) return;

@@ -1,33 +1,27 @@
-using UnityEngine;
-
 /// <summary>
-/// Push notifications: the player agrees to them (the register popup, the login window) and the
-/// registration is kept on the device. There is no notification service here, so registering only
-/// records the choice, which is read back on the next start.
+/// Device notifications. A desktop build has no push service: registering records the player's
+/// consent in the local settings ("NotificationsRegistered"), read back on the next start.
 /// </summary>
 public class CoreNotificationManager : CoreManagerBase<CoreNotificationManager>
 {
-	private const string RegisteredKey = "NotificationsRegistered";
+	public const string RegisteredKey = "NotificationsRegistered";
 
 	public static bool IsRegistered
 	{
-		get { return PlayerPrefs.GetInt(RegisteredKey, 0) == 1; }
+		get { return CoreLocalSaveManager.instance.GetBool(RegisteredKey, false, true); }
 	}
 
 	public static void RegisterForNotifications()
 	{
-		if (IsRegistered)
+		if (!IsRegistered)
 		{
-			return;
+			CoreLocalSaveManager.instance.SetBool(RegisteredKey, true, true, true);
+			Dbg.Log("Registered for notifications");
 		}
-		PlayerPrefs.SetInt(RegisteredKey, 1);
-		PlayerPrefs.Save();
-		Dbg.Log("Registered for notifications");
 	}
 
 	public static void UnregisterForNotifications()
 	{
-		PlayerPrefs.SetInt(RegisteredKey, 0);
-		PlayerPrefs.Save();
+		CoreLocalSaveManager.instance.SetBool(RegisteredKey, false, true, true);
 	}
 }

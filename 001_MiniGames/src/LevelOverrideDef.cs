@@ -33,7 +33,7 @@ public class LevelOverrideDef : BaseDef
 	{
 		get
 		{
-			long now = CoreDateUtils.Now.Ticks;
+			long now = CoreDateUtils.Now.ToUniversalTime().Ticks;
 			return (dateStart <= 0 || now >= dateStart) && (dateEnd <= 0 || now < dateEnd);
 		}
 	}

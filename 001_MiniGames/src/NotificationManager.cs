@@ -1,5 +1,5 @@
 /// <summary>
-/// The game's notification manager (a Core manager field): the core one as it is.
+/// The game's notification manager (Core.notificationManager).
 /// </summary>
 public class NotificationManager : CoreNotificationManager
 {

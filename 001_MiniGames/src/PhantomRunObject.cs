@@ -26,6 +26,7 @@ public class PhantomRunObject : MonoBehaviour
         BoomseedTree,
         EyePopper,
         HighScorePost,
+        Platform, // ground a sign post may be placed on
     }
 
     //--------------------------------------------------------------------------------

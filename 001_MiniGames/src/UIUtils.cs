@@ -6,6 +6,24 @@ using DG.Tweening;
 // Similar to our SharedUtils contents, but for functionality specific to being UI controls.
 public static class UIUtils
 {
+	/// <summary>
+	/// Tween groups that generic windows share; 0 is every tween's default group, so these start at 1.
+	/// </summary>
+	public enum GENERIC_TWEEN_GROUP
+	{
+		FLYIN = 1,
+		FLYOUT_IN_ONLY
+	}
+
+	/// <summary>
+	/// Tween groups of a single list item: entering, and the completed flourish.
+	/// </summary>
+	public enum TWEEN_ID
+	{
+		SINGLE_ITEM_ENTER = 1,
+		SINGLE_ITEM_COMPLETE
+	}
+
 	public static void PlayTweenGroup( UITweener tween, bool forward = true, bool startOver = true, float delay = -1, bool logVerbose = false )
 	{
 		PlayTweenGroup( tween.gameObject, tween.tweenGroup, forward, startOver, delay, logVerbose );

@@ -145,7 +145,7 @@ public class UI_Window_AJAR : AJPWWindow
 		foreach (AR_Camera cam in cameras)
 		{
 			// If several cameras are of the AR type, the last one found wins.
-			if (cam.type == AR_CameraType.AR)
+			if (cam.type == AR_Camera.Type.AR)
 			{
 				_arCamera = cam.GetComponent<Camera>();
 			}

@@ -67,6 +67,10 @@ namespace GameServerStandIn
         int _nextDbId = 1000, _nextSfsId = 1, _nextGuest = 1;
         volatile bool _running;
 
+        /// <summary>Every extension request received: account name (or "") then the command and its parameters.</summary>
+        public List<string[]> Received { get { lock (_lock) return new List<string[]>(_received); } }
+        readonly List<string[]> _received = new List<string[]>();
+
         /// <summary>The last exception a session ended on (for a test's diagnosis).</summary>
         public Exception LastError { get; private set; }
 
@@ -271,6 +275,9 @@ namespace GameServerStandIn
             public string HashKey;
             public int SfsId;
             public int GemSerial = -1;
+            public string Room;
+            public int RoomId = -1;
+            public string X = "0", Y = "0", Z = "0", Rot = "0";
             public bool Open = true;
 
             public void Send(params string[] inFields)
@@ -309,14 +316,20 @@ namespace GameServerStandIn
                     lock (_lock)
                     {
                         if (f[0] == "L" && f.Length >= 4) HandleLogin(inSession, f[1], f[2], f[3]);
-                        else if (f[0] == "X" && f.Length >= 3) HandleXt(inSession, f[1], f.Skip(3).ToArray());
+                        else if (f[0] == "X" && f.Length >= 3)
+                        {
+                            var entry = new List<string> { inSession.Account != null ? inSession.Account.Name : string.Empty, f[1] };
+                            entry.AddRange(f.Skip(3));
+                            _received.Add(entry.ToArray());
+                            HandleXt(inSession, f[1], f.Skip(3).ToArray());
+                        }
                     }
                     if (!inSession.Open) break;
                 }
             }
             catch (Exception e) { LastError = e; }
             inSession.Close();
-            lock (_lock) _sessions.Remove(inSession);
+            lock (_lock) { LeaveRoom(inSession); _sessions.Remove(inSession); }
         }
 
         void HandleLogin(Session inSession, string inZone, string inUser, string inToken)
@@ -374,6 +387,43 @@ namespace GameServerStandIn
             var r = new List<string> { "X", inCmd, FROM_SERVER };
             r.AddRange(inData);
             return r.ToArray();
+        }
+
+        IEnumerable<Session> Others(Session inSession)
+        {
+            return _sessions.Where(o => o != inSession && o.Open && o.Account != null && o.Room != null && o.Room == inSession.Room).ToArray();
+        }
+
+        string[] AvatarCreate(Session inSession)
+        {
+            Account a = inSession.Account;
+            var av = a.Avatars.FirstOrDefault() ?? new Avatar { InvId = 0, DefId = "-1", Name = a.Name };
+            return new[] { "X", "ac", inSession.RoomId.ToString(), inSession.SfsId.ToString(), a.Name, a.IsGuest ? "0" : "2", "0",
+                inSession.X, inSession.Y, inSession.Z, inSession.Rot, "-1",
+                av.DefId, av.InvId.ToString(), av.Name, "-1", "-1", "-1", "-1", "-1", "-1", "0", "0" };
+        }
+
+        /// <summary>The others in the room see the player leave ("ar").</summary>
+        void LeaveRoom(Session inSession)
+        {
+            if (inSession.Room == null) return;
+            foreach (var o in Others(inSession)) o.Send(Answer("ar", inSession.SfsId.ToString()));
+            inSession.Room = null;
+            inSession.RoomId = -1;
+        }
+
+        /// <summary>The player is in a new room: the others there get an "ac" for the player, the player one per other.</summary>
+        void EnterRoom(Session inSession, string inRoom, int inRoomId)
+        {
+            LeaveRoom(inSession);
+            if (inSession.Account == null) return;
+            inSession.Room = inRoom;
+            inSession.RoomId = inRoomId;
+            foreach (var o in Others(inSession))
+            {
+                o.Send(AvatarCreate(inSession));
+                inSession.Send(AvatarCreate(o));
+            }
         }
 
         void HandleXt(Session s, string inCmd, string[] p)
@@ -476,6 +526,7 @@ namespace GameServerStandIn
                     int roomId = Math.Abs((level + "#" + shard).GetHashCode() % 100000) + 1;
                     string avatarInvId = a != null && a.Avatars.Count > 0 ? a.Avatars[0].InvId.ToString() : "0";
                     s.Send(Answer("rj", "1", level + "#" + shard, defId, roomId.ToString(), level, "-1", avatarInvId));
+                    EnterRoom(s, level + "#" + shard, roomId);
                     return;
                 }
                 case "dj":
@@ -487,6 +538,7 @@ namespace GameServerStandIn
                     int roomId = Math.Abs(("den" + owner.Name).GetHashCode() % 100000) + 1;
                     string avatarInvId = a != null && a.Avatars.Count > 0 ? a.Avatars[0].InvId.ToString() : "0";
                     s.Send(Answer("rj", "1", "den" + owner.Name, _denLevels[0], roomId.ToString(), owner.Name, "-1", avatarInvId));
+                    EnterRoom(s, "den" + owner.Name, roomId);
                     return;
                 }
                 case "sj":
@@ -495,6 +547,60 @@ namespace GameServerStandIn
                     if (p.Length == 0 || !_partyLevels.TryGetValue(p[0], out level) || !_levelIds.Contains(level)) { s.Send(Answer("rj", "0", "BSJ")); return; }
                     string name = _levelIdsByName.FirstOrDefault(kv => kv.Value == level).Key ?? level;
                     HandleXt(s, "rj", new[] { name.Replace('/', '.') + "#0", "0" });
+                    return;
+                }
+                case "au":
+                {
+                    // one node: type, x, y, z, rot, then the action id, or the slide/teleporter's
+                    // destination (4 fields, not relayed) and id
+                    if (a == null || p.Length < 5) return;
+                    s.X = p[1]; s.Y = p[2]; s.Z = p[3]; s.Rot = p[4];
+                    var node = new List<string> { "1", s.SfsId.ToString(), "1", p[0], p[1], p[2], p[3], p[4] };
+                    if ((p[0] == "3" || p[0] == "5") && p.Length > 5) node.Add(p[5]);
+                    else if ((p[0] == "4" || p[0] == "6") && p.Length > 9) node.Add(p[9]);
+                    foreach (var o in Others(s)) o.Send(Answer("au", node.ToArray()));
+                    return;
+                }
+                case "ag":
+                {
+                    Account who = p.Length > 0 ? GetAccount(p[0]) : null;
+                    if (who == null) { s.Send(Answer("ag", p.Length > 0 ? p[0] : string.Empty, "3")); return; }
+                    bool online = _sessions.Any(o => o.Open && o.Account == who);
+                    var av = who.Avatars.FirstOrDefault() ?? new Avatar { InvId = 0, DefId = "-1", Name = who.Name };
+                    s.Send(Answer("ag", who.Name, online ? "1" : "0", "0", "0", who.IsGuest ? "0" : "2", "0",
+                        av.DefId, av.InvId.ToString(), av.Name, "-1", "-1", "-1", "-1", "-1", "-1", "0",
+                        "0", "0", "1", "0"));
+                    return;
+                }
+                case "ab":
+                {
+                    // three name ids, avatar def id
+                    if (a == null || p.Length < 4) { s.Send(Answer("ab", "0")); return; }
+                    var av = new Avatar { InvId = a.NextInvId++, DefId = p[3], Name = p[0] + " " + p[1] + " " + p[2] };
+                    a.Avatars.Add(av);
+                    s.Send(Answer("ab", "1", av.InvId.ToString(), av.DefId, av.Name));
+                    return;
+                }
+                case "as":
+                {
+                    int invId;
+                    var av = a != null && p.Length > 0 && int.TryParse(p[0], out invId) ? a.Avatars.FirstOrDefault(x => x.InvId == invId) : null;
+                    if (av == null) { s.Send(Answer("as", "0")); return; }
+                    a.Avatars.Remove(av);
+                    a.Avatars.Insert(0, av);
+                    s.Send(Answer("as", "1", s.SfsId.ToString(), av.InvId.ToString()));
+                    return;
+                }
+                case "arn":
+                {
+                    // avatar inv id, three name ids
+                    int invId;
+                    var av = a != null && p.Length > 3 && int.TryParse(p[0], out invId) ? a.Avatars.FirstOrDefault(x => x.InvId == invId) : null;
+                    if (av == null) { s.Send(Answer("arn", "0")); return; }
+                    av.Name = p[1] + " " + p[2] + " " + p[3];
+                    var rename = Answer("arn", s.SfsId.ToString(), av.InvId.ToString(), av.Name);
+                    s.Send(rename);
+                    foreach (var o in Others(s)) o.Send(rename);
                     return;
                 }
                 case "zg":

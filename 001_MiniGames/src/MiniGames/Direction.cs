@@ -11,5 +11,6 @@ namespace MiniGames
         Right, 	//x>0
         Up, 	//y>0
         Down,	//y<0
+        None,
     }
 }

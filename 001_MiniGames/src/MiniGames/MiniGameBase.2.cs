@@ -599,7 +599,7 @@ public class MiniGameBase : ManagedBehaviour
 		}
 	}
 
-	public void SetAvatarAnimation(int inAvatarIndex, string inAnimName, bool inOneShot)
+	public void SetAvatarAnimation(int inAvatarIndex, string inAnimName, bool inOneShot = false)
 	{
 		// Negative indices are not rejected here, unlike SetAvatarLayer.
 		if ( _gameAvatarInfo != null && 
@@ -1010,7 +1010,7 @@ public class MGConsoleCommandAttribute : PropertyAttribute
 	}
 }
 
-[System.AttributeUsage(System.AttributeTargets.Property)]
+[System.AttributeUsage(System.AttributeTargets.Property | System.AttributeTargets.Field)]
 public class MGConsoleFieldAttribute : PropertyAttribute
 {
 	public MGConsoleFieldAttribute()

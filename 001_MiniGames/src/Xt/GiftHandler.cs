@@ -6,6 +6,37 @@ namespace Xt
 {
     internal static class GiftHandler
     {
+        /// <summary>
+        /// Daily spin reply "gs": success, prize chest def id, chest type, then gift ids (after a
+        /// count) for accessory chests or the gem amount; sent on the old bus as the spin window
+        /// listens there.
+        /// </summary>
+        public static void HandleDailySpin(string[] inData)
+        {
+            bool success = (inData[2] == "1");
+            SpinResult spinResult = null;
+            if (success)
+            {
+                spinResult = new SpinResult();
+                spinResult.prizeChestDefId = inData[3];
+                spinResult.chestType = (EChestType)int.Parse(inData[4]);
+                if (spinResult.chestType == EChestType.AVATAR_ACCESSORY || spinResult.chestType == EChestType.DEN_ACCESSORY)
+                {
+                    int giftCount = int.Parse(inData[5]);
+                    spinResult.giftIds = new int[giftCount];
+                    for (int i = 0; i < giftCount; ++i)
+                    {
+                        spinResult.giftIds[i] = int.Parse(inData[6 + i]);
+                    }
+                }
+                else
+                {
+                    spinResult.gems = int.Parse(inData[5]);
+                }
+            }
+            MessageDispatcher.SendDictionaryMessage("Network.gs", "success", success, "spinResult", spinResult);
+        }
+
         public static void HandleList(GiftListMessage inMsg)
         {
             UserInfo.Me.gifts.Clear();

@@ -215,6 +215,7 @@ namespace Xt
 			AddRoute<GiftRedeemMessage>("gr", GiftHandler.HandleRedeem, true);
 			AddRoute<GiftCodeRedemptionMessage>("gc", GiftHandler.HandleCodeRedemption);
 			AddRoute<DailyGiftMessage>("gd", GiftHandler.HandleDailyGift);
+			AddRoute("gs", GiftHandler.HandleDailySpin);
 
 			// In-app purchases
 			AddRoute<IAPVerificationMessage>("yiv", IAPHandler.HandleVerification, true);

@@ -6,7 +6,6 @@ namespace FENSANOR.NGUI
 {
 	public class UIEyeWheel : UIObjectWheel
 	{
-		private UI_AvatarCustomizer Customizer { get { return UI_AvatarCustomizer.instance; } }
 		private List<AvatarEyeDef> _eyes;
 
 		private UI_Btn_RingMenu[] 		mButtons;

@@ -7,6 +7,7 @@ namespace FENSANOR.NGUI
 	[RequireComponent( typeof( UIRingMenu ) )]
 	public class UIObjectWheel : ManagedBehaviour
 	{
+		protected UI_AvatarCustomizer Customizer { get { return UI_AvatarCustomizer.instance; } }
 		public UIRingMenu RingMenu;
 
 		public UI_Btn_RingMenu ButtonTemplate;

@@ -610,7 +610,7 @@ namespace MiniGames.PVPCheckers
                 SetAvatarAnimation(0, "PVP_Fail");
                 SetAvatarAnimation(1, "PVP_Fail");
 
-                GameOver(MiniGameBase.EWinCondition.TIE);
+                GameOver(EWinCondition.TIE);
             }
             else
             {
@@ -619,11 +619,11 @@ namespace MiniGames.PVPCheckers
 
                 if (inPlayerThatWon == _me.playerInfoIndex)
                 {
-                    GameOver(MiniGameBase.EWinCondition.SUCCESS);
+                    GameOver(EWinCondition.SUCCESS);
                 }
                 else
                 {
-                    GameOver(MiniGameBase.EWinCondition.FAILURE);
+                    GameOver(EWinCondition.FAILURE);
                 }
             }
 

@@ -12,6 +12,7 @@ namespace MiniGames.PVPCheckers
 		{
 			LocalPlayer,
 			NetworkPlayer,
+			Player = LocalPlayer,
 
 		}
 

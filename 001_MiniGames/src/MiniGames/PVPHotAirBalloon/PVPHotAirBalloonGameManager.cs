@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using EWinCondition = MiniGameBase<MiniGames.PVPHotAirBalloon.PVPHotAirBalloonGameManager, MiniGames.PVPHotAirBalloon.PVPHotAirBalloonData>.EWinCondition;
+using EWinCondition = MiniGames.EWinCondition;
 
 namespace MiniGames.PVPHotAirBalloon
 {

@@ -663,7 +663,7 @@ namespace MiniGames.PVPStack
                     // 1.0 that gives 0.8 to 1.2.
                     float speedMod = currentSpeedMultiplier - 0.2f;
                     float dS = speedMod + UnityEngine.Random.Range(0, 5) * 0.1f;
-                    Direction randDir = UnityEngine.Random.value > 0.5f ? Direction.Forward : Direction.Backward;
+                    Direction randDir = UnityEngine.Random.value > 0.5f ? Direction.Left : Direction.Right;
 
                     LayerMovementInfo movementInfo = new LayerMovementInfo(currentStartSize, dS, randDir, layers[cakeIndices[index]],
                     cakeColors[colorIndices[index]], frostingColors[colorIndices[index]]);

@@ -180,7 +180,7 @@ namespace MiniGames.PVPWoodChop
                 HideCloseBtn();
 
                 PVPWoodChopAudio.PlayHowToPlay();
-                _grp_howToPlay.Open( inClosesInSeconds: MiniGameBase<PVPWoodChopGameManager, PVPWoodChopData>.data.howToPlayDuration );
+                _grp_howToPlay.Open( inTimeToDisplay: MiniGameBase<PVPWoodChopGameManager, PVPWoodChopData>.data.howToPlayDuration );
                 // Added after Open; a group that closed during Open would not call this handler.
                 _grp_howToPlay.OnCloseCompleteEvent.AddListener( OnHowToPlayClosed );
             }

@@ -263,7 +263,7 @@ namespace MiniGames.PhantomBlast {
             int stars = levelManager.CaclulateStarsEarned(_currentLevel, levelTime);
             var oldStars = levelManager.currentLevelStarsEarned;
 
-            var isNewBest = levelManager.SetBestLevelValues(_currentLevel, levelTime, stars);
+            levelManager.SetBestLevelValues(_currentLevel, levelTime, stars);
             
             PhantomBlastAudio.StopPBMusic();
             MiniGameAudioBase.PlayResultsSucceed();

@@ -168,7 +168,7 @@ public class PhantomBlastLevelManager : MonoBehaviour {
                     totalStars++;
                 }
             }
-            MiniGameBase<PhantomBlastGameManager, PhantomBlastData>.instance.SendAchievementUpdate(totalStars);
+            MiniGameBase<PhantomBlastGameManager, PhantomBlastData>.instance.SendAchievementUpdate(totalStars, false);
 
             // The record is only saved when a best improved.
             if (isNewTimeBest || isNewStarBest) {

@@ -86,11 +86,11 @@ namespace MiniGames.PhantomPhrenzy
 
 				Quaternion rotation = _pet.transform.rotation;
 				float rotationAngle = Quaternion.Angle ( rotation, _lastPetDir );
-				float rotationSpeed = rotationAngle / Time.deltaTime;
+				float angularSpeed = rotationAngle / Time.deltaTime;
 				// Turning in place still drives the move blend. Angular speeds from 0 to 30
 				// degrees per second map to 0 to 0.35, so 15 degrees per second gives 0.175, and
 				// anything above 30 stays at 0.35.
-				float turnSpeed     = Mathf.Lerp( 0.0f, 0.35f, Mathf.Clamp01( ( rotationSpeed / 30.0f ) ) ); 
+				float turnSpeed     = Mathf.Lerp( 0.0f, 0.35f, Mathf.Clamp01( ( angularSpeed / 30.0f ) ) ); 
 
 				if ( _petAnimator ) {
 					float targetSpeed   = Mathf.Max( moveSpeed, turnSpeed );

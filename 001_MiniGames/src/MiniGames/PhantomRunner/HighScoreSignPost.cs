@@ -65,7 +65,7 @@ namespace MiniGames.PhantomRunner
                         }
 
                         // Reposition to platform
-                        if (PhantomRunObject.GetType (go) == PhantomRunObject.Type.Platform)
+                        if (PhantomRunObject.GetType (go) == PhantomRunObject.PhantomRunObjectType.Platform)
                         {
                             Vector3 ppos = transform.position;
                             // Sink 0.15 below the hit surface so the post base does not float

@@ -474,7 +474,7 @@ namespace MiniGames.PhantomRunner
         {
             // The flashup template is pooled once up front; ShowGemFlashup spawns from this pool
             // and returns to it.
-            _game.poolManager.CreatePool(hudGemFlashup, 2);
+            _game.poolManager.CreatePool(hudGemFlashup, 2, false);
         }
 
         //============================================================================

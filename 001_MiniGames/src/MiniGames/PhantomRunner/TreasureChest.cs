@@ -48,7 +48,7 @@ namespace MiniGames.PhantomRunner
 			}
 			// A balance definition, when found, overrides the inspector gemReward; otherwise the
 			// inspector value stays.
-			MiniGameBalanceDef gemRewardDef 				= MiniGameBalanceDef.GetDefWithDefID("20418", true);
+			MiniGameBalanceDef gemRewardDef 				= MiniGameBalanceChartData.GetDefWithDefID("20418", true);
 			if (gemRewardDef != null)
 			{
 				gemReward		 															= gemRewardDef.Int;

@@ -982,7 +982,7 @@ namespace MiniGames.PillBugs
         private void addMover(Transform inPos, PillBugsPathFollower inMover, List<Order> inPath)
         {
             int nearestIndex = 0;
-            Transform nearest = PillBugsPathFollower.GetNearestPathTransform(inPos, inPath, out nearestIndex);
+            Transform nearest = PillBugsPathFollower.GetNearestPathTransform(inPos, inPath, ref nearestIndex);
 
             SpawnEffect(nearest);
 

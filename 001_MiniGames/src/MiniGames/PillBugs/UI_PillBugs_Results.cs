@@ -49,7 +49,7 @@ namespace MiniGames.PillBugs
 				{
 					GoldTracker++;
 				}
-				MiniGameBase<PillBugsGameManager, PillBugsGameData>.instance.SendAchievementUpdate(GoldTracker);
+				MiniGameBase<PillBugsGameManager, PillBugsGameData>.instance.SendAchievementUpdate(GoldTracker, false);
 				MiniGameUserData.PillBugs.SetGoldBugCount(_gameManager.levelOrder, _gameManager.goldPegsHit);
 
 

@@ -19,6 +19,7 @@ namespace MiniGames.PopN
     public enum PoppedType{
         LocalPlayer = 0,
         NetworkedPlayer = 1,
-        RemoveIt = 2
+        RemoveIt = 2,
+        Player = LocalPlayer
     }
 }

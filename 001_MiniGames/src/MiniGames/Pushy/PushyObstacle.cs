@@ -222,7 +222,7 @@ namespace MiniGames.Pushy
                 {
                     // Divers take themselves out once past the remove edge, going back to the pool
                     // or being destroyed depending on the manager's usage mode.
-                    if (_game.obstacleManager.obstacleUsage == PushyObstacleManager.EObstacleUsage.RECYCLE)
+                    if (_game.obstacleManager.obstacleUsage == PushyObstacleManager.EObstacleUsage.USE_GAMEDATA)
                     {
                         mAnimator.gameObject.SetActive(false);
                         _game.obstacleManager.objectPool.Despawn(gameObject);

@@ -73,6 +73,15 @@ namespace MiniGames.PvpTrivia
 			};
 			private GameState _gameState;
 
+			// Emote indices sent with "emote" and shown by the UI manager (the same order as the other PVP games).
+			public enum EmoteType
+			{
+				EMOTE_CRY = 0,
+				EMOTE_GRIN,
+				EMOTE_WINK,
+				EMOTE_GASP
+			};
+
 			public int _answerId;
 
 			public override void MStart()

@@ -22,7 +22,7 @@ namespace MiniGames.Scooped
                 if (selectionsIndex < selections.Length)
                 {
                     selectionOne = selections[selectionsIndex++];
-                    if (selectionsIndex < selections.Length && (int)selections[selectionsIndex] >= (int)ScoopedSelectionType.Scoop_Chocolate) //If its not a FLAVOR,just  ignore so we dont throw away an overflow.
+                    if (selectionsIndex < selections.Length && (int)selections[selectionsIndex] >= (int)ScoopedSelectionType.Topping_ChocolateSyrup) //If its not a FLAVOR,just  ignore so we dont throw away an overflow.
                     {
                         selectionTwo = selections[selectionsIndex++];
                     }

@@ -447,7 +447,7 @@ namespace MiniGames.Scooped
 
 			// The two gem definitions hold the winner and loser amounts; a missing definition
 			// gives zero gems.
-			MiniGameBalanceDef gemDef = MiniGameBalanceDef.GetDefWithDefID(gemDefID, true);
+			MiniGameBalanceDef gemDef = MiniGameBalanceChartData.GetDefWithDefID(gemDefID, true);
 			int gemsWon = 0;
 			if (gemDef != null)
 			{

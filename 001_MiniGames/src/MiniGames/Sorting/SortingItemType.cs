@@ -15,5 +15,8 @@ namespace MiniGames.Sorting
         BadA,
         BadB,
         BadC,
+
+        // Generic receptacles (values from 7 up) take every item.
+        Generic_1,
     }
 }

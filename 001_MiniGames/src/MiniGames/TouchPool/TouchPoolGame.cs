@@ -198,7 +198,7 @@ namespace MiniGames.TouchPool
 					beastsCaptured++;
 				}
 			}
-			SendAchievementUpdate(beastsCaptured);
+			SendAchievementUpdate(beastsCaptured, false);
 		}
 		
 		public void OnGemCollected(FloatingGem inGem)

@@ -495,7 +495,7 @@ namespace MiniGames.TouchPool
 				if (creature) {
 					bool doDisturb = true;
 					// Randomly don't disturb if we are constantly creating burst ripples
-					if (doBurst && creature.creatureType == CreatureType.Default) {
+					if (doBurst && creature.creatureType == CreatureType.HermitCrab) {
 						float randValue = Random.value;
 						if (randValue > 0.5f) {
 							doDisturb = false;

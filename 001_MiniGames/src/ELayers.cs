@@ -1,0 +1,7 @@
+/// <summary>
+/// The engine's layer numbers that the code names.
+/// </summary>
+public enum ELayers
+{
+	Default = 0
+}

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using FENSANOR.NGUI;
+using UnityEngine;
+
+/// <summary>
+/// Which of the program's classes a window id stands for. The id is the prefab name and most often
+/// the class name; the ids below name another class. When a window's prefab is missing, the bundle
+/// loader gives back a blank root and the window manager adds this class to it, so the window still
+/// comes up from the project's own code.
+/// </summary>
+public static class WindowClassMap
+{
+	private static readonly Dictionary<string, string> _classNameById = new Dictionary<string, string>
+	{
+		{ "UI_Window_Mail", "UI_Inbox" },
+		{ "UI_Window_BuddyCard", "UI_BuddyCard" },
+		{ "UI_Window_BuddyList", "UI_BuddyList" },
+		{ "UI_Window_Settings", "UI_Settings" },
+		{ "UI_Window_Shop", "UI_Shop" },
+		{ "UI_Window_AvatarCustomize", "UI_AvatarCustomizer" },
+		{ "UI_Window_DenCustomize", "UI_DenCustomize" },
+		{ "UI_Popup_Currency", "UI_Window_Currency" },
+		{ "UI_Popup_Trade_Success", "UI_Window_Trade_Success" },
+		{ "UI_Window_UnlockDen", "UI_Window_LockDen" },
+		{ "UI_Window_MiniGameSplash", "UI_MiniGameSplash" },
+		{ "UI_Popup_ConfirmBuddy", "UI_ConfirmBuddy" },
+	};
+
+	private static Dictionary<string, Type> _typesByName;
+
+	/// <summary>
+	/// The class for window id inWindowId that fits inAsked (the type the caller opens it as):
+	/// inAsked itself when it is a window class of its own, else the class the id names, else a
+	/// plain popup for a popup id, else a plain window. Null when none fits.
+	/// </summary>
+	public static Type GetWindowClass(string inWindowId, Type inAsked)
+	{
+		if (inAsked != typeof(AJPWWindow) && inAsked != typeof(UIPopup) && !inAsked.IsAbstract && !inAsked.ContainsGenericParameters)
+		{
+			return inAsked;
+		}
+
+		string className;
+		if (!_classNameById.TryGetValue(inWindowId, out className))
+		{
+			className = inWindowId;
+		}
+
+		Type type = FindType(className);
+		if (type != null && inAsked.IsAssignableFrom(type) && !type.IsAbstract)
+		{
+			return type;
+		}
+
+		if (inWindowId.StartsWith("UI_Popup_", StringComparison.Ordinal) || inAsked == typeof(UIPopup))
+		{
+			return inAsked.IsAssignableFrom(typeof(UIPopup)) ? typeof(UIPopup) : null;
+		}
+
+		return inAsked.IsAssignableFrom(typeof(AJPWWindow)) ? typeof(AJPWWindow) : null;
+	}
+
+	/// <summary>
+	/// Adds the window's class to the blank root inWindowObject (named by its window id) and returns
+	/// the window. A popup class is stacked as a popup.
+	/// </summary>
+	public static T AddWindowClass<T>(GameObject inWindowObject) where T : AJPWWindow
+	{
+		Type type = GetWindowClass(inWindowObject.name, typeof(T));
+		if (type == null)
+		{
+			return null;
+		}
+
+		// The class wakes up only once its blank parts are in place.
+		bool wasActive = inWindowObject.activeSelf;
+		inWindowObject.SetActive(false);
+		T window = inWindowObject.AddComponent(type) as T;
+		if (window != null)
+		{
+			AddBlankParts(window);
+			if (window is UIPopup)
+			{
+				window.stackType = AJPWWindow.StackType.Popup;
+			}
+		}
+		inWindowObject.SetActive(wasActive);
+		return window;
+	}
+
+	/// <summary>
+	/// The older generation's form: adds the UIWindow class the id names to the blank root (null
+	/// when the id names none).
+	/// </summary>
+	public static UIWindow AddOldWindowClass(GameObject inWindowObject)
+	{
+		string className;
+		if (!_classNameById.TryGetValue(inWindowObject.name, out className))
+		{
+			className = inWindowObject.name;
+		}
+		Type type = FindType(className);
+		if (type == null || !typeof(UIWindow).IsAssignableFrom(type) || type.IsAbstract)
+		{
+			return null;
+		}
+
+		bool wasActive = inWindowObject.activeSelf;
+		inWindowObject.SetActive(false);
+		UIWindow window = inWindowObject.AddComponent(type) as UIWindow;
+		AddBlankParts(window);
+		inWindowObject.SetActive(wasActive);
+		return window;
+	}
+
+	/// <summary>
+	/// Gives each empty field the prefab would have filled with an engine or widget part (a
+	/// GameObject, a label, a slider, a table, ...) a blank child of that kind named like the field;
+	/// empty lists and arrays become empty ones. A field of one of the program's own parts (not a
+	/// window) gets a blank child with that part, filled the same way one level down; a field named
+	/// as a prefab gets it inactive, as a template to copy.
+	/// </summary>
+	private static void AddBlankParts(MonoBehaviour inWindow, int inDepth = 0)
+	{
+		for (Type type = inWindow.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (field.IsInitOnly || field.IsLiteral || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || field.IsDefined(typeof(NonSerializedAttribute), true))
+				{
+					continue;
+				}
+
+				object value = field.GetValue(inWindow);
+				Type fieldType = field.FieldType;
+				if (fieldType.IsArray)
+				{
+					if (value == null) { field.SetValue(inWindow, Array.CreateInstance(fieldType.GetElementType(), 0)); }
+					continue;
+				}
+				if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
+				{
+					if (value == null) { field.SetValue(inWindow, Activator.CreateInstance(fieldType)); }
+					continue;
+				}
+				if (value != null && (!(value is UnityEngine.Object) || (value as UnityEngine.Object) != null))
+				{
+					continue;
+				}
+				// A serializable class field (an event, a settings block) is never empty in a prefab.
+				if (!typeof(UnityEngine.Object).IsAssignableFrom(fieldType) && fieldType.IsClass && !fieldType.IsAbstract
+					&& fieldType != typeof(string) && !typeof(Delegate).IsAssignableFrom(fieldType)
+					&& fieldType.IsDefined(typeof(SerializableAttribute), false) && fieldType.GetConstructor(Type.EmptyTypes) != null)
+				{
+					field.SetValue(inWindow, Activator.CreateInstance(fieldType));
+					continue;
+				}
+				bool ownPart = fieldType.Assembly == typeof(WindowClassMap).Assembly;
+				if (ownPart && (inDepth > 0 || !typeof(MonoBehaviour).IsAssignableFrom(fieldType) || typeof(AJPWWindow).IsAssignableFrom(fieldType) || typeof(UIWindow).IsAssignableFrom(fieldType)))
+				{
+					continue;
+				}
+
+				Component own = typeof(Component).IsAssignableFrom(fieldType) && !typeof(Transform).IsAssignableFrom(fieldType) ? inWindow.GetComponent(fieldType) : null;
+				if (own != null)
+				{
+					// The root's own part (the window's panel).
+					field.SetValue(inWindow, own);
+				}
+				else if (fieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract))
+				{
+					GameObject part = new GameObject(field.Name);
+					part.transform.SetParent(inWindow.transform, false);
+					if (fieldType == typeof(GameObject))
+					{
+						field.SetValue(inWindow, part);
+					}
+					else if (typeof(Transform).IsAssignableFrom(fieldType))
+					{
+						field.SetValue(inWindow, part.transform);
+					}
+					else
+					{
+						Component added = part.AddComponent(fieldType);
+						field.SetValue(inWindow, added);
+						if (ownPart)
+						{
+							part.SetActive(field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0);
+							AddBlankParts((MonoBehaviour)added, inDepth + 1);
+						}
+					}
+				}
+			}
+		}
+	}
+
+	private static Type FindType(string inClassName)
+	{
+		if (_typesByName == null)
+		{
+			_typesByName = new Dictionary<string, Type>();
+			foreach (Type type in typeof(WindowClassMap).Assembly.GetTypes())
+			{
+				if (typeof(MonoBehaviour).IsAssignableFrom(type) && !_typesByName.ContainsKey(type.Name))
+				{
+					_typesByName[type.Name] = type;
+				}
+			}
+		}
+
+		Type found;
+		_typesByName.TryGetValue(inClassName, out found);
+		return found;
+	}
+}
