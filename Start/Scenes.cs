@@ -72,6 +72,12 @@ namespace GameStart
 			GameObject unityUICamera = new GameObject("UI Camera (engine UI)", typeof(Camera));
 			unityUICamera.AddComponent<Camera_UnityUI>();
 
+			GameObject loading = new GameObject("UI_Loading");
+			loading.SetActive(false);
+			NewChild(loading, "Canvas").AddComponent<Canvas>();
+			WindowClassMap.AddBlankParts(loading.AddComponent<UI_Loading>());
+			loading.SetActive(true);
+
 			GameObject core = new GameObject("Core");
 			return core.AddComponent<Core>();
 		}

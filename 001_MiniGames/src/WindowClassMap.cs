@@ -122,7 +122,7 @@ public static class WindowClassMap
 	/// window) gets a blank child with that part, filled the same way one level down; a field named
 	/// as a prefab gets it inactive, as a template to copy.
 	/// </summary>
-	private static void AddBlankParts(MonoBehaviour inWindow, int inDepth = 0)
+	public static void AddBlankParts(MonoBehaviour inWindow, int inDepth = 0)
 	{
 		for (Type type = inWindow.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
 		{

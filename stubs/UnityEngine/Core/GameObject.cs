@@ -95,10 +95,34 @@ namespace UnityEngine
                     if (req != null && GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectRef = this;
+            FillSerializedFields(c);
             components.Add(c);
             Lifecycle.Added(c);
             return c;
         }
+        // As the engine's serialization does for a new component: a null serialized field of a
+        // [Serializable] class, list or array type gets an empty value.
+        static void FillSerializedFields(Component c)
+        {
+            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null) continue;
+                    var ft = f.FieldType;
+                    try
+                    {
+                        if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                        else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                                 && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+                            f.SetValue(c, Activator.CreateInstance(ft));
+                    }
+                    catch (Exception) { }
+                }
+            }
+        }
+
         Transform ReplaceTransform(Transform nt)
         {
             var old = transformRef;

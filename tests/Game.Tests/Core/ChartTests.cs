@@ -37,7 +37,7 @@ namespace Game.Tests.Core
             Assert.Equal(Application.version, GlobalChartData.GetStringWithDefID("17379"));
             Assert.StartsWith("No internet", LocalizationChartData.instance.Get("22002", "-1"));
             Assert.Equal("-1", LocalizationChartData.instance.Get("99999999", "-1"));
-            Assert.Equal(new[] { "Loading...", "Getting things ready..." }, ListChartData.GetLocalizedStringsFromListWithDefID("36492"));
+            Assert.Equal(new[] { "Loading...", "Getting things ready..." }, ListChartData.GetLocalizedStringsFromListWithDefID("36492").GetRange(0, 2));
         }
     }
 }

@@ -1,0 +1,56 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.DenShop
+{
+    /// <summary>
+    /// The running program for the den/shop jobs: the managers the start makes, logged in offline
+    /// to the program's fake server (a fresh local account with FakeServerManager.STARTING_GEMS
+    /// gems), plus the item charts a job needs loaded from CSV rows.
+    /// </summary>
+    public class DenShopWorld : IDisposable
+    {
+        public DenShopWorld()
+        {
+            Player.Reset();
+            CoreMessageManager.ClearListeners();
+            PlayerPrefs.DeleteAll();
+            UserInfo.Clear();
+
+            var go = new GameObject("managers");
+            go.AddComponent<GlobalSettingsManager>();
+            go.AddComponent<NetworkManager>();
+            go.AddComponent<RealServerManager>();
+            go.AddComponent<FakeServerManager>();
+            go.AddComponent<RoomManager>();
+            go.AddComponent<AJPWWindowManager>();
+            go.AddComponent<StoreManager>();
+            Player.Run(3);
+
+            bool loggedIn = false;
+            CoreMessageManager.AddListener("OnLogin", m => loggedIn = m.GetParam<LoginStatus>("status") == LoginStatus.Success);
+            NetworkManager.LoginToFakeServer();
+            Assert.True(Player.RunUntil(() => loggedIn, 300));
+        }
+
+        public void Dispose()
+        {
+            NetworkManager.Disconnect(DisconnectReason.Manual);
+            PlayerPrefs.DeleteAll();
+        }
+
+        /// <summary>Runs frames until the condition holds (the fake server answers on the next frame).</summary>
+        public static bool Wait(Func<bool> inCondition, int inFrames = 120)
+        {
+            return Player.RunUntil(inCondition, inFrames);
+        }
+
+        public static void Chart<TDef, TChart>(string inCsv) where TDef : BaseDef, new() where TChart : ChartDataObject<TDef, TChart>
+        {
+            var chart = ScriptableObject.CreateInstance<TChart>();
+            chart.LoadCSV(inCsv);
+            chart.SetInstance();
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.DenShop
+{
+    /// <summary>Shop: buying through StoreManager.PurchaseItem, the buy request and the currency update.</summary>
+    public class ShopTests : IDisposable
+    {
+        readonly DenShopWorld _world = new DenShopWorld();
+
+        public void Dispose() { _world.Dispose(); }
+
+        [Fact]
+        public void BuyClothingWithGemsThenTheBalanceDrops()
+        {
+            DenShopWorld.Chart<AvatarAccessoryDef, AvatarAccessoryChartData>(
+                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9001,TestHat,-1,150,0,30,TestHat\n");
+            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID("9001");
+            int gems = UserInfo.Me.Gems;
+            ClothingBuyMessage bought = null;
+            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => bought = m);
+
+            StoreManager.PurchaseItem(hat, "1", 0);
+
+            Assert.True(DenShopWorld.Wait(() => bought != null));
+            Assert.True(bought.Success);
+            Assert.Equal(gems - 150, bought.CurrencyBalance);
+            Assert.Equal(gems - 150, UserInfo.Me.Gems);
+        }
+
+        [Fact]
+        public void NotEnoughGemsAsksForGemsAndSendsNoBuy()
+        {
+            DenShopWorld.Chart<AvatarAccessoryDef, AvatarAccessoryChartData>(
+                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9002,GoldCrown,-1,999999,0,30,GoldCrown\n");
+            int gems = UserInfo.Me.Gems;
+            bool replied = false;
+            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => replied = true);
+
+            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID("9002"), "1", 0);
+            Player.Run(10);
+
+            Assert.False(replied);
+            Assert.Equal(gems, UserInfo.Me.Gems);
+            AJPWWindowManager windows = AJPWWindowManager.instance;
+            Assert.True(windows.DownloadingPopupId == "UI_Popup_NeedGems"
+                || (windows.CurrentPopup != null && windows.CurrentPopup.name.Contains("UI_Popup_NeedGems"))
+                || AJPWWindowManager.IsInPopupQueue("UI_Popup_NeedGems"));
+        }
+
+        [Fact]
+        public void ExchangeGemsForTickets()
+        {
+            DenShopWorld.Chart<CurrencyExchangeDef, CurrencyExchangeChartData>(
+                "DefID,Name,LocalizedName,Cost,CurrencyType,ResultValue,ResultCurrencyType\n9101,GemsToTickets,-1,100,0,10,2\n");
+            int gems = UserInfo.Me.Gems;
+            int tickets = UserInfo.Me.Tickets;
+            CurrencyExchangeMessage exchanged = null;
+            CoreMessageManager.AddListener<CurrencyExchangeMessage>("Network.$cx", m => exchanged = m);
+
+            StoreManager.PurchaseItem(CurrencyExchangeChartData.GetDefWithDefID("9101"), "1", -1, null, StoreManager.EStoreType.CURRENCYEXCHANGE);
+
+            Assert.True(DenShopWorld.Wait(() => exchanged != null));
+            Assert.True(exchanged.Success);
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Gems == gems - 100));
+            Assert.Equal(tickets + 10, UserInfo.Me.Tickets);
+        }
+
+        [Fact]
+        public void BuyAGemBundle()
+        {
+            DenShopWorld.Chart<BundlePackDef, BundlePackChartData>(
+                "DefID,Name,LocalizedName,Cost,CurrencyType\n9701,StarterBundle,-1,100,0\n");
+            int gems = UserInfo.Me.Gems;
+            BundleBuyMessage bought = null;
+            CoreMessageManager.AddListener<BundleBuyMessage>("Network.$bb", m => bought = m);
+
+            ShopXtHandler.RequestBundleBuy("9701");
+
+            Assert.True(DenShopWorld.Wait(() => bought != null));
+            Assert.True(bought.Success);
+            Assert.Equal(gems - 100, UserInfo.Me.Gems);
+        }
+    }
+}

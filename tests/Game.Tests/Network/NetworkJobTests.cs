@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests.Network
+{
+    /// <summary>
+    /// The network jobs through the program's own managers: the web login and socket server
+    /// (the server stand-in, started here on free loopback ports) and the offline fake server.
+    /// </summary>
+    public class NetworkJobTests : IDisposable
+    {
+        readonly GameServer _server;
+        readonly List<string> _scenes = new List<string>();
+        LoginStatus? _loginStatus;
+
+        public NetworkJobTests()
+        {
+            Player.Reset();
+            CoreMessageManager.ClearListeners();
+            PlayerPrefs.DeleteAll();
+            UserInfo.Clear();
+            CoreLoadingManager.IsLoading = false;
+            // The program's static request times and held replies outlive a test (frame time
+            // restarts at 0 with the engine's reset): start each test with none.
+            ((System.Collections.IDictionary)typeof(NetworkManager).GetField("_lastRequestTimes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            object held = typeof(Xt.XtRouter).GetField("_queuedMessages", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            held.GetType().GetMethod("Clear").Invoke(held, null);
+            typeof(NetworkManager).GetProperty("UserName").SetValue(null, null);
+            _server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
+            _server.Start();
+            ServerSettings.webAPIURL = _server.WebApiUrl;
+            ServerSettings.gameServerHost = _server.Host;
+            ServerSettings.gameServerPort = _server.Port;
+            SceneManager.SceneLoader = name => _scenes.Add(name);
+
+            var go = new GameObject("managers");
+            go.AddComponent<GlobalSettingsManager>();
+            go.AddComponent<NetworkManager>();
+            go.AddComponent<RealServerManager>();
+            go.AddComponent<FakeServerManager>();
+            go.AddComponent<AccountListManager>();
+            go.AddComponent<RoomManager>();
+            Player.Run(3);
+            CoreMessageManager.AddListener("OnLogin", m => _loginStatus = m.GetParam<LoginStatus>("status"));
+        }
+
+        public void Dispose()
+        {
+            if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
+            _server.Dispose();
+        }
+
+        /// <summary>Runs frames (pausing for the real sockets and HTTP) until the condition holds.</summary>
+        static bool RunUntil(Func<bool> inCondition, int inMillis = 8000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(inMillis);
+            while (DateTime.UtcNow < end)
+            {
+                if (inCondition()) return true;
+                Player.Step();
+                Thread.Sleep(3);
+            }
+            return inCondition();
+        }
+
+        void LogIn(string inName, string inPassword)
+        {
+            _loginStatus = null;
+            NetworkManager.Login(inName, inPassword);
+            Assert.True(RunUntil(() => _loginStatus != null));
+            // A refused login is reported twice (web reply, then the API-login step): let it pass.
+            LoginStatus first = _loginStatus.Value;
+            Player.Run(10);
+            _loginStatus = first;
+        }
+
+        [Fact]
+        public void LogInWithNameAndPassword()
+        {
+            _server.CreateAccount("tester", "secret");
+            bool avatarList = false;
+            CoreMessageManager.AddListener("Network.al", m => avatarList = true);
+
+            LogIn("tester", "wrong");
+            Assert.Equal(LoginStatus.Error_PasswordInvalid, _loginStatus);
+
+            LogIn("tester", "secret");
+            Assert.Equal(LoginStatus.Success, _loginStatus);
+            Assert.True(NetworkManager.IsLoggedIn);
+            Assert.Equal("tester", UserInfo.Me.UserName);
+            Assert.Same(UserInfo.Me, UserInfo.GetByUserName("tester"));
+        }
+
+        [Fact]
+        public void PlayAsGuestThenCheckANameAndRegister()
+        {
+            _server.CreateAccount("taken", "secret");
+            CreateGuestAccountMessage guest = null;
+            CoreMessageManager.AddListener<CreateGuestAccountMessage>("Network.lcg", m => guest = m);
+            NetworkManager.LoginToCreateAccount();
+            Assert.True(RunUntil(() => RealServerManager.instance.IsLoggedIn));
+            AccountXtHandler.RequestCreateGuestAccount(new CreateAccountInfo { avDefID = "1", avNameDefID1 = "11", avNameDefID2 = "12", avNameDefID3 = "13" });
+            Assert.True(RunUntil(() => guest != null));
+            Assert.Equal(CreateGuestAccountStatus.Success, guest.Status);
+            Assert.True(_server.GetAccount(guest.Username).IsGuest);
+
+            // As the avatar-create window does: drop the account-zone connection, let the drop
+            // settle (the game clears the user data 0.5 s after a drop), then log in.
+            NetworkManager.Disconnect(DisconnectReason.Manual);
+            RunUntil(() => !NetworkManager.IsConnected);
+            Player.RunSeconds(1);
+            _loginStatus = null;
+            NetworkManager.LoginWithGameAuthToken(guest.Username, guest.AuthToken);
+            Assert.True(RunUntil(() => _loginStatus != null));
+            Assert.Equal(LoginStatus.Success, _loginStatus);
+            Assert.True(UserInfo.Me.IsGuest);
+
+            AvatarFastPassMessage fastPass = null;
+            CoreMessageManager.AddListener<AvatarFastPassMessage>("Network.afp", m => fastPass = m);
+            AvatarXtHandler.RequestAvatarFastPass("2", "21", "22", "23");
+            Assert.True(RunUntil(() => fastPass != null));
+            Assert.True(fastPass.Success);
+            Assert.Equal("2", _server.GetAccount(guest.Username).Avatars[0].DefId);
+
+            var names = new List<UserNameAvailableMessage>();
+            CoreMessageManager.AddListener<UserNameAvailableMessage>("Network.uua", m => names.Add(m));
+            AccountXtHandler.RequestUserNameAvailableToRegister("taken");
+            Assert.True(RunUntil(() => names.Count == 1));
+            Assert.Equal(UserNameAvailableStatus.Taken, names[0].Status);
+            Assert.Equal("taken1", names[0].Suggestions[0]);
+            AccountXtHandler.RequestUserNameAvailableToRegister("freshname");
+            Assert.True(RunUntil(() => names.Count == 2));
+            Assert.Equal(UserNameAvailableStatus.Success, names[1].Status);
+
+            RegisterAccountMessage registered = null;
+            CoreMessageManager.AddListener<RegisterAccountMessage>("Network.uar", m => registered = m);
+            AccountXtHandler.RequestRegisterAccount(new RegisterAccountInfo { userName = "freshname", email = "a@b.c", password = "pass1234" });
+            Assert.True(RunUntil(() => registered != null));
+            Assert.Equal(RegisterAccountStatus.Success, registered.Status);
+            Assert.Equal("pass1234", _server.GetAccount("freshname").Password);
+            Assert.False(_server.GetAccount("freshname").IsGuest);
+        }
+
+        [Fact]
+        public void LogInOfflineThroughTheFakeServer()
+        {
+            NetworkManager.LoginToFakeServer();
+            Assert.True(RunUntil(() => _loginStatus != null, 2000));
+            Assert.Equal(LoginStatus.Success, _loginStatus);
+            Assert.True(NetworkManager.IsFakeServerMode);
+            Assert.True(NetworkManager.IsLoggedIn);
+            Assert.Equal("Offline", UserInfo.Me.UserName);
+
+            // A user var goes to the offline server, which keeps it in the local save.
+            UserInfo.Me.SetUserVar("30001", 7, true);
+            RunUntil(() => PlayerPrefs.GetString(FakeServerManager.SAVE_KEY, "").Contains("30001"), 1000);
+            Assert.Contains("\"30001\":7", PlayerPrefs.GetString(FakeServerManager.SAVE_KEY, ""));
+            Assert.Equal(7, UserInfo.Me.GetUserVar("30001"));
+        }
+
+        [Fact]
+        public void JoinARoomAndLoadItsLevel()
+        {
+            _server.CreateAccount("walker", "secret");
+            LogIn("walker", "secret");
+            bool levelLoaded = false;
+            CoreMessageManager.AddListener("LevelLoaded", m => levelLoaded = true);
+            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
+            Assert.True(RunUntil(() => levelLoaded && !CoreLoadingManager.IsLoading));
+            Assert.Equal("1446", RoomManager.instance.CurrentLevelID);
+            Assert.Contains("TownCenter", _scenes);
+            Assert.True(RealServerManager.RoomId > 0);
+        }
+
+        [Fact]
+        public void AReplyDuringALevelLoadIsHeldUntilTheLoadEnds()
+        {
+            NetworkManager.LoginToFakeServer();
+            Assert.True(RunUntil(() => _loginStatus == LoginStatus.Success, 2000));
+            int joined = 0;
+            CoreMessageManager.AddListener<RoomJoinSuccessMessage>("Network.rj.success", m => joined++);
+
+            CoreLoadingManager.IsLoading = true;
+            RoomXtHandler.RequestJoinRoom("TownCenter#0");
+            Player.Run(5);
+            Assert.Equal(0, joined);
+
+            CoreLoadingManager.IsLoading = false;
+            Player.Run(2);
+            Assert.Equal(1, joined);
+        }
+
+        [Fact]
+        public void DisconnectWithAReason()
+        {
+            _server.CreateAccount("leaver", "secret");
+            LogIn("leaver", "secret");
+            Assert.Equal(1, _server.SessionCount);
+
+            NetworkManager.Disconnect(DisconnectReason.Manual);
+            Assert.True(RunUntil(() => !NetworkManager.IsConnected && UserInfo.Me.UserName == string.Empty));
+            Assert.Equal(DisconnectReason.Manual, NetworkManager.DisconnectReason);
+            Assert.True(RunUntil(() => _server.SessionCount == 0));
+        }
+    }
+}
