@@ -32,6 +32,7 @@ namespace GameStart
 			}
 			Console.WriteLine("START: login level " + SingletonManagerBase<RoomManager>.instance.CurrentLevelDef.defName + " is up");
 			Player.Run(120);
+			Console.WriteLine("START: login menu " + (UnityEngine.Object.FindObjectOfType<UI_Window_Account_Login>() != null ? "open" : "not open"));
 
 			if (offline)
 			{

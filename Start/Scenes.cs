@@ -132,6 +132,11 @@ namespace GameStart
 				}
 			}
 			root.SetActive(true);
+			if (inSceneName == "Login")
+			{
+				// The login scene's own content: the login menu.
+				AJPWWindowManager.OpenWindow<UI_Window_Account_Login>(UIWindowId.Login, null);
+			}
 			return root;
 		}
 

@@ -411,13 +411,15 @@ public class PlayerCamera_Old : ManagedBehaviour
         // Teleports reuse the level-loaded handler so the camera snaps instead of smoothing across
         // the map.
         CoreMessageManager.AddListener("OnLocalPlayerTeleport", EventLevelLoaded, string.Empty);
+        SwitchedModes();
     }
 
     public override void MOnEnable()
     {
         base.MOnEnable();
 
-        SwitchedModes();
+        // The first enable comes before MStart has made the helper objects; MStart applies the mode.
+        if (_cachedCharacterController != null) SwitchedModes();
 
         StartCoroutine(OnEnableCoroutine());
     }
