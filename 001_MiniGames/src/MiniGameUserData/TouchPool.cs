@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using MiniGames.TouchPool;
+using MiniGames;
 
 namespace MiniGameUserData
 {
