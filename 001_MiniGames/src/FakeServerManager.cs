@@ -285,6 +285,10 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			default:
 				bool handled = false;
 				HandleDen(inCmd, p, ref handled);
+				HandleWorld(inCmd, p, ref handled);
+				HandleSocial(inCmd, p, ref handled);
+				HandleMiniGames(inCmd, p, ref handled);
+				HandleScreens(inCmd, p, ref handled);
 				if (!handled)
 				{
 					Dbg.Log("FakeServerManager: no offline answer for " + inCmd);
@@ -297,6 +301,18 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	/// The den answers (FakeServerManager.Den.cs, written by the den part) set ioHandled.
 	/// </summary>
 	partial void HandleDen(string inCmd, string[] inParams, ref bool ioHandled);
+
+	/// <summary>
+	/// The answers of the other parts, one file each (FakeServerManager.World.cs, .Social.cs,
+	/// .MiniGames.cs, .Screens.cs); each sets ioHandled when it answers and leaves it when already set.
+	/// </summary>
+	partial void HandleWorld(string inCmd, string[] inParams, ref bool ioHandled);
+
+	partial void HandleSocial(string inCmd, string[] inParams, ref bool ioHandled);
+
+	partial void HandleMiniGames(string inCmd, string[] inParams, ref bool ioHandled);
+
+	partial void HandleScreens(string inCmd, string[] inParams, ref bool ioHandled);
 
 	private void Reply(params string[] inData)
 	{

@@ -46,7 +46,7 @@ namespace GameServerStandIn
         public string Name;
     }
 
-    public class GameServer : IDisposable
+    public partial class GameServer : IDisposable
     {
         public const string ACCOUNT_ZONE = "fensanorAccountZone";
         const string FROM_SERVER = "-1";
@@ -672,8 +672,25 @@ namespace GameServerStandIn
                 case "fcc":
                     s.Send(Answer("fcc"));
                     return;
+                default:
+                {
+                    // The answers of the other parts, one file each (GameServer.World.cs, .Social.cs, ...).
+                    bool handled = false;
+                    HandleWorld(s, inCmd, p, ref handled);
+                    HandleSocial(s, inCmd, p, ref handled);
+                    HandleDenShop(s, inCmd, p, ref handled);
+                    HandleMiniGames(s, inCmd, p, ref handled);
+                    HandleScreens(s, inCmd, p, ref handled);
+                    return;
+                }
             }
         }
+
+        partial void HandleWorld(Session s, string inCmd, string[] p, ref bool ioHandled);
+        partial void HandleSocial(Session s, string inCmd, string[] p, ref bool ioHandled);
+        partial void HandleDenShop(Session s, string inCmd, string[] p, ref bool ioHandled);
+        partial void HandleMiniGames(Session s, string inCmd, string[] p, ref bool ioHandled);
+        partial void HandleScreens(Session s, string inCmd, string[] p, ref bool ioHandled);
 
         /// <summary>Undoes the client's password step: base64 of the password mixed with a SHA-256 stream of the session key.</summary>
         static string Unmix(string inMixed, string inKey)
