@@ -1,5 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -7,65 +10,160 @@ namespace GameStart
 {
 	/// <summary>
 	/// Starts the game the way the engine would: loads scene "Splash" and runs frames, printing
-	/// the game's log, until the login menu is up. With --offline it then plays the user's part
-	/// once more and clicks the game's own offline button.
+	/// the game's log, until the login menu is up. Then, given a flag, it plays the user's part
+	/// with the game's own buttons: --offline goes to the hub through the fake server, --online
+	/// through the server stand-in (started here on free loopback ports, with a new account).
 	/// </summary>
 	public static class Program
 	{
+		public const string ONLINE_USER = "player";
+		public const string ONLINE_PASSWORD = "secret";
+
 		public static int Main(string[] args)
 		{
 			bool offline = args.Contains("--offline");
+			bool online = args.Contains("--online");
+			GameServer server = null;
+			if (online)
+			{
+				server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
+				server.Start();
+				ServerSettings.webAPIURL = server.WebApiUrl;
+				ServerSettings.gameServerHost = server.Host;
+				ServerSettings.gameServerPort = server.Port;
+				server.CreateAccount(ONLINE_USER, ONLINE_PASSWORD);
+				Console.WriteLine("START: server stand-in on " + server.Host + ":" + server.Port + ", web API " + server.WebApiUrl + ", account " + ONLINE_USER);
+			}
+			try
+			{
+				return Run(offline, online);
+			}
+			finally
+			{
+				if (server != null)
+				{
+					server.Dispose();
+				}
+			}
+		}
+
+		private static int Run(bool inOffline, bool inOnline)
+		{
 			Scenes.Register();
 			SceneManager.LoadScene("Splash");
 
-			if (!Player.RunUntil(() => Main_Loaded(), 20000))
+			if (!RunUntil(() => CoreBase<Core>.instance != null && CoreBase<Core>.loaded, 20))
 			{
-				Console.WriteLine("START: the main scene did not come up");
-				return 1;
+				return Fail("the main scene did not come up");
 			}
 			Console.WriteLine("START: main scene loaded");
-
-			if (!Player.RunUntil(() => LoginMenuUp(), 20000))
+			if (!RunUntil(() => InLevel(GlobalSettingsManager.instance.loginLevelID), 20))
 			{
-				Console.WriteLine("START: the login level did not come up");
-				return 1;
+				return Fail("the login level did not come up");
 			}
 			Console.WriteLine("START: login level " + SingletonManagerBase<RoomManager>.instance.CurrentLevelDef.defName + " is up");
-			Player.Run(120);
-			Console.WriteLine("START: login menu " + (UnityEngine.Object.FindObjectOfType<UI_Window_Account_Login>() != null ? "open" : "not open"));
-
-			if (offline)
+			UI_Window_Account_Login login = WaitForWindow<UI_Window_Account_Login>();
+			Console.WriteLine("START: login menu " + (login != null ? "open" : "not open"));
+			if (login == null)
 			{
-				UI_Window_OfflineMode offlineMode = UnityEngine.Object.FindObjectOfType<UI_Window_OfflineMode>();
-				if (offlineMode == null)
-				{
-					AJPWWindowManager.OpenWindow<UI_Window_OfflineMode>("UI_Window_OfflineMode", null);
-					Player.Run(60);
-					offlineMode = UnityEngine.Object.FindObjectOfType<UI_Window_OfflineMode>();
-				}
-				if (offlineMode == null)
-				{
-					Console.WriteLine("START: the offline window did not open");
-					return 1;
-				}
-				Console.WriteLine("START: clicking the offline button");
-				offlineMode.BtnClicked_ConnectToFakeServer();
-				Player.Run(600);
-				RoomManager rooms = SingletonManagerBase<RoomManager>.instance;
-				Console.WriteLine("START: now in level " + (rooms.CurrentLevelDef != null ? rooms.CurrentLevelDef.defName : "(none)"));
+				return 1;
 			}
-			return 0;
+
+			if (inOffline)
+			{
+				// The login menu's offline button, then the offline menu's button to the fake server.
+				Console.WriteLine("START: clicking the login menu's offline button");
+				login.BtnClicked_OfflineMode();
+				UI_Window_OfflineMode offlineMode = WaitForWindow<UI_Window_OfflineMode>();
+				if (offlineMode == null)
+				{
+					return Fail("the offline menu did not open");
+				}
+				Console.WriteLine("START: clicking the offline menu's connect-to-fake-server button");
+				offlineMode.BtnClicked_ConnectToFakeServer();
+				UI_Window_AvatarCreate avatarCreate = WaitForWindow<UI_Window_AvatarCreate>();
+				if (avatarCreate == null)
+				{
+					return Fail("the avatar window did not open");
+				}
+				// Not logged in, the avatar window offers the existing account; its login menu
+				// plays offline with Skip.
+				Console.WriteLine("START: avatar window open; clicking its log-into-existing-account button");
+				avatarCreate.BtnClicked_CreateAccount_LogIntoExistingAccount();
+				Player.Run(2);
+				login = WaitForWindow<UI_Window_Account_Login>();
+				if (login == null)
+				{
+					return Fail("the login menu did not open again");
+				}
+				Console.WriteLine("START: clicking the login menu's skip (play offline) button");
+				login.BtnClicked_Skip();
+			}
+			else if (inOnline)
+			{
+				Console.WriteLine("START: logging in as " + ONLINE_USER + " in the login menu");
+				login.BtnClicked_FirstPlay_LogIn();
+				login.UserName = ONLINE_USER;
+				login.Password = ONLINE_PASSWORD;
+				Player.Run(2);
+				login.BtnClicked_LogIn();
+			}
+			else
+			{
+				return 0;
+			}
+
+			string hub = "1446";
+			bool arrived = RunUntil(() => InLevel(hub) && !CoreLoadingManager.IsLoading, 30);
+			RoomManager rooms = SingletonManagerBase<RoomManager>.instance;
+			Console.WriteLine("START: logged in as " + UserInfo.Me.UserName + " (" + (NetworkManager.IsFakeServerMode ? "fake server" : "server stand-in") + "), now in level "
+				+ (rooms.CurrentLevelDef != null ? rooms.CurrentLevelDef.defID + " " + rooms.CurrentLevelDef.defName : "(none)"));
+			if (Environment.GetEnvironmentVariable("START_DIAG") != null)
+			{
+				Console.WriteLine("DIAG loading=" + CoreLoadingManager.IsLoading + " fading=" + CoreLoadingManager.IsFading + " join=" + RoomXtHandler.joinRoomName + " loggedIn=" + NetworkManager.IsLoggedIn + " user=" + (UserInfo.Me.User != null) + " lmLoading=" + LevelManager.IsLoading);
+				foreach (CoreAudioSource s in UnityEngine.Object.FindObjectsOfType<CoreAudioSource>()) if (s.AudioSourceTemplate == null) Console.WriteLine("DIAG no template: " + s.name + " parent " + (s.transform.parent != null ? s.transform.parent.name : "-"));
+				foreach (FENSANOR.NGUI.AJPWWindow w in UnityEngine.Object.FindObjectsOfType<FENSANOR.NGUI.AJPWWindow>()) Console.WriteLine("DIAG window " + w.name + " open=" + w.IsOpen);
+			}
+			return arrived ? 0 : 1;
 		}
 
-		private static bool LoginMenuUp()
+		private static int Fail(string inWhat)
+		{
+			Console.WriteLine("START: " + inWhat);
+			return 1;
+		}
+
+		private static bool InLevel(string inLevelDefID)
 		{
 			RoomManager rooms = SingletonManagerBase<RoomManager>.instance;
-			return rooms != null && rooms.CurrentLevelDef != null && rooms.CurrentLevelDef.defID == GlobalSettingsManager.instance.loginLevelID;
+			return rooms != null && rooms.CurrentLevelDef != null && rooms.CurrentLevelDef.defID == inLevelDefID;
 		}
 
-		private static bool Main_Loaded()
+		/// <summary>Runs frames until the window of that class is open (at most 10 s).</summary>
+		private static T WaitForWindow<T>() where T : FENSANOR.NGUI.AJPWWindow
 		{
-			return CoreBase<Core>.instance != null && CoreBase<Core>.loaded;
+			T window = null;
+			RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<T>()) != null && window.IsOpen, 10);
+			return window != null && window.IsOpen ? window : null;
+		}
+
+		/// <summary>
+		/// Runs frames until the condition holds, pausing between frames so that the real sockets
+		/// and HTTP of the online login can answer.
+		/// </summary>
+		private static bool RunUntil(Func<bool> inCondition, float inSeconds)
+		{
+			DateTime end = DateTime.UtcNow.AddSeconds(inSeconds);
+			while (!inCondition())
+			{
+				if (DateTime.UtcNow > end)
+				{
+					return false;
+				}
+				Player.Step();
+				Thread.Sleep(1);
+			}
+			return true;
 		}
 	}
 }

@@ -51,7 +51,9 @@ namespace GameStart
 			splash.labelPercentage = NewChild<Text>(group, "Percentage");
 			splash.labelProgressText = NewChild<Text>(canvas, "ProgressText");
 
+			// The splash screen goes with SplashCore, which SplashManager destroys once "Main" is asked for.
 			GameObject core = new GameObject("SplashCore");
+			splashUI.transform.SetParent(core.transform, false);
 			return core.AddComponent<SplashCore>();
 		}
 
@@ -75,11 +77,27 @@ namespace GameStart
 			GameObject loading = new GameObject("UI_Loading");
 			loading.SetActive(false);
 			NewChild(loading, "Canvas").AddComponent<Canvas>();
-			WindowClassMap.AddBlankParts(loading.AddComponent<UI_Loading>());
+			UI_Loading loadingScreen = loading.AddComponent<UI_Loading>();
+			WindowClassMap.AddBlankParts(loadingScreen);
+			// The load screen's model (its art is missing: a blank placeholder).
+			loadingScreen.models.Add(new UI_Loading.ModelInfo { model = NewChild(loading, "Model") });
 			loading.SetActive(true);
 
+			// The world camera (it moves its parent) and the canvas the actors' UI goes on.
+			GameObject worldCamera = NewChild(new GameObject("CameraMain"), "Camera");
+			worldCamera.AddComponent<Camera>();
+			PlayerCamera playerCamera = worldCamera.AddComponent<PlayerCamera>();
+			playerCamera.optionsWorld = worldCamera.AddComponent<PlayerCameraOptions>();
+			playerCamera.optionsWorldPhone = worldCamera.AddComponent<PlayerCameraOptions>();
+			playerCamera.optionsInterior = worldCamera.AddComponent<PlayerCameraOptions>();
+			playerCamera.optionsPanZoom = worldCamera.AddComponent<PlayerCameraOptions>();
+			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
+
+			// Core, and the buddy manager its buddies are children of (set at run time).
 			GameObject core = new GameObject("Core");
-			return core.AddComponent<Core>();
+			Core main = core.AddComponent<Core>();
+			main.buddyManager = NewChild(core, "BuddyManager").AddComponent<BuddyManager>();
+			return main;
 		}
 
 		/// <summary>
@@ -96,7 +114,25 @@ namespace GameStart
 			{ "MG_CarnivalDarts", new KeyValuePair<string, string>("MiniGames.CarnivalDarts.CarnivalDartsGameManager", "90106") },
 			{ "MG_ClawMachine", new KeyValuePair<string, string>("MiniGames.ClawMachine.Claw3DGameManager", "27649") },
 			{ "MG_Cookoff", new KeyValuePair<string, string>("MiniGames.Cookoff.CookoffGameManager", "90108") },
-			{ "MG_CottonCandy", new KeyValuePair<string, string>("MiniGames.CottonCandy.CottonCandy_GM", "90109") }
+			{ "MG_CottonCandy", new KeyValuePair<string, string>("MiniGames.CottonCandy.CottonCandy_GM", "90109") },
+			{ "MG_MadLibs", new KeyValuePair<string, string>("MiniGames.MadLibs.MadLibsGameManager", "90121") },
+			{ "MG_Marbles", new KeyValuePair<string, string>("MiniGames.Marbles.MarblesGameManager", "90122") },
+			{ "MG_Match3", new KeyValuePair<string, string>("MiniGames.Match3.Match3GameManager", "90123") },
+			{ "MG_MatchingCube", new KeyValuePair<string, string>("MiniGames.MatchingCube.MatchingCubeGameManager", "90124") },
+			{ "MG_MazeRunner", new KeyValuePair<string, string>("MiniGames.MazeRunner.MazeRunnerGame", "90125") },
+			{ "MG_Overflow", new KeyValuePair<string, string>("MiniGames.Overflow.OverflowGameManager", "90126") },
+			{ "MG_PVPCheckers", new KeyValuePair<string, string>("MiniGames.PVPCheckers.CheckerManager", "90127") },
+			{ "MG_PVPHotAirBalloon", new KeyValuePair<string, string>("MiniGames.PVPHotAirBalloon.PVPHotAirBalloonGameManager", "90128") },
+			{ "MG_PVPStack", new KeyValuePair<string, string>("MiniGames.PVPStack.PVPStackGame", "90129") },
+			{ "MG_PVPWoodChop", new KeyValuePair<string, string>("MiniGames.PVPWoodChop.PVPWoodChopGameManager", "90130") },
+			{ "MG_PhantomBlast", new KeyValuePair<string, string>("MiniGames.PhantomBlast.PhantomBlastGameManager", "90132") },
+			{ "MG_PhantomPhrenzy", new KeyValuePair<string, string>("MiniGames.PhantomPhrenzy.PhrenzyGame", "90133") },
+			{ "MG_PhantomRunner", new KeyValuePair<string, string>("MiniGames.PhantomRunner.PhantomRunGameManager", "90134") },
+			{ "MG_PhantomVortex", new KeyValuePair<string, string>("MiniGames.PhantomVortexGame.PVGameManager", "90135") },
+			{ "MG_PillBugs", new KeyValuePair<string, string>("MiniGames.PillBugs.PillBugsGameManager", "90136") },
+			{ "MG_PopN", new KeyValuePair<string, string>("MiniGames.PopN.PopNGameManager", "90137") },
+			{ "MG_Pushy", new KeyValuePair<string, string>("MiniGames.Pushy.PushyGameManager", "90138") },
+			{ "MG_PvpTrivia", new KeyValuePair<string, string>("MiniGames.PvpTrivia.PvpTriviaGameManager", "90139") }
 		};
 
 		/// <summary>

@@ -38,7 +38,8 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
 
     public override void Init() {
         // FinishCoroutine waits on the flag this coroutine sets, so initialization does not finish
-        // until every actor prefab has settled.
+        // until every actor prefab has settled. Prefabs kept from an earlier manager (before a reset) are dropped first.
+        ClearBundlePrefabs();
         GCR.instance.StartCoroutine(DownloadActorPrefabs());
     }
 

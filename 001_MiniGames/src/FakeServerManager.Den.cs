@@ -1,8 +1,10 @@
 using LitJson;
 
 /// <summary>
-/// The offline server's den answers: placing den items (ds) and the den's music (dms). The player
-/// is alone in the den, so each answer goes back to the player only.
+/// The offline server's den answers: placing den items (ds), the den's music (dms), changing room
+/// (dc), hotspot items (dob/dos), den pets (dda), showcase dens (dh), recycling rooms, music,
+/// hotspot items and avatars (drr/dmr/dor/ak). The player is alone in the den, so each answer goes
+/// back to the player only.
 /// </summary>
 public partial class FakeServerManager
 {
@@ -18,7 +20,165 @@ public partial class FakeServerManager
 				HandleDenMusic(inParams);
 				ioHandled = true;
 				break;
+			case "dc":
+				HandleDenChange(inParams);
+				ioHandled = true;
+				break;
+			case "dob":
+				HandleItemBuy("dob", "hotspot", new string[] { string.Empty, Param(inParams, 0), Param(inParams, 1) }, ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(Param(inParams, 0), true), false);
+				ioHandled = true;
+				break;
+			case "dos":
+				HandleHotspotStates(inParams);
+				ioHandled = true;
+				break;
+			case "dda":
+				HandleAssignPets(inParams);
+				ioHandled = true;
+				break;
+			case "dh":
+				HandleEpicDens();
+				ioHandled = true;
+				break;
+			case "drr":
+			case "dmr":
+			case "dor":
+				// count, then the ids joined with '%'
+				HandleRecycle(inCmd, inCmd == "drr" ? "denRoom" : inCmd == "dmr" ? "denAudio" : "hotspot", Param(inParams, 1).Split(new char[] { '%' }, System.StringSplitOptions.RemoveEmptyEntries));
+				ioHandled = true;
+				break;
+			case "ak":
+				HandleAvatarRecycle(Param(inParams, 1).Split(new char[] { '%' }, System.StringSplitOptions.RemoveEmptyEntries));
+				ioHandled = true;
+				break;
 		}
+	}
+
+	/// <summary>
+	/// dc: the den room's inventory id; a room the account holds becomes the den.
+	/// </summary>
+	private void HandleDenChange(string[] inParams)
+	{
+		JsonData room = FindItem(Param(inParams, 0));
+		if (room == null || (string)room["kind"] != "denRoom")
+		{
+			Dbg.Log("FakeServerManager: no den room " + Param(inParams, 0));
+			return;
+		}
+		Save["activeDenRoom"] = Param(inParams, 0);
+		Store();
+		Reply("dc", FROM_SERVER, (string)room["defId"], Param(inParams, 0));
+	}
+
+	/// <summary>
+	/// dos: count, then per spot the location id and the hotspot item's inventory id (0 clears the
+	/// spot). The answer lists each spot with the item's def (no colours offline).
+	/// </summary>
+	private void HandleHotspotStates(string[] inParams)
+	{
+		int count;
+		int.TryParse(Param(inParams, 0), out count);
+		if (!Save.Keys.Contains("hotspots"))
+		{
+			Save["hotspots"] = new JsonData();
+			Save["hotspots"].SetJsonType(JsonType.Object);
+		}
+		System.Collections.Generic.List<string> reply = new System.Collections.Generic.List<string> { "dos", FROM_SERVER, count.ToString() };
+		for (int n = 0; n < count; n++)
+		{
+			string location = Param(inParams, 1 + n * 2);
+			JsonData item = FindItem(Param(inParams, 2 + n * 2));
+			bool held = item != null && (string)item["kind"] == "hotspot";
+			Save["hotspots"][location] = held ? item["invId"].ToString() : "0";
+			reply.Add(location);
+			if (!held)
+			{
+				reply.Add("0");
+				continue;
+			}
+			reply.AddRange(new[] { item["invId"].ToString(), (string)item["defId"], "-1", "-1", "-1", "-1" });
+		}
+		Store();
+		Reply(reply.ToArray());
+	}
+
+	/// <summary>
+	/// dda: count, then per pet its inventory id, in use and (when in use) x, y, z, packed rotation;
+	/// the answer carries each pet the account holds with its record.
+	/// </summary>
+	private void HandleAssignPets(string[] inParams)
+	{
+		int count;
+		int.TryParse(Param(inParams, 0), out count);
+		System.Collections.Generic.List<string> states = new System.Collections.Generic.List<string>();
+		int sent = 0;
+		int i = 1;
+		for (int n = 0; n < count; n++)
+		{
+			string invId = Param(inParams, i++);
+			bool inUse = Param(inParams, i++) == "1";
+			string[] place = inUse ? new[] { Param(inParams, i++), Param(inParams, i++), Param(inParams, i++), Param(inParams, i++) } : null;
+			JsonData pet = FindPet(invId);
+			if (pet == null)
+			{
+				continue;
+			}
+			pet["inDen"] = inUse;
+			states.Add(invId);
+			states.Add(inUse ? "1" : "0");
+			if (inUse)
+			{
+				states.AddRange(new[] { invId, (string)pet["defId"], (string)pet["name"], pet["created"].ToString(), "-1", "-1", "-1", "-1", "-1", "-1", "-1", "-1", "-1" });
+				states.AddRange(place);
+			}
+			sent++;
+		}
+		Store();
+		System.Collections.Generic.List<string> reply = new System.Collections.Generic.List<string> { "dda", FROM_SERVER, sent.ToString() };
+		reply.AddRange(states);
+		Reply(reply.ToArray());
+	}
+
+	/// <summary>
+	/// dh: the showcase dens of the chart (their owners' names in the game's language).
+	/// </summary>
+	private void HandleEpicDens()
+	{
+		System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+		foreach (EpicDenDef def in ChartDataObject<EpicDenDef, EpicDenChartData>.instance.defList)
+		{
+			names.AddRange(def.playerNamesEN);
+		}
+		System.Collections.Generic.List<string> reply = new System.Collections.Generic.List<string> { "dh", FROM_SERVER, names.Count.ToString() };
+		reply.AddRange(names);
+		Reply(reply.ToArray());
+	}
+
+	/// <summary>
+	/// ak: the avatars to recycle (one always stays); each gives its recycle value in gems.
+	/// </summary>
+	private void HandleAvatarRecycle(string[] inInvIds)
+	{
+		JsonData avatars = Avatars;
+		System.Collections.Generic.List<string> reply = new System.Collections.Generic.List<string> { "ak", FROM_SERVER, string.Empty };
+		foreach (string id in inInvIds)
+		{
+			for (int i = 0; i < avatars.Count && avatars.Count > 1; i++)
+			{
+				if (avatars[i]["invId"].ToString() != id)
+				{
+					continue;
+				}
+				AvatarDef def = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID((string)avatars[i]["defId"], true);
+				Save["gems"] = (int)Save["gems"] + (def != null ? def.RecycleValue : 0);
+				RemoveAt(avatars, i);
+				reply.Add(id);
+				break;
+			}
+		}
+		Store();
+		reply[2] = Save["gems"].ToString();
+		Reply(reply.ToArray());
 	}
 
 	/// <summary>

@@ -749,6 +749,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			case "petClothing":
 				return ChartDataObject<AvatarAccessoryDef, PetAccessoryChartData>.GetDefWithDefID(inDefId, true);
 			case "denItem":
+			case "hotspot":
 				return ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(inDefId, true);
 			case "denRoom":
 				return ChartDataObject<DenDef, DenChartData>.GetDefWithDefID(inDefId, true);

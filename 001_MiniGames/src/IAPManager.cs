@@ -230,6 +230,7 @@ public class IAPManager : SingletonManagerBase<IAPManager>, IStoreListener
     {        
         _storeController = controller;
         _extProvider = extensions;
+        extensions.GetExtension<IAppleExtensions>().RegisterPurchaseDeferredListener(OnPurchaseDeferred);
 
         // Forty lowercase hex characters: each of the 20 SHA1 bytes becomes two digits through
         // "x2".

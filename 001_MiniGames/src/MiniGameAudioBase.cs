@@ -141,6 +141,31 @@ public class MiniGameAudioBase : MonoBehaviour
     }
 
     /// <summary>
+    /// Plays a sound of the audio chart through the audio manager; null when there is none.
+    /// </summary>
+    public static RuntimeAudioObject PlaySound(string inDefID, Vector3 inPosition, Transform inParent, float inDelay, bool inUsePosition, AudioSource inCustomAudioSource, System.Action<RuntimeAudioObject> inOnFinish, bool inCloneCustomAudioSource)
+    {
+        if (AudioManager.instance == null)
+        {
+            return null;
+        }
+        return AudioManager.instance.PlaySound(inDefID, inPosition, inParent, inDelay, inUsePosition, inCustomAudioSource, inOnFinish, inCloneCustomAudioSource);
+    }
+
+    /// <summary>
+    /// Plays a sound that loops until its object is stopped.
+    /// </summary>
+    public static RuntimeAudioObject PlayLoopingSound(string inDefID, Vector3 inPosition, Transform inParent, float inDelay, bool inUsePosition, AudioSource inCustomAudioSource, System.Action<RuntimeAudioObject> inOnFinish, bool inCloneCustomAudioSource)
+    {
+        RuntimeAudioObject audioObject = PlaySound(inDefID, inPosition, inParent, inDelay, inUsePosition, inCustomAudioSource, inOnFinish, inCloneCustomAudioSource);
+        if (audioObject != null && audioObject.audioSource != null)
+        {
+            audioObject.audioSource.loop = true;
+        }
+        return audioObject;
+    }
+
+    /// <summary>
     /// Stop all music.
     /// </summary>
     public static void StopAllMusic()

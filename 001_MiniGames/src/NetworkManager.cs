@@ -346,6 +346,8 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 		Environment.SetEnvironmentVariable("MONO_TLS_SESSION_CACHE_TIMEOUT", "0");
 
 		SetConfig(GlobalSettingsManager.instance.serverTier);
+		// A new network manager starts a new session: no request of it has been sent yet.
+		_lastRequestTimes.Clear();
 		
 		CoreMessageManager.AddListener("Network.OnSfsConnected", OnSfsConnectedEvent);
 		CoreMessageManager.AddListener("Network.OnSfsLogin", OnSfsLoginEvent);

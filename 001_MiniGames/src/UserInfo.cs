@@ -607,8 +607,16 @@ public class UserInfo
 			ClothingInfo c = new ClothingInfo();
 			c.def = inDef;
 			c.invId = inInvId;
-			avatarAccessories.Add(c);
+			(((AvatarAccessoryDef)inDef).isPetAccessory ? petClothing : avatarAccessories).Add(c);
 			return c;
+		}
+		if (inDef is DenAccessoryDef && ((DenAccessoryDef)inDef).hotSpotItem)
+		{
+			HotspotItemInfo h = new HotspotItemInfo();
+			h.def = inDef;
+			h.invId = inInvId;
+			hotspotItems.Add(h);
+			return h;
 		}
 		if (inDef is DenAccessoryDef)
 		{

@@ -183,6 +183,11 @@ public static class WindowClassMap
 					}
 					else
 					{
+						if (typeof(CoreAudioSource).IsAssignableFrom(fieldType))
+						{
+							// A sound's prefab holds the engine source it plays through.
+							part.AddComponent<AudioSource>().playOnAwake = false;
+						}
 						Component added = part.AddComponent(fieldType);
 						field.SetValue(inWindow, added);
 						if (ownPart)

@@ -70,6 +70,7 @@ namespace GameServerStandIn
         /// <summary>Every extension request received: account name (or "") then the command and its parameters.</summary>
         public List<string[]> Received { get { lock (_lock) return new List<string[]>(_received); } }
         readonly List<string[]> _received = new List<string[]>();
+        readonly string _chartsFolder;
 
         /// <summary>The last exception a session ended on (for a test's diagnosis).</summary>
         public Exception LastError { get; private set; }
@@ -81,6 +82,7 @@ namespace GameServerStandIn
 
         public GameServer(string inChartsFolder = null)
         {
+            _chartsFolder = inChartsFolder;
             if (inChartsFolder != null)
             {
                 foreach (var row in ReadCsv(Path.Combine(inChartsFolder, "LevelChartData.csv")))
@@ -329,7 +331,7 @@ namespace GameServerStandIn
             }
             catch (Exception e) { LastError = e; }
             inSession.Close();
-            lock (_lock) { LeaveRoom(inSession); _sessions.Remove(inSession); }
+            lock (_lock) { LeaveRoom(inSession); _sessions.Remove(inSession); OnSessionEnd(inSession); }
         }
 
         void HandleLogin(Session inSession, string inZone, string inUser, string inToken)
@@ -380,6 +382,7 @@ namespace GameServerStandIn
             p["userVars"] = vars;
             reply["params"] = p;
             inSession.Send("J", reply.ToJson());
+            OnLoggedIn(inSession);
         }
 
         string[] Answer(string inCmd, params string[] inData)
@@ -691,6 +694,9 @@ namespace GameServerStandIn
         partial void HandleDenShop(Session s, string inCmd, string[] p, ref bool ioHandled);
         partial void HandleMiniGames(Session s, string inCmd, string[] p, ref bool ioHandled);
         partial void HandleScreens(Session s, string inCmd, string[] p, ref bool ioHandled);
+        /// <summary>After a game-zone login, and when a session ends (GameServer.Social.cs: buddy list and status).</summary>
+        partial void OnLoggedIn(Session s);
+        partial void OnSessionEnd(Session s);
 
         /// <summary>Undoes the client's password step: base64 of the password mixed with a SHA-256 stream of the session key.</summary>
         static string Unmix(string inMixed, string inKey)

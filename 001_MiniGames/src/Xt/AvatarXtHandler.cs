@@ -113,6 +113,7 @@ public static class AvatarXtHandler
     public static void ClearAvatarUpdateQueue()
     {
         _queuedAvatarUpdateNodes.Clear();
+        _lastSentUpdateTime = float.MinValue;
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the game engine's in-app purchasing package, UnityEngine.Purchasing (not the engine): a billing
 // stand-in. Initialisation succeeds with the products asked for; every purchase ends unpaid (OnPurchaseFailed)
-// unless a test has called FakeStore.SetPurchase for that product.
+// unless a test has called FakeStore.SetPurchase for that product (or FakeStore.SetDeferred: the purchase waits
+// for a parent's approval and the Apple extension's deferred listener hears of it).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +15,7 @@ namespace UnityEngine.Purchasing
 
     public interface IPurchasingModule { }
     public interface IExtensionProvider { T GetExtension<T>() where T : class; }
+    public interface IAppleExtensions { void RegisterPurchaseDeferredListener(Action<Product> callback); }
 
     public interface IStoreListener
     {
@@ -116,14 +118,19 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>The store behind the stand-in. Purchases end unpaid unless a test sets one up with SetPurchase.</summary>
-    public sealed class FakeStore : IStoreController, IExtensionProvider
+    public sealed class FakeStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
         static readonly Dictionary<string, string> approved = new Dictionary<string, string>();
+        static readonly HashSet<string> deferred = new HashSet<string>();
+        Action<Product> _deferredListener;
 
         /// <summary>Test-only: the next purchase of this product succeeds with this receipt.</summary>
         public static void SetPurchase(string productId, string receipt) { approved[productId] = receipt; }
         /// <summary>Test-only: forgets purchases set up with SetPurchase.</summary>
-        public static void ClearPurchases() { approved.Clear(); }
+        public static void ClearPurchases() { approved.Clear(); deferred.Clear(); }
+        /// <summary>Test-only: the next purchase of this product is deferred (it stays unpaid).</summary>
+        public static void SetDeferred(string productId) { deferred.Add(productId); }
+        public void RegisterPurchaseDeferredListener(Action<Product> callback) { _deferredListener = callback; }
 
         readonly IStoreListener _listener;
         readonly List<Product> _products;
@@ -133,7 +140,7 @@ namespace UnityEngine.Purchasing
         internal FakeStore(IStoreListener listener, List<Product> products) { _listener = listener; _products = products; this.products = new ProductCollection(products); }
 
         public ProductCollection products { get; private set; }
-        public T GetExtension<T>() where T : class { return null; }
+        public T GetExtension<T>() where T : class { return this as T; }
 
         public void InitiatePurchase(Product product) { InitiatePurchase(product, null); }
         public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId), null); }
@@ -148,6 +155,11 @@ namespace UnityEngine.Purchasing
             if (_pending.Contains(product))
             {
                 NextFrame(() => _listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
+                return;
+            }
+            if (deferred.Remove(product.definition.id) && _deferredListener != null)
+            {
+                NextFrame(() => _deferredListener(product));
                 return;
             }
             string receipt;

@@ -38,7 +38,12 @@ namespace Game.Tests.DenShop
         {
             NetworkManager.Disconnect(DisconnectReason.Manual);
             PlayerPrefs.DeleteAll();
+            // Charts a test replaced load their shipped rows again on next use.
+            foreach (Action reset in _chartResets) reset();
+            _chartResets.Clear();
         }
+
+        static readonly System.Collections.Generic.List<Action> _chartResets = new System.Collections.Generic.List<Action>();
 
         /// <summary>Runs frames until the condition holds (the fake server answers on the next frame).</summary>
         public static bool Wait(Func<bool> inCondition, int inFrames = 120)
@@ -51,6 +56,7 @@ namespace Game.Tests.DenShop
             var chart = ScriptableObject.CreateInstance<TChart>();
             chart.LoadCSV(inCsv);
             chart.SetInstance();
+            _chartResets.Add(() => typeof(ChartDataObject<TDef, TChart>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null));
         }
     }
 }

@@ -49,6 +49,25 @@ namespace Game.Tests.DenShop
             Assert.False(response.Success);
             Player.Run(10);
             Assert.False(verified);
+            Assert.Equal(0, UserInfo.Me.Sapphires);
+            Assert.False(UserInfo.Me.User.isMember);
+        }
+
+        [Fact]
+        public void ADeferredPurchaseWaitsUnpaid()
+        {
+            FakeStore.SetDeferred("sapphires_small");
+            bool deferred = false;
+            IAPPurchaseResponseMessage response = null;
+            CoreMessageManager.AddListener<IAPPurchaseDeferredMessage>("OnIAPDeferral", m => deferred = true);
+            CoreMessageManager.AddListener<IAPPurchaseResponseMessage>("OnIAPPurchaseResponse", m => response = m);
+
+            _iap.Purchase("sapphires_small");
+
+            Assert.True(DenShopWorld.Wait(() => deferred));
+            Player.Run(10);
+            Assert.Null(response);
+            Assert.Equal(0, UserInfo.Me.Sapphires);
         }
 
         [Fact]

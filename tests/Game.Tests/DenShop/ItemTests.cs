@@ -1,9 +1,10 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.DenShop
 {
-    /// <summary>Items: what a buy puts in the inventory, recycling it for gems, and the inventory limit.</summary>
+    /// <summary>Items: what a buy puts in the inventory, recycling it (ir, ak), the inventory size and the membership gate.</summary>
     public class ItemTests : IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();
@@ -35,15 +36,43 @@ namespace Game.Tests.DenShop
         }
 
         [Fact]
-        public void AFullClothingInventoryTakesNoMore()
+        public void TheServersInventorySizeBoundsWhatFitsAndMembersOnlyItemsStayLocked()
         {
             DenShopWorld.Chart<AvatarAccessoryDef, AvatarAccessoryChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9001,TestHat,-1,150,0,30,TestHat\n");
+                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,MembersOnly\n9001,TestHat,-1,150,0,30,TestHat,0\n9003,MemberHat,-1,10,0,1,MemberHat,1\n");
             AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID("9001");
-            UserInfo.Me.MaxClothingItems = 1;
-            Assert.True(UserInfo.Me.CanFitInInventory(hat));
+            new GameObject("shop").AddComponent<ShopManager>();
+            Player.Run(3);
+            // The server's new size for the clothing inventory ($is), as XtRouter hands it on.
+            CoreMessageManager.SendMessage<InventorySizeMessage>("Network.$is", new InventorySizeMessage(new[] { "$is", "-1", ((int)InventoryType.AvatarAccessory).ToString(), "1" }));
+            Assert.Equal(1, UserInfo.Me.MaxClothingItems);
+            Assert.True(UserInfo.Me.CanPurchase(hat));
             UserInfo.Me.AddItemToInventory(hat, 0, 1);
             Assert.False(UserInfo.Me.CanFitInInventory(hat));
+            Assert.False(UserInfo.Me.CanPurchase(hat));
+
+            UserInfo.Me.MaxClothingItems = 100;
+            Assert.False(UserInfo.Me.User.isMember);
+            Assert.False(UserInfo.Me.CanPurchase(AvatarAccessoryChartData.GetDefWithDefID("9003")));
+        }
+
+        [Fact]
+        public void RecycleAnAvatar()
+        {
+            AvatarBuyMessage bought = null;
+            CoreMessageManager.AddListener<AvatarBuyMessage>("Network.aa", m => bought = m);
+            AvatarXtHandler.RequestAvatarAdd("2", "-1", "-1", "-1");
+            Assert.True(DenShopWorld.Wait(() => bought != null && bought.Success));
+            int invId = bought.AvatarInfo.invId;
+            Assert.Contains(UserInfo.Me.AvatarList, a => a.invId == invId);
+
+            AvatarKillMessage killed = null;
+            CoreMessageManager.AddListener<AvatarKillMessage>("Network.ak", m => killed = m);
+            AvatarXtHandler.RequestAvatarRecycle(invId);
+
+            Assert.True(DenShopWorld.Wait(() => killed != null));
+            Assert.DoesNotContain(UserInfo.Me.AvatarList, a => a.invId == invId);
+            Assert.NotEmpty(UserInfo.Me.AvatarList);
         }
     }
 }

@@ -577,9 +577,6 @@ namespace MiniGames.PopN {
 
 			GameOver(_myWinCondition);
 		
-			// reward the player _gemsWon
-			GiveGems( inGemsWon );
-		
 
 			if (uiManager) uiManager.ShowResults( inGemsWon, _playerData[_myPlayerIndex].score );
 	

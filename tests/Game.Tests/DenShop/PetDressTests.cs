@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests.DenShop
 {
-    /// <summary>Pets: dress a pet (ipb buy, ipu wear, ipr recycle). Waits on UserInfo.AddItemToInventory putting pet clothing in petClothing (asked of network).</summary>
+    /// <summary>Pets: dress a pet (ipb buy, ipu wear, ipr recycle).</summary>
     public class PetDressTests : IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();

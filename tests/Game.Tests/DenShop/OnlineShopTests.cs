@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.DenShop
+{
+    /// <summary>
+    /// The den and shop answers of the server stand-in (started here on free loopback ports):
+    /// a den item bought with the account's gems at the chart's price, placed, recycled, and the
+    /// den's lock.
+    /// </summary>
+    public class OnlineShopTests : IDisposable
+    {
+        readonly GameServer _server;
+
+        public OnlineShopTests()
+        {
+            Player.Reset();
+            CoreMessageManager.ClearListeners();
+            PlayerPrefs.DeleteAll();
+            UserInfo.Clear();
+            CoreLoadingManager.IsLoading = false;
+            ((System.Collections.IDictionary)typeof(NetworkManager).GetField("_lastRequestTimes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            _server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
+            _server.Start();
+            ServerSettings.webAPIURL = _server.WebApiUrl;
+            ServerSettings.gameServerHost = _server.Host;
+            ServerSettings.gameServerPort = _server.Port;
+            var go = new GameObject("managers");
+            go.AddComponent<GlobalSettingsManager>();
+            go.AddComponent<NetworkManager>();
+            go.AddComponent<RealServerManager>();
+            go.AddComponent<FakeServerManager>();
+            go.AddComponent<AccountListManager>();
+            go.AddComponent<RoomManager>();
+            go.AddComponent<StoreManager>();
+            Player.Run(3);
+        }
+
+        public void Dispose()
+        {
+            if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
+            _server.Dispose();
+        }
+
+        static bool RunUntil(Func<bool> inCondition, int inMillis = 8000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(inMillis);
+            while (DateTime.UtcNow < end)
+            {
+                if (inCondition()) return true;
+                Player.Step();
+                Thread.Sleep(3);
+            }
+            return inCondition();
+        }
+
+        [Fact]
+        public void BuyPlaceAndRecycleADenItemAndLockTheDenOnTheServer()
+        {
+            Account account = _server.CreateAccount("denowner", "secret");
+            bool loggedIn = false;
+            CoreMessageManager.AddListener("OnLogin", m => loggedIn = m.GetParam<LoginStatus>("status") == LoginStatus.Success);
+            NetworkManager.Login("denowner", "secret");
+            Assert.True(RunUntil(() => loggedIn));
+            // The shipped chart row 9501: 20 gems, recycled for 5.
+            DenAccessoryDef chair = DenAccessoryChartData.GetDefWithDefID("9501");
+
+            DenItemBuyMessage bought = null;
+            CoreMessageManager.AddListener<DenItemBuyMessage>("Network.dib", m => bought = m);
+            StoreManager.PurchaseItem(chair, "1", 0);
+            Assert.True(RunUntil(() => bought != null));
+            Assert.True(bought.Success);
+            Assert.True(RunUntil(() => UserInfo.Me.Gems == 80));
+            var info = (DenAccessoryInfo)UserInfo.Me.AddItemToInventory(chair, 0, bought.InventoryID);
+
+            DenStateMessage state = null;
+            CoreMessageManager.AddListener<DenStateMessage>("Network.ds", m => state = m);
+            DenXtHandler.RequestDenStateChanges(new System.Collections.Generic.List<DenItemState> { new DenItemState(info.invId, true, "9501", "-1", "-1", "-1", "-1", new Vector3(1, 0, 2), Vector3.zero, -1, string.Empty) });
+            Assert.True(RunUntil(() => state != null));
+            Assert.Equal(info.invId, state.StateList[0].invID);
+            Assert.True(state.StateList[0].inUse);
+
+            DenItemRecycleMessage recycled = null;
+            CoreMessageManager.AddListener<DenItemRecycleMessage>("Network.dir", m => recycled = m);
+            DenXtHandler.RecycleDenAccessory(info.invId);
+            Assert.True(RunUntil(() => recycled != null));
+            Assert.Equal(85, account.Gems);
+            Assert.Empty(UserInfo.Me.denAccessories);
+
+            DenLockGetMessage lockState = null;
+            CoreMessageManager.AddListener<DenLockGetMessage>("Network.dpg", m => lockState = m);
+            DenXtHandler.RequestDenLockSet(true, false);
+            DenXtHandler.RequestDenLockGet("denowner");
+            Assert.True(RunUntil(() => lockState != null));
+            Assert.True(lockState.IsLocked);
+        }
+    }
+}
