@@ -31,7 +31,10 @@ namespace GameStart
 				ServerSettings.webAPIURL = server.WebApiUrl;
 				ServerSettings.gameServerHost = server.Host;
 				ServerSettings.gameServerPort = server.Port;
-				server.CreateAccount(ONLINE_USER, ONLINE_PASSWORD);
+				// An account of the game has its first avatar (the first of the avatar chart).
+				Account account = server.CreateAccount(ONLINE_USER, ONLINE_PASSWORD);
+				AvatarDef avatar = ChartDataObject<AvatarDef, AvatarChartData>.instance.defList[0];
+				account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = avatar.defID, Name = avatar.defName });
 				Console.WriteLine("START: server stand-in on " + server.Host + ":" + server.Port + ", web API " + server.WebApiUrl + ", account " + ONLINE_USER);
 			}
 			try
@@ -114,16 +117,10 @@ namespace GameStart
 			}
 
 			string hub = "1446";
-			bool arrived = RunUntil(() => InLevel(hub) && !CoreLoadingManager.IsLoading, 30);
+			bool arrived = RunUntil(() => InLevel(hub) && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading, 30);
 			RoomManager rooms = SingletonManagerBase<RoomManager>.instance;
 			Console.WriteLine("START: logged in as " + UserInfo.Me.UserName + " (" + (NetworkManager.IsFakeServerMode ? "fake server" : "server stand-in") + "), now in level "
 				+ (rooms.CurrentLevelDef != null ? rooms.CurrentLevelDef.defID + " " + rooms.CurrentLevelDef.defName : "(none)"));
-			if (Environment.GetEnvironmentVariable("START_DIAG") != null)
-			{
-				Console.WriteLine("DIAG loading=" + CoreLoadingManager.IsLoading + " fading=" + CoreLoadingManager.IsFading + " join=" + RoomXtHandler.joinRoomName + " loggedIn=" + NetworkManager.IsLoggedIn + " user=" + (UserInfo.Me.User != null) + " lmLoading=" + LevelManager.IsLoading);
-				foreach (CoreAudioSource s in UnityEngine.Object.FindObjectsOfType<CoreAudioSource>()) if (s.AudioSourceTemplate == null) Console.WriteLine("DIAG no template: " + s.name + " parent " + (s.transform.parent != null ? s.transform.parent.name : "-"));
-				foreach (FENSANOR.NGUI.AJPWWindow w in UnityEngine.Object.FindObjectsOfType<FENSANOR.NGUI.AJPWWindow>()) Console.WriteLine("DIAG window " + w.name + " open=" + w.IsOpen);
-			}
 			return arrived ? 0 : 1;
 		}
 

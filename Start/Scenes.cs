@@ -167,6 +167,18 @@ namespace GameStart
 					Debug.LogWarning("Start: the game of scene " + inSceneName + " is not in the build");
 				}
 			}
+			LevelDef level = ChartDataObject<LevelDef, LevelChartData>.instance.GetLevelDefWithUnityLevelName(inSceneName);
+			if (level != null && (level.levelType == ELevelType.DEN || level.levelType == ELevelType.HIDEOUT))
+			{
+				// A den scene's own objects: the den, its items (floor and wall: the chart's first of each) and hotspots.
+				root.AddComponent<DenManager>().hideoutInfo = new DenManager.HideoutInfo();
+				DenItemManager items = root.AddComponent<DenItemManager>();
+				List<DenAccessoryDef> denDefs = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.instance.defList;
+				DenAccessoryDef floor = denDefs.Find(d => d.itemType == DenAccessoryDef.EItemType.FLOORING), wall = denDefs.Find(d => d.itemType == DenAccessoryDef.EItemType.WALLPAPER);
+				items.defaultFlooring = floor != null ? floor.defID : string.Empty;
+				items.defaultWallpaper = wall != null ? wall.defID : string.Empty;
+				root.AddComponent<HotSpotManager>();
+			}
 			root.SetActive(true);
 			if (inSceneName == "Login")
 			{

@@ -485,8 +485,11 @@ using DG.DeInspektor.Attributes;
 			src.LoadClip(bundledAssetsAudioClipPath);
 		}
 		
-		// We're done with the template now
-		Destroy(GetComponent<AudioSource>());
+		// We're done with the template now, once the pool has been copied from it
+		if (Sources.Count > 0)
+		{
+			Destroy(GetComponent<AudioSource>());
+		}
 	}
 	
 	private AudioSourceClone DetermineSource()

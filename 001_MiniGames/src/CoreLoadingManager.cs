@@ -15,6 +15,7 @@ public class CoreLoadingManager : CoreManagerBase<CoreLoadingManager>
 	private static bool _queueMessages;
 	private static bool _opened;
 	private static bool _closed;
+	private static bool _screenUp;
 
 	public static bool IsLoading { get; set; }
 
@@ -54,6 +55,7 @@ public class CoreLoadingManager : CoreManagerBase<CoreLoadingManager>
 			}
 			return;
 		}
+		_screenUp = true;
 		GCR.instance.StartCoroutine(FadeToLoadScreenCoroutine(inCallback));
 	}
 
@@ -85,6 +87,13 @@ public class CoreLoadingManager : CoreManagerBase<CoreLoadingManager>
 			IsLoading = false;
 			return;
 		}
+		// The load screen answers a close only once it is up: a close with none up (or one already
+		// closing) would close the next one as soon as it opens.
+		if (!_screenUp)
+		{
+			return;
+		}
+		_screenUp = false;
 		GCR.instance.StartCoroutine(FadeOutFromLoadScreenCoroutine());
 	}
 

@@ -67,7 +67,7 @@ public class DebugDenAccessories : ManagedBehaviour
 
         _denAccessoriesParent = new GameObject("DenAccessories");
         _denAccessoriesParent.transform.position = new Vector3(0, 0.01f, 0);
-        Avatar_Local.instance.Teleport(_denAccessoriesParent.transform);
+        Avatar_Local.instance.Teleport(_denAccessoriesParent.transform, null);
 
         List<DenAccessoryDef> denAccDefs = new List<DenAccessoryDef>();
 

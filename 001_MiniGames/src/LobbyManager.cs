@@ -51,6 +51,7 @@ public class LobbyManager : SingletonManagerBase<LobbyManager>
         CoreMessageManager.RemoveListener<RoomJoinSuccessMessage>("Network.rj.success", OnRoomJoinSuccess);
 
         MyLobbyInfo = null;
+        Countdown = 0f;
     }
 
     public override void MUpdate()

@@ -292,12 +292,17 @@ public class RoomManager : LevelManager
 		{
 			yield return null;
 		}
+		while (CoreLoadingManager.IsFading)
+		{
+			yield return null;
+		}
+		// A caller that has already faded to the load screen (the login) is not faded again.
+		bool faded = !inFade || CoreLoadingManager.IsLoading;
 		_loadingLevel = true;
 		IsLoading = true;
 		CoreLoadingManager.IsLoading = true;
 
-		bool faded = !inFade;
-		if (inFade)
+		if (!faded)
 		{
 			CoreLoadingManager.FadeToLoadScreen(() => { faded = true; });
 		}

@@ -233,12 +233,12 @@ public class UI_Btn_TreasureHunt_Create : ManagedBehaviour
         List<UI_Btn_AvatarSelect> disableAvatars = new List<UI_Btn_AvatarSelect>();
         UI_Btn_AvatarSelect avatarToSelect = null;
 
-        foreach (UI_Btn_AvatarSelect _b in UI_Window_AvatarCreate.instance._buttons)
+        foreach (UI_Btn_AvatarSelect _b in UI_Window_AvatarCreate.instance.pageSystemInfo.GetPageItemAssets<UI_Btn_AvatarSelect>())
         {
             // When no hunt def exists, or it allows every avatar, nothing is disabled. The last
             // button kept becomes the selection.
             if (UI_Window_TreasureHuntCreate.instance != null && UI_Window_TreasureHuntCreate.instance.GetTreasureHuntDef() != null && UI_Window_TreasureHuntCreate.instance.GetTreasureHuntDef().allowedAvatars.Count > 0 
-                && !UI_Window_TreasureHuntCreate.instance.GetTreasureHuntDef().allowedAvatars.Contains(_b.avatarInfo.defID))
+                && !UI_Window_TreasureHuntCreate.instance.GetTreasureHuntDef().allowedAvatars.Contains(_b.actorInfo.defID))
             {               
                 disableAvatars.Add(_b);
             }
@@ -276,7 +276,7 @@ public class UI_Btn_TreasureHunt_Create : ManagedBehaviour
         // table and grid reposition.
         gridUI2d.enabled = false;
 
-        UIGridButtons centeredGridUIButtons = UI_Window_AvatarCreate.instance.buttonGrid.GetComponent<UIGridButtons>();
+        UIGrid centeredGridUIButtons = UI_Window_AvatarCreate.instance.pageSystemInfo.pageSystemCloned.grid;
         centeredGridUIButtons.enabled = false;
 
         for (int i = 0; i < 4; i++)

@@ -8,7 +8,7 @@ using UnityEngine;
 /// Start window for one hunt. Shows up to three prize slots and the hunt image, and either starts
 /// the hunt or explains which character is needed.
 /// </summary>
-public class UI_Window_TreasureHunt_Start : UIWindow
+public class UI_Window_TreasureHunt_Start : UI_Window_TreasureHuntCreate
 {
     [Header("References")]
     public UILabel labelHuntName;
@@ -30,7 +30,6 @@ public class UI_Window_TreasureHunt_Start : UIWindow
         public UITexture texture;
     }
 
-    private TreasureHuntDef _treasureHuntDef;
 
 
     #region System
@@ -139,7 +138,7 @@ public class UI_Window_TreasureHunt_Start : UIWindow
     /// <summary>
     /// Setup must run before the start buttons are used, since they read _treasureHuntDef.
     /// </summary>
-    public void Setup(TreasureHuntDef _thDef)
+    public override void Setup(TreasureHuntDef _thDef)
     {
         _treasureHuntDef = _thDef;
 

@@ -175,6 +175,8 @@ public static class WindowClassMap
 					part.transform.SetParent(inWindow.transform, false);
 					if (fieldType == typeof(GameObject))
 					{
+						// A loading group shows only while something loads.
+						part.SetActive(field.Name.IndexOf("loading", StringComparison.OrdinalIgnoreCase) < 0);
 						field.SetValue(inWindow, part);
 					}
 					else if (typeof(Transform).IsAssignableFrom(fieldType))

@@ -72,11 +72,26 @@ namespace DG.Tweening
         internal static void Add(Tween t)
         {
             if (!hooked) { hooked = true; Player.OnFrame += Update; }
+            EndOldWorld();
             tweens.Add(t);
+        }
+
+        static int lastFrame;
+
+        // The engine's world was reset (its frame count went back): the tweens of the old world end.
+        static void EndOldWorld()
+        {
+            if (Time.frameCount < lastFrame)
+            {
+                foreach (var t in tweens) { t.active = false; t.isPlaying = false; }
+                tweens.Clear();
+            }
+            lastFrame = Time.frameCount;
         }
 
         internal static List<Tween> Find(object key, bool playingOnly, bool byId = true, bool byTarget = true)
         {
+            EndOldWorld();
             var r = new List<Tween>();
             foreach (var t in tweens)
             {
@@ -90,6 +105,7 @@ namespace DG.Tweening
 
         static void Update()
         {
+            EndOldWorld();
             float dt = Time.deltaTime, udt = Time.unscaledDeltaTime;
             foreach (var t in tweens.ToArray())
             {

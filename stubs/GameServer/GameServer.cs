@@ -534,9 +534,9 @@ namespace GameServerStandIn
                 }
                 case "dj":
                 {
-                    // room name "den" + owner: every account's den is the first den room's level
+                    // room name "den" + owner (or + the owner's db id: a den portal); every account's den is the first den room's level
                     string room = p.Length > 0 ? p[0] : string.Empty;
-                    Account owner = GetAccount(room.StartsWith("den") ? room.Substring(3) : room);
+                    Account owner = GetAccount(room.StartsWith("den") ? room.Substring(3) : room) ?? _accounts.Values.FirstOrDefault(x => room == "den" + x.DbId);
                     if (owner == null || _denLevels.Count == 0 || !_levelIds.Contains(_denLevels[0])) { s.Send(Answer("rj", "0", "BSJ")); return; }
                     int roomId = Math.Abs(("den" + owner.Name).GetHashCode() % 100000) + 1;
                     string avatarInvId = a != null && a.Avatars.Count > 0 ? a.Avatars[0].InvId.ToString() : "0";

@@ -207,9 +207,16 @@ namespace UnityEngine
             }
         }
 
-        // Moves the transform by `motion` (no collision response) and checks for ground just below the capsule.
+        // Moves the transform by `motion` (the only collision response: a downward move stops on what lies below) and checks for ground just below the capsule.
         public CollisionFlags Move(Vector3 motion)
         {
+            if (motion.y < 0f)
+            {
+                Bounds b0 = bounds;
+                var down = new Ray(new Vector3(b0.center.x + motion.x, b0.min.y + 0.01f, b0.center.z + motion.z), Vector3.down);
+                foreach (var h in Physics.Query(down, 0.01f - motion.y, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore, 0f))
+                    if (h.collider != this && !Physics.Ignored(this, h.collider)) { motion.y = Mathf.Min(0f, 0.01f - h.distance); break; }
+            }
             if (motion.magnitude >= minMoveDistance) transform.position += motion;
             velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
             Bounds b = bounds;

@@ -8,8 +8,8 @@ namespace Game.Tests.DenShop
 {
     /// <summary>
     /// Den: a bought den item placed through customize mode (DenManager.CustomizeDen ->
-    /// DenItemManager -> ds) comes back from the server as den state and stands in the den; lock
-    /// and music.
+    /// DenItemManager -> ds) comes back from the server as den state and stands in the den; a pet
+    /// placed the same way (dda); lock and music.
     /// </summary>
     public class DenTests : IDisposable
     {
@@ -57,6 +57,29 @@ namespace Game.Tests.DenShop
         }
 
         [Fact]
+        public void PutAPetInTheDen()
+        {
+            DenShopWorld.Chart<AvatarDef, PetChartData>(
+                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,PetTraitRef\n9201,TestBunny,-1,200,0,50,Bunny,1\n");
+            PetBuyMessage adopted = null;
+            CoreMessageManager.AddListener<PetBuyMessage>("Network.pb", m => adopted = m);
+            AvatarDef bunny = PetChartData.GetDefWithDefID("9201");
+            PetInfo look = PetInfo.CreateDefault(bunny);
+            look.colorBody1DefID = look.colorBody2DefID = look.colorEyeDefID = look.eyeDefID = "21";
+            StoreManager.PurchaseItem(bunny, "1", -1, null, StoreManager.EStoreType.PET, look, "11", "12");
+            Assert.True(DenShopWorld.Wait(() => adopted != null && adopted.Success));
+
+            // The pet as the den pets window places it: a den item holding the pet.
+            DenItem petItem = new GameObject("pet").AddComponent<DenItem>();
+            petItem.SetInfo(adopted.PetInfo);
+            SingletonManagerBase<DenManager>.instance.CustomizeDen(true);
+            SingletonManagerBase<DenItemManager>.instance.ModifyDenState(null, petItem, true, false);
+            SingletonManagerBase<DenManager>.instance.CustomizeDen(false);
+
+            Assert.True(DenShopWorld.Wait(() => SingletonManagerBase<DenItemManager>.instance.AssignedPetInvIds.Contains(adopted.PetInfo.invId)));
+        }
+
+        [Fact]
         public void LockTheDenThenAskWhetherItIsLocked()
         {
             DenLockGetMessage lockState = null;
@@ -90,7 +113,7 @@ namespace Game.Tests.DenShop
         }
     }
 
-    /// <summary>Den: going to my den from the world (dj, then the room join reply loads the den level).</summary>
+    /// <summary>Den: going to my den from the world (dj, then the room join reply loads the den level with its den objects).</summary>
     public class DenJoinTests : IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();
@@ -101,7 +124,7 @@ namespace Game.Tests.DenShop
         public void GoToMyDen()
         {
             string loadedScene = null;
-            SceneManager.SceneLoader = name => { loadedScene = name; new GameObject(name); };
+            SceneManager.SceneLoader = name => { loadedScene = name; GameStart.Scenes.Load(name); };
 
             RoomManager.instance.LoadDenLevel(UserInfo.Me.UserName);
 
@@ -109,6 +132,10 @@ namespace Game.Tests.DenShop
             Assert.Equal(ChartDataObject<DenDef, DenChartData>.instance.defList[0].levelRef, RoomManager.instance.CurrentLevelDef.defID);
             Assert.Equal(RoomManager.instance.CurrentLevelDef.UnityLevelName, loadedScene);
             Assert.True(DenManager.MyDen);
+            // The den level's own objects, as the start makes them.
+            Assert.NotNull(SingletonManagerBase<DenItemManager>.instance);
+            Assert.Equal("9502", SingletonManagerBase<DenItemManager>.instance.defaultFlooring);
+            Assert.NotNull(SingletonManagerBase<HotSpotManager>.instance);
         }
     }
 }

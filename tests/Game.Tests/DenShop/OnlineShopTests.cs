@@ -11,7 +11,7 @@ namespace Game.Tests.DenShop
     /// <summary>
     /// The den and shop answers of the server stand-in (started here on free loopback ports):
     /// a den item bought with the account's gems at the chart's price, placed, recycled, and the
-    /// den's lock.
+    /// den's lock; a den portal to another player's den.
     /// </summary>
     public class OnlineShopTests : IDisposable
     {
@@ -59,14 +59,40 @@ namespace Game.Tests.DenShop
             return inCondition();
         }
 
+        void LogIn(string inName)
+        {
+            bool loggedIn = false;
+            CoreMessageManager.AddListener("OnLogin", m => loggedIn = m.GetParam<LoginStatus>("status") == LoginStatus.Success);
+            NetworkManager.Login(inName, "secret");
+            Assert.True(RunUntil(() => loggedIn));
+        }
+
+        [Fact]
+        public void WalkThroughAPortalIntoAnotherPlayersDen()
+        {
+            _server.CreateAccount("visitor", "secret");
+            Account other = _server.CreateAccount("neighbour", "secret");
+            LogIn("visitor");
+            UnityEngine.SceneManagement.SceneManager.SceneLoader = GameStart.Scenes.Load;
+            new GameObject("den").AddComponent<DenManager>().hideoutInfo = new DenManager.HideoutInfo();
+            Player.Run(3);
+            // A portal den item whose target is the other player's den.
+            DenItem portal = new GameObject("portal").AddComponent<DenItem>();
+            portal.SetInfo(new DenAccessoryInfo { def = DenAccessoryChartData.GetDefWithDefID("9501"), invId = 1, portalDbUserId = other.DbId, portalUsername = "neighbour" });
+
+            // What the portal's trigger does when the player walks in.
+            SingletonManagerBase<DenManager>.instance.UsePortal(portal);
+
+            Assert.True(RunUntil(() => RoomManager.instance.CurrentDenUserName == "neighbour" && !RoomManager.instance.IsLoadingLevel));
+            Assert.Equal(DenChartData.GetDefWithDefID("9810").levelRef, RoomManager.instance.CurrentLevelDef.defID);
+            Assert.False(RoomManager.instance.IsUsersDen);
+        }
+
         [Fact]
         public void BuyPlaceAndRecycleADenItemAndLockTheDenOnTheServer()
         {
             Account account = _server.CreateAccount("denowner", "secret");
-            bool loggedIn = false;
-            CoreMessageManager.AddListener("OnLogin", m => loggedIn = m.GetParam<LoginStatus>("status") == LoginStatus.Success);
-            NetworkManager.Login("denowner", "secret");
-            Assert.True(RunUntil(() => loggedIn));
+            LogIn("denowner");
             // The shipped chart row 9501: 20 gems, recycled for 5.
             DenAccessoryDef chair = DenAccessoryChartData.GetDefWithDefID("9501");
 

@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.DenShop
 {
-    /// <summary>Shop: buying through StoreManager.PurchaseItem, the buy request and the currency update.</summary>
+    /// <summary>Shop: buying through StoreManager.PurchaseItem, the buy request and the currency update; exchange, bundles, the traveling salesman.</summary>
     public class ShopTests : IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();
@@ -65,6 +67,23 @@ namespace Game.Tests.DenShop
             Assert.True(exchanged.Success);
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Gems == gems - 100));
             Assert.Equal(tickets + 10, UserInfo.Me.Tickets);
+        }
+
+        [Fact]
+        public void TheTravelingSalesmanSetsUpShopInHisLevel()
+        {
+            DenShopWorld.Chart<ListDef, ListChartData>("DefID,Name,Refs\n39776,TravelingSalesmen,\"TravelingSalesmanChartData,9950\"\n");
+            DenShopWorld.Chart<CalendarDef, CalendarChartData>("DefID,Name,Date\n9970,Always,8\n");
+            DenShopWorld.Chart<StoreDef, StoreChartData>("DefID,Name,StoreAccessoryRef\n9960,SalesmanStore,9001\n");
+            DenShopWorld.Chart<TravelingSalesmanDef, TravelingSalesmanChartData>("DefID,Name,StoreRef,CalendarRef,LevelRef\n9950,Salesman,9960,9970,1446\n");
+            SceneManager.SceneLoader = name => new GameObject(name);
+            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelDef != null && RoomManager.instance.CurrentLevelDef.defID == "1446" && !RoomManager.instance.IsLoadingLevel, 600));
+
+            // What the HUD does once the level is in.
+            TravelingSalesman.Check();
+
+            Assert.True(DenShopWorld.Wait(() => UnityEngine.Object.FindObjectsOfType<StoreManager2D>().Any(m => m.storeChartDefID == "9960")));
         }
 
         [Fact]

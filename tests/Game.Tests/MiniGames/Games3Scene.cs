@@ -24,6 +24,7 @@ namespace Game.Tests.MiniGames
 		internal static T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects = null) where T : MiniGameBase
 		{
 			Player.Reset();
+			_prefabs = null;
 			CoreMessageManager.ClearListeners();
 			UserInfo.Clear();
 			MinigameXtHandler.Init();
@@ -67,7 +68,7 @@ namespace Game.Tests.MiniGames
 						continue;
 					}
 					object value = f.GetValue(inTarget);
-					if (f.FieldType.IsArray && (value == null || ((Array)value).Length == 0))
+					if (f.FieldType.IsArray && !f.FieldType.GetElementType().IsValueType && f.FieldType.GetElementType() != typeof(string) && (value == null || ((Array)value).Length == 0))
 					{
 						Type e = f.FieldType.GetElementType();
 						Array a = Array.CreateInstance(e, 4);
@@ -115,6 +116,10 @@ namespace Game.Tests.MiniGames
 			{
 				return new GameObject(inName).transform;
 			}
+			if (typeof(MiniGameBase).IsAssignableFrom(inType))
+			{
+				return null;
+			}
 			if (typeof(Component).IsAssignableFrom(inType) && !inType.IsAbstract && !inType.IsGenericTypeDefinition)
 			{
 				foreach (KeyValuePair<Type, object> s in ioShared)
@@ -131,7 +136,7 @@ namespace Game.Tests.MiniGames
 					{
 						ioShared[inType] = c;
 					}
-					Fill(c, ioShared, inDepth - 1);
+					Fill(c, ioShared, inShare ? Math.Max(inDepth - 1, 1) : inDepth - 1);
 				}
 				return c;
 			}
@@ -143,6 +148,26 @@ namespace Game.Tests.MiniGames
 				return o;
 			}
 			return null;
+		}
+
+		private static GameObject _prefabs;
+
+		/// <summary>
+		/// A prefab the game instantiates: kept under an inactive holder (out of the scene), its
+		/// references filled like the scene's.
+		/// </summary>
+		internal static T Prefab<T>(string inName) where T : Component
+		{
+			if (_prefabs == null)
+			{
+				_prefabs = new GameObject("prefabs");
+				_prefabs.SetActive(false);
+			}
+			GameObject go = new GameObject(inName);
+			go.transform.SetParent(_prefabs.transform, false);
+			T c = go.AddComponent<T>();
+			Fill(c, new Dictionary<Type, object>(), 1);
+			return c;
 		}
 
 		/// <summary>A server "mm" message for the running game, as Xt/MinigameHandler passes it on.</summary>

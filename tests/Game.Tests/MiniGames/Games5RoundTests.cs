@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Game.Tests.DenShop;
 using MiniGames;
+using MiniGames.Scooped;
 using MiniGames.SkeeBall;
 using MiniGames.SmoothieMachine;
 using MiniGames.Sorting;
@@ -10,7 +11,6 @@ using MiniGames.TouchPool;
 using MiniGames.UI;
 using MiniGames.WhackAPhantom;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.MiniGames
@@ -21,46 +21,16 @@ namespace Game.Tests.MiniGames
 	/// the round touches, the game's own input or server messages, and the rule that decides the
 	/// result.
 	/// </summary>
-	public partial class Games5RoundTests : IDisposable
+	public partial class Games5RoundTests : MiniGameTestBase
 	{
-		private DenShopWorld _world;
-
-		public void Dispose()
-		{
-			if (_world != null)
-				_world.Dispose();
-		}
-
 		/// <summary>
-		/// Logged in offline, the game is launched the way the program launches it
+		/// Logged in offline in the town, the game is launched the way the program launches it
 		/// (SharedUtils.LoadMiniGame: the server's join, then the game's level): the level's scene
 		/// root holds the game and the objects of its scene that the round touches.
 		/// </summary>
-		private T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects) where T : MiniGameBase
+		private T Launch<T>(string inMiniGameID, Action<T> inSceneObjects, bool inPVP = false) where T : MiniGameBase
 		{
-			_world = new DenShopWorld();
-			// The player comes from the world with an avatar on (as AvatarManager sets it when a
-			// world level loads).
-			AvatarBuyMessage bought = null;
-			CoreMessageManager.AddListener<AvatarBuyMessage>("Network.aa", m => bought = m);
-			AvatarXtHandler.RequestAvatarAdd("2", "-1", "-1", "-1");
-			Assert.True(DenShopWorld.Wait(() => bought != null));
-			UserInfo.Me.User.CurrentAvInfo = UserInfo.Me.AvatarList[0];
-			MinigameXtHandler.Init();
-			T game = null;
-			SceneManager.SceneLoader = inScene =>
-			{
-				GameObject root = new GameObject(inScene);
-				root.SetActive(false);
-				root.AddComponent<LevelBase>();
-				game = root.AddComponent<T>();
-				game.miniGameID = inMiniGameID;
-				inSceneObjects(game);
-				root.SetActive(true);
-			};
-			SharedUtils.LoadMiniGame(inMiniGameID);
-			Assert.True(Player.RunUntil(() => game != null && game.IsManagedStarted, 300));
-			Player.Run(2);
+			T game = NewGame(inMiniGameID, inSceneObjects, inPVP, inLaunch: true);
 			Assert.Equal(ELevelType.MINIGAME, RoomManager.instance.CurrentLevelDef.levelType);
 			return game;
 		}
@@ -86,15 +56,6 @@ namespace Game.Tests.MiniGames
 			return go;
 		}
 
-		private static void SetSceneField(object inTarget, string inField, object inValue)
-		{
-			FieldInfo f = null;
-			for (Type t = inTarget.GetType(); f == null && t != null; t = t.BaseType)
-				f = t.GetField(inField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			Assert.NotNull(f);
-			f.SetValue(inTarget, inValue);
-		}
-
 		/// <summary>A results or popup group with no animation (tween ids "0").</summary>
 		private static G Group<G>(Component inParent, string inName) where G : MGUIGroup
 		{
@@ -105,6 +66,15 @@ namespace Game.Tests.MiniGames
 			SetSceneField(group, "_openTweenID", "0");
 			SetSceneField(group, "_closeTweenID", "0");
 			return group;
+		}
+
+		/// <summary>The carnival games' results popup with its score and ticket counters.</summary>
+		private static MGUICarnivalResultsGroup ResultsGroup(Component inUI)
+		{
+			MGUICarnivalResultsGroup results = Group<MGUICarnivalResultsGroup>(inUI, "results");
+			SetSceneField(results, "_scoreTicker", Child<UI_Tick>(results, "scoreTicker"));
+			SetSceneField(results, "_ticketsEarnedTicker", Child<UI_Tick>(results, "ticketsTicker"));
+			return results;
 		}
 
 		/// <summary>
@@ -139,16 +109,10 @@ namespace Game.Tests.MiniGames
 			}
 		}
 
-		/// <summary>A server "mm" message for the running game, as Xt/MinigameHandler passes it on.</summary>
-		private static void ServerSays(params string[] inCmdAndData)
-		{
-			CoreMessageManager.SendMessageOld("Network.mm", "message", new[] { "mm", "-1" }.Concat(inCmdAndData).ToArray());
-		}
-
-		private static void Tap(Camera inCamera, Transform inTarget)
+		private static void Tap(Camera inCamera, Transform inTarget, int inFingers = 1)
 		{
 			Vector3 p = inCamera.WorldToScreenPoint(inTarget.position);
-			Input.SetTouches(new Touch(0, new Vector2(p.x, p.y), TouchPhase.Began));
+			Input.SetTouches(Enumerable.Range(0, inFingers).Select(f => new Touch(f, new Vector2(p.x, p.y), TouchPhase.Began)).ToArray());
 			Player.Step();
 			Input.SetTouches();
 		}
@@ -167,7 +131,7 @@ namespace Game.Tests.MiniGames
 		{
 			var B = WhackAPhantom_Mole.EPhantomType.Black;
 			var types = new[] { B, WhackAPhantom_Mole.EPhantomType.Yellow, B, B, B, WhackAPhantom_Mole.EPhantomType.Red, B, B };
-			WhackAPhantom_GameManager game = NewGame<WhackAPhantom_GameManager>("90156", g =>
+			WhackAPhantom_GameManager game = Launch<WhackAPhantom_GameManager>("90156", g =>
 			{
 				g.gameLength = 5f;
 				g.gameIndex = 0;
@@ -204,21 +168,8 @@ namespace Game.Tests.MiniGames
 				g.mole = m;
 
 				WhackAPhantom_UIManager ui = Child<WhackAPhantom_UIManager>(g, "ui");
-				ui.obj_mainGameScreen = Child(ui, "screen");
-				ui.obj_xButton = Child(ui, "x");
-				ui.obj_timerUI = Child(ui, "timer");
-				ui.lbl_timerUI = Child<UILabel>(ui, "timerLabel");
-				ui.grp_mainHUD_score = Child(ui, "score");
-				ui.lbl_mainHUD_score = Child<UILabel>(ui, "scoreLabel");
-				ui.lbl_mainHUD_hiScore = Child<UILabel>(ui, "hiScoreLabel");
-				ui.pop_howToPlay = Child(ui, "howToPlay");
-				ui.pop_playAgain = Child(ui, "playAgain");
-				ui.pop_notEnoughGems = Child(ui, "notEnoughGems");
-				ui.pop_quitConfirmation = Child(ui, "quit");
-				ui.lbl_resultsPop_header = Child<UILabel>(ui, "resultsHeader");
-				ui._group_results = Group<MGUICarnivalResultsGroup>(ui, "results");
-				SetSceneField(ui._group_results, "_scoreTicker", Child<UI_Tick>(ui._group_results, "scoreTicker"));
-				SetSceneField(ui._group_results, "_ticketsEarnedTicker", Child<UI_Tick>(ui._group_results, "ticketsTicker"));
+				FillScene(ui);
+				ui._group_results = ResultsGroup(ui);
 				g.uiManager = ui;
 			});
 			Player.Run(types.Length + 2);
@@ -233,12 +184,13 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(WhackAPhantom_GameManager.EgameState.gameRunning, game.gameState);
 
 			// Each phantom is whacked as it comes up: 10, gold 20 x2, 30 x2, 40 x2, 50 x2, red
-			// (nothing, back to 10 x1), 10, 20.
+			// (nothing, back to 10 x1), 10, 20. The gold one is hit with two fingers at once: a
+			// hole scores once.
 			for (int i = 0; i < types.Length; i++)
 			{
 				WhackAPhantom_Hole hole = game.holes[i % 4];
 				Assert.True(Player.RunUntil(() => hole.mole.canBeHit, 60));
-				Tap(game.gameCamera, hole.transform);
+				Tap(game.gameCamera, hole.transform, i == 1 ? 2 : 1);
 				Player.Run(2);
 			}
 			Assert.Equal("320", game.uiManager.lbl_mainHUD_score.text);
@@ -260,7 +212,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void SmoothieMachineFiveCaughtFruitsOfTheFlavourMakeTheEmoteAWrongOneTakesALayer()
 		{
-			SMGameManager game = NewGame<SMGameManager>("90152", g =>
+			SMGameManager game = Launch<SMGameManager>("90152", g =>
 			{
 				g.cam = Child<Camera>(g, "camera");
 				g.enjoyText = Child(g, "enjoy");
@@ -339,7 +291,7 @@ namespace Game.Tests.MiniGames
 			SortingItemSpawner spawner = null;
 			SortingReceptacle binA = null, binB = null;
 			SortingInputManager input = null;
-			SortingGameManager game = NewGame<SortingGameManager>("90153", g =>
+			SortingGameManager game = Launch<SortingGameManager>("90153", g =>
 			{
 				GameObject itemA = Prefab("ItemA", typeof(Rigidbody), typeof(BoxCollider));
 				itemA.AddComponent<SortingItem>().sortingType = SortingItemType.A;
@@ -410,7 +362,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void TouchPoolLoggedCreatureSpillsGemsPaidInBatchesOf100()
 		{
-			TouchPoolGame game = NewGame<TouchPoolGame>("90154", g =>
+			TouchPoolGame game = Launch<TouchPoolGame>("90154", g =>
 			{
 				int types = (int)CreatureType.Count;
 				SetSceneField(g, "creatureCounts", new int[types]);
@@ -447,6 +399,31 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(101, game.GemsEarned);
 		}
 
+
+		[Fact]
+		public void TouchPoolGoldenRaySpillsThirtyGems()
+		{
+			TouchPoolGame game = Launch<TouchPoolGame>("90154", g =>
+			{
+				int types = (int)CreatureType.Count;
+				SetSceneField(g, "creatureCounts", new int[types]);
+				SetSceneField(g, "creatureCaptures", new int[types]);
+				SetSceneField(g, "creatureRewardRedeemed", new bool[types]);
+				g.gameCamera = Child<Camera>(g, "camera");
+				g.gemContainer = Child(g, "gems").transform;
+				g.gemPrefabs = new[] { Prefab("gem", typeof(Rigidbody)) };
+				g.creatureManager = Child<CreatureManager>(g, "creatures");
+				g.creatureManager.seaRays = new[] { Prefab("ray").AddComponent<Creature>() };
+				g.creatureManager.spawnLocation = new[] { Child(g, "spawn") };
+			});
+			Creature golden = Prefab("goldenRay").AddComponent<Creature>();
+			golden.creatureType = CreatureType.Ray;
+			golden.creatureID = 5;
+			game.OnCreatureCaptured(new TouchInfo { hoverCreature = golden, worldPos = Vector3.zero });
+			Assert.Equal(30, game.gemContainer.childCount);
+			Assert.True(game.GetCreatureCaptured(CreatureType.Ray, 5));
+		}
+
 		#endregion
 
 		#region SkeeBall
@@ -454,7 +431,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void SkeeBallScoresRingTimesMultiplierTheLitRingRaisesItAndTicketsArePaid()
 		{
-			SkeeBall_GameManager game = NewGame<SkeeBall_GameManager>("90151", g =>
+			SkeeBall_GameManager game = Launch<SkeeBall_GameManager>("90151", g =>
 			{
 				g.totalBalls = 2;
 				FillScene(g);
@@ -474,9 +451,7 @@ namespace Game.Tests.MiniGames
 				g.feedBallPrefab = Prefab("feedBall").AddComponent<SkeeBall_FeedBall>();
 				g.uiManager = Child<SkeeBall_UIManager>(g, "ui");
 				FillScene(g.uiManager);
-				g.uiManager._group_results = Group<MGUICarnivalResultsGroup>(g.uiManager, "results");
-				SetSceneField(g.uiManager._group_results, "_scoreTicker", Child<UI_Tick>(g.uiManager._group_results, "scoreTicker"));
-				SetSceneField(g.uiManager._group_results, "_ticketsEarnedTicker", Child<UI_Tick>(g.uiManager._group_results, "ticketsTicker"));
+				g.uiManager._group_results = ResultsGroup(g.uiManager);
 			});
 			Player.Run(10);
 			int gems = UserInfo.Me.Gems;
@@ -506,6 +481,8 @@ namespace Game.Tests.MiniGames
 			int score = values[lit] * 2;
 			Assert.Equal(score.ToString(), game.uiManager.lbl_mainHUD_score.text);
 			Assert.Equal("2", game.uiManager.lbl_mainHUD_multiplyer.text);
+			// The next ball gets another lit ring, never the same one.
+			Assert.NotEqual(lit, Array.FindIndex(game.ringHiLights, r => r.activeSelf));
 
 			// Ball 2 drops into the 10 ring (never lit), still x2; the last ball ends the round:
 			// tickets = score x 0.004, paid as gems after the 5-gem play.
@@ -516,6 +493,98 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(SkeeBall_GameManager.EgameState.results, game.gameState);
 			Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Gems == gems - 5 + (int)(score * 0.004f)));
 			Assert.Equal(score, MiniGameUserData.SkeeBall.GetHighScore());
+		}
+
+		#endregion
+
+		#region Scooped
+
+		private static IceCreamCone Cone(Component inParent, string inName)
+		{
+			IceCreamCone cone = Child<IceCreamCone>(inParent, inName);
+			cone.maxScoops = 7;
+			cone.coneSuccessFX = Child(cone, "success");
+			IceCreamScoop scoop = Prefab("scoop").AddComponent<IceCreamScoop>();
+			scoop.iceCream = new IceCreamScoop.Scoop { scoop = Child(scoop, "iceCream") };
+			scoop.iceCreamFail = new IceCreamScoop.Scoop { scoop = Child(scoop, "iceCreamFail") };
+			scoop.toppings = Enumerable.Range(0, 3).Select(i => Child(scoop, "topping" + i)).ToArray();
+			scoop.toppingsNoScoop = Enumerable.Range(0, 3).Select(i => Child(scoop, "toppingNoScoop" + i)).ToArray();
+			scoop.toppingsFail = Enumerable.Range(0, 3).Select(i => Child(scoop, "toppingFail" + i)).ToArray();
+			scoop.flavors = Enumerable.Range(0, 6).Select(i => new Material((Shader)null)).ToArray();
+			scoop.fx = Enumerable.Range(0, 6).Select(i => Child(scoop, "fx" + i)).ToArray();
+			cone.scoopPrefab = scoop;
+			return cone;
+		}
+
+		[Fact]
+		public void ScoopedFirstToFillTheFiveSeededConesWinsAndIsPaidTheWinnersGems()
+		{
+			ScoopedSelection[] counter = null;
+			ScoopedGameManager game = Launch<ScoopedGameManager>("90150", g =>
+			{
+				g.gameCamera = Child<Camera>(g, "camera");
+				g.gameCamera.transform.position = new Vector3(0f, 10f, 0f);
+				g.gameCamera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+				g.keyCone = Cone(g, "keyCone");
+				int n = 0;
+				foreach (ScoopedGameManager.Player player in new[] { g.player1, g.player2 })
+				{
+					n++;
+					player.position = Child(g, "seat" + n).transform;
+					player.cone = Cone(g, "cone" + n);
+					player.headTrackingBase = Child(g, "look" + n).transform;
+					player.headTracker = Child<FollowTarget>(g, "head" + n);
+					player.winnerFX = Child(g, "winner" + n);
+					player.finishedCones = Enumerable.Range(0, 5).Select(i => Child<DisplayCone>(g, "done" + n + i)).ToArray();
+					foreach (DisplayCone done in player.finishedCones)
+						done.scoops = new DisplayScoop[0];
+				}
+				// The counter: a tub or a topping for each selection, on the game's touch layer.
+				counter = Enumerable.Range(0, 9).Select(i =>
+				{
+					ScoopedSelection tub = Child<ScoopedSelection>(g, "tub" + i);
+					tub.selectionType = (ScoopedSelectionType)i;
+					tub.gameObject.layer = LayerMask.NameToLayer("MiniGame");
+					tub.transform.position = new Vector3(i * 1.5f - 6f, 0f, 0f);
+					tub.gameObject.AddComponent<BoxCollider>();
+					return tub;
+				}).ToArray();
+			}, inPVP: true);
+			int gems = UserInfo.Me.Gems;
+
+			// The server pairs the player with a rival and gives the seed the five cones are built
+			// from (sent again with "mr": offline the rivals' avatars, which the game waits for
+			// before it builds the cones from the pairing's seed, cannot load yet), then starts.
+			UserInfo me = UserInfo.Me.User;
+			CoreMessageManager.SendMessageOld("Network.ms", "message", new[] { "ms", "-1", "90150", me.sfsUserId.ToString(), "999", me.CurrentAvInfo.invId.ToString(), me.UserName, "1", "rival", "4242" });
+			ServerSays("mr", "4242");
+			ServerSays("start");
+			Player.RunSeconds(2f);
+			var cones = (System.Collections.Generic.List<ScoopedSelectionType>[])typeof(ScoopedGameManager).GetField("_cones", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
+			Assert.Equal(new[] { 1, 2, 4, 5, 7 }, cones.Select(c => c.Count).ToArray());
+
+			// A wrong tub empties the cone; then the player taps every cone's flavours and toppings
+			// in order and fills the five cones first.
+			Action<ScoopedSelectionType> tap = type =>
+			{
+				Vector3 p = game.gameCamera.WorldToScreenPoint(counter[(int)type].transform.position);
+				Input.SetMouse(p, 0, true);
+				Player.Step();
+				Input.SetMouse(p, 0, false);
+				Player.Step();
+			};
+			tap((ScoopedSelectionType)(((int)cones[0][0] + 1) % 6));
+			Player.RunSeconds(1f);
+			foreach (var cone in cones)
+				foreach (ScoopedSelectionType type in cone)
+				{
+					tap(type);
+					Player.RunSeconds(0.6f);
+				}
+
+			// The winner's gems (chart 27301: 15) come from the server.
+			Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Gems == gems + 15, 400));
+			Assert.True(game.player1.winnerFX.activeSelf);
 		}
 
 		#endregion

@@ -1,9 +1,15 @@
+using System.Collections.Generic;
 using System.Linq;
 using MiniGames;
+using MiniGames.Painting;
 using MiniGames.PhantomBlast;
 using MiniGames.PhantomVortexGame;
 using MiniGames.PopN;
+using MiniGames.PVPCheckers;
+using MiniGames.PVPHotAirBalloon;
+using MiniGames.PVPStack;
 using MiniGames.PvpTrivia;
+using MiniGames.PVPWoodChop;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.MiniGames.Games3Scene;
@@ -238,10 +244,24 @@ namespace Game.Tests.MiniGames
 
 		#region PhantomVortex
 
+		private static PVGameManager NewVortex()
+		{
+			PVGameManager game = NewGame<PVGameManager>("90135", g =>
+			{
+				g.boardDimensions = new Vector3(20f, 0f, 20f);
+				g.phantom = Prefab<PhantomMover>("phantom");
+				g.candy = Prefab<CandyEndGame>("candy");
+				g.lightTrap = Prefab<PhantomKiller>("lightShaft");
+				g.torch = Prefab<TorchMover>("torch");
+			});
+			game.MiniGameInit();
+			return game;
+		}
+
 		private static PhantomMover CatchOnePhantom(PVGameManager inGame)
 		{
 			PhantomMover phantom = null;
-			Assert.True(Player.RunUntil(() => (phantom = Object.FindObjectsOfType<PhantomMover>().FirstOrDefault(p => p.transform.parent != null)) != null, 300));
+			Assert.True(Player.RunUntil(() => (phantom = Object.FindObjectsOfType<PhantomMover>().FirstOrDefault(p => p.gameObject.activeInHierarchy)) != null, 300), "" + Player.LastException);
 			// The player steers the phantom into a lit shaft.
 			PhantomKiller shaft = inGame.lights.First(l => l != null && l.state == PhantomKiller.EState.on);
 			phantom.transform.position = shaft.transform.parent.position;
@@ -252,8 +272,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void PhantomVortexPaysPerCatchWhenTheLevelsPhantomsAreCaught()
 		{
-			PVGameManager game = NewGame<PVGameManager>("90135", g => g.boardDimensions = new Vector3(20f, 0f, 20f));
-			game.MiniGameInit();
+			PVGameManager game = NewVortex();
 			game.uiManager.BtnClicked_titleScreenPlay();
 			game.uiManager.BtnClicked_infoScreenClose();
 
@@ -278,8 +297,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void PhantomVortexPastSixPhantomsGetsFasterAndSpawnsSoonerDownToTheMinimum()
 		{
-			PVGameManager game = NewGame<PVGameManager>("90135", g => g.boardDimensions = new Vector3(20f, 0f, 20f));
-			game.MiniGameInit();
+			PVGameManager game = NewVortex();
 			game.PlayGame();
 			for (int i = 0; i < 5; i++)
 			{
@@ -293,6 +311,258 @@ namespace Game.Tests.MiniGames
 			}
 			Assert.Equal(2f + 8 * 0.2f, game.currentPhantomSpeed, 3);
 			Assert.Equal(0.75f, (float)GetField(game, "_currentDelayTime"), 3);
+		}
+
+		#endregion
+
+		#region PVPWoodChop
+
+		private static PVPWoodChopTreeTile ClearTile()
+		{
+			GameObject go = new GameObject("tile");
+			go.SetActive(false);
+			PVPWoodChopTreeTile_Simple tile = go.AddComponent<PVPWoodChopTreeTile_Simple>();
+			SetField(tile, "_obstacles", new GameObject[0]);
+			SetField(tile, "_obstacleFX", new GameObject[0]);
+			return tile;
+		}
+
+		private static PVPWoodChopPlayer WoodChopper(PVPWoodChopGameManager inGame, bool inLocal, PVPWoodChopTreeTile inTile)
+		{
+			PVPWoodChopTree tree = new GameObject("tree").AddComponent<PVPWoodChopTree>();
+			SetField(tree, "_isLocal", inLocal);
+			SetField(tree, "_tilePrefabs", new List<PVPWoodChopTreeTile> { inTile });
+			PVPWoodChopPlayer player = new GameObject(inLocal ? "player" : "opponent").AddComponent<PVPWoodChopPlayer>();
+			SetField(player, "_isLocal", inLocal);
+			SetField(player, "_targetTree", tree);
+			Fill(tree, new Dictionary<System.Type, object> { { typeof(PVPWoodChopGameManager), inGame } }, 1);
+			Fill(player, new Dictionary<System.Type, object> { { typeof(PVPWoodChopGameManager), inGame } }, 1);
+			return player;
+		}
+
+		[Fact]
+		public void PVPWoodChopMoreChopsIn15SecondsWins()
+		{
+			PVPWoodChopPlayer me = null;
+			PVPWoodChopGameManager game = NewGame<PVPWoodChopGameManager>("90130", g =>
+			{
+				SetField(g, "_miniGameData", new PVPWoodChopData { gemProbability = 0f });
+				PVPWoodChopTreeTile tile = ClearTile();
+				GameObjectPoolManager pool = new GameObject("pool").AddComponent<GameObjectPoolManager>();
+				pool.objectsToPool = new[] { new GameObjectPoolManager.ObjectPool { prefab = tile.gameObject, poolSize = 10 } };
+				SetField(g, "_pool", pool);
+				me = WoodChopper(g, true, tile);
+				WoodChopper(g, false, tile);
+			});
+			game.MiniGameInit();
+			ServerStarts("90130", "me", "them", "7");
+			Player.Run(3);
+			game.ReportHowToPlayClosed();
+			ServerSays("start");
+			game.ReportStartCountdownComplete();
+
+			// Five chops against the opponent's three, on clear tiles.
+			for (int i = 0; i < 5; i++)
+			{
+				me.DoChop(i % 2 == 0 ? Direction.Left : Direction.Right);
+				Player.Step();
+			}
+			for (int i = 0; i < 3; i++)
+			{
+				ServerSays("chop", "1");
+			}
+			Assert.Equal(5, game.PlayerScore);
+			Assert.Equal(3, game.OpponentScore);
+			Assert.Empty(GemsSent());
+
+			Player.RunSeconds(15f);
+			Player.RunSeconds(2f);
+			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
+			Assert.Equal(new[] { 250 }, GemsSent());
+		}
+
+		#endregion
+
+		#region Painting
+
+		private static void Stroke(float inX)
+		{
+			Input.SetMouse(new Vector3(inX, 100f, 0f), 0, true);
+			Player.Step();
+			Input.SetMouse(new Vector3(inX + 40f, 140f, 0f), 0, true);
+			Player.Step();
+			Input.SetMouse(new Vector3(inX + 40f, 140f, 0f), 0, false);
+			Player.Step();
+		}
+
+		private static void Key(KeyCode inKey)
+		{
+			Input.TapKey(inKey);
+			Player.Step();
+		}
+
+		private static int[] Visible(PaintingCanvas inCanvas)
+		{
+			var queue = (LinkedList<PaintAction>)GetField(inCanvas, "_paintQueue");
+			return queue.Select(a => (int)a.points[0].x).ToArray();
+		}
+
+		[Fact]
+		public void PaintingUndoesAndRedoesStrokesWithinItsBuffer()
+		{
+			Player.Reset();
+			Input.Reset();
+			PaintingCanvas canvas = new GameObject("canvas").AddComponent<PaintingCanvas>();
+			canvas.paintActionBufferSize = 3;
+			canvas.minMoveDistance = 5f;
+			canvas.checkInputOverNGUI = false;
+			Fill(canvas, new Dictionary<System.Type, object>(), 1);
+			Player.Step();
+
+			// Two strokes, Z takes the last back, X brings it again.
+			Stroke(10f);
+			Stroke(20f);
+			Assert.Equal(new[] { 10, 20 }, Visible(canvas));
+			Assert.True(((List<PaintAction>)GetField(canvas, "_paintActions"))[1].points.Count > 2);
+			Key(KeyCode.Z);
+			Assert.Equal(new[] { 10 }, Visible(canvas));
+			Key(KeyCode.X);
+			Assert.Equal(new[] { 10, 20 }, Visible(canvas));
+
+			// A new stroke after an undo drops what could be redone.
+			Key(KeyCode.Z);
+			Stroke(30f);
+			Key(KeyCode.X);
+			Assert.Equal(new[] { 10, 30 }, Visible(canvas));
+
+			// The buffer holds three strokes: the oldest goes to the permanent layer and can no
+			// longer be undone.
+			Stroke(40f);
+			Stroke(50f);
+			Assert.Equal(new[] { 30, 40, 50 }, Visible(canvas));
+			Key(KeyCode.Z);
+			Key(KeyCode.Z);
+			Key(KeyCode.Z);
+			Key(KeyCode.Z);
+			Assert.Empty(Visible(canvas));
+			Key(KeyCode.X);
+			Assert.Equal(new[] { 30 }, Visible(canvas));
+		}
+
+		#endregion
+
+		#region PVPHotAirBalloon
+
+		[Fact]
+		public void PVPHotAirBalloonOpponentsBalloonFollowsTheServerThroughItsThreeStages()
+		{
+			PVPHotAirBalloonGameManager game = NewGame<PVPHotAirBalloonGameManager>("90128");
+			game.MiniGameInit();
+
+			// The opponent's balloon as the scene holds it: inflate, three ropes, float.
+			GameObject holder = new GameObject("opponentBalloon");
+			holder.SetActive(false);
+			PVPHotAirBalloonBlowUp blowUp = holder.AddComponent<PVPHotAirBalloonBlowUp>();
+			SetField(blowUp, "_isLocal", false);
+			SetField(blowUp, "_targetScale", 1f);
+			PVPHotAirBalloonCutRopes cutRopes = holder.AddComponent<PVPHotAirBalloonCutRopes>();
+			SetField(cutRopes, "_isLocal", false);
+			List<PVPHotAirBalloonRope> ropes = Enumerable.Range(0, 3).Select(i => new GameObject("rope" + i).AddComponent<PVPHotAirBalloonRope>()).ToList();
+			SetField(cutRopes, "_ropes", ropes);
+			PVPHotAirBalloonFloatUp floatUp = holder.AddComponent<PVPHotAirBalloonFloatUp>();
+			PVPHotAirBalloonBalloonController balloon = holder.AddComponent<PVPHotAirBalloonBalloonController>();
+			SetField(balloon, "_blowUp", blowUp);
+			SetField(balloon, "_cutRopes", cutRopes);
+			SetField(balloon, "_floatUp", floatUp);
+			Fill(blowUp, new Dictionary<System.Type, object>(), 1);
+			holder.SetActive(true);
+			Player.Step();
+			Assert.False(blowUp.enabled);
+
+			// The server starts the round: the balloon inflates as the opponent pumps; a broken
+			// pump (NaN) is ignored; at full size the ropes come next.
+			ServerSays("start");
+			Assert.True(blowUp.enabled);
+			ServerSays("pump", "0.5", "0.1");
+			Player.Step();
+			Assert.True(blowUp.Progress > 0.4f && blowUp.Progress < 0.6f);
+			ServerSays("pump", "NaN", "0.1");
+			Assert.True(blowUp.Progress < 0.6f);
+			ServerSays("pump", "1", "0.2");
+			Player.Step();
+			Assert.False(blowUp.enabled);
+			Assert.True(cutRopes.enabled);
+
+			// Ropes: a repeat and an unknown rope change nothing; the third cut frees the balloon.
+			ServerSays("cutrope", "0");
+			ServerSays("cutrope", "0");
+			ServerSays("cutrope", "7");
+			ServerSays("cutrope", "1");
+			Assert.True(cutRopes.enabled);
+			ServerSays("cutrope", "2");
+			Assert.All(ropes, r => Assert.False(r.gameObject.activeSelf));
+			Assert.True(floatUp.enabled);
+
+			// The opponent's swipe pushes it up.
+			float y = holder.transform.position.y;
+			ServerSays("swipe", "40");
+			Player.Run(5);
+			Assert.True(holder.transform.position.y > y);
+		}
+
+		#endregion
+
+		#region PVPCheckers
+
+		[Theory]
+		[InlineData("0", EWinCondition.SUCCESS)]
+		[InlineData("1", EWinCondition.FAILURE)]
+		[InlineData("-1", EWinCondition.TIE)]
+		public void PVPCheckersServersGameOverPaysAtLeastTheMinimumInFifties(string inWinner, EWinCondition inResult)
+		{
+			CheckerManager game = NewGame<CheckerManager>("90127");
+			game.MiniGameInit();
+			// We invited (seat 0); the opponent is seat 1.
+			ServerStarts("90127", "room", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
+			ServerSays("gameover", inWinner);
+			Assert.Equal(inResult, game.winCondition);
+			Assert.Equal(CheckerManager.CheckersGameState.GameEnded, game.gameState);
+			// A game over in seconds pays the minimum, 50; a loss halves it, floored to a
+			// multiple of 50 but never below the minimum.
+			Assert.Equal(new[] { 50 }, GemsSent());
+		}
+
+		#endregion
+
+		#region PVPStack
+
+		[Fact]
+		public void PVPStackJudgesHeightAccuracyAndGemsAndPaysTheCategoriesPlusTheWin()
+		{
+			PVPStackGame game = NewGame<PVPStackGame>("90129", g => SetField(g, "_miniGameData", new PVPStackData
+			{
+				gemComboLevels = new[] { 1, 3 },
+				gemComboLevelAmounts = new[] { 5, 10 },
+				stackBonusHeights = new int[0],
+				stackBonusGemAmounts = new int[0]
+			}));
+			game.MiniGameInit();
+			ServerStarts("90129", "room", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
+
+			// Our stacker reports a streak of three combos (5, 5, then 10 from the third), then a
+			// miss; the opponent's one combo pays 5.
+			game.OnPlayerComboScoreChange(1);
+			game.OnPlayerComboScoreChange(1);
+			game.OnPlayerComboScoreChange(1);
+			game.OnPlayerComboScoreChange(-1);
+			game.OnOpponentComboScoreChange(1);
+
+			// The round ends with two equal (empty) stacks: height and accuracy are ties (both get
+			// the category gems), the gem count is ours; one point to none wins.
+			game.OnGameFinished();
+			Player.RunSeconds(15f);
+			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
+			Assert.Equal(new[] { 20 + 3 * 50 + 150 }, GemsSent());
 		}
 
 		#endregion

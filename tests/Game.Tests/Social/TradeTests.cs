@@ -1,30 +1,30 @@
-using System.Collections.Generic;
-using UnityEngine;
-using Xt;
+using Game.Tests.DenShop;
 using Xunit;
 
 namespace Game.Tests.Social
 {
     /// <summary>
-    /// Trade: another player's trade list ("tl"), a trade asked of this player ("tr") and its end
-    /// (rejected by the other side, "trf"), through the router and the program's TradeManager.
+    /// Trade, logged in offline: another player's trade list ("tl"), a trade asked of this player
+    /// ("tr") and its end ("trf"), pushed as the server sends them (no stand-in keeps a second
+    /// player's items), through the router and the program's TradeManager to the trade windows'
+    /// "Network.tresp".
     /// </summary>
-    public class TradeTests
+    public class TradeTests : System.IDisposable
     {
+        readonly DenShopWorld _world = new DenShopWorld();
+
+        public void Dispose() { _world.Dispose(); TradeManager.currentTrade = null; }
+
         [Fact]
         public void TradeListThenARequestThatFails()
         {
-            Player.Reset();
-            CoreMessageManager.ClearListeners();
-            UserInfo.Clear();
             TradeManager.currentTrade = null;
-            new GameObject("server").AddComponent<FakeServerManager>();
             UserInfo seller = UserInfo.Create("Trader", UserNameStatus.Moderated);
             UserInfo listed = null;
             CoreMessageManager.AddListener("Network.tl", m => listed = m.GetParam<UserInfo>("userInfo"));
 
             // tl: user, counts (avatar, pet, den item, den audio), then each item.
-            XtRouter.OnStringMessage(new[] { "tl", "-1", "Trader", "1", "0", "0", "1",
+            SocialWorld.Push(new[] { "tl", "-1", "Trader", "1", "0", "0", "1",
                 "500", "31", "1", "2", "3", "4", "600", "32" });
             Assert.Same(seller, listed);
             Assert.Equal(2, seller.tradeItems.Count);
@@ -34,7 +34,7 @@ namespace Game.Tests.Social
             // tr: Trader asks for my item 9 and offers a den item.
             object asked = null;
             CoreMessageManager.AddListener("OnTradeRequest", m => asked = m.GetParam<TradeInfo>("trade"));
-            XtRouter.OnStringMessage(new[] { "tr", "-1", "Trader", "2", ((int)TradeItemType.AvatarAccessory).ToString(), "9",
+            SocialWorld.Push(new[] { "tr", "-1", "Trader", "2", ((int)TradeItemType.AvatarAccessory).ToString(), "9",
                 "0", "0", "1", "0", "700", "44", "1", "1", "1", "1" });
             Assert.NotNull(TradeManager.currentTrade);
             Assert.Same(TradeManager.currentTrade, asked);
@@ -44,9 +44,12 @@ namespace Game.Tests.Social
             Assert.Equal("700", TradeManager.currentTrade.offeredItems[0].defId);
 
             TradeFailureType? failure = null;
+            bool? success = null;
             CoreMessageManager.AddListener("OnTradeFailed", m => failure = m.GetParam<TradeFailureType>("failureType"));
-            XtRouter.OnStringMessage(new[] { "trf", "-1", ((int)TradeFailureType.Busy).ToString() });
+            CoreMessageManager.AddListener("Network.tresp", m => success = m.GetParam<bool>("success"));
+            SocialWorld.Push(new[] { "trf", "-1", ((int)TradeFailureType.Busy).ToString() });
             Assert.Equal(TradeFailureType.Busy, failure);
+            Assert.False(success);
             Assert.Null(TradeManager.currentTrade);
             Assert.Equal("Trader", TradeManager.lastTradeUsername);
         }

@@ -32,16 +32,9 @@ namespace Game.Tests.MiniGames
 		/// </summary>
 		internal T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects = null, bool inPVP = false, bool inLaunch = false) where T : MiniGameBase
 		{
-			_world = new DenShopWorld();
-			AvatarBuyMessage bought = null;
-			CoreMessageManager.AddListener<AvatarBuyMessage>("Network.aa", m => bought = m);
-			AvatarXtHandler.RequestAvatarAdd("2", "-1", "-1", "-1");
-			Assert.True(DenShopWorld.Wait(() => bought != null));
-			UserInfo.Me.User.CurrentAvInfo = UserInfo.Me.AvatarList[0];
+			LoggedInInTown();
 			if (inPVP)
 				new GameObject("PostPVPManager").AddComponent<PostPVPManager>();
-			MinigameXtHandler.Init();
-			_startGems = UserInfo.Me.Gems;
 
 			T game = null;
 			Action<string> scene = inScene =>
@@ -55,19 +48,17 @@ namespace Game.Tests.MiniGames
 					inSceneObjects(game);
 				root.SetActive(true);
 			};
+			// The game's level holds the game.
+			string gameScene = RoomManager.FindLevelDef(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID(inMiniGameID).levelRef).UnityLevelName;
+			SceneManager.SceneLoader = inScene =>
+			{
+				if (inScene == gameScene)
+					scene(inScene);
+				else
+					new GameObject(inScene).AddComponent<LevelBase>();
+			};
 			if (inLaunch)
 			{
-				// The player comes from the town; the game's level holds the game.
-				string gameScene = RoomManager.FindLevelDef(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID(inMiniGameID).levelRef).UnityLevelName;
-				SceneManager.SceneLoader = inScene =>
-				{
-					if (inScene == gameScene)
-						scene(inScene);
-					else
-						new GameObject(inScene).AddComponent<LevelBase>();
-				};
-				GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-				Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef != null && !LevelManager.IsLoading, 300));
 				SharedUtils.LoadMiniGame(inMiniGameID);
 			}
 			else
@@ -79,6 +70,25 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => game != null && game.IsManagedStarted, 300));
 			Player.Run(2);
 			return game;
+		}
+
+		/// <summary>
+		/// Logged in offline with an avatar on, in the town (a level whose root is a plain level).
+		/// </summary>
+		internal void LoggedInInTown()
+		{
+			CoreLoadingManager.IsLoading = false;
+			_world = new DenShopWorld();
+			AvatarBuyMessage bought = null;
+			CoreMessageManager.AddListener<AvatarBuyMessage>("Network.aa", m => bought = m);
+			AvatarXtHandler.RequestAvatarAdd("2", "-1", "-1", "-1");
+			Assert.True(DenShopWorld.Wait(() => bought != null));
+			UserInfo.Me.User.CurrentAvInfo = UserInfo.Me.AvatarList[0];
+			MinigameXtHandler.Init();
+			SceneManager.SceneLoader = inScene => new GameObject(inScene).AddComponent<LevelBase>();
+			GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef != null && !LevelManager.IsLoading, 300));
+			_startGems = UserInfo.Me.Gems;
 		}
 
 		/// <summary>A server "mm" message for the running game, as Xt/MinigameHandler passes it on.</summary>
@@ -116,6 +126,49 @@ namespace Game.Tests.MiniGames
 			GameObject go = new GameObject(inName);
 			go.SetActive(false);
 			return go;
+		}
+	}
+
+	/// <summary>
+	/// The lobby and the PVP invites, as the server's messages come in through the router.
+	/// </summary>
+	public class LobbyAndPvpTests : MiniGameTestBase
+	{
+		[Fact]
+		public void LobbyKeepsTheServersMembersAndCountsDownUntilAnAbort()
+		{
+			LoggedInInTown();
+			new GameObject("LobbyManager").AddComponent<LobbyManager>();
+			Player.Run(2);
+
+			NetworkManager.instance.OnStrMessageReceived(new[] { "lj", "-1", "1", "7", "90113", "me" });
+			NetworkManager.instance.OnStrMessageReceived(new[] { "lu", "-1", "1", "other" });
+			Player.Run(2);
+			Assert.Equal(7, LobbyManager.MyLobbyInfo.id);
+			Assert.Equal(new[] { "me", "other" }, LobbyManager.MyLobbyInfo.players);
+
+			NetworkManager.instance.OnStrMessageReceived(new[] { "lcd", "-1", "3" });
+			Player.RunSeconds(1f);
+			Assert.InRange(LobbyManager.Countdown, 1.8f, 2.1f);
+			NetworkManager.instance.OnStrMessageReceived(new[] { "lu", "-1", "0", "other" });
+			NetworkManager.instance.OnStrMessageReceived(new[] { "la", "-1" });
+			Player.Run(2);
+			Assert.Equal(0f, LobbyManager.Countdown);
+			Assert.Equal(new[] { "me" }, LobbyManager.MyLobbyInfo.players);
+		}
+
+		[Fact]
+		public void AnInviteNobodyCanTakeEndsAndAllowsTheNext()
+		{
+			LoggedInInTown();
+			string ended = null;
+			CoreMessageManager.AddListener("Nework.mpic", m => ended = m.GetParam<string>("message"));
+
+			MinigameXtHandler.sendMinigamePvpInvite("90113", "buddy");
+			Assert.False(MinigameXtHandler.canSendPvpInvite());
+			Assert.True(Player.RunUntil(() => ended != null, 30));
+			Assert.Equal("1", ended);
+			Assert.True(MinigameXtHandler.canSendPvpInvite());
 		}
 	}
 

@@ -1,22 +1,23 @@
-using System.Collections.Generic;
+using Game.Tests.DenShop;
 using UnityEngine;
-using Xt;
 using Xunit;
 
 namespace Game.Tests.Social
 {
     /// <summary>
-    /// Packs: searching ("#ps"), the name check ("#pcn"), and the hideout's loyalty chest and gem
-    /// tree ("#pla"), through the router into the program's PackManager.
+    /// Packs, logged in offline: searching ("#ps"), the name check ("#pcn"), and the hideout's
+    /// loyalty chest ("#pla"), through PackManager and PackXtHandler; the answers are pushed as the
+    /// server sends them (no stand-in keeps packs).
     /// </summary>
-    public class PackTests
+    public class PackTests : System.IDisposable
     {
+        readonly DenShopWorld _world = new DenShopWorld();
+
+        public void Dispose() { _world.Dispose(); }
+
         [Fact]
         public void SearchNameCheckAndHideoutRewards()
         {
-            Player.Reset();
-            CoreMessageManager.ClearListeners();
-            UserInfo.Clear();
             var go = new GameObject("packs");
             var packs = go.AddComponent<PackManager>();
             go.AddComponent<PackEventManager>();
@@ -26,7 +27,7 @@ namespace Game.Tests.Social
             // moderated, members, created, 9 crest fields).
             PackInfo[] found = null;
             packs.SearchForPacks(PackAlpha.ANY, "Wolves", false, p => found = p);
-            XtRouter.OnStringMessage(new[] { "#ps", "-1", "1", "501", "1", "0", "Alpha", "2", "0", "Wolves", "1", "3", "1700000000",
+            SocialWorld.Push(new[] { "#ps", "-1", "1", "501", "1", "0", "Alpha", "2", "0", "Wolves", "1", "3", "1700000000",
                 "1", "2", "3", "4", "5", "6", "7", "8", "9" });
             Assert.Single(found);
             Assert.Equal("Alpha", found[0].ownerUsername);
@@ -34,10 +35,11 @@ namespace Game.Tests.Social
 
             PackNameCheckMessage check = null;
             CoreMessageManager.AddListener<PackNameCheckMessage>("Network.#pcn", m => check = m);
-            XtRouter.OnStringMessage(new[] { "#pcn", "-1", ((int)PackResponse.ERROR_NAME_TAKEN).ToString() });
+            PackXtHandler.RequestCheckName("Wolves");
+            SocialWorld.Push(new[] { "#pcn", "-1", ((int)PackResponse.ERROR_NAME_TAKEN).ToString() });
             Assert.Equal(PackResponse.ERROR_NAME_TAKEN, check.PackResponse);
 
-            XtRouter.OnStringMessage(new[] { "#pla", "-1", "1", "1" });
+            SocialWorld.Push(new[] { "#pla", "-1", "1", "1" });
             Assert.True(packs.packLootAvailable);
             packs.LootChestRedeemed();
             Assert.False(packs.packLootAvailable);

@@ -1,0 +1,56 @@
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests.Social
+{
+    /// <summary>
+    /// Mail (jags) between Alice (the program: JagXtHandler and JagManager) and Bob on the server
+    /// stand-in: a pushed card, the inbox ("el"), reading ("er"), deleting ("ed"), and sending
+    /// ("es") with the per-session limit for a player who is not a buddy.
+    /// </summary>
+    public class MailTests : System.IDisposable
+    {
+        readonly SocialWorld _world = new SocialWorld();
+
+        public void Dispose() { _world.Dispose(); }
+
+        [Fact]
+        public void ReceiveListReadDeleteAndTheSessionLimitOnSending()
+        {
+            _world.BobLogsIn();
+            _world.Bob("es", "Alice", "17388", "17387", ((int)JagInfo.JagMessageType.LIMITED).ToString(), "Hello there");
+            Assert.True(_world.Wait(() => _world.Jags.JagList.Count == 1));
+            JagInfo pushed = _world.Jags.JagList.First();
+            Assert.Equal("Bob", pushed.SenderUserName);
+            Assert.False(pushed.IsRead);
+            Assert.Equal(1, UserInfo.Me.NumUnreadJags);
+
+            _world.Bob("es", "Alice", "17388", "17387", ((int)JagInfo.JagMessageType.LIMITED).ToString(), "Again");
+            Assert.True(_world.Wait(() => _world.Jags.JagList.Count == 2));
+            bool listed = false;
+            CoreMessageManager.AddListener("OnJagListUpdated", m => listed = true);
+            JagXtHandler.RequestJagList();
+            Assert.True(_world.Wait(() => listed));
+            Assert.Equal(2, _world.Jags.JagList.Count);
+
+            JagXtHandler.RequestJagRead(pushed.MessageID);
+            Assert.True(_world.Wait(() => _world.Jags.GetJagByID(pushed.MessageID).IsRead));
+            JagXtHandler.RequestDeleteJags(pushed.MessageID);
+            Assert.True(_world.Wait(() => _world.Jags.GetJagByID(pushed.MessageID) == null));
+            Assert.Single(_world.Jags.JagList);
+
+            // Five cards a session to a player who is not a buddy; the sixth is refused here.
+            JagXtHandler.ResetMessagedPlayers();
+            bool? refused = null;
+            CoreMessageManager.AddListener("Network.es", m => refused = !m.GetParam<bool>("success"));
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(JagXtHandler.RequestSendJag("Bob", "17388", "17387", JagInfo.JagMessageType.LIMITED, "Hi " + i));
+            }
+            Assert.True(_world.BobGets("ep", d => d[7] == "Hi 4"));
+            Assert.False(JagXtHandler.RequestSendJag("Bob", "17388", "17387", JagInfo.JagMessageType.LIMITED, "Hi again"));
+            Assert.True(refused);
+            Assert.Equal(5, _world.BobGot.Count(d => d[0] == "ep"));
+        }
+    }
+}
