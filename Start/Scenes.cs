@@ -115,6 +115,17 @@ namespace GameStart
 			{ "MG_ClawMachine", new KeyValuePair<string, string>("MiniGames.ClawMachine.Claw3DGameManager", "27649") },
 			{ "MG_Cookoff", new KeyValuePair<string, string>("MiniGames.Cookoff.CookoffGameManager", "90108") },
 			{ "MG_CottonCandy", new KeyValuePair<string, string>("MiniGames.CottonCandy.CottonCandy_GM", "90109") },
+			{ "MG_DogJump", new KeyValuePair<string, string>("MiniGames.DogJump.DogJumpManager", "90110") },
+			{ "MG_FallingPhantoms", new KeyValuePair<string, string>("MiniGames.FallingPhantoms.FallingPhantomsGameManager", "90111") },
+			{ "MG_FingerDodge", new KeyValuePair<string, string>("MiniGames.FingerDodge.FingerDodgeGameManager", "90112") },
+			{ "MG_FourGem", new KeyValuePair<string, string>("MiniGames.FourGem.FourGemGameManager", "90113") },
+			{ "MG_GemBreaker", new KeyValuePair<string, string>("MiniGames.GemBreaker.GemBreakerGame", "90114") },
+			{ "MG_HiddenImage", new KeyValuePair<string, string>("MiniGames.HiddenImage.HiddenImageGameManager", "90115") },
+			{ "MG_HorseRace", new KeyValuePair<string, string>("MiniGames.HorseRace.HorseRaceGameManager", "90116") },
+			{ "MG_HorseRacePVP", new KeyValuePair<string, string>("MiniGames.HorseRacePVP.HorseRacePVPGameManager", "90117") },
+			{ "MG_HotCocoaMachine", new KeyValuePair<string, string>("MiniGames.HotCocoaMachine.HCMGameManager", "90118") },
+			{ "MG_JourneysMineSweeper", new KeyValuePair<string, string>("MiniGames.JourneysMineSweeper.JourneysMineSweeperGameManager", "90119") },
+			{ "MG_LongShot", new KeyValuePair<string, string>("MiniGames.LongShot.LongShotGameManager", "90120") },
 			{ "MG_MadLibs", new KeyValuePair<string, string>("MiniGames.MadLibs.MadLibsGameManager", "90121") },
 			{ "MG_Marbles", new KeyValuePair<string, string>("MiniGames.Marbles.MarblesGameManager", "90122") },
 			{ "MG_Match3", new KeyValuePair<string, string>("MiniGames.Match3.Match3GameManager", "90123") },
@@ -132,7 +143,14 @@ namespace GameStart
 			{ "MG_PillBugs", new KeyValuePair<string, string>("MiniGames.PillBugs.PillBugsGameManager", "90136") },
 			{ "MG_PopN", new KeyValuePair<string, string>("MiniGames.PopN.PopNGameManager", "90137") },
 			{ "MG_Pushy", new KeyValuePair<string, string>("MiniGames.Pushy.PushyGameManager", "90138") },
-			{ "MG_PvpTrivia", new KeyValuePair<string, string>("MiniGames.PvpTrivia.PvpTriviaGameManager", "90139") }
+			{ "MG_PvpTrivia", new KeyValuePair<string, string>("MiniGames.PvpTrivia.PvpTriviaGameManager", "90139") },
+			{ "MG_Scooped", new KeyValuePair<string, string>("MiniGames.Scooped.ScoopedGameManager", "90150") },
+			{ "MG_SkeeBall", new KeyValuePair<string, string>("MiniGames.SkeeBall.SkeeBall_GameManager", "90151") },
+			{ "MG_SmoothieMachine", new KeyValuePair<string, string>("MiniGames.SmoothieMachine.SMGameManager", "90152") },
+			{ "MG_Sorting", new KeyValuePair<string, string>("MiniGames.Sorting.SortingGameManager", "90153") },
+			{ "MG_TouchPool", new KeyValuePair<string, string>("MiniGames.TouchPool.TouchPoolGame", "90154") },
+			{ "MG_TreasureHunt", new KeyValuePair<string, string>("MiniGames.TreasureHunt.TreasureHuntsGameManager", "20979") },
+			{ "MG_WhackAPhantom", new KeyValuePair<string, string>("MiniGames.WhackAPhantom.WhackAPhantom_GameManager", "90156") }
 		};
 
 		/// <summary>

@@ -238,7 +238,7 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
     /// Returns at once; inFinishedUpdateCallback fires when the info update completes. Returns null
     /// if the prefab is missing or failed to load.
     /// </summary>
-    public static ActorBase CreateAvatarNow(string inActorPrefabDefID, ActorInfo inAvatarInfo, Vector3 inPosition, Quaternion inRotation, System.Action<ActorInfo> inFinishedUpdateCallback) {
+    public static ActorBase CreateAvatarNow(string inActorPrefabDefID, ActorInfo inAvatarInfo, Vector3 inPosition, Quaternion inRotation, System.Action<ActorInfo> inFinishedUpdateCallback = null) {
         GameObject loadedActor = GetActorPrefabWithDefID(inActorPrefabDefID);
         if (null == loadedActor) return null;
         GameObject nActor = GameObject.Instantiate(loadedActor, inPosition, inRotation) as GameObject;

@@ -30,6 +30,29 @@ public class CoreLoadingManager : CoreManagerBase<CoreLoadingManager>
 		set { _queueMessages = value; }
 	}
 
+	/// <summary>
+	/// The loading state goes with the last loading manager (a reset tears the game down).
+	/// </summary>
+	public override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (instance == null)
+		{
+			ResetLoadingState();
+		}
+	}
+
+	/// <summary>
+	/// Nothing loading, fading or held: for a teardown, and when the runner of the fades (GCR) goes.
+	/// </summary>
+	public static void ResetLoadingState()
+	{
+		IsLoading = false;
+		IsFading = false;
+		_queueMessages = false;
+		_screenUp = false;
+	}
+
 	private static void OnLoadingUIOpened(Message inMessage)
 	{
 		_opened = true;

@@ -1,7 +1,7 @@
 using LitJson;
 
 /// <summary>
-/// The offline server's den answers: placing den items (ds), the den's music (dms), changing room
+/// The offline server's den answers: the inventory after the login (ii/dil/dml), placing den items (ds), the den's music (dms), changing room
 /// (dc), hotspot items (dob/dos), den pets (dda), showcase dens (dh), recycling rooms, music,
 /// hotspot items and avatars (drr/dmr/dor/ak). The player is alone in the den, so each answer goes
 /// back to the player only.
@@ -52,6 +52,42 @@ public partial class FakeServerManager
 				ioHandled = true;
 				break;
 		}
+	}
+
+	/// <summary>
+	/// After the login: the account's clothing (ii), den items (dil) and den music (dml) from the
+	/// save, as the server sends them.
+	/// </summary>
+	private void PushInventory()
+	{
+		System.Collections.Generic.List<string> clothing = new System.Collections.Generic.List<string> { "ii", FROM_SERVER, "0" };
+		System.Collections.Generic.List<string> denItems = new System.Collections.Generic.List<string> { "dil", FROM_SERVER, "0" };
+		System.Collections.Generic.List<string> music = new System.Collections.Generic.List<string> { "dml", FROM_SERVER, "0" };
+		JsonData items = List("items");
+		for (int k = 0; k < items.Count; k++)
+		{
+			string invId = items[k]["invId"].ToString(), defId = (string)items[k]["defId"];
+			switch ((string)items[k]["kind"])
+			{
+				case "clothing":
+					// def, inv id, four colours, the avatars wearing it
+					clothing.AddRange(new[] { defId, invId, "-1", "-1", "-1", "-1", string.Empty });
+					break;
+				case "denItem":
+					// inv id, def, placed, four colours
+					denItems.AddRange(new[] { invId, defId, items[k].Keys.Contains("placed") && (bool)items[k]["placed"] ? "1" : "0", "-1", "-1", "-1", "-1" });
+					break;
+				case "denAudio":
+					music.AddRange(new[] { invId, defId });
+					break;
+			}
+		}
+		clothing[2] = ((clothing.Count - 3) / 7).ToString();
+		denItems[2] = ((denItems.Count - 3) / 7).ToString();
+		music[2] = ((music.Count - 3) / 2).ToString();
+		Reply(clothing.ToArray());
+		Reply(denItems.ToArray());
+		Reply(music.ToArray());
 	}
 
 	/// <summary>
@@ -183,7 +219,8 @@ public partial class FakeServerManager
 
 	/// <summary>
 	/// ds: count, then per item invId, inUse and (when in use) x, y, z, packed rotation, portal id.
-	/// The placement is kept on the saved item and echoed as the den state.
+	/// The placement is kept on the saved item and echoed as the den state (the portal as its db
+	/// user id and user name).
 	/// </summary>
 	private void HandleDenState(string[] inParams)
 	{
@@ -208,14 +245,14 @@ public partial class FakeServerManager
 				sent++;
 				continue;
 			}
-			string x = Param(inParams, i++), y = Param(inParams, i++), z = Param(inParams, i++), rot = Param(inParams, i++);
-			i++; // portal id
+			string x = Param(inParams, i++), y = Param(inParams, i++), z = Param(inParams, i++), rot = Param(inParams, i++), portal = Param(inParams, i++);
 			if (item == null)
 			{
 				continue;
 			}
 			item["placed"] = true;
-			reply.AddRange(new[] { invId, "1", (string)item["defId"], x, y, z, rot, "-1", "-1", "-1", "-1", "0", "" });
+			// A portal's target comes back with its owner's name (offline only the player's own den, db id 1).
+			reply.AddRange(new[] { invId, "1", (string)item["defId"], x, y, z, rot, "-1", "-1", "-1", "-1", portal == "1" ? portal : "0", portal == "1" ? (string)Save["userName"] : string.Empty });
 			sent++;
 		}
 		Store();

@@ -137,6 +137,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		// Offline there are no buddies and nobody is blocked.
 		Reply("bul", FROM_SERVER, "0", "0");
 		Reply("bll", FROM_SERVER, "0");
+		PushInventory();
 		// The in-app products on offer (every row of the chart).
 		List<string> products = new List<string> { "yil", FROM_SERVER };
 		foreach (IAPDef iap in ChartDataObject<IAPDef, IAPChartData>.instance.defList)
@@ -336,7 +337,11 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 
 	private void Store()
 	{
-		PlayerPrefs.SetString(SAVE_KEY, _save.ToJson());
+		// Written afresh: JsonData.ToJson() keeps its first text, and a change inside a nested
+		// value (a user var, an avatar) does not clear it.
+		JsonWriter writer = new JsonWriter();
+		_save.ToJson(writer);
+		PlayerPrefs.SetString(SAVE_KEY, writer.ToString());
 		PlayerPrefs.Save();
 	}
 
@@ -918,6 +923,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			}
 		}
 		Reply("yiv", FROM_SERVER, "1", productId);
+		Reply("cu", FROM_SERVER, ((int)CurrencyType.Sapphires).ToString(), Save["sapphires"].ToString());
 	}
 
 	/// <summary>

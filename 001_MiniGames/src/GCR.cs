@@ -21,4 +21,13 @@ public class GCR : MonoBehaviour
 			return _instance;
 		}
 	}
+
+	private void OnDestroy()
+	{
+		// The coroutines die with their runner, and the load-screen fades among them.
+		if (_instance == this)
+		{
+			CoreLoadingManager.ResetLoadingState();
+		}
+	}
 }

@@ -43,6 +43,18 @@ public class LevelManager : SingletonManagerBase<LevelManager>
 		Dbg.LogWarning("LevelManager.TeleportToLevel: no room manager to load " + inLevelDefIDOrName);
 	}
 
+	/// <summary>
+	/// A load in progress goes with the last level manager (a reset tears the game down).
+	/// </summary>
+	public override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (instance == null)
+		{
+			IsLoading = false;
+		}
+	}
+
 	public static void LoadLevelAdditive(string inSceneName)
 	{
 		IsLoading = true;

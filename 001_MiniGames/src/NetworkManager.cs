@@ -346,8 +346,11 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 		Environment.SetEnvironmentVariable("MONO_TLS_SESSION_CACHE_TIMEOUT", "0");
 
 		SetConfig(GlobalSettingsManager.instance.serverTier);
-		// A new network manager starts a new session: no request of it has been sent yet.
+		// A new network manager starts a new session: no request of it has been sent yet, no
+		// reply of an old one is held, and nobody is logged in.
 		_lastRequestTimes.Clear();
+		XtRouter.ClearQueuedMessages();
+		UserName = null;
 		
 		CoreMessageManager.AddListener("Network.OnSfsConnected", OnSfsConnectedEvent);
 		CoreMessageManager.AddListener("Network.OnSfsLogin", OnSfsLoginEvent);

@@ -120,7 +120,7 @@ public static class WindowClassMap
 	/// GameObject, a label, a slider, a table, ...) a blank child of that kind named like the field;
 	/// empty lists and arrays become empty ones. A field of one of the program's own parts (not a
 	/// window) gets a blank child with that part, filled the same way one level down; a field named
-	/// as a prefab gets it inactive, as a template to copy.
+	/// as a prefab gets it under an inactive holder, as a template to copy.
 	/// </summary>
 	public static void AddBlankParts(MonoBehaviour inWindow, int inDepth = 0)
 	{
@@ -194,7 +194,14 @@ public static class WindowClassMap
 						field.SetValue(inWindow, added);
 						if (ownPart)
 						{
-							part.SetActive(field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0);
+							if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+							{
+								// A template stays active, as a prefab is, under an inactive holder: copies come up active.
+								GameObject holder = new GameObject(field.Name + " (template)");
+								holder.SetActive(false);
+								holder.transform.SetParent(inWindow.transform, false);
+								part.transform.SetParent(holder.transform, false);
+							}
 							AddBlankParts((MonoBehaviour)added, inDepth + 1);
 						}
 					}

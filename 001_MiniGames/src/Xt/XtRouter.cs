@@ -398,6 +398,14 @@ namespace Xt
 		}
 
 		/// <summary>
+		/// Drops the held messages (of a session that has ended).
+		/// </summary>
+		public static void ClearQueuedMessages()
+		{
+			_queuedMessages.Clear();
+		}
+
+		/// <summary>
 		/// Replays every message queued so far. Each one is checked against its predicate again, so
 		/// a message whose condition still holds goes into a fresh queue rather than running. The
 		/// order among those still waiting is kept. Messages that arrive while this loop runs join

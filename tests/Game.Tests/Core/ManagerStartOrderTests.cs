@@ -21,13 +21,16 @@ namespace Game.Tests.Core
                 .OrderBy(f => f.MetadataToken).Select(f => (ManagerBase)f.GetValue(core)).ToList();
         }
 
-        /// <summary>Where Core's start-up stands: the first manager not initialised and not started.</summary>
+        /// <summary>
+        /// Where Core's start-up stands when what waits for a manager starts: the first manager not
+        /// initialised yet, and whether every manager before the one waited for has started.
+        /// </summary>
         static string Progress(string inWaitedFor)
         {
             List<ManagerBase> managers = Managers();
             int ready = managers.FindIndex(m => !m.IsInitialized);
-            int started = managers.FindIndex(m => !m.IsManagedStarted);
-            return inWaitedFor + ": " + (ready < 0 ? "all" : managers[ready].GetType().Name) + "/" + (started < 0 ? "all" : managers[started].GetType().Name);
+            int waited = managers.FindIndex(m => m.GetType().Name == inWaitedFor);
+            return inWaitedFor + ": next " + (ready < 0 ? "none" : managers[ready].GetType().Name) + ", earlier started " + managers.Take(waited).All(m => m.IsManagedStarted);
         }
 
         [ManagedBehaviourManager("BundleManager")]
@@ -60,7 +63,7 @@ namespace Game.Tests.Core
             SceneManager.LoadScene("Main", LoadSceneMode.Additive);
 
             Assert.True(Player.RunUntil(() => loadedSent, 2000));
-            Assert.Equal(new[] { "BundleManager: ObjectCacheManager/BundleManager", "NetworkManager: RealServerManager/NetworkManager" }, _starts);
+            Assert.Equal(new[] { "BundleManager: next ObjectCacheManager, earlier started True", "NetworkManager: next RealServerManager, earlier started True" }, _starts);
             Assert.All(Managers(), m => Assert.True(m.IsInitialized && m.IsManagedStarted, m.GetType().Name));
         }
     }

@@ -20,6 +20,10 @@ namespace Game.Tests.DenShop
             FakeStore.ClearPurchases();
             DenShopWorld.Chart<IAPDef, IAPChartData>(
                 "DefID,Name,LocalizedName,Cost,CurrencyType,IAPName,GooglePlayProductId,Sapphires,Type\n9401,SapphirePack,-1,0,1,-1,sapphires_small,50,0\n");
+            // In the hub level, as a purchase happens in the game.
+            UnityEngine.SceneManagement.SceneManager.SceneLoader = GameStart.Scenes.Load;
+            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelDef != null && !RoomManager.instance.IsLoadingLevel, 600));
             var loading = new GameObject("loading");
             loading.AddComponent<UI_Loading>();
             _iap = new GameObject("iap").AddComponent<IAPManager>();
@@ -81,6 +85,7 @@ namespace Game.Tests.DenShop
 
             Assert.True(DenShopWorld.Wait(() => response != null));
             Assert.True(response.Success);
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Sapphires == 50));
         }
     }
 }

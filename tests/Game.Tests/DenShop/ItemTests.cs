@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.DenShop
 {
-    /// <summary>Items: what a buy puts in the inventory, recycling it (ir, ak), the inventory size and the membership gate.</summary>
+    /// <summary>Items: what a buy puts in the inventory, the inventory at the next login, recycling (ir, ak), the inventory size and the membership gate.</summary>
     public class ItemTests : IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();
@@ -33,6 +33,35 @@ namespace Game.Tests.DenShop
             Assert.True(DenShopWorld.Wait(() => recycled != null));
             Assert.DoesNotContain(UserInfo.Me.avatarAccessories, i => i.invId == bought.InventoryID);
             Assert.Equal(gems + 30, UserInfo.Me.Gems);
+        }
+
+        [Fact]
+        public void TheInventoryComesBackAtTheNextLogin()
+        {
+            DenShopWorld.Chart<AvatarAccessoryDef, AvatarAccessoryChartData>(
+                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9001,TestHat,-1,150,0,30,TestHat\n");
+            DenShopWorld.Chart<DenAudioDef, DenAudioChartData>(
+                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9601,TestSong,-1,30,0,5,TestSong\n");
+            int hat = -1, chair = -1, song = -1;
+            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => hat = m.InventoryID);
+            CoreMessageManager.AddListener<DenItemBuyMessage>("Network.dib", m => chair = m.InventoryID);
+            CoreMessageManager.AddListener<DenAudioBuyMessage>("Network.dmb", m => song = m.InventoryID);
+            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID("9001"), "1", 0);
+            StoreManager.PurchaseItem(DenAccessoryChartData.GetDefWithDefID("9501"), "1", 0);
+            StoreManager.PurchaseItem(DenAudioChartData.GetDefWithDefID("9601"), "1", -1);
+            Assert.True(DenShopWorld.Wait(() => hat > 0 && chair > 0 && song > 0));
+
+            NetworkManager.Disconnect(DisconnectReason.Manual);
+            Player.RunSeconds(1);
+            UserInfo.Clear();
+            bool loggedIn = false;
+            CoreMessageManager.AddListener("OnLogin", m => loggedIn = true);
+            NetworkManager.LoginToFakeServer();
+            Assert.True(DenShopWorld.Wait(() => loggedIn && UserInfo.Me.denAudio.Count > 0, 300));
+
+            Assert.Contains(UserInfo.Me.avatarAccessories, i => i.invId == hat);
+            Assert.Contains(UserInfo.Me.denAccessories, i => i.invId == chair);
+            Assert.Contains(UserInfo.Me.denAudio, i => i.invId == song);
         }
 
         [Fact]

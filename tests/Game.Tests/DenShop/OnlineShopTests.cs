@@ -92,6 +92,7 @@ namespace Game.Tests.DenShop
         public void BuyPlaceAndRecycleADenItemAndLockTheDenOnTheServer()
         {
             Account account = _server.CreateAccount("denowner", "secret");
+            Account other = _server.CreateAccount("neighbour", "secret");
             LogIn("denowner");
             // The shipped chart row 9501: 20 gems, recycled for 5.
             DenAccessoryDef chair = DenAccessoryChartData.GetDefWithDefID("9501");
@@ -106,10 +107,12 @@ namespace Game.Tests.DenShop
 
             DenStateMessage state = null;
             CoreMessageManager.AddListener<DenStateMessage>("Network.ds", m => state = m);
-            DenXtHandler.RequestDenStateChanges(new System.Collections.Generic.List<DenItemState> { new DenItemState(info.invId, true, "9501", "-1", "-1", "-1", "-1", new Vector3(1, 0, 2), Vector3.zero, -1, string.Empty) });
+            DenXtHandler.RequestDenStateChanges(new System.Collections.Generic.List<DenItemState> { new DenItemState(info.invId, true, "9501", "-1", "-1", "-1", "-1", new Vector3(1, 0, 2), Vector3.zero, other.DbId, string.Empty) });
             Assert.True(RunUntil(() => state != null));
             Assert.Equal(info.invId, state.StateList[0].invID);
             Assert.True(state.StateList[0].inUse);
+            // Placed as a portal: its target comes back named.
+            Assert.Equal("neighbour", state.StateList[0].portalUsername);
 
             DenItemRecycleMessage recycled = null;
             CoreMessageManager.AddListener<DenItemRecycleMessage>("Network.dir", m => recycled = m);

@@ -25,6 +25,7 @@ namespace Game.Tests.MiniGames
 		{
 			Player.Reset();
 			_prefabs = null;
+			_filled.Clear();
 			CoreMessageManager.ClearListeners();
 			UserInfo.Clear();
 			MinigameXtHandler.Init();
@@ -55,7 +56,7 @@ namespace Game.Tests.MiniGames
 		/// <summary>Fills the null scene references of a component (public or [SerializeField]).</summary>
 		internal static void Fill(object inTarget, Dictionary<Type, object> ioShared, int inDepth)
 		{
-			if (inDepth <= 0)
+			if (inDepth <= 0 || (inTarget is Component && !_filled.Add(inTarget)))
 			{
 				return;
 			}
@@ -81,8 +82,9 @@ namespace Game.Tests.MiniGames
 							f.SetValue(inTarget, a);
 						}
 					}
-					else if (value is Component c && IsGameType(value.GetType()) && !(value is MiniGameBase) && ioShared.TryAdd(value.GetType(), value))
+					else if (value is Component c && IsGameType(value.GetType()) && !(value is MiniGameBase) && !_filled.Contains(value))
 					{
+						ioShared.TryAdd(value.GetType(), value);
 						Fill(c, ioShared, inDepth - 1);
 					}
 					else if (value != null && !(value is UnityEngine.Object) && IsGameType(value.GetType()) && value.GetType().IsClass && value.GetType().GetCustomAttribute<SerializableAttribute>() != null)
@@ -151,6 +153,7 @@ namespace Game.Tests.MiniGames
 		}
 
 		private static GameObject _prefabs;
+		private static readonly HashSet<object> _filled = new HashSet<object>(ReferenceEqualityComparer.Instance);
 
 		/// <summary>
 		/// A prefab the game instantiates: kept under an inactive holder (out of the scene), its

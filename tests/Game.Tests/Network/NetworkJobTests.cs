@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using GameServerStandIn;
 using UnityEngine;
@@ -26,13 +25,6 @@ namespace Game.Tests.Network
             CoreMessageManager.ClearListeners();
             PlayerPrefs.DeleteAll();
             UserInfo.Clear();
-            CoreLoadingManager.IsLoading = false;
-            // The program's static request times and held replies outlive a test (frame time
-            // restarts at 0 with the engine's reset): start each test with none.
-            ((System.Collections.IDictionary)typeof(NetworkManager).GetField("_lastRequestTimes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            object held = typeof(Xt.XtRouter).GetField("_queuedMessages", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            held.GetType().GetMethod("Clear").Invoke(held, null);
-            typeof(NetworkManager).GetProperty("UserName").SetValue(null, null);
             _server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
             _server.Start();
             ServerSettings.webAPIURL = _server.WebApiUrl;
@@ -148,7 +140,7 @@ namespace Game.Tests.Network
             Assert.False(_server.GetAccount("freshname").IsGuest);
         }
 
-        [Fact(Skip = "open: the fake server's local save keeps no user vars after SetUserVar; the offline login itself runs")]
+        [Fact]
         public void LogInOfflineThroughTheFakeServer()
         {
             NetworkManager.LoginToFakeServer();

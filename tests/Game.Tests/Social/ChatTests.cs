@@ -13,7 +13,7 @@ namespace Game.Tests.Social
     /// </summary>
     public class ChatTests
     {
-        static void LoadCharts()
+        internal static void LoadCharts()
         {
             var global = ScriptableObject.CreateInstance<GlobalChartData>();
             global.LoadCSV("DefID,Name,Int,Float,String,Bool\n17457,ChatMaxLength,80,,,\n27288,JagMaxLength,80,,,\n"

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using GameServerStandIn;
 using UnityEngine;
@@ -11,17 +10,18 @@ using Xunit;
 namespace Game.Tests.World
 {
     /// <summary>
-    /// The world jobs through the program's own managers, offline (the fake server answers): enter
-    /// the hub level with the chosen avatar, buy and switch avatars, walk (queued "au" nodes),
-    /// travel through a level gate, finish the tutorial, the AR device check and the photo album.
-    /// Actor prefabs, which the game loads from bundles, are built here through the bundle hook.
+    /// The world jobs through the program's own managers, offline (the fake server answers) or
+    /// through the server stand-in: enter the hub level with the chosen avatar, buy and switch
+    /// avatars, moves sent as "au" nodes, travel through a level gate, the new player's tutorial.
+    /// The actor prefabs, models and actor UI, which the game loads from bundles, are built here
+    /// through the bundle hook; each level gets a spawn point and a floor.
     /// </summary>
-    public class WorldJobTests : IDisposable
+    public partial class WorldJobTests : IDisposable
     {
         readonly List<string> _scenes = new List<string>();
         readonly GameObject _prefabs;
+        readonly GameServer _server;
         LoginStatus? _loginStatus;
-        readonly List<string> _asked = new List<string>();
 
         public WorldJobTests()
         {
@@ -30,8 +30,11 @@ namespace Game.Tests.World
             PlayerPrefs.DeleteAll();
             UserInfo.Clear();
             CoreLoadingManager.IsLoading = false;
-            ((System.Collections.IDictionary)typeof(NetworkManager).GetField("_lastRequestTimes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            AvatarXtHandler.ClearAvatarUpdateQueue();
+            _server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
+            _server.Start();
+            ServerSettings.webAPIURL = _server.WebApiUrl;
+            ServerSettings.gameServerHost = _server.Host;
+            ServerSettings.gameServerPort = _server.Port;
 
             _prefabs = new GameObject("prefabs");
             _prefabs.SetActive(false);
@@ -44,6 +47,21 @@ namespace Game.Tests.World
                 spawn.transform.SetParent(root.transform, false);
                 spawn.transform.position = new Vector3(3f, 0f, 4f);
                 root.AddComponent<LevelBase>().defaultSpawnPoint = spawn.transform;
+                GameObject ground = new GameObject("Ground");
+                ground.transform.SetParent(root.transform, false);
+                ground.transform.position = new Vector3(0f, -0.5f, 0f);
+                ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+                ground.layer = GetLayer.WorldCollision();
+                if (name == "Tutorial")
+                {
+                    // The tutorial scene's manager, with its NPC and UI parts.
+                    root.SetActive(false);
+                    TutorialManager tutorial = root.AddComponent<TutorialManager>();
+                    tutorial.npcManager = root.AddComponent<TutorialNPCManager>();
+                    tutorial.uiManager = root.AddComponent<TutorialUIManager>();
+                    tutorial.peckSpawnPoint = spawn.transform;
+                    root.SetActive(true);
+                }
             };
 
             GameObject managers = new GameObject("managers");
@@ -60,6 +78,8 @@ namespace Game.Tests.World
             managers.AddComponent<AvatarManager>();
             managers.AddComponent<CameraManager>();
             managers.AddComponent<TouchManager>();
+            managers.AddComponent<AJPWWindowManager>();
+            new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
 
             GameObject cameraParent = new GameObject("CameraMain");
             GameObject camera = new GameObject("Camera");
@@ -78,22 +98,40 @@ namespace Game.Tests.World
         public void Dispose()
         {
             AssetBundle.assetResolver = null;
+            if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
+            _server.Dispose();
         }
 
         /// <summary>The actor prefabs of AvatarActorChartData, as their bundles would hold them.</summary>
         UnityEngine.Object ResolveActorPrefab(AssetBundle inBundle, string inAssetName, Type inType)
         {
             string key = (inBundle.name + "/" + inAssetName).ToLowerInvariant();
-            _asked.Add(key);
-            if (!inAssetName.ToLowerInvariant().StartsWith("avatar_") || !typeof(GameObject).IsAssignableFrom(inType)) return null;
+            if (!typeof(GameObject).IsAssignableFrom(inType)) return null;
+            if (key.EndsWith("/ui_actor"))
+            {
+                // The name bar and bubbles over each actor.
+                GameObject ui = new GameObject(inAssetName);
+                ui.transform.SetParent(_prefabs.transform, false);
+                WindowClassMap.AddBlankParts(ui.AddComponent<UI_Actor>());
+                return ui;
+            }
+            if (key.Contains("model"))
+            {
+                // An actor's animated model.
+                GameObject model = new GameObject(inAssetName);
+                model.transform.SetParent(_prefabs.transform, false);
+                model.AddComponent<Animator>();
+                return model;
+            }
+            if (!inAssetName.ToLowerInvariant().StartsWith("avatar_")) return null;
             GameObject prefab = new GameObject(inAssetName);
             prefab.transform.SetParent(_prefabs.transform, false);
-            prefab.AddComponent<CharacterController>();
+            prefab.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
             ActorBase actor;
             if (key.Contains("avatar_local")) actor = prefab.AddComponent<Avatar_Local>();
             else if (key.Contains("avatar_network")) actor = prefab.AddComponent<Avatar_Network>();
             else actor = prefab.AddComponent<Avatar_FakeClone>();
-            actor.usesActorUI = false;
+            actor.usesActorUI = true;
             prefab.AddComponent<ActorMesh>();
             prefab.AddComponent<Actor_Mover_World>();
             return prefab;
@@ -109,28 +147,35 @@ namespace Game.Tests.World
         {
             NetworkManager.LoginToFakeServer();
             RunUntilReal(() => _loginStatus == LoginStatus.Success, 3000);
-            Assert.True(_loginStatus == LoginStatus.Success, "login " + _loginStatus + " " + Player.LastException);
+            Assert.Equal(LoginStatus.Success, _loginStatus);
             Assert.True(RunUntil(() => UserInfo.Me.AvatarList.Count > 0));
             GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
             RunUntilReal(() => Avatar_Local.instance != null && !CoreLoadingManager.IsLoading, 4000);
-            Assert.True(Avatar_Local.instance != null, "level " + RoomManager.instance.CurrentLevelID + " base " + (LevelBase.instance != null) + " cur " + UserInfo.Me.CurrentAvInfo + " init " + (AvatarManager.instance != null && AvatarManager.instance.IsInitialized) + " asked " + string.Join(";", _asked) + " avatars " + UserInfo.Me.AvatarList.Count + " " + Player.LastException);
+            Assert.True(Avatar_Local.instance != null);
         }
 
         /// <summary>Through the server stand-in: log in, join the hub's room and load it.</summary>
-        GameServer EnterTheHubOnline()
+        void EnterTheHubOnline(string inName = "walker")
         {
-            GameServer server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
-            server.Start();
-            ServerSettings.webAPIURL = server.WebApiUrl;
-            ServerSettings.gameServerHost = server.Host;
-            ServerSettings.gameServerPort = server.Port;
-            server.CreateAccount("walker", "secret");
-            NetworkManager.Login("walker", "secret");
+            if (_server.GetAccount(inName) == null) NewAccount(inName);
+            NetworkManager.Login(inName, "secret");
             Assert.True(RunUntilReal(() => _loginStatus == LoginStatus.Success));
             Assert.True(RunUntilReal(() => UserInfo.Me.AvatarList.Count > 0));
             GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
             Assert.True(RunUntilReal(() => Avatar_Local.instance != null && !CoreLoadingManager.IsLoading));
-            return server;
+        }
+
+        /// <summary>An account with one wolf avatar on the server stand-in.</summary>
+        Account NewAccount(string inName)
+        {
+            Account account = _server.CreateAccount(inName, "secret");
+            account.Avatars.Add(new Avatar { InvId = account.NextInvId++, DefId = "1", Name = inName });
+            return account;
+        }
+
+        List<string[]> Sent(string inCmd)
+        {
+            return _server.Received.FindAll(r => r[1] == inCmd);
         }
 
         static bool RunUntilReal(Func<bool> inCondition, int inMillis = 8000)
@@ -142,30 +187,6 @@ namespace Game.Tests.World
                 Thread.Sleep(3);
             }
             return inCondition();
-        }
-
-        [Fact]
-        public void AnotherPlayerArrivesMovesAndLeaves()
-        {
-            using (GameServer server = EnterTheHubOnline())
-            {
-                // The room's pushes, fed as the socket's router would: "ac" (arrives at 1,0,1),
-                // "au" (one Move node to 4,0,5), "ar" (leaves).
-                string room = RealServerManager.RoomId.ToString();
-                Xt.XtRouter.OnStringMessage(new[] { "ac", room, "7", "friend", "0", "1", "1", "0", "1", "90", "0", "2", "55", "Friend", "-1", "-1", "-1", "-1", "-1", "-1", "0", "0" });
-                Assert.True(RunUntil(() => AvatarManager.GetByUserName("friend") != null));
-                ActorBase friend = AvatarManager.GetByUserName("friend");
-                Assert.IsType<Avatar_Network>(friend);
-                Assert.Equal(new Vector3(1f, 0f, 1f), friend.transform.position);
-
-                Xt.XtRouter.OnStringMessage(new[] { "au", room, "1", "7", "1", "1", "4", "0", "5", "0" });
-                Assert.True(RunUntil(() => Vector3.Distance(friend.transform.position, new Vector3(4f, 0f, 5f)) < 0.5f, 900));
-
-                Xt.XtRouter.OnStringMessage(new[] { "ar", room, "7" });
-                Assert.True(RunUntil(() => friend == null));
-                Assert.Null(AvatarManager.GetByUserName("friend"));
-                RealServerManager.instance.Disconnect();
-            }
         }
 
         [Fact]
@@ -198,19 +219,37 @@ namespace Game.Tests.World
         }
 
         [Fact]
-        public void AMoveIsQueuedAndSentAsAnAuNode()
+        public void ACustomisedLookIsSavedAndComesBackWithTheAvatarData()
         {
             EnterTheHub();
-            FieldInfo queue = typeof(AvatarXtHandler).GetField("_queuedAvatarUpdateNodes", BindingFlags.NonPublic | BindingFlags.Static);
-            FieldInfo last = typeof(AvatarXtHandler).GetField("_lastSentAvatarUpdateNode", BindingFlags.NonPublic | BindingFlags.Static);
-            Assert.True(RunUntil(() => ((System.Collections.IList)queue.GetValue(null)).Count == 0));
-            Assert.Equal(AvatarUpdateType.InitPosition, ((AvatarUpdateNode)last.GetValue(null)).updateType);
+            AvatarInfo avatar = UserInfo.Me.CurrentAvInfo;
+            // What UI_AvatarCustomizer sends when the window closes with a new look.
+            AvatarCustomizeRequestMessage request = new AvatarCustomizeRequestMessage { newAvatarInvId = avatar.invId };
+            request.AddAvatar(avatar.invId, null, null, new AvatarCustomizeRequestMessage.Avatar.Appearance {
+                colorBody1DefId = "3002", colorBody2DefId = "3003", colorPatternDefId = "3001", colorEyeDefId = "3004",
+                patternDefId = "-1", eyeDefId = "-1", hasEyelashes = true });
+            AvatarXtHandler.RequestCustomize(request);
+            avatar.colorBody1DefID = "-1";
 
+            AvatarXtHandler.RequestAvatarData(avatar, AvatarDataItemListRequest.None);
+            Assert.True(RunUntil(() => avatar.colorBody1DefID == "3002"));
+            Assert.Equal("3001", avatar.colorPatternDefID);
+            Assert.True(avatar.hasEyelashes);
+        }
+
+        [Fact]
+        public void AMoveIsQueuedAndSentAsAnAuNode()
+        {
+            EnterTheHubOnline();
+            Assert.True(RunUntilReal(() => Sent("au").Count > 0));
+            Assert.Equal(new[] { "walker", "au", "0", "3", "0", "4", "0" }, Sent("au")[0]);
+
+            AvatarXtHandler.QueueMoveUpdateNode(new Vector3(4f, 0f, 5f), 45, 1f);
             AvatarXtHandler.QueueMoveUpdateNode(new Vector3(5f, 0f, 6f), 90, 1f);
+            Assert.True(RunUntilReal(() => Sent("au").Count > 1));
             Player.RunSeconds(0.5f);
-            AvatarUpdateNode sent = (AvatarUpdateNode)last.GetValue(null);
-            Assert.Equal(AvatarUpdateType.Move, sent.updateType);
-            Assert.Equal(new[] { "1", "5", "0", "6", "90" }, sent.MessageParams);
+            Assert.Equal(2, Sent("au").Count);
+            Assert.Equal(new[] { "walker", "au", "1", "5", "0", "6", "90" }, Sent("au")[1]);
         }
 
         [Fact]
@@ -227,13 +266,29 @@ namespace Game.Tests.World
         }
 
         [Fact]
-        public void TheTutorialEndsWithTutorialCompleteAndItsUserVar()
+        public void ANewPlayerIsSentToTheTutorialAndLeavingItCompletesIt()
         {
-            EnterTheHub();
-            AccountXtHandler.RequestTutorialComplete();
-            UserVarXtHandler.SetUserVar("27872", 1, true);
-            Assert.True(RunUntil(() => PlayerPrefs.GetString(FakeServerManager.SAVE_KEY, "").Contains("27872")));
-            Assert.True(UserInfo.Me.HasCompletedTutorial);
+            Account newbie = NewAccount("newbie");
+            newbie.PendingFlags = 4;
+            NetworkManager.Login("newbie", "secret");
+            Assert.True(RunUntilReal(() => _loginStatus == LoginStatus.Success && UserInfo.Me.AvatarList.Count > 0));
+            Assert.False(UserInfo.Me.HasCompletedTutorial);
+
+            // What the login window asks for a player who has not finished the tutorial.
+            RoomXtHandler.RequestRoomJoinTutorial();
+            Assert.True(RunUntilReal(() => TutorialManager.instance != null && Avatar_Local.instance != null && !CoreLoadingManager.IsLoading));
+            Assert.Equal("18713", RoomManager.instance.CurrentLevelID);
+            Assert.Empty(Sent("utc"));
+
+            // Walking out through the gate to the hub ends the tutorial.
+            LevelGate gate = new GameObject("Gate").AddComponent<LevelGate>();
+            gate.toLevelID = "1446";
+            Player.Run(2);
+            gate.gameObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
+            Assert.True(RunUntilReal(() => RoomManager.instance.CurrentLevelID == "1446" && newbie.UserVars.ContainsKey("27872")));
+            Assert.Single(Sent("utc"));
+            Assert.Equal(2, newbie.PendingFlags & 2);
+            Assert.Equal(1, newbie.UserVars["27872"]);
         }
     }
 }

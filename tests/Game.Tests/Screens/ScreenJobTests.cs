@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using FENSANOR.NGUI;
 using UnityEngine;
 using Xunit;
@@ -85,20 +86,35 @@ namespace Game.Tests.Screens
 		[Fact]
 		public void ParentGateKeepsTheLinkClosedOnAWrongAnswerAndOpensItOnTheRightOne()
 		{
-			UI_Settings settings = ScreenWorld.Open<UI_Settings>("UI_Window_Settings");
-			settings.BtnClicked_PrivacyPolicy();
-			UI_Window_ParentChallenge gate = ScreenWorld.WaitOpen<UI_Window_ParentChallenge>("UI_Window_ParentChallenge");
-			int right = int.Parse(gate.labelNum1.text) * int.Parse(gate.labelNum2.text);
-
-			gate.SubmitAnswer((right + 1).ToString());
-			Player.Run(5);
+			// The gate's labels, its grid of choices, the drag of a choice and the popup's button
+			// all run through the widget library.
+			UI_Window_ParentChallenge gate = OpenGate();
+			Assert.Equal(5, gate.gridChoices.GetComponentsInChildren<UI_ParentChallengeItem>().Select(c => c.transform.localPosition).Distinct().Count());
+			DropChoice(gate, false);
 			Assert.DoesNotContain(ScreenWorld.Logs, l => l.StartsWith("OpenURL"));
-
-			gate = ScreenWorld.Open<UI_Window_ParentChallenge>("UI_Window_ParentChallenge");
-			right = int.Parse(gate.labelNum1.text) * int.Parse(gate.labelNum2.text);
-			gate.SubmitAnswer(right.ToString());
+			ScreenWorld.Click(ScreenWorld.WaitOpen<UIPopup>("UI_Popup_OK"), "btn_ok");
 			Player.Run(5);
+			Assert.False(gate != null && gate.IsOpen);
+
+			DropChoice(OpenGate(), true);
 			Assert.Contains(ScreenWorld.Logs, l => l.StartsWith("OpenURL"));
+		}
+
+		static UI_Window_ParentChallenge OpenGate()
+		{
+			ScreenWorld.Open<UI_Settings>("UI_Window_Settings").BtnClicked_PrivacyPolicy();
+			return ScreenWorld.WaitOpen<UI_Window_ParentChallenge>("UI_Window_ParentChallenge");
+		}
+
+		/// <summary>Drags the right (or a wrong) choice onto the answer slot, the prefab's drop target.</summary>
+		static void DropChoice(UI_Window_ParentChallenge inGate, bool inRight)
+		{
+			string answer = (int.Parse(inGate.labelNum1.text) * int.Parse(inGate.labelNum2.text)).ToString();
+			GameObject slot = inGate.labelAnswer.gameObject;
+			if (slot.GetComponent<UIDragDropContainer>() == null) { slot.AddComponent<UIDragDropContainer>(); }
+			UI_ParentChallengeItem choice = inGate.gridChoices.GetComponentsInChildren<UI_ParentChallengeItem>().First(c => (c.label.text == answer) == inRight);
+			UICamera.Drag(choice.gameObject, new Vector2(0f, 120f), slot);
+			Player.Run(5);
 		}
 
 		[Fact]
@@ -111,17 +127,17 @@ namespace Game.Tests.Screens
 		[Fact]
 		public void WhatNextOpensTheWindowFromTheWindowChart()
 		{
-			UI_Popup_WhatNext whatNext = ScreenWorld.Open<UI_Popup_WhatNext>("UI_Popup_WhatNext");
-			UI_Btn_WhatNext button = whatNext.gameObject.AddComponent<UI_Btn_WhatNext>();
-			WindowDef games = null;
-			foreach (WindowDef def in WindowChartData.instance.defList)
-			{
-				if (def.defName == "UI_Window_Games") { games = def; }
-			}
-			Assert.NotNull(games);
-			button.Setup(new UI_Popup_WhatNext.WhatNextOption { windowIdString = games.defID, levelID = "-1" });
+			UserInfo.Me.SetUserVar("27872", 1);
+			SingletonManagerBase<GameUIManager>.instance.QueueWindow("UI_Popup_WhatNext");
+			UI_Popup_WhatNext whatNext = ScreenWorld.WaitOpen<UI_Popup_WhatNext>("UI_Popup_WhatNext");
+			// The prefab's option: the games window, by its id in the window chart.
+			WindowDef games = WindowChartData.instance.defList.Find(d => d.defName == "UI_Window_Games");
+			whatNext.options = new[] { new UI_Popup_WhatNext.WhatNextOption { windowIdString = games.defID, levelID = "-1", locString = "-1", imageString = "-1" } };
+			whatNext.Open(true);
+			UI_Btn_WhatNext button = whatNext.grid.GetComponentInChildren<UI_Btn_WhatNext>();
 			button.BtnClicked();
 			Assert.NotNull(ScreenWorld.WaitOpen<UI_Window_Games>("UI_Window_Games"));
+			Assert.False(whatNext != null && whatNext.IsOpen);
 		}
 
 		[Fact]

@@ -1,5 +1,3 @@
-using System;
-using Game.Tests.DenShop;
 using MiniGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -11,16 +9,8 @@ namespace Game.Tests.MiniGames
 	/// The games S–Z launched as the program launches them: the join, then the game's level, whose
 	/// scene root (made by the start) holds the game.
 	/// </summary>
-	public class Games5LaunchTests : IDisposable
+	public class Games5LaunchTests : MiniGameTestBase
 	{
-		private DenShopWorld _world;
-
-		public void Dispose()
-		{
-			if (_world != null)
-				_world.Dispose();
-		}
-
 		[Theory]
 		[InlineData("90150", "MiniGames.Scooped.ScoopedGameManager")]
 		[InlineData("90151", "MiniGames.SkeeBall.SkeeBall_GameManager")]
@@ -31,12 +21,11 @@ namespace Game.Tests.MiniGames
 		[InlineData("90156", "MiniGames.WhackAPhantom.WhackAPhantom_GameManager")]
 		public void TheGamesLevelRootHoldsTheGame(string inMiniGameID, string inGameClass)
 		{
-			_world = new DenShopWorld();
+			LoggedInInTown();
 			SceneManager.SceneLoader = GameStart.Scenes.Load;
 			SharedUtils.LoadMiniGame(inMiniGameID);
-			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance != null, 300));
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance != null && MiniGameBase.baseInstance.miniGameID == inMiniGameID, 300));
 			Assert.Equal(inGameClass, MiniGameBase.baseInstance.GetType().FullName);
-			Assert.Equal(inMiniGameID, MiniGameBase.baseInstance.miniGameID);
 			Assert.Equal(ELevelType.MINIGAME, RoomManager.instance.CurrentLevelDef.levelType);
 		}
 	}
