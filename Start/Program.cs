@@ -52,6 +52,7 @@ namespace GameStart
 
 		private static int Run(bool inOffline, bool inOnline)
 		{
+			AssetBundle.assetResolver = Prefabs.Resolve;
 			Scenes.Register();
 			SceneManager.LoadScene("Splash");
 

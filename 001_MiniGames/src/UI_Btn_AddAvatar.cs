@@ -36,14 +36,14 @@ public class UI_Btn_AddAvatar : ManagedBehaviour
         List<UI_Btn_AvatarSelect> banned_avatars = new List<UI_Btn_AvatarSelect>();
         UI_Btn_AvatarSelect allowed_avatar = null;
 
-        foreach (UI_Btn_AvatarSelect buttonAvatarSelect in UI_Window_AvatarCreate.instance._buttons)
+        foreach (UI_Btn_AvatarSelect buttonAvatarSelect in UI_Window_AvatarCreate.instance.pageSystemInfo.GetPageItemAssets<UI_Btn_AvatarSelect>())
         {
             // An empty allowedAvatars list, or no hunt window or def, bans nothing and leaves
             // every avatar shown.
             if (UI_Window_TreasureHuntCreate.instance != null  &&
                 UI_Window_TreasureHuntCreate.instance.GetTreasureHuntDef() != null &&
                 UI_Window_TreasureHuntCreate.instance.GetTreasureHuntDef().allowedAvatars.Count > 0 &&
-                !UI_Window_TreasureHuntCreate.instance.GetTreasureHuntDef().allowedAvatars.Contains(buttonAvatarSelect.avatarInfo.defID))
+                !UI_Window_TreasureHuntCreate.instance.GetTreasureHuntDef().allowedAvatars.Contains(buttonAvatarSelect.actorInfo.defID))
             {
                 banned_avatars.Add(buttonAvatarSelect);
             }
@@ -80,14 +80,14 @@ public class UI_Btn_AddAvatar : ManagedBehaviour
         SharedUtils.SetActive(UI_Window_AvatarCreate.instance.group2DUI, false);
         SharedUtils.SetActive(UI_Window_AvatarCreate.instance.group2DUI, true);
 
-        SharedUtils.SetActive(UI_Window_AvatarCreate.instance.buttonGrid.gameObject, false);
+        SharedUtils.SetActive(UI_Window_AvatarCreate.instance.pageSystemInfo.pageSystemCloned.grid.gameObject, false);
 
         // The grid is kept inactive for four end-of-frame waits before being shown again.
         for (int i = 0; i < 4; ++i)
         {
             yield return new WaitForEndOfFrame();
         }
-        SharedUtils.SetActive(UI_Window_AvatarCreate.instance.buttonGrid.gameObject, true);
+        SharedUtils.SetActive(UI_Window_AvatarCreate.instance.pageSystemInfo.pageSystemCloned.grid.gameObject, true);
 
         hudScrim.Close();
 

@@ -1,5 +1,6 @@
 // Stand-in for the game's server (social part), not the server itself: buddies and the block list,
-// mail (jags), achievements, and the list and status pushes at login and logout. State lives in
+// mail (jags), achievements, and the list and status pushes at login and logout (gifts and trade:
+// GameServer.Social.Gifts.cs). State lives in
 // memory per account name; achievements come from the program's AchievementsChartData.csv.
 using System;
 using System.Collections.Generic;
@@ -145,7 +146,7 @@ namespace GameServerStandIn
                     return;
                 }
                 default:
-                    ioHandled = false;
+                    ioHandled = HandleGiftsAndTrade(s, inCmd, p);
                     return;
             }
         }
@@ -186,11 +187,13 @@ namespace GameServerStandIn
             var achievements = new List<string> { me.Achievements.Count.ToString() };
             foreach (var kv in me.Achievements) achievements.AddRange(new[] { kv.Key, kv.Value[0].ToString(), Target(kv.Key).ToString(), kv.Value[1].ToString() });
             s.Send(Answer("qli", achievements.ToArray()));
+            GiftsAtLogin(s);
         }
 
         partial void OnSessionEnd(Session s)
         {
             if (s.Account == null || s.Zone == ACCOUNT_ZONE || Online(s.Account) != null) return;
+            TradeAtSessionEnd(s);
             foreach (string name in Social(s.Account).Buddies)
             {
                 Account b = GetAccount(name);

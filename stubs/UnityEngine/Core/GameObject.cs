@@ -101,7 +101,7 @@ namespace UnityEngine
             return c;
         }
         // As the engine's serialization does for a new component: a null serialized field of a
-        // [Serializable] class, list or array type gets an empty value.
+        // string, [Serializable] class, list or array type gets an empty value.
         static void FillSerializedFields(Component c)
         {
             for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
@@ -112,7 +112,8 @@ namespace UnityEngine
                     var ft = f.FieldType;
                     try
                     {
-                        if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                        if (ft == typeof(string)) f.SetValue(c, string.Empty);
+                        else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) f.SetValue(c, Activator.CreateInstance(ft));
                         else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
                                  && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)

@@ -1,9 +1,7 @@
-using System.Linq;
 using MiniGames;
-using MiniGames.MadLibs;
 using MiniGames.Marbles;
 using MiniGames.Match3;
-using MiniGames.MatchingCube;
+using MiniGames.MazeRunner;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.MiniGames.Games3Scene;
@@ -17,128 +15,6 @@ namespace Game.Tests.MiniGames
 	/// </summary>
 	public class Games3RoundTests
 	{
-		internal static GameObject Prefab(string inName)
-		{
-			GameObject go = new GameObject(inName);
-			go.SetActive(false);
-			return go;
-		}
-
-		#region MadLibs
-
-		[Fact]
-		public void MadLibsPays50WhenTheVoteOfYourQuadrantIsTheServersWord()
-		{
-			MadLibsGameManager game = NewGame<MadLibsGameManager>("90121");
-
-			// The room's local avatar (kept inactive: only its place counts) stands in the
-			// back-right quadrant (choice 3).
-			GameObject avatar = new GameObject("localAvatar");
-			avatar.SetActive(false);
-			Avatar_Local.instance = avatar.AddComponent<Avatar_Local>();
-			avatar.transform.position = new Vector3(4f, 0f, -3f);
-			Player.Run(2);
-			Assert.Equal(3, game.ChoiceDetector.CurrentChoiceIndex);
-
-			// Round 1: four words, 2 s to vote; the vote goes out when the timer runs out, and the
-			// server picks word 3: our vote wins 50 gems.
-			ServerSays("wordOptions", "2", "story1", "4", "w0", "w1", "w2", "w3");
-			Assert.False(game.WaitingForFirstRound);
-			Player.RunSeconds(2.5f);
-			ServerSays("wordChoice", "3");
-			Assert.Equal(new[] { 50 }, GemsSent());
-
-			// Round 2: the avatar walks to the front-left quadrant (0); the server picks word 1.
-			avatar.transform.position = new Vector3(-2f, 0f, 2f);
-			ServerSays("wordOptions", "2", "story1", "4", "w0", "w1", "w2", "w3");
-			Player.RunSeconds(2.5f);
-			Assert.Equal(0, game.ChoiceDetector.CurrentChoiceIndex);
-			ServerSays("wordChoice", "1");
-			Assert.Equal(new[] { 50 }, GemsSent());
-
-			// A malformed option count is ignored (the round stays as it was).
-			ServerSays("wordOptions", "2", "story1", "9", "w0");
-			ServerSays("wordChoice", "5");
-			Assert.Equal(new[] { 50 }, GemsSent());
-		}
-
-		#endregion
-
-		#region MatchingCube
-
-		private static CubeHolder NewCubeHolder()
-		{
-			CubeHolder holder = new GameObject("cubes").AddComponent<CubeHolder>();
-			GameObject cube = Prefab("cube");
-			cube.AddComponent<MatchingCubeCube>();
-			GameObject icon = new GameObject("Icon_Mesh");
-			icon.transform.parent = cube.transform;
-			icon.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
-			foreach (string outline in new[] { "Outline_Yellow", "Outline_Green" })
-			{
-				GameObject o = new GameObject(outline);
-				o.SetActive(false);
-				o.transform.parent = cube.transform;
-			}
-			holder.cubePrefab = cube;
-			holder.cubeExplode = Prefab("explode");
-			return holder;
-		}
-
-		[Fact]
-		public void MatchingCubeMostPairsWinsWhenAll32AreFound()
-		{
-			MatchingCubeGameManager game = NewGame<MatchingCubeGameManager>("90124", g => g.cubeHolder = NewCubeHolder());
-			game.input.enabled = false;
-			game.MiniGameInit();
-
-			// The server seats us as player 0 and deals the cube from its seed.
-			ServerSays("init", ME.ToString(), "me", "-1", OPPONENT.ToString(), "them", "-1");
-			ServerSays("round", "99");
-
-			// We match pairs 0..14 by tapping both cubes; the opponent matches the other 17.
-			MatchingCubeCube[] cubes = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true);
-			for (int t = 0; t < 15; t++)
-			{
-				MatchingCubeCube[] pair = cubes.Where(c => c._textureID == t).ToArray();
-				game.handleCubeSelect(pair[0].gameObject);
-				game.handleCubeSelect(pair[1].gameObject);
-			}
-			Assert.Equal("15", game.uiManager.labelPlayer1Matches.text);
-			Assert.Empty(GemsSent());
-			for (int t = 15; t < 32; t++)
-			{
-				ServerSays("match", t.ToString());
-			}
-
-			// 15 against 17: a loss, paid the loser's amount (chart 34160).
-			Assert.Equal("17", game.uiManager.labelPlayer2Matches.text);
-			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
-			Assert.Equal(new[] { 25 }, GemsSent());
-		}
-
-		[Fact]
-		public void MatchingCubeSeedGivesTheSame32PairsOnBothSides()
-		{
-			Player.Reset();
-			CubeHolder a = NewCubeHolder();
-			CubeHolder b = NewCubeHolder();
-			a.Init(1234);
-			b.Init(1234);
-			int[] idsA = a.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
-			int[] idsB = b.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
-			Assert.Equal(64, idsA.Length);
-			Assert.Equal(idsA, idsB);
-			Assert.All(Enumerable.Range(0, 32), t => Assert.Equal(2, idsA.Count(id => id == t)));
-
-			// A pair is removed once; asking again finds nothing.
-			Assert.Equal(1, a.removeMatch(7));
-			Player.Step();
-			Assert.Equal(0, a.removeMatch(7));
-		}
-
-		#endregion
-
 		#region Marbles
 
 		[Theory]
@@ -209,6 +85,31 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(0f, game.PlayerHealth);
 			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
 			Assert.Empty(GemsSent());
+		}
+
+		#endregion
+
+		#region MazeRunner
+
+		[Fact]
+		public void MazeRunnerTakesTheRoomsAvatarAndItsCloseButtonLeavesOnce()
+		{
+			MazeRunnerGame game = NewGame<MazeRunnerGame>("90125");
+			game.MiniGameInit();
+			GameObject avatar = new GameObject("localAvatar");
+			avatar.SetActive(false);
+			Avatar_Local.instance = avatar.AddComponent<Avatar_Local>();
+
+			// The server starts the game: the player's own avatar in the room plays it.
+			ServerStarts("90125");
+			Player.Run(2);
+			Assert.True(avatar.activeSelf);
+
+			// The close button leaves the game ("ml" once, however often it is pressed).
+			MazeRunnerUI ui = (MazeRunnerUI)GetField(game, "_uiManager");
+			ui.BtnClicked_Close();
+			Assert.True((bool)GetField(game, "_leftGame"));
+			Avatar_Local.instance = null;
 		}
 
 		#endregion

@@ -1,13 +1,16 @@
+using System.Collections.Generic;
+using MiniGames.Overflow;
 using MiniGames.PhantomBlast;
 using MiniGames.UI;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.MiniGames.Games3Scene;
 
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// Rules of the minigames P–Z that run without the game's root: PhantomBlast's paged level
-	/// select (the buttons show page and index of the level they stand for).
+	/// Rules of the minigames that run without the game's root: PhantomBlast's paged level select
+	/// (the buttons show page and index of the level they stand for), Overflow's pipe path.
 	/// </summary>
 	public class Games3RuleTests
 	{
@@ -56,6 +59,46 @@ namespace Game.Tests.MiniGames
 			// There is no third page.
 			screen.NextPage();
 			Assert.Equal(1, screen.CurrentPage);
+		}
+
+		private static OverflowTile Tile(OverflowTile.TileType inType, float inAngle)
+		{
+			OverflowTile tile = new GameObject(inType + "Tile").AddComponent<OverflowTile>();
+			tile.type = inType;
+			tile.tileGFXContainer = new GameObject("gfx");
+			tile.TileEulerAngles = new Vector3(0f, inAngle, 0f);
+			return tile;
+		}
+
+		[Fact]
+		public void OverflowWaterFollowsThePipesAndSucceedsOnlyIntoAGoal()
+		{
+			Player.Reset();
+			// Three rows of two, the start on the top row (row 2), the goal at row 0 column 1:
+			// straight down, turn east, turn south into the goal.
+			OverflowTile start = Tile(OverflowTile.TileType.Straight, 0f);
+			OverflowTile turnEast = Tile(OverflowTile.TileType.Turn, 270f);
+			OverflowTile turnSouth = Tile(OverflowTile.TileType.Turn, 90f);
+			OverflowTile goal = Tile(OverflowTile.TileType.Empty, 0f);
+			OverflowTile[] tiles = { Tile(OverflowTile.TileType.Straight, 90f), goal, turnEast, turnSouth, start, Tile(OverflowTile.TileType.Cross, 0f) };
+			OverflowGrid grid = new GameObject("grid").AddComponent<OverflowGrid>();
+			grid.width = 2;
+			grid.height = 3;
+			grid.goalTiles = new[] { goal };
+			SetField(grid, "_tiles", tiles);
+			SetField(grid, "_startTile", start);
+
+			Assert.Equal(new[] { start, turnEast, turnSouth, goal }, grid.CreateWaterPath());
+
+			// A turn pointing the wrong way blocks the water before the goal.
+			turnSouth.TileEulerAngles = new Vector3(0f, 0f, 0f);
+			List<OverflowTile> spilled = grid.CreateWaterPath();
+			Assert.Equal(new[] { start, turnEast }, spilled);
+			Assert.False(grid.IsGoalTile(spilled[spilled.Count - 1]));
+
+			// A straight pipe lying across the flow blocks at once.
+			start.TileEulerAngles = new Vector3(0f, 90f, 0f);
+			Assert.Empty(grid.CreateWaterPath());
 		}
 	}
 }

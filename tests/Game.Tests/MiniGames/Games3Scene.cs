@@ -26,6 +26,7 @@ namespace Game.Tests.MiniGames
 			Player.Reset();
 			_prefabs = null;
 			_filled.Clear();
+			Avatar_Local.instance = null;
 			CoreMessageManager.ClearListeners();
 			UserInfo.Clear();
 			MinigameXtHandler.Init();

@@ -1,3 +1,5 @@
+using System.Linq;
+using MiniGames;
 using MiniGames.PhantomPhrenzy;
 using MiniGames.PhantomRunner;
 using MiniGames.PillBugs;
@@ -9,7 +11,8 @@ namespace Game.Tests.MiniGames
 {
 	/// <summary>
 	/// Score and gem rules of the games P where a fault would be real: PhantomRunner's gem
-	/// batches, PhantomPhrenzy's combo score and gem bands, PillBugs' results payout.
+	/// batches, PhantomPhrenzy's combo score and gem bands, PillBugs' results payout, PhantomBlast's
+	/// steam vents.
 	/// </summary>
 	public class Games4RuleTests
 	{
@@ -63,6 +66,35 @@ namespace Game.Tests.MiniGames
 			results.Results();
 			// (3 × 100 + 540) × 0.01 = 8.4, rounded to 8.
 			Assert.Equal(new[] { 8 }, GemsSent());
+		}
+
+		[Fact]
+		public void PhantomBlastSteamVentsTakeTurnsOnAndOff()
+		{
+			Player.Reset();
+			PhantomBlastSteamAlternator vents = new GameObject("vents").AddComponent<PhantomBlastSteamAlternator>();
+			vents.delayTime = 0.5f;
+			vents.playTime = 1f;
+			vents.offTime = 1f;
+			vents.obstaclesFX = Enumerable.Range(0, 3).Select(i =>
+			{
+				GameObject vent = new GameObject("vent" + i);
+				new GameObject("push").AddComponent<skCommon.ForceTrigger>().transform.SetParent(vent.transform, false);
+				return vent;
+			}).ToArray();
+			skCommon.ForceTrigger[] pushes = vents.obstaclesFX.Select(v => v.GetComponentInChildren<skCommon.ForceTrigger>(true)).ToArray();
+			System.Func<bool[]> on = () => pushes.Select(p => p.gameObject.activeSelf).ToArray();
+
+			// The first vent blows at once, the others follow every half second.
+			Player.Step();
+			Assert.Equal(new[] { true, false, false }, on());
+			Player.RunSeconds(0.6f);
+			Assert.Equal(new[] { true, true, false }, on());
+			// Each blows for a second, then rests for a second.
+			Player.RunSeconds(0.5f);
+			Assert.Equal(new[] { false, true, true }, on());
+			Player.RunSeconds(1f);
+			Assert.Equal(new[] { true, false, false }, on());
 		}
 	}
 }

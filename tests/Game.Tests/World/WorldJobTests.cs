@@ -11,15 +11,15 @@ namespace Game.Tests.World
 {
     /// <summary>
     /// The world jobs through the program's own managers, offline (the fake server answers) or
-    /// through the server stand-in: enter the hub level with the chosen avatar, buy and switch
-    /// avatars, moves sent as "au" nodes, travel through a level gate, the new player's tutorial.
-    /// The actor prefabs, models and actor UI, which the game loads from bundles, are built here
-    /// through the bundle hook; each level gets a spawn point and a floor.
+    /// through the server stand-in: enter the hub level with the chosen avatar, buy, switch and
+    /// rename avatars, save a customised look, moves and teleporter pads sent as "au" nodes, travel
+    /// through a level gate, the new player's tutorial.
+    /// The actor prefabs come through the start's bundle hook (GameStart.Prefabs); each level gets
+    /// a spawn point and a floor.
     /// </summary>
     public partial class WorldJobTests : IDisposable
     {
         readonly List<string> _scenes = new List<string>();
-        readonly GameObject _prefabs;
         readonly GameServer _server;
         LoginStatus? _loginStatus;
 
@@ -36,9 +36,7 @@ namespace Game.Tests.World
             ServerSettings.gameServerHost = _server.Host;
             ServerSettings.gameServerPort = _server.Port;
 
-            _prefabs = new GameObject("prefabs");
-            _prefabs.SetActive(false);
-            AssetBundle.assetResolver = ResolveActorPrefab;
+            AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
             SceneManager.SceneLoader = name =>
             {
                 _scenes.Add(name);
@@ -100,41 +98,6 @@ namespace Game.Tests.World
             AssetBundle.assetResolver = null;
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
             _server.Dispose();
-        }
-
-        /// <summary>The actor prefabs of AvatarActorChartData, as their bundles would hold them.</summary>
-        UnityEngine.Object ResolveActorPrefab(AssetBundle inBundle, string inAssetName, Type inType)
-        {
-            string key = (inBundle.name + "/" + inAssetName).ToLowerInvariant();
-            if (!typeof(GameObject).IsAssignableFrom(inType)) return null;
-            if (key.EndsWith("/ui_actor"))
-            {
-                // The name bar and bubbles over each actor.
-                GameObject ui = new GameObject(inAssetName);
-                ui.transform.SetParent(_prefabs.transform, false);
-                WindowClassMap.AddBlankParts(ui.AddComponent<UI_Actor>());
-                return ui;
-            }
-            if (key.Contains("model"))
-            {
-                // An actor's animated model.
-                GameObject model = new GameObject(inAssetName);
-                model.transform.SetParent(_prefabs.transform, false);
-                model.AddComponent<Animator>();
-                return model;
-            }
-            if (!inAssetName.ToLowerInvariant().StartsWith("avatar_")) return null;
-            GameObject prefab = new GameObject(inAssetName);
-            prefab.transform.SetParent(_prefabs.transform, false);
-            prefab.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
-            ActorBase actor;
-            if (key.Contains("avatar_local")) actor = prefab.AddComponent<Avatar_Local>();
-            else if (key.Contains("avatar_network")) actor = prefab.AddComponent<Avatar_Network>();
-            else actor = prefab.AddComponent<Avatar_FakeClone>();
-            actor.usesActorUI = true;
-            prefab.AddComponent<ActorMesh>();
-            prefab.AddComponent<Actor_Mover_World>();
-            return prefab;
         }
 
         bool RunUntil(Func<bool> inCondition, int inFrames = 600)
@@ -202,7 +165,7 @@ namespace Game.Tests.World
         }
 
         [Fact]
-        public void BuyAnotherAvatarThenSwitchToIt()
+        public void BuyAnotherAvatarSwitchToItAndRenameIt()
         {
             EnterTheHub();
             AvatarBuyMessage bought = null;
@@ -216,6 +179,10 @@ namespace Game.Tests.World
             AvatarXtHandler.RequestSwitchAvatar(bought.AvatarInfo.invId);
             Assert.True(RunUntil(() => UserInfo.Me.CurrentAvInfo != null && UserInfo.Me.CurrentAvInfo.invId == bought.AvatarInfo.invId));
             Assert.True(RunUntil(() => Avatar_Local.instance != null && ((AvatarInfo)Avatar_Local.instance.info).invId == bought.AvatarInfo.invId));
+
+            AvatarXtHandler.RequestAvatarRename(bought.AvatarInfo.invId, "31", "32", "-1");
+            string renamed = LocalizationChartData.GetString("31") + " " + LocalizationChartData.GetString("32");
+            Assert.True(RunUntil(() => bought.AvatarInfo.LocalizedName == renamed));
         }
 
         [Fact]
@@ -250,6 +217,22 @@ namespace Game.Tests.World
             Player.RunSeconds(0.5f);
             Assert.Equal(2, Sent("au").Count);
             Assert.Equal(new[] { "walker", "au", "1", "5", "0", "6", "90" }, Sent("au")[1]);
+        }
+
+        [Fact]
+        public void ATeleporterPadSendsItsNodeAndPutsTheAvatarAtItsTarget()
+        {
+            EnterTheHubOnline();
+            GameObject pad = new GameObject("Teleporter_A");
+            InteractiveTeleporter teleporter = pad.AddComponent<InteractiveTeleporter>();
+            teleporter.targetPosition = new GameObject("Target").transform;
+            teleporter.targetPosition.position = new Vector3(20f, 0f, 20f);
+            Player.Run(2);
+            pad.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
+            Assert.True(RunUntilReal(() => Sent("au").Exists(r => r[2] == "6")));
+            string[] node = Sent("au").Find(r => r[2] == "6");
+            Assert.Equal(new[] { "20", "0", "20", "0", "Teleporter_A" }, node[7..]);
+            Assert.True(RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld && Vector3.Distance(Avatar_Local.instance.transform.position, new Vector3(20f, 0f, 20f)) < 0.1f, 300));
         }
 
         [Fact]

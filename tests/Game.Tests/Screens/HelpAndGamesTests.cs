@@ -34,7 +34,7 @@ namespace Game.Tests.Screens
 
 		public void Dispose()
 		{
-			_helpDesk.Dispose(); System.IO.File.AppendAllLines("/tmp/ui/log.txt", ScreenWorld.Logs); //DBG
+			_helpDesk.Dispose();
 			ServerSettings.webAPIURL = _webApiUrl;
 		}
 
@@ -57,8 +57,6 @@ namespace Game.Tests.Screens
 			help.inputSearch.Text = "password";
 			help.OnSearchChanged();
 			help.BtnCLicked_Search();
-			ScreenWorld.Logs.Add("DBG state " + help.inputSearch.CurrentState + " text " + help.inputSearch.Text + " loading " + help.groupLoading.activeSelf + " url " + URLChartData.GetUrlForCurrTierWithDefID("34995")); //DBG
-			RunUntil(() => UI_Window_ZendeskHelp.instance != null, 3000); UI_Window_ZendeskHelp.instance.OnCloseCompleteEvent.AddListener(w => System.IO.File.AppendAllText("/tmp/ui/close.txt", "CLOSE " + System.Environment.StackTrace + "\n")); ScreenWorld.Logs.Add("DBG2 " + (UI_Window_ZendeskHelp.instance != null) + " " + (AJPWWindowManager.GetWindow("UI_Window_ZendeskHelp") != null) + " " + (AJPWWindowManager.GetWindow("UI_Window_ZendeskHelp_Contact") != null) + " load " + CoreLoadingManager.IsLoading + " open " + UI_Window_ZendeskHelp.instance.IsOpen + UI_Window_ZendeskHelp.instance.IsOpening + UI_Window_ZendeskHelp.instance.IsManagedStarted + " hud " + (UI_HUD.instance != null) + " exc " + Player.LastException + " oos " + UI_Window_ZendeskHelp.instance.OpenOnStart + " doc " + UI_Window_ZendeskHelp.instance.DestroyOnClose + " opening " + string.Join(",", (System.Collections.Generic.List<string>)typeof(AJPWWindowManager).GetField("_openingWindows", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AJPWWindowManager.instance)) + " blocker " + AJPWWindowManager.GetWindow("UI_Window_InputBlocker")?.IsOpen); //DBG
 			Assert.True(RunUntil(() => UI_Window_ZendeskHelp.instance != null && UI_Window_ZendeskHelp.instance.IsOpen));
 
 			UI_Window_ZendeskHelp_Contact.Open("tester", "Forgot password", true);

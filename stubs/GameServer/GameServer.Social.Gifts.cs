@@ -1,0 +1,267 @@
+// Stand-in for the game's server (social part, see GameServer.Social.cs): gifts and gift codes, and
+// trade between two players. A gift (given by GiveGift, the moderators' tool, or by a code that
+// AddGiftCode made, the code service) waits on the account until it is redeemed into an item of the
+// account's holdings (GameServer.DenShop.cs); trade moves those items between two accounts.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServerStandIn
+{
+    public partial class GameServer
+    {
+        class Gift
+        {
+            public int Id;
+            public int Type;
+            public string DefId;
+            public int FromType;
+            public int FromId;
+        }
+
+        class Trade
+        {
+            public Account From, To;
+            public int[] Wanted;
+            public List<int[]> Offered;
+        }
+
+        // The program's InventoryType values (DenShop item kinds) and GiftFromType.Redemption.
+        static readonly Dictionary<int, string> GiftKinds = new Dictionary<int, string> { { 0, "denItem" }, { 2, "clothing" }, { 3, "denRoom" }, { 7, "denAudio" }, { 8, "hotspot" } };
+        const int GIFT_FROM_REDEMPTION = 9;
+        // The program's TradeItemType values, in the order a trade list groups them (avatar, pet, den item, den audio).
+        static readonly string[] TradeKinds = { "clothing", "denItem", "denAudio", "petClothing" };
+        static readonly int[] TradeGroups = { 0, 3, 1, 2 };
+        const int TRADE_AUDIO = 2, TRADE_REJECTED = 1, TRADE_NOT_AVAILABLE = 2, TRADE_BUSY = 3, TRADE_CANCELED = 5;
+
+        readonly Dictionary<string, List<Gift>> _gifts = new Dictionary<string, List<Gift>>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, List<int[]>> _tradeable = new Dictionary<string, List<int[]>>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, KeyValuePair<int, string>> _giftCodes = new Dictionary<string, KeyValuePair<int, string>>(StringComparer.OrdinalIgnoreCase);
+        readonly HashSet<string> _codesUsed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        readonly List<Trade> _trades = new List<Trade>();
+        int _nextGiftId = 1;
+
+        /// <summary>The code service: a code that gives each account one gift of this item (InventoryType, def id).</summary>
+        public void AddGiftCode(string inCode, int inItemType, string inDefId)
+        {
+            if (!GiftKinds.ContainsKey(inItemType)) throw new ArgumentException("no item kind for inventory type " + inItemType);
+            lock (_lock) _giftCodes[inCode] = new KeyValuePair<int, string>(inItemType, inDefId);
+        }
+
+        /// <summary>The moderators' tool: a gift for the account, pushed at once when it is online; its id.</summary>
+        public int GiveGift(string inName, int inItemType, string inDefId, int inFromType)
+        {
+            if (!GiftKinds.ContainsKey(inItemType)) throw new ArgumentException("no item kind for inventory type " + inItemType);
+            lock (_lock) return AddGift(GetAccount(inName), inItemType, inDefId, inFromType).Id;
+        }
+
+        List<Gift> Gifts(Account inAccount)
+        {
+            List<Gift> g;
+            if (!_gifts.TryGetValue(inAccount.Name, out g)) _gifts[inAccount.Name] = g = new List<Gift>();
+            return g;
+        }
+
+        Gift AddGift(Account inTo, int inType, string inDefId, int inFromType)
+        {
+            var gift = new Gift { Id = _nextGiftId++, Type = inType, DefId = inDefId, FromType = inFromType, FromId = -1 };
+            Gifts(inTo).Add(gift);
+            Session to = Online(inTo);
+            if (to != null) to.Send(Answer("gp", GiftList(new[] { gift })));
+            return gift;
+        }
+
+        /// <summary>Count, then per gift: type, def id, gift id, from type, from id, no item yet, and four colours for the coloured kinds.</summary>
+        static string[] GiftList(IList<Gift> inGifts)
+        {
+            var r = new List<string> { inGifts.Count.ToString() };
+            foreach (Gift g in inGifts)
+            {
+                r.AddRange(new[] { g.Type.ToString(), g.DefId, g.Id.ToString(), g.FromType.ToString(), g.FromId.ToString(), "-1" });
+                if (g.Type == 0 || g.Type == 2 || g.Type == 8) r.AddRange(new[] { "-1", "-1", "-1", "-1" });
+            }
+            return r.ToArray();
+        }
+
+        /// <summary>The account's trade list as (trade item type, item), grouped as "tl" sends it; items no longer held drop out.</summary>
+        List<KeyValuePair<int, Item>> TradeList(Account inAccount)
+        {
+            List<int[]> listed;
+            if (!_tradeable.TryGetValue(inAccount.Name, out listed)) _tradeable[inAccount.Name] = listed = new List<int[]>();
+            listed.RemoveAll(t => HeldForTrade(inAccount, t) == null);
+            return TradeGroups.SelectMany(g => listed.Where(t => t[0] == g)).Select(t => new KeyValuePair<int, Item>(t[0], HeldForTrade(inAccount, t))).ToList();
+        }
+
+        Item HeldForTrade(Account inAccount, int[] inTypeAndInvId)
+        {
+            int type = inTypeAndInvId[0];
+            return type >= 0 && type < TradeKinds.Length ? Hold(inAccount).Items.FirstOrDefault(i => i.InvId == inTypeAndInvId[1] && i.Kind == TradeKinds[type]) : null;
+        }
+
+        /// <summary>Counts (avatar, pet, den item, den audio), then per item def id, inv id and (but audio) four colours.</summary>
+        static List<string> TradeItems(List<KeyValuePair<int, Item>> inItems)
+        {
+            var r = TradeGroups.Select(g => inItems.Count(i => i.Key == g).ToString()).ToList();
+            foreach (var i in inItems)
+            {
+                r.AddRange(new[] { i.Value.DefId, i.Value.InvId.ToString() });
+                if (i.Key != TRADE_AUDIO) r.AddRange(new[] { "-1", "-1", "-1", "-1" });
+            }
+            return r;
+        }
+
+        Trade TradeOf(Account inAccount)
+        {
+            return _trades.FirstOrDefault(t => t.From == inAccount || t.To == inAccount);
+        }
+
+        void EndTrade(Trade inTrade, Account inTell, int inFailure)
+        {
+            _trades.Remove(inTrade);
+            Session to = inTell != null ? Online(inTell) : null;
+            if (to != null && inFailure > 0) to.Send(Answer("trf", inFailure.ToString()));
+        }
+
+        /// <summary>Moves the item to the receiver under a new inv id; the "tc" record the receiver gets.</summary>
+        string[] Move(Account inFrom, Account inTo, int[] inTypeAndInvId)
+        {
+            Item item = HeldForTrade(inFrom, inTypeAndInvId);
+            Hold(inFrom).Items.Remove(item);
+            item.InvId = inTo.NextInvId++;
+            Hold(inTo).Items.Add(item);
+            var r = new List<string> { inTypeAndInvId[0].ToString(), item.DefId, item.InvId.ToString() };
+            if (inTypeAndInvId[0] != TRADE_AUDIO) r.AddRange(new[] { "-1", "-1", "-1", "-1" });
+            return r.ToArray();
+        }
+
+        /// <summary>Gifts ("gc", "gr") and trade ("ts", "tl", "tr", "tra", "trr", "trc"); false for another command.</summary>
+        bool HandleGiftsAndTrade(Session s, string inCmd, string[] p)
+        {
+            Account a = s.Account;
+            switch (inCmd)
+            {
+                case "gc":
+                {
+                    KeyValuePair<int, string> gift;
+                    string code = P(p, 0);
+                    string response = !_giftCodes.TryGetValue(code, out gift) ? "500" : a.IsGuest ? "405" : !_codesUsed.Add(a.Name + "\n" + code) ? "422" : "200";
+                    if (response == "200") AddGift(a, gift.Key, gift.Value, GIFT_FROM_REDEMPTION);
+                    s.Send(Answer("gc", response == "200" ? "1" : "0", response, response == "200" ? "1" : "0"));
+                    return true;
+                }
+                case "gr":
+                {
+                    // gift id, accept: the gift becomes an item of the holdings, or is dropped
+                    Gift gift = Gifts(a).FirstOrDefault(g => g.Id.ToString() == P(p, 0));
+                    if (gift == null) return true;
+                    Gifts(a).Remove(gift);
+                    if (P(p, 1) != "1") return true;
+                    var item = new Item { InvId = a.NextInvId++, Kind = GiftKinds[gift.Type], DefId = gift.DefId };
+                    Hold(a).Items.Add(item);
+                    s.Send(Answer("gr", gift.Id.ToString(), item.InvId.ToString()));
+                    return true;
+                }
+                case "ts":
+                {
+                    // count and (type, inv id) pairs to take off the list, then those to put on
+                    TradeList(a);
+                    List<int[]> listed = _tradeable[a.Name];
+                    int removeCount = ParseInt(P(p, 0)), i = 1;
+                    for (int n = 0; n < removeCount; n++, i += 2) listed.RemoveAll(t => t[0] == ParseInt(P(p, i)) && t[1] == ParseInt(P(p, i + 1)));
+                    int addCount = ParseInt(P(p, i++));
+                    for (int n = 0; n < addCount; n++, i += 2)
+                    {
+                        int[] t = { ParseInt(P(p, i)), ParseInt(P(p, i + 1)) };
+                        if (HeldForTrade(a, t) != null && !listed.Any(x => x[0] == t[0] && x[1] == t[1])) listed.Add(t);
+                    }
+                    return true;
+                }
+                case "tl":
+                {
+                    Account owner = GetAccount(P(p, 0));
+                    if (owner == null) return true;
+                    var r = new List<string> { owner.Name };
+                    r.AddRange(TradeItems(TradeList(owner)));
+                    s.Send(Answer("tl", r.ToArray()));
+                    return true;
+                }
+                case "tr":
+                {
+                    // owner, wanted type, wanted index in the owner's list, counts (clothing, pet, den item, den audio), the offered ids
+                    Account owner = GetAccount(P(p, 0));
+                    Session at = owner != null && owner != a ? Online(owner) : null;
+                    if (at == null) { s.Send(Answer("trf", TRADE_NOT_AVAILABLE.ToString())); return true; }
+                    if (TradeOf(a) != null || TradeOf(owner) != null) { s.Send(Answer("trf", TRADE_BUSY.ToString())); return true; }
+                    var list = TradeList(owner);
+                    int want = ParseInt(P(p, 2));
+                    var offered = new List<int[]>();
+                    int i = 7;
+                    for (int g = 0; g < 4; g++)
+                        for (int n = ParseInt(P(p, 3 + g)); n > 0; n--) offered.Add(new[] { TradeGroups[g], ParseInt(P(p, i++)) });
+                    if (want < 0 || want >= list.Count || list[want].Key.ToString() != P(p, 1) || offered.Any(o => HeldForTrade(a, o) == null))
+                    {
+                        s.Send(Answer("trf", TRADE_NOT_AVAILABLE.ToString()));
+                        return true;
+                    }
+                    var trade = new Trade { From = a, To = owner, Wanted = new[] { list[want].Key, list[want].Value.InvId }, Offered = offered };
+                    _trades.Add(trade);
+                    var r = new List<string> { a.Name, NameStatus(a), trade.Wanted[0].ToString(), trade.Wanted[1].ToString() };
+                    r.AddRange(TradeItems(offered.Select(o => new KeyValuePair<int, Item>(o[0], HeldForTrade(a, o))).OrderBy(o => Array.IndexOf(TradeGroups, o.Key)).ToList()));
+                    at.Send(Answer("tr", r.ToArray()));
+                    return true;
+                }
+                case "tra":
+                {
+                    Trade trade = _trades.FirstOrDefault(t => t.To == a);
+                    if (trade == null) return true;
+                    if (HeldForTrade(a, trade.Wanted) == null || trade.Offered.Any(o => HeldForTrade(trade.From, o) == null))
+                    {
+                        EndTrade(trade, trade.From, TRADE_NOT_AVAILABLE);
+                        s.Send(Answer("trf", TRADE_NOT_AVAILABLE.ToString()));
+                        return true;
+                    }
+                    _trades.Remove(trade);
+                    Session from = Online(trade.From);
+                    if (from != null) from.Send(Answer("tra"));
+                    // "tc": what each gave (type, old inv id), then what each got
+                    var toGot = trade.Offered.Select(o => Move(trade.From, a, o)).ToList();
+                    var fromGot = Move(a, trade.From, trade.Wanted);
+                    var toDone = new List<string> { "1", trade.Wanted[0].ToString(), trade.Wanted[1].ToString(), toGot.Count.ToString() };
+                    toDone.AddRange(toGot.SelectMany(x => x));
+                    s.Send(Answer("tc", toDone.ToArray()));
+                    var fromDone = new List<string> { trade.Offered.Count.ToString() };
+                    fromDone.AddRange(trade.Offered.SelectMany(o => new[] { o[0].ToString(), o[1].ToString() }));
+                    fromDone.Add("1");
+                    fromDone.AddRange(fromGot);
+                    if (from != null) from.Send(Answer("tc", fromDone.ToArray()));
+                    return true;
+                }
+                case "trr":
+                {
+                    Trade trade = _trades.FirstOrDefault(t => t.To == a);
+                    if (trade != null) EndTrade(trade, trade.From, TRADE_REJECTED);
+                    return true;
+                }
+                case "trc":
+                {
+                    Trade trade = _trades.FirstOrDefault(t => t.From == a);
+                    if (trade != null) EndTrade(trade, trade.To, TRADE_CANCELED);
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>At login: the gifts still waiting ("gl"); at the end of a session: its open trade ends.</summary>
+        void GiftsAtLogin(Session s)
+        {
+            if (Gifts(s.Account).Count > 0) s.Send(Answer("gl", GiftList(Gifts(s.Account))));
+        }
+
+        void TradeAtSessionEnd(Session s)
+        {
+            Trade trade = TradeOf(s.Account);
+            if (trade != null) EndTrade(trade, trade.From == s.Account ? trade.To : trade.From, TRADE_CANCELED);
+        }
+    }
+}
