@@ -7,7 +7,8 @@ namespace GameStart
 	/// The engine's part for the actor prefabs, which the game loads from asset bundles that are not
 	/// here (like its scenes): answers AssetBundle.assetResolver with what each bundle asset holds.
 	/// An actor prefab of AvatarActorChartData ("Avatar_*": Avatar_Local, Avatar_Network,
-	/// Avatar_FakeClone by name, any other an AvatarBase) gets a character controller with its
+	/// Avatar_FakeClone by name, any other an AvatarBase; the pet "Pet_Network" an Actor_Pet with its
+	/// state machine) gets a character controller with its
 	/// pivot at the feet, the actor, its ActorMesh and Actor_Mover_World; an actor model
 	/// (".../Model/") its Animator; the actor UI ("UI/Windows/UI_Actor") a UI_Actor with blank
 	/// parts. Everything else is left to the bundle folder or the blank placeholder.
@@ -36,7 +37,7 @@ namespace GameStart
 				model.AddComponent<Animator>();
 				return model;
 			}
-			if (!name.StartsWith("avatar_"))
+			if (!name.StartsWith("avatar_") && name != "pet_network")
 			{
 				return null;
 			}
@@ -54,6 +55,12 @@ namespace GameStart
 			else if (name == "avatar_fakeclone")
 			{
 				actor = prefab.AddComponent<Avatar_FakeClone>();
+			}
+			else if (name == "pet_network")
+			{
+				Actor_Pet pet = prefab.AddComponent<Actor_Pet>();
+				pet.stateMachine = prefab.AddComponent<Actor_Pet_StateMachine>();
+				actor = pet;
 			}
 			else
 			{

@@ -927,23 +927,29 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	}
 
 	/// <summary>
-	/// "gs": one spin a day; the prize is a random gem chest of the chart, its gems are added.
+	/// "gs": one spin a day; the prize is a random gem chest of the chart, its gems times the day
+	/// streak (user var 21674: the spin's day, the streak in the top byte, as the spin window reads it).
 	/// </summary>
 	private void HandleDailySpin()
 	{
 		int today = (int)(DateTime.UtcNow - new DateTime(2015, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalDays;
 		List<PrizeChestDef> chests = ChartDataObject<PrizeChestDef, PrizeChestChartData>.instance.defList.FindAll(c => c.chestType == EChestType.GEMS);
-		if (chests.Count == 0 || (Save.Keys.Contains("lastSpinDay") && (int)Save["lastSpinDay"] == today))
+		JsonData vars = Save["userVars"];
+		int last = vars.Keys.Contains("21674") ? (int)vars["21674"] : 0;
+		int gap = today - (last & 16777215);
+		if (chests.Count == 0 || gap <= 0)
 		{
 			Reply("gs", FROM_SERVER, "0");
 			return;
 		}
 		PrizeChestDef chest = chests[UnityEngine.Random.Range(0, chests.Count)];
-		Save["lastSpinDay"] = today;
-		Save["gems"] = (int)Save["gems"] + chest.gems;
+		int streak = gap > 1 ? 1 : Math.Min((last >> 24 & 255) + 1, 3);
+		vars["21674"] = today | streak << 24;
+		Save["gems"] = (int)Save["gems"] + chest.gems * streak;
 		Store();
-		Reply("gs", FROM_SERVER, "1", chest.defID, ((int)EChestType.GEMS).ToString(), chest.gems.ToString());
+		Reply("gs", FROM_SERVER, "1", chest.defID, ((int)EChestType.GEMS).ToString(), (chest.gems * streak).ToString());
 		Reply("cu", FROM_SERVER, ((int)CurrencyType.Gems).ToString(), Save["gems"].ToString());
+		Reply("zs", FROM_SERVER, "21674", vars["21674"].ToString());
 	}
 
 	/// <summary>
@@ -1034,6 +1040,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			Save["gems"] = (int)Save["gems"] + amount;
 			Store();
 			Reply("cu", FROM_SERVER, ((int)CurrencyType.Gems).ToString(), Save["gems"].ToString());
+			AwardPoints("mg");
 		}
 		NewGemSerial();
 	}

@@ -214,6 +214,7 @@ public class GameUIManager : SingletonManagerBase<GameUIManager>
 
         // Check if user has daily gift
         ShowDailyGiftIfAvailable();
+        UI_Window_DailySpin.OpenIfCanSpin();
         // Skipped in fake-server mode.
         if (!NetworkManager.IsFakeServerMode)
         {

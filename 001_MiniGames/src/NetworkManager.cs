@@ -347,10 +347,11 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 
 		SetConfig(GlobalSettingsManager.instance.serverTier);
 		// A new network manager starts a new session: no request of it has been sent yet, no
-		// reply of an old one is held, and nobody is logged in.
+		// reply of an old one is held, nobody is logged in, and no trade is open.
 		_lastRequestTimes.Clear();
 		XtRouter.ClearQueuedMessages();
 		UserName = null;
+		TradeManager.currentTrade = null;
 		
 		CoreMessageManager.AddListener("Network.OnSfsConnected", OnSfsConnectedEvent);
 		CoreMessageManager.AddListener("Network.OnSfsLogin", OnSfsLoginEvent);

@@ -187,6 +187,11 @@ public static class WindowClassMap
 					}
 					else if (typeof(Transform).IsAssignableFrom(fieldType))
 					{
+						// A window that keeps an engine body reads it from its moving part (a wheel), which holds it in the prefab.
+						if (Array.Exists(type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly), f => f.FieldType == typeof(Rigidbody)))
+						{
+							part.AddComponent<Rigidbody>().useGravity = false;
+						}
 						field.SetValue(inWindow, part.transform);
 					}
 					else

@@ -1,7 +1,8 @@
 // Stand-in for the game's server (social part, see GameServer.Social.cs): gifts and gift codes, and
 // trade between two players. A gift (given by GiveGift, the moderators' tool, or by a code that
 // AddGiftCode made, the code service) waits on the account until it is redeemed into an item of the
-// account's holdings (GameServer.DenShop.cs); trade moves those items between two accounts.
+// account's holdings (GameServer.DenShop.cs); trade moves those items between two accounts. Packs:
+// the name and crest checks, create, search and join, kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +26,23 @@ namespace GameServerStandIn
             public int[] Wanted;
             public List<int[]> Offered;
         }
+
+        class Pack
+        {
+            public int Id;
+            public string Alpha, Name;
+            public bool Locked;
+            public Account Owner;
+            public string[] Crest;
+            public long Created;
+            /// <summary>Member name → role (0 member, 2 owner).</summary>
+            public readonly Dictionary<string, int> Members = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        }
+
+        // PackResponse values.
+        const string PACK_SUCCESS = "1", PACK_ERROR = "0", PACK_NAME_TAKEN = "-2", PACK_INVALID = "-7", PACK_CREST_TAKEN = "-8";
+        readonly List<Pack> _packs = new List<Pack>();
+        int _nextPackId = 501;
 
         // The program's InventoryType values (DenShop item kinds) and GiftFromType.Redemption.
         static readonly Dictionary<int, string> GiftKinds = new Dictionary<int, string> { { 0, "denItem" }, { 2, "clothing" }, { 3, "denRoom" }, { 7, "denAudio" }, { 8, "hotspot" } };
@@ -134,7 +152,33 @@ namespace GameServerStandIn
             return r.ToArray();
         }
 
-        /// <summary>Gifts ("gc", "gr") and trade ("ts", "tl", "tr", "tra", "trr", "trc"); false for another command.</summary>
+        string PackName(string inName)
+        {
+            string name = (inName ?? string.Empty).Trim();
+            return name.Length == 0 ? PACK_INVALID : _packs.Any(k => string.Equals(k.Name, name, StringComparison.OrdinalIgnoreCase)) ? PACK_NAME_TAKEN : PACK_SUCCESS;
+        }
+
+        string PackCrest(string[] inCrest)
+        {
+            return inCrest.Length < 9 ? PACK_INVALID : _packs.Any(k => k.Crest.SequenceEqual(inCrest)) ? PACK_CREST_TAKEN : PACK_SUCCESS;
+        }
+
+        /// <summary>Name, name status, uuid, pack id, role, online, last online, level.</summary>
+        string[] PackMember(Pack inPack, string inName)
+        {
+            Account m = GetAccount(inName);
+            return new[] { m.Name, NameStatus(m), "uuid-" + m.DbId, inPack.Id.ToString(), inPack.Members[inName].ToString(), Online(m) != null ? "1" : "0", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(), "1" };
+        }
+
+        /// <summary>Id, allegiance, locked, owner, owner's name status, language, name, moderated, members, created, the 9 crest fields.</summary>
+        string[] PackRecord(Pack inPack)
+        {
+            var r = new List<string> { inPack.Id.ToString(), inPack.Alpha, inPack.Locked ? "1" : "0", inPack.Owner.Name, NameStatus(inPack.Owner), "0", inPack.Name, "0", inPack.Members.Count.ToString(), inPack.Created.ToString() };
+            r.AddRange(inPack.Crest);
+            return r.ToArray();
+        }
+
+        /// <summary>Gifts ("gc", "gr"), trade ("ts", "tl", "tr", "tra", "trr", "trc") and packs ("#pcn", "#pcv", "#pc", "#ps", "#pj"); false for another command.</summary>
         bool HandleGiftsAndTrade(Session s, string inCmd, string[] p)
         {
             Account a = s.Account;
@@ -246,6 +290,46 @@ namespace GameServerStandIn
                 {
                     Trade trade = _trades.FirstOrDefault(t => t.From == a);
                     if (trade != null) EndTrade(trade, trade.To, TRADE_CANCELED);
+                    return true;
+                }
+                case "#pcn":
+                    s.Send(Answer("#pcn", PackName(P(p, 0))));
+                    return true;
+                case "#pcv":
+                    s.Send(Answer("#pcv", PackCrest(p.Take(9).ToArray())));
+                    return true;
+                case "#pc":
+                {
+                    // allegiance, name, locked, the 9 crest fields
+                    string[] crest = p.Skip(3).Take(9).ToArray();
+                    string response = _packs.Any(k => k.Members.ContainsKey(a.Name)) ? PACK_ERROR : PackName(P(p, 1)) != PACK_SUCCESS ? PackName(P(p, 1)) : PackCrest(crest);
+                    if (response != PACK_SUCCESS) { s.Send(Answer("#pc", "0", response)); return true; }
+                    var pack = new Pack { Id = _nextPackId++, Alpha = P(p, 0), Name = P(p, 1).Trim(), Locked = P(p, 2) == "1", Owner = a, Crest = crest, Created = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+                    pack.Members[a.Name] = 2;
+                    _packs.Add(pack);
+                    s.Send(Answer("#pc", new[] { "1" }.Concat(PackMember(pack, a.Name)).Concat(PackRecord(pack)).ToArray()));
+                    return true;
+                }
+                case "#ps":
+                {
+                    // allegiance (-1 any), part of the name, show locked packs
+                    var found = _packs.Where(k => (P(p, 0) == "-1" || k.Alpha == P(p, 0)) && k.Name.IndexOf(P(p, 1), StringComparison.OrdinalIgnoreCase) >= 0 && (!k.Locked || P(p, 2) == "1")).ToList();
+                    s.Send(Answer("#ps", new[] { found.Count.ToString() }.Concat(found.SelectMany(PackRecord)).ToArray()));
+                    return true;
+                }
+                case "#pj":
+                {
+                    // the pack's other members online get the new member without the pack
+                    Pack pack = _packs.FirstOrDefault(k => k.Id.ToString() == P(p, 0));
+                    if (pack == null || pack.Locked || _packs.Any(k => k.Members.ContainsKey(a.Name))) { s.Send(Answer("#pj", "0")); return true; }
+                    pack.Members[a.Name] = 0;
+                    string[] member = PackMember(pack, a.Name);
+                    s.Send(Answer("#pj", new[] { "1" }.Concat(member).Concat(PackRecord(pack)).ToArray()));
+                    foreach (string name in pack.Members.Keys.Where(n => n != a.Name))
+                    {
+                        Session at = Online(GetAccount(name));
+                        if (at != null) at.Send(Answer("#pj", new[] { "1" }.Concat(member).Concat(new[] { "0" }).ToArray()));
+                    }
                     return true;
                 }
             }

@@ -23,8 +23,6 @@ namespace Game.Tests.DenShop
             CoreMessageManager.ClearListeners();
             PlayerPrefs.DeleteAll();
             UserInfo.Clear();
-            CoreLoadingManager.IsLoading = false;
-            ((System.Collections.IDictionary)typeof(NetworkManager).GetField("_lastRequestTimes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             _server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
             _server.Start();
             ServerSettings.webAPIURL = _server.WebApiUrl;

@@ -77,7 +77,6 @@ namespace Game.Tests.MiniGames
 		/// </summary>
 		internal void LoggedInInTown()
 		{
-			CoreLoadingManager.IsLoading = false;
 			_world = new DenShopWorld();
 			AvatarBuyMessage bought = null;
 			CoreMessageManager.AddListener<AvatarBuyMessage>("Network.aa", m => bought = m);

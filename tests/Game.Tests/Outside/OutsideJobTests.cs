@@ -1,14 +1,17 @@
 using System.Collections.Generic;
 using System.Linq;
+using Game.Tests.DenShop;
 using GestureRecognizer;
 using MiniGames.PhantomPhrenzy;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.Outside
 {
 	/// <summary>
-	/// Jobs of the program that go through outside code (its stand-ins): a drawn gesture.
+	/// Jobs of the program that go through outside code (its stand-ins): a drawn gesture, a pet's
+	/// state machine.
 	/// </summary>
 	public class OutsideJobTests
 	{
@@ -61,6 +64,66 @@ namespace Game.Tests.Outside
 			}
 			Assert.Equal(GestureTypes.Vertical, seen);
 			Assert.Equal(0, pad.strokeCamera.transform.childCount);
+		}
+
+		/// <summary>
+		/// A pet in my den (the den item creates the pet actor from its prefab and starts its state
+		/// machine) sits; when the den is customized the program moves it on to wandering.
+		/// </summary>
+		[Fact]
+		public void DenPetSitsThenWandersWhenTheDenIsCustomized()
+		{
+			AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
+			using (new DenShopWorld())
+			{
+				try
+				{
+					GameObject managers = new GameObject("actorManagers");
+					managers.AddComponent<BundleManager>();
+					managers.AddComponent<AvatarManager>();
+					managers.AddComponent<TouchManager>();
+					new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
+					SceneManager.SceneLoader = GameStart.Scenes.Load;
+					RoomManager.instance.LoadDenLevel(UserInfo.Me.UserName);
+					Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !RoomManager.instance.IsLoadingLevel, 600));
+
+					DenShopWorld.Chart<AvatarDef, PetChartData>(
+						"DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,PetTraitRef\n9201,TestBunny,-1,200,0,50,Bunny,1\n");
+					PetBuyMessage adopted = null;
+					CoreMessageManager.AddListener<PetBuyMessage>("Network.pb", m => adopted = m);
+					AvatarDef bunny = PetChartData.GetDefWithDefID("9201");
+					PetInfo look = PetInfo.CreateDefault(bunny);
+					look.colorBody1DefID = look.colorBody2DefID = look.colorEyeDefID = look.eyeDefID = "21";
+					StoreManager.PurchaseItem(bunny, "1", -1, null, StoreManager.EStoreType.PET, look, "11", "12");
+					Assert.True(DenShopWorld.Wait(() => adopted != null && adopted.Success));
+					DenItem petItem = new GameObject("pet").AddComponent<DenItem>();
+					petItem.SetInfo(adopted.PetInfo);
+					DenManager den = SingletonManagerBase<DenManager>.instance;
+					den.CustomizeDen(true);
+					SingletonManagerBase<DenItemManager>.instance.ModifyDenState(null, petItem, true, false);
+					den.CustomizeDen(false);
+
+					Actor_Pet pet = null;
+					Assert.True(DenShopWorld.Wait(() => (pet = Object.FindObjectOfType<Actor_Pet>()) != null, 300));
+					// Started, the pet sits (Sit_Idle): frames go by and nothing drives its mover.
+					Player.Run(5);
+					pet.Mover.navMaxSpeed = 1f;
+					pet.Mover.NavType = ActorMoverNavType.SmoothFollowTarget;
+					Player.Run(5);
+					Assert.Equal(1f, pet.Mover.navMaxSpeed);
+
+					// Customizing the den stops its play: the pet moves on to following or wandering,
+					// whose Enter readies its mover for path finding.
+					den.CustomizeDen(true);
+					Player.Run(2);
+					Assert.Equal(9f, pet.Mover.navMaxSpeed);
+					Assert.Equal(ActorMoverNavType.StandardPathFind, pet.Mover.NavType);
+				}
+				finally
+				{
+					AssetBundle.assetResolver = null;
+				}
+			}
 		}
 	}
 }

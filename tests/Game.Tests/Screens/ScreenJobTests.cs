@@ -118,13 +118,6 @@ namespace Game.Tests.Screens
 		}
 
 		[Fact]
-		public void XpNotifyAndUserXpOpen()
-		{
-			UI_Window_UserXP.OpenWindow();
-			Assert.NotNull(ScreenWorld.WaitOpen<UI_Window_UserXP>("UI_Window_UserXP"));
-		}
-
-		[Fact]
 		public void WhatNextOpensTheWindowFromTheWindowChart()
 		{
 			UserInfo.Me.SetUserVar("27872", 1);

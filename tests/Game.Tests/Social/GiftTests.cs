@@ -4,44 +4,57 @@ using Xunit;
 namespace Game.Tests.Social
 {
     /// <summary>
-    /// Gifts, offline: the daily gift asked of the fake server ("gd"), a gift list pushed by the
-    /// server ("gl") and its redemption ("gr" → the item in the inventory), and a code's answer
-    /// ("gc"), through GiftXtHandler and the router's gift handler.
+    /// Gifts on the server stand-in: a code redeemed as the code window does ("gc"), its gift pushed
+    /// ("gp") and redeemed as the gift popup does ("gr" → the item in the inventory), then the same
+    /// code again and an unknown one.
     /// </summary>
     public class GiftTests : System.IDisposable
+    {
+        readonly SocialWorld _world = new SocialWorld();
+
+        public void Dispose() { _world.Dispose(); }
+
+        [Fact]
+        public void ACodesGiftIsPushedAndRedeemedOnce()
+        {
+            _world.Server.AddGiftCode("FREECHAIR", (int)InventoryType.DenAccessory, "9501");
+            GiftCodeRedemptionMessage code = null;
+            CoreMessageManager.AddListener<GiftCodeRedemptionMessage>("Network.gc", m => code = m);
+            NetworkManager.RedeemCode("FREECHAIR");
+            Assert.True(_world.Wait(() => code != null));
+            Assert.Equal(CodeRedemptionResponse.Success, code.Response);
+            GiftInfo gift = Assert.Single(UserInfo.Me.gifts.Values);
+            Assert.Equal(GiftFromType.Redemption, gift.fromType);
+
+            GiftXtHandler.RedeemGift(gift.id, true);
+            Assert.True(_world.Wait(() => UserInfo.Me.gifts.Count == 0));
+            Assert.Equal("9501", Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
+
+            foreach (var again in new[] { new[] { "FREECHAIR", CodeRedemptionResponse.AlreadyEntered }, new[] { "NOSUCHCODE", CodeRedemptionResponse.ServerError } })
+            {
+                code = null;
+                NetworkManager.RedeemCode(again[0]);
+                Assert.True(_world.Wait(() => code != null));
+                Assert.Equal(again[1], code.Response);
+            }
+        }
+    }
+
+    /// <summary>The daily gift asked of the fake server ("gd"), which has none to give.</summary>
+    public class DailyGiftTests : System.IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();
 
         public void Dispose() { _world.Dispose(); }
 
         [Fact]
-        public void DailyGiftGiftListRedeemAndCode()
+        public void TheFakeServerHasNoDailyGift()
         {
             DailyGiftMessage daily = null;
             CoreMessageManager.AddListener<DailyGiftMessage>("Network.gd", m => daily = m);
             GiftXtHandler.RedeemDailyGift();
             Assert.True(DenShopWorld.Wait(() => daily != null));
             Assert.False(daily.Success);
-
-            // gl: one den song gift (type, item def, gift id, from type, from id, no item yet).
-            bool listed = false;
-            CoreMessageManager.AddListener<GiftListMessage>("Nework.gl", m => listed = true);
-            SocialWorld.Push("gl", "-1", "1", ((int)InventoryType.DenAudio).ToString(), "900", "41", "0", "-1", "-1");
-            Assert.True(listed);
-            Assert.True(UserInfo.Me.gifts.ContainsKey(41));
-            Assert.Null(UserInfo.Me.User.GetDenAudioByInvId(77));
-
-            GiftXtHandler.RedeemGift(41, true);
-            SocialWorld.Push("gr", "-1", "41", "77");
-            Assert.False(UserInfo.Me.gifts.ContainsKey(41));
-            Assert.NotNull(UserInfo.Me.User.GetDenAudioByInvId(77));
-
-            GiftCodeRedemptionMessage code = null;
-            CoreMessageManager.AddListener<GiftCodeRedemptionMessage>("Network.gc", m => code = m);
-            GiftXtHandler.RedeemCode("FREEHAT");
-            SocialWorld.Push("gc", "-1", "1", CodeRedemptionResponse.AlreadyEntered, "0");
-            Assert.Equal(CodeRedemptionResponse.AlreadyEntered, code.Response);
-            Assert.False(code.MoreGifts);
         }
     }
 }

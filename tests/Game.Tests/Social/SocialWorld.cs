@@ -31,9 +31,6 @@ namespace Game.Tests.Social
             CoreMessageManager.ClearListeners();
             PlayerPrefs.DeleteAll();
             UserInfo.Clear();
-            CoreLoadingManager.IsLoading = false;
-            ((System.Collections.IDictionary)typeof(NetworkManager).GetField("_lastRequestTimes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            typeof(NetworkManager).GetProperty("UserName").SetValue(null, null);
             Server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
             Server.Start();
             ServerSettings.webAPIURL = Server.WebApiUrl;

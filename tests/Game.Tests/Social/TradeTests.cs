@@ -1,57 +1,71 @@
-using Game.Tests.DenShop;
+using System.Collections.Generic;
 using Xunit;
 
 namespace Game.Tests.Social
 {
     /// <summary>
-    /// Trade, logged in offline: another player's trade list ("tl"), a trade asked of this player
-    /// ("tr") and its end ("trf"), pushed as the server sends them (no stand-in keeps a second
-    /// player's items), through the router and the program's TradeManager to the trade windows'
-    /// "Network.tresp".
+    /// Trade between Alice (the program, through TradeXtHandler and TradeManager) and Bob (a bare
+    /// client) on the server stand-in: trade lists ("ts", "tl"), a request ("tr") and its answer
+    /// ("tra" → "tc" moves the items, "trr" → "trf"). Each starts with a chair gift redeemed.
     /// </summary>
     public class TradeTests : System.IDisposable
     {
-        readonly DenShopWorld _world = new DenShopWorld();
+        readonly SocialWorld _world = new SocialWorld();
+        DenAccessoryInfo _aliceItem;
+        string _bobItem;
 
-        public void Dispose() { _world.Dispose(); TradeManager.currentTrade = null; }
+        public TradeTests()
+        {
+            _world.Server.GiveGift("Alice", (int)InventoryType.DenAccessory, "9502", (int)GiftFromType.Moderator);
+            Assert.True(_world.Wait(() => UserInfo.Me.gifts.Count == 1));
+            foreach (GiftInfo g in UserInfo.Me.gifts.Values) GiftXtHandler.RedeemGift(g.id, true);
+            Assert.True(_world.Wait(() => UserInfo.Me.User.denAccessories.Count == 1));
+            _aliceItem = UserInfo.Me.User.denAccessories[0];
+            _world.BobLogsIn();
+            string gift = _world.Server.GiveGift("Bob", (int)InventoryType.DenAccessory, "9501", (int)GiftFromType.Moderator).ToString();
+            _world.Bob("gr", gift, "1");
+            Assert.True(_world.BobGets("gr"));
+            _bobItem = _world.BobGot.Find(d => d[0] == "gr")[3];
+        }
+
+        public void Dispose() { _world.Dispose(); }
 
         [Fact]
-        public void TradeListThenARequestThatFails()
+        public void BobsListedChairForAlicesFloorAccepted()
         {
-            TradeManager.currentTrade = null;
-            UserInfo seller = UserInfo.Create("Trader", UserNameStatus.Moderated);
-            UserInfo listed = null;
-            CoreMessageManager.AddListener("Network.tl", m => listed = m.GetParam<UserInfo>("userInfo"));
+            _world.Bob("ts", "0", "1", ((int)TradeItemType.DenAccessory).ToString(), _bobItem);
+            UserInfo bob = UserInfo.Create("Bob", UserNameStatus.Moderated);
+            TradeXtHandler.RequestTradeList("Bob");
+            Assert.True(_world.Wait(() => bob.tradeItems != null && bob.tradeItems.Count == 1));
+            Assert.Equal("9501", bob.tradeItems[0].defId);
 
-            // tl: user, counts (avatar, pet, den item, den audio), then each item.
-            SocialWorld.Push(new[] { "tl", "-1", "Trader", "1", "0", "0", "1",
-                "500", "31", "1", "2", "3", "4", "600", "32" });
-            Assert.Same(seller, listed);
-            Assert.Equal(2, seller.tradeItems.Count);
-            Assert.Equal(TradeItemType.DenAudio, seller.tradeItems[1].type);
-            Assert.Equal(31, seller.tradeItems[0].invId);
-
-            // tr: Trader asks for my item 9 and offers a den item.
-            object asked = null;
-            CoreMessageManager.AddListener("OnTradeRequest", m => asked = m.GetParam<TradeInfo>("trade"));
-            SocialWorld.Push(new[] { "tr", "-1", "Trader", "2", ((int)TradeItemType.AvatarAccessory).ToString(), "9",
-                "0", "0", "1", "0", "700", "44", "1", "1", "1", "1" });
-            Assert.NotNull(TradeManager.currentTrade);
-            Assert.Same(TradeManager.currentTrade, asked);
-            Assert.False(TradeManager.currentTrade.isInitiator);
-            Assert.Equal("Trader", TradeManager.currentTrade.otherUsername);
-            Assert.Equal(9, TradeManager.currentTrade.requestedItem.invId);
-            Assert.Equal("700", TradeManager.currentTrade.offeredItems[0].defId);
-
-            TradeFailureType? failure = null;
             bool? success = null;
-            CoreMessageManager.AddListener("OnTradeFailed", m => failure = m.GetParam<TradeFailureType>("failureType"));
             CoreMessageManager.AddListener("Network.tresp", m => success = m.GetParam<bool>("success"));
-            SocialWorld.Push(new[] { "trf", "-1", ((int)TradeFailureType.Busy).ToString() });
-            Assert.Equal(TradeFailureType.Busy, failure);
-            Assert.False(success);
+            TradeManager.RequestTrade(bob, bob.tradeItems[0], new List<TradeItem> { TradeItem.CreateFromInfo(_aliceItem) });
+            Assert.True(_world.BobGets("tr", d => d[2] == "Alice" && d[10] == "9502"));
+            _world.Bob("tra");
+            Assert.True(_world.Wait(() => TradeManager.currentTrade == null));
+            Assert.True(success);
+            Assert.Equal("9501", Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
+            Assert.True(_world.BobGets("tc", d => d[7] == "9502"));
+        }
+
+        [Fact]
+        public void AliceRefusesBobsRequest()
+        {
+            TradeXtHandler.RequestSetTrade(new List<TradeItem> { TradeItem.CreateFromInfo(_aliceItem) }, new List<TradeItem>());
+            Assert.True(_world.ServerGot("ts"));
+            TradeInfo asked = null;
+            CoreMessageManager.AddListener("OnTradeRequest", m => asked = m.GetParam<TradeInfo>("trade"));
+            _world.Bob("tr", "Alice", ((int)TradeItemType.DenAccessory).ToString(), "0", "0", "0", "1", "0", _bobItem);
+            Assert.True(_world.Wait(() => asked != null));
+            Assert.Equal(_aliceItem.invId, asked.requestedItem.invId);
+            Assert.Equal("9501", asked.offeredItems[0].defId);
+
+            TradeManager.CancelOrRejectTrade();
+            Assert.True(_world.BobGets("trf", d => d[2] == ((int)TradeFailureType.Rejected).ToString()));
             Assert.Null(TradeManager.currentTrade);
-            Assert.Equal("Trader", TradeManager.lastTradeUsername);
+            Assert.Single(UserInfo.Me.User.denAccessories);
         }
     }
 }

@@ -29,7 +29,6 @@ namespace Game.Tests.World
             CoreMessageManager.ClearListeners();
             PlayerPrefs.DeleteAll();
             UserInfo.Clear();
-            CoreLoadingManager.IsLoading = false;
             _server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
             _server.Start();
             ServerSettings.webAPIURL = _server.WebApiUrl;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MiniGames;
 using MiniGames.BestGuess;
+using MiniGames.Bowling;
 using MiniGames.Breakout;
 using MiniGames.CarnivalDarts;
 using MiniGames.FingerDodge;
@@ -35,7 +36,7 @@ namespace Game.Tests.MiniGames
 		#region BestGuess
 
 		[Fact]
-		public void BestGuessRightAnswerPaysTheStreakTimesTenAndTheTimerSendsTheSideChosen()
+		public void BestGuessRightAnswerPaysTheStreakTimesTenOncePerQuestion()
 		{
 			// A world game: it comes up in the room once the server's join is in.
 			BestGuessGameManager game = NewGame<BestGuessGameManager>("90103", g => Games3Scene.Fill(g, new Dictionary<Type, object> { { typeof(BestGuessGameManager), g } }, 4));
@@ -60,6 +61,29 @@ namespace Game.Tests.MiniGames
 			ServerSays("ta", "0", "0", "0", "5", "3");
 			ServerSays("ta", "0", "4", "1", "5", "4");
 			Assert.Equal(30, GemsEarned());
+		}
+
+		#endregion
+
+		#region Bowling
+
+		[Theory]
+		[InlineData(0, EWinCondition.SUCCESS, 50)]
+		[InlineData(1, EWinCondition.FAILURE, 15)]
+		[InlineData(2, EWinCondition.TIE, 25)]
+		public void BowlingServersWinnerDecidesTheRoundAndItsGems(int inWinner, EWinCondition inResult, int inGems)
+		{
+			// We bowl from seat 0. The how-to-play closes itself after 5 s and the match clock
+			// starts then; the three frames take longer than the 15 s of an early end.
+			BowlingGameManager game = Launch<BowlingGameManager>("90104", null, true);
+			Player.RunSeconds(22f);
+
+			// The server's "gameover" names the winner's seat (2: a tie); a second one pays
+			// nothing more.
+			ServerSays("gameover", inWinner.ToString());
+			ServerSays("gameover", inWinner.ToString());
+			Assert.Equal(inResult, game.winCondition);
+			Assert.Equal(inGems, GemsEarned());
 		}
 
 		#endregion
@@ -222,27 +246,29 @@ namespace Game.Tests.MiniGames
 
 		private FingerDodgeGameManager NewFingerDodge()
 		{
-			return Launch<FingerDodgeGameManager>("90112", g =>
+			FingerDodgeGameManager game = Launch<FingerDodgeGameManager>("90112", g =>
 			{
 				g.uiController = new GameObject("ui").AddComponent<FingerDodgeUIController>();
 				g.uiController.tweenFade = g.uiController.gameObject.AddComponent<TweenAlpha>();
 				g.gameOverPopUpText = Prefab("gameOver");
 				g.fingerDownPopUpText = Prefab("fingerDown");
 			});
+			// The record lines the spawner places, still below the screen, and the player's
+			// mark, which registers itself with the game.
+			game.HighScoreLine = Prefab("record").AddComponent<FingerDodgeGoalLine>();
+			game.SessionScoreLine = Prefab("session").AddComponent<FingerDodgeGoalLine>();
+			GameObject body = Prefab("player");
+			body.AddComponent<FingerDodgePlayer>().trail = new GameObject("trail");
+			body.SetActive(true);
+			Player.RunSeconds(1.2f);
+			return game;
 		}
 
 		[Fact]
 		public void FingerDodgeLiftingTheFingerEndsTheRunAndPaysFlooredMetresPlusPickups()
 		{
 			FingerDodgeGameManager game = NewFingerDodge();
-			// The record lines the spawner places, still below the screen.
-			game.HighScoreLine = Prefab("record").AddComponent<FingerDodgeGoalLine>();
-			game.SessionScoreLine = Prefab("session").AddComponent<FingerDodgeGoalLine>();
-			GameObject body = Prefab("player");
-			FingerDodgePlayer player = body.AddComponent<FingerDodgePlayer>();
-			player.trail = new GameObject("trail");
-			body.SetActive(true);
-			Player.RunSeconds(1.2f);
+			GameObject body = game.Player.gameObject;
 
 			// The finger goes down: the run starts; the player climbs to y 34.2 (35 m, rounded up)
 			// and picks up 4 gems.
@@ -268,7 +294,6 @@ namespace Game.Tests.MiniGames
 		public void FingerDodgeFirstLiftInTheFirstTwoMetresOnlyPausesTheRun()
 		{
 			FingerDodgeGameManager game = NewFingerDodge();
-			Player.RunSeconds(1.2f);
 
 			// Lifted at once: a warning, the obstacles stop and the run waits for the finger.
 			game.ScreenPressed(true);

@@ -5,16 +5,27 @@ using Xunit;
 
 namespace Game.Tests.MiniGames
 {
-	/// <summary>
-	/// Waits on the minigame avatar: the hunt's "start" puts the player's avatar on the board
-	/// (actor def 22116), which needs that actor prefab (AvatarActorChartData row and its bundle).
-	/// </summary>
 	public partial class Games5RoundTests
 	{
 		#region TreasureHunt
 
 		[Fact]
 		public void TreasureHuntKeysLiftTheFogChestsAreClaimedInRevealOrderThenTheHuntEnds()
+		{
+			// The hunt's "start" puts the player's avatar (actor def 22116) on the board: the start's
+			// actor prefabs answer the bundle.
+			AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
+			try
+			{
+				PlayAHunt();
+			}
+			finally
+			{
+				AssetBundle.assetResolver = null;
+			}
+		}
+
+		private void PlayAHunt()
 		{
 			TreasureHuntChartData.instance.LoadCSV("DefID,Name,AllowedAvatars\n5001,TestHunt,\n");
 			TreasureHuntsGameManager game = Launch<TreasureHuntsGameManager>("20979", g =>
@@ -32,9 +43,18 @@ namespace Game.Tests.MiniGames
 				}
 				g.uiManager = Child<TreasureHunts_UI_Manager>(g, "ui");
 				FillScene(g.uiManager);
+				g.uiManager.closeButton = Child<UIButton>(g.uiManager, "close");
+				g.uiManager.popup_treasureHuntCongratulations.SetActive(false);
 				g.uiManager.moreInfo = Child<UI_MoreInfo>(g.uiManager, "moreInfo");
 				g.uiManager.moreInfo.label = Child<UILabel>(g.uiManager.moreInfo, "label");
 			});
+
+			// The start's managers that put an actor on the board.
+			GameObject managers = new GameObject("actorManagers");
+			managers.AddComponent<BundleManager>();
+			managers.AddComponent<AvatarManager>();
+			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
+			Player.Run(10);
 
 			// The player picks the hunt: the server deals the keys and hides the gem chests.
 			string[] start = null;
