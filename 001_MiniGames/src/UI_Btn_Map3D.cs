@@ -434,6 +434,12 @@ public class UI_Btn_Map3D : ManagedBehaviour
 	}
 	#endregion
 	
+	public override void MUpdate()
+	{
+		base.MUpdate();
+		TouchTimerUpdate();
+	}
+
 	void TouchTimerUpdate()
 	{
 		// touchTimer is -1 after a cancel, which stops the countdown. With touchTime 1.75 and 0.5

@@ -24,6 +24,19 @@ public class WindowManager : AJPWWindowManager
 		return null;
 	}
 
+	/// <summary>
+	/// The popup queue shows AJPWWindows; a live UIWindow queued as a popup opens now.
+	/// </summary>
+	public static new QueuedPopup QueuePopup(string inWindowId, string inTitle = null, string inMessage = null, Action<string> inCallback = null, params string[] inButtons)
+	{
+		if (FindUIWindow(inWindowId) == null)
+		{
+			return AJPWWindowManager.QueuePopup(inWindowId, inTitle, inMessage, inCallback, inButtons);
+		}
+		OpenWindow(inWindowId);
+		return null;
+	}
+
 	public static new ManagedBehaviour GetWindow(string inWindowId)
 	{
 		AJPWWindow window = AJPWWindowManager.GetWindow(inWindowId);

@@ -2,7 +2,8 @@
 // trade between two players. A gift (given by GiveGift, the moderators' tool, or by a code that
 // AddGiftCode made, the code service) waits on the account until it is redeemed into an item of the
 // account's holdings (GameServer.DenShop.cs); trade moves those items between two accounts. Packs:
-// the name and crest checks, create, search and join, kept in memory.
+// the name and crest checks, create, search and join, kept in memory. The moderators' tool pushes an
+// announcement.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -334,6 +335,14 @@ namespace GameServerStandIn
                 }
             }
             return false;
+        }
+
+        /// <summary>The moderators' tool: an announcement to every player in the game zone ("ua": localization def id|parameter).</summary>
+        public void Announce(string inLocDefId, string inParam = null)
+        {
+            lock (_lock)
+                foreach (Session s in _sessions.Where(x => x.Open && x.Account != null && x.Zone != ACCOUNT_ZONE))
+                    s.Send("X", "ua", inParam != null ? inLocDefId + "|" + inParam : inLocDefId);
         }
 
         /// <summary>At login: the gifts still waiting ("gl"); at the end of a session: its open trade ends.</summary>

@@ -1,4 +1,5 @@
 using System.Linq;
+using Game.Tests.DenShop;
 using MiniGames.TreasureHunt;
 using UnityEngine;
 using Xunit;
@@ -27,7 +28,7 @@ namespace Game.Tests.MiniGames
 
 		private void PlayAHunt()
 		{
-			TreasureHuntChartData.instance.LoadCSV("DefID,Name,AllowedAvatars\n5001,TestHunt,\n");
+			DenShopWorld.Chart<TreasureHuntDef, TreasureHuntChartData>("DefID,Name,AllowedAvatars\n5001,TestHunt,\n");
 			TreasureHuntsGameManager game = Launch<TreasureHuntsGameManager>("20979", g =>
 			{
 				FillScene(g);

@@ -67,8 +67,8 @@ namespace Game.Tests.Outside
 		}
 
 		/// <summary>
-		/// A pet in my den (the den item creates the pet actor from its prefab and starts its state
-		/// machine) sits; when the den is customized the program moves it on to wandering.
+		/// A pet placed in my den (its den item creates the pet actor from its prefab and starts its
+		/// state machine) sits; when the den is customized the program moves it on to wandering.
 		/// </summary>
 		[Fact]
 		public void DenPetSitsThenWandersWhenTheDenIsCustomized()
@@ -96,13 +96,13 @@ namespace Game.Tests.Outside
 					look.colorBody1DefID = look.colorBody2DefID = look.colorEyeDefID = look.eyeDefID = "21";
 					StoreManager.PurchaseItem(bunny, "1", -1, null, StoreManager.EStoreType.PET, look, "11", "12");
 					Assert.True(DenShopWorld.Wait(() => adopted != null && adopted.Success));
+					// The pet as the den pets window places it: a den item holding the pet.
 					DenItem petItem = new GameObject("pet").AddComponent<DenItem>();
 					petItem.SetInfo(adopted.PetInfo);
 					DenManager den = SingletonManagerBase<DenManager>.instance;
 					den.CustomizeDen(true);
 					SingletonManagerBase<DenItemManager>.instance.ModifyDenState(null, petItem, true, false);
 					den.CustomizeDen(false);
-
 					Actor_Pet pet = null;
 					Assert.True(DenShopWorld.Wait(() => (pet = Object.FindObjectOfType<Actor_Pet>()) != null, 300));
 					// Started, the pet sits (Sit_Idle): frames go by and nothing drives its mover.

@@ -36,7 +36,7 @@ namespace Game.Tests.Screens
 
 		static void OnLog(string inText, string inStack, LogType inType)
 		{
-			Logs.Add(inText + (inType == LogType.Exception ? inStack : ""));
+			Logs.Add(inText);
 		}
 
 		public static GameObject Child(GameObject inParent, string inName)

@@ -5,7 +5,8 @@ namespace Game.Tests.Social
 {
     /// <summary>
     /// Moderation on the server stand-in: a typed line that the local filter blocks is reported as
-    /// the chat window does ("fsnw"), and a player is reported ("fr") as the report window does.
+    /// the chat window does ("fsnw"), and a player is reported ("fr") as the report window does; the
+    /// moderators' forced re-login announcement ("ua") reaches the program's handler.
     /// </summary>
     public class ModerationTests : System.IDisposable
     {
@@ -24,6 +25,14 @@ namespace Game.Tests.Social
 
             FacilitatorXtHandler.ReportPlayer("Bob", ReportPlayerRule.Bully);
             Assert.True(_world.ServerGot("fr", r => r[2] == "Bob" && r[3] == ((int)ReportPlayerRule.Bully).ToString()));
+        }
+
+        [Fact]
+        public void AForcedReloginAnnouncementReachesThePlayer()
+        {
+            NetworkManager.DisconnectReason = DisconnectReason.Lost;
+            _world.Server.Announce("__FORCE_RELOGIN__", "5");
+            Assert.True(_world.Wait(() => NetworkManager.DisconnectReason == DisconnectReason.Manual));
         }
     }
 }

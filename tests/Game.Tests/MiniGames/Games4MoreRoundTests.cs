@@ -13,7 +13,7 @@ namespace Game.Tests.MiniGames
 	/// checked with the gems sent. The games that put an actor on the board get it from the start's
 	/// actor prefabs.
 	/// </summary>
-	public class Games4MoreRoundTests : IDisposable
+	public partial class Games4MoreRoundTests : IDisposable
 	{
 		public Games4MoreRoundTests()
 		{
@@ -69,7 +69,6 @@ namespace Game.Tests.MiniGames
 				g.player.gameObject.AddComponent<CharacterController>();
 				g.gameCamera = new GameObject("camera").AddComponent<PhantomRunCamera>();
 				g.gameCamera.gameObject.AddComponent<Camera>();
-				Fill(new GameObject("audio").AddComponent<PhantomRunAudio>(), new System.Collections.Generic.Dictionary<Type, object>(), 1);
 			});
 			Player.Run(10);
 			game.MiniGameInit();
@@ -80,7 +79,7 @@ namespace Game.Tests.MiniGames
 			game.uiManager.BtnClicked_BeginRun();
 			Player.RunSeconds(2f);
 			int distance = (int)game.GetPlayerDistance();
-			Assert.True(distance > 10, "ran " + distance + " canRun " + GetField(game, "_canRun") + " running " + GetField(game, "_running") + " speed " + game.gameMover.speed + " mover " + game.gameMover.transform.position + " player " + game.player.transform.position);
+			Assert.True(distance > 10, "ran " + distance);
 
 			// A gem is picked up (held, under a batch of 250), then three boulders: the phantom
 			// catches the runner.

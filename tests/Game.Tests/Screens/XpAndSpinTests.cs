@@ -39,15 +39,26 @@ namespace Game.Tests.Screens
 		public void TheDailySpinComesAtLoginAndAddsTheServersPrizeOncePerDay()
 		{
 			UI_Window_DailySpin spin = null;
-			Assert.True(Player.RunUntil(() => (spin = WindowManager.GetWindow("UI_Window_DailySpin") as UI_Window_DailySpin) != null && spin.IsOpen, 600), string.Join("\n", ScreenWorld.Logs));
+			Assert.True(Player.RunUntil(() => (spin = WindowManager.GetWindow("UI_Window_DailySpin") as UI_Window_DailySpin) != null && spin.IsOpen, 600));
+			// The wheel's slots are the prefab's: one for each prize chest of the chart.
+			foreach (PrizeChestDef chest in ChartDataObject<PrizeChestDef, PrizeChestChartData>.instance.defList)
+			{
+				GameObject slot = ScreenWorld.Child(spin.wheel.gameObject, chest.defName);
+				slot.AddComponent<UISprite>();
+				spin.slots.Add(slot.AddComponent<UI_DailySpin_Slot>());
+				spin.slots[spin.slots.Count - 1].prizeChestDefID = chest.defID;
+			}
 			int gems = UserInfo.Me.Gems;
 			spin.BtnClicked_Spin();
-			Assert.True(Player.RunUntil(() => spin.labalTotalGemsEarned.text != string.Empty, 600));
+			Assert.True(Player.RunUntil(() => spin.labalTotalGemsEarned.text != string.Empty, 1500));
 
 			// The prize is one of the chart's gem chests; the first day's streak is 1.
 			int won = UserInfo.Me.Gems - gems;
 			Assert.Contains(won, ChartDataObject<PrizeChestDef, PrizeChestChartData>.instance.defList.ConvertAll(c => c.gems));
 			Assert.Equal(won.ToString(), spin.labalTotalGemsEarned.text);
+			// The wheel stopped on the prize's slot (60 degrees a slot).
+			int prize = spin.slots.FindIndex(s => PrizeChestChartData.GetDefWithDefID(s.prizeChestDefID).gems == won);
+			Assert.InRange(spin.wheel.localEulerAngles.z - prize * 60f, -10f, 10f);
 			Assert.Equal(SingletonManagerBase<NetworkManager>.instance.GetCurrentJamaaTimeDay() | 1 << 24, UserInfo.Me.GetUserVar("21674"));
 
 			// The same day the server refuses a second spin.
