@@ -19,15 +19,7 @@ namespace Game.Tests.DenShop
 
         public OnlineShopTests()
         {
-            Player.Reset();
-            CoreMessageManager.ClearListeners();
-            PlayerPrefs.DeleteAll();
-            UserInfo.Clear();
-            _server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
-            _server.Start();
-            ServerSettings.webAPIURL = _server.WebApiUrl;
-            ServerSettings.gameServerHost = _server.Host;
-            ServerSettings.gameServerPort = _server.Port;
+            _server = Network.ServerStandIn.StartClean();
             var go = new GameObject("managers");
             go.AddComponent<GlobalSettingsManager>();
             go.AddComponent<NetworkManager>();

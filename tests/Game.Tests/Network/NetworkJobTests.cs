@@ -21,15 +21,7 @@ namespace Game.Tests.Network
 
         public NetworkJobTests()
         {
-            Player.Reset();
-            CoreMessageManager.ClearListeners();
-            PlayerPrefs.DeleteAll();
-            UserInfo.Clear();
-            _server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
-            _server.Start();
-            ServerSettings.webAPIURL = _server.WebApiUrl;
-            ServerSettings.gameServerHost = _server.Host;
-            ServerSettings.gameServerPort = _server.Port;
+            _server = Network.ServerStandIn.StartClean();
             SceneManager.SceneLoader = name => _scenes.Add(name);
 
             var go = new GameObject("managers");

@@ -27,15 +27,7 @@ namespace Game.Tests.Social
 
         public SocialWorld()
         {
-            Player.Reset();
-            CoreMessageManager.ClearListeners();
-            PlayerPrefs.DeleteAll();
-            UserInfo.Clear();
-            Server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
-            Server.Start();
-            ServerSettings.webAPIURL = Server.WebApiUrl;
-            ServerSettings.gameServerHost = Server.Host;
-            ServerSettings.gameServerPort = Server.Port;
+            Server = Network.ServerStandIn.StartClean();
             Server.CreateAccount("Alice", "secret");
             Server.CreateAccount("Bob", "secret");
 

@@ -25,15 +25,7 @@ namespace Game.Tests.World
 
         public WorldJobTests()
         {
-            Player.Reset();
-            CoreMessageManager.ClearListeners();
-            PlayerPrefs.DeleteAll();
-            UserInfo.Clear();
-            _server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
-            _server.Start();
-            ServerSettings.webAPIURL = _server.WebApiUrl;
-            ServerSettings.gameServerHost = _server.Host;
-            ServerSettings.gameServerPort = _server.Port;
+            _server = Network.ServerStandIn.StartClean();
 
             AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
             SceneManager.SceneLoader = name =>
