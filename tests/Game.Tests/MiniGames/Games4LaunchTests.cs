@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// The games M–P launched as the program launches them: the join, then the game's level, whose
+	/// The games M–Z launched as the program launches them: the join, then the game's level, whose
 	/// scene root (made by the start) holds the game.
 	/// </summary>
 	public class Games4LaunchTests : MiniGameTestBase
@@ -30,6 +30,13 @@ namespace Game.Tests.MiniGames
 		[InlineData("90137", "MiniGames.PopN.PopNGameManager")]
 		[InlineData("90138", "MiniGames.Pushy.PushyGameManager")]
 		[InlineData("90139", "MiniGames.PvpTrivia.PvpTriviaGameManager")]
+		[InlineData("90150", "MiniGames.Scooped.ScoopedGameManager")]
+		[InlineData("90151", "MiniGames.SkeeBall.SkeeBall_GameManager")]
+		[InlineData("90152", "MiniGames.SmoothieMachine.SMGameManager")]
+		[InlineData("90153", "MiniGames.Sorting.SortingGameManager")]
+		[InlineData("90154", "MiniGames.TouchPool.TouchPoolGame")]
+		[InlineData("20979", "MiniGames.TreasureHunt.TreasureHuntsGameManager")]
+		[InlineData("90156", "MiniGames.WhackAPhantom.WhackAPhantom_GameManager")]
 		public void TheGamesLevelRootHoldsTheGame(string inMiniGameID, string inGameClass)
 		{
 			LoggedInInTown();
