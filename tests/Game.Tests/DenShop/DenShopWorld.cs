@@ -46,6 +46,30 @@ namespace Game.Tests.DenShop
         static readonly System.Collections.Generic.List<Action> _chartResets = new System.Collections.Generic.List<Action>();
 
         /// <summary>Runs frames until the condition holds (the fake server answers on the next frame).</summary>
+        /// <summary>
+        /// Adopts a pet (pb) and places it in the den as the den pets window does: a den item holding
+        /// the pet, put in while the den is being customised. Returns the adopted pet.
+        /// </summary>
+        public static PetInfo AdoptAPetAndPlaceItInTheDen()
+        {
+            Chart<AvatarDef, PetChartData>(
+                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,PetTraitRef\n9201,TestBunny,-1,200,0,50,Bunny,1\n");
+            PetBuyMessage adopted = null;
+            CoreMessageManager.AddListener<PetBuyMessage>("Network.pb", m => adopted = m);
+            AvatarDef bunny = PetChartData.GetDefWithDefID("9201");
+            PetInfo look = PetInfo.CreateDefault(bunny);
+            look.colorBody1DefID = look.colorBody2DefID = look.colorEyeDefID = look.eyeDefID = "21";
+            StoreManager.PurchaseItem(bunny, "1", -1, null, StoreManager.EStoreType.PET, look, "11", "12");
+            Assert.True(Wait(() => adopted != null && adopted.Success));
+
+            DenItem petItem = new GameObject("pet").AddComponent<DenItem>();
+            petItem.SetInfo(adopted.PetInfo);
+            SingletonManagerBase<DenManager>.instance.CustomizeDen(true);
+            SingletonManagerBase<DenItemManager>.instance.ModifyDenState(null, petItem, true, false);
+            SingletonManagerBase<DenManager>.instance.CustomizeDen(false);
+            return adopted.PetInfo;
+        }
+
         public static bool Wait(Func<bool> inCondition, int inFrames = 120)
         {
             return Player.RunUntil(inCondition, inFrames);

@@ -59,24 +59,9 @@ namespace Game.Tests.DenShop
         [Fact]
         public void PutAPetInTheDen()
         {
-            DenShopWorld.Chart<AvatarDef, PetChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,PetTraitRef\n9201,TestBunny,-1,200,0,50,Bunny,1\n");
-            PetBuyMessage adopted = null;
-            CoreMessageManager.AddListener<PetBuyMessage>("Network.pb", m => adopted = m);
-            AvatarDef bunny = PetChartData.GetDefWithDefID("9201");
-            PetInfo look = PetInfo.CreateDefault(bunny);
-            look.colorBody1DefID = look.colorBody2DefID = look.colorEyeDefID = look.eyeDefID = "21";
-            StoreManager.PurchaseItem(bunny, "1", -1, null, StoreManager.EStoreType.PET, look, "11", "12");
-            Assert.True(DenShopWorld.Wait(() => adopted != null && adopted.Success));
+            PetInfo pet = DenShopWorld.AdoptAPetAndPlaceItInTheDen();
 
-            // The pet as the den pets window places it: a den item holding the pet.
-            DenItem petItem = new GameObject("pet").AddComponent<DenItem>();
-            petItem.SetInfo(adopted.PetInfo);
-            SingletonManagerBase<DenManager>.instance.CustomizeDen(true);
-            SingletonManagerBase<DenItemManager>.instance.ModifyDenState(null, petItem, true, false);
-            SingletonManagerBase<DenManager>.instance.CustomizeDen(false);
-
-            Assert.True(DenShopWorld.Wait(() => SingletonManagerBase<DenItemManager>.instance.AssignedPetInvIds.Contains(adopted.PetInfo.invId)));
+            Assert.True(DenShopWorld.Wait(() => SingletonManagerBase<DenItemManager>.instance.AssignedPetInvIds.Contains(pet.invId)));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using static Game.Tests.Network.ServerStandIn;
 using System;
 using System.IO;
 using System.Reflection;
@@ -35,18 +36,6 @@ namespace Game.Tests.DenShop
         {
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
             _server.Dispose();
-        }
-
-        static bool RunUntil(Func<bool> inCondition, int inMillis = 8000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(inMillis);
-            while (DateTime.UtcNow < end)
-            {
-                if (inCondition()) return true;
-                Player.Step();
-                Thread.Sleep(3);
-            }
-            return inCondition();
         }
 
         void LogIn(string inName)

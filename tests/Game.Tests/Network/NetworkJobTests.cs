@@ -1,3 +1,4 @@
+using static Game.Tests.Network.ServerStandIn;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,19 +40,6 @@ namespace Game.Tests.Network
         {
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
             _server.Dispose();
-        }
-
-        /// <summary>Runs frames (pausing for the real sockets and HTTP) until the condition holds.</summary>
-        static bool RunUntil(Func<bool> inCondition, int inMillis = 8000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(inMillis);
-            while (DateTime.UtcNow < end)
-            {
-                if (inCondition()) return true;
-                Player.Step();
-                Thread.Sleep(3);
-            }
-            return inCondition();
         }
 
         void LogIn(string inName, string inPassword)

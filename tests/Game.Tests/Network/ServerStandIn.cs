@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Threading;
 using GameServerStandIn;
 using UnityEngine;
 
@@ -19,6 +21,19 @@ namespace Game.Tests.Network
             ServerSettings.gameServerHost = server.Host;
             ServerSettings.gameServerPort = server.Port;
             return server;
+        }
+
+        /// <summary>Runs frames, pausing for the real sockets and HTTP, until the condition holds or the time is up.</summary>
+        public static bool RunUntil(Func<bool> inCondition, int inMillis = 8000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(inMillis);
+            while (DateTime.UtcNow < end)
+            {
+                if (inCondition()) return true;
+                Player.Step();
+                Thread.Sleep(3);
+            }
+            return inCondition();
         }
     }
 }

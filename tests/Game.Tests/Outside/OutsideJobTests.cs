@@ -87,22 +87,8 @@ namespace Game.Tests.Outside
 					RoomManager.instance.LoadDenLevel(UserInfo.Me.UserName);
 					Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !RoomManager.instance.IsLoadingLevel, 600));
 
-					DenShopWorld.Chart<AvatarDef, PetChartData>(
-						"DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,PetTraitRef\n9201,TestBunny,-1,200,0,50,Bunny,1\n");
-					PetBuyMessage adopted = null;
-					CoreMessageManager.AddListener<PetBuyMessage>("Network.pb", m => adopted = m);
-					AvatarDef bunny = PetChartData.GetDefWithDefID("9201");
-					PetInfo look = PetInfo.CreateDefault(bunny);
-					look.colorBody1DefID = look.colorBody2DefID = look.colorEyeDefID = look.eyeDefID = "21";
-					StoreManager.PurchaseItem(bunny, "1", -1, null, StoreManager.EStoreType.PET, look, "11", "12");
-					Assert.True(DenShopWorld.Wait(() => adopted != null && adopted.Success));
-					// The pet as the den pets window places it: a den item holding the pet.
-					DenItem petItem = new GameObject("pet").AddComponent<DenItem>();
-					petItem.SetInfo(adopted.PetInfo);
+					DenShopWorld.AdoptAPetAndPlaceItInTheDen();
 					DenManager den = SingletonManagerBase<DenManager>.instance;
-					den.CustomizeDen(true);
-					SingletonManagerBase<DenItemManager>.instance.ModifyDenState(null, petItem, true, false);
-					den.CustomizeDen(false);
 					Actor_Pet pet = null;
 					Assert.True(DenShopWorld.Wait(() => (pet = Object.FindObjectOfType<Actor_Pet>()) != null, 300));
 					// Started, the pet sits (Sit_Idle): frames go by and nothing drives its mover.

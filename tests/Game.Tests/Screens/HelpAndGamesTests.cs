@@ -1,3 +1,4 @@
+using static Game.Tests.Network.ServerStandIn;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,18 +37,6 @@ namespace Game.Tests.Screens
 		{
 			_helpDesk.Dispose();
 			ServerSettings.webAPIURL = _webApiUrl;
-		}
-
-		static bool RunUntil(Func<bool> inCondition, int inMillis = 8000)
-		{
-			DateTime end = DateTime.UtcNow.AddMilliseconds(inMillis);
-			while (DateTime.UtcNow < end)
-			{
-				if (inCondition()) return true;
-				Player.Step();
-				Thread.Sleep(3);
-			}
-			return inCondition();
 		}
 
 		[Fact]

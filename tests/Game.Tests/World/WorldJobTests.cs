@@ -100,11 +100,11 @@ namespace Game.Tests.World
         void EnterTheHub()
         {
             NetworkManager.LoginToFakeServer();
-            RunUntilReal(() => _loginStatus == LoginStatus.Success, 3000);
+            Network.ServerStandIn.RunUntil(() => _loginStatus == LoginStatus.Success, 3000);
             Assert.Equal(LoginStatus.Success, _loginStatus);
             Assert.True(RunUntil(() => UserInfo.Me.AvatarList.Count > 0));
             GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-            RunUntilReal(() => Avatar_Local.instance != null && !CoreLoadingManager.IsLoading, 4000);
+            Network.ServerStandIn.RunUntil(() => Avatar_Local.instance != null && !CoreLoadingManager.IsLoading, 4000);
             Assert.True(Avatar_Local.instance != null);
         }
 
@@ -113,10 +113,10 @@ namespace Game.Tests.World
         {
             if (_server.GetAccount(inName) == null) NewAccount(inName);
             NetworkManager.Login(inName, "secret");
-            Assert.True(RunUntilReal(() => _loginStatus == LoginStatus.Success));
-            Assert.True(RunUntilReal(() => UserInfo.Me.AvatarList.Count > 0));
+            Assert.True(Network.ServerStandIn.RunUntil(() => _loginStatus == LoginStatus.Success));
+            Assert.True(Network.ServerStandIn.RunUntil(() => UserInfo.Me.AvatarList.Count > 0));
             GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-            Assert.True(RunUntilReal(() => Avatar_Local.instance != null && !CoreLoadingManager.IsLoading));
+            Assert.True(Network.ServerStandIn.RunUntil(() => Avatar_Local.instance != null && !CoreLoadingManager.IsLoading));
         }
 
         /// <summary>An account with one wolf avatar on the server stand-in.</summary>
@@ -130,17 +130,6 @@ namespace Game.Tests.World
         List<string[]> Sent(string inCmd)
         {
             return _server.Received.FindAll(r => r[1] == inCmd);
-        }
-
-        static bool RunUntilReal(Func<bool> inCondition, int inMillis = 8000)
-        {
-            DateTime end = DateTime.UtcNow.AddMilliseconds(inMillis);
-            while (DateTime.UtcNow < end && !inCondition())
-            {
-                Player.Step();
-                Thread.Sleep(3);
-            }
-            return inCondition();
         }
 
         [Fact]
@@ -199,12 +188,12 @@ namespace Game.Tests.World
         public void AMoveIsQueuedAndSentAsAnAuNode()
         {
             EnterTheHubOnline();
-            Assert.True(RunUntilReal(() => Sent("au").Count > 0));
+            Assert.True(Network.ServerStandIn.RunUntil(() => Sent("au").Count > 0));
             Assert.Equal(new[] { "walker", "au", "0", "3", "0", "4", "0" }, Sent("au")[0]);
 
             AvatarXtHandler.QueueMoveUpdateNode(new Vector3(4f, 0f, 5f), 45, 1f);
             AvatarXtHandler.QueueMoveUpdateNode(new Vector3(5f, 0f, 6f), 90, 1f);
-            Assert.True(RunUntilReal(() => Sent("au").Count > 1));
+            Assert.True(Network.ServerStandIn.RunUntil(() => Sent("au").Count > 1));
             Player.RunSeconds(0.5f);
             Assert.Equal(2, Sent("au").Count);
             Assert.Equal(new[] { "walker", "au", "1", "5", "0", "6", "90" }, Sent("au")[1]);
@@ -220,7 +209,7 @@ namespace Game.Tests.World
             teleporter.targetPosition.position = new Vector3(20f, 0f, 20f);
             Player.Run(2);
             pad.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
-            Assert.True(RunUntilReal(() => Sent("au").Exists(r => r[2] == "6")));
+            Assert.True(Network.ServerStandIn.RunUntil(() => Sent("au").Exists(r => r[2] == "6")));
             string[] node = Sent("au").Find(r => r[2] == "6");
             Assert.Equal(new[] { "20", "0", "20", "0", "Teleporter_A" }, node[7..]);
             Assert.True(RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld && Vector3.Distance(Avatar_Local.instance.transform.position, new Vector3(20f, 0f, 20f)) < 0.1f, 300));
@@ -245,12 +234,12 @@ namespace Game.Tests.World
             Account newbie = NewAccount("newbie");
             newbie.PendingFlags = 4;
             NetworkManager.Login("newbie", "secret");
-            Assert.True(RunUntilReal(() => _loginStatus == LoginStatus.Success && UserInfo.Me.AvatarList.Count > 0));
+            Assert.True(Network.ServerStandIn.RunUntil(() => _loginStatus == LoginStatus.Success && UserInfo.Me.AvatarList.Count > 0));
             Assert.False(UserInfo.Me.HasCompletedTutorial);
 
             // What the login window asks for a player who has not finished the tutorial.
             RoomXtHandler.RequestRoomJoinTutorial();
-            Assert.True(RunUntilReal(() => TutorialManager.instance != null && Avatar_Local.instance != null && !CoreLoadingManager.IsLoading));
+            Assert.True(Network.ServerStandIn.RunUntil(() => TutorialManager.instance != null && Avatar_Local.instance != null && !CoreLoadingManager.IsLoading));
             Assert.Equal("18713", RoomManager.instance.CurrentLevelID);
             Assert.Empty(Sent("utc"));
 
@@ -259,7 +248,7 @@ namespace Game.Tests.World
             gate.toLevelID = "1446";
             Player.Run(2);
             gate.gameObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
-            Assert.True(RunUntilReal(() => RoomManager.instance.CurrentLevelID == "1446" && newbie.UserVars.ContainsKey("27872")));
+            Assert.True(Network.ServerStandIn.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && newbie.UserVars.ContainsKey("27872")));
             Assert.Single(Sent("utc"));
             Assert.Equal(2, newbie.PendingFlags & 2);
             Assert.Equal(1, newbie.UserVars["27872"]);
