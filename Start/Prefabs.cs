@@ -7,11 +7,14 @@ namespace GameStart
 	/// The engine's part for the actor prefabs, which the game loads from asset bundles that are not
 	/// here (like its scenes): answers AssetBundle.assetResolver with what each bundle asset holds.
 	/// An actor prefab of AvatarActorChartData ("Avatar_*": Avatar_Local, Avatar_Network,
-	/// Avatar_FakeClone by name, any other an AvatarBase; the pet "Pet_Network" an Actor_Pet with its
-	/// state machine) gets a character controller with its
+	/// Avatar_FakeClone by name, any other an AvatarBase; a pet "Pet_*" an Actor_Pet, "Pet_Network"
+	/// with its state machine) gets a character controller with its
 	/// pivot at the feet, the actor, its ActorMesh and Actor_Mover_World; an actor model
-	/// (".../Model/") its Animator; the actor UI ("UI/Windows/UI_Actor") a UI_Actor with blank
-	/// parts. Everything else is left to the bundle folder or the blank placeholder.
+	/// (".../Model/") and the actors' animator ("Avatars/Shared/Animators/World") its Animator; the
+	/// actor UI ("UI/Windows/UI_Actor") a UI_Actor with blank
+	/// parts; the paged list ("UI/Windows/UI_PageSystem") a UI_PageSystem with blank parts and page;
+	/// the games list ("UI_Window_Games") its page system's settings, a UI_Btn_MiniGame tile a game.
+	/// Everything else is left to the bundle folder or the blank placeholder.
 	/// </summary>
 	public static class Prefabs
 	{
@@ -31,17 +34,59 @@ namespace GameStart
 				WindowClassMap.AddBlankParts(ui.AddComponent<UI_Actor>());
 				return ui;
 			}
-			if (key.Contains("model"))
+			if (name == "ui_pagesystem")
+			{
+				GameObject pages = NewPrefab(inAssetName);
+				UI_PageSystem pageSystem = pages.AddComponent<UI_PageSystem>();
+				WindowClassMap.AddBlankParts(pageSystem);
+				WindowClassMap.AddBlankParts(pageSystem.pageSystemItemPrefab);
+				return pages;
+			}
+			if (name == "ui_window_games")
+			{
+				GameObject window = NewPrefab(inAssetName);
+				UI_Window_Games games = window.AddComponent<UI_Window_Games>();
+				WindowClassMap.AddBlankParts(games);
+				GameObject tile = NewPrefab("UI_Btn_MiniGame");
+				WindowClassMap.AddBlankParts(tile.AddComponent<UI_Btn_MiniGame>());
+				games.pageSystemInfo.pageSystemParent = window.transform;
+				games.pageSystemInfo.gamesWindow = games;
+				games.pageSystemInfo.prefab = tile;
+				return window;
+			}
+			if (name == "ui_window_avatarcustomize")
+			{
+				// The customiser holds its clothing window, which holds the outfits menu.
+				GameObject window = NewPrefab(inAssetName);
+				UI_AvatarCustomizer customizer = window.AddComponent<UI_AvatarCustomizer>();
+				WindowClassMap.AddBlankParts(customizer);
+				GameObject clothing = new GameObject("UI_Window_AvatarClothing");
+				clothing.transform.SetParent(window.transform, false);
+				customizer.windowClothing = clothing.AddComponent<UI_Window_AvatarClothing>();
+				WindowClassMap.AddBlankParts(customizer.windowClothing);
+				GameObject outfits = new GameObject("UI_Window_Outfits");
+				outfits.transform.SetParent(clothing.transform, false);
+				customizer.windowClothing.menuAvatarOutfits = outfits.AddComponent<UI_Window_Outfits>();
+				WindowClassMap.AddBlankParts(customizer.windowClothing.menuAvatarOutfits);
+				customizer.windowClothing.menuAvatarOutfits.clothingWindow = customizer.windowClothing;
+				return window;
+			}
+			if (key.Contains("model") || name == "world")
 			{
 				GameObject model = NewPrefab(inAssetName);
 				model.AddComponent<Animator>();
 				return model;
 			}
-			if (!name.StartsWith("avatar_") && name != "pet_network")
+			if (!name.StartsWith("avatar_") && !name.StartsWith("pet_"))
 			{
 				return null;
 			}
 			GameObject prefab = NewPrefab(inAssetName);
+			if (name.StartsWith("avatar_"))
+			{
+				// An avatar's prefab is on the Player layer, which trigger volumes check.
+				prefab.layer = GetLayer.Player();
+			}
 			prefab.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
 			ActorBase actor;
 			if (name == "avatar_local")
@@ -56,10 +101,13 @@ namespace GameStart
 			{
 				actor = prefab.AddComponent<Avatar_FakeClone>();
 			}
-			else if (name == "pet_network")
+			else if (name.StartsWith("pet_"))
 			{
 				Actor_Pet pet = prefab.AddComponent<Actor_Pet>();
-				pet.stateMachine = prefab.AddComponent<Actor_Pet_StateMachine>();
+				if (name == "pet_network")
+				{
+					pet.stateMachine = prefab.AddComponent<Actor_Pet_StateMachine>();
+				}
 				actor = pet;
 			}
 			else

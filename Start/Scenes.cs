@@ -69,6 +69,11 @@ namespace GameStart
 			NewChild(camera, "Windows");
 			NewChild(camera, "Non-Windows");
 			NewChild(camera, "Keyboard");
+			// The 3D UI camera (layer UI3D), which windows showing their own 3D view (the world map) switch off.
+			GameObject camera3D = NewChild(uiRoot, "Camera3D");
+			camera3D.AddComponent<Camera>().cullingMask = LayerMask.GetMask("UI3D");
+			camera3D.AddComponent<UICamera>();
+			camera3D.AddComponent<Camera3D>();
 			GameObject popupCamera = NewChild(uiRoot, "CameraPopups");
 			NewChild(popupCamera, "Popups");
 			GameObject unityUICamera = new GameObject("UI Camera (engine UI)", typeof(Camera));
@@ -92,6 +97,25 @@ namespace GameStart
 			playerCamera.optionsInterior = worldCamera.AddComponent<PlayerCameraOptions>();
 			playerCamera.optionsPanZoom = worldCamera.AddComponent<PlayerCameraOptions>();
 			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
+
+			// The avatar viewer (the turntable of the customiser and the buddy card), with its
+			// camera's tween and the places it moves to.
+			GameObject viewerObject = new GameObject("UI_AvatarViewer");
+			viewerObject.SetActive(false);
+			UI_AvatarViewer viewer = viewerObject.AddComponent<UI_AvatarViewer>();
+			WindowClassMap.AddBlankParts(viewer);
+			UI_AvatarViewer.CameraMovement moves = viewer.cam;
+			moves.tween = viewer.camViewer.gameObject.AddComponent<TweenTransform>();
+			moves.transformCenter = NewChild(viewerObject, "Center").transform;
+			moves.transformRight = NewChild(viewerObject, "Right").transform;
+			moves.transformTopRight = NewChild(viewerObject, "TopRight").transform;
+			moves.transformTopCenter = NewChild(viewerObject, "TopCenter").transform;
+			moves.transformPet = NewChild(viewerObject, "Pet").transform;
+			moves.transformColorMenu = NewChild(viewerObject, "ColorMenu").transform;
+			moves.transformOutfits = NewChild(viewerObject, "Outfits").transform;
+			moves.transformPetRename = NewChild(viewerObject, "PetRename").transform;
+			viewer.cam = moves;
+			viewerObject.SetActive(true);
 
 			// Core, and the buddy manager its buddies are children of (set at run time).
 			GameObject core = new GameObject("Core");
@@ -150,7 +174,9 @@ namespace GameStart
 			{ "MG_Sorting", new KeyValuePair<string, string>("MiniGames.Sorting.SortingGameManager", "90153") },
 			{ "MG_TouchPool", new KeyValuePair<string, string>("MiniGames.TouchPool.TouchPoolGame", "90154") },
 			{ "MG_TreasureHunt", new KeyValuePair<string, string>("MiniGames.TreasureHunt.TreasureHuntsGameManager", "20979") },
-			{ "MG_WhackAPhantom", new KeyValuePair<string, string>("MiniGames.WhackAPhantom.WhackAPhantom_GameManager", "90156") }
+			{ "MG_WhackAPhantom", new KeyValuePair<string, string>("MiniGames.WhackAPhantom.WhackAPhantom_GameManager", "90156") },
+			// An e-book is launched like a minigame; its level holds the plain minigame base.
+			{ "EBook_Wolf", new KeyValuePair<string, string>("MiniGames.MiniGameBase", "90190") }
 		};
 
 		/// <summary>

@@ -476,14 +476,16 @@ public class AJPWWindowManager : SingletonManagerBase<AJPWWindowManager>
 			// closed.
 			window.OpenOnStart = true;
 			window.DestroyOnClose = true;
-			if (window.IsManagedStarted && window.CanOpen)
-			{
-				window.Open();
-			}
 
+			// The caller's setup comes before the window opens, as it does for a window that opens on start.
 			if (inResultCallback != null)
 			{
 				inResultCallback(window as T);
+			}
+
+			if (window.IsManagedStarted && window.CanOpen)
+			{
+				window.Open();
 			}
 		}
 

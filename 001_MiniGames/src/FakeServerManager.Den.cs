@@ -71,7 +71,7 @@ public partial class FakeServerManager
 			{
 				case "clothing":
 					// def, inv id, four colours, the avatars wearing it
-					clothing.AddRange(new[] { defId, invId, "-1", "-1", "-1", "-1", string.Empty });
+					clothing.AddRange(new[] { defId, invId, "-1", "-1", "-1", "-1", items[k].Keys.Contains("wornBy") ? (string)items[k]["wornBy"] : string.Empty });
 					break;
 				case "denItem":
 					// inv id, def, placed, four colours

@@ -430,7 +430,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	}
 
 	/// <summary>
-	/// "ad" user name, avatar inventory id, batch mark: that avatar's look.
+	/// "ad" user name, avatar inventory id, batch mark: that avatar's look (and after the last, the items).
 	/// </summary>
 	private void HandleAvatarData(string[] inParams)
 	{
@@ -447,6 +447,13 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 				(string)av["defId"], invId.ToString(), (string)av["name"],
 				(string)av["c1"], (string)av["c2"], (string)av["cp"], (string)av["ce"],
 				(string)av["pattern"], (string)av["eye"], (string)av["lashes"]);
+			// The last avatar of a list asks for the items too: the clothing (with the avatars
+			// wearing it, now all known) and the saved outfits.
+			if (Param(inParams, 2) == ((int)AvatarDataItemListRequest.Last).ToString())
+			{
+				PushInventory();
+				PushOutfits();
+			}
 			return;
 		}
 	}

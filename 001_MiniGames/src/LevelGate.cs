@@ -64,7 +64,7 @@ public class LevelGate : ManagedBehaviour
 		switch (type)
 		{
 			case LevelGateType.OpenMap:
-				AJPWWindowManager.OpenWindow<UI_Window_Map3D>("UI_Window_Map3D");
+				AJPWWindowManager.OpenWindow<UI_Window_Map3D>("UI_Window_Map3D", inMap => inMap.Setup());
 				return;
 			case LevelGateType.RandomTopLevel:
 				{

@@ -24,8 +24,8 @@ public partial class SharedUtils
 
 	/// <summary>
 	/// Asks the server to join the minigame ("mj"). On its yes the game's level loads and, once
-	/// the game's manager has started, the game is set up (MiniGameInit, which starts it); on its no
-	/// the reason is shown. One join at a time.
+	/// the game's manager has started, the game is set up (MiniGameInit, which starts it) and the
+	/// server is asked to start it ("ms"); on its no the reason is shown. One join at a time.
 	/// </summary>
 	public static void LoadMiniGame(MiniGameDef inDef, List<string> inJoinParams = null)
 	{
@@ -88,6 +88,8 @@ public partial class SharedUtils
 		}
 
 		MiniGames.MiniGameBase.baseInstance.MiniGameInit();
+		// The game is ready for its start message: a game the server runs answers with it ("ms").
+		MinigameXtHandler.Start(inDef.defID);
 	}
 
 	#endregion

@@ -117,11 +117,18 @@ public class Touchable : MonoBehaviour
 		_registeredLayerID = null;
 	}
 
+	private string _passing;
+
+	// The step methods below take no argument, so the engine hands the message to them as well;
+	// that call comes back here while the same step is being passed, and stops.
 	private void Pass(string inStep)
 	{
-		if (enabled && gameObject != null)
+		if (enabled && gameObject != null && _passing != inStep)
 		{
+			string outer = _passing;
+			_passing = inStep;
 			gameObject.SendMessage(inStep, this, SendMessageOptions.DontRequireReceiver);
+			_passing = outer;
 		}
 	}
 

@@ -1032,7 +1032,7 @@ public class UI_HUD : FENSANOR.NGUI.AJPWWindow
         else
         {
             Loading(true);
-            NetworkManager.MakeRequest("mj", new string[] { "20979", "0", "0" }, true, false, true);
+            SharedUtils.LoadMiniGame(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID("20979"), new List<string> { "0", "0" });
         }
     }
 

@@ -192,7 +192,8 @@ public static class WindowClassMap
 						{
 							part.AddComponent<Rigidbody>().useGravity = false;
 						}
-						field.SetValue(inWindow, part.transform);
+						// A layout part (RectTransform) is that kind of transform.
+						field.SetValue(inWindow, part.AddComponent(fieldType));
 					}
 					else
 					{

@@ -14,8 +14,16 @@ namespace GameServerStandIn
 
         readonly Dictionary<Session, HashSet<int>> _treasureHuntChests = new Dictionary<Session, HashSet<int>>();
 
+        // each group of games answers its own messages in its own file
+        partial void HandleGamesAtoC(Session s, string inCmd, string[] p, ref bool ioHandled);
+        partial void HandleGamesDtoL(Session s, string inCmd, string[] p, ref bool ioHandled);
+        partial void HandleGamesMtoZ(Session s, string inCmd, string[] p, ref bool ioHandled);
+
         partial void HandleMiniGames(Session s, string inCmd, string[] p, ref bool ioHandled)
         {
+            HandleGamesAtoC(s, inCmd, p, ref ioHandled);
+            HandleGamesDtoL(s, inCmd, p, ref ioHandled);
+            HandleGamesMtoZ(s, inCmd, p, ref ioHandled);
             if (ioHandled || inCmd != "mm" || p.Length < 2 || p[0] != TREASURE_HUNT_GAME_ID || s.Account == null) return;
             ioHandled = true;
             Account a = s.Account;

@@ -1,11 +1,14 @@
 // Stand-in for the game's server (social part, see GameServer.Social.cs): gifts and gift codes, and
 // trade between two players. A gift (given by GiveGift, the moderators' tool, or by a code that
 // AddGiftCode made, the code service) waits on the account until it is redeemed into an item of the
-// account's holdings (GameServer.DenShop.cs); trade moves those items between two accounts. Packs:
-// the name and crest checks, create, search and join, kept in memory. The moderators' tool pushes an
-// announcement.
+// account's holdings (GameServer.DenShop.cs); the daily gift ("gd") is today's row of the program's
+// DailyGiftChartData.csv, once per its user var bit. Trade moves items between two accounts. Packs:
+// the name and crest checks, create, search and join, kept in memory (the rest: GameServer.Social.Packs.cs).
+// The moderators' tools push an announcement, a discipline and a chat warning.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 
 namespace GameServerStandIn
@@ -36,8 +39,10 @@ namespace GameServerStandIn
             public Account Owner;
             public string[] Crest;
             public long Created;
-            /// <summary>Member name → role (0 member, 2 owner).</summary>
+            /// <summary>Member name → role (0 member, 1 leader, 2 owner).</summary>
             public readonly Dictionary<string, int> Members = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+            /// <summary>Invited player's name → the member who invited him.</summary>
+            public readonly Dictionary<string, string> Invites = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         }
 
         // PackResponse values.
@@ -47,7 +52,7 @@ namespace GameServerStandIn
 
         // The program's InventoryType values (DenShop item kinds) and GiftFromType.Redemption.
         static readonly Dictionary<int, string> GiftKinds = new Dictionary<int, string> { { 0, "denItem" }, { 2, "clothing" }, { 3, "denRoom" }, { 7, "denAudio" }, { 8, "hotspot" } };
-        const int GIFT_FROM_REDEMPTION = 9;
+        const int GIFT_FROM_REDEMPTION = 9, GIFT_FROM_DAILY_GIFT = 11;
         // The program's TradeItemType values, in the order a trade list groups them (avatar, pet, den item, den audio).
         static readonly string[] TradeKinds = { "clothing", "denItem", "denAudio", "petClothing" };
         static readonly int[] TradeGroups = { 0, 3, 1, 2 };
@@ -179,7 +184,7 @@ namespace GameServerStandIn
             return r.ToArray();
         }
 
-        /// <summary>Gifts ("gc", "gr"), trade ("ts", "tl", "tr", "tra", "trr", "trc") and packs ("#pcn", "#pcv", "#pc", "#ps", "#pj"); false for another command.</summary>
+        /// <summary>Gifts ("gc", "gr"), trade ("ts", "tl", "tr", "tra", "trr", "trc") and packs ("#pcn", "#pcv", "#pc", "#ps", "#pj", then HandlePacks); false for another command.</summary>
         bool HandleGiftsAndTrade(Session s, string inCmd, string[] p)
         {
             Account a = s.Account;
@@ -204,6 +209,25 @@ namespace GameServerStandIn
                     var item = new Item { InvId = a.NextInvId++, Kind = GiftKinds[gift.Type], DefId = gift.DefId };
                     Hold(a).Items.Add(item);
                     s.Send(Answer("gr", gift.Id.ToString(), item.InvId.ToString()));
+                    return true;
+                }
+                case "gd":
+                {
+                    // today's row of the daily gift chart, once: its user var bit marks it taken
+                    Dictionary<string, string> today = DailyGiftToday();
+                    string userVar = today != null ? P(today, "UserVar") : string.Empty;
+                    int bit = today != null ? ParseInt(P(today, "UserVarBit")) : 0, flags;
+                    a.UserVars.TryGetValue(userVar, out flags);
+                    if (today == null || (flags & (1 << bit)) != 0) { s.Send(Answer("gd", "0")); return true; }
+                    a.UserVars[userVar] = flags | (1 << bit);
+                    s.Send(Answer("zs", userVar, a.UserVars[userVar].ToString()));
+                    int gems = ParseInt(P(today, "Gems")), sapphires = ParseInt(P(today, "Sapphires"));
+                    if (gems > 0) { a.Gems += gems; s.Send(Answer("cu", "0", a.Gems.ToString())); }
+                    if (sapphires > 0) { a.Sapphires += sapphires; s.Send(Answer("cu", "1", a.Sapphires.ToString())); }
+                    Gift item = null;
+                    foreach (var kind in new[] { new KeyValuePair<string, int>("AvatarAccessory", 2), new KeyValuePair<string, int>("DenAccessory", 0) })
+                        if (ParseInt(P(today, kind.Key)) > 0) item = AddGift(a, kind.Value, P(today, kind.Key), GIFT_FROM_DAILY_GIFT);
+                    s.Send(Answer("gd", "1", item != null ? item.Id.ToString() : "-1"));
                     return true;
                 }
                 case "ts":
@@ -323,18 +347,11 @@ namespace GameServerStandIn
                     // the pack's other members online get the new member without the pack
                     Pack pack = _packs.FirstOrDefault(k => k.Id.ToString() == P(p, 0));
                     if (pack == null || pack.Locked || _packs.Any(k => k.Members.ContainsKey(a.Name))) { s.Send(Answer("#pj", "0")); return true; }
-                    pack.Members[a.Name] = 0;
-                    string[] member = PackMember(pack, a.Name);
-                    s.Send(Answer("#pj", new[] { "1" }.Concat(member).Concat(PackRecord(pack)).ToArray()));
-                    foreach (string name in pack.Members.Keys.Where(n => n != a.Name))
-                    {
-                        Session at = Online(GetAccount(name));
-                        if (at != null) at.Send(Answer("#pj", new[] { "1" }.Concat(member).Concat(new[] { "0" }).ToArray()));
-                    }
+                    JoinPack(s, pack);
                     return true;
                 }
             }
-            return false;
+            return HandlePacks(s, inCmd, p);
         }
 
         /// <summary>The moderators' tool: an announcement to every player in the game zone ("ua": localization def id|parameter).</summary>
@@ -343,6 +360,57 @@ namespace GameServerStandIn
             lock (_lock)
                 foreach (Session s in _sessions.Where(x => x.Open && x.Account != null && x.Zone != ACCOUNT_ZONE))
                     s.Send("X", "ua", inParam != null ? inLocDefId + "|" + inParam : inLocDefId);
+        }
+
+        /// <summary>
+        /// The moderators' tool: a discipline for the online player ("fd": "fc" chat, "fg" trade and
+        /// gifts, "fb" suspension; on or lifted, seconds left, DisciplineReason value, the account's
+        /// interaction bits, none kept here).
+        /// </summary>
+        public void Discipline(string inName, string inType, bool inOn, int inExpiresInSeconds, int inReason)
+        {
+            lock (_lock)
+            {
+                Account a = GetAccount(inName);
+                Session s = a != null ? Online(a) : null;
+                if (s != null) s.Send(Answer("fd", inType, inOn ? "1" : "0", inExpiresInSeconds.ToString(), inReason.ToString(), "0"));
+            }
+        }
+
+        /// <summary>The moderators' tool: a chat warning for the online player ("fw": player's user id, ChatSeverity, risk, ChatTag values).</summary>
+        public void Warn(string inName, int inSeverity, int inRisk, int inTag)
+        {
+            lock (_lock)
+            {
+                Account a = GetAccount(inName);
+                Session s = a != null ? Online(a) : null;
+                if (s != null) s.Send(Answer("fw", s.SfsId.ToString(), inSeverity.ToString(), inRisk.ToString(), inTag.ToString()));
+            }
+        }
+
+        /// <summary>
+        /// The first row of DailyGiftChartData.csv current today (from DateAdd through DateRemove's
+        /// day; an empty date leaves that side open), or null.
+        /// </summary>
+        Dictionary<string, string> DailyGiftToday()
+        {
+            if (_chartsFolder == null) return null;
+            long now = DateTime.UtcNow.Ticks;
+            const DateTimeStyles utc = DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal;
+            foreach (var row in ReadCsv(Path.Combine(_chartsFolder, "DailyGiftChartData.csv")))
+            {
+                DateTime add, remove;
+                bool hasAdd = DateTime.TryParse(P(row, "DateAdd"), CultureInfo.InvariantCulture, utc, out add);
+                bool hasRemove = DateTime.TryParse(P(row, "DateRemove"), CultureInfo.InvariantCulture, utc, out remove);
+                if ((!hasAdd || now >= add.Ticks) && (!hasRemove || now < remove.Ticks + TimeSpan.TicksPerDay)) return row;
+            }
+            return null;
+        }
+
+        static string P(Dictionary<string, string> inRow, string inColumn)
+        {
+            string v;
+            return inRow.TryGetValue(inColumn, out v) ? v : string.Empty;
         }
 
         /// <summary>At login: the gifts still waiting ("gl"); at the end of a session: its open trade ends.</summary>

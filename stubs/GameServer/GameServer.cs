@@ -403,7 +403,7 @@ namespace GameServerStandIn
             var av = a.Avatars.FirstOrDefault() ?? new Avatar { InvId = 0, DefId = "-1", Name = a.Name };
             return new[] { "X", "ac", inSession.RoomId.ToString(), inSession.SfsId.ToString(), a.Name, a.IsGuest ? "0" : "2", "0",
                 inSession.X, inSession.Y, inSession.Z, inSession.Rot, "-1",
-                av.DefId, av.InvId.ToString(), av.Name, "-1", "-1", "-1", "-1", "-1", "-1", "0", "0" };
+                av.DefId, av.InvId.ToString(), av.Name }.Concat(Look(av)).Concat(new[] { "0" }).ToArray();
         }
 
         /// <summary>The others in the room see the player leave ("ar").</summary>
@@ -512,7 +512,7 @@ namespace GameServerStandIn
                     if (who == null || p.Length < 2 || !int.TryParse(p[1], out invId)) return;
                     var av = who.Avatars.FirstOrDefault(x => x.InvId == invId);
                     if (av == null) return;
-                    s.Send(Answer("ad", who.Name, who.IsGuest ? "0" : "2", "0", av.DefId, av.InvId.ToString(), av.Name, "-1", "-1", "-1", "-1", "-1", "-1", "0"));
+                    s.Send(AvatarData(who, av));
                     return;
                 }
                 case "rj":
@@ -570,9 +570,8 @@ namespace GameServerStandIn
                     if (who == null) { s.Send(Answer("ag", p.Length > 0 ? p[0] : string.Empty, "3")); return; }
                     bool online = _sessions.Any(o => o.Open && o.Account == who);
                     var av = who.Avatars.FirstOrDefault() ?? new Avatar { InvId = 0, DefId = "-1", Name = who.Name };
-                    s.Send(Answer("ag", who.Name, online ? "1" : "0", "0", "0", who.IsGuest ? "0" : "2", "0",
-                        av.DefId, av.InvId.ToString(), av.Name, "-1", "-1", "-1", "-1", "-1", "-1", "0",
-                        "0", "0", "1", "0"));
+                    s.Send(Answer("ag", new[] { who.Name, online ? "1" : "0", "0", "0", who.IsGuest ? "0" : "2", "0",
+                        av.DefId, av.InvId.ToString(), av.Name }.Concat(Look(av)).Concat(new[] { "0", "0", "1", "0" }).ToArray()));
                     return;
                 }
                 case "ab":
@@ -644,6 +643,7 @@ namespace GameServerStandIn
                     {
                         a.Gems += amount;
                         s.Send(Answer("cu", "0", a.Gems.ToString()));
+                        AwardPoints(s, a, "mg");
                     }
                     s.GemSerial = _random.Next(1, 100000);
                     s.Send(Answer("mg", s.GemSerial.ToString()));

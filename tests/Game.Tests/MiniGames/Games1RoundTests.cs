@@ -2,16 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiniGames;
+using MiniGames.ArtStudio;
 using MiniGames.BestGuess;
 using MiniGames.Bowling;
 using MiniGames.Breakout;
 using MiniGames.CarnivalDarts;
+using MiniGames.ClawMachine;
+using MiniGames.Cookoff;
+using MiniGames.CottonCandy;
 using MiniGames.FingerDodge;
 using MiniGames.HiddenImage;
 using MiniGames.HorseRacePVP;
 using MiniGames.LongShot;
 using MiniGames.UI;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests.MiniGames
@@ -32,6 +38,102 @@ namespace Game.Tests.MiniGames
 				Games3Scene.Fill(g, new Dictionary<Type, object> { { typeof(T), g } }, 4);
 			}, inPVP, inLaunch: true);
 		}
+
+		#region ArtStudio
+
+		private static Renderer Quad(string inName)
+		{
+			MeshRenderer quad = new GameObject(inName).AddComponent<MeshRenderer>();
+			quad.material = new Material(Shader.Find("Unlit/Texture"));
+			return quad;
+		}
+
+		private static Camera CanvasCamera(string inName)
+		{
+			Camera cam = new GameObject(inName).AddComponent<Camera>();
+			cam.orthographic = true;
+			cam.orthographicSize = 0.5f;
+			cam.transform.position = new Vector3(0f, 0f, -10f);
+			return cam;
+		}
+
+		[Fact]
+		public void ArtStudioStrokeUndoesAndRedoesAndTheCanvasIsAutosavedUntilTheGameIsLeft()
+		{
+			PaintingGameManager game = Launch<PaintingGameManager>("90101", g =>
+			{
+				// The scene's settings: eight brush sizes, no default colours, an autosave every 5 s.
+				SetSceneField(g, "_miniGameData", new PaintingGameData
+				{
+					brushPointSizes = new List<float> { 2f, 4f, 6f, 8f, 10f, 12f, 14f, 16f },
+					defaultColors = new List<PaintingUI.ColorHistoryInfo>(),
+					maxFreeMoveBrushCount = 8,
+					autoSaveInterval = 5f,
+				});
+				// The canvas: its quads seen by orthographic cameras, one paint brush.
+				ArtCanvas canvas = new GameObject("canvas").AddComponent<ArtCanvas>();
+				canvas.canvasSize = new Vector2(64f, 48f);
+				canvas.surfaceTarget = Quad("surface");
+				canvas.canvasBase = Quad("base");
+				canvas.canvasBase2 = Quad("base2");
+				canvas.surfaceCamera = CanvasCamera("surfaceCamera");
+				canvas.fullCanvasCamera = CanvasCamera("canvasCamera");
+				canvas.thumbnailCamera = CanvasCamera("thumbnailCamera");
+				canvas.submissionCamera = CanvasCamera("submissionCamera");
+				canvas.thumbnailHeight = 24;
+				canvas.submissionHeight = 48;
+				canvas.strokeContainer = new GameObject("strokes").transform;
+				canvas.colorPicker = new GameObject("colorPicker").AddComponent<ColorPickerUI>();
+				canvas.colorPicker.onColorPicked = new ColorPickedEvent();
+				canvas.colorPicker.colorSelection = new GameObject("swatch").AddComponent<UITexture>();
+				canvas.colorPicker.colorSelection.mainTexture = new Texture2D(8, 8);
+				canvas.brushes = new List<ArtBrush> { Prefab("brush").AddComponent<ArtBrush>() };
+				canvas.onStrokeStarted = new UnityEvent();
+				canvas.onStrokeFinished = new StrokeFinishedEvent();
+				canvas.onStrokeFinished.AddListener(g.OnStrokeFinished);
+				g.artCanvas = canvas;
+				g.uiManager = new GameObject("ui").AddComponent<PaintingUI>();
+				foreach (System.Reflection.FieldInfo f in typeof(PaintingUI).GetFields())
+				{
+					if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) && f.GetValue(g.uiManager) == null)
+						f.SetValue(g.uiManager, Activator.CreateInstance(f.FieldType));
+				}
+			});
+			string autoSave = "ArtStudioPainting_Auto_default";
+			Assert.True(game.IsBlankCanvas);
+
+			// A stroke across the middle of the canvas: the canvas is painted and unsaved.
+			Vector2 middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			PaintInputInfo touch = new PaintInputInfo { touchId = 0 };
+			touch.positions.Add(middle);
+			game.artCanvas.OnPaintStart(touch);
+			touch.positions[0] = middle + new Vector2(40f, 0f);
+			game.artCanvas.OnPaintMove(touch);
+			game.artCanvas.OnPaintEnd(touch);
+			Assert.False(game.IsBlankCanvas);
+			Assert.True(game.HasUnsavedChanages);
+			Assert.True(game.uiManager.undoButton.enabled);
+
+			// Undo takes it away; undo again brings it back.
+			game.uiManager.BtnClicked_Undo();
+			Assert.True(game.IsBlankCanvas);
+			Assert.True(game.artCanvas.DidUndo);
+			game.uiManager.BtnClicked_Undo();
+			Assert.False(game.IsBlankCanvas);
+
+			// Past the autosave interval the painting is saved with its checksum ...
+			Assert.Empty(SharedUtils.Load(autoSave) ?? new byte[0]);
+			Player.RunSeconds(6f);
+			byte[] saved = SharedUtils.Load(autoSave);
+			Assert.NotEmpty(saved);
+			Assert.Equal(SharedUtils.CalculateCheckSum(saved), CoreLocalSaveManager.instance.GetString(autoSave + "_CheckSum", false));
+
+			// ... and leaving the game the normal way removes it.
+			game.ExitGame();
+			Assert.Empty(SharedUtils.Load(autoSave) ?? new byte[0]);
+		}
+
+		#endregion
 
 		#region BestGuess
 
@@ -238,6 +340,248 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(2000, game.GetLetterPointValue());
 			game.ReportLetterSpawned('P');
 			Assert.Equal('0', game.GetAvailableLetter());
+		}
+
+		#endregion
+
+		#region ClawMachine
+
+		[Fact]
+		public void ClawMachineServerDecidesEachPaidPlayAndAWonPrizeGoesToTheInventory()
+		{
+			Claw3DGameManager game = Launch<Claw3DGameManager>("27649", g =>
+			{
+				// The crane over the prizes: the claw drops a unit below its start and holds a moment.
+				g.clawDropDistY = -1f;
+				g.clawDropSpeed = 10f;
+				g.clawDropDelay = 0.1f;
+				g.clawHoldDelay = 0.2f;
+				g.crane = new GameObject("crane").transform;
+				g.craneClaw = new GameObject("claw").transform;
+				g.craneClaw.SetParent(g.crane, false);
+				g.clawLeft = new GameObject("clawLeft").AddComponent<TweenRotation>();
+				g.clawRight = new GameObject("clawRight").AddComponent<TweenRotation>();
+				g.clawBaseRigidBody = new GameObject("clawBase").AddComponent<Rigidbody>();
+				g.buttonBlink = Quad("button").gameObject.AddComponent<ClawButtonBlink>();
+				g.resultsObj = new GameObject("results", typeof(TweenScale));
+				g.randomPrizeObjects = new[] { Prefab("prize") };
+				g.prizeTypes = new GameObject[0];
+			});
+			int gems = UserInfo.Me.Gems;
+
+			// Play after play (25 gems each), the server's answer decides it: a loss brings the
+			// pay menu back; a win gives the machine's prize (offline: the chair, the one den item
+			// that is not a floor or a wall).
+			bool won = false;
+			for (int play = 1; play <= 30 && !won; play++)
+			{
+				Assert.True(game.menuPopUp.activeSelf);
+				game.MenuYes();
+				Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems - 25 * play, 60));
+				Player.Run(2);
+				game.DropCrane();
+				Player.Step();
+				game.OpenClawFinished();
+				Assert.True(Player.RunUntil(() => game.resultsObj.activeSelf, 600));
+				won = game.resultsLabelWin.activeSelf;
+				game.ShowResultsTextFinished();
+				Assert.Equal(won ? EWinCondition.SUCCESS : EWinCondition.FAILURE, game.winCondition);
+				Assert.True(Player.RunUntil(() => game.menuPopUp.activeSelf, 60));
+			}
+			Assert.True(won);
+			Assert.Contains(UserInfo.Me.User.denAccessories, d => d.def.defID == "9501");
+		}
+
+		#endregion
+
+		#region Cookoff
+
+		/// <summary>The start's managers that put an actor in the game (from its actor prefabs).</summary>
+		private static void ActorManagers()
+		{
+			AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
+			GameObject managers = new GameObject("actorManagers");
+			managers.AddComponent<BundleManager>();
+			managers.AddComponent<AvatarManager>();
+			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
+		}
+
+		private static CookoffOrder CandyBarOrder(BasicItemType inType)
+		{
+			CookoffBasicItemOrder order = Games3Scene.Prefab<CookoffBasicItemOrder>(inType + "Order");
+			SetSceneField(order, "_itemType", inType);
+			return order;
+		}
+
+		/// <summary>A candy bar from the shelf is dragged onto the customer and let go there.</summary>
+		private static void Serve(CookoffGameManager inGame, CookoffCustomer inCustomer, BasicItemType inType)
+		{
+			GameObject bar = new GameObject(inType.ToString(), typeof(BoxCollider));
+			SetSceneField(bar.AddComponent<CookoffBasicItem>(), "_itemType", inType);
+			Player.Step();
+			inGame.ItemProduced(bar);
+			PointerEventData drag = new PointerEventData(EventSystem.current) { pointerDrag = bar, position = new Vector2(100f, 100f) };
+			CookoffBasicItem item = bar.GetComponent<CookoffBasicItem>();
+			item.OnBeginDrag(drag);
+			item.OnDrag(drag);
+			inCustomer.OnDrop(drag);
+			item.OnEndDrag(drag);
+		}
+
+		[Fact]
+		public void CookoffOrdersServedEarlyTipTenLateFiveAndThreeQuartersOfTheTipsMakeTwoStars()
+		{
+			try
+			{
+				CookoffGameManager game = Launch<CookoffGameManager>("90108", g =>
+				{
+					CookoffStageData stage = ScriptableObject.CreateInstance<CookoffStageData>();
+					ActorManagers();
+					new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+					new GameObject("events").AddComponent<CookoffEventManager>();
+					// The first Juice Hut stage: two customers at two counter places, each wanting a
+					// candy bar within 10 s.
+					SetSceneField(stage, "_userVarDefID", "40108");
+					stage.CustomerPositions.AddRange(new[] { Vector3.zero, Vector3.right });
+					stage.TipPositions.AddRange(new[] { Vector3.zero, Vector3.right });
+					for (int i = 0; i < 2; i++)
+					{
+						CustomerData customer = new CustomerData { SlotIndex = i };
+						SetSceneField(customer, "_waitDuration", 10f);
+						customer.OrderList.Add(i == 0 ? CookoffOrderItem.CandyBarAOrder : CookoffOrderItem.CandyBarBOrder);
+						stage.Customers.Add(customer);
+					}
+					CookoffLevelData hut = new CookoffLevelData();
+					hut.StageConfigurations.Add(stage);
+					SetSceneField(g, "_levelObjects", new[] { new CookoffLevelData(), hut });
+					CookoffOrder[] orders = new CookoffOrder[Enum.GetValues(typeof(CookoffOrderItem)).Length];
+					orders[EnumListAttribute.EnumValueToIndex(CookoffOrderItem.CandyBarAOrder)] = CandyBarOrder(BasicItemType.CandyBarA);
+					orders[EnumListAttribute.EnumValueToIndex(CookoffOrderItem.CandyBarBOrder)] = CandyBarOrder(BasicItemType.CandyBarB);
+					SetSceneField(g, "_cookoffOrderPrefabs", orders);
+					CookoffCustomer customerPrefab = Games3Scene.Prefab<CookoffCustomer>("customer");
+					customerPrefab.gameObject.AddComponent<CookoffTutorialProcessor>();
+					((GameObject)Games3Scene.GetField(customerPrefab, "_orderGroup")).transform.SetParent(new GameObject("bubble").transform, false);
+					SetSceneField(g, "_customerPrefab", customerPrefab);
+					SetSceneField(g, "_smallTipPrefab", Games3Scene.Prefab<CookoffTip>("smallTip"));
+					SetSceneField(g, "_largeTipPrefab", Games3Scene.Prefab<CookoffTip>("largeTip"));
+				});
+
+				// The stage's results popup: its title names the stage, its gem count ticks up.
+				game.UIManager.lbl_levelComplete_header.localizationDefID = "2552";
+				game.UIManager.lbl_levelComplete_gemsThisRound.gameObject.AddComponent<UI_Tick>();
+
+				// The Juice Hut's first stage is chosen; the goal popup's play starts it.
+				game.SelectLevel(CookoffLevel.JuiceHut);
+				game.SelectStage(0);
+				game.UIManager.btnClicked_yourGoalPop_play();
+				CookoffCustomer[] customers = null;
+				Assert.True(Player.RunUntil(() => (customers = UnityEngine.Object.FindObjectsOfType<CookoffCustomer>().Where(c => c.gameObject.activeInHierarchy).ToArray()).Length == 2, 60));
+				Player.RunSeconds(0.5f);
+				CookoffCustomer first = customers.Single(c => c.transform.position.x < 0.5f);
+				CookoffCustomer second = customers.Single(c => c != first);
+
+				// The first is served at once: a tip of 10; the second after 7 of its 10 s: 5.
+				Serve(game, first, BasicItemType.CandyBarA);
+				Player.RunSeconds(7f);
+				Serve(game, second, BasicItemType.CandyBarB);
+				Player.RunSeconds(2f);
+				CookoffTip[] tips = UnityEngine.Object.FindObjectsOfType<CookoffTip>().Where(t => t.gameObject.activeInHierarchy).ToArray();
+				Assert.Equal(new[] { 5, 10 }, tips.Select(t => t.TipAmount).OrderBy(t => t).ToArray());
+				foreach (CookoffTip tip in tips)
+					tip.OnPointerClick(new PointerEventData(EventSystem.current));
+
+				// Both have left: 15 of the 20 possible is 75 %, two stars; the tips are paid as gems.
+				Player.RunSeconds(6f);
+				Assert.Equal(2, game._rankCache["40108"]);
+				Assert.Equal(15, GemsEarned());
+			}
+			finally
+			{
+				AssetBundle.assetResolver = null;
+			}
+		}
+
+		#endregion
+
+		#region CottonCandy
+
+		[Fact]
+		public void CottonCandyThreeSugarsSpunOntoTheConeAreSavedAsThePersistentEmote()
+		{
+			Floss[] layers = new Floss[4];
+			CottonCandy_GM game = Launch<CottonCandy_GM>("90109", g =>
+			{
+				g.mainCam = new GameObject("cam").AddComponent<Camera>();
+				g.mainCam.gameObject.AddComponent<Animator>();
+				g.machineMat = new Material(Shader.Find("Unlit/Texture"));
+				g.machineCenterMat = new Material(Shader.Find("Unlit/Texture"));
+				g.flossMaterial = new Material(Shader.Find("Unlit/Texture"));
+				g.cone = new GameObject("cone", typeof(Animator));
+				g.coneCollider = g.cone.AddComponent<BoxCollider>();
+				g.cone.tag = "Player";
+				g.cones = new GameObject[6];
+				for (int i = 0; i < 6; i++)
+					g.cones[i] = Prefab("cone" + i);
+				g.sugar = Prefab("sugar");
+				g.sugar2 = Prefab("sugar2");
+				g.sugar3 = Prefab("sugar3");
+				foreach (GameObject blob in new[] { g.sugar, g.sugar2, g.sugar3 })
+					blob.AddComponent<Animator>();
+				g.sugarBoxes = new[] { new GameObject("box", typeof(BoxCollider)) };
+				g.boxColliders = new BoxCollider[0];
+				// The spun floss: four pieces, each with a top, middle and bottom layer that the
+				// cone winds off in turn.
+				g.floss = new GameObject("floss");
+				List<GameObject> models = new List<GameObject>();
+				for (int i = 0; i < layers.Length; i++)
+				{
+					layers[i] = new GameObject("piece" + i).AddComponent<Floss>();
+					layers[i].transform.SetParent(g.floss.transform, false);
+					layers[i].cc = g;
+					layers[i].topFloss = new GameObject("top");
+					layers[i].midFloss = new GameObject("mid");
+					layers[i].bottomFloss = new GameObject("bottom");
+					models.AddRange(new[] { layers[i].topFloss, layers[i].midFloss, layers[i].bottomFloss });
+				}
+				g.flossModels = models.ToArray();
+			});
+
+			// The heart cone is picked (style 3).
+			Cones heart = new GameObject("heart").AddComponent<Cones>();
+			heart.cc = game;
+			heart.myConeType = ConeType.Heart;
+			heart.gameObject.SendMessage("OnMouseDown");
+			Assert.True(game.cones[3].activeSelf);
+
+			// Three sugars, blue, yellow and red: each is spun (the machine's animation event), then
+			// the cone passes through every piece of floss: in and out of its three layers.
+			game.machineCenter.AddComponent<FlossSwitcher>().cc = game;
+			foreach (SugarColor color in new[] { SugarColor.Blue, SugarColor.Yellow, SugarColor.Red })
+			{
+				SugarBoxes box = new GameObject(color.ToString()).AddComponent<SugarBoxes>();
+				box.cc = game;
+				box.mySugarColor = color;
+				box.gameObject.SendMessage("OnMouseDown");
+				game.machineCenter.SendMessage("ChangeFloss");
+				Assert.True(game.floss.activeSelf);
+				foreach (Floss piece in layers)
+				{
+					for (int pass = 0; pass < 3; pass++)
+					{
+						piece.gameObject.SendMessage("OnTriggerEnter", game.coneCollider);
+						piece.gameObject.SendMessage("OnTriggerExit", game.coneCollider);
+					}
+				}
+				Player.Step();
+			}
+
+			// Blue, yellow, red makes style 1; the candy (cone 3, style 1, the three sugars) is
+			// saved as the cotton candy emote, and the game goes back to the town.
+			Assert.Equal(3, game.sugarBlob);
+			Assert.Equal("37896", UserInfo.Me.PendingPersistentEmoteDefId);
+			int[] candy = SharedUtils.GetPersistentEmoteIndicesFromInt(int.Parse(UserInfo.Me.PendingPersistentEmoteData));
+			Assert.Equal(new[] { 3, 1, 3, 5, 7 }, candy.Take(5).ToArray());
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 300));
 		}
 
 		#endregion

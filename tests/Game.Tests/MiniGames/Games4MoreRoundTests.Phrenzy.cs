@@ -45,6 +45,8 @@ namespace Game.Tests.MiniGames
 			game.uiManager.OnStoryPopupClosed();
 			Player.RunSeconds(3.5f);
 			Enemy enemy = Object.FindObjectsOfType<Enemy>().Single(e => e.gameObject.name.Contains("Clone"));
+			// The game's pet (36414) stands at the player's pet spot.
+			Assert.Equal(game.player.petNode, ((ActorBase)GetField(game.player, "_pet")).transform.parent);
 
 			// The phantom reaches the activator; one horizontal stroke defeats it: level cleared.
 			GameObject activator = new GameObject("activator");

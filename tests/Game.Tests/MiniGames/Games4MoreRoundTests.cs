@@ -23,6 +23,7 @@ namespace Game.Tests.MiniGames
 		public void Dispose()
 		{
 			AssetBundle.assetResolver = null;
+			UICamera.currentCamera = null;
 		}
 
 		/// <summary>

@@ -511,6 +511,28 @@ namespace Game.Tests.MiniGames
 			Assert.True(holder.transform.position.y > y);
 		}
 
+		[Fact]
+		public void PVPHotAirBalloonOpponentLeavingEndsTheMatchAsAWinPaidTheWinnersGems()
+		{
+			PVPHotAirBalloonGameManager game = NewGame<PVPHotAirBalloonGameManager>("90128");
+			game.MiniGameInit();
+			ServerStarts("room", "0", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
+			Player.Run(5);
+			ServerSays("start");
+
+			// The opponent leaves mid-match: after the result text the win is paid (250), once.
+			OpponentLeaves();
+			Player.RunSeconds(1f);
+			Assert.Empty(GemsSent());
+			Player.RunSeconds(1f);
+			OpponentLeaves();
+			Player.RunSeconds(2f);
+			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
+			Assert.Equal(new[] { 250 }, GemsSent());
+			PostPVPManager.PostPVPResult result = (PostPVPManager.PostPVPResult)GetField(PostPVPManager.instance, "_postPVPResult");
+			Assert.Equal(PostPVPManager.PostPVPResult.PVPResult.WON_BY_QUIT, result.result);
+		}
+
 		#endregion
 
 		#region PVPCheckers

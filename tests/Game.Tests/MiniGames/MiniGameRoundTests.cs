@@ -29,10 +29,13 @@ namespace Game.Tests.MiniGames
 		/// <summary>
 		/// With inLaunch the game comes the way the program launches it (SharedUtils.LoadMiniGame:
 		/// the join, the game's level, then MiniGameInit); else its root is made once the join is in.
+		/// inBeforeLaunch runs once logged in, before the game comes (the start's managers it needs).
 		/// </summary>
-		internal T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects = null, bool inPVP = false, bool inLaunch = false) where T : MiniGameBase
+		internal T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects = null, bool inPVP = false, bool inLaunch = false, Action inBeforeLaunch = null) where T : MiniGameBase
 		{
 			LoggedInInTown();
+			if (inBeforeLaunch != null)
+				inBeforeLaunch();
 			if (inPVP)
 				new GameObject("PostPVPManager").AddComponent<PostPVPManager>();
 

@@ -6,6 +6,7 @@ using System.Threading;
 using HelpDeskStandIn;
 using UnityEngine;
 using Xunit;
+using MiniGameBase = MiniGames.MiniGameBase;
 
 namespace Game.Tests.Screens
 {
@@ -35,6 +36,7 @@ namespace Game.Tests.Screens
 
 		public void Dispose()
 		{
+			ScreenWorld.Leave();
 			_helpDesk.Dispose();
 			ServerSettings.webAPIURL = _webApiUrl;
 		}
@@ -73,7 +75,7 @@ namespace Game.Tests.Screens
 		}
 
 		[Fact]
-		public void GamesListOpensThePvpListBuiltFromTheChart()
+		public void GamesListOpensThePvpListBuiltFromTheChartWhoseGameTheAvatarHosts()
 		{
 			UI_HUD.instance.BtnClicked_Games();
 			ScreenWorld.WaitOpen<UI_Window_Games>("UI_Window_Games").BtnClickedPVPTab();
@@ -82,6 +84,47 @@ namespace Game.Tests.Screens
 			List<string> listed = pvp.gridGameList.GetComponentsInChildren<UI_PVPGameItem>().Select(i => i.name).ToList();
 			List<string> chart = ListChartData.GetDefWithDefID("22007").refs.Select(id => MiniGameChartData.GetDefWithDefID(id).defName).ToList();
 			Assert.Equal(chart, listed);
+
+			// A PVP game is not launched at once: the player's avatar hosts it for another to join.
+			Assert.NotNull(Avatar_Local.instance);
+			pvp.gridGameList.GetComponentsInChildren<UI_PVPGameItem>()[0].BtnClicked_Game();
+			Assert.Equal(chart[0], Avatar_Local.instance.avatarInfo.hostPvpDef.defName);
+		}
+
+		[Fact]
+		public void AGameInTheGamesListJoinsAndLoadsItsLevel()
+		{
+			bool joined = false;
+			CoreMessageManager.AddListener("Network.mj", m => joined = m.GetParam<bool>("success"));
+			UI_HUD.instance.BtnClicked_Games();
+			ScreenWorld.WaitOpen<UI_Window_Games>("UI_Window_Games");
+			// The list's first tile is the chart list's first game.
+			UI_Btn_MiniGame tile = null;
+			Assert.True(Player.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<UI_Btn_MiniGame>().FirstOrDefault(b => b.pageSystemItem != null && b.pageSystemItem.index == 0)) != null, 300));
+			string game = ListChartData.GetDefWithDefID("26346").refs[0];
+
+			tile.BtnClicked_PlayGame();
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance != null && MiniGameBase.baseInstance.IsManagedStarted, 600));
+			Assert.True(joined);
+			Assert.Equal(game, MiniGameBase.baseInstance.miniGameID);
+			// The level is the game's, whose scene root the start makes with the game in it.
+			LevelDef level = RoomManager.instance.CurrentLevelDef;
+			Assert.Equal(MiniGameChartData.GetDefWithDefID(game).levelRef, level.defID);
+			Assert.Equal(GameStart.Scenes.MiniGameRoots[level.UnityLevelName].Key, MiniGameBase.baseInstance.GetType().FullName);
+		}
+
+		[Fact]
+		public void TheHudsTreasureHuntButtonJoinsTodaysHuntAndLoadsItsLevel()
+		{
+			// Today's hunts: the schedule's everyday row (TreasureHuntScheduleChartData, CalendarChartData).
+			Assert.NotEmpty(UI_HUD.instance.GetTreasureHuntsAvailableToday(false));
+			bool joined = false;
+			CoreMessageManager.AddListener("Network.mj", m => joined = m.GetParam<bool>("success"));
+			UI_HUD.instance.BtnClicked_TreasureHunts();
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance != null && MiniGameBase.baseInstance.IsManagedStarted, 600));
+			Assert.True(joined);
+			Assert.IsType<global::MiniGames.TreasureHunt.TreasureHuntsGameManager>(MiniGameBase.baseInstance);
+			Assert.Equal("MG_TreasureHunt", RoomManager.instance.CurrentLevelDef.UnityLevelName);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENSANOR.NGUI;
@@ -10,11 +11,16 @@ namespace Game.Tests.Screens
 	/// The screens of issue 17 through the program's own code: each opens through the window
 	/// manager by its prefab id, on a blank root when its prefab is missing.
 	/// </summary>
-	public class ScreenJobTests
+	public class ScreenJobTests : IDisposable
 	{
 		public ScreenJobTests()
 		{
 			ScreenWorld.Boot();
+		}
+
+		public void Dispose()
+		{
+			ScreenWorld.Leave();
 		}
 
 		[Fact]
@@ -143,6 +149,54 @@ namespace Game.Tests.Screens
 			holder.AddComponent<EnableWhenDebug>().enableObj = menu;
 			Player.Run(3);
 			Assert.True(menu.activeSelf);
+		}
+
+		[Fact]
+		public void TheDebugMenusSoundMixerListsACategorysSoundsAndItsSliderSetsTheVolumeTheyPlayAt()
+		{
+			// The UI_Debug prefab: the debug menu, with its sound mixer window (a UIWindow that opens
+			// when its button shows it) and the mixer's category list.
+			GameObject prefab = new GameObject("UI_Debug");
+			prefab.SetActive(false);
+			GameObject mixerRoot = ScreenWorld.Child(prefab, "UI_Window_SoundMixer");
+			mixerRoot.SetActive(false);
+			mixerRoot.AddComponent<UIPanel>();
+			mixerRoot.AddComponent<UIWindow>().OpenOnStart = true;
+			UI_Window_SoundMixer mixer = mixerRoot.AddComponent<UI_Window_SoundMixer>();
+			WindowClassMap.AddBlankParts(mixer);
+			WindowClassMap.AddBlankParts(mixer.categories);
+			UI_Debug debug = prefab.AddComponent<UI_Debug>();
+			debug.soundMixer = mixerRoot;
+			WindowClassMap.AddBlankParts(debug);
+
+			GlobalSettingsManager.instance.devMode = true;
+			new GameObject("debug holder").AddComponent<EnableWhenDebug>().enableObj = prefab;
+			Player.Run(3);
+			debug.BtnClicked_SoundMixer();
+			Player.Run(3);
+			Assert.Equal(ChartDataObject<AudioDef, AudioChartData>.instance.defList.Count, mixer.Sliders.Count);
+
+			// The SFX category lists only its sounds.
+			UICamera.Click(mixer.categories.SortButtons.First(b => b.id == "SFX").gameObject);
+			Player.Run(3);
+			UI_SoundSlider sfx = Assert.Single(mixer.Sliders);
+			AudioDef def = sfx.audioDef;
+			Assert.Equal("SFX", def.runtimeCategoryDef.defName);
+			float chartVolume = def.volume;
+			try
+			{
+				// The prefab's slider calls the mixer's handler when it moves; the sound then plays at
+				// its new volume.
+				EventDelegate.Add(sfx.slider.onChange, new EventDelegate(sfx, "OnSliderChangedValue"));
+				sfx.slider.value = 0.5f;
+				sfx.BtnClicked_Play();
+				RuntimeAudioObject played = AudioManager.instance.GetActiveAudioObjectsWithDefID(def.defID).Single();
+				Assert.Equal(0.5f * def.runtimeCategoryDef.volume * AudioManager.instance.SoundVolume, played.audioSource.volume, 3);
+			}
+			finally
+			{
+				def.volume = chartVolume;
+			}
 		}
 	}
 }

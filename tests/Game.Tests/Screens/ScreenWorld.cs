@@ -23,6 +23,8 @@ namespace Game.Tests.Screens
 			Logs.Clear();
 			Application.logMessageReceived -= OnLog;
 			Application.logMessageReceived += OnLog;
+			// The start's actor prefabs answer the bundles, so the local avatar comes up in the hub.
+			AssetBundle.assetResolver = Prefabs.Resolve;
 
 			// The start's scenes: Main (the UI root and Core), then the login level with its menu;
 			// its offline button logs in to the fake server and goes to the hub.
@@ -32,6 +34,13 @@ namespace Game.Tests.Screens
 			Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000);
 			login.BtnClicked_Skip();
 			Player.RunUntil(() => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 3000);
+		}
+
+		/// <summary>Undoes what Boot set outside the program's own objects.</summary>
+		public static void Leave()
+		{
+			AssetBundle.assetResolver = null;
+			Application.logMessageReceived -= OnLog;
 		}
 
 		static void OnLog(string inText, string inStack, LogType inType)

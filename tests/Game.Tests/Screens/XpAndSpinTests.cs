@@ -1,3 +1,4 @@
+using System;
 using FENSANOR.NGUI;
 using UnityEngine;
 using Xunit;
@@ -7,11 +8,16 @@ namespace Game.Tests.Screens
 	/// <summary>
 	/// XP pushed by the server ("#pp") after an action that earns it, and the daily spin.
 	/// </summary>
-	public class XpAndSpinTests
+	public class XpAndSpinTests : IDisposable
 	{
 		public XpAndSpinTests()
 		{
 			ScreenWorld.Boot();
+		}
+
+		public void Dispose()
+		{
+			ScreenWorld.Leave();
 		}
 
 		[Fact]

@@ -6,7 +6,8 @@ namespace Game.Tests.Social
     /// <summary>
     /// Gifts on the server stand-in: a code redeemed as the code window does ("gc"), its gift pushed
     /// ("gp") and redeemed as the gift popup does ("gr" → the item in the inventory), then the same
-    /// code again and an unknown one.
+    /// code again and an unknown one; the daily gift asked as the gift calendar does ("gd"): today's
+    /// gift of its chart, pushed as a gift and its user var bit set, only once.
     /// </summary>
     public class GiftTests : System.IDisposable
     {
@@ -37,6 +38,26 @@ namespace Game.Tests.Social
                 Assert.True(_world.Wait(() => code != null));
                 Assert.Equal(again[1], code.Response);
             }
+        }
+
+        [Fact]
+        public void TodaysGiftIsGivenOnce()
+        {
+            DailyGiftDef today = DailyGiftChartData.GetDailyGiftForToday();
+            Assert.False(UserInfo.Me.HasRedeemedDailyGift(today));
+            DailyGiftMessage daily = null;
+            CoreMessageManager.AddListener<DailyGiftMessage>("Network.gd", m => daily = m);
+            GiftXtHandler.RedeemDailyGift();
+            Assert.True(_world.Wait(() => daily != null && UserInfo.Me.HasRedeemedDailyGift(today) && UserInfo.Me.gifts.Count == 1));
+            Assert.True(daily.Success);
+            GiftInfo gift = Assert.Single(UserInfo.Me.gifts.Values);
+            Assert.Equal(GiftFromType.DailyGift, gift.fromType);
+            Assert.Equal(today.denAccessoryDefId, gift.itemDefId);
+
+            daily = null;
+            GiftXtHandler.RedeemDailyGift();
+            Assert.True(_world.Wait(() => daily != null));
+            Assert.False(daily.Success);
         }
     }
 

@@ -6,7 +6,8 @@ namespace Game.Tests.Social
     /// <summary>
     /// Moderation on the server stand-in: a typed line that the local filter blocks is reported as
     /// the chat window does ("fsnw"), and a player is reported ("fr") as the report window does; the
-    /// moderators' forced re-login announcement ("ua") reaches the program's handler.
+    /// moderators' forced re-login announcement ("ua") reaches the program's handler; a discipline
+    /// ("fd") and a chat warning ("fw") wait, as the router holds them, until a level is in.
     /// </summary>
     public class ModerationTests : System.IDisposable
     {
@@ -25,6 +26,29 @@ namespace Game.Tests.Social
 
             FacilitatorXtHandler.ReportPlayer("Bob", ReportPlayerRule.Bully);
             Assert.True(_world.ServerGot("fr", r => r[2] == "Bob" && r[3] == ((int)ReportPlayerRule.Bully).ToString()));
+        }
+
+        [Fact]
+        public void DisciplineAndWarningsWaitForALevel()
+        {
+            FacilitatorDisciplineMessage disciplined = null;
+            FacilitatorWarningMessage warned = null;
+            CoreMessageManager.AddListener<FacilitatorDisciplineMessage>("Network.fd", m => disciplined = m);
+            CoreMessageManager.AddListener<FacilitatorWarningMessage>("Network.ucf", m => warned = m);
+            _world.Server.Discipline("Alice", "fg", true, 600, (int)DisciplineReason.Scamming);
+            _world.Server.Warn("Alice", (int)ChatSeverity.High, 5, (int)ChatTag.Bullying);
+            Assert.False(_world.Wait(() => disciplined != null || warned != null, 500));
+            Assert.False(UserInfo.Me.IsTradeAndGiftingSuspended);
+
+            _world.EnterHub();
+            Assert.True(_world.Wait(() => disciplined != null && warned != null));
+            Assert.True(UserInfo.Me.IsTradeAndGiftingSuspended);
+            Assert.Equal(ChatTag.Bullying, warned.ChatTag);
+
+            disciplined = null;
+            _world.Server.Discipline("Alice", "fg", false, 0, (int)DisciplineReason.Scamming);
+            Assert.True(_world.Wait(() => disciplined != null));
+            Assert.False(UserInfo.Me.IsTradeAndGiftingSuspended);
         }
 
         [Fact]

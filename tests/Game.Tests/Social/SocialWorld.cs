@@ -71,6 +71,13 @@ namespace Game.Tests.Social
             return inCondition();
         }
 
+        /// <summary>Alice joins the hub's room and its level loads (what waits for a level then runs).</summary>
+        public void EnterHub()
+        {
+            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
+            Assert.True(Wait(() => RoomManager.instance.CurrentLevelDef != null && !CoreLoadingManager.IsLoading));
+        }
+
         /// <summary>Bob logs in (web login for his token, then the game zone).</summary>
         public void BobLogsIn()
         {

@@ -34,6 +34,7 @@ namespace Game.Tests.Social
         public void BobsListedChairForAlicesFloorAccepted()
         {
             _world.Bob("ts", "0", "1", ((int)TradeItemType.DenAccessory).ToString(), _bobItem);
+            Assert.True(_world.Wait(() => _world.Server.Received.Exists(r => r[0] == "Bob" && r[1] == "ts")));
             UserInfo bob = UserInfo.Create("Bob", UserNameStatus.Moderated);
             TradeXtHandler.RequestTradeList("Bob");
             Assert.True(_world.Wait(() => bob.tradeItems != null && bob.tradeItems.Count == 1));

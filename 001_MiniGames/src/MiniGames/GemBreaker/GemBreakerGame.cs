@@ -102,18 +102,23 @@ namespace MiniGames.GemBreaker
         {
             MiniGameAudioBase.StopAllMusic();
 
-            // These are static events, so they must be removed here. Otherwise they would keep
-            // this instance alive and fire into it after exit.
-            GemBreakerGem.onGemPopped -= OnGemPopped;
-            GemBreakerGem.onGemDropped -= OnGemDropped;
-            GemBreakerBoard.onMatchPoppedComplete -= OnMatchPoppedComplete;
-            GemBreakerBoard.onChainCombo -= OnChainCombo;
-            
             // This restores the values cached in UAwake. It must run before leaving, because
             // fixedDeltaTime and iterations are global.
             RestorePhysics2DOverrides();
 
             StartCoroutine(RestoreAutoRotateAndExitGame());
+        }
+
+        public override void MOnDestroy()
+        {
+            base.MOnDestroy();
+
+            // These are static events, so they are removed whenever the game goes, by exit or
+            // not. Otherwise they would keep this instance alive and fire into it afterwards.
+            GemBreakerGem.onGemPopped -= OnGemPopped;
+            GemBreakerGem.onGemDropped -= OnGemDropped;
+            GemBreakerBoard.onMatchPoppedComplete -= OnMatchPoppedComplete;
+            GemBreakerBoard.onChainCombo -= OnChainCombo;
         }
 
         private IEnumerator RestoreAutoRotateAndExitGame()
@@ -167,8 +172,7 @@ namespace MiniGames.GemBreaker
             base.MStart();
             _totalGemsEarned = 0;
 
-            // These subscriptions pair with the removals in ExitGame. Calling MStart twice without
-            // ExitGame would double every score callback.
+            // These subscriptions pair with the removals in MOnDestroy.
             GemBreakerGem.onGemPopped += OnGemPopped;
             GemBreakerGem.onGemDropped += OnGemDropped;
             GemBreakerBoard.onMatchPoppedComplete += OnMatchPoppedComplete;

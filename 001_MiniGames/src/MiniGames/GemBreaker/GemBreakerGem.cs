@@ -85,7 +85,7 @@ namespace MiniGames.GemBreaker
 
 		public bool IsBreakable
 		{
-			get { return (gemColor >= GemColors.Bomb) && (gemColor <= GemColors.Rock); }
+			get { return CanBreak; }
 		}
 
 		public bool IsPopping
@@ -95,7 +95,7 @@ namespace MiniGames.GemBreaker
 
 		public bool CanChain
 		{
-			get { return gemColor < GemColors.Bomb; }
+			get { return gemColor < GemColors.Rainbow; }
 		}
 
 		public bool CanBreak

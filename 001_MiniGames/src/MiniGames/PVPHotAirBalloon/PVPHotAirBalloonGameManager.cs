@@ -150,6 +150,10 @@ namespace MiniGames.PVPHotAirBalloon
 		protected override void HandleLeaveMessage( string[] inParams )
 		{
 			base.HandleLeaveMessage( inParams );
+
+			// The opponent leaving ends the match (see SetupGame): the one who stayed wins.
+			if ( !GameHasEnded )
+				StartCoroutine( HandleEndGame( EWinCondition.SUCCESS ) );
 		}
 
 		IEnumerator SetupGame()

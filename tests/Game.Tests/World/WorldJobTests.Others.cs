@@ -6,9 +6,7 @@ using Xunit;
 
 namespace Game.Tests.World
 {
-    // Not passing yet: Avatar_Network's creation (AvatarManager.CreateNetworked) needs the actor UI
-    // (AJPWWindowManager.uiActorPrefab, loaded among the window manager's globals), which this test
-    // world does not bring up yet.
+    /// <summary>Other players in the hub, through the server stand-in (ac, au, az, ag, ar).</summary>
     public partial class WorldJobTests
     {
         [Fact]
@@ -37,6 +35,19 @@ namespace Game.Tests.World
 
             friendClient.SendXtMessage("au", new[] { "1", "4", "0", "5", "0" }, -1);
             Assert.True(Network.ServerStandIn.RunUntil(() => Vector3.Distance(friend.transform.position, new Vector3(4f, 0f, 5f)) < 0.5f));
+
+            // The other player closes the customiser with a new look (az): the room sees it.
+            string friendAvatar = ((AvatarInfo)friend.info).invId.ToString();
+            friendClient.SendXtMessage("az", new[] { friendAvatar, "0", "1", friendAvatar, "0", "0", "3002", "3003", "3001", "3004", "-1", "-1", "1", "0" }, -1);
+            Assert.True(Network.ServerStandIn.RunUntil(() => ((AvatarInfo)friend.info).colorBody1DefID == "3002"));
+            Assert.True(((AvatarInfo)friend.info).hasEyelashes);
+
+            // Tapping the other player asks for their profile ("ag"): online, with the avatar they wear.
+            AvatarGetMessage profile = null;
+            CoreMessageManager.AddListener<AvatarGetMessage>("Network.ag", m => profile = m, "friend");
+            AvatarXtHandler.RequestAvatarGet("friend");
+            Assert.True(Network.ServerStandIn.RunUntil(() => profile != null));
+            Assert.Same(friend.info, profile.AvatarInfo);
 
             friendClient.Disconnect();
             Assert.True(Network.ServerStandIn.RunUntil(() => friend == null));

@@ -1,0 +1,226 @@
+using LitJson;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The offline server's answers for the games A–C: the claw machine's pay and prize ("cp", "cw")
+/// and the best dressed contest ("ms", then "go", "re", "ve"). Offline the player is alone: the
+/// contest's other seats are the server's AI players, whose votes the player's game sends.
+/// </summary>
+public partial class FakeServerManager
+{
+	partial void HandleGamesAtoC(string inCmd, string[] inParams, ref bool ioHandled)
+	{
+		if (inCmd == "ms" && Param(inParams, 0) == BEST_DRESSED_GAME_ID)
+		{
+			StartBestDressed();
+			ioHandled = true;
+		}
+		else if (inCmd == "mm" && Param(inParams, 0) == BEST_DRESSED_GAME_ID)
+		{
+			HandleBestDressed(Param(inParams, 1), inParams);
+			ioHandled = true;
+		}
+		else if (inCmd == "mm" && (Param(inParams, 1) == "cp" || Param(inParams, 1) == "cw"))
+		{
+			HandleClaw(Param(inParams, 0), Param(inParams, 1));
+			ioHandled = true;
+		}
+	}
+
+	#region Claw machine
+
+	/// <summary>
+	/// The plushie machine wins a den item (its model is shown in the claw); the others win
+	/// clothing or a den item. One play in four wins.
+	/// </summary>
+	private const string CLAW_PLUSHIE_GAME_ID = "2931";
+	private const float CLAW_WIN_CHANCE = 0.25f;
+
+	/// <summary>The prize of the last paid play ("clothing" or "denItem", def id); null after a loss.</summary>
+	private KeyValuePair<string, string>? _clawPrize;
+
+	/// <summary>Each machine's cost of a play (MiniGameBalanceChartData, a negative gem amount).</summary>
+	private static string ClawCostDefID(string inGameDefID)
+	{
+		switch (inGameDefID)
+		{
+			case "27649": return "27781";
+			case "27763": return "27782";
+			case "27764": return "27775";
+			default: return "27778";
+		}
+	}
+
+	/// <summary>
+	/// "cp": the play is paid ("-1" when the gems are short), then the server decides it: "0" a
+	/// loss, or "1", prize type (1 clothing, 2 den item) and def id. "cw": the won play ends; the
+	/// prize goes to the inventory (offline there is no gift to wait for, so the answer is "0": a
+	/// new play).
+	/// </summary>
+	private void HandleClaw(string inGameDefID, string inGameCmd)
+	{
+		if (inGameCmd == "cp")
+		{
+			int cost = Mathf.Abs(MiniGameBalanceChartData.GetIntWithDefID(ClawCostDefID(inGameDefID), 25));
+			if (!Pay(CurrencyType.Gems, cost))
+			{
+				Reply("mm", FROM_SERVER, "cp", "-1");
+				return;
+			}
+			Store();
+			Reply("cu", FROM_SERVER, ((int)CurrencyType.Gems).ToString(), Save["gems"].ToString());
+			_clawPrize = Random.value < CLAW_WIN_CHANCE ? ClawPrize(inGameDefID) : null;
+			if (_clawPrize == null)
+			{
+				Reply("mm", FROM_SERVER, "cp", "0");
+			}
+			else
+			{
+				Reply("mm", FROM_SERVER, "cp", "1", _clawPrize.Value.Key == "clothing" ? "1" : "2", _clawPrize.Value.Value);
+			}
+			return;
+		}
+		if (_clawPrize != null)
+		{
+			JsonData item = new JsonData();
+			item["invId"] = NextInvId();
+			item["kind"] = _clawPrize.Value.Key;
+			item["defId"] = _clawPrize.Value.Value;
+			item["color"] = "0";
+			List("items").Add(item);
+			Store();
+			_clawPrize = null;
+			PushInventory();
+		}
+		Reply("mm", FROM_SERVER, "cw", "0");
+	}
+
+	private static KeyValuePair<string, string>? ClawPrize(string inGameDefID)
+	{
+		List<KeyValuePair<string, string>> prizes = new List<KeyValuePair<string, string>>();
+		foreach (DenAccessoryDef def in ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.instance.defList)
+		{
+			if (def.itemType != DenAccessoryDef.EItemType.FLOORING && def.itemType != DenAccessoryDef.EItemType.WALLPAPER)
+			{
+				prizes.Add(new KeyValuePair<string, string>("denItem", def.defID));
+			}
+		}
+		if (inGameDefID != CLAW_PLUSHIE_GAME_ID)
+		{
+			foreach (AvatarAccessoryDef def in ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.instance.defList)
+			{
+				prizes.Add(new KeyValuePair<string, string>("clothing", def.defID));
+			}
+		}
+		if (prizes.Count == 0)
+		{
+			return null;
+		}
+		return prizes[Random.Range(0, prizes.Count)];
+	}
+
+	#endregion
+
+	#region Best dressed
+
+	/// <summary>
+	/// The best dressed contest (BestDressedGameManager): 10 seats, the player in seat 0 and the
+	/// server's AI players in the others; a round's theme comes from the list of themes.
+	/// </summary>
+	private const string BEST_DRESSED_GAME_ID = "90102";
+	private const string BEST_DRESSED_THEMES_LIST_ID = "30419";
+	private const int BEST_DRESSED_SEATS = 10;
+	private const int BEST_DRESSED_AI_LOOKS = 11;
+	private const int BEST_DRESSED_ROUND_SECONDS = 60;
+	private const int BEST_DRESSED_VOTE_SECONDS = 20;
+
+	/// <summary>
+	/// "ms": the contest starts with one player: seat, user id, name and avatar def.
+	/// </summary>
+	private void StartBestDressed()
+	{
+		JsonData avatars = Avatars;
+		string avatarDefID = avatars.Count > 0 ? (string)avatars[0]["defId"] : "-1";
+		Reply("ms", FROM_SERVER, "1", "0", "1", (string)Save["userName"], avatarDefID);
+	}
+
+	/// <summary>
+	/// "go" (every avatar is made): the AI players (a look index and a name for each seat), then
+	/// the round: "ri" theme, random seed, the players in it, and "rs" its seconds. "re" (the
+	/// player is dressed): "vs" the voting seconds. "ve" the AI players' votes and the player's
+	/// (AI slot, vote type, seat ...; type 0 is no vote): "sr" the votes per human seat (seat,
+	/// votes, voted), then per AI slot (votes, voted).
+	/// </summary>
+	private void HandleBestDressed(string inGameCmd, string[] inParams)
+	{
+		switch (inGameCmd)
+		{
+			case "go":
+			{
+				List<AvatarDef> looks = ChartDataObject<AvatarDef, AvatarChartData>.instance.defList;
+				List<string> reply = new List<string> { "mm", FROM_SERVER, "go", BEST_DRESSED_SEATS.ToString() };
+				for (int i = 0; i < BEST_DRESSED_SEATS; i++)
+				{
+					reply.Add(Random.Range(0, BEST_DRESSED_AI_LOOKS).ToString());
+					reply.Add(looks.Count > 0 ? looks[Random.Range(0, looks.Count)].defName : string.Empty);
+				}
+				Reply(reply.ToArray());
+				List<string> themes = ListChartData.GetListWithDefID(BEST_DRESSED_THEMES_LIST_ID);
+				string theme = themes.Count > 0 ? themes[Random.Range(0, themes.Count)] : "0";
+				Reply("mm", FROM_SERVER, "ri", theme, Random.Range(1, int.MaxValue).ToString(), "1", "0");
+				Reply("mm", FROM_SERVER, "rs", BEST_DRESSED_ROUND_SECONDS.ToString());
+				break;
+			}
+			case "re":
+				Reply("mm", FROM_SERVER, "vs", BEST_DRESSED_VOTE_SECONDS.ToString());
+				break;
+			case "ve":
+			{
+				int[] votes = new int[BEST_DRESSED_SEATS];
+				bool[] aiVoted = new bool[BEST_DRESSED_SEATS];
+				int index = 2;
+				int aiCount;
+				int.TryParse(Param(inParams, index++), out aiCount);
+				for (int i = 0; i < aiCount; i++)
+				{
+					int slot;
+					int.TryParse(Param(inParams, index++), out slot);
+					bool voted = CountBestDressedVote(inParams, ref index, votes);
+					if (slot >= 0 && slot < BEST_DRESSED_SEATS)
+					{
+						aiVoted[slot] = voted;
+					}
+				}
+				bool playerVoted = CountBestDressedVote(inParams, ref index, votes);
+				List<string> reply = new List<string> { "mm", FROM_SERVER, "sr", "1", "0", votes[0].ToString(), playerVoted ? "1" : "0", BEST_DRESSED_SEATS.ToString() };
+				for (int i = 0; i < BEST_DRESSED_SEATS; i++)
+				{
+					reply.Add(i == 0 ? "0" : votes[i].ToString());
+					reply.Add(aiVoted[i] ? "1" : "0");
+				}
+				Reply(reply.ToArray());
+				break;
+			}
+		}
+	}
+
+	/// <summary>One vote (type, then the seat unless the type is 0 for none); true when one was cast.</summary>
+	private static bool CountBestDressedVote(string[] inParams, ref int ioIndex, int[] ioVotes)
+	{
+		string type = Param(inParams, ioIndex++);
+		if (type != "1" && type != "2")
+		{
+			return false;
+		}
+		int seat;
+		if (int.TryParse(Param(inParams, ioIndex++), out seat) && seat >= 0 && seat < ioVotes.Length)
+		{
+			ioVotes[seat]++;
+			return true;
+		}
+		return false;
+	}
+
+	#endregion
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using Game.Tests.DenShop;
+using Game.Tests.Screens;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.World
+{
+    /// <summary>
+    /// Clothing worn and outfits saved, through the program's own calls to the offline server:
+    /// what the shop's "wear it" sends (iu), what the outfits window's add and delete buttons send
+    /// (ioa, ior), and both coming back at the next login.
+    /// </summary>
+    public class OutfitTests : IDisposable
+    {
+        readonly DenShopWorld _world = new DenShopWorld();
+
+        public void Dispose() { _world.Dispose(); }
+
+        [Fact]
+        public void WornClothingAndASavedOutfitComeBackAtTheNextLogin()
+        {
+            DenShopWorld.Chart<AvatarAccessoryDef, AvatarAccessoryChartData>(
+                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9001,TestHat,-1,10,0,1,TestHat\n9002,TestScarf,-1,10,0,1,TestScarf\n");
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.AvatarList.Count > 0));
+            int hat = -1, scarf = -1;
+            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => { if (hat < 0) hat = m.InventoryID; else scarf = m.InventoryID; });
+            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID("9001"), "1", 0);
+            Assert.True(DenShopWorld.Wait(() => hat > 0));
+            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID("9002"), "1", 0);
+            Assert.True(DenShopWorld.Wait(() => scarf > 0));
+            UserInfo.Me.AddItemToInventory(AvatarAccessoryChartData.GetDefWithDefID("9001"), 0, hat);
+            UserInfo.Me.AddItemToInventory(AvatarAccessoryChartData.GetDefWithDefID("9002"), 0, scarf);
+
+            // Wearing both (the shop popup's request after a buy), then the hat off again.
+            AvatarInfo avatar = UserInfo.Me.AvatarList[0];
+            ClothingXtHandler.RequestUseItems(new List<int> { hat, scarf }, new List<int>());
+            Assert.True(DenShopWorld.Wait(() => avatar.IsEquipped(hat) && avatar.IsEquipped(scarf)));
+            // The outfits window's add button saves what the avatar wears; a second outfit is deleted.
+            UserInfo.Me.AddOutfit(new[] { hat, scarf }, true);
+            UserInfo.Me.AddOutfit(new[] { scarf }, true);
+            UserInfo.Me.RemoveOutfit(1, true);
+            ClothingXtHandler.RequestUseItems(new List<int>(), new List<int> { hat });
+            Assert.True(DenShopWorld.Wait(() => !avatar.IsEquipped(hat)));
+
+            NetworkManager.Disconnect(DisconnectReason.Manual);
+            Player.RunSeconds(1);
+            UserInfo.Clear();
+            NetworkManager.LoginToFakeServer();
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.OutfitCount > 0 && UserInfo.Me.AvatarList.Count > 0 && UserInfo.Me.AvatarList[0].IsEquipped(scarf), 300));
+            Assert.False(UserInfo.Me.AvatarList[0].IsEquipped(hat));
+            Assert.Equal(1, UserInfo.Me.OutfitCount);
+            Assert.Equal(new[] { hat, scarf }, UserInfo.Me.GetOutfit(0));
+        }
+    }
+
+    /// <summary>
+    /// The clothes windows of the started program in the hub: the avatar customiser from the HUD's
+    /// button, and the fitting room from a shop slot's item popup.
+    /// </summary>
+    public class ClothesWindowTests : IDisposable
+    {
+        public ClothesWindowTests() { ScreenWorld.Boot(); }
+
+        public void Dispose()
+        {
+            ScreenWorld.Leave();
+            typeof(ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+
+        [Fact]
+        public void TheHudButtonOpensTheCustomiserAndClosingItSavesTheNewLook()
+        {
+            AvatarInfo mine = UserInfo.Me.CurrentAvInfo;
+            UI_HUD.instance.BtnClicked_CustomizeAvatar();
+            Assert.True(Player.RunUntil(() => UI_AvatarCustomizer.instance != null && UI_AvatarCustomizer.instance.IsOpen
+                && UI_AvatarViewer.instance.finishedSpawning, 600));
+            // The viewer shows a copy: edits stay off the avatar until the window closes.
+            Assert.Equal(mine.invId, UI_AvatarCustomizer.instance.avatarInfo.invId);
+            Assert.NotSame(mine, UI_AvatarCustomizer.instance.avatarInfo);
+            UI_AvatarCustomizer.instance.SetBodyColor1(ColorChartData.GetDefWithDefID("3004"));
+            Assert.NotEqual("3004", mine.colorBody1DefID);
+
+            AJPWWindowManager.CloseWindow("UI_Window_AvatarCustomize", true);
+            Assert.True(Player.RunUntil(() => PlayerPrefs.GetString(FakeServerManager.SAVE_KEY, "").Contains("\"c1\":\"3004\""), 300));
+        }
+
+        [Fact]
+        public void TryingAShopItemOnShowsItOnACopyOfTheAvatarOnly()
+        {
+            AvatarAccessoryChartData chart = ScriptableObject.CreateInstance<AvatarAccessoryChartData>();
+            chart.LoadCSV("DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,ColorList\n9001,TestHat,-1,10,0,1,TestHat,\"3001,3002,3003,3004\"\n");
+            chart.SetInstance();
+            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID("9001");
+            StoreAccessory slot = new GameObject("slot").AddComponent<StoreAccessory>();
+            slot.External_SetupAccessory("1", hat, true);
+            slot.TouchTap(null);
+            Assert.True(Player.RunUntil(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
+
+            UI_Popup_StoreItem.instance.BtnClicked_TryOn();
+            Assert.True(Player.RunUntil(() => UI_Window_FittingRoom.instance != null && UI_Window_FittingRoom.instance.IsOpen
+                && UI_Window_FittingRoom.instance.spawnedMesh.GetAttachedAccessoryOnAttachPoint(hat.attachPoint) != null, 600));
+            UI_Window_FittingRoom room = UI_Window_FittingRoom.instance;
+            Assert.NotSame(Avatar_Local.instance, room.spawnedAvatar);
+            Assert.NotSame(Avatar_Local.instance.info, room.spawnedAvatar.info);
+            Assert.Equal(Avatar_Local.instance.info.Def, room.spawnedAvatar.info.Def);
+            Assert.Null(Avatar_Local.instance.Mesh.GetAttachedAccessoryOnAttachPoint(hat.attachPoint));
+            Assert.Empty(UserInfo.Me.User.avatarAccessories);
+        }
+    }
+}

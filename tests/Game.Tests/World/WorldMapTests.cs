@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using Game.Tests.Screens;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.World
+{
+    /// <summary>
+    /// Travel from the start's hub (ScreenWorld.Boot): the HUD's 3D world map, a secret area's
+    /// gate, a gate that opens the map.
+    /// </summary>
+    public class WorldMapTests : IDisposable
+    {
+        const string Beach = "1448";
+
+        public void Dispose()
+        {
+            ScreenWorld.Leave();
+        }
+
+        /// <summary>
+        /// The map's bundle: its geometry holds a place (a level) in a land; the place button
+        /// prefab shows its building icon in an icon group.
+        /// </summary>
+        static void MapBundle(string inLevelID)
+        {
+            AssetBundle.assetResolver = (bundle, name, type) =>
+            {
+                if (name != "UI_Window_Map3D") return GameStart.Prefabs.Resolve(bundle, name, type);
+                GameObject map = new GameObject(name);
+                map.SetActive(false);
+                UI_Btn_Map3D_Location place = ScreenWorld.Child(map, "Place").AddComponent<UI_Btn_Map3D_Location>();
+                place.type = UI_Window_Map3D.EButtonType.GAMES;
+                place.land = UI_Window_Map3D.ELands.JAMAA;
+                place.levelID = inLevelID;
+                UI_Window_Map3D window = map.AddComponent<UI_Window_Map3D>();
+                WindowClassMap.AddBlankParts(window);
+                UI_Btn_Map3D button = new GameObject("Button").AddComponent<UI_Btn_Map3D>();
+                GameObject icon = ScreenWorld.Child(button.gameObject, "Icon");
+                icon.AddComponent<UIWidget>();
+                button.transIcon = icon.transform;
+                button.textureBuildingType = ScreenWorld.Child(icon, "Texture").AddComponent<UITexture>();
+                WindowClassMap.AddBlankParts(button);
+                window.buildings.buttonPrefab = button;
+                window.locations.Start = window.locations.All = window.locations.Jamaa = ScreenWorld.Child(map, "View").transform;
+                return map;
+            };
+        }
+
+        static bool In(string inLevelID)
+        {
+            return SingletonManagerBase<RoomManager>.instance.CurrentLevelID == inLevelID && !CoreLoadingManager.IsLoading && Avatar_Local.instance != null;
+        }
+
+        [Fact]
+        public void HoldingAPlaceOnTheMapTravelsThere()
+        {
+            ScreenWorld.Boot();
+            MapBundle(Beach);
+            UI_HUD.instance.BtnClicked_OpenMap();
+            Assert.True(Player.RunUntil(() => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen && UI_Window_Map3D.instance.buttons.allButtons.Count > 0, 600));
+            UI_Btn_Map3D placeButton = UI_Window_Map3D.instance.buttons.allButtons[0];
+            Assert.Equal(UI_Window_Map3D.EButtonType.GAMES, placeButton.enumButtonType);
+            // The world and 3D UI cameras are off while the map shows.
+            Assert.False(PlayerCamera.instance.CachedCamera.enabled);
+            Assert.False(Camera3D.instance.cachedCamera.enabled);
+
+            // Pressing and holding the place for its 1.75 s travels to its level.
+            placeButton.ToggleGoIndicatorOn();
+            Player.RunSeconds(1f);
+            Assert.True(UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen);
+            Assert.True(Player.RunUntil(() => In(Beach), 3000));
+            Assert.Null(UI_Window_Map3D.instance);
+            Assert.True(PlayerCamera.instance.CachedCamera.enabled);
+            Assert.True(Camera3D.instance.cachedCamera.enabled);
+        }
+
+        [Fact]
+        public void ASecretAreaStopsAnAvatarItDoesNotAllowAndShowsTheAvatarsThatMayPass()
+        {
+            ScreenWorld.Boot();
+            // A secret area's gate for tigers in front of the wolf, with its solid obstacle and its button.
+            GameObject gateObject = new GameObject("SecretGate");
+            gateObject.transform.position = Avatar_Local.instance.transform.position + new Vector3(0f, 0f, 2f);
+            LevelGate gate = gateObject.AddComponent<LevelGate>();
+            gate.type = LevelGateType.SecretAreaObstacle;
+            gate.toLevelID = Beach;
+            gate.secretAvatarIds = new List<string> { "3" };
+            gate.obstacleCollider = ScreenWorld.Child(gateObject, "Obstacle").AddComponent<BoxCollider>();
+            UI_InteractiveButtonSecretArea secretButton = ScreenWorld.Child(gateObject, "Button").AddComponent<UI_InteractiveButtonSecretArea>();
+            WindowClassMap.AddBlankParts(secretButton);
+            Player.Run(3);
+            Assert.True(gate.obstacleCollider.enabled);
+
+            // Walking in does not let the wolf through; its button shows next to the gate.
+            gateObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
+            Player.Run(30);
+            Assert.Equal("1446", SingletonManagerBase<RoomManager>.instance.CurrentLevelID);
+            Assert.True(secretButton.IsInDistance);
+
+            // Its button shows the avatars that may pass.
+            secretButton.BtnClicked();
+            UI_Popup_RequiredAvatar popup = ScreenWorld.WaitOpen<UI_Popup_RequiredAvatar>("UI_Popup_RequiredAvatar");
+            Assert.NotNull(popup);
+            Assert.Equal(1, popup.gridAnimals.transform.childCount);
+            Assert.Equal("1446", SingletonManagerBase<RoomManager>.instance.CurrentLevelID);
+        }
+
+        [Fact]
+        public void AMapGateOpensTheWorldMapWithItsPlaces()
+        {
+            ScreenWorld.Boot();
+            MapBundle(Beach);
+            LevelGate gate = new GameObject("MapGate").AddComponent<LevelGate>();
+            gate.type = LevelGateType.OpenMap;
+            Player.Run(2);
+            gate.gameObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
+            Assert.True(Player.RunUntil(() => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen, 600));
+            Player.Run(2);
+            Assert.Single(UI_Window_Map3D.instance.buttons.allButtons);
+        }
+    }
+}
