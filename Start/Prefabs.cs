@@ -13,7 +13,9 @@ namespace GameStart
 	/// (".../Model/") and the actors' animator ("Avatars/Shared/Animators/World") its Animator; the
 	/// actor UI ("UI/Windows/UI_Actor") a UI_Actor with blank
 	/// parts; the paged list ("UI/Windows/UI_PageSystem") a UI_PageSystem with blank parts and page;
-	/// the games list ("UI_Window_Games") its page system's settings, a UI_Btn_MiniGame tile a game.
+	/// the games list ("UI_Window_Games") its page system's settings, a UI_Btn_MiniGame tile a game;
+	/// the e-book shelf ("UI_Window_EBook") the same, a UI_Btn_EBook button a book.
+	/// The avatar customiser ("UI_Window_AvatarCustomize") holds its clothing window and its menus.
 	/// Everything else is left to the bundle folder or the blank placeholder.
 	/// </summary>
 	public static class Prefabs
@@ -54,9 +56,23 @@ namespace GameStart
 				games.pageSystemInfo.prefab = tile;
 				return window;
 			}
+			if (name == "ui_window_ebook")
+			{
+				// The e-book shelf: its page system shows a book button for each listed e-book.
+				GameObject window = NewPrefab(inAssetName);
+				UI_Window_EBook shelf = window.AddComponent<UI_Window_EBook>();
+				WindowClassMap.AddBlankParts(shelf);
+				GameObject book = NewPrefab("UI_Btn_EBook");
+				WindowClassMap.AddBlankParts(book.AddComponent<UI_Btn_EBook>());
+				shelf.pageSystemInfo.pageSystemParent = window.transform;
+				shelf.pageSystemInfo.ebookWindow = shelf;
+				shelf.pageSystemInfo.prefab = book;
+				return window;
+			}
 			if (name == "ui_window_avatarcustomize")
 			{
-				// The customiser holds its clothing window, which holds the outfits menu.
+				// The customiser holds its clothing window (shown with it), which holds the outfits and
+				// animal switch menus (opened from it).
 				GameObject window = NewPrefab(inAssetName);
 				UI_AvatarCustomizer customizer = window.AddComponent<UI_AvatarCustomizer>();
 				WindowClassMap.AddBlankParts(customizer);
@@ -64,11 +80,17 @@ namespace GameStart
 				clothing.transform.SetParent(window.transform, false);
 				customizer.windowClothing = clothing.AddComponent<UI_Window_AvatarClothing>();
 				WindowClassMap.AddBlankParts(customizer.windowClothing);
+				customizer.windowClothing.OpenOnStart = true;
 				GameObject outfits = new GameObject("UI_Window_Outfits");
 				outfits.transform.SetParent(clothing.transform, false);
 				customizer.windowClothing.menuAvatarOutfits = outfits.AddComponent<UI_Window_Outfits>();
 				WindowClassMap.AddBlankParts(customizer.windowClothing.menuAvatarOutfits);
 				customizer.windowClothing.menuAvatarOutfits.clothingWindow = customizer.windowClothing;
+				customizer.windowClothing.menuAvatarOutfits.maxFreeOutfitsDefId = "45801";
+				GameObject animals = new GameObject("UI_Window_AnimalSwitch");
+				animals.transform.SetParent(clothing.transform, false);
+				customizer.windowClothing.menuAvatarSwitch = animals.AddComponent<UI_Window_AnimalSwitch>();
+				WindowClassMap.AddBlankParts(customizer.windowClothing.menuAvatarSwitch);
 				return window;
 			}
 			if (key.Contains("model") || name == "world")

@@ -67,7 +67,7 @@ namespace GameStart
 			camera.AddComponent<Camera>();
 			camera.AddComponent<UICamera>();
 			NewChild(camera, "Windows");
-			NewChild(camera, "Non-Windows");
+			GameObject nonWindows = NewChild(camera, "Non-Windows");
 			NewChild(camera, "Keyboard");
 			// The 3D UI camera (layer UI3D), which windows showing their own 3D view (the world map) switch off.
 			GameObject camera3D = NewChild(uiRoot, "Camera3D");
@@ -117,9 +117,38 @@ namespace GameStart
 			viewer.cam = moves;
 			viewerObject.SetActive(true);
 
+			// The chat history beside the HUD (the room's chat rows and the own lines to repost),
+			// with its panel's parts and its row template.
+			GameObject chatObject = NewChild(nonWindows, "UI_ChatHistory");
+			chatObject.SetActive(false);
+			UI_ChatHistory chat = chatObject.AddComponent<UI_ChatHistory>();
+			WindowClassMap.AddBlankParts(chat);
+			chat.MaxChatEntriesDefID = "17460";
+			UI_ChatHistory.UIChatHistory history = chat.chatHistory;
+			GameObject rowHolder = NewChild(chatObject, "Row (template)");
+			rowHolder.SetActive(false);
+			history.itemPrefab = NewChild<UI_Item_ChatHistory>(rowHolder, "UI_Item_ChatHistory");
+			WindowClassMap.AddBlankParts(history.itemPrefab);
+			history.ButtonShow = NewChild(chatObject, "ButtonShow");
+			history.ButtonHide = NewChild(chatObject, "ButtonHide");
+			history.tweenChatHistory = NewChild(chatObject, "TweenChatHistory");
+			history.panelChatHistoryPanel = NewChild<UIPanel>(history.tweenChatHistory, "Panel");
+			history.background = NewChild<UISprite>(history.panelChatHistoryPanel.gameObject, "Background");
+			history.scrollView = NewChild<UIScrollView>(history.panelChatHistoryPanel.gameObject, "ScrollView");
+			history.table = NewChild<UITable>(history.scrollView.gameObject, "Table");
+			history.scrollBar = NewChild<UIScrollBar>(history.panelChatHistoryPanel.gameObject, "ScrollBar");
+			history.groupUnreadBuddyMessages = NewChild(chatObject, "UnreadBuddyMessages");
+			history.labelUnreadyBuddyMessages = NewChild<UILabel>(history.groupUnreadBuddyMessages, "Count");
+			chatObject.SetActive(true);
+
 			// Core, and the buddy manager its buddies are children of (set at run time).
 			GameObject core = new GameObject("Core");
 			Core main = core.AddComponent<Core>();
+			// The skin manager's colour schemes A-E (buttons colour by them), plain white.
+			for (int i = 0; i < 5; i++)
+			{
+				main.skinManager.schemeInfos.Add(new SkinManager.SchemeInfo { label = Color.white, background = Color.white });
+			}
 			main.buddyManager = NewChild(core, "BuddyManager").AddComponent<BuddyManager>();
 			return main;
 		}

@@ -53,7 +53,14 @@ public class PostPVPManager : SingletonManagerBase<PostPVPManager> {
 			}
 		}
 
+		// The post-PVP popup: a buddy request and/or a rematch invite to the opponent.
 		private void ShowBuddyInvitePopup() {
+			if (this.opponentInfo == null) {
+				return;
+			}
+			UserInfo opponent = this.opponentInfo;
+			string miniGameID = this.miniGameID;
+			AJPWWindowManager.QueuePopup(UIWindowId.PostPVP, null, null, null, new string[0]).OnOpenedEvent(w => (w as UI_Popup_PostPVP).Setup(opponent, miniGameID));
 		}
 
 		// Show the victory emote for the local user

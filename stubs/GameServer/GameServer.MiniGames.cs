@@ -24,6 +24,7 @@ namespace GameServerStandIn
             HandleGamesAtoC(s, inCmd, p, ref ioHandled);
             HandleGamesDtoL(s, inCmd, p, ref ioHandled);
             HandleGamesMtoZ(s, inCmd, p, ref ioHandled);
+            HandlePvp(s, inCmd, p, ref ioHandled);
             if (ioHandled || inCmd != "mm" || p.Length < 2 || p[0] != TREASURE_HUNT_GAME_ID || s.Account == null) return;
             ioHandled = true;
             Account a = s.Account;

@@ -32,7 +32,7 @@ namespace Xt
 		public static void HandleStart(string[] inData)
 		{
 			CoreMessageManager.SendMessageOld("Nework.js", null);
-			NetworkManager.MakeRequest("mj", new string[] { "20979", "0", "0" }, true, false, true);
+			SharedUtils.LoadMiniGame(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID("20979"), new System.Collections.Generic.List<string> { "0", "0" });
 		}
 
 		public static void HandleCancel(string[] inData)

@@ -6,7 +6,7 @@ namespace Game.Tests.Social
     /// <summary>
     /// Mail (jags) between Alice (the program: JagXtHandler and JagManager) and Bob on the server
     /// stand-in: a pushed card, the inbox ("el"), reading ("er"), deleting ("ed"), and sending
-    /// ("es") with the per-session limit for a player who is not a buddy.
+    /// ("es") with the per-session limit for a player who is not a buddy, and answering a buddy-request card ("eb").
     /// </summary>
     public class MailTests : System.IDisposable
     {
@@ -51,6 +51,32 @@ namespace Game.Tests.Social
             Assert.False(JagXtHandler.RequestSendJag("Bob", "17388", "17387", JagInfo.JagMessageType.LIMITED, "Hi again"));
             Assert.True(refused);
             Assert.Equal(5, _world.BobGot.Count(d => d[0] == "ep"));
+        }
+
+        [Fact]
+        public void ABuddyRequestCardAcceptedFromTheInboxMakesBuddies()
+        {
+            // Bob asks while Alice is away, so the request waits in her inbox as a buddy card.
+            RealServerManager.instance.Disconnect();
+            Assert.True(_world.Wait(() => !NetworkManager.IsConnected));
+            _world.BobLogsIn();
+            _world.Bob("ba", "Alice");
+            Assert.True(_world.BobGets("ba"));
+            LoginStatus? status = null;
+            CoreMessageManager.AddListener("OnLogin", m => status = m.GetParam<LoginStatus>("status"));
+            NetworkManager.Login("Alice", "secret");
+            Assert.True(_world.Wait(() => status == LoginStatus.Success));
+            JagXtHandler.RequestJagList();
+            Assert.True(_world.Wait(() => _world.Jags.JagList.Count == 1));
+            JagInfo card = _world.Jags.JagList.First();
+            Assert.Equal(JagInfo.JagMessageType.BUDDY, card.Type);
+            Assert.Equal("Bob", card.SenderUserName);
+
+            // What the inbox's Yes button sends ("eb": card id, 1 to accept).
+            JagXtHandler.RequestBuddyJag(card.MessageID, true);
+            Assert.True(_world.ServerGot("eb", r => r[2] == card.MessageID.ToString() && r[3] == "1"));
+            Assert.True(_world.Wait(() => _world.Buddies.IsBuddy("Bob") && _world.Jags.GetJagByID(card.MessageID) == null));
+            Assert.True(_world.BobGets("bac", d => d[2] == "Alice"));
         }
     }
 }

@@ -57,7 +57,7 @@ namespace Game.Tests.World
 
     /// <summary>
     /// The clothes windows of the started program in the hub: the avatar customiser from the HUD's
-    /// button, and the fitting room from a shop slot's item popup.
+    /// button with its outfits menu, and the fitting room from a shop slot's item popup.
     /// </summary>
     public class ClothesWindowTests : IDisposable
     {
@@ -82,17 +82,48 @@ namespace Game.Tests.World
             UI_AvatarCustomizer.instance.SetBodyColor1(ColorChartData.GetDefWithDefID("3004"));
             Assert.NotEqual("3004", mine.colorBody1DefID);
 
-            AJPWWindowManager.CloseWindow("UI_Window_AvatarCustomize", true);
+            UI_AvatarCustomizer.instance.BtnClicked_Close();
             Assert.True(Player.RunUntil(() => PlayerPrefs.GetString(FakeServerManager.SAVE_KEY, "").Contains("\"c1\":\"3004\""), 300));
+        }
+
+        [Fact]
+        public void TheOutfitsMenuSavesWhatTheAvatarWears()
+        {
+            AvatarAccessoryDef hat = HatChart();
+            int bought = -1;
+            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => bought = m.InventoryID);
+            StoreManager.PurchaseItem(hat, "1", 0);
+            Assert.True(Player.RunUntil(() => bought > 0, 60));
+            UserInfo.Me.AddItemToInventory(hat, 0, bought);
+            ClothingXtHandler.RequestUseItems(new List<int> { bought }, new List<int>());
+            Assert.True(Player.RunUntil(() => UserInfo.Me.CurrentAvInfo.IsEquipped(bought), 60));
+
+            UI_HUD.instance.BtnClicked_CustomizeAvatar();
+            Assert.True(Player.RunUntil(() => UI_AvatarCustomizer.instance != null && UI_AvatarCustomizer.instance.IsOpen
+                && UI_AvatarViewer.instance.finishedSpawning, 600));
+            UI_Window_AvatarClothing clothing = UI_AvatarCustomizer.instance.windowClothing;
+            clothing.BtnClicked_Outfits();
+            Assert.True(Player.RunUntil(() => clothing.menuAvatarOutfits.IsOpen, 60));
+            UI_Btn_Outfit add = clothing.menuAvatarOutfits.table.GetComponentsInChildren<UI_Btn_Outfit>(true)[0];
+            Assert.Equal(UI_Btn_Outfit.MODE.add, add.mode);
+            add.BtnClicked_Outfit();
+
+            Assert.Equal(new[] { bought }, UserInfo.Me.GetOutfit(0));
+            Assert.True(Player.RunUntil(() => PlayerPrefs.GetString(FakeServerManager.SAVE_KEY, "").Contains("\"outfits\":[\"" + bought + "\"]"), 60));
+        }
+
+        static AvatarAccessoryDef HatChart()
+        {
+            AvatarAccessoryChartData chart = ScriptableObject.CreateInstance<AvatarAccessoryChartData>();
+            chart.LoadCSV("DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,ColorList\n9001,TestHat,-1,10,0,1,TestHat,\"3001,3002,3003,3004\"\n");
+            chart.SetInstance();
+            return AvatarAccessoryChartData.GetDefWithDefID("9001");
         }
 
         [Fact]
         public void TryingAShopItemOnShowsItOnACopyOfTheAvatarOnly()
         {
-            AvatarAccessoryChartData chart = ScriptableObject.CreateInstance<AvatarAccessoryChartData>();
-            chart.LoadCSV("DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,ColorList\n9001,TestHat,-1,10,0,1,TestHat,\"3001,3002,3003,3004\"\n");
-            chart.SetInstance();
-            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID("9001");
+            AvatarAccessoryDef hat = HatChart();
             StoreAccessory slot = new GameObject("slot").AddComponent<StoreAccessory>();
             slot.External_SetupAccessory("1", hat, true);
             slot.TouchTap(null);

@@ -562,6 +562,7 @@ namespace MiniGames.JourneysMineSweeper
 
 		private IEnumerator OpenSpinWheel(PrizeInfo inPrizeInfo, object inPassbackData)
 		{
+			AJPWWindowManager.OpenWindow<UI_Window_SpinWheel>(UIWindowId.SpinWheel, w => w.prizeWheel.Setup(inPrizeInfo, inPassbackData));
 			yield break;
 		}
 		#endregion

@@ -426,7 +426,6 @@ namespace MiniGames.Overflow
 			int extraTileCount = UnityEngine.Random.Range( currentDifficultySetting.extraTilesMin, currentDifficultySetting.extraTilesMax );
 
             // Input is enabled again only in the CreateNextLevelDone callback.
-            DisableInput();
             grid.CreateLevel(_currentLevelSolutionLength, solutionLoopCount, extraTileCount, currentDifficultySetting.decorationProbability, CreateNextLevelDone);
 			ResetWater();
 			

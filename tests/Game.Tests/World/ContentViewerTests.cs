@@ -14,7 +14,7 @@ namespace Game.Tests.World
     /// The content viewers from the start's hub (offline): an e-book launched like a minigame from
     /// a book spot's button and the e-book shelf, the journey book (its tutorial and region pages, and
     /// an item found by photographing it), a facts button's window paging through its fact, a movie
-    /// screen that the HUD gives a button playing its movie, and the prize wheel's popup. Windows whose
+    /// screen that the HUD gives a button playing its movie, and the prize wheel that a mine-sweeper's exit opens. Windows whose
     /// prefab parts the code reads get them through the bundle hook, as the world map test does.
     /// </summary>
     public class ContentViewerTests : IDisposable
@@ -210,8 +210,16 @@ namespace Game.Tests.World
             AddRows<PrizeDef, PrizeChartData>("DefID,Name,PrizeChestRefArray\n990701,Wheel,\"45703,45704,45703,45704\"\n");
             var resolver = AssetBundle.assetResolver;
             AssetBundle.assetResolver = (bundle, name, type) => name == "UI_Window_SpinWheel" ? SpinWheelPrefab() : resolver(bundle, name, type);
-            // What the game that won the spin opens: the popup, its wheel set up with the prize.
-            AJPWWindowManager.OpenWindow<UI_Window_SpinWheel>(UIWindowId.SpinWheel, w => w.prizeWheel.Setup(new PrizeInfo { prizeDefId = "990701" }, null));
+            // The mine-sweeper's exit: its server's "jf" names a prize of four chests, so the game opens the wheel.
+            GameObject root = new GameObject("MG_JourneysMineSweeper");
+            root.SetActive(false);
+            var game = root.AddComponent<global::MiniGames.JourneysMineSweeper.JourneysMineSweeperGameManager>();
+            game.input = root.AddComponent<global::MiniGames.JourneysMineSweeper.JourneysMineSweeperInputHandler>();
+            game.uiManager = root.AddComponent<global::MiniGames.JourneysMineSweeper.JourneysMineSweeper_UI_Manager>();
+            game.uiManager.labelGems = ScreenWorld.Child(root, "Gems").AddComponent<UILabel>();
+            root.SetActive(true);
+            Player.Run(2);
+            CoreMessageManager.SendMessageOld("Network.mm", "message", new[] { "mm", "-1", "jf", "1", "0", "990701", "0", "0", "" });
             UI_Window_SpinWheel window = ScreenWorld.WaitOpen<UI_Window_SpinWheel>(UIWindowId.SpinWheel);
             AssetBundle.assetResolver = resolver;
             InteractivePrizeWheel wheel = window.prizeWheel;

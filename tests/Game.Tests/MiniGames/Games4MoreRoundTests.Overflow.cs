@@ -79,6 +79,9 @@ namespace Game.Tests.MiniGames
 				g.waterTrail = new GameObject("water").AddComponent<OverflowWaterTrail>();
 				g.waterTrail.trailSpeed = 4f;
 				g.waterTrail.segmentsPerTile = 4;
+				// The shore above the top row: the water's gate and a shore tile beside it in each other column.
+				g.shorelineManager = new GameObject("shore").AddComponent<OverflowShorelineManager>();
+				g.shorelineManager.shoreTiles = Enumerable.Range(0, 8).Select(i => new GameObject("shore" + i)).ToArray();
 				g.gemManager = new GameObject("gems").AddComponent<OverflowGemManager>();
 				g.gemManager.poolSize = 4;
 			});
@@ -92,7 +95,7 @@ namespace Game.Tests.MiniGames
 
 			// Easy is picked: the level is laid out with its pipes turned at random.
 			game.uiManager.BtnClicked_DifficultyEasy();
-			Assert.True(Player.RunUntil(() => game.eventCamera.enabled, 6000));
+			Assert.True(Player.RunUntil(() => game.eventCamera.enabled, 600));
 			Assert.Equal(5, game.GetCurrentLevelSolutionLength());
 
 			// The player turns the pipes until they lead into a goal, then opens the valve.
@@ -116,7 +119,7 @@ namespace Game.Tests.MiniGames
 			OverflowGameManager game = NewOverflow();
 			game.MiniGameInit();
 			game.uiManager.BtnClicked_DifficultyMaster();
-			Assert.True(Player.RunUntil(() => game.eventCamera.enabled, 6000));
+			Assert.True(Player.RunUntil(() => game.eventCamera.enabled, 600));
 			Assert.Equal(OverflowGameManager.Difficulty.Master, game.GetCurrentLevelDifficulty());
 
 			// The pipes are laid; nobody opens the valve.
