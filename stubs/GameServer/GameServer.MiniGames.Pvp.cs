@@ -5,7 +5,9 @@
 // joining a hosted game ("mcp" game 0 host), starts the game for both: the game's level as a room
 // ("rj"), a gem serial ("mg") and the start ("ms" game, the inviter's seat 0, both user ids, then
 // avatar and name for each, the inviter first). A rematch ask ("mm" game "mr") goes to the
-// opponent; leaving the game ("ml") tells the opponent ("ml" name) and ends it.
+// opponent; leaving the game ("ml") tells the opponent ("ml" name) and ends it, as does the player's
+// next invite or join (those come from the world). The host's bubble is chat, which the stand-in
+// doesn't see: a join starts a game with any named player online without an open invite.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -31,33 +33,48 @@ namespace GameServerStandIn
         {
             if (ioHandled || s.Account == null) return;
             _pvpGames.RemoveAll(g => !g.Inviter.Open || !g.Invitee.Open);
-            PvpGame game = _pvpGames.FirstOrDefault(g => g.Inviter == s || g.Invitee == s);
+            PvpGame game = _pvpGames.FirstOrDefault(g => g.Started && (g.Inviter == s || g.Invitee == s));
+            PvpGame invite = _pvpGames.FirstOrDefault(g => !g.Started && (g.Inviter == s || g.Invitee == s));
             string gameId = p.Length > 0 ? p[0] : string.Empty;
+            if ((inCmd == "mp" || inCmd == "mcp") && game != null)
+            {
+                // invites come from the world: the player's game is over
+                _pvpGames.Remove(game);
+                game = null;
+            }
             if (inCmd == "mp" && p.Length > 2 && p[1] == "0")
             {
                 ioHandled = true;
                 Session other = FindPvpPlayer(p[2]);
-                if (game != null || other == null || other == s) { s.Send(Answer("mp", gameId, "1")); return; }
+                if (invite != null || other == null || other == s || _pvpGames.Any(g => !g.Started && (g.Inviter == other || g.Invitee == other)))
+                {
+                    s.Send(Answer("mp", gameId, "1"));
+                    return;
+                }
                 _pvpGames.Add(new PvpGame { GameId = gameId, Inviter = s, Invitee = other });
                 other.Send(Answer("mp", gameId, "0", s.Account.Name, s.Account.IsGuest ? "0" : "2"));
             }
-            else if (inCmd == "mp" && p.Length > 1 && game != null && !game.Started)
+            else if (inCmd == "mp" && p.Length > 1 && invite != null)
             {
                 ioHandled = true;
-                if (p[1] == "0" && s == game.Invitee) { StartPvp(game); return; }
-                _pvpGames.Remove(game);
-                game.Opponent(s).Send(Answer("mp", game.GameId, "1"));
+                if (p[1] == "0" && s == invite.Invitee) { StartPvp(invite); return; }
+                _pvpGames.Remove(invite);
+                invite.Opponent(s).Send(Answer("mp", invite.GameId, "1"));
             }
             else if (inCmd == "mcp" && p.Length > 2)
             {
                 ioHandled = true;
                 Session host = FindPvpPlayer(p[2]);
-                if (game != null || host == null || host == s || _pvpGames.Any(g => g.Inviter == host || g.Invitee == host)) { s.Send(Answer("mp", gameId, "1")); return; }
-                game = new PvpGame { GameId = gameId, Inviter = host, Invitee = s };
-                _pvpGames.Add(game);
-                StartPvp(game);
+                if (invite != null || host == null || host == s || _pvpGames.Any(g => !g.Started && (g.Inviter == host || g.Invitee == host)))
+                {
+                    s.Send(Answer("mp", gameId, "1"));
+                    return;
+                }
+                invite = new PvpGame { GameId = gameId, Inviter = host, Invitee = s };
+                _pvpGames.Add(invite);
+                StartPvp(invite);
             }
-            else if (inCmd == "mm" && p.Length > 1 && p[1] == "mr" && game != null && game.Started)
+            else if (inCmd == "mm" && p.Length > 1 && p[1] == "mr" && game != null)
             {
                 ioHandled = true;
                 game.Opponent(s).Send(Answer("mm", "mr"));
@@ -65,7 +82,7 @@ namespace GameServerStandIn
             else if (inCmd == "ml" && game != null)
             {
                 _pvpGames.Remove(game);
-                if (game.Started) game.Opponent(s).Send(Answer("ml", s.Account.Name));
+                game.Opponent(s).Send(Answer("ml", s.Account.Name));
             }
         }
 

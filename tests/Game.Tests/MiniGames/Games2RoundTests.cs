@@ -288,6 +288,9 @@ namespace Game.Tests.MiniGames
 		/// </summary>
 		internal static void HorseRaceScene(HorseRaceGameManager g)
 		{
+			// The player's clothing (the charts hold none), which the AI riders are dressed in.
+			for (int i = 0; i < 3; i++)
+				UserInfo.Me.avatarAccessories.Add(new ClothingInfo { def = new AvatarAccessoryDef { defID = "7000" + i }, invId = 7000 + i, color1DefID = "3001", color2DefID = "3001", color3DefID = "3001" });
 			g.HurdlePrefabs = WithChildren("hurdle", 18, h => Child<BoxCollider>(h, "collider"));
 			g.playerPositions = WithChildren("lane", 6);
 			g.progressBar = WithChildren("marker", 6, m =>

@@ -81,5 +81,24 @@ namespace Game.Tests.Social
             Assert.Equal(new[] { "Hi there!" }, bubbles);
             Assert.Single(emotes);
         }
+
+        [Fact]
+        public void OwnTypedChatFromTheRoomLandsInTheChatHistoryAndItsRepostList()
+        {
+            Screens.ScreenWorld.Boot();
+            try
+            {
+                // The room's "uc" with the player's own typed line: the start's chat history adds its row.
+                XtRouter.OnStringMessage(new[] { "uc", "-1", UserInfo.Me.User.sfsUserId.ToString(), "hello friend", ((int)ChatType.Safe).ToString() });
+                UI_Item_ChatHistory row = Assert.Single(UI_ChatHistory.instance.historyLog);
+                Assert.Equal("hello friend", row.labelMessage.text);
+                Assert.True(row.IsMe);
+                Assert.Equal("hello friend", UI_ChatHistory.instance.repostChatList[0].message);
+            }
+            finally
+            {
+                Screens.ScreenWorld.Leave();
+            }
+        }
     }
 }

@@ -393,8 +393,7 @@ namespace MiniGames.HorseRace
       AvatarInfo avatarInfo = _avatar.avatar.info as AvatarInfo;
       avatarInfo.SetRandomLook();
       List<ClothingInfo> appliedClothes = new List<ClothingInfo>();
-      // Dressed from the player's own clothing: a player with none leaves the AI undressed.
-      int total = _theGame._avatarAccessories.Count > 0 ? Random.Range(3, 6) : 0;
+      int total = Random.Range(3, 6);
       for (int i = 0; i < total; i++)
       {
         appliedClothes.Add(_theGame._avatarAccessories[(int)(Random.value * _theGame._avatarAccessories.Count)]);

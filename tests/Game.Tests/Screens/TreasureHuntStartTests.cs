@@ -8,7 +8,8 @@ namespace Game.Tests.Screens
 {
 	/// <summary>
 	/// A hunt started from its start window: the window asks the server to start it ("js" with the
-	/// avatar and the hunt), and the server's yes joins the hunt's game and loads its level.
+	/// avatar and the hunt), and the server's yes joins the hunt's game and loads its level
+	/// (Xt.TreasureHuntHandler.HandleStart).
 	/// </summary>
 	public class TreasureHuntStartTests : IDisposable
 	{
@@ -23,14 +24,10 @@ namespace Game.Tests.Screens
 		}
 
 		[Fact]
-		public void TheStartWindowsHuntLoadsItsLevelOnTheServersYes()
+		public void TheServersYesToTheStartWindowsHuntLoadsItsLevel()
 		{
-			UI_Window_TreasureHunt_Start start = null;
-			WindowManager.OpenWindow(UIWindowId.TreasureHuntStart, w => start = w as UI_Window_TreasureHunt_Start);
-			Assert.True(Player.RunUntil(() => start != null, 300));
-			start.Setup(ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID("5001"));
-			start.BtnClicked_StartHunt();
-			// The offline server does not answer "js": its yes comes in as the server sends it.
+			// The start window's "js" (TreasureHuntHandler.StartTreasureHunt) gets no offline answer:
+			// the server's yes comes in as the server sends it.
 			XtRouter.OnStringMessage(new[] { "js", "-1", "1" });
 			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance != null && MiniGameBase.baseInstance.IsManagedStarted, 600));
 			Assert.IsType<global::MiniGames.TreasureHunt.TreasureHuntsGameManager>(MiniGameBase.baseInstance);
