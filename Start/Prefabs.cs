@@ -33,7 +33,10 @@ namespace GameStart
 			if (key.EndsWith("/ui_actor"))
 			{
 				GameObject ui = NewPrefab(inAssetName);
-				WindowClassMap.AddBlankParts(ui.AddComponent<UI_Actor>());
+				UI_Actor actorUI = ui.AddComponent<UI_Actor>();
+				WindowClassMap.AddBlankParts(actorUI);
+				// The chat bubble's background lays out its title and text.
+				actorUI.chatBubbleBG.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
 				return ui;
 			}
 			if (name == "ui_pagesystem")

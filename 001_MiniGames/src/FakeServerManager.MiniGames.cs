@@ -10,13 +10,11 @@ public partial class FakeServerManager
 	// each group of games answers its own messages in its own file
 	partial void HandleGamesAtoC(string inCmd, string[] inParams, ref bool ioHandled);
 	partial void HandleGamesDtoL(string inCmd, string[] inParams, ref bool ioHandled);
-	partial void HandleGamesMtoZ(string inCmd, string[] inParams, ref bool ioHandled);
 
 	partial void HandleMiniGames(string inCmd, string[] inParams, ref bool ioHandled)
 	{
 		HandleGamesAtoC(inCmd, inParams, ref ioHandled);
 		HandleGamesDtoL(inCmd, inParams, ref ioHandled);
-		HandleGamesMtoZ(inCmd, inParams, ref ioHandled);
 		if (ioHandled)
 		{
 			return;

@@ -17,13 +17,11 @@ namespace GameServerStandIn
         // each group of games answers its own messages in its own file
         partial void HandleGamesAtoC(Session s, string inCmd, string[] p, ref bool ioHandled);
         partial void HandleGamesDtoL(Session s, string inCmd, string[] p, ref bool ioHandled);
-        partial void HandleGamesMtoZ(Session s, string inCmd, string[] p, ref bool ioHandled);
 
         partial void HandleMiniGames(Session s, string inCmd, string[] p, ref bool ioHandled)
         {
             HandleGamesAtoC(s, inCmd, p, ref ioHandled);
             HandleGamesDtoL(s, inCmd, p, ref ioHandled);
-            HandleGamesMtoZ(s, inCmd, p, ref ioHandled);
             HandlePvp(s, inCmd, p, ref ioHandled);
             if (ioHandled || inCmd != "mm" || p.Length < 2 || p[0] != TREASURE_HUNT_GAME_ID || s.Account == null) return;
             ioHandled = true;

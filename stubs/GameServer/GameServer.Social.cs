@@ -1,4 +1,4 @@
-// Stand-in for the game's server (social part), not the server itself: buddies and the block list,
+// Stand-in for the game's server (social part), not the server itself: room chat, buddies and the block list,
 // mail (jags), achievements, and the list and status pushes at login and logout (gifts and trade:
 // GameServer.Social.Gifts.cs). State lives in
 // memory per account name; achievements come from the program's AchievementsChartData.csv.
@@ -49,6 +49,17 @@ namespace GameServerStandIn
         Session Online(Account inAccount)
         {
             return _sessions.FirstOrDefault(o => o.Open && o.Account == inAccount && o.Zone != ACCOUNT_ZONE);
+        }
+
+        // A room's public message ("S": the text, "%", the chat type, as the client sends chat)
+        // goes to everyone in the room, the sender too, as "uc" from the sender.
+        void HandlePublicMessage(Session s, string inMessage)
+        {
+            int cut = inMessage.LastIndexOf('%');
+            if (s.Account == null || s.Room == null || cut < 0) return;
+            string[] chat = Answer("uc", s.SfsId.ToString(), inMessage.Substring(0, cut), inMessage.Substring(cut + 1));
+            foreach (var o in Others(s)) o.Send(chat);
+            s.Send(chat);
         }
 
         partial void HandleSocial(Session s, string inCmd, string[] p, ref bool ioHandled)

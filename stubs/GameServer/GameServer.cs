@@ -318,6 +318,7 @@ namespace GameServerStandIn
                     lock (_lock)
                     {
                         if (f[0] == "L" && f.Length >= 4) HandleLogin(inSession, f[1], f[2], f[3]);
+                        else if (f[0] == "S" && f.Length >= 3) HandlePublicMessage(inSession, f[2]);
                         else if (f[0] == "X" && f.Length >= 3)
                         {
                             var entry = new List<string> { inSession.Account != null ? inSession.Account.Name : string.Empty, f[1] };

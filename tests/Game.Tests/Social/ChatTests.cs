@@ -88,6 +88,10 @@ namespace Game.Tests.Social
             Screens.ScreenWorld.Boot();
             try
             {
+                // The player types: the line is sent and the avatar's own bubble shows.
+                Avatar_Local.instance.Chat("hello friend", ChatType.Safe);
+                Assert.Null(Player.LastException);
+                Assert.NotEqual(UI_Actor.BubbleState.Off, Avatar_Local.instance.ActorUI.CurrentBubbleState);
                 // The room's "uc" with the player's own typed line: the start's chat history adds its row.
                 XtRouter.OnStringMessage(new[] { "uc", "-1", UserInfo.Me.User.sfsUserId.ToString(), "hello friend", ((int)ChatType.Safe).ToString() });
                 UI_Item_ChatHistory row = Assert.Single(UI_ChatHistory.instance.historyLog);
@@ -99,6 +103,29 @@ namespace Game.Tests.Social
             {
                 Screens.ScreenWorld.Leave();
             }
+        }
+    }
+    /// <summary>Typed chat on the server stand-in: the room hears it, and so does the sender.</summary>
+    public class RoomChatTests : System.IDisposable
+    {
+        readonly SocialWorld _world = new SocialWorld();
+
+        public void Dispose() { _world.Dispose(); }
+
+        [Fact]
+        public void TypedChatReachesTheRoomAndComesBackToTheSender()
+        {
+            _world.EnterHub();
+            _world.BobLogsIn();
+            _world.Bob("rj", RoomManager.instance.CurrentRoomName, "0");
+            Assert.True(_world.BobGets("rj"));
+            string me = UserInfo.Me.User.sfsUserId.ToString();
+            var typed = new List<string>();
+            CoreMessageManager.AddListener<ChatTypedMessage>("Network.uct", m => typed.Add(m.TypedMessage), me);
+
+            ChatXtHandler.SendTypedChatMessage("hello friend");
+            Assert.True(_world.BobGets("uc", d => d[2] == me && d[3] == "hello friend" && d[4] == ((int)ChatType.Safe).ToString()));
+            Assert.True(_world.Wait(() => typed.Contains("hello friend")));
         }
     }
 }
