@@ -514,6 +514,8 @@ namespace GameServerStandIn
                     var av = who.Avatars.FirstOrDefault(x => x.InvId == invId);
                     if (av == null) return;
                     s.Send(AvatarData(who, av));
+                    // The player's last avatar of the list (mark 2) asks for the clothing and outfits too.
+                    if (who == a && P(p, 2) == "2") PushClothing(s);
                     return;
                 }
                 case "rj":

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Game.Tests.DenShop;
+using Game.Tests.Network;
+using GameServerStandIn;
 using Game.Tests.Screens;
 using UnityEngine;
 using Xunit;
@@ -52,6 +55,72 @@ namespace Game.Tests.World
             Assert.False(UserInfo.Me.AvatarList[0].IsEquipped(hat));
             Assert.Equal(1, UserInfo.Me.OutfitCount);
             Assert.Equal(new[] { hat, scarf }, UserInfo.Me.GetOutfit(0));
+        }
+    }
+
+    /// <summary>
+    /// The same through the server stand-in: a hat bought in its shop (ib), worn (iu), saved in an
+    /// outfit (ioa), and both sent back after the avatar data of the next login (ii, iol).
+    /// </summary>
+    public class OnlineOutfitTests : IDisposable
+    {
+        readonly GameServer _server = ServerStandIn.StartClean();
+        readonly string _charts = Path.Combine(Path.GetTempPath(), "outfit-charts-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
+            _server.Dispose();
+            Directory.Delete(_charts, true);
+            typeof(ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+
+        void LogIn()
+        {
+            bool loggedIn = false;
+            CoreMessageManager.AddListener("OnLogin", m => loggedIn = m.GetParam<LoginStatus>("status") == LoginStatus.Success);
+            NetworkManager.Login("dresser", "secret");
+            Assert.True(ServerStandIn.RunUntil(() => loggedIn && UserInfo.Me.AvatarList.Count > 0));
+        }
+
+        [Fact]
+        public void ClothingBoughtWornAndSavedInAnOutfitComesBackAtTheNextLogin()
+        {
+            // No clothing chart ships: the stand-in prices the hat from the test's own chart folder.
+            Directory.CreateDirectory(_charts);
+            File.WriteAllText(Path.Combine(_charts, "AvatarAccessoryChartData.csv"), ClothesWindowTests.HatCsv);
+            _server.ChartsFolder = _charts;
+            Account account = _server.CreateAccount("dresser", "secret");
+            account.Avatars.Add(new Avatar { InvId = account.NextInvId++, DefId = "1", Name = "dresser" });
+            var go = new GameObject("managers");
+            go.AddComponent<GlobalSettingsManager>();
+            go.AddComponent<NetworkManager>();
+            go.AddComponent<RealServerManager>();
+            go.AddComponent<FakeServerManager>();
+            go.AddComponent<AccountListManager>();
+            go.AddComponent<RoomManager>();
+            go.AddComponent<StoreManager>();
+            Player.Run(3);
+            LogIn();
+
+            AvatarAccessoryDef def = ClothesWindowTests.HatChart();
+            int hat = -1;
+            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => hat = m.InventoryID);
+            StoreManager.PurchaseItem(def, "1", 0);
+            Assert.True(ServerStandIn.RunUntil(() => hat > 0));
+            UserInfo.Me.AddItemToInventory(def, 0, hat);
+            AvatarInfo avatar = UserInfo.Me.AvatarList[0];
+            ClothingXtHandler.RequestUseItems(new List<int> { hat }, new List<int>());
+            Assert.True(ServerStandIn.RunUntil(() => avatar.IsEquipped(hat)));
+            UserInfo.Me.AddOutfit(new[] { hat }, true);
+            Assert.True(ServerStandIn.RunUntil(() => _server.Received.Exists(r => r[1] == "ioa")));
+
+            RealServerManager.instance.Disconnect();
+            Assert.True(ServerStandIn.RunUntil(() => !NetworkManager.IsConnected));
+            UserInfo.Clear();
+            LogIn();
+            Assert.True(ServerStandIn.RunUntil(() => UserInfo.Me.OutfitCount > 0 && UserInfo.Me.AvatarList[0].IsEquipped(hat)));
+            Assert.Equal(new[] { hat }, UserInfo.Me.GetOutfit(0));
         }
     }
 
@@ -112,10 +181,12 @@ namespace Game.Tests.World
             Assert.True(Player.RunUntil(() => PlayerPrefs.GetString(FakeServerManager.SAVE_KEY, "").Contains("\"outfits\":[\"" + bought + "\"]"), 60));
         }
 
-        static AvatarAccessoryDef HatChart()
+        internal const string HatCsv = "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,ColorList\n9001,TestHat,-1,10,0,1,TestHat,\"3001,3002,3003,3004\"\n";
+
+        internal static AvatarAccessoryDef HatChart()
         {
             AvatarAccessoryChartData chart = ScriptableObject.CreateInstance<AvatarAccessoryChartData>();
-            chart.LoadCSV("DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,ColorList\n9001,TestHat,-1,10,0,1,TestHat,\"3001,3002,3003,3004\"\n");
+            chart.LoadCSV(HatCsv);
             chart.SetInstance();
             return AvatarAccessoryChartData.GetDefWithDefID("9001");
         }
