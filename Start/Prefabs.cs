@@ -79,21 +79,16 @@ namespace GameStart
 				GameObject window = NewPrefab(inAssetName);
 				UI_AvatarCustomizer customizer = window.AddComponent<UI_AvatarCustomizer>();
 				WindowClassMap.AddBlankParts(customizer);
-				GameObject clothing = new GameObject("UI_Window_AvatarClothing");
-				clothing.transform.SetParent(window.transform, false);
-				customizer.windowClothing = clothing.AddComponent<UI_Window_AvatarClothing>();
-				WindowClassMap.AddBlankParts(customizer.windowClothing);
-				customizer.windowClothing.OpenOnStart = true;
-				GameObject outfits = new GameObject("UI_Window_Outfits");
-				outfits.transform.SetParent(clothing.transform, false);
-				customizer.windowClothing.menuAvatarOutfits = outfits.AddComponent<UI_Window_Outfits>();
-				WindowClassMap.AddBlankParts(customizer.windowClothing.menuAvatarOutfits);
-				customizer.windowClothing.menuAvatarOutfits.clothingWindow = customizer.windowClothing;
-				customizer.windowClothing.menuAvatarOutfits.maxFreeOutfitsDefId = "45801";
-				GameObject animals = new GameObject("UI_Window_AnimalSwitch");
-				animals.transform.SetParent(clothing.transform, false);
-				customizer.windowClothing.menuAvatarSwitch = animals.AddComponent<UI_Window_AnimalSwitch>();
-				WindowClassMap.AddBlankParts(customizer.windowClothing.menuAvatarSwitch);
+				UI_Window_AvatarClothing clothing = Scenes.NewChild<UI_Window_AvatarClothing>(window, "UI_Window_AvatarClothing");
+				customizer.windowClothing = clothing;
+				WindowClassMap.AddBlankParts(clothing);
+				clothing.OpenOnStart = true;
+				clothing.menuAvatarOutfits = Scenes.NewChild<UI_Window_Outfits>(clothing.gameObject, "UI_Window_Outfits");
+				WindowClassMap.AddBlankParts(clothing.menuAvatarOutfits);
+				clothing.menuAvatarOutfits.clothingWindow = clothing;
+				clothing.menuAvatarOutfits.maxFreeOutfitsDefId = "45801";
+				clothing.menuAvatarSwitch = Scenes.NewChild<UI_Window_AnimalSwitch>(clothing.gameObject, "UI_Window_AnimalSwitch");
+				WindowClassMap.AddBlankParts(clothing.menuAvatarSwitch);
 				return window;
 			}
 			if (key.Contains("model") || name == "world")

@@ -268,7 +268,7 @@ namespace GameStart
 			return child;
 		}
 
-		private static T NewChild<T>(GameObject inParent, string inName) where T : Component
+		internal static T NewChild<T>(GameObject inParent, string inName) where T : Component
 		{
 			return NewChild(inParent, inName).AddComponent<T>();
 		}

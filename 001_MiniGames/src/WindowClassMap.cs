@@ -145,12 +145,6 @@ public static class WindowClassMap
 					if (value == null) { field.SetValue(inWindow, Activator.CreateInstance(fieldType)); }
 					continue;
 				}
-				// A serialized string is never null, only empty (a window's tween ids among them).
-				if (fieldType == typeof(string))
-				{
-					if (value == null) { field.SetValue(inWindow, string.Empty); }
-					continue;
-				}
 				if (value != null && (!(value is UnityEngine.Object) || (value as UnityEngine.Object) != null))
 				{
 					continue;

@@ -7,7 +7,7 @@
 // avatar and name for each, the inviter first). A rematch ask ("mm" game "mr") goes to the
 // opponent; leaving the game ("ml") tells the opponent ("ml" name) and ends it, as does the player's
 // next invite or join (those come from the world). The host's bubble is chat, which the stand-in
-// doesn't see: a join starts a game with any named player online without an open invite.
+// only relays: a join starts a game with any named player online without an open invite.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -27,9 +27,7 @@ namespace GameServerStandIn
         readonly List<PvpGame> _pvpGames = new List<PvpGame>();
         Dictionary<string, string> _miniGameLevels;
 
-        partial void HandlePvp(Session s, string inCmd, string[] p, ref bool ioHandled);
-
-        partial void HandlePvp(Session s, string inCmd, string[] p, ref bool ioHandled)
+        void HandlePvp(Session s, string inCmd, string[] p, ref bool ioHandled)
         {
             if (ioHandled || s.Account == null) return;
             _pvpGames.RemoveAll(g => !g.Inviter.Open || !g.Invitee.Open);
@@ -88,7 +86,8 @@ namespace GameServerStandIn
 
         Session FindPvpPlayer(string inName)
         {
-            return _sessions.FirstOrDefault(o => o.Open && o.Account != null && string.Equals(o.Account.Name, inName, System.StringComparison.OrdinalIgnoreCase));
+            Account a = GetAccount(inName);
+            return a != null ? Online(a) : null;
         }
 
         void StartPvp(PvpGame inGame)

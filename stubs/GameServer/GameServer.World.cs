@@ -62,6 +62,14 @@ namespace GameServerStandIn
             return Answer("ad", new[] { inWho.Name, inWho.IsGuest ? "0" : "2", "0", inAvatar.DefId, inAvatar.InvId.ToString(), inAvatar.Name }.Concat(Look(inAvatar)).ToArray());
         }
 
+        /// <summary>The avatar becomes the one in use (the first), answered as a switch ("as").</summary>
+        void SwitchAvatar(Session s, Account a, Avatar inAvatar)
+        {
+            a.Avatars.Remove(inAvatar);
+            a.Avatars.Insert(0, inAvatar);
+            s.Send(Answer("as", "1", s.SfsId.ToString(), inAvatar.InvId.ToString()));
+        }
+
         partial void HandleWorld(Session s, string inCmd, string[] p, ref bool ioHandled)
         {
             Account a = s.Account;
@@ -117,12 +125,7 @@ namespace GameServerStandIn
                 i += 7;
             }
             Avatar current = a.Avatars.FirstOrDefault(x => x.InvId.ToString() == P(p, 0));
-            if (current != null && current != a.Avatars[0])
-            {
-                a.Avatars.Remove(current);
-                a.Avatars.Insert(0, current);
-                s.Send(Answer("as", "1", s.SfsId.ToString(), current.InvId.ToString()));
-            }
+            if (current != null && current != a.Avatars[0]) SwitchAvatar(s, a, current);
             if (a.Avatars.Count > 0)
             {
                 string[] data = AvatarData(a, a.Avatars[0]);

@@ -591,9 +591,7 @@ namespace GameServerStandIn
                     int invId;
                     var av = a != null && p.Length > 0 && int.TryParse(p[0], out invId) ? a.Avatars.FirstOrDefault(x => x.InvId == invId) : null;
                     if (av == null) { s.Send(Answer("as", "0")); return; }
-                    a.Avatars.Remove(av);
-                    a.Avatars.Insert(0, av);
-                    s.Send(Answer("as", "1", s.SfsId.ToString(), av.InvId.ToString()));
+                    SwitchAvatar(s, a, av);
                     return;
                 }
                 case "arn":

@@ -268,7 +268,6 @@ namespace Xt
 			AddRoute<PackInviteInfoMessage>("#ir", PackHandler.HandleInviteReject, true);
 			AddRoute<PackRenameFailMessage>("#pr", PackHandler.HandlePackRename);
 			AddRoute<PackStatusBuyMessage>("#sb", PackHandler.HandlePackStatusBuy);
-			AddRoute<PackChatMessage>("#cc", PackHandler.HandleChatResponse);
 			AddRoute<PackGemTreeMessage>("#pgt", PackHandler.HandlePackGemTree);
 			// These commands have no route in this table. Only their repeat setting is registered
 			// here, and "#cc" gets 1 rather than 0.
