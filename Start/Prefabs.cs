@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace GameStart
@@ -18,9 +19,37 @@ namespace GameStart
 	/// The avatar customiser ("UI_Window_AvatarCustomize") holds its clothing window and its menus.
 	/// Everything else is left to the bundle folder or the blank placeholder.
 	/// </summary>
-	public static class Prefabs
+	public static partial class Prefabs
 	{
 		private static GameObject _holder;
+
+		/// <summary>
+		/// Window and part layouts by lower-case asset name: each makes the prefab (under the inactive
+		/// holder, see NewPrefab) from the asset's name. Each partial file of Prefabs adds its part's
+		/// layouts in its own Add...Layouts method.
+		/// </summary>
+		public static readonly Dictionary<string, Func<string, GameObject>> Layouts = NewLayouts();
+
+		private static Dictionary<string, Func<string, GameObject>> NewLayouts()
+		{
+			Dictionary<string, Func<string, GameObject>> layouts = new Dictionary<string, Func<string, GameObject>>();
+			AddWindowLayouts(layouts);
+			AddLoginLayouts(layouts);
+			AddWorldLayouts(layouts);
+			AddSocialLayouts(layouts);
+			AddDenShopLayouts(layouts);
+			AddScreenLayouts(layouts);
+			AddMiniGameLayouts(layouts);
+			return layouts;
+		}
+
+		static partial void AddWindowLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddLoginLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddWorldLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddSocialLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddDenShopLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddScreenLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddMiniGameLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 
 		public static UnityEngine.Object Resolve(AssetBundle inBundle, string inAssetName, Type inType)
 		{
@@ -30,6 +59,11 @@ namespace GameStart
 			}
 			string key = (inBundle.name + "/" + inAssetName).ToLowerInvariant();
 			string name = inAssetName.ToLowerInvariant();
+			Func<string, GameObject> layout;
+			if (Layouts.TryGetValue(name, out layout))
+			{
+				return layout(inAssetName);
+			}
 			if (key.EndsWith("/ui_actor"))
 			{
 				GameObject ui = NewPrefab(inAssetName);
@@ -141,7 +175,7 @@ namespace GameStart
 		}
 
 		/// <summary>A prefab is kept under an inactive holder, so that only its copies run.</summary>
-		private static GameObject NewPrefab(string inName)
+		internal static GameObject NewPrefab(string inName)
 		{
 			if (_holder == null)
 			{

@@ -23,6 +23,8 @@ namespace GameStart
 		{
 			bool offline = args.Contains("--offline");
 			bool online = args.Contains("--online");
+			int play = Array.IndexOf(args, "--play");
+			string script = play >= 0 && play + 1 < args.Length ? args[play + 1] : null;
 			GameServer server = null;
 			if (online)
 			{
@@ -39,7 +41,15 @@ namespace GameStart
 			}
 			try
 			{
-				return Run(offline, online);
+				int result = Run(offline, online);
+				if (script != null && (result == 0 || !(offline || online)))
+				{
+					using (TextReader reader = script == "-" ? Console.In : new StreamReader(script))
+					{
+						Play.Run(reader);
+					}
+				}
+				return result;
 			}
 			finally
 			{
@@ -145,23 +155,9 @@ namespace GameStart
 			return window != null && window.IsOpen ? window : null;
 		}
 
-		/// <summary>
-		/// Runs frames until the condition holds, pausing between frames so that the real sockets
-		/// and HTTP of the online login can answer.
-		/// </summary>
 		private static bool RunUntil(Func<bool> inCondition, float inSeconds)
 		{
-			DateTime end = DateTime.UtcNow.AddSeconds(inSeconds);
-			while (!inCondition())
-			{
-				if (DateTime.UtcNow > end)
-				{
-					return false;
-				}
-				Player.Step();
-				Thread.Sleep(1);
-			}
-			return true;
+			return Play.RunUntil(inCondition, inSeconds);
 		}
 	}
 }

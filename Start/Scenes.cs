@@ -11,7 +11,7 @@ namespace GameStart
 	/// The scenes' root objects, as the engine would load them from the scene files: the start
 	/// registers this as the engine's scene loader.
 	/// </summary>
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public static void Register()
 		{
@@ -141,6 +141,12 @@ namespace GameStart
 			history.labelUnreadyBuddyMessages = NewChild<UILabel>(history.groupUnreadBuddyMessages, "Count");
 			chatObject.SetActive(true);
 
+			// Each part's own objects in Main (one partial file of Scenes a part).
+			AddMainWorld(uiRoot);
+			AddMainSocial(uiRoot);
+			AddMainDenShop(uiRoot);
+			AddMainScreens(uiRoot);
+
 			// Core, and the buddy manager its buddies are children of (set at run time).
 			GameObject core = new GameObject("Core");
 			Core main = core.AddComponent<Core>();
@@ -152,6 +158,11 @@ namespace GameStart
 			main.buddyManager = NewChild(core, "BuddyManager").AddComponent<BuddyManager>();
 			return main;
 		}
+
+		static partial void AddMainWorld(GameObject inUIRoot);
+		static partial void AddMainSocial(GameObject inUIRoot);
+		static partial void AddMainDenShop(GameObject inUIRoot);
+		static partial void AddMainScreens(GameObject inUIRoot);
 
 		/// <summary>
 		/// The minigame scenes: each root holds the game's manager (with its minigame def id) and
@@ -209,6 +220,36 @@ namespace GameStart
 		};
 
 		/// <summary>
+		/// A level's own scene objects by scene name, added under the root (before it wakes) with the
+		/// root and its game manager (null for a level without a game). Each partial file of Scenes
+		/// adds its levels in its own Add...Scenes method.
+		/// </summary>
+		public static readonly Dictionary<string, Action<GameObject, Component>> LevelScenes = NewLevelScenes();
+
+		private static Dictionary<string, Action<GameObject, Component>> NewLevelScenes()
+		{
+			Dictionary<string, Action<GameObject, Component>> scenes = new Dictionary<string, Action<GameObject, Component>>();
+			AddMiniGameScenes(scenes);
+			AddMiniGameScenesAtoL(scenes);
+			AddMiniGameScenesMtoP(scenes);
+			AddMiniGameScenesStoZ(scenes);
+			AddWorldScenes(scenes);
+			AddDenShopScenes(scenes);
+			AddSocialScenes(scenes);
+			AddScreenScenes(scenes);
+			return scenes;
+		}
+
+		static partial void AddMiniGameScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddMiniGameScenesAtoL(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddMiniGameScenesMtoP(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddMiniGameScenesStoZ(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddWorldScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddDenShopScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddSocialScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddScreenScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
+
+		/// <summary>
 		/// A level: its root (LevelBase), named after the level's scene; the level's own objects
 		/// come from its bundle. A minigame's root also holds the game.
 		/// </summary>
@@ -218,12 +259,13 @@ namespace GameStart
 			root.SetActive(false);
 			root.AddComponent<LevelBase>();
 			KeyValuePair<string, string> game;
+			Component manager = null;
 			if (MiniGameRoots.TryGetValue(inSceneName, out game))
 			{
 				Type type = typeof(Core).Assembly.GetType(game.Key);
 				if (type != null)
 				{
-					Component manager = root.AddComponent(type);
+					manager = root.AddComponent(type);
 					FieldInfo id = type.GetField("miniGameID", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.FlattenHierarchy);
 					if (id != null)
 					{
@@ -251,6 +293,12 @@ namespace GameStart
 				items.defaultFlooring = floor != null ? floor.defID : string.Empty;
 				items.defaultWallpaper = wall != null ? wall.defID : string.Empty;
 				root.AddComponent<HotSpotManager>();
+			}
+			// The level's own scene objects (one partial file of Scenes a part or game group).
+			Action<GameObject, Component> fill;
+			if (LevelScenes.TryGetValue(inSceneName, out fill))
+			{
+				fill(root, manager);
 			}
 			root.SetActive(true);
 			if (inSceneName == "Login")

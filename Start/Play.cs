@@ -1,0 +1,414 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using FENSANOR.NGUI;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The user's part, typed: with --play FILE (or - for standard input) the start reads one command a
+	/// line once it has logged in (or once the login menu is up) and carries it out on the running
+	/// game, printing what comes back as "PLAY:" lines. A button is its window's method (the one the
+	/// prefab's button calls), called by name.
+	///
+	///   windows                         the open windows and the current level
+	///   call CLASS METHOD [ARG ...]     calls a method of the open object of that class (a static
+	///                                   one when the class has none); MEMBER may be a dotted path
+	///   set CLASS MEMBER VALUE...       sets a field or property (an input's or label's text)
+	///   get CLASS MEMBER                prints a field or property (a list's items)
+	///   click CLASS CHILD               clicks the child object of that name (UICamera.Click)
+	///   labels CLASS                    prints the texts of the labels under the object
+	///   wait SECONDS                    runs frames
+	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
+	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input
+	///   # ...                           a comment
+	/// </summary>
+	public static class Play
+	{
+		public static void Run(TextReader inReader)
+		{
+			string line;
+			while ((line = inReader.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal))
+				{
+					continue;
+				}
+				Console.WriteLine("PLAY> " + line);
+				try
+				{
+					Do(Split(line));
+				}
+				catch (TargetInvocationException e)
+				{
+					Say("the game threw " + e.InnerException);
+				}
+				catch (Exception e)
+				{
+					Say("failed: " + e.Message);
+				}
+				// The frame the command's changes show in.
+				Step(0.05f);
+			}
+		}
+
+		private static void Do(List<string> inWords)
+		{
+			string verb = inWords[0];
+			string Arg(int i) => i < inWords.Count ? inWords[i] : throw new ArgumentException("missing argument " + i);
+			switch (verb)
+			{
+				case "windows":
+					foreach (AJPWWindow window in UnityEngine.Object.FindObjectsOfType<AJPWWindow>().Where(w => w.IsOpen))
+					{
+						Say("open: " + window.GetType().Name + " (" + window.name + ")");
+					}
+					RoomManager rooms = SingletonManagerBase<RoomManager>.instance;
+					Say("level: " + (rooms != null && rooms.CurrentLevelDef != null ? rooms.CurrentLevelDef.defID + " " + rooms.CurrentLevelDef.defName : "(none)"));
+					break;
+				case "call":
+				{
+					object target;
+					string method = Resolve(Arg(1), Arg(2), out target);
+					Type type = target is Type ? (Type)target : target.GetType();
+					List<string> args = inWords.Skip(3).ToList();
+					MethodInfo info = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy)
+						.FirstOrDefault(m => m.Name == method && m.GetParameters().Count(p => !p.IsOptional) <= args.Count && m.GetParameters().Length >= args.Count);
+					if (info == null)
+					{
+						throw new ArgumentException("no method " + method + " on " + type.Name + " taking " + args.Count + " arguments");
+					}
+					ParameterInfo[] parameters = info.GetParameters();
+					object[] values = parameters.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+					object result = info.Invoke(info.IsStatic ? null : target, values);
+					if (result is IEnumerator)
+					{
+						(target as MonoBehaviour ?? CoroutineHost()).StartCoroutine((IEnumerator)result);
+					}
+					else if (info.ReturnType != typeof(void))
+					{
+						Say("returned " + Show(result));
+					}
+					break;
+				}
+				case "set":
+				{
+					object target;
+					string member = Resolve(Arg(1), Arg(2), out target);
+					string text = string.Join(" ", inWords.Skip(3));
+					object current = GetMember(target, member);
+					if (current is UIInput)
+					{
+						((UIInput)current).value = text;
+					}
+					else if (current is UILabel)
+					{
+						((UILabel)current).text = text;
+					}
+					else
+					{
+						SetMember(target, member, text);
+					}
+					break;
+				}
+				case "get":
+				{
+					object target;
+					string member = Resolve(Arg(1), Arg(2), out target);
+					Say(Arg(2) + " = " + Show(GetMember(target, member)));
+					break;
+				}
+				case "click":
+				{
+					Component owner = (Component)FindObject(Arg(1));
+					Transform child = owner.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == Arg(2));
+					if (child == null)
+					{
+						throw new ArgumentException("no child " + Arg(2) + " under " + owner.name);
+					}
+					UICamera.Click(child.gameObject);
+					break;
+				}
+				case "labels":
+				{
+					Component owner = (Component)FindObject(Arg(1));
+					foreach (UILabel label in owner.GetComponentsInChildren<UILabel>(true).Where(l => !string.IsNullOrEmpty(l.text)))
+					{
+						Say(label.name + ": " + label.text);
+					}
+					break;
+				}
+				case "wait":
+					Step(float.Parse(Arg(1), System.Globalization.CultureInfo.InvariantCulture));
+					break;
+				case "until":
+				{
+					string what = Arg(1), name = Arg(2);
+					float seconds = inWords.Count > 3 ? float.Parse(inWords[3], System.Globalization.CultureInfo.InvariantCulture) : 20f;
+					Func<bool> condition;
+					if (what == "level")
+					{
+						condition = () => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == name && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading;
+					}
+					else
+					{
+						Type type = FindType(name);
+						Func<bool> open = () => UnityEngine.Object.FindObjectsOfType(type).OfType<AJPWWindow>().Any(w => w.IsOpen);
+						condition = what == "gone" ? (Func<bool>)(() => !open()) : open;
+					}
+					Say(RunUntil(condition, seconds) ? "done" : "timed out");
+					break;
+				}
+				case "key":
+					Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(1), true));
+					break;
+				case "mouse":
+				{
+					Vector3 position = new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f);
+					if (inWords.Count > 3)
+					{
+						Input.SetMouse(position, 0, inWords[3] == "down");
+					}
+					else
+					{
+						Input.SetMouse(position);
+					}
+					break;
+				}
+				case "axis":
+					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
+					break;
+				default:
+					throw new ArgumentException("unknown command " + verb);
+			}
+		}
+
+		/// <summary>The object a dotted member path ends on (the class's object, or the type for a static member), and the last name.</summary>
+		private static string Resolve(string inClass, string inPath, out object outTarget)
+		{
+			outTarget = FindObject(inClass);
+			string[] names = inPath.Split('.');
+			for (int i = 0; i < names.Length - 1; i++)
+			{
+				outTarget = GetMember(outTarget, names[i]);
+				if (outTarget == null)
+				{
+					throw new ArgumentException(names[i] + " is null");
+				}
+			}
+			return names[names.Length - 1];
+		}
+
+		/// <summary>The open window of the class, else its first active object, else the class itself (for static members).</summary>
+		private static object FindObject(string inClass)
+		{
+			Type type = FindType(inClass);
+			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+			{
+				UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
+				object open = found.OfType<AJPWWindow>().FirstOrDefault(w => w.IsOpen);
+				if (open != null || found.Length > 0)
+				{
+					return open ?? found[0];
+				}
+			}
+			return type;
+		}
+
+		private static Type FindType(string inName)
+		{
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try
+				{
+					types = assembly.GetTypes();
+				}
+				catch (ReflectionTypeLoadException e)
+				{
+					types = e.Types.Where(t => t != null).ToArray();
+				}
+				Type type = types.FirstOrDefault(t => t.FullName == inName) ?? types.FirstOrDefault(t => t.Name == inName);
+				if (type != null)
+				{
+					return type;
+				}
+			}
+			throw new ArgumentException("no class " + inName);
+		}
+
+		private const BindingFlags MEMBERS = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+
+		private static object GetMember(object inTarget, string inName)
+		{
+			Type type = inTarget is Type ? (Type)inTarget : inTarget.GetType();
+			object instance = inTarget is Type ? null : inTarget;
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				FieldInfo field = t.GetField(inName, MEMBERS);
+				if (field != null)
+				{
+					return field.GetValue(instance);
+				}
+				PropertyInfo property = t.GetProperty(inName, MEMBERS);
+				if (property != null)
+				{
+					return property.GetValue(instance);
+				}
+			}
+			throw new ArgumentException("no member " + inName + " on " + type.Name);
+		}
+
+		private static void SetMember(object inTarget, string inName, string inValue)
+		{
+			Type type = inTarget is Type ? (Type)inTarget : inTarget.GetType();
+			object instance = inTarget is Type ? null : inTarget;
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				FieldInfo field = t.GetField(inName, MEMBERS);
+				if (field != null)
+				{
+					field.SetValue(instance, Convert(inValue, field.FieldType));
+					return;
+				}
+				PropertyInfo property = t.GetProperty(inName, MEMBERS);
+				if (property != null)
+				{
+					property.SetValue(instance, Convert(inValue, property.PropertyType));
+					return;
+				}
+			}
+			throw new ArgumentException("no member " + inName + " on " + type.Name);
+		}
+
+		private static object Convert(string inText, Type inType)
+		{
+			if (inText == "null")
+			{
+				return null;
+			}
+			if (inType == typeof(string) || inType == typeof(object))
+			{
+				return inText;
+			}
+			if (inType.IsEnum)
+			{
+				return Enum.Parse(inType, inText, true);
+			}
+			if (inType == typeof(GameObject) || typeof(Component).IsAssignableFrom(inType))
+			{
+				// An object by class name (its open window or first object).
+				object found = FindObject(inText);
+				return found is Component && inType == typeof(GameObject) ? ((Component)found).gameObject : found;
+			}
+			return System.Convert.ChangeType(inText, inType, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		private static string Show(object inValue)
+		{
+			if (inValue == null || (inValue is UnityEngine.Object && (UnityEngine.Object)inValue == null))
+			{
+				return "null";
+			}
+			if (inValue is string)
+			{
+				return "\"" + inValue + "\"";
+			}
+			if (inValue is IEnumerable)
+			{
+				List<string> items = ((IEnumerable)inValue).Cast<object>().Select(Show).ToList();
+				return "[" + items.Count + "] " + string.Join(", ", items.Take(30));
+			}
+			if (inValue is UILabel)
+			{
+				return "label \"" + ((UILabel)inValue).text + "\"";
+			}
+			return inValue.ToString();
+		}
+
+		private static List<string> Split(string inLine)
+		{
+			List<string> words = new List<string>();
+			bool quoted = false;
+			string word = string.Empty;
+			bool any = false;
+			foreach (char c in inLine)
+			{
+				if (c == '"')
+				{
+					quoted = !quoted;
+					any = true;
+				}
+				else if (char.IsWhiteSpace(c) && !quoted)
+				{
+					if (any)
+					{
+						words.Add(word);
+					}
+					word = string.Empty;
+					any = false;
+				}
+				else
+				{
+					word += c;
+					any = true;
+				}
+			}
+			if (any)
+			{
+				words.Add(word);
+			}
+			return words;
+		}
+
+		private static MonoBehaviour _host;
+
+		private static MonoBehaviour CoroutineHost()
+		{
+			if (_host == null)
+			{
+				GameObject host = new GameObject("Play");
+				UnityEngine.Object.DontDestroyOnLoad(host);
+				_host = host.AddComponent<PlayHost>();
+			}
+			return _host;
+		}
+
+		/// <summary>Runs the coroutines that a called method returns.</summary>
+		private class PlayHost : MonoBehaviour
+		{
+		}
+
+		private static void Step(float inSeconds)
+		{
+			RunUntil(() => false, inSeconds);
+		}
+
+		private static void Say(string inText)
+		{
+			Console.WriteLine("PLAY: " + inText);
+		}
+
+		/// <summary>Runs frames until the condition holds, pausing so that sockets and HTTP can answer.</summary>
+		public static bool RunUntil(Func<bool> inCondition, float inSeconds)
+		{
+			DateTime end = DateTime.UtcNow.AddSeconds(inSeconds);
+			while (!inCondition())
+			{
+				if (DateTime.UtcNow > end)
+				{
+					return false;
+				}
+				Player.Step();
+				Thread.Sleep(1);
+			}
+			return true;
+		}
+	}
+}
