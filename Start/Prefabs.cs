@@ -88,8 +88,6 @@ namespace GameStart
 				WindowClassMap.AddBlankParts(games);
 				GameObject tile = NewPrefab("UI_Btn_MiniGame");
 				WindowClassMap.AddBlankParts(tile.AddComponent<UI_Btn_MiniGame>());
-				games.pageSystemInfo.pageSystemParent = window.transform;
-				games.pageSystemInfo.gamesWindow = games;
 				games.pageSystemInfo.prefab = tile;
 				return window;
 			}
@@ -101,8 +99,6 @@ namespace GameStart
 				WindowClassMap.AddBlankParts(shelf);
 				GameObject book = NewPrefab("UI_Btn_EBook");
 				WindowClassMap.AddBlankParts(book.AddComponent<UI_Btn_EBook>());
-				shelf.pageSystemInfo.pageSystemParent = window.transform;
-				shelf.pageSystemInfo.ebookWindow = shelf;
 				shelf.pageSystemInfo.prefab = book;
 				return window;
 			}
@@ -113,15 +109,11 @@ namespace GameStart
 				GameObject window = NewPrefab(inAssetName);
 				UI_AvatarCustomizer customizer = window.AddComponent<UI_AvatarCustomizer>();
 				WindowClassMap.AddBlankParts(customizer);
-				UI_Window_AvatarClothing clothing = Scenes.NewChild<UI_Window_AvatarClothing>(window, "UI_Window_AvatarClothing");
-				customizer.windowClothing = clothing;
-				WindowClassMap.AddBlankParts(clothing);
+				UI_Window_AvatarClothing clothing = customizer.windowClothing;
 				clothing.OpenOnStart = true;
-				clothing.menuAvatarOutfits = Scenes.NewChild<UI_Window_Outfits>(clothing.gameObject, "UI_Window_Outfits");
+				clothing.gameObject.SetActive(true);
 				WindowClassMap.AddBlankParts(clothing.menuAvatarOutfits);
-				clothing.menuAvatarOutfits.clothingWindow = clothing;
 				clothing.menuAvatarOutfits.maxFreeOutfitsDefId = "45801";
-				clothing.menuAvatarSwitch = Scenes.NewChild<UI_Window_AnimalSwitch>(clothing.gameObject, "UI_Window_AnimalSwitch");
 				WindowClassMap.AddBlankParts(clothing.menuAvatarSwitch);
 				return window;
 			}

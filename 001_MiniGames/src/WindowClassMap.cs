@@ -118,98 +118,150 @@ public static class WindowClassMap
 	/// <summary>
 	/// Gives each empty field the prefab would have filled with an engine or widget part (a
 	/// GameObject, a label, a slider, a table, ...) a blank child of that kind named like the field;
-	/// empty lists and arrays become empty ones. A field of one of the program's own parts (not a
-	/// window) gets a blank child with that part, filled the same way one level down; a field named
-	/// as a prefab gets it under an inactive holder, as a template to copy.
+	/// empty lists and arrays become empty ones. A [Serializable] holder of the program's (a struct or
+	/// class of settings and parts) is filled the same way, its parts under the part that holds it. A
+	/// field that can hold a part above it (the window a page system links to, a back-reference)
+	/// gets that part. Else a field of one of the program's own parts or windows gets a blank child
+	/// with that part (a window's named after its class, the id it is looked up by), filled the same
+	/// way, and its parts once more; a child window stays inactive until opened. A field named as a
+	/// prefab gets its part under an inactive holder, as a template to copy.
 	/// </summary>
 	public static void AddBlankParts(MonoBehaviour inWindow, int inDepth = 0)
 	{
 		for (Type type = inWindow.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
 		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			AddBlankParts(inWindow, inWindow, type, inDepth, 0);
+		}
+	}
+
+	/// <summary>Fills the fields that inType declares on inHolder: the part inPart itself or a holder inside it.</summary>
+	private static void AddBlankParts(MonoBehaviour inPart, object inHolder, Type inType, int inDepth, int inHolderDepth)
+	{
+		foreach (FieldInfo field in inType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		{
+			if (field.IsInitOnly || field.IsLiteral || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || field.IsDefined(typeof(NonSerializedAttribute), true))
 			{
-				if (field.IsInitOnly || field.IsLiteral || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || field.IsDefined(typeof(NonSerializedAttribute), true))
-				{
-					continue;
-				}
+				continue;
+			}
 
-				object value = field.GetValue(inWindow);
-				Type fieldType = field.FieldType;
-				if (fieldType.IsArray)
+			object value = field.GetValue(inHolder);
+			Type fieldType = field.FieldType;
+			if (fieldType.IsArray)
+			{
+				if (value == null) { field.SetValue(inHolder, Array.CreateInstance(fieldType.GetElementType(), 0)); }
+				continue;
+			}
+			if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				if (value == null) { field.SetValue(inHolder, Activator.CreateInstance(fieldType)); }
+				continue;
+			}
+			bool ownPart = fieldType.Assembly == typeof(WindowClassMap).Assembly;
+			// A serializable class field (an event, a settings block) is never empty in a prefab.
+			if (!typeof(UnityEngine.Object).IsAssignableFrom(fieldType) && fieldType != typeof(string) && !typeof(Delegate).IsAssignableFrom(fieldType)
+				&& fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsAbstract && !fieldType.IsPrimitive && !fieldType.IsEnum)
+			{
+				if (value == null && fieldType.IsClass && fieldType.GetConstructor(Type.EmptyTypes) != null)
 				{
-					if (value == null) { field.SetValue(inWindow, Array.CreateInstance(fieldType.GetElementType(), 0)); }
+					value = Activator.CreateInstance(fieldType);
+					field.SetValue(inHolder, value);
+				}
+				// The program's own holders are filled, a boxed struct set back; a holder in a holder once more.
+				if (value != null && ownPart && inHolderDepth < 2)
+				{
+					for (Type type = fieldType; type != null && type != typeof(object) && type != typeof(ValueType); type = type.BaseType)
+					{
+						AddBlankParts(inPart, value, type, inDepth, inHolderDepth + 1);
+					}
+					if (fieldType.IsValueType) { field.SetValue(inHolder, value); }
+				}
+				continue;
+			}
+			if (value != null && (!(value is UnityEngine.Object) || (value as UnityEngine.Object) != null))
+			{
+				continue;
+			}
+			// A program class built on a widget of the UI library (an input, a button) is a widget.
+			Type library = fieldType;
+			while (library != null && library.Assembly == typeof(WindowClassMap).Assembly) { library = library.BaseType; }
+			bool widget = ownPart && library != typeof(MonoBehaviour) && typeof(Component).IsAssignableFrom(fieldType);
+			if (ownPart && !widget)
+			{
+				if (typeof(MonoBehaviour).IsAssignableFrom(fieldType) && fieldType != typeof(AJPWWindow) && fieldType != typeof(UIPopup) && fieldType != typeof(ManagedBehaviour))
+				{
+					Component[] above = inPart.GetComponentsInParent(fieldType, true);
+					if (above.Length > 0)
+					{
+						field.SetValue(inHolder, above[0]);
+						continue;
+					}
+				}
+				// A holder's window fields only link the window it is in (a page system's window); a page
+				// system's search and sort tools are the window's own, where it has them.
+				bool linkOnly = inHolderDepth > 0 && (typeof(AJPWWindow).IsAssignableFrom(fieldType) || typeof(UIWindow).IsAssignableFrom(fieldType)
+					|| (inHolder is UI_PageSystem.PageSystemInfo && fieldType != typeof(UI_PageSystem_PageCounter)));
+				if (inDepth > 1 || linkOnly || !typeof(MonoBehaviour).IsAssignableFrom(fieldType))
+				{
 					continue;
 				}
-				if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
-				{
-					if (value == null) { field.SetValue(inWindow, Activator.CreateInstance(fieldType)); }
-					continue;
-				}
-				if (value != null && (!(value is UnityEngine.Object) || (value as UnityEngine.Object) != null))
-				{
-					continue;
-				}
-				// A serializable class field (an event, a settings block) is never empty in a prefab.
-				if (!typeof(UnityEngine.Object).IsAssignableFrom(fieldType) && fieldType.IsClass && !fieldType.IsAbstract
-					&& fieldType != typeof(string) && !typeof(Delegate).IsAssignableFrom(fieldType)
-					&& fieldType.IsDefined(typeof(SerializableAttribute), false) && fieldType.GetConstructor(Type.EmptyTypes) != null)
-				{
-					field.SetValue(inWindow, Activator.CreateInstance(fieldType));
-					continue;
-				}
-				bool ownPart = fieldType.Assembly == typeof(WindowClassMap).Assembly;
-				if (ownPart && (inDepth > 0 || !typeof(MonoBehaviour).IsAssignableFrom(fieldType) || typeof(AJPWWindow).IsAssignableFrom(fieldType) || typeof(UIWindow).IsAssignableFrom(fieldType)))
-				{
-					continue;
-				}
+			}
+			if (widget && inDepth > 2)
+			{
+				continue;
+			}
 
-				Component own = typeof(Component).IsAssignableFrom(fieldType) && !typeof(Transform).IsAssignableFrom(fieldType) ? inWindow.GetComponent(fieldType) : null;
-				if (own != null)
+			Component own = !ownPart && typeof(Component).IsAssignableFrom(fieldType) && !typeof(Transform).IsAssignableFrom(fieldType) ? inPart.GetComponent(fieldType) : null;
+			if (own != null)
+			{
+				// The root's own part (the window's panel).
+				field.SetValue(inHolder, own);
+			}
+			else if (fieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract))
+			{
+				bool window = typeof(AJPWWindow).IsAssignableFrom(fieldType) || typeof(UIWindow).IsAssignableFrom(fieldType);
+				GameObject part = new GameObject(window && fieldType != typeof(AJPWWindow) && fieldType != typeof(UIPopup) ? fieldType.Name : field.Name);
+				part.transform.SetParent(inPart.transform, false);
+				if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
 				{
-					// The root's own part (the window's panel).
-					field.SetValue(inWindow, own);
+					// A template stays active, as a prefab is, under an inactive holder: copies come up active.
+					GameObject holder = new GameObject(field.Name + " (template)");
+					holder.SetActive(false);
+					holder.transform.SetParent(inPart.transform, false);
+					part.transform.SetParent(holder.transform, false);
 				}
-				else if (fieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract))
+				if (fieldType == typeof(GameObject))
 				{
-					GameObject part = new GameObject(field.Name);
-					part.transform.SetParent(inWindow.transform, false);
-					if (fieldType == typeof(GameObject))
+					// A loading group shows only while something loads.
+					part.SetActive(field.Name.IndexOf("loading", StringComparison.OrdinalIgnoreCase) < 0);
+					field.SetValue(inHolder, part);
+				}
+				else if (typeof(Transform).IsAssignableFrom(fieldType))
+				{
+					// A window that keeps an engine body reads it from its moving part (a wheel), which holds it in the prefab.
+					if (Array.Exists(inType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly), f => f.FieldType == typeof(Rigidbody)))
 					{
-						// A loading group shows only while something loads.
-						part.SetActive(field.Name.IndexOf("loading", StringComparison.OrdinalIgnoreCase) < 0);
-						field.SetValue(inWindow, part);
+						part.AddComponent<Rigidbody>().useGravity = false;
 					}
-					else if (typeof(Transform).IsAssignableFrom(fieldType))
+					// A layout part (RectTransform) is that kind of transform.
+					field.SetValue(inHolder, part.AddComponent(fieldType));
+				}
+				else
+				{
+					if (typeof(CoreAudioSource).IsAssignableFrom(fieldType))
 					{
-						// A window that keeps an engine body reads it from its moving part (a wheel), which holds it in the prefab.
-						if (Array.Exists(type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly), f => f.FieldType == typeof(Rigidbody)))
-						{
-							part.AddComponent<Rigidbody>().useGravity = false;
-						}
-						// A layout part (RectTransform) is that kind of transform.
-						field.SetValue(inWindow, part.AddComponent(fieldType));
+						// A sound's prefab holds the engine source it plays through.
+						part.AddComponent<AudioSource>().playOnAwake = false;
 					}
-					else
+					if (window)
 					{
-						if (typeof(CoreAudioSource).IsAssignableFrom(fieldType))
-						{
-							// A sound's prefab holds the engine source it plays through.
-							part.AddComponent<AudioSource>().playOnAwake = false;
-						}
-						Component added = part.AddComponent(fieldType);
-						field.SetValue(inWindow, added);
-						if (ownPart)
-						{
-							if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
-							{
-								// A template stays active, as a prefab is, under an inactive holder: copies come up active.
-								GameObject holder = new GameObject(field.Name + " (template)");
-								holder.SetActive(false);
-								holder.transform.SetParent(inWindow.transform, false);
-								part.transform.SetParent(holder.transform, false);
-							}
-							AddBlankParts((MonoBehaviour)added, inDepth + 1);
-						}
+						// A window inside a window stays hidden, its work not begun, until it is opened.
+						part.SetActive(false);
+					}
+					Component added = part.AddComponent(fieldType);
+					field.SetValue(inHolder, added);
+					if (ownPart)
+					{
+						AddBlankParts((MonoBehaviour)added, inDepth + 1);
 					}
 				}
 			}

@@ -9,7 +9,7 @@ namespace FENSANOR.NGUI
 	/// buttons (Open(title, message, buttons)). The buttons are the children named "btn_..."
 	/// (btn_ok, btn_yes, btn_no, btn_accept, ...); a click on one calls OnConfirmButton with the
 	/// button's name, which raises OnConfirmEvent (the queued popup's callback gets the name), and
-	/// then the popup closes. A plain popup on a blank root (no prefab) makes its own buttons: yes and
+	/// then the popup closes. A popup on a blank root (no prefab) makes its own buttons: yes and
 	/// no for a yes/no popup, otherwise ok.
 	/// </summary>
 	public class UIPopup : AJPWWindow
@@ -121,8 +121,8 @@ namespace FENSANOR.NGUI
 					}
 				}
 
-				// A plain popup with nothing under it (a blank root) gets the buttons its id names.
-				if (found.Count == 0 && GetType() == typeof(UIPopup))
+				// A popup with no buttons under it (a blank root) gets the buttons its id names.
+				if (found.Count == 0)
 				{
 					string[] names = name.Contains("YesNo") ? new string[] { "btn_yes", "btn_no" } : new string[] { "btn_ok" };
 					foreach (string buttonName in names)
