@@ -165,8 +165,8 @@ namespace GameStart
 		static partial void AddMainScreens(GameObject inUIRoot);
 
 		/// <summary>
-		/// The minigame scenes: each root holds the game's manager (with its minigame def id) and
-		/// the minigame popups.
+		/// The minigame scenes: each root holds the game's manager (with its minigame def id), the
+		/// minigame popups and the game's scene objects (see Scenes.MiniGames.cs).
 		/// </summary>
 		public static readonly Dictionary<string, KeyValuePair<string, string>> MiniGameRoots = new Dictionary<string, KeyValuePair<string, string>>
 		{
@@ -260,6 +260,7 @@ namespace GameStart
 			root.AddComponent<LevelBase>();
 			KeyValuePair<string, string> game;
 			Component manager = null;
+			MiniGames.MiniGamePopupUIManager popups = null;
 			if (MiniGameRoots.TryGetValue(inSceneName, out game))
 			{
 				Type type = typeof(Core).Assembly.GetType(game.Key);
@@ -271,11 +272,7 @@ namespace GameStart
 					{
 						id.SetValue(manager, game.Value);
 					}
-					Type popups = typeof(Core).Assembly.GetType("MiniGames.MiniGamePopupUIManager");
-					if (popups != null)
-					{
-						NewChild(root, "MiniGamePopupUI").AddComponent(popups);
-					}
+					popups = AddMiniGamePopups(root);
 				}
 				else
 				{
@@ -299,6 +296,11 @@ namespace GameStart
 			if (LevelScenes.TryGetValue(inSceneName, out fill))
 			{
 				fill(root, manager);
+			}
+			if (manager != null)
+			{
+				// The scene references the game reads that its own part left unset (Scenes.MiniGames.cs).
+				FinishMiniGameScene(root, manager, popups);
 			}
 			root.SetActive(true);
 			if (inSceneName == "Login")

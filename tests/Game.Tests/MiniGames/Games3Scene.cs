@@ -24,8 +24,6 @@ namespace Game.Tests.MiniGames
 		internal static T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects = null) where T : MiniGameBase
 		{
 			Player.Reset();
-			_prefabs = null;
-			_filled.Clear();
 			Avatar_Local.instance = null;
 			CoreMessageManager.ClearListeners();
 			UserInfo.Clear();
@@ -54,124 +52,19 @@ namespace Game.Tests.MiniGames
 			return game;
 		}
 
-		/// <summary>Fills the null scene references of a component (public or [SerializeField]).</summary>
-		internal static void Fill(object inTarget, Dictionary<Type, object> ioShared, int inDepth)
-		{
-			if (inDepth <= 0 || (inTarget is Component && !_filled.Add(inTarget)))
-			{
-				return;
-			}
-			for (Type t = inTarget.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
-					{
-						continue;
-					}
-					object value = f.GetValue(inTarget);
-					if (f.FieldType.IsArray && !f.FieldType.GetElementType().IsValueType && f.FieldType.GetElementType() != typeof(string) && (value == null || ((Array)value).Length == 0))
-					{
-						Type e = f.FieldType.GetElementType();
-						Array a = Array.CreateInstance(e, 4);
-						for (int i = 0; i < 4; i++)
-						{
-							a.SetValue(Make(e, f.Name + i, ioShared, inDepth, false), i);
-						}
-						if (a.Length > 0 && a.GetValue(0) != null)
-						{
-							f.SetValue(inTarget, a);
-						}
-					}
-					else if (value is Component c && IsGameType(value.GetType()) && !(value is MiniGameBase) && !_filled.Contains(value))
-					{
-						ioShared.TryAdd(value.GetType(), value);
-						Fill(c, ioShared, inDepth - 1);
-					}
-					else if (value != null && !(value is UnityEngine.Object) && IsGameType(value.GetType()) && value.GetType().IsClass && value.GetType().GetCustomAttribute<SerializableAttribute>() != null)
-					{
-						Fill(value, ioShared, inDepth - 1);
-					}
-					else if (value == null || (value is UnityEngine.Object o && o == null))
-					{
-						object made = Make(f.FieldType, f.Name, ioShared, inDepth, true);
-						if (made != null)
-						{
-							f.SetValue(inTarget, made);
-						}
-					}
-				}
-			}
-		}
-
-		private static bool IsGameType(Type inType)
-		{
-			return inType.Assembly == typeof(MiniGameBase).Assembly;
-		}
-
-		private static object Make(Type inType, string inName, Dictionary<Type, object> ioShared, int inDepth, bool inShare)
-		{
-			if (inType == typeof(GameObject))
-			{
-				return new GameObject(inName);
-			}
-			if (inType == typeof(Transform))
-			{
-				return new GameObject(inName).transform;
-			}
-			if (typeof(MiniGameBase).IsAssignableFrom(inType))
-			{
-				return null;
-			}
-			if (typeof(Component).IsAssignableFrom(inType) && !inType.IsAbstract && !inType.IsGenericTypeDefinition)
-			{
-				foreach (KeyValuePair<Type, object> s in ioShared)
-				{
-					if (inType.IsAssignableFrom(s.Key))
-					{
-						return s.Value;
-					}
-				}
-				Component c = new GameObject(inName).AddComponent(inType);
-				if (IsGameType(inType))
-				{
-					if (inShare)
-					{
-						ioShared[inType] = c;
-					}
-					Fill(c, ioShared, inShare ? Math.Max(inDepth - 1, 1) : inDepth - 1);
-				}
-				return c;
-			}
-			if (IsGameType(inType) && inType.IsClass && !inType.IsAbstract && inType.GetCustomAttribute<SerializableAttribute>() != null && inType.GetConstructor(Type.EmptyTypes) != null
-				&& !typeof(UnityEngine.Object).IsAssignableFrom(inType))
-			{
-				object o = Activator.CreateInstance(inType);
-				Fill(o, ioShared, inDepth - 1);
-				return o;
-			}
-			return null;
-		}
-
-		private static GameObject _prefabs;
-		private static readonly HashSet<object> _filled = new HashSet<object>(ReferenceEqualityComparer.Instance);
-
 		/// <summary>
-		/// A prefab the game instantiates: kept under an inactive holder (out of the scene), its
-		/// references filled like the scene's.
+		/// Fills the null scene references of a component with the start's scene filler (the objects
+		/// go under it); inShared is not used any more.
 		/// </summary>
+		internal static void Fill(object inTarget, Dictionary<Type, object> inShared, int inDepth)
+		{
+			GameStart.Scenes.FillScene((Component)inTarget, ((Component)inTarget).gameObject, inDepth);
+		}
+
+		/// <summary>A prefab the game instantiates (the start's ScenePrefab).</summary>
 		internal static T Prefab<T>(string inName) where T : Component
 		{
-			if (_prefabs == null)
-			{
-				_prefabs = new GameObject("prefabs");
-				_prefabs.SetActive(false);
-			}
-			GameObject go = new GameObject(inName);
-			go.transform.SetParent(_prefabs.transform, false);
-			T c = go.AddComponent<T>();
-			Fill(c, new Dictionary<Type, object>(), 1);
-			return c;
+			return GameStart.Scenes.ScenePrefab<T>(inName);
 		}
 
 		/// <summary>A server "mm" message for the running game, as Xt/MinigameHandler passes it on.</summary>

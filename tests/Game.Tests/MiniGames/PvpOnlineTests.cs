@@ -16,8 +16,8 @@ namespace Game.Tests.MiniGames
 {
 	/// <summary>
 	/// A PVP game between two players on the server stand-in: Alice (the program) and Bob (a bare
-	/// client). The game's level comes from the start (its MiniGameRoots), its scene objects filled
-	/// the way the scene wires them.
+	/// client). The game's level comes from the start (Scenes.CreateLevel: the game, its popups and
+	/// its scene objects).
 	/// </summary>
 	public class PvpOnlineTests : IDisposable
 	{
@@ -45,13 +45,6 @@ namespace Game.Tests.MiniGames
 				_server.CreateAccount(name, "secret").Avatars.Add(new Avatar { InvId = 1, DefId = "1", Name = name });
 			AssetBundle.assetResolver = Prefabs.Resolve;
 			Scenes.Register();
-			SceneManager.SceneLoader = inScene =>
-			{
-				Scenes.Load(inScene);
-				PVPHotAirBalloonGameManager game = MiniGameBase.baseInstance as PVPHotAirBalloonGameManager;
-				if (game != null && game.gameObject.name == inScene)
-					Games3Scene.Fill(game, new Dictionary<Type, object> { { typeof(PVPHotAirBalloonGameManager), game } }, 4);
-			};
 			Scenes.CreateMain();
 			UI_Window_Account_Login login = null;
 			Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000));

@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using MiniGames;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The minigame levels' shared scene part (the engine's part: what the level's scene file holds).
+	/// A minigame level root (CreateLevel, for each scene of MiniGameRoots) is built in this order:
+	///  1. the root (LevelBase) and the game's manager with its miniGameID, inactive;
+	///  2. AddMiniGamePopups: child "MiniGamePopupUI", the MiniGamePopupUIManager with one hidden
+	///     MiniGamePopupUI a MiniGamePopupType (child named after the type; labels Title, Description,
+	///     Gems, Score, ButtonGreen/Label, group HighScore, a MiniGameFactUI, 8 result rows), so that
+	///     every PopupResult*/PopupAlert* shows; its buttons are MiniGamePopupUI.BtnClicked_Green/Red/Blue/X;
+	///  3. the game's own part, if a group file registered one: in AddMiniGameScenesAtoL/MtoP/StoZ,
+	///     ioScenes.Add("MG_Game", (root, manager) => { ... }): real objects where the code reads them
+	///     (a collider it casts at, a child it finds by name, a prefab it instantiates: ScenePrefab);
+	///     put them under the root (NewChild);
+	///  4. FillScene(manager, root): every scene reference still null is filled the way the scene wires
+	///     it: a reference of a type that an object under the root already has (one made in step 3)
+	///     points at that object; otherwise one object a game class (shared by every reference of that
+	///     class, its own references filled in turn), a blank object for any other component or
+	///     GameObject, 4 elements for an empty array; all made under the root. A step-3 fill may call
+	///     FillScene itself first and then adjust what it made: it only fills what is null;
+	///  5. the popups' uiActions: the game's own MiniGameUIActions (the class in the manager's
+	///     namespace), the object under the root if there is one.
+	/// </summary>
+	public static partial class Scenes
+	{
+		/// <summary>The popup set of a minigame root (step 2).</summary>
+		public static MiniGamePopupUIManager AddMiniGamePopups(GameObject inRoot)
+		{
+			GameObject holder = NewChild(inRoot, "MiniGamePopupUI");
+			MiniGamePopupUIManager popups = holder.AddComponent<MiniGamePopupUIManager>();
+			foreach (MiniGamePopupType type in Enum.GetValues(typeof(MiniGamePopupType)))
+			{
+				GameObject go = NewChild(holder, type.ToString());
+				go.SetActive(false);
+				MiniGamePopupUI popup = go.AddComponent<MiniGamePopupUI>();
+				popup.type = type;
+				popup.labelTitle = NewChild<UILabel>(go, "Title");
+				popup.labelDescription = NewChild<UILabel>(go, "Description");
+				popup.labelGems = NewChild<UILabel>(go, "Gems");
+				popup.labelScore = NewChild<UILabel>(go, "Score");
+				popup.labelButtonGreen = NewChild<UILabel>(NewChild(go, "ButtonGreen"), "Label");
+				popup.groupHighScore = NewChild(go, "HighScore");
+				popup.factUI = NewChild<MiniGameFactUI>(go, "FactUI");
+				popup.factUI.factDescription = NewChild<UILabel>(popup.factUI.gameObject, "Fact");
+				popup.factUI.factImage = NewChild<UITexture>(popup.factUI.gameObject, "FactImage");
+				for (int i = 0; i < 8; i++)
+				{
+					MiniGamePopupUI_MPResultRow row = NewChild<MiniGamePopupUI_MPResultRow>(go, "Row" + i);
+					row.labelName = NewChild<UILabel>(row.gameObject, "Name");
+					row.labelGems = NewChild<UILabel>(row.gameObject, "Gems");
+					row.labelPlace = NewChild<UILabel>(row.gameObject, "Place");
+					row.highlightLocalPlayer = NewChild(row.gameObject, "Highlight");
+					popup.resultRows.Add(row);
+				}
+				popups.popups.Add(popup);
+			}
+			return popups;
+		}
+
+		/// <summary>Steps 4 and 5, after the game's own part.</summary>
+		private static void FinishMiniGameScene(GameObject inRoot, Component inManager, MiniGamePopupUIManager inPopups)
+		{
+			FillScene(inManager, inRoot);
+			Type actions = null;
+			foreach (Type t in typeof(MiniGameBase).Assembly.GetTypes())
+			{
+				if (t.IsSubclassOf(typeof(MiniGameUIActions)) && !t.IsAbstract && t.Namespace == inManager.GetType().Namespace)
+				{
+					actions = t;
+				}
+			}
+			if (inPopups != null && inPopups.uiActions == null && actions != null)
+			{
+				inPopups.uiActions = (MiniGameUIActions)(inRoot.GetComponentInChildren(actions, true) ?? NewChild(inRoot, actions.Name).AddComponent(actions));
+			}
+		}
+
+		/// <summary>
+		/// Fills the null scene references (public or [SerializeField]) of inTarget, and of the game
+		/// objects it reaches, to inDepth levels (step 4); what it makes goes under inRoot.
+		/// </summary>
+		public static void FillScene(Component inTarget, GameObject inRoot, int inDepth = 4)
+		{
+			SceneFiller filler = new SceneFiller { root = inRoot };
+			foreach (Component c in inRoot.GetComponentsInChildren<Component>(true))
+			{
+				if (c != null && IsGameType(c.GetType()) && !(c is MiniGameBase) && c.GetComponentInParent<MiniGamePopupUIManager>(true) == null)
+				{
+					filler.shared.TryAdd(c.GetType(), c);
+				}
+			}
+			filler.shared[inTarget.GetType()] = inTarget;
+			filler.Fill(inTarget, inDepth);
+		}
+
+		/// <summary>
+		/// A prefab the game instantiates: kept under the inactive prefab holder (so only its copies
+		/// run), its references filled like the scene's.
+		/// </summary>
+		public static T ScenePrefab<T>(string inName) where T : Component
+		{
+			GameObject go = Prefabs.NewPrefab(inName);
+			T c = go.AddComponent<T>();
+			FillScene(c, go, 1);
+			return c;
+		}
+
+		private static bool IsGameType(Type inType)
+		{
+			return inType.Assembly == typeof(MiniGameBase).Assembly;
+		}
+
+		private class SceneFiller
+		{
+			public GameObject root;
+			public readonly Dictionary<Type, object> shared = new Dictionary<Type, object>();
+			private readonly HashSet<object> _filled = new HashSet<object>(ReferenceEqualityComparer.Instance);
+
+			public void Fill(object inTarget, int inDepth)
+			{
+				if (inDepth <= 0 || (inTarget is Component && !_filled.Add(inTarget)))
+				{
+					return;
+				}
+				for (Type t = inTarget.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				{
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.IsNotSerialized)
+						{
+							continue;
+						}
+						object value = f.GetValue(inTarget);
+						Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : null;
+						if (element != null && !element.IsValueType && element != typeof(string) && (value == null || ((Array)value).Length == 0))
+						{
+							Array a = Array.CreateInstance(element, 4);
+							for (int i = 0; i < 4; i++)
+							{
+								a.SetValue(Make(element, f.Name + i, inDepth, false), i);
+							}
+							if (a.GetValue(0) != null)
+							{
+								f.SetValue(inTarget, a);
+							}
+						}
+						else if (value is Component c && IsGameType(value.GetType()) && !(value is MiniGameBase) && !_filled.Contains(value))
+						{
+							shared.TryAdd(value.GetType(), value);
+							Fill(c, inDepth - 1);
+						}
+						else if (value != null && !(value is UnityEngine.Object) && IsGameType(value.GetType()) && value.GetType().IsClass && value.GetType().GetCustomAttribute<SerializableAttribute>() != null)
+						{
+							Fill(value, inDepth - 1);
+						}
+						else if (value == null || (value is UnityEngine.Object o && o == null))
+						{
+							object made = Make(f.FieldType, f.Name, inDepth, true);
+							if (made != null)
+							{
+								f.SetValue(inTarget, made);
+							}
+						}
+					}
+				}
+			}
+
+			private object Make(Type inType, string inName, int inDepth, bool inShare)
+			{
+				if (inType == typeof(GameObject))
+				{
+					return NewChild(root, inName);
+				}
+				if (inType == typeof(Transform))
+				{
+					return NewChild(root, inName).transform;
+				}
+				if (typeof(MiniGameBase).IsAssignableFrom(inType))
+				{
+					return null;
+				}
+				if (typeof(Component).IsAssignableFrom(inType) && !inType.IsAbstract && !inType.IsGenericTypeDefinition)
+				{
+					foreach (KeyValuePair<Type, object> s in shared)
+					{
+						if (inType.IsAssignableFrom(s.Key))
+						{
+							return s.Value;
+						}
+					}
+					Component c = NewChild(root, inName).AddComponent(inType);
+					if (IsGameType(inType))
+					{
+						if (inShare)
+						{
+							shared[inType] = c;
+						}
+						Fill(c, inShare ? Math.Max(inDepth - 1, 1) : inDepth - 1);
+					}
+					return c;
+				}
+				if (IsGameType(inType) && inType.IsClass && !inType.IsAbstract && inType.GetCustomAttribute<SerializableAttribute>() != null && inType.GetConstructor(Type.EmptyTypes) != null
+					&& !typeof(UnityEngine.Object).IsAssignableFrom(inType))
+				{
+					object o = Activator.CreateInstance(inType);
+					Fill(o, inDepth - 1);
+					return o;
+				}
+				return null;
+			}
+		}
+	}
+}
