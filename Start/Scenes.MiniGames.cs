@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using MiniGames;
+using MiniGames.FourGem;
 using UnityEngine;
 
 namespace GameStart
@@ -29,6 +30,71 @@ namespace GameStart
 	/// </summary>
 	public static partial class Scenes
 	{
+		/// <summary>The levels of the games that play a full round from here (issue 28).</summary>
+		static partial void AddMiniGameScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
+		{
+			ioScenes.Add("MG_FourGem", FourGemScene);
+		}
+
+		/// <summary>
+		/// FourGem: the camera over the board, whose touch area (TouchCollision) the input casts at;
+		/// the board's marks (ColumnPositions/Bugs: 7 columns, x falling; RowPositions/Bugs: 6 rows
+		/// and the drop height), a leaf a cell, a ray a column; the two bug prefabs (a body renderer
+		/// first, an animator whose take-off triggers lead to the falling states); the end-of-round
+		/// popup (FourGemEndGamePopUp, its gem count ticking).
+		/// </summary>
+		private static void FourGemScene(GameObject inRoot, Component inManager)
+		{
+			FourGemGameManager game = (FourGemGameManager)inManager;
+			game.gameCamera = NewChild<Camera>(inRoot, "GameCamera");
+			game.gameCamera.orthographic = true;
+			game.gameCamera.orthographicSize = 5f;
+			game.gameCamera.transform.position = new Vector3(0f, 0f, -10f);
+			game._gameBoard = NewChild(inRoot, "GameBoard");
+			BoxCollider touch = NewChild<BoxCollider>(game._gameBoard, "TouchArea");
+			touch.gameObject.layer = LayerMask.NameToLayer("TouchCollision");
+			touch.size = new Vector3(14f, 10f, 0.1f);
+			GameObject columns = NewChild(NewChild(game._gameBoard, "ColumnPositions"), "Bugs");
+			GameObject rows = NewChild(NewChild(game._gameBoard, "RowPositions"), "Bugs");
+			game._leaves = NewChild(inRoot, "Leaves");
+			game._raysPlayer1 = NewChild(inRoot, "RaysPlayer1");
+			game._raysPlayer2 = NewChild(inRoot, "RaysPlayer2");
+			for (int i = 0; i < 7; i++)
+			{
+				NewChild(columns, "Column" + i).transform.localPosition = new Vector3(3 - i, 0f, 0f);
+				NewChild(rows, "Row" + i).transform.localPosition = new Vector3(0f, i - 3, 0f);
+				GameObject leaves = NewChild(game._leaves, "Column" + i);
+				for (int row = 0; row < 7; row++)
+				{
+					NewChild(leaves, "Leaf" + row);
+				}
+				NewChild(game._raysPlayer1, "Ray" + i).transform.localPosition = new Vector3(3 - i, 0f, 0f);
+				NewChild(game._raysPlayer2, "Ray" + i).transform.localPosition = new Vector3(3 - i, 0f, 0f);
+			}
+			RuntimeAnimatorController bug = new RuntimeAnimatorController();
+			bug.SetTriggerState("Fly", "Fly");
+			bug.SetTriggerState("Fly_Down", "Dive_Down");
+			bug.SetTriggerState("Fly_Down_Skip_Fly", "Flying_Down");
+			bug.SetTriggerState("Land", "Land");
+			game._bugTemplatePlayer1 = LadybugPrefab("LadybugBlue", bug);
+			game._bugTemplatePlayer2 = LadybugPrefab("LadybugRed", bug);
+			game.uiManager = NewChild<FourGemUIManager>(inRoot, "UI");
+			game.uiManager.groupEndGamePopup = NewChild(inRoot, "EndGamePopup");
+			FourGemEndGamePopUp end = game.uiManager.groupEndGamePopup.AddComponent<FourGemEndGamePopUp>();
+			FillScene(end, end.gameObject, 1);
+			end.labelNumGems.gameObject.AddComponent<UI_Tick>();
+		}
+
+		private static Ladybug_Script LadybugPrefab(string inName, RuntimeAnimatorController inController)
+		{
+			GameObject prefab = Prefabs.NewPrefab(inName);
+			NewChild<MeshRenderer>(prefab, "Body");
+			Ladybug_Script bug = prefab.AddComponent<Ladybug_Script>();
+			bug._animator = prefab.AddComponent<Animator>();
+			bug._animator.runtimeAnimatorController = inController;
+			return bug;
+		}
+
 		/// <summary>The popup set of a minigame root (step 2).</summary>
 		public static MiniGamePopupUIManager AddMiniGamePopups(GameObject inRoot)
 		{

@@ -87,9 +87,28 @@ public partial class SharedUtils
 			yield return null;
 		}
 
-		MiniGames.MiniGameBase.baseInstance.MiniGameInit();
+		_initialisedGame = MiniGames.MiniGameBase.baseInstance;
+		_initialisedGame.MiniGameInit();
 		// The game is ready for its start message: a game the server runs answers with it ("ms").
 		MinigameXtHandler.Start(inDef.defID);
+	}
+
+	private static MiniGames.MiniGameBase _initialisedGame;
+
+	/// <summary>
+	/// A game that the server started without this client's join (an accepted PVP invite, a joined
+	/// hosted game: the server's room join "rj", then its start "ms") is set up like a launched one
+	/// (MiniGameInit) once its level is in, before the start reaches it; a game set up already is
+	/// left alone.
+	/// </summary>
+	public static void InitServerStartedMiniGame()
+	{
+		MiniGames.MiniGameBase game = MiniGames.MiniGameBase.baseInstance;
+		if (game != null && game != _initialisedGame && game.IsManagedStarted && _joiningMiniGame == null)
+		{
+			_initialisedGame = game;
+			game.MiniGameInit();
+		}
 	}
 
 	#endregion

@@ -1,5 +1,5 @@
 // Stand-in for the game engine's Animator and controllers (not the engine): parameters and the last played state per layer are
-// remembered and the state's time advances in game time; there is no state machine and nothing is drawn.
+// remembered and the state's time advances in game time; a controller's trigger may lead to a state (SetTriggerState), there is no other state machine and nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +14,9 @@ namespace UnityEngine
         public virtual AnimationClip[] animationClips => (AnimationClip[])clips.Clone();
         // For the start and tests: the clips this controller stands for.
         public void SetClips(params AnimationClip[] value) => clips = value ?? new AnimationClip[0];
+        // For the start: the state a trigger leads to (the controller's transitions on a trigger).
+        internal readonly Dictionary<string, string> triggerStates = new Dictionary<string, string>();
+        public void SetTriggerState(string trigger, string state) => triggerStates[trigger] = state;
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -128,7 +131,11 @@ namespace UnityEngine
         void Set(string name, AnimatorControllerParameterType type, float v) => values[name] = new Param { type = type, value = v };
         float Get(string name) => values.TryGetValue(name, out var p) ? p.value : 0f;
 
-        public void SetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 1f);
+        public void SetTrigger(string name)
+        {
+            Set(name, AnimatorControllerParameterType.Trigger, 1f);
+            if (runtimeAnimatorController != null && runtimeAnimatorController.triggerStates.TryGetValue(name, out var state)) Enter(state, 0, 0f, 0f);
+        }
         public void SetTrigger(int id) => SetTrigger(NameOf(id));
         public void ResetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 0f);
         public void ResetTrigger(int id) => ResetTrigger(NameOf(id));

@@ -7,6 +7,7 @@ using GameServerStandIn;
 using GameStart;
 using SmartFoxClientAPI;
 using MiniGames;
+using MiniGames.FourGem;
 using MiniGames.PVPHotAirBalloon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -107,6 +108,66 @@ namespace Game.Tests.MiniGames
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 250));
 			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 			Assert.True(game.GameHasEnded);
+		}
+
+		/// <summary>Alice's finger on a FourGem column: down over it on the game's camera, then up.</summary>
+		private void AliceDropsInColumn(FourGemGameManager inGame, int inColumn)
+		{
+			Vector3 over = inGame.gameCamera.WorldToScreenPoint(new Vector3(inColumn - 3, 0f, 0f));
+			Input.SetMouse(over, 0, true);
+			Wait(() => true);
+			Player.Step();
+			Input.SetMouse(over, 0, false);
+			Player.Step();
+		}
+
+		[Fact]
+		public void AFourGemRoundOfTwoPlayersIsWonByTheFirstLineOfFourAndPaysTheWinner()
+		{
+			InTheHubWithBob();
+			int gems = _server.GetAccount("Alice").Gems;
+
+			// Bob invites Alice to FourGem; she accepts. The server's start sets up her game (it
+			// asks for the players); both are ready once the instructions close: Bob (seat 0) plays.
+			Bob("mp", "90113", "0", "Alice");
+			UI_Popup_GameInvite invite = null;
+			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
+			invite.BtnClicked_Accept();
+			Assert.True(Wait(() => MiniGameBase.baseInstance is FourGemGameManager && !CoreLoadingManager.IsLoading));
+			FourGemGameManager game = (FourGemGameManager)MiniGameBase.baseInstance;
+			Bob("mm", "90113", "init");
+			Assert.True(BobGets("mm", d => d[2] == "init" && d.Contains("Alice") && d.Contains("Bob")));
+			Bob("mm", "90113", "ready");
+			Assert.True(BobGets("mm", d => d[2] == "round" && d[3] == "0"));
+
+			// Bob drops in columns 0, 0, 1, 1; Alice four times in column 6, each once the
+			// other's bug has landed on both boards. A drop out of turn is refused.
+			string[] bob = { "0", "0", "1", "1" };
+			for (int turn = 0; turn < 4; turn++)
+			{
+				_bobGot.Clear();
+				Bob("mm", "90113", "mark", bob[turn]);
+				Assert.True(BobGets("mm", d => d[2] == "mark" && d[4] == bob[turn]));
+				Bob("mm", "90113", "markdone");
+				if (turn == 0)
+				{
+					Bob("mm", "90113", "mark", "3");
+					Assert.True(BobGets("mm", d => d[2] == "invalid" && d[7] == "1"));
+				}
+				// Her turn (its timer runs) once Bob's bug has landed on her board.
+				Assert.True(Wait(() => game._turnTimer > 0f));
+				AliceDropsInColumn(game, 6);
+				Assert.True(BobGets("mm", d => d[2] == "mark" && d[3] == "1" && d[4] == "6"));
+				Bob("mm", "90113", "markdone");
+				Assert.True(Wait(() => game._turnTimer < 0f || game.winCondition != EWinCondition.NOT_AVAILABLE));
+			}
+
+			// Her fourth makes a line of four: both are told she won with its cells; she wins and
+			// is paid the win (the round took over 15 s: the full 100 gems), and her end popup shows.
+			Assert.True(BobGets("mm", d => d[2] == "mark" && d[5] == "1" && d.Skip(7).Take(8).SequenceEqual(new[] { "6", "0", "6", "1", "6", "2", "6", "3" })));
+			Assert.True(Wait(() => game.winCondition == EWinCondition.SUCCESS));
+			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + (game.GameTime > 15f ? 100 : 50)));
+			Assert.True(Wait(() => game.uiManager.groupEndGamePopup.activeSelf));
 		}
 
 		[Fact]
