@@ -18,7 +18,8 @@ namespace GameStart
 	///
 	///   windows                         the open windows and the current level
 	///   call CLASS METHOD [ARG ...]     calls a method of the open object of that class (a static
-	///                                   one when the class has none); MEMBER may be a dotted path
+	///                                   one when the class has none; CLASS@N: its N-th object);
+	///                                   MEMBER may be a dotted path
 	///   set CLASS MEMBER VALUE...       sets a field or property (an input's or label's text)
 	///   get CLASS MEMBER                prints a field or property (a list's items)
 	///   click CLASS CHILD               clicks the child object of that name (UICamera.Click)
@@ -205,9 +206,17 @@ namespace GameStart
 			return names[names.Length - 1];
 		}
 
-		/// <summary>The open window of the class, else its first active object, else the class itself (for static members).</summary>
+		/// <summary>
+		/// The open window of the class, else its first active object, else the class itself (for
+		/// static members); CLASS@N is the class's N-th object (from 0, in the order they were made).
+		/// </summary>
 		private static object FindObject(string inClass)
 		{
+			int at = inClass.IndexOf('@');
+			if (at > 0)
+			{
+				return UnityEngine.Object.FindObjectsOfType(FindType(inClass.Substring(0, at)))[int.Parse(inClass.Substring(at + 1))];
+			}
 			Type type = FindType(inClass);
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
 			{

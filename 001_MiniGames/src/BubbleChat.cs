@@ -2,8 +2,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The canned (bubble) phrases, in categories, for world chat and for mail (Jag). Each mode reads
-/// one list of the List chart whose refs are the category lists; a category list's localized name
-/// is its entry 0 and its refs are the phrases (localization def IDs), entries 1..n. A phrase is
+/// one list of the List chart whose refs are the category lists; a category list's refs are the
+/// category's name (entry 0) and its phrases (entries 1..n), all localization def IDs, as the
+/// bubble-chat window reads them. A phrase is
 /// sent as its localization def ID, so every player reads it in their own language.
 /// </summary>
 public static class BubbleChat
@@ -58,10 +59,7 @@ public static class BubbleChat
 							{
 								continue;
 							}
-							List<string> ids = new List<string>();
-							ids.Add(category.localizedNameID);
-							ids.AddRange(category.refs);
-							_categories.Add(ids.ToArray());
+							_categories.Add(category.refs.ToArray());
 						}
 					}
 				}

@@ -43,6 +43,8 @@ namespace GameServerStandIn
             public readonly Dictionary<string, int> Members = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
             /// <summary>Invited player's name → the member who invited him.</summary>
             public readonly Dictionary<string, string> Invites = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            /// <summary>Name of a player who asked to join the locked pack → when he asked (unix seconds).</summary>
+            public readonly Dictionary<string, long> Requests = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
         }
 
         // PackResponse values.
@@ -205,7 +207,8 @@ namespace GameServerStandIn
                     Gift gift = Gifts(a).FirstOrDefault(g => g.Id.ToString() == P(p, 0));
                     if (gift == null) return true;
                     Gifts(a).Remove(gift);
-                    if (P(p, 1) != "1") return true;
+                    // declined: the gifts left, as the list the program replaces its own with
+                    if (P(p, 1) != "1") { s.Send(Answer("gl", GiftList(Gifts(a)))); return true; }
                     var item = new Item { InvId = a.NextInvId++, Kind = GiftKinds[gift.Type], DefId = gift.DefId };
                     Hold(a).Items.Add(item);
                     s.Send(Answer("gr", gift.Id.ToString(), item.InvId.ToString()));

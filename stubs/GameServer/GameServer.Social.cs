@@ -52,13 +52,13 @@ namespace GameServerStandIn
         }
 
         // A room's public message ("S": the text, "%", the chat type, as the client sends chat)
-        // goes to everyone in the room, the sender too, as "uc" from the sender.
+        // goes to everyone in the room who has not blocked the sender, the sender too, as "uc" from the sender.
         void HandlePublicMessage(Session s, string inMessage)
         {
             int cut = inMessage.LastIndexOf('%');
             if (s.Account == null || s.Room == null || cut < 0) return;
             string[] chat = Answer("uc", s.SfsId.ToString(), inMessage.Substring(0, cut), inMessage.Substring(cut + 1));
-            foreach (var o in Others(s)) o.Send(chat);
+            foreach (var o in Others(s).Where(o => !Social(o.Account).Blocked.Contains(s.Account.Name, StringComparer.OrdinalIgnoreCase))) o.Send(chat);
             s.Send(chat);
         }
 

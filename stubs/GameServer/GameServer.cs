@@ -34,6 +34,8 @@ namespace GameServerStandIn
         public int Gems = 100;
         public int Sapphires;
         public int Tickets;
+        /// <summary>The program's AccountType: 0 a non-member (as every account starts).</summary>
+        public int AccountType;
         public int NextInvId = 1;
         public List<Avatar> Avatars = new List<Avatar>();
         public Dictionary<string, int> UserVars = new Dictionary<string, int>();
@@ -368,7 +370,7 @@ namespace GameServerStandIn
             p["dbUserId"] = a.DbId;
             p["sfsUserId"] = inSession.SfsId;
             p["uuid"] = "uuid-" + a.DbId;
-            p["accountType"] = 0;
+            p["accountType"] = a.AccountType;
             p["isGuest"] = a.IsGuest ? 1 : 0;
             p["userNameStatus"] = a.IsGuest ? 0 : 2;
             p["pendingFlags"] = a.PendingFlags;

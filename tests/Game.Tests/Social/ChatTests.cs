@@ -1,85 +1,41 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xt;
 using Xunit;
 
 namespace Game.Tests.Social
 {
     /// <summary>
-    /// Chat: typed text through the program's local word filter (ChatManager over the Chat chart),
-    /// the canned bubble phrases (BubbleChat over the List chart), and chat coming back from the
-    /// room ("uc") as typed, bubble and emote messages.
+    /// Chat offline: typed text through the program's local word filter (ChatManager over the
+    /// shipped Chat chart and the super-naughty words of the Global chart), and the player's own
+    /// typed line in the start's chat history.
     /// </summary>
     public class ChatTests
     {
-        internal static void LoadCharts()
-        {
-            var global = ScriptableObject.CreateInstance<GlobalChartData>();
-            global.LoadCSV("DefID,Name,Int,Float,String,Bool\n17457,ChatMaxLength,80,,,\n27288,JagMaxLength,80,,,\n"
-                + "90001,SuperNaughtyWords,,,\"badword,worse\",\n");
-            global.SetInstance();
-            var words = ScriptableObject.CreateInstance<ChatChartData>();
-            words.LoadCSV("DefID,Name,Weight,UsageFlags,Misspellings\nhello,,10,0,helo\nfriend,,5,0,\nhi,,5,0,\n");
-            words.SetInstance();
-            var lists = ScriptableObject.CreateInstance<ListChartData>();
-            lists.LoadCSV("DefID,Name,LocalizedNameRef,Refs,Strings\n29413,BubbleCategories,-1,\"ListChartData,29414\",\n"
-                + "29414,Greetings,5001,\"LocalizationChartData,5002,5003\",\n");
-            lists.SetInstance();
-            var text = ScriptableObject.CreateInstance<LocalizationChartData>();
-            text.LoadCSV("DefID,Name,String\n5001,Greet,Greetings\n5002,Hi,Hi there!\n5003,Bye,See you!\n");
-            text.SetInstance();
-        }
-
         [Fact]
         public void TypedChatIsFilteredLocallyAndBlockedWordsAreFlagged()
         {
-            Player.Reset();
-            CoreMessageManager.ClearListeners();
-            LoadCharts();
-            ChatManager chat = ChatManager.instance;
+            Screens.ScreenWorld.Boot();
+            try
+            {
+                ChatManager chat = ChatManager.instance;
+                List<ChatManager.ChatWordValidationResult> ok = chat.AdjustText("Helo friend!", 12, true, CommunicationMethod.Chat);
+                Assert.Equal(new[] { "Hello", "friend!" }, ok.Select(r => r.text));
+                Assert.All(ok, r => Assert.Equal(ChatAdjustResult.Valid, r.result));
 
-            List<ChatManager.ChatWordValidationResult> ok = chat.AdjustText("Helo friend!", 12, true, CommunicationMethod.Chat);
-            Assert.Equal(new[] { "Hello", "friend!" }, ok.Select(r => r.text));
-            Assert.All(ok, r => Assert.Equal(ChatAdjustResult.Valid, r.result));
+                List<ChatManager.ChatWordValidationResult> unknown = chat.AdjustText("hi zqxjv", 8, true, CommunicationMethod.Chat);
+                Assert.Equal(ChatAdjustResult.Invalid, unknown[1].result);
 
-            List<ChatManager.ChatWordValidationResult> unknown = chat.AdjustText("hi zqxjv", 8, true, CommunicationMethod.Chat);
-            Assert.Equal(ChatAdjustResult.Invalid, unknown[1].result);
-
-            List<ChatManager.ChatWordValidationResult> blocked = chat.AdjustText("hi badword", 10, true, CommunicationMethod.Chat);
-            Assert.Single(blocked);
-            Assert.Equal(ChatAdjustResult.SuperNaughty, blocked[0].result);
-        }
-
-        [Fact]
-        public void BubblePhrasesAndChatFromTheRoom()
-        {
-            Player.Reset();
-            CoreMessageManager.ClearListeners();
-            UserInfo.Clear();
-            LoadCharts();
-            BubbleChat.Init();
-            Assert.Equal(1, BubbleChat.Chat.CategoryCount);
-            Assert.Equal(new[] { "5001", "5002", "5003" }, BubbleChat.Chat.GetCategoryDefIds(0));
-            Assert.Equal("5003", BubbleChat.Chat.GetLocalizationDefId(0, 2));
-            Assert.Equal("5001", BubbleChat.Chat.GetLocalizationDefId(-1, 0));
-            Assert.Equal("Greetings", BubbleChat.Chat.GetString(-1, 0));
-            Assert.Equal("Hi there!", BubbleChat.Jag.GetString("0,1"));
-
-            // uc: user 7 says something typed, then a bubble phrase, then an emote.
-            var typed = new List<string>();
-            var bubbles = new List<string>();
-            var emotes = new List<ChatEmoteMessage>();
-            CoreMessageManager.AddListener<ChatTypedMessage>("Network.uct", m => typed.Add(m.TypedMessage), "7");
-            CoreMessageManager.AddListener<ChatBubbleMessage>("Network.ucb", m => bubbles.Add(m.GetMessage()), "7");
-            CoreMessageManager.AddListener<ChatEmoteMessage>("Network.AvatarShowEmote", m => emotes.Add(m), "7");
-            XtRouter.OnStringMessage(new[] { "uc", "-1", "7", "hello friend", ((int)ChatType.Safe).ToString() });
-            XtRouter.OnStringMessage(new[] { "uc", "-1", "7", "5002", ((int)ChatType.Bubble).ToString() });
-            XtRouter.OnStringMessage(new[] { "uc", "-1", "7", "3001", ((int)ChatType.Emote).ToString() });
-            XtRouter.OnStringMessage(new[] { "uc", "-1", "8", "not for 7", ((int)ChatType.Safe).ToString() });
-            Assert.Equal(new[] { "hello friend" }, typed);
-            Assert.Equal(new[] { "Hi there!" }, bubbles);
-            Assert.Single(emotes);
+                List<ChatManager.ChatWordValidationResult> blocked = chat.AdjustText("hi badword", 10, true, CommunicationMethod.Chat);
+                Assert.Single(blocked);
+                Assert.Equal(ChatAdjustResult.SuperNaughty, blocked[0].result);
+            }
+            finally
+            {
+                Screens.ScreenWorld.Leave();
+            }
         }
 
         [Fact]
@@ -105,20 +61,28 @@ namespace Game.Tests.Social
             }
         }
     }
-    /// <summary>Typed chat on the server stand-in: the room hears it, and so does the sender.</summary>
+    /// <summary>
+    /// Chat on the server stand-in with Bob in the room: typed chat, the bubble chat window's
+    /// phrases and the emotes window's emotes reach the room; a player who blocked Bob no longer
+    /// hears him.
+    /// </summary>
     public class RoomChatTests : System.IDisposable
     {
         readonly SocialWorld _world = new SocialWorld();
 
         public void Dispose() { _world.Dispose(); }
 
-        [Fact]
-        public void TypedChatReachesTheRoomAndComesBackToTheSender()
+        void BobJoinsAlice()
         {
-            _world.EnterHub();
             _world.BobLogsIn();
             _world.Bob("rj", RoomManager.instance.CurrentRoomName, "0");
             Assert.True(_world.BobGets("rj"));
+        }
+
+        [Fact]
+        public void TypedChatReachesTheRoomAndComesBackToTheSender()
+        {
+            BobJoinsAlice();
             string me = UserInfo.Me.User.sfsUserId.ToString();
             var typed = new List<string>();
             CoreMessageManager.AddListener<ChatTypedMessage>("Network.uct", m => typed.Add(m.TypedMessage), me);
@@ -126,6 +90,49 @@ namespace Game.Tests.Social
             ChatXtHandler.SendTypedChatMessage("hello friend");
             Assert.True(_world.BobGets("uc", d => d[2] == me && d[3] == "hello friend" && d[4] == ((int)ChatType.Safe).ToString()));
             Assert.True(_world.Wait(() => typed.Contains("hello friend")));
+        }
+
+        [Fact]
+        public void PhrasesAndEmotesFromTheirWindowsReachTheRoom()
+        {
+            BobJoinsAlice();
+            string me = UserInfo.Me.User.sfsUserId.ToString();
+            UI_HUD.instance.BtnClicked_BubbleChat();
+            UI_Btn_ChatBubble02 phrase = null;
+            Assert.True(_world.Wait(() => (phrase = Object.FindObjectsOfType<UI_Btn_ChatBubble02>().FirstOrDefault(b => b.MessageOrDefID == "71103")) != null));
+            Assert.Equal(8, Object.FindObjectsOfType<UI_Btn_ChatBubble02>().Length);
+            phrase.BtnClicked_ChatBubble();
+            Assert.True(_world.BobGets("uc", d => d[2] == me && d[3] == "71103" && d[4] == ((int)ChatType.Bubble).ToString()));
+
+            // Bob's phrase reaches Alice in her own language.
+            var bubbles = new List<string>();
+            CoreMessageManager.AddListener<ChatBubbleMessage>("Network.ucb", m => bubbles.Add(m.GetMessage()));
+            _world.BobSays("71102", ChatType.Bubble);
+            Assert.True(_world.Wait(() => bubbles.Contains("Hi there!")));
+
+            UI_HUD.instance.BtnClicked_Emotes();
+            UI_Btn_Emoticon emote = null;
+            Assert.True(_world.Wait(() => (emote = Object.FindObjectOfType<UI_Btn_Emoticon>()) != null));
+            Assert.Equal(3, Object.FindObjectsOfType<UI_Btn_Emoticon>().Length);
+            emote.Emote();
+            Assert.True(_world.BobGets("uc", d => d[2] == me && d[4] == ((int)ChatType.Emote).ToString() && d[3].StartsWith("712")));
+        }
+
+        [Fact]
+        public void ABlockedPlayerIsNotHeard()
+        {
+            BobJoinsAlice();
+            var typed = new List<string>();
+            CoreMessageManager.AddListener<ChatTypedMessage>("Network.uct", m => typed.Add(m.TypedMessage));
+            BuddyXtHandler.RequestBuddyBlock("Bob");
+            Assert.True(_world.Wait(() => _world.Buddies.IsBlocked("Bob")));
+            _world.BobSays("hello", ChatType.Safe);
+            Assert.True(_world.BobGets("uc", d => d[3] == "hello"));
+            BuddyXtHandler.RequestBuddyUnblock("Bob");
+            Assert.True(_world.Wait(() => !_world.Buddies.IsBlocked("Bob")));
+            _world.BobSays("friend", ChatType.Safe);
+            Assert.True(_world.Wait(() => typed.Contains("friend")));
+            Assert.Equal(new[] { "friend" }, typed);
         }
     }
 }

@@ -1,3 +1,4 @@
+using FENSANOR.NGUI;
 using Game.Tests.DenShop;
 using Xunit;
 
@@ -6,8 +7,9 @@ namespace Game.Tests.Social
     /// <summary>
     /// Gifts on the server stand-in: a code redeemed as the code window does ("gc"), its gift pushed
     /// ("gp") and redeemed as the gift popup does ("gr" → the item in the inventory), then the same
-    /// code again and an unknown one; the daily gift asked as the gift calendar does ("gd"): today's
-    /// gift of its chart, pushed as a gift and its user var bit set, only once.
+    /// code again and an unknown one; a gift declined in its popup ("gr" refused → "gl" without it);
+    /// the daily gift opened in the gift calendar ("gd"): today's gift of its chart, pushed as a
+    /// gift and its user var bit set, only once.
     /// </summary>
     public class GiftTests : System.IDisposable
     {
@@ -41,23 +43,40 @@ namespace Game.Tests.Social
         }
 
         [Fact]
-        public void TodaysGiftIsGivenOnce()
+        public void TodaysGiftIsOpenedFromTheCalendarOnce()
         {
             DailyGiftDef today = DailyGiftChartData.GetDailyGiftForToday();
             Assert.False(UserInfo.Me.HasRedeemedDailyGift(today));
             DailyGiftMessage daily = null;
             CoreMessageManager.AddListener<DailyGiftMessage>("Network.gd", m => daily = m);
-            GiftXtHandler.RedeemDailyGift();
+            UI_HUD.instance.BtnClicked_DailyGifts();
+            UI_Btn_DailyGift gift = null;
+            Assert.True(_world.Wait(() => (gift = UnityEngine.Object.FindObjectOfType<UI_Btn_DailyGift>()) != null && gift.state == UI_Btn_DailyGift.State.UNCOLLECTED));
+            gift.BtnCLicked();
             Assert.True(_world.Wait(() => daily != null && UserInfo.Me.HasRedeemedDailyGift(today) && UserInfo.Me.gifts.Count == 1));
             Assert.True(daily.Success);
-            GiftInfo gift = Assert.Single(UserInfo.Me.gifts.Values);
-            Assert.Equal(GiftFromType.DailyGift, gift.fromType);
-            Assert.Equal(today.denAccessoryDefId, gift.itemDefId);
+            GiftInfo given = Assert.Single(UserInfo.Me.gifts.Values);
+            Assert.Equal(GiftFromType.DailyGift, given.fromType);
+            Assert.Equal(today.denAccessoryDefId, given.itemDefId);
+            Assert.True(_world.Wait(() => AJPWWindowManager.GetWindow<UI_Popup_Gift>("UI_Popup_Gift") != null));
 
             daily = null;
             GiftXtHandler.RedeemDailyGift();
             Assert.True(_world.Wait(() => daily != null));
             Assert.False(daily.Success);
+        }
+
+        [Fact]
+        public void ADeclinedGiftIsGone()
+        {
+            _world.Server.GiveGift("Alice", (int)InventoryType.DenAccessory, "9501", (int)GiftFromType.Moderator);
+            UI_Popup_Gift popup = null;
+            Assert.True(_world.Wait(() => (popup = AJPWWindowManager.GetWindow<UI_Popup_Gift>("UI_Popup_Gift")) != null && popup.IsOpen));
+            Assert.Single(UserInfo.Me.gifts);
+            popup.OnCancelButton();
+            Assert.True(_world.ServerGot("gr", r => r[3] == "0"));
+            Assert.True(_world.Wait(() => UserInfo.Me.gifts.Count == 0));
+            Assert.Empty(UserInfo.Me.User.denAccessories);
         }
     }
 

@@ -7,7 +7,7 @@ namespace Game.Tests.Social
     /// Moderation on the server stand-in: a typed line that the local filter blocks is reported as
     /// the chat window does ("fsnw"), and a player is reported ("fr") as the report window does; the
     /// moderators' forced re-login announcement ("ua") reaches the program's handler; a discipline
-    /// ("fd") and a chat warning ("fw") wait, as the router holds them, until a level is in.
+    /// ("fd") and a chat warning ("fw") wait, as the router holds them, while a level loads.
     /// </summary>
     public class ModerationTests : System.IDisposable
     {
@@ -18,30 +18,34 @@ namespace Game.Tests.Social
         [Fact]
         public void ABlockedWordAndAPlayerReportReachTheServer()
         {
-            ChatTests.LoadCharts();
-            List<ChatManager.ChatWordValidationResult> result = ChatManager.instance.AdjustText("hi worse", 8, true, CommunicationMethod.Chat);
+            List<ChatManager.ChatWordValidationResult> result = ChatManager.instance.AdjustText("hi worseword", 12, true, CommunicationMethod.Chat);
             Assert.Equal(ChatAdjustResult.SuperNaughty, result[0].result);
-            FacilitatorXtHandler.SaidSuperNaughtyWord("hi worse");
-            Assert.True(_world.ServerGot("fsnw", r => r[2] == "hi worse"));
+            FacilitatorXtHandler.SaidSuperNaughtyWord("hi worseword");
+            Assert.True(_world.ServerGot("fsnw", r => r[2] == "hi worseword"));
 
             FacilitatorXtHandler.ReportPlayer("Bob", ReportPlayerRule.Bully);
             Assert.True(_world.ServerGot("fr", r => r[2] == "Bob" && r[3] == ((int)ReportPlayerRule.Bully).ToString()));
         }
 
         [Fact]
-        public void DisciplineAndWarningsWaitForALevel()
+        public void DisciplineAndWarningsWaitWhileALevelLoads()
         {
             FacilitatorDisciplineMessage disciplined = null;
             FacilitatorWarningMessage warned = null;
-            CoreMessageManager.AddListener<FacilitatorDisciplineMessage>("Network.fd", m => disciplined = m);
-            CoreMessageManager.AddListener<FacilitatorWarningMessage>("Network.ucf", m => warned = m);
+            bool heardWhileLoading = false;
+            CoreMessageManager.AddListener<FacilitatorDisciplineMessage>("Network.fd", m => { disciplined = m; heardWhileLoading |= CoreLoadingManager.QueueMessages; });
+            CoreMessageManager.AddListener<FacilitatorWarningMessage>("Network.ucf", m => { warned = m; heardWhileLoading |= CoreLoadingManager.QueueMessages; });
+            // Alice goes to a party; while its level loads, the moderators act.
+            RoomManager.instance.LoadPartyLevel("71401", true);
+            Assert.True(_world.Wait(() => CoreLoadingManager.QueueMessages));
             _world.Server.Discipline("Alice", "fg", true, 600, (int)DisciplineReason.Scamming);
             _world.Server.Warn("Alice", (int)ChatSeverity.High, 5, (int)ChatTag.Bullying);
-            Assert.False(_world.Wait(() => disciplined != null || warned != null, 500));
+            Assert.True(CoreLoadingManager.QueueMessages);
             Assert.False(UserInfo.Me.IsTradeAndGiftingSuspended);
 
-            _world.EnterHub();
             Assert.True(_world.Wait(() => disciplined != null && warned != null));
+            Assert.False(heardWhileLoading);
+            Assert.Equal("71501", RoomManager.instance.CurrentLevelID);
             Assert.True(UserInfo.Me.IsTradeAndGiftingSuspended);
             Assert.Equal(ChatTag.Bullying, warned.ChatTag);
 

@@ -18,10 +18,7 @@ namespace Game.Tests.Social
 
         public PackTests()
         {
-            var go = new GameObject("packs");
-            _packs = go.AddComponent<PackManager>();
-            go.AddComponent<PackEventManager>();
-            Player.Run(3);
+            _packs = PackManager.instance;
         }
 
         public void Dispose() { _world.Dispose(); }
@@ -74,7 +71,6 @@ namespace Game.Tests.Social
         [Fact]
         public void AnInvitedBuddyJoinsIsPromotedAndKicked()
         {
-            _world.EnterHub();
             PackInfo pack = Create("Wolves");
             _world.BobLogsIn();
             PackManager.InviteBuddies(new List<BuddyInfo> { new BuddyInfo(UserInfo.Create("Bob", UserNameStatus.Moderated), OnlineStatus.ONLINE) });
@@ -93,7 +89,6 @@ namespace Game.Tests.Social
         [Fact]
         public void AnInviteIsShownAndRefused()
         {
-            _world.EnterHub();
             _world.BobLogsIn();
             _world.Bob("#pc", "1", "Bobcats", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9");
             Assert.True(_world.BobGets("#pc", d => d[2] == "1"));
@@ -110,7 +105,6 @@ namespace Game.Tests.Social
         [Fact]
         public void PackChatGemTreeAndLeaving()
         {
-            _world.EnterHub();
             PackInfo pack = Create("Wolves");
             _world.BobLogsIn();
             _world.Bob("#pj", pack.packId.ToString());
@@ -140,13 +134,19 @@ namespace Game.Tests.Social
         }
 
         [Fact]
-        public void HideoutLootChest()
+        public void TheHideoutsLoyaltyChestGivesOnceADay()
         {
-            // #pla: the loyalty chest is ready, pushed by the server (no stand-in keeps loot).
-            SocialWorld.Push("#pla", "-1", "1", "1");
-            Assert.True(_packs.packLootAvailable);
-            _packs.LootChestRedeemed();
+            Create("Wolves");
+            // hj: the pack's hideout; the server tells its loyalty chest is ready (#pla)
+            RoomManager.instance.LoadHideoutLevel();
+            Assert.True(_world.Wait(() => RoomManager.instance.CurrentLevelID == "45959" && !CoreLoadingManager.IsLoading && _packs.packLootAvailable));
+            int gems = UserInfo.Me.Gems;
+            _packs.RedeemLootChest();
+            Assert.True(_world.Wait(() => UserInfo.Me.Gems > gems));
             Assert.False(_packs.packLootAvailable);
+            _packs.RedeemLootChest();
+            Assert.True(_world.Wait(() => _world.Server.Received.FindAll(r => r[1] == "#pcl").Count == 2));
+            Assert.Equal(UserInfo.Me.Gems, _world.Server.GetAccount("Alice").Gems);
         }
     }
 }

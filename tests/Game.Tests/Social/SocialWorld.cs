@@ -5,6 +5,8 @@ using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using GameServerStandIn;
+using GameStart;
+using FENSANOR.NGUI;
 using LitJson;
 using SmartFoxClientAPI;
 using UnityEngine;
@@ -13,9 +15,10 @@ using Xunit;
 namespace Game.Tests.Social
 {
     /// <summary>
-    /// The running program for the social jobs: the managers the start makes (BuddyManager and
-    /// JagManager beside them), logged in as "Alice" to the server stand-in on free loopback ports.
-    /// "Bob" is another player on the same server, a bare socket client the test drives.
+    /// The running program for the social jobs, as the start runs it online: the server stand-in on
+    /// free loopback ports, the start's scenes and prefabs, logged in as "Alice" through the login
+    /// menu and in the hub. "Bob" is another player on the same server, a bare socket client the
+    /// test drives.
     /// </summary>
     public class SocialWorld : IDisposable
     {
@@ -28,26 +31,26 @@ namespace Game.Tests.Social
         public SocialWorld()
         {
             Server = Network.ServerStandIn.StartClean();
-            Server.CreateAccount("Alice", "secret");
-            Server.CreateAccount("Bob", "secret");
-
-            var go = new GameObject("managers");
-            go.AddComponent<GlobalSettingsManager>();
-            go.AddComponent<NetworkManager>();
-            go.AddComponent<RealServerManager>();
-            go.AddComponent<FakeServerManager>();
-            go.AddComponent<AccountListManager>();
-            go.AddComponent<RoomManager>();
-            go.AddComponent<AJPWWindowManager>();
-            Jags = go.AddComponent<JagManager>();
-            go.AddComponent<AchievementManager>();
-            Buddies = new GameObject("BuddyManager").AddComponent<BuddyManager>();
-            Player.Run(3);
-            LoginStatus? status = null;
-            CoreMessageManager.AddListener("OnLogin", m => status = m.GetParam<LoginStatus>("status"));
-            NetworkManager.Login("Alice", "secret");
-            Assert.True(Wait(() => status != null));
-            Assert.Equal(LoginStatus.Success, status);
+            foreach (string name in new[] { "Alice", "Bob" })
+                Server.CreateAccount(name, "secret").Avatars.Add(new GameServerStandIn.Avatar { InvId = 1, DefId = "1", Name = name });
+            AssetBundle.assetResolver = Prefabs.Resolve;
+            Scenes.Register();
+            Scenes.CreateMain();
+            UI_Window_Account_Login login = null;
+            Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000));
+            login.BtnClicked_FirstPlay_LogIn();
+            login.UserName = "Alice";
+            login.Password = "secret";
+            Player.Run(2);
+            login.BtnClicked_LogIn();
+            Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 20000));
+            // The day's first login opens the daily gift calendar (over every other window): the player closes it.
+            UI_Window_DailyGifts calendar = null;
+            Assert.True(Wait(() => (calendar = AJPWWindowManager.GetWindow<UI_Window_DailyGifts>("UI_Window_DailyGifts")) != null && calendar.IsOpen));
+            calendar.Close();
+            Assert.True(Wait(() => !calendar.IsOpen));
+            Buddies = BuddyManager.instance;
+            Jags = JagManager.instance;
         }
 
         public void Dispose()
@@ -55,6 +58,7 @@ namespace Game.Tests.Social
             if (_bob != null) _bob.Disconnect();
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
             Server.Dispose();
+            AssetBundle.assetResolver = null;
         }
 
         /// <summary>Runs frames (pausing for the real sockets) until the condition holds.</summary>
@@ -69,13 +73,6 @@ namespace Game.Tests.Social
                 Thread.Sleep(3);
             }
             return inCondition();
-        }
-
-        /// <summary>Alice joins the hub's room and its level loads (what waits for a level then runs).</summary>
-        public void EnterHub()
-        {
-            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-            Assert.True(Wait(() => RoomManager.instance.CurrentLevelDef != null && !CoreLoadingManager.IsLoading));
         }
 
         /// <summary>Bob logs in (web login for his token, then the game zone).</summary>
@@ -104,6 +101,12 @@ namespace Game.Tests.Social
         {
             _bob.Disconnect();
             _bob = null;
+        }
+
+        /// <summary>Bob says something in his room (text or phrase def id, ChatType), as the client's chat does.</summary>
+        public void BobSays(string inText, ChatType inType)
+        {
+            _bob.SendPublicMessage(inText + "%" + (int)inType, -1);
         }
 
         /// <summary>Bob sends a request (command, parameters).</summary>

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The social part's scene objects: in Main the buddy viewer (the buddy card's and the buddy
+	/// confirm popup's avatar, shown through the avatar viewer's places); in the pack hideout (level
+	/// 45959, a den of its own kind) one statue a pack allegiance, which starts a pack of that
+	/// allegiance when touched.
+	/// </summary>
+	public static partial class Scenes
+	{
+		static partial void AddSocialScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
+		{
+			ioScenes.Add("PackHideout", (inRoot, inManager) =>
+			{
+				foreach (PackAlpha alpha in Enum.GetValues(typeof(PackAlpha)))
+				{
+					if (alpha != PackAlpha.ANY)
+					{
+						NewChild<Touchable_PackAllegiance>(inRoot, "Allegiance" + alpha).packAllegiance = alpha;
+					}
+				}
+			});
+		}
+
+		static partial void AddMainSocial(GameObject inUIRoot)
+		{
+			// Its own parts (the avatars it shows are spawned at run time).
+			GameObject viewerObject = new GameObject("UI_BuddyViewer");
+			viewerObject.SetActive(false);
+			UI_BuddyViewer viewer = viewerObject.AddComponent<UI_BuddyViewer>();
+			viewer.groupOnOff = NewChild(viewerObject, "OnOff");
+			viewer.buddyCardParent = NewChild(viewer.groupOnOff, "BuddyCard").transform;
+			viewer.buddyConfirmParent = NewChild(viewer.groupOnOff, "BuddyConfirm").transform;
+			viewer.buddyCardCamera = NewChild<Camera>(viewer.buddyCardParent.gameObject, "Camera");
+			viewer.buddyConfirmCamera = NewChild<Camera>(viewer.buddyConfirmParent.gameObject, "Camera");
+			GameObject sound = NewChild(viewerObject, "AvatarSpawnSound");
+			sound.AddComponent<AudioSource>().playOnAwake = false;
+			viewer.avatarSpawnSound = sound.AddComponent<CoreAudioSource>();
+			viewerObject.SetActive(true);
+		}
+	}
+}
