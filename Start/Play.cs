@@ -65,7 +65,7 @@ namespace GameStart
 			switch (verb)
 			{
 				case "windows":
-					foreach (AJPWWindow window in UnityEngine.Object.FindObjectsOfType<AJPWWindow>().Where(w => w.IsOpen))
+					foreach (MonoBehaviour window in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(IsOpen))
 					{
 						Say("open: " + window.GetType().Name + " (" + window.name + ")");
 					}
@@ -159,7 +159,7 @@ namespace GameStart
 					else
 					{
 						Type type = FindType(name);
-						Func<bool> open = () => UnityEngine.Object.FindObjectsOfType(type).OfType<AJPWWindow>().Any(w => w.IsOpen);
+						Func<bool> open = () => UnityEngine.Object.FindObjectsOfType(type).Any(IsOpen);
 						condition = what == "gone" ? (Func<bool>)(() => !open()) : open;
 					}
 					Say(RunUntil(condition, seconds) ? "done" : "timed out");
@@ -212,13 +212,19 @@ namespace GameStart
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
 			{
 				UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
-				object open = found.OfType<AJPWWindow>().FirstOrDefault(w => w.IsOpen);
+				object open = found.FirstOrDefault(IsOpen);
 				if (open != null || found.Length > 0)
 				{
 					return open ?? found[0];
 				}
 			}
 			return type;
+		}
+
+		/// <summary>An open window of either generation (AJPWWindow, or the older UIWindow such as the daily spin).</summary>
+		private static bool IsOpen(object inObject)
+		{
+			return inObject is AJPWWindow ? ((AJPWWindow)inObject).IsOpen : inObject is UIWindow && ((UIWindow)inObject).IsOpen;
 		}
 
 		private static Type FindType(string inName)

@@ -23,6 +23,7 @@ namespace GameStart
 		{
 			bool offline = args.Contains("--offline");
 			bool online = args.Contains("--online");
+			Scenes.DevMode = args.Contains("--dev");
 			int play = Array.IndexOf(args, "--play");
 			string script = play >= 0 && play + 1 < args.Length ? args[play + 1] : null;
 			GameServer server = null;

@@ -150,6 +150,7 @@ namespace GameStart
 			// Core, and the buddy manager its buddies are children of (set at run time).
 			GameObject core = new GameObject("Core");
 			Core main = core.AddComponent<Core>();
+			main.globalSettingsManager.devMode = DevMode;
 			// The skin manager's colour schemes A-E (buttons colour by them), plain white.
 			for (int i = 0; i < 5; i++)
 			{

@@ -1,10 +1,21 @@
 /// <summary>
-/// The offline server's screen answers: the XP ("#pp", pack points) that an action earns. The XP
-/// total is kept in the save; each level takes GlobalChartData's PointsPerLevel more points.
+/// The offline server's screen answers: the XP ("#pp", pack points) that an action earns (the XP
+/// total is kept in the save; each level takes GlobalChartData's PointsPerLevel more points) and a
+/// language change ("fl"), answered with the language asked for.
 /// </summary>
 public partial class FakeServerManager
 {
 	private const string POINTS_PER_LEVEL_ID = "45701";
+
+	partial void HandleScreens(string inCmd, string[] inParams, ref bool ioHandled)
+	{
+		int language;
+		if (!ioHandled && inCmd == "fl" && inParams.Length > 0 && int.TryParse(inParams[0], out language))
+		{
+			ioHandled = true;
+			Reply("fl", FROM_SERVER, language.ToString());
+		}
+	}
 
 	/// <summary>
 	/// Adds the XP of the PackPointsChartData row named after the request that earned it (e.g.

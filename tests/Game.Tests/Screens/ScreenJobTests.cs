@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENSANOR.NGUI;
+using GameStart;
 using UnityEngine;
 using Xunit;
 
@@ -117,61 +118,49 @@ namespace Game.Tests.Screens
 		{
 			string answer = (int.Parse(inGate.labelNum1.text) * int.Parse(inGate.labelNum2.text)).ToString();
 			GameObject slot = inGate.labelAnswer.gameObject;
-			if (slot.GetComponent<UIDragDropContainer>() == null) { slot.AddComponent<UIDragDropContainer>(); }
 			UI_ParentChallengeItem choice = inGate.gridChoices.GetComponentsInChildren<UI_ParentChallengeItem>().First(c => (c.label.text == answer) == inRight);
 			UICamera.Drag(choice.gameObject, new Vector2(0f, 120f), slot);
 			Player.Run(5);
 		}
 
 		[Fact]
-		public void WhatNextOpensTheWindowFromTheWindowChart()
+		public void WhatNextAfterTheTutorialShowsAfterTheNewsJournalAndItsGamesOptionOpensTheGamesWindow()
 		{
-			UserInfo.Me.SetUserVar("27872", 1);
-			SingletonManagerBase<GameUIManager>.instance.QueueWindow("UI_Popup_WhatNext");
+			// The version the tutorial's end sets, before the first world's popups: the news
+			// journal (JamaaJournalChartData) comes first, the what-next popup once it closes.
+			UserVarXtHandler.SetUserVar("27872", 1, true);
+			ScreenWorld.WaitOpen<UI_Window_JamaaJournal>("UI_Window_JamaaJournal").Close();
 			UI_Popup_WhatNext whatNext = ScreenWorld.WaitOpen<UI_Popup_WhatNext>("UI_Popup_WhatNext");
-			// The prefab's option: the games window, by its id in the window chart.
-			WindowDef games = WindowChartData.instance.defList.Find(d => d.defName == "UI_Window_Games");
-			whatNext.options = new[] { new UI_Popup_WhatNext.WhatNextOption { windowIdString = games.defID, levelID = "-1", locString = "-1", imageString = "-1" } };
-			whatNext.Open(true);
-			UI_Btn_WhatNext button = whatNext.grid.GetComponentInChildren<UI_Btn_WhatNext>();
-			button.BtnClicked();
+			UI_Btn_WhatNext[] buttons = whatNext.grid.GetComponentsInChildren<UI_Btn_WhatNext>();
+			Assert.Equal(whatNext.options.Length, buttons.Length);
+			UI_Btn_WhatNext games = buttons.First(b => b.label.text == LocalizationChartData.GetString("27874"));
+			UICamera.Click(games.gameObject);
 			Assert.NotNull(ScreenWorld.WaitOpen<UI_Window_Games>("UI_Window_Games"));
 			Assert.False(whatNext != null && whatNext.IsOpen);
 		}
 
 		[Fact]
-		public void DebugMenuShowsWhereTheCodeEnablesIt()
+		public void InADevelopmentBuildTheDebugMenuShowsAndHidesWithTheHudsButtonsAndItsSoundMixerListsACategorysSoundsAndItsSliderSetsTheVolumeTheyPlayAt()
 		{
-			GlobalSettingsManager.instance.devMode = true;
-			GameObject holder = new GameObject("debug holder");
-			GameObject menu = ScreenWorld.Child(holder, "UI_Debug");
-			menu.SetActive(false);
-			holder.AddComponent<EnableWhenDebug>().enableObj = menu;
-			Player.Run(3);
-			Assert.True(menu.activeSelf);
-		}
+			// The debug menu of the main scene, shown by its holder in a development build.
+			Scenes.DevMode = true;
+			try
+			{
+				ScreenWorld.Boot();
+			}
+			finally
+			{
+				Scenes.DevMode = false;
+			}
+			UI_Debug debug = UI_Debug.instance;
+			Assert.True(debug != null && debug.gameObject.activeInHierarchy);
+			debug.BtnCLicked_HUDOFF();
+			Assert.False(debug.groupOnOff.activeSelf);
+			Assert.True(UI_HUD.instance.groupDebugHUDOn.activeSelf);
+			UI_HUD.instance.DebugShowUI();
+			Assert.True(debug.groupOnOff.activeSelf);
 
-		[Fact]
-		public void TheDebugMenusSoundMixerListsACategorysSoundsAndItsSliderSetsTheVolumeTheyPlayAt()
-		{
-			// The UI_Debug prefab: the debug menu, with its sound mixer window (a UIWindow that opens
-			// when its button shows it) and the mixer's category list.
-			GameObject prefab = new GameObject("UI_Debug");
-			prefab.SetActive(false);
-			GameObject mixerRoot = ScreenWorld.Child(prefab, "UI_Window_SoundMixer");
-			mixerRoot.SetActive(false);
-			mixerRoot.AddComponent<UIPanel>();
-			mixerRoot.AddComponent<UIWindow>().OpenOnStart = true;
-			UI_Window_SoundMixer mixer = mixerRoot.AddComponent<UI_Window_SoundMixer>();
-			WindowClassMap.AddBlankParts(mixer);
-			WindowClassMap.AddBlankParts(mixer.categories);
-			UI_Debug debug = prefab.AddComponent<UI_Debug>();
-			debug.soundMixer = mixerRoot;
-			WindowClassMap.AddBlankParts(debug);
-
-			GlobalSettingsManager.instance.devMode = true;
-			new GameObject("debug holder").AddComponent<EnableWhenDebug>().enableObj = prefab;
-			Player.Run(3);
+			UI_Window_SoundMixer mixer = debug.soundMixer.GetComponent<UI_Window_SoundMixer>();
 			debug.BtnClicked_SoundMixer();
 			Player.Run(3);
 			Assert.Equal(ChartDataObject<AudioDef, AudioChartData>.instance.defList.Count, mixer.Sliders.Count);
@@ -187,7 +176,6 @@ namespace Game.Tests.Screens
 			{
 				// The prefab's slider calls the mixer's handler when it moves; the sound then plays at
 				// its new volume.
-				EventDelegate.Add(sfx.slider.onChange, new EventDelegate(sfx, "OnSliderChangedValue"));
 				sfx.slider.value = 0.5f;
 				sfx.BtnClicked_Play();
 				RuntimeAudioObject played = AudioManager.instance.GetActiveAudioObjectsWithDefID(def.defID).Single();

@@ -19,6 +19,7 @@ namespace Game.Tests.Screens
 			Player.Reset();
 			CoreMessageManager.ClearListeners();
 			PlayerPrefs.DeleteAll();
+			CoreLocalSaveManager.instance.DeleteAll();
 			UserInfo.Clear();
 			Logs.Clear();
 			Application.logMessageReceived -= OnLog;
@@ -55,15 +56,12 @@ namespace Game.Tests.Screens
 			return child;
 		}
 
-		/// <summary>Runs frames until the window with this id is registered and open.</summary>
+		/// <summary>Runs frames until the window with this id is registered and open; fails when it does not open.</summary>
 		public static T WaitOpen<T>(string inId, int inFrames = 600) where T : AJPWWindow
 		{
-			Player.RunUntil(() =>
-			{
-				T w = AJPWWindowManager.GetWindow<T>(inId);
-				return w != null && w.IsOpen;
-			}, inFrames);
-			return AJPWWindowManager.GetWindow<T>(inId);
+			T window = null;
+			Xunit.Assert.True(Player.RunUntil(() => (window = AJPWWindowManager.GetWindow<T>(inId)) != null && window.IsOpen, inFrames), inId + " did not open");
+			return window;
 		}
 
 		public static T Open<T>(string inId) where T : AJPWWindow

@@ -37,8 +37,11 @@ namespace Game.Tests.Screens
 			Assert.True(Player.RunUntil(() => UserInfo.Me.User.level == 1 && notify.tweenShow.localScale.x == 1.2f, 120));
 			Assert.Equal(0, UserInfo.Me.PointsTowardNext);
 
-			UI_Window_UserXP.OpenWindow();
-			Assert.Equal("100", ScreenWorld.WaitOpen<UI_Window_UserXP>("UI_Window_UserXP").labelMyPoints.text);
+			// The XP window (the own name bar's click) shows the total and one of its phrases (ListChartData 45549).
+			Avatar_Local.instance.ActorUI.OnNameBarClick();
+			UI_Window_UserXP xp = ScreenWorld.WaitOpen<UI_Window_UserXP>("UI_Window_UserXP");
+			Assert.Equal("100", xp.labelMyPoints.text);
+			Assert.Contains(xp.slideshow.GetComponentInChildren<UILabel>().text, ListChartData.GetLocalizedStringsFromListWithDefID("45549"));
 		}
 
 		[Fact]
@@ -46,14 +49,6 @@ namespace Game.Tests.Screens
 		{
 			UI_Window_DailySpin spin = null;
 			Assert.True(Player.RunUntil(() => (spin = WindowManager.GetWindow("UI_Window_DailySpin") as UI_Window_DailySpin) != null && spin.IsOpen, 600));
-			// The wheel's slots are the prefab's: one for each prize chest of the chart.
-			foreach (PrizeChestDef chest in ChartDataObject<PrizeChestDef, PrizeChestChartData>.instance.defList)
-			{
-				GameObject slot = ScreenWorld.Child(spin.wheel.gameObject, chest.defName);
-				slot.AddComponent<UISprite>();
-				spin.slots.Add(slot.AddComponent<UI_DailySpin_Slot>());
-				spin.slots[spin.slots.Count - 1].prizeChestDefID = chest.defID;
-			}
 			int gems = UserInfo.Me.Gems;
 			spin.BtnClicked_Spin();
 			Assert.True(Player.RunUntil(() => spin.labalTotalGemsEarned.text != string.Empty, 1500));
