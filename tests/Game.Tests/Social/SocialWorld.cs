@@ -44,9 +44,18 @@ namespace Game.Tests.Social
             Player.Run(2);
             login.BtnClicked_LogIn();
             Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 20000));
-            // The day's first login opens the daily gift calendar (over every other window): the player closes it.
+            // The day's first login opens the news, the daily spin and the daily gift calendar, one after
+            // the other: the player closes each, the calendar last.
             UI_Window_DailyGifts calendar = null;
-            Assert.True(Wait(() => (calendar = AJPWWindowManager.GetWindow<UI_Window_DailyGifts>("UI_Window_DailyGifts")) != null && calendar.IsOpen));
+            Assert.True(Wait(() =>
+            {
+                foreach (string id in new[] { "UI_Window_JamaaJournal", "UI_Window_DailySpin" })
+                {
+                    FENSANOR.NGUI.AJPWWindow shown = AJPWWindowManager.GetWindow<FENSANOR.NGUI.AJPWWindow>(id);
+                    if (shown != null && shown.IsOpen) shown.Close();
+                }
+                return (calendar = AJPWWindowManager.GetWindow<UI_Window_DailyGifts>("UI_Window_DailyGifts")) != null && calendar.IsOpen;
+            }));
             calendar.Close();
             Assert.True(Wait(() => !calendar.IsOpen));
             Buddies = BuddyManager.instance;
