@@ -19,6 +19,7 @@ namespace GameStart
 	///   windows                         the open windows and the current level
 	///   call CLASS METHOD [ARG ...]     calls a method of the open object of that class (a static
 	///                                   one when the class has none); MEMBER may be a dotted path
+	///                                   (a number picks a list's item)
 	///   set CLASS MEMBER VALUE...       sets a field or property (an input's or label's text)
 	///   get CLASS MEMBER                prints a field or property (a list's items)
 	///   click CLASS CHILD               clicks the child object of that name (UICamera.Click)
@@ -26,6 +27,7 @@ namespace GameStart
 	///   wait SECONDS                    runs frames
 	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
 	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input
+	///   touch X Y began|moved|ended     feeds one finger's touch
 	///   # ...                           a comment
 	/// </summary>
 	public static class Play
@@ -181,6 +183,9 @@ namespace GameStart
 					}
 					break;
 				}
+				case "touch":
+					Input.SetTouches(new Touch(0, new Vector2(float.Parse(Arg(1)), float.Parse(Arg(2))), (TouchPhase)Enum.Parse(typeof(TouchPhase), Arg(3), true)));
+					break;
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
 					break;
@@ -247,6 +252,12 @@ namespace GameStart
 
 		private static object GetMember(object inTarget, string inName)
 		{
+			int index;
+			if (inTarget is IList && int.TryParse(inName, out index))
+			{
+				// A list's item by its index (buttons.allButtons.1).
+				return ((IList)inTarget)[index];
+			}
 			Type type = inTarget is Type ? (Type)inTarget : inTarget.GetType();
 			object instance = inTarget is Type ? null : inTarget;
 			for (Type t = type; t != null; t = t.BaseType)

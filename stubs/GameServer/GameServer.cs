@@ -445,7 +445,7 @@ namespace GameServerStandIn
                     acc.IsGuest = true;
                     acc.PendingFlags = 0;
                     acc.WebToken = NewToken();
-                    acc.Avatars.Add(new Avatar { InvId = acc.NextInvId++, DefId = p[2], Name = p[3] + " " + p[4] + " " + p[5] });
+                    acc.Avatars.Add(new Avatar { InvId = acc.NextInvId++, DefId = p[2], Name = p[3] + "|" + p[4] + "|" + p[5] });
                     s.Send(Answer("lcg", "1", acc.Name, acc.WebToken));
                     return;
                 }
@@ -492,7 +492,7 @@ namespace GameServerStandIn
                     var av = a.Avatars.FirstOrDefault();
                     if (av == null) { av = new Avatar { InvId = a.NextInvId++ }; a.Avatars.Add(av); }
                     av.DefId = p[0];
-                    av.Name = p[1] + " " + p[2] + " " + p[3];
+                    av.Name = p[1] + "|" + p[2] + "|" + p[3];
                     a.PendingFlags &= ~NEEDS_FAST_PASS;
                     s.Send(Answer("afp", "1"));
                     return;
@@ -579,11 +579,13 @@ namespace GameServerStandIn
                 }
                 case "ab":
                 {
-                    // three name ids, avatar def id
-                    if (a == null || p.Length < 4) { s.Send(Answer("ab", "0")); return; }
-                    var av = new Avatar { InvId = a.NextInvId++, DefId = p[3], Name = p[0] + " " + p[1] + " " + p[2] };
+                    // three name ids, avatar def id: paid at the chart's price, refused when short
+                    var price = Row(KindCharts["avatar"], P(p, 3));
+                    if (a == null || p.Length < 4 || !Pay(a, price)) { s.Send(Answer("ab", "0")); return; }
+                    var av = new Avatar { InvId = a.NextInvId++, DefId = p[3], Name = p[0] + "|" + p[1] + "|" + p[2] };
                     a.Avatars.Add(av);
                     s.Send(Answer("ab", "1", av.InvId.ToString(), av.DefId, av.Name));
+                    s.Send(Answer("cu", Currency(price).ToString(), Balance(a, Currency(price)).ToString()));
                     return;
                 }
                 case "as":
@@ -600,7 +602,7 @@ namespace GameServerStandIn
                     int invId;
                     var av = a != null && p.Length > 3 && int.TryParse(p[0], out invId) ? a.Avatars.FirstOrDefault(x => x.InvId == invId) : null;
                     if (av == null) { s.Send(Answer("arn", "0")); return; }
-                    av.Name = p[1] + " " + p[2] + " " + p[3];
+                    av.Name = p[1] + "|" + p[2] + "|" + p[3];
                     var rename = Answer("arn", s.SfsId.ToString(), av.InvId.ToString(), av.Name);
                     s.Send(rename);
                     foreach (var o in Others(s)) o.Send(rename);

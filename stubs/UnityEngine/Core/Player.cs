@@ -1,4 +1,4 @@
-// Stand-in for the game engine's player loop (not the engine): frames, Time, message dispatch, Invoke, destruction.
+// Stand-in for the game engine's player loop (not the engine): frames (each enabled camera's scripts hear OnPostRender once it is drawn), Time, message dispatch, Invoke, destruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,6 +45,7 @@ namespace UnityEngine
                 if (OnFrame != null)
                     foreach (Action a in OnFrame.GetInvocationList())
                         try { a(); } catch (Exception e) { Report(e); }
+                Lifecycle.PostRender();
                 Lifecycle.FlushDestroys();
                 Coroutines.Run(Coroutines.Phase.EndOfFrame);
                 Lifecycle.FlushDestroys();
@@ -126,7 +127,7 @@ namespace UnityEngine
 
     internal static class Lifecycle
     {
-        internal enum M { Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause, OnApplicationFocus, Count }
+        internal enum M { Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause, OnApplicationFocus, OnPostRender, Count }
         static readonly Dictionary<Type, MethodInfo[]> tables = new Dictionary<Type, MethodInfo[]>();
         static readonly List<Component> live = new List<Component>();
         static readonly List<Component> pendingStart = new List<Component>();
@@ -234,6 +235,12 @@ namespace UnityEngine
         {
             foreach (var c in Live())
                 if (c.started && c.enabledCalled && !c.destroyed && Table(c.GetType())[(int)m] != null) Call(c, m);
+        }
+        // The frame is drawn: the scripts on each enabled camera's object hear OnPostRender.
+        internal static void PostRender()
+        {
+            foreach (var c in Live())
+                if (c.started && c.enabledCalled && !c.destroyed && Table(c.GetType())[(int)M.OnPostRender] != null && c.GetComponent<Camera>() is Camera cam && cam.isActiveAndEnabled) Call(c, M.OnPostRender);
         }
         internal static void BroadcastAll(M m, object arg)
         {

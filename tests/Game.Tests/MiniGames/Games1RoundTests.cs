@@ -371,7 +371,7 @@ namespace Game.Tests.MiniGames
 
 			// Play after play (25 gems each), the server's answer decides it: a loss brings the
 			// pay menu back; a win gives the machine's prize (offline: the chair, the one den item
-			// that is not a floor or a wall).
+			// that is not a floor or a wall, or one of the shipped clothes).
 			bool won = false;
 			for (int play = 1; play <= 30 && !won; play++)
 			{
@@ -389,7 +389,7 @@ namespace Game.Tests.MiniGames
 				Assert.True(Player.RunUntil(() => game.menuPopUp.activeSelf, 60));
 			}
 			Assert.True(won);
-			Assert.Contains(UserInfo.Me.User.denAccessories, d => d.def.defID == "9501");
+			Assert.True(UserInfo.Me.User.denAccessories.Exists(d => d.def.defID == "9501") || UserInfo.Me.User.avatarAccessories.Count == 1);
 		}
 
 		#endregion

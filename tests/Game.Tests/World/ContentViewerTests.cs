@@ -14,8 +14,8 @@ namespace Game.Tests.World
     /// The content viewers from the start's hub (offline): an e-book launched like a minigame from
     /// a book spot's button and the e-book shelf, the journey book (its tutorial and region pages, and
     /// an item found by photographing it), a facts button's window paging through its fact, a movie
-    /// screen that the HUD gives a button playing its movie, and the prize wheel that a mine-sweeper's exit opens. Windows whose
-    /// prefab parts the code reads get them through the bundle hook, as the world map test does.
+    /// screen that the HUD gives a button playing its movie (the program's e-book level, hub sign and
+    /// screen, window layouts and chart rows), and the prize wheel that a mine-sweeper's exit opens.
     /// </summary>
     public class ContentViewerTests : IDisposable
     {
@@ -61,45 +61,19 @@ namespace Game.Tests.World
             Assert.Equal("91190", RoomManager.instance.CurrentLevelID);
             Assert.Equal(ELevelType.MINIGAME, RoomManager.instance.CurrentLevelDef.levelType);
 
-            MiniGameBase.baseInstance.ExitGame();
+            // The level holds the book, its pages and its quiz; the book's close button goes back.
+            Assert.True(Player.RunUntil(() => EBookGAF.instance != null && EBookQuizGame.instance != null && EBookCamera3D.instance != null, 60));
+            Assert.Equal(6, EBookGAF.instance.pages.Length);
+            Assert.Equal("Where do wolves live together?", EBookQuizGame.instance.quiz[0].labelQuestion.text);
+            EBookCamera3D.instance.BtnClicked_Close();
             Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 600));
-        }
-
-        /// <summary>The journey book's prefab: two region pages, its tab template and its tutorial popup.</summary>
-        static GameObject JourneyBookPrefab()
-        {
-            GameObject root = new GameObject("UI_Window_Journeybook");
-            root.SetActive(false);
-            UI_Window_Journeybook book = root.AddComponent<UI_Window_Journeybook>();
-            WindowClassMap.AddBlankParts(book);
-            GameObject templates = ScreenWorld.Child(root, "Templates");
-            templates.SetActive(false);
-            foreach (string region in new[] { "990601", "990602" })
-            {
-                UI_JourneybookRegionPage page = ScreenWorld.Child(templates, "Page" + region).AddComponent<UI_JourneybookRegionPage>();
-                page.regionID = region;
-                WindowClassMap.AddBlankParts(page);
-                book.PagePrefabs.Add(page);
-            }
-            AJPWWindow tutorial = ScreenWorld.Child(root, "Tutorial").AddComponent<AJPWWindow>();
-            WindowClassMap.AddBlankParts(tutorial);
-            tutorial.gameObject.SetActive(false);
-            book.tutorialWindow = tutorial;
-            root.SetActive(true);
-            return root;
         }
 
         [Fact]
         public void TheJourneyBookShowsItsTutorialRecordsItsDismissalAndTurnsItsRegionPages()
         {
-            AddRows<JourneyBookRegionDef, JourneyBookRegionChartData>("DefID,Name,LocalizedName,RewardRef,PageImageRef\n"
-                + "990601,Jamaa,2552,990603,-1\n990602,Coral,2659,990603,-1\n");
-            AddRows<RewardDef, RewardChartData>("DefID,Name,TriggerUserVarRef,TriggerType,TriggerValue,TrackingUserVarRef,TrackingUserVarBit\n"
-                + "990603,RegionReward,990604,3,0,990604,0\n");
-            var resolver = AssetBundle.assetResolver;
-            AssetBundle.assetResolver = (bundle, name, type) => name == "UI_Window_Journeybook" ? JourneyBookPrefab() : resolver(bundle, name, type);
-            UI_Window_Journeybook book = ScreenWorld.Open<UI_Window_Journeybook>("UI_Window_Journeybook");
-            AssetBundle.assetResolver = resolver;
+            GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_Journeybook"));
+            UI_Window_Journeybook book = ScreenWorld.WaitOpen<UI_Window_Journeybook>("UI_Window_Journeybook");
             Assert.True(book.tutorialWindow.IsOpen);
             book.BtnClicked_TutorialOK();
             Assert.True(UserInfo.Me.GetUserVarBit("20515", 9));
@@ -110,7 +84,7 @@ namespace Game.Tests.World
             Assert.Equal(2, pages.Length);
             Assert.Equal(2, book.groupTabs.GetComponentsInChildren<UI_Btn_JourneybookPageTab>(true).Length);
             Player.Run(2);
-            Assert.Equal(LocalizationChartData.GetString("2552"), pages[0].pageTitle.text);
+            Assert.Equal("Town", pages[0].pageTitle.text);
             Assert.True(pages[0].contentGroup.activeSelf);
 
             // Next shows the second page and puts the first away; next again wraps to the first.
@@ -124,41 +98,16 @@ namespace Game.Tests.World
             Assert.False(pages[1].contentGroup.activeSelf);
         }
 
-        /// <summary>The journey book's fact popup: its two photo slides, each with its image downloader.</summary>
-        static GameObject JourneyBookFactPrefab()
-        {
-            GameObject root = new GameObject("UI_Window_JourneybookFact");
-            root.SetActive(false);
-            UI_Window_JourneybookFact window = root.AddComponent<UI_Window_JourneybookFact>();
-            WindowClassMap.AddBlankParts(window);
-            foreach (UI_Btn_FactPhoto slide in new[] { window.photoBtnA, window.photoBtnB })
-            {
-                slide.imageDownloader = ScreenWorld.Child(slide.gameObject, "Image").AddComponent<UI_DownloadAndAssignImage>();
-                slide.imageDownloader.gameObject.AddComponent<UITexture>();
-            }
-            root.SetActive(true);
-            return root;
-        }
-
         [Fact]
         public void PhotographingARevealedJourneyBookItemRecordsItAndShowsItsFact()
         {
-            var resolver = AssetBundle.assetResolver;
-            AssetBundle.assetResolver = (bundle, name, type) => name == "UI_Window_JourneybookFact" ? JourneyBookFactPrefab() : resolver(bundle, name, type);
-            AddRows<LocalizationDef, LocalizationChartData>("DefID,Name,String\n990801,Butterfly,Blue butterfly\n990802,ButterflyFact,It tastes with its feet.\n");
-            AddRows<UserVarDef, UserVarsChartData>("DefID,Name,Type\n990805,JourneyBookFound,2\n");
-            AddRows<BundleIDDef, BundleIDChartData>("DefID,Name,Path\n990803,ButterflyModel,JourneyBook/Butterfly\n");
-            AddRows<ImageDef, ImageChartData>("DefID,Name,BundleID\n990806,ButterflyPhoto,JourneyBook/ButterflyPhoto\n");
-            AddRows<JourneyBookItemDef, JourneyBookItemChartData>("DefID,Name,LocalizedName,LocalizedFactText,ImageRefArray,ModelBundleID,UserVarRef,UserVarBit\n"
-                + "990804,Butterfly,990801,990802,990806,990803,990805,3\n");
-
             // An item in front of the camera, revealed by the level's item manager (its reveal lasts its clip).
             Camera camera = PlayerCamera.instance.CachedCamera;
             GameObject itemObject = new GameObject("Butterfly");
             itemObject.SetActive(false);
             itemObject.transform.position = camera.transform.position + camera.transform.forward * 8f;
             JourneybookItem item = itemObject.AddComponent<JourneybookItem>();
-            item.itemID = "990804";
+            item.itemID = "24604";
             WindowClassMap.AddBlankParts(item);
             item.itemAnim.clip = new AnimationClip { name = "Flutter" };
             item.itemAnim.clip.SetLength(30f);
@@ -173,10 +122,9 @@ namespace Game.Tests.World
             items.CheckForItemsInCamera(camera, frame);
             Assert.True(item.IsInCameraView);
             items.OnPhotoTaken();
-            Assert.True(UserInfo.Me.GetUserVarBit("990805", 3));
+            Assert.True(UserInfo.Me.GetUserVarBit("24607", 0));
             UI_Window_JourneybookFact fact = null;
             Assert.True(Player.RunUntil(() => (fact = AJPWWindowManager.GetWindow("UI_Window_JourneybookFact") as UI_Window_JourneybookFact) != null && fact.title.text == "Blue butterfly", 120));
-            AssetBundle.assetResolver = resolver;
             Assert.Equal("It tastes with its feet.", fact.content.text);
             Assert.False(items.WillShowFact());
         }
@@ -237,15 +185,9 @@ namespace Game.Tests.World
         [Fact]
         public void AFactsButtonOpensItsFactAndTheArrowsPageThroughIt()
         {
-            AddRows<LocalizationDef, LocalizationChartData>("DefID,Name,String\n990401,WolfTitle,Wolves\n990402,WolfFact,Wolves live in packs.&A pack can roam far.\n");
-            AddRows<FactsDef, FactsChartData>("DefID,Name,LocalizedNameRef,Fact\n990403,Wolf,990401,990402\n");
-            GameObject buttonObject = new GameObject("FactsButton");
-            ScreenWorld.Child(buttonObject, "Panel");
-            buttonObject.transform.position = Avatar_Local.instance.transform.position;
-            UI_FactsButton button = buttonObject.AddComponent<UI_FactsButton>();
-            button.factsChartID = "990403";
-            Player.Run(2);
-
+            // The hub's facts sign.
+            UI_FactsButton button = UnityEngine.Object.FindObjectOfType<UI_FactsButton>();
+            Assert.Equal("24501", button.factsChartID);
             button.BtnClicked_OpenFactWindow();
             UI_Window_Facts facts = ScreenWorld.WaitOpen<UI_Window_Facts>("UI_Window_Facts");
             Assert.True(Player.RunUntil(() => facts.labelTitle.text == "Wolves", 120));
@@ -259,23 +201,19 @@ namespace Game.Tests.World
         [Fact]
         public void AMovieScreenGetsAButtonThatPlaysItsMovieWhileItRuns()
         {
-            AddRows<MovieDef, MovieChartData>("DefID,Name,URL,DateAdd,DateRemove\n"
-                + "990501,Trailer,https://movies.invalid/trailer.mp4,2000-01-01,2100-01-01\n"
-                + "990502,OldTrailer,https://movies.invalid/old.mp4,2000-01-01,2001-01-01\n");
             int started = 0;
             CoreMessageManager.AddListener("OnMovieStart", m => started++);
 
-            MoviePlayer screen = new GameObject("MovieScreen").AddComponent<MoviePlayer>();
-            screen.movieDefID = "990501";
-            Player.Run(2);
+            // The hub's movie screen, given its button by the HUD.
+            MoviePlayer screen = UnityEngine.Object.FindObjectOfType<MoviePlayer>();
             UI_MoviePlayer button = screen.GetComponentInChildren<UI_MoviePlayer>();
             Assert.NotNull(button);
             button.BtnClicked_MoviePlayer();
             Assert.True(Player.RunUntil(() => started == 1, 10));
-            Assert.Equal("https://movies.invalid/trailer.mp4", MoviePlayer.LastPlayedURL);
+            Assert.Equal("Movies/Wolves.mp4", MoviePlayer.LastPlayedURL);
 
-            // A movie whose dates have passed does not play.
-            screen.movieDefID = "990502";
+            // A screen whose movie the chart does not hold plays nothing.
+            screen.movieDefID = "-1";
             button.BtnClicked_MoviePlayer();
             Player.Run(5);
             Assert.Equal(1, started);

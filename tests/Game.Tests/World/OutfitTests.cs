@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Game.Tests.DenShop;
 using Game.Tests.Network;
 using GameServerStandIn;
 using Game.Tests.Screens;
@@ -11,47 +10,48 @@ using Xunit;
 namespace Game.Tests.World
 {
     /// <summary>
-    /// Clothing worn and outfits saved, through the program's own calls to the offline server:
+    /// Clothing worn and outfits saved (the shipped hat 24201 and scarf 24202), from the start's hub
+    /// through the program's own calls to the offline server:
     /// what the shop's "wear it" sends (iu), what the outfits window's add and delete buttons send
     /// (ioa, ior), and both coming back at the next login.
     /// </summary>
     public class OutfitTests : IDisposable
     {
-        readonly DenShopWorld _world = new DenShopWorld();
+        internal const string Hat = "24201", Scarf = "24202";
 
-        public void Dispose() { _world.Dispose(); }
+        public OutfitTests() { ScreenWorld.Boot(); }
+
+        public void Dispose() { ScreenWorld.Leave(); }
 
         [Fact]
         public void WornClothingAndASavedOutfitComeBackAtTheNextLogin()
         {
-            DenShopWorld.Chart<AvatarAccessoryDef, AvatarAccessoryChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9001,TestHat,-1,10,0,1,TestHat\n9002,TestScarf,-1,10,0,1,TestScarf\n");
-            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.AvatarList.Count > 0));
+            Assert.True(Player.RunUntil(() => UserInfo.Me.AvatarList.Count > 0, 120));
             int hat = -1, scarf = -1;
             CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => { if (hat < 0) hat = m.InventoryID; else scarf = m.InventoryID; });
-            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID("9001"), "1", 0);
-            Assert.True(DenShopWorld.Wait(() => hat > 0));
-            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID("9002"), "1", 0);
-            Assert.True(DenShopWorld.Wait(() => scarf > 0));
-            UserInfo.Me.AddItemToInventory(AvatarAccessoryChartData.GetDefWithDefID("9001"), 0, hat);
-            UserInfo.Me.AddItemToInventory(AvatarAccessoryChartData.GetDefWithDefID("9002"), 0, scarf);
+            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID(Hat), "1", 0);
+            Assert.True(Player.RunUntil(() => hat > 0, 120));
+            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID(Scarf), "1", 0);
+            Assert.True(Player.RunUntil(() => scarf > 0, 120));
+            UserInfo.Me.AddItemToInventory(AvatarAccessoryChartData.GetDefWithDefID(Hat), 0, hat);
+            UserInfo.Me.AddItemToInventory(AvatarAccessoryChartData.GetDefWithDefID(Scarf), 0, scarf);
 
             // Wearing both (the shop popup's request after a buy), then the hat off again.
             AvatarInfo avatar = UserInfo.Me.AvatarList[0];
             ClothingXtHandler.RequestUseItems(new List<int> { hat, scarf }, new List<int>());
-            Assert.True(DenShopWorld.Wait(() => avatar.IsEquipped(hat) && avatar.IsEquipped(scarf)));
+            Assert.True(Player.RunUntil(() => avatar.IsEquipped(hat) && avatar.IsEquipped(scarf), 120));
             // The outfits window's add button saves what the avatar wears; a second outfit is deleted.
             UserInfo.Me.AddOutfit(new[] { hat, scarf }, true);
             UserInfo.Me.AddOutfit(new[] { scarf }, true);
             UserInfo.Me.RemoveOutfit(1, true);
             ClothingXtHandler.RequestUseItems(new List<int>(), new List<int> { hat });
-            Assert.True(DenShopWorld.Wait(() => !avatar.IsEquipped(hat)));
+            Assert.True(Player.RunUntil(() => !avatar.IsEquipped(hat), 120));
 
             NetworkManager.Disconnect(DisconnectReason.Manual);
             Player.RunSeconds(1);
             UserInfo.Clear();
             NetworkManager.LoginToFakeServer();
-            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.OutfitCount > 0 && UserInfo.Me.AvatarList.Count > 0 && UserInfo.Me.AvatarList[0].IsEquipped(scarf), 300));
+            Assert.True(Player.RunUntil(() => UserInfo.Me.OutfitCount > 0 && UserInfo.Me.AvatarList.Count > 0 && UserInfo.Me.AvatarList[0].IsEquipped(scarf), 300));
             Assert.False(UserInfo.Me.AvatarList[0].IsEquipped(hat));
             Assert.Equal(1, UserInfo.Me.OutfitCount);
             Assert.Equal(new[] { hat, scarf }, UserInfo.Me.GetOutfit(0));
@@ -65,14 +65,22 @@ namespace Game.Tests.World
     public class OnlineOutfitTests : IDisposable
     {
         readonly GameServer _server = ServerStandIn.StartClean();
-        readonly string _charts = Path.Combine(Path.GetTempPath(), "outfit-charts-" + Guid.NewGuid().ToString("N"));
+
+        public OnlineOutfitTests()
+        {
+            Account account = _server.CreateAccount("dresser", "secret");
+            account.Avatars.Add(new Avatar { InvId = account.NextInvId++, DefId = "1", Name = "dresser" });
+            AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
+            GameStart.Scenes.Register();
+            GameStart.Scenes.CreateMain();
+            Assert.True(Player.RunUntil(() => AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login) is UI_Window_Account_Login login && login.IsOpen, 3000));
+        }
 
         public void Dispose()
         {
+            AssetBundle.assetResolver = null;
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
             _server.Dispose();
-            Directory.Delete(_charts, true);
-            typeof(ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
         void LogIn()
@@ -86,24 +94,9 @@ namespace Game.Tests.World
         [Fact]
         public void ClothingBoughtWornAndSavedInAnOutfitComesBackAtTheNextLogin()
         {
-            // No clothing chart ships: the stand-in prices the hat from the test's own chart folder.
-            Directory.CreateDirectory(_charts);
-            File.WriteAllText(Path.Combine(_charts, "AvatarAccessoryChartData.csv"), ClothesWindowTests.HatCsv);
-            _server.ChartsFolder = _charts;
-            Account account = _server.CreateAccount("dresser", "secret");
-            account.Avatars.Add(new Avatar { InvId = account.NextInvId++, DefId = "1", Name = "dresser" });
-            var go = new GameObject("managers");
-            go.AddComponent<GlobalSettingsManager>();
-            go.AddComponent<NetworkManager>();
-            go.AddComponent<RealServerManager>();
-            go.AddComponent<FakeServerManager>();
-            go.AddComponent<AccountListManager>();
-            go.AddComponent<RoomManager>();
-            go.AddComponent<StoreManager>();
-            Player.Run(3);
             LogIn();
 
-            AvatarAccessoryDef def = ClothesWindowTests.HatChart();
+            AvatarAccessoryDef def = AvatarAccessoryChartData.GetDefWithDefID(OutfitTests.Hat);
             int hat = -1;
             CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => hat = m.InventoryID);
             StoreManager.PurchaseItem(def, "1", 0);
@@ -135,7 +128,6 @@ namespace Game.Tests.World
         public void Dispose()
         {
             ScreenWorld.Leave();
-            typeof(ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
         [Fact]
@@ -158,7 +150,7 @@ namespace Game.Tests.World
         [Fact]
         public void TheOutfitsMenuSavesWhatTheAvatarWears()
         {
-            AvatarAccessoryDef hat = HatChart();
+            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID(OutfitTests.Hat);
             int bought = -1;
             CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => bought = m.InventoryID);
             StoreManager.PurchaseItem(hat, "1", 0);
@@ -181,20 +173,10 @@ namespace Game.Tests.World
             Assert.True(Player.RunUntil(() => PlayerPrefs.GetString(FakeServerManager.SAVE_KEY, "").Contains("\"outfits\":[\"" + bought + "\"]"), 60));
         }
 
-        internal const string HatCsv = "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,ColorList\n9001,TestHat,-1,10,0,1,TestHat,\"3001,3002,3003,3004\"\n";
-
-        internal static AvatarAccessoryDef HatChart()
-        {
-            AvatarAccessoryChartData chart = ScriptableObject.CreateInstance<AvatarAccessoryChartData>();
-            chart.LoadCSV(HatCsv);
-            chart.SetInstance();
-            return AvatarAccessoryChartData.GetDefWithDefID("9001");
-        }
-
         [Fact]
         public void TryingAShopItemOnShowsItOnACopyOfTheAvatarOnly()
         {
-            AvatarAccessoryDef hat = HatChart();
+            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID(OutfitTests.Hat);
             StoreAccessory slot = new GameObject("slot").AddComponent<StoreAccessory>();
             slot.External_SetupAccessory("1", hat, true);
             slot.TouchTap(null);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using FENSANOR.NGUI;
 using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,8 +15,8 @@ namespace Game.Tests.World
     /// through the server stand-in: enter the hub level with the chosen avatar, buy, switch and
     /// rename avatars, save a customised look, moves and teleporter pads sent as "au" nodes, travel
     /// through a level gate, the new player's tutorial.
-    /// The actor prefabs come through the start's bundle hook (GameStart.Prefabs); each level gets
-    /// a spawn point and a floor.
+    /// The program starts as the start runs it (its scenes and bundle hook, GameStart.Scenes and
+    /// GameStart.Prefabs); a level's spawn point is its root.
     /// </summary>
     public partial class WorldJobTests : IDisposable
     {
@@ -27,60 +28,16 @@ namespace Game.Tests.World
         {
             _server = Network.ServerStandIn.StartClean();
 
+            // The program as the start runs it: its scenes (Main, then the login level) and bundles.
             AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
+            GameStart.Scenes.Register();
             SceneManager.SceneLoader = name =>
             {
                 _scenes.Add(name);
-                GameObject root = new GameObject(name);
-                GameObject spawn = new GameObject("SpawnPoint");
-                spawn.transform.SetParent(root.transform, false);
-                spawn.transform.position = new Vector3(3f, 0f, 4f);
-                root.AddComponent<LevelBase>().defaultSpawnPoint = spawn.transform;
-                GameObject ground = new GameObject("Ground");
-                ground.transform.SetParent(root.transform, false);
-                ground.transform.position = new Vector3(0f, -0.5f, 0f);
-                ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
-                ground.layer = GetLayer.WorldCollision();
-                if (name == "Tutorial")
-                {
-                    // The tutorial scene's manager, with its NPC and UI parts.
-                    root.SetActive(false);
-                    TutorialManager tutorial = root.AddComponent<TutorialManager>();
-                    tutorial.npcManager = root.AddComponent<TutorialNPCManager>();
-                    tutorial.uiManager = root.AddComponent<TutorialUIManager>();
-                    tutorial.peckSpawnPoint = spawn.transform;
-                    root.SetActive(true);
-                }
+                GameStart.Scenes.Load(name);
             };
-
-            GameObject managers = new GameObject("managers");
-            managers.AddComponent<GlobalSettingsManager>();
-            managers.AddComponent<PlatformManager>();
-            managers.AddComponent<BundleManager>();
-            managers.AddComponent<ObjectCacheManager>();
-            managers.AddComponent<NetworkManager>();
-            managers.AddComponent<RealServerManager>();
-            managers.AddComponent<FakeServerManager>();
-            managers.AddComponent<AccountListManager>();
-            managers.AddComponent<RoomManager>();
-            managers.AddComponent<CacheManager>();
-            managers.AddComponent<AvatarManager>();
-            managers.AddComponent<CameraManager>();
-            managers.AddComponent<TouchManager>();
-            managers.AddComponent<AJPWWindowManager>();
-            new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
-
-            GameObject cameraParent = new GameObject("CameraMain");
-            GameObject camera = new GameObject("Camera");
-            camera.transform.SetParent(cameraParent.transform, false);
-            camera.AddComponent<Camera>();
-            PlayerCamera playerCamera = camera.AddComponent<PlayerCamera>();
-            playerCamera.optionsWorld = camera.AddComponent<PlayerCameraOptions>();
-            playerCamera.optionsWorldPhone = playerCamera.optionsWorld;
-            playerCamera.optionsInterior = playerCamera.optionsWorld;
-            playerCamera.optionsPanZoom = playerCamera.optionsWorld;
-
-            Player.Run(5);
+            GameStart.Scenes.CreateMain();
+            Assert.True(Player.RunUntil(() => AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login) is UI_Window_Account_Login login && login.IsOpen, 3000));
             CoreMessageManager.AddListener("OnLogin", m => _loginStatus = m.GetParam<LoginStatus>("status"));
         }
 
@@ -139,7 +96,7 @@ namespace Game.Tests.World
             Assert.Contains("TownCenter", _scenes);
             Assert.Equal("1446", RoomManager.instance.CurrentLevelID);
             Assert.Same(UserInfo.Me.CurrentAvInfo, Avatar_Local.instance.info);
-            Assert.Equal(new Vector3(3f, 0f, 4f), Avatar_Local.instance.transform.position);
+            Assert.Equal(Vector3.zero, Avatar_Local.instance.transform.position);
             Player.Run(3);
             Assert.Same(Avatar_Local.instance.transform, PlayerCamera.instance.TargetTransform);
         }
@@ -166,6 +123,29 @@ namespace Game.Tests.World
         }
 
         [Fact]
+        public void AnAvatarBoughtOnlineIsRefusedWhenShortThenPaidAndNamedFromItsParts()
+        {
+            Account buyer = NewAccount("buyer");
+            buyer.Gems = 10;
+            EnterTheHubOnline("buyer");
+            AvatarBuyMessage bought = null;
+            CoreMessageManager.AddListener<AvatarBuyMessage>("Network.aa", m => bought = m);
+            // A tiger costs 50 gems.
+            AvatarXtHandler.RequestAvatarAdd("3", "39101", "39103", "39105");
+            Assert.True(Network.ServerStandIn.RunUntil(() => bought != null));
+            Assert.False(bought.Success);
+            Assert.Single(buyer.Avatars);
+
+            buyer.Gems = 60;
+            bought = null;
+            AvatarXtHandler.RequestAvatarAdd("3", "39101", "39103", "39105");
+            Assert.True(Network.ServerStandIn.RunUntil(() => bought != null && UserInfo.Me.Gems == 10));
+            Assert.True(bought.Success);
+            Assert.Equal(10, buyer.Gems);
+            Assert.Equal("Brave Foxpaw", bought.AvatarInfo.LocalizedName);
+        }
+
+        [Fact]
         public void ACustomisedLookIsSavedAndComesBackWithTheAvatarData()
         {
             EnterTheHub();
@@ -189,7 +169,7 @@ namespace Game.Tests.World
         {
             EnterTheHubOnline();
             Assert.True(Network.ServerStandIn.RunUntil(() => Sent("au").Count > 0));
-            Assert.Equal(new[] { "walker", "au", "0", "3", "0", "4", "0" }, Sent("au")[0]);
+            Assert.Equal(new[] { "walker", "au", "0", "0", "0", "0", "0" }, Sent("au")[0]);
 
             AvatarXtHandler.QueueMoveUpdateNode(new Vector3(4f, 0f, 5f), 45, 1f);
             AvatarXtHandler.QueueMoveUpdateNode(new Vector3(5f, 0f, 6f), 90, 1f);
@@ -243,11 +223,12 @@ namespace Game.Tests.World
             Assert.Equal("18713", RoomManager.instance.CurrentLevelID);
             Assert.Empty(Sent("utc"));
 
-            // Walking out through the gate to the hub ends the tutorial.
-            LevelGate gate = new GameObject("Gate").AddComponent<LevelGate>();
-            gate.toLevelID = "1446";
+            // The tutorial level's guide and its helpers come up; walking out through its gate to the hub ends the tutorial.
+            Assert.True(Network.ServerStandIn.RunUntil(() => TutorialManager.avatarPeck != null));
+            GameObject gate = TutorialManager.instance.jamaaGate;
+            gate.SetActive(true);
             Player.Run(2);
-            gate.gameObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
+            gate.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
             Assert.True(Network.ServerStandIn.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && newbie.UserVars.ContainsKey("27872")));
             Assert.Single(Sent("utc"));
             Assert.Equal(2, newbie.PendingFlags & 2);

@@ -7,8 +7,8 @@ using Xunit;
 namespace Game.Tests.World
 {
     /// <summary>
-    /// Travel from the start's hub (ScreenWorld.Boot): the HUD's 3D world map, a secret area's
-    /// gate, a gate that opens the map.
+    /// Travel from the start's hub (ScreenWorld.Boot): the HUD's 3D world map (the program's layout:
+    /// a place for each top-level level), a secret area's gate, a gate that opens the map.
     /// </summary>
     public class WorldMapTests : IDisposable
     {
@@ -17,35 +17,6 @@ namespace Game.Tests.World
         public void Dispose()
         {
             ScreenWorld.Leave();
-        }
-
-        /// <summary>
-        /// The map's bundle: its geometry holds a place (a level) in a land; the place button
-        /// prefab shows its building icon in an icon group.
-        /// </summary>
-        static void MapBundle(string inLevelID)
-        {
-            AssetBundle.assetResolver = (bundle, name, type) =>
-            {
-                if (name != "UI_Window_Map3D") return GameStart.Prefabs.Resolve(bundle, name, type);
-                GameObject map = new GameObject(name);
-                map.SetActive(false);
-                UI_Btn_Map3D_Location place = ScreenWorld.Child(map, "Place").AddComponent<UI_Btn_Map3D_Location>();
-                place.type = UI_Window_Map3D.EButtonType.GAMES;
-                place.land = UI_Window_Map3D.ELands.JAMAA;
-                place.levelID = inLevelID;
-                UI_Window_Map3D window = map.AddComponent<UI_Window_Map3D>();
-                WindowClassMap.AddBlankParts(window);
-                UI_Btn_Map3D button = new GameObject("Button").AddComponent<UI_Btn_Map3D>();
-                GameObject icon = ScreenWorld.Child(button.gameObject, "Icon");
-                icon.AddComponent<UIWidget>();
-                button.transIcon = icon.transform;
-                button.textureBuildingType = ScreenWorld.Child(icon, "Texture").AddComponent<UITexture>();
-                WindowClassMap.AddBlankParts(button);
-                window.buildings.buttonPrefab = button;
-                window.locations.Start = window.locations.All = window.locations.Jamaa = ScreenWorld.Child(map, "View").transform;
-                return map;
-            };
         }
 
         static bool In(string inLevelID)
@@ -57,11 +28,11 @@ namespace Game.Tests.World
         public void HoldingAPlaceOnTheMapTravelsThere()
         {
             ScreenWorld.Boot();
-            MapBundle(Beach);
             UI_HUD.instance.BtnClicked_OpenMap();
             Assert.True(Player.RunUntil(() => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen && UI_Window_Map3D.instance.buttons.allButtons.Count > 0, 600));
-            UI_Btn_Map3D placeButton = UI_Window_Map3D.instance.buttons.allButtons[0];
-            Assert.Equal(UI_Window_Map3D.EButtonType.GAMES, placeButton.enumButtonType);
+            // A place for each top-level level of the level chart; the beach's place.
+            UI_Btn_Map3D placeButton = UI_Window_Map3D.instance.buttons.allButtons.Find(b => b.GetComponentInParent<UI_Btn_Map3D_Location>().levelID == Beach);
+            Assert.Equal(2, UI_Window_Map3D.instance.buttons.allButtons.Count);
             // The world and 3D UI cameras are off while the map shows.
             Assert.False(PlayerCamera.instance.CachedCamera.enabled);
             Assert.False(Camera3D.instance.cachedCamera.enabled);
@@ -111,14 +82,13 @@ namespace Game.Tests.World
         public void AMapGateOpensTheWorldMapWithItsPlaces()
         {
             ScreenWorld.Boot();
-            MapBundle(Beach);
             LevelGate gate = new GameObject("MapGate").AddComponent<LevelGate>();
             gate.type = LevelGateType.OpenMap;
             Player.Run(2);
             gate.gameObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
             Assert.True(Player.RunUntil(() => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen, 600));
             Player.Run(2);
-            Assert.Single(UI_Window_Map3D.instance.buttons.allButtons);
+            Assert.Equal(2, UI_Window_Map3D.instance.buttons.allButtons.Count);
         }
     }
 }

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The world's levels: the new player's tutorial (18713) with its guide, helpers, paths, chest
+	/// and exit gate; the e-book level (91190) with its book and cameras.
+	/// </summary>
+	public static partial class Scenes
+	{
+		/// <summary>The UI's fall-through target: a press on no widget goes to the touch manager (world taps, drags, swipes).</summary>
+		static partial void AddMainWorld(GameObject inUIRoot)
+		{
+			NewChild(inUIRoot.transform.Find("Camera").gameObject, "Fallthrough").AddComponent<UI_FallthroughButton>();
+		}
+
+		static partial void AddWorldScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
+		{
+			ioScenes.Add("Tutorial", (root, manager) => CreateTutorial(root));
+			// The hub's facts sign (FactsChartData 24501) and movie screen (MovieChartData 24502) beside the spawn point.
+			Action<GameObject, Component> hub;
+			ioScenes.TryGetValue("TownCenter", out hub);
+			ioScenes["TownCenter"] = (root, manager) =>
+			{
+				hub?.Invoke(root, manager);
+				GameObject facts = NewChild(root, "FactsButton");
+				facts.transform.localPosition = new Vector3(2f, 0f, 2f);
+				NewChild(facts, "Panel");
+				facts.AddComponent<UI_FactsButton>().factsChartID = "24501";
+				GameObject screen = NewChild(root, "MovieScreen");
+				screen.transform.localPosition = new Vector3(-2f, 0f, 2f);
+				screen.AddComponent<MoviePlayer>().movieDefID = "24502";
+			};
+			ioScenes.Add("EBook_Wolf", (root, manager) => CreateEBook(root, "90191", "24401", "24402"));
+		}
+
+		/// <summary>
+		/// The tutorial's manager with its parts (blank art): the guide's spawn point, the bridge and
+		/// hub paths (shown when the guide leads), the blockers, the chest, the UI manager and its
+		/// guide tracker, the lines the guide says (LocalizationChartData 24301-24307) and the hub
+		/// gate, opened at the end.
+		/// </summary>
+		private static void CreateTutorial(GameObject inRoot)
+		{
+			TutorialManager tutorial = inRoot.AddComponent<TutorialManager>();
+			WindowClassMap.AddBlankParts(tutorial);
+			WindowClassMap.AddBlankParts(inRoot.AddComponent<TutorialAudio>());
+			tutorial.peckSpawnPoint.localPosition = new Vector3(0f, 0f, -3f);
+			tutorial.bridgePath.gameObject.SetActive(false);
+			tutorial.jamaaPath.gameObject.SetActive(false);
+			foreach (PeckFootprints path in new[] { tutorial.bridgePath, tutorial.jamaaPath })
+			{
+				path.gameObject.AddComponent<TweenColor>();
+				path.gameObject.AddComponent<TweenScale>();
+			}
+			// The gate to the hub where the guide walks at the end.
+			tutorial.jamaaGate.SetActive(false);
+			tutorial.jamaaGate.transform.localPosition = new Vector3(24f, 0f, 7f);
+			tutorial.jamaaGate.AddComponent<BoxCollider>().isTrigger = true;
+			tutorial.jamaaGate.AddComponent<LevelGate>().toLevelID = "1446";
+
+			// The chest opens when touched once it has appeared.
+			TutorialChest chest = tutorial.chest;
+			chest.gameObject.AddComponent<BoxCollider>();
+			chest.gameObject.AddComponent<Touchable>().enabled = false;
+			foreach (string clip in new[] { "Open", "OpenIdle" })
+			{
+				chest.chestAnimation.AddClip(new AnimationClip { name = clip }, clip);
+			}
+
+			TutorialUIManager ui = tutorial.uiManager;
+			NewChild<UIButton>(ui.customizationGUI, "Close");
+			NewChild<UILabel>(ui.customizationGUI, "Text");
+			ui.customizationGUI.AddComponent<TweenPosition>();
+			NewChild<UITexture>(ui.textBubble, "bg");
+			ui.tweenPeckUI = ui.peckHolder.gameObject.AddComponent<TweenPosition>();
+			ui.peckTracker = NewChild<PeckTracker>(inRoot, "PeckTracker");
+			WindowClassMap.AddBlankParts(ui.peckTracker);
+
+			// One line a phase (the last of a phase repeats while the player waits).
+			tutorial.welcomeDialogue.Add(new DialogueItem { textID = "24301" });
+			tutorial.preCustomizeDialogue.Add(new DialogueItem { textID = "24302" });
+			tutorial.customizeDialogue.AddRange(new[] { new DialogueItem { textID = "24303" }, new DialogueItem { textID = "24303" }, new DialogueItem { textID = "24303" }, new DialogueItem { textID = "24303" } });
+			tutorial.respondToCustomizationDialogue.Add(new DialogueItem { textID = "24304" });
+			tutorial.respondToEmoteDialogue.Add(new DialogueItem { textID = "24305" });
+			tutorial.gemCountDialogue.Add(new DialogueItem { textID = "24306" });
+			tutorial.tutorialEndDialogue.Add(new DialogueItem { textID = "24307" });
+		}
+	
+		/// <summary>
+		/// An e-book level: its 3D and UI cameras, its sounds, and the book: pages that turn with a
+		/// swipe (each with its front and back), the cover's title and table of contents, a quiz page
+		/// (one question of LocalizationChartData inQuizText: question|right answer|others), the
+		/// match, sticker and badge pages, and its fact popup; the found bits in user var 24410.
+		/// </summary>
+		private static void CreateEBook(GameObject inRoot, string inEBookDefID, string inTitleText, string inQuizText)
+		{
+			GameObject camera3D = NewChild(inRoot, "EBookCamera3D");
+			camera3D.transform.localPosition = new Vector3(0f, 0f, -1000f);
+			EBookCamera3D eBookCamera = camera3D.AddComponent<EBookCamera3D>();
+			eBookCamera.cachedCamera = camera3D.AddComponent<Camera>();
+			eBookCamera.cachedCamera.orthographic = true;
+			eBookCamera.cachedCamera.orthographicSize = 600f;
+			eBookCamera.cachedCamera.farClipPlane = 2000f;
+			GameObject cameraUI = NewChild(inRoot, "EBookCameraUI");
+			cameraUI.AddComponent<EBookCameraUI>().cachedCamera = cameraUI.AddComponent<Camera>();
+			WindowClassMap.AddBlankParts(inRoot.AddComponent<EBookAudio>());
+
+			// The book: its touch area (centre 512 below it) faces the 3D camera.
+			GameObject bookObject = NewChild(inRoot, "Book");
+			bookObject.transform.localPosition = new Vector3(0f, 512f, 0f);
+			EBookGAF book = bookObject.AddComponent<EBookGAF>();
+			book.ebookDefID = inEBookDefID;
+			book.userVarDefID = "24410";
+			EBookGAF.LocRef[] none = new EBookGAF.LocRef[0];
+			book.labelFields = new EBookGAF.LabelFields { mapSpeciesSubTitles = none, mapSpeciesSubDescriptions = none, anatomyPartTitles = none, anatomyPartDescriptions = none,
+				loreSubTitles = none, loreSubDescriptions = none, funTraitSubTitles = none, funTraitSubDescriptions = none, funSteps = none };
+			string[] pageNames = { "Cover", "Quiz", "Match", "Stickers", "Badges", "Back" };
+			book.pages = new Transform[pageNames.Length];
+			book.pageInfos = new EBookGAF.PageInfo[pageNames.Length];
+			for (int i = 0; i < pageNames.Length; i++)
+			{
+				GameObject page = NewChild(bookObject, pageNames[i]);
+				page.AddComponent<EBookPage>();
+				book.pages[i] = page.transform;
+				book.pageInfos[i] = new EBookGAF.PageInfo { front = NewChild(page, "Front").transform, back = NewChild(page, "Back").transform };
+			}
+			book.labelFields.coverTitle = new EBookGAF.LocRef { localizationDefID = inTitleText, labelRef = NewChild<UILabel>(book.pageInfos[0].front.gameObject, "Title") };
+			NewChild<EBookTableOfContents>(book.pageInfos[0].back.gameObject, "Contents").goToPage = 1;
+			book.ebookFactPrefab = Prefabs.NewPrefab("UI_EBookFact").AddComponent<UI_EBookFact>();
+			WindowClassMap.AddBlankParts(book.ebookFactPrefab);
+
+			// The quiz: a question with three answers, the answer marks' template, submit, retry and the prize (closed, open).
+			GameObject quizPage = book.pageInfos[1].front.gameObject;
+			EBookQuizGame quiz = NewChild<EBookQuizGame>(quizPage, "QuizGame");
+			GameObject question = NewChild(quizPage, "Question");
+			UILabel[] answers = new UILabel[3];
+			for (int i = 0; i < answers.Length; i++)
+			{
+				answers[i] = NewChild<UILabel>(question, "Answer" + i);
+			}
+			quiz.quiz = new[] { new EBookQuizGame.Quiz { quizObject = question, localizationID = inQuizText, labelQuestion = NewChild<UILabel>(question, "Text"), labelAnswers = answers } };
+			quiz.answerAnimatorsPrefab = Prefabs.NewPrefab("AnswerAnimators");
+			foreach (string marks in new[] { "Correct", "InCorrect", "Highlight" })
+			{
+				GameObject group = NewChild(quiz.answerAnimatorsPrefab, marks);
+				for (int i = 0; i < answers.Length; i++)
+				{
+					NewChild(group, marks + i).SetActive(false);
+				}
+			}
+			quiz.submitButtonGameObject = NewChild(quizPage, "Submit");
+			quiz.retryButtonGameObject = NewChild(quizPage, "Retry");
+			quiz.labelSubmit = NewChild<UILabel>(quiz.submitButtonGameObject, "Label");
+			quiz.labelRetry = NewChild<UILabel>(quiz.retryButtonGameObject, "Label");
+			quiz.prizeGameObject = NewChild(quizPage, "Prize");
+			NewChild(quiz.prizeGameObject, "Closed");
+			NewChild(quiz.prizeGameObject, "Open").SetActive(false);
+
+			WindowClassMap.AddBlankParts(NewChild<EBookMatchGame>(book.pageInfos[2].front.gameObject, "MatchGame"));
+			WindowClassMap.AddBlankParts(NewChild<EBookStickerGame>(book.pageInfos[3].front.gameObject, "StickerGame"));
+			WindowClassMap.AddBlankParts(NewChild<EBookBadgeGame>(book.pageInfos[4].front.gameObject, "BadgeGame"));
+		}
+	}
+}
