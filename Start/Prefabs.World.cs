@@ -7,7 +7,7 @@ namespace GameStart
 	/// <summary>
 	/// The world's window layouts: the 3D world map (a place for each top-level level of the level
 	/// chart), the journey book (a page for each region of its chart, holding that region's items)
-	/// and its item fact popup (two photo slides).
+	/// and its item fact popup (two photo slides), the photo album (its page lays out its photos in a grid).
 	/// </summary>
 	public static partial class Prefabs
 	{
@@ -23,6 +23,7 @@ namespace GameStart
 			ioLayouts.Add("ui_window_map3d", NewWorldMap);
 			ioLayouts.Add("ui_window_journeybook", NewJourneyBook);
 			ioLayouts.Add("ui_window_journeybookfact", NewJourneyBookFact);
+			ioLayouts.Add("ui_window_photoalbum", NewPhotoAlbum);
 		}
 
 		/// <summary>
@@ -98,6 +99,16 @@ namespace GameStart
 				slide.imageDownloader = Scenes.NewChild<UI_DownloadAndAssignImage>(slide.gameObject, "Image");
 				slide.imageDownloader.gameObject.AddComponent<UITexture>();
 			}
+			return root;
+		}
+	
+		/// <summary>The photo album: its page template lays out the page's photos in a grid.</summary>
+		private static GameObject NewPhotoAlbum(string inName)
+		{
+			GameObject root = NewPrefab(inName);
+			UI_Window_PhotoAlbum album = root.AddComponent<UI_Window_PhotoAlbum>();
+			WindowClassMap.AddBlankParts(album);
+			album.photoAlbumPagePrefab.gameObject.AddComponent<UIGrid>();
 			return root;
 		}
 	}

@@ -129,6 +129,27 @@ namespace Game.Tests.World
             Assert.False(items.WillShowFact());
         }
 
+        [Fact]
+        public void TwoPhotosTakenWithTheCameraAreSavedAndListedInTheAlbum()
+        {
+            // The shutter's capture runs once the camera has drawn its frame (OnPostRender).
+            GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_JamCam"));
+            UI_Window_JamCam camera = ScreenWorld.WaitOpen<UI_Window_JamCam>("UI_Window_JamCam");
+            Player.Run(2);
+            for (int i = 0; i < 2; i++)
+            {
+                camera.BtnClicked_TakePic();
+                Player.Run(10);
+                camera.BtnClicked_SavePhoto();
+                Player.Run(10);
+            }
+            Assert.Equal(2, UI_Window_JamCam.picturesSaved.Count(saved => saved));
+
+            camera.BtnClicked_GotoAlbum();
+            Assert.NotNull(ScreenWorld.WaitOpen<UI_Window_PhotoAlbum>("UI_Window_PhotoAlbum"));
+            Assert.Equal(2, UI_Window_PhotoAlbum.activePhotos);
+        }
+
         /// <summary>The prize wheel popup's prefab: the wheel's body, its clicker on a hinge, and the sector templates.</summary>
         static GameObject SpinWheelPrefab()
         {
