@@ -232,7 +232,9 @@ namespace GameStart
 			Dictionary<string, Action<GameObject, Component>> scenes = new Dictionary<string, Action<GameObject, Component>>();
 			AddMiniGameScenes(scenes);
 			AddMiniGameScenesAtoL(scenes);
+			AddMiniGameScenesFtoL(scenes);
 			AddMiniGameScenesMtoP(scenes);
+			AddMiniGameScenesPhantomToTrivia(scenes);
 			AddMiniGameScenesStoZ(scenes);
 			AddWorldScenes(scenes);
 			AddDenShopScenes(scenes);
@@ -243,6 +245,8 @@ namespace GameStart
 
 		static partial void AddMiniGameScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddMiniGameScenesAtoL(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddMiniGameScenesFtoL(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddMiniGameScenesPhantomToTrivia(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddMiniGameScenesMtoP(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddMiniGameScenesStoZ(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddWorldScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
