@@ -23,7 +23,8 @@ namespace GameStart
 	///     it: a reference of a type that an object under the root already has (one made in step 3)
 	///     points at that object; otherwise one object a game class (shared by every reference of that
 	///     class, its own references filled in turn), a blank object for any other component or
-	///     GameObject, 4 elements for an empty array; all made under the root. A step-3 fill may call
+	///     GameObject (a UI_Tick on its UILabel), 4 elements for an empty array; all made under the
+	///     root. A step-3 fill may call
 	///     FillScene itself first and then adjust what it made: it only fills what is null;
 	///  5. the popups' uiActions: the game's own MiniGameUIActions (the class in the manager's
 	///     namespace), the object under the root if there is one.
@@ -34,6 +35,20 @@ namespace GameStart
 		static partial void AddMiniGameScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
 			ioScenes.Add("MG_FourGem", FourGemScene);
+			ioScenes.Add("MG_ClawMachine", ClawMachineScene);
+		}
+
+		/// <summary>
+		/// The claw machine (its pay step, issue 28 item 8): the scene's parts, each button light a
+		/// lit/unlit texture on its renderer.
+		/// </summary>
+		private static void ClawMachineScene(GameObject inRoot, Component inManager)
+		{
+			FillScene(inManager, inRoot);
+			foreach (ClawButtonBlink light in inRoot.GetComponentsInChildren<ClawButtonBlink>(true))
+			{
+				light.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
+			}
 		}
 
 		/// <summary>
@@ -260,7 +275,13 @@ namespace GameStart
 							return s.Value;
 						}
 					}
-					Component c = NewChild(root, inName).AddComponent(inType);
+					GameObject go = NewChild(root, inName);
+					if (inType == typeof(UI_Tick))
+					{
+						// A counter counts up the label it sits on.
+						go.AddComponent<UILabel>();
+					}
+					Component c = go.AddComponent(inType);
 					if (IsGameType(inType))
 					{
 						if (inShare)

@@ -60,6 +60,7 @@ public class Avatar_Local : AvatarBase
         CoreMessageManager.AddListener<PetClothingInUseListMessage>("Network.iplu", OnPetClothingChangedList, _cachedSFSUserId.ToString());
         CoreMessageManager.AddListener<PetClothingInventoryMessage>("Network.ipi", OnPetInventory);
         SingletonManagerBase<AvatarManager>.instance.RegisterAvatar(this);
+        StartCoroutine(ShowPendingPersistentEmote());
     }
 
     public override void MOnEnable()

@@ -59,7 +59,9 @@ namespace GameServerStandIn
             }
             string costDef = P(p, 0) == "27649" ? "27781" : P(p, 0) == "27763" ? "27782" : P(p, 0) == "27764" ? "27775" : "27778";
             var row = Row("MiniGameBalanceChartData", costDef);
-            int cost = row != null ? System.Math.Abs(Int(row, "Int")) : 25;
+            // the chart holds the cost as a negative amount
+            int cost;
+            cost = row != null && int.TryParse(row["Int"], out cost) ? System.Math.Abs(cost) : 25;
             if (a.Gems < cost) { s.Send(Answer("mm", "cp", "-1")); return; }
             a.Gems -= cost;
             s.Send(Answer("cu", "0", a.Gems.ToString()));

@@ -16,8 +16,8 @@ using Xunit;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// A PVP game between two players on the server stand-in: Alice (the program) and Bob (a bare
-	/// client). The game's level comes from the start (Scenes.CreateLevel: the game, its popups and
+	/// Minigames on the server stand-in: PVP games between two players, Alice (the program) and Bob
+	/// (a bare client), and Alice's keepsakes, rewards and paid plays. The game's level comes from the start (Scenes.CreateLevel: the game, its popups and
 	/// its scene objects).
 	/// </summary>
 	public class PvpOnlineTests : IDisposable
@@ -168,6 +168,46 @@ namespace Game.Tests.MiniGames
 			Assert.True(Wait(() => game.winCondition == EWinCondition.SUCCESS));
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + (game.GameTime > 15f ? 100 : 50)));
 			Assert.True(Wait(() => game.uiManager.groupEndGamePopup.activeSelf));
+
+			// The win counts toward FourGem's first reward (AchievementGroupChartData): the
+			// rewards window shows it ready, and its prize button collects it.
+			Assert.True(Wait(() => UserInfo.Me.achievements.ContainsKey("46101") && UserInfo.Me.achievements["46101"].CanCollect));
+			UI_Window_MiniGameRewards.OpenWindow();
+			UI_MiniGameRewardGroup fourGem = null;
+			Assert.True(Wait(() => (fourGem = UnityEngine.Object.FindObjectsOfType<UI_MiniGameRewardGroup>().FirstOrDefault(g => g.RewardGroupDef != null && g.RewardGroupDef.defID == "46120")) != null));
+			Assert.Equal(1, fourGem.RewardsAvailable);
+			fourGem.BtnClicked_Prize1();
+			Assert.True(Wait(() => _server.GetAccount("Alice") != null && !UserInfo.Me.achievements["46101"].CanCollect));
+		}
+
+		[Fact]
+		public void AKeepsakeMadeInAGameIsWornBackInTheWorld()
+		{
+			InTheHubWithBob();
+
+			// The hot cocoa machine keeps the player's cup as a persistent emote; leaving the game,
+			// the avatar back in the hub wears it.
+			SharedUtils.LoadMiniGame("90118");
+			Assert.True(Wait(() => MiniGameBase.baseInstance != null && MiniGameBase.baseInstance.IsManagedStarted && !CoreLoadingManager.IsLoading));
+			MiniGameBase.baseInstance.SetPersistentEmote("3578", "5");
+			MiniGameBase.baseInstance.ExitGame();
+			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && Avatar_Local.instance != null && Avatar_Local.instance.info.persistentEmote != null));
+			Assert.Equal("3578", Avatar_Local.instance.info.persistentEmote.defID);
+		}
+
+		[Fact]
+		public void TheClawMachineShortOfGemsShowsItsNotEnoughGemsPopup()
+		{
+			InTheHubWithBob();
+			_server.GetAccount("Alice").Gems = 10;
+
+			// A play costs 25 gems: the server refuses it and the machine says so.
+			SharedUtils.LoadMiniGame("27649");
+			Assert.True(Wait(() => MiniGameBase.baseInstance is global::MiniGames.ClawMachine.Claw3DGameManager && !CoreLoadingManager.IsLoading));
+			global::MiniGames.ClawMachine.Claw3DGameManager claw = (global::MiniGames.ClawMachine.Claw3DGameManager)MiniGameBase.baseInstance;
+			claw.MenuYes();
+			Assert.True(Wait(() => claw.notEnoughGemsPopUp.activeSelf));
+			Assert.Equal(10, _server.GetAccount("Alice").Gems);
 		}
 
 		[Fact]
