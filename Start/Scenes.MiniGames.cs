@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using MiniGames;
 using MiniGames.FourGem;
+using MiniGames.Overflow;
 using UnityEngine;
 
 namespace GameStart
@@ -36,6 +37,41 @@ namespace GameStart
 		{
 			ioScenes.Add("MG_FourGem", FourGemScene);
 			ioScenes.Add("MG_ClawMachine", ClawMachineScene);
+			ioScenes.Add("MG_Overflow", OverflowScene);
+		}
+
+		/// <summary>
+		/// Overflow: the game's settings (each tier a path of five pipes, no loops, extra pipes or
+		/// decorations, 3 gems a tile; the Master timer 60 s); a 9 x 6 board made from the tile
+		/// prefab (a pipe graphic a tap turns, its collider); the water; the shore above the top row
+		/// (the gate and a shore tile beside it in each other column); the gem pool.
+		/// </summary>
+		private static void OverflowScene(GameObject inRoot, Component inManager)
+		{
+			OverflowGameManager game = (OverflowGameManager)inManager;
+			OverflowGameManager.DifficultySettings tier = new OverflowGameManager.DifficultySettings { solutionLengthMin = 5, solutionLengthMax = 5, gemsAwardedPerTile = 3, levelCount = 10 };
+			typeof(MiniGameBase<OverflowGameManager, OverflowData>).GetField("_miniGameData", BindingFlags.Instance | BindingFlags.NonPublic)
+				.SetValue(game, new OverflowData { difficulties = new[] { tier, tier, tier, tier, tier }, masterLevelTime = 60f });
+			OverflowTile tile = ScenePrefab<OverflowTile>("OverflowTile");
+			tile.gameObject.AddComponent<BoxCollider>();
+			TileAnimator turner = tile.gameObject.AddComponent<TileAnimator>();
+			turner.tileGFX = tile.tileGFXContainer;
+			turner.verticalMovementCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			game.grid = NewChild<OverflowGrid>(inRoot, "Grid");
+			game.grid.width = 9;
+			game.grid.height = 6;
+			game.grid.tilePrefab = tile.gameObject;
+			game.waterTrail = NewChild<OverflowWaterTrail>(inRoot, "Water");
+			game.waterTrail.trailSpeed = 4f;
+			game.waterTrail.segmentsPerTile = 4;
+			game.shorelineManager = NewChild<OverflowShorelineManager>(inRoot, "Shore");
+			game.shorelineManager.shoreTiles = new GameObject[8];
+			for (int i = 0; i < 8; i++)
+			{
+				game.shorelineManager.shoreTiles[i] = NewChild(inRoot, "Shore" + i);
+			}
+			game.gemManager = NewChild<OverflowGemManager>(inRoot, "Gems");
+			game.gemManager.poolSize = 4;
 		}
 
 		/// <summary>

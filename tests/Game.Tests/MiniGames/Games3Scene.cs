@@ -21,7 +21,35 @@ namespace Game.Tests.MiniGames
 		internal const int ME = 11;
 		internal const int OPPONENT = 22;
 
+		/// <summary>The game's level as the start's scene loader makes it (Scenes.CreateLevel).</summary>
+		internal static T Level<T>(string inSceneName) where T : MiniGameBase
+		{
+			SignedIn();
+			T game = GameStart.Scenes.CreateLevel(inSceneName).GetComponent<T>();
+			Player.RunUntil(() => game.IsManagedStarted, 20);
+			Assert.True(game.IsManagedStarted);
+			return game;
+		}
+
 		internal static T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects = null) where T : MiniGameBase
+		{
+			SignedIn();
+			GameObject root = new GameObject(typeof(T).Name);
+			root.SetActive(false);
+			T game = root.AddComponent<T>();
+			game.miniGameID = inMiniGameID;
+			if (inSceneObjects != null)
+			{
+				inSceneObjects(game);
+			}
+			Fill(game, new Dictionary<Type, object> { { typeof(T), game } }, 3);
+			root.SetActive(true);
+			Player.RunUntil(() => game.IsManagedStarted, 20);
+			Assert.True(game.IsManagedStarted);
+			return game;
+		}
+
+		private static void SignedIn()
 		{
 			Player.Reset();
 			Avatar_Local.instance = null;
@@ -36,20 +64,6 @@ namespace Game.Tests.MiniGames
 			Player.Run(2);
 			UserInfo.Me.Load(JsonMapper.ToObject("{\"userName\":\"me\",\"sfsUserId\":" + ME + "}"));
 			UserInfo.Create("them", UserNameStatus.Unknown, OPPONENT);
-
-			GameObject root = new GameObject(typeof(T).Name);
-			root.SetActive(false);
-			T game = root.AddComponent<T>();
-			game.miniGameID = inMiniGameID;
-			if (inSceneObjects != null)
-			{
-				inSceneObjects(game);
-			}
-			Fill(game, new Dictionary<Type, object> { { typeof(T), game } }, 3);
-			root.SetActive(true);
-			Player.RunUntil(() => game.IsManagedStarted, 20);
-			Assert.True(game.IsManagedStarted);
-			return game;
 		}
 
 		/// <summary>

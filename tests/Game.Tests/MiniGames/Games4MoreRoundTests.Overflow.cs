@@ -56,35 +56,10 @@ namespace Game.Tests.MiniGames
 			}
 		}
 
-		/// <summary>
-		/// Overflow's scene: every tier lays a path of five pipes (no loops, no extra pipes, no
-		/// decorations) and pays 3 gems a tile; the Master timer runs 60 s.
-		/// </summary>
+		/// <summary>Overflow's level from the start (its scene: Scenes.MiniGames.cs).</summary>
 		private static OverflowGameManager NewOverflow()
 		{
-			return NewGame<OverflowGameManager>("90126", g =>
-			{
-				OverflowGameManager.DifficultySettings tier = new OverflowGameManager.DifficultySettings { solutionLengthMin = 5, solutionLengthMax = 5, gemsAwardedPerTile = 3, levelCount = 10 };
-				SetField(g, "_miniGameData", new OverflowData { difficulties = Enumerable.Repeat(tier, 5).ToArray(), masterLevelTime = 60f });
-				// The board: 9 × 6 tiles made from the tile prefab (a pipe graphic that a tap turns).
-				OverflowTile tile = Prefab<OverflowTile>("tile");
-				tile.gameObject.AddComponent<BoxCollider>();
-				TileAnimator turner = tile.gameObject.AddComponent<TileAnimator>();
-				turner.tileGFX = tile.tileGFXContainer;
-				turner.verticalMovementCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-				g.grid = new GameObject("grid").AddComponent<OverflowGrid>();
-				g.grid.width = 9;
-				g.grid.height = 6;
-				g.grid.tilePrefab = tile.gameObject;
-				g.waterTrail = new GameObject("water").AddComponent<OverflowWaterTrail>();
-				g.waterTrail.trailSpeed = 4f;
-				g.waterTrail.segmentsPerTile = 4;
-				// The shore above the top row: the water's gate and a shore tile beside it in each other column.
-				g.shorelineManager = new GameObject("shore").AddComponent<OverflowShorelineManager>();
-				g.shorelineManager.shoreTiles = Enumerable.Range(0, 8).Select(i => new GameObject("shore" + i)).ToArray();
-				g.gemManager = new GameObject("gems").AddComponent<OverflowGemManager>();
-				g.gemManager.poolSize = 4;
-			});
+			return Level<OverflowGameManager>("MG_Overflow");
 		}
 
 		[Fact]
