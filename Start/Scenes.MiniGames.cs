@@ -25,10 +25,12 @@ namespace GameStart
 	///     points at that object; otherwise one object a game class (shared by every reference of that
 	///     class, its own references filled in turn), a blank object for any other component or
 	///     GameObject (a UI_Tick on its UILabel), 4 elements for an empty array; all made under the
-	///     root. A step-3 fill may call
-	///     FillScene itself first and then adjust what it made: it only fills what is null;
+	///     root. A step-3 fill may call FillScene itself first and then adjust what it made: it only
+	///     fills what is null;
 	///  5. the popups' uiActions: the game's own MiniGameUIActions (the class in the manager's
 	///     namespace), the object under the root if there is one.
+	/// A test loads a level through this with Games3Scene.Level&lt;T&gt;("MG_Game") (or the whole
+	/// program's SharedUtils.LoadMiniGame with SceneManager.SceneLoader = Scenes.Load).
 	/// </summary>
 	public static partial class Scenes
 	{
