@@ -50,5 +50,21 @@ namespace Game.Tests.Social
 
             Assert.Equal(new[] { "OnBuddyAdded", "OnBuddyStatusChanged", "OnBuddyRemoved", "OnUserBlocked", "OnUserUnblocked" }, events);
         }
+
+        [Fact]
+        public void TheBuddyCardAsksBobToBeABuddy()
+        {
+            _world.BobLogsIn();
+            _world.Bob("rj", RoomManager.instance.CurrentRoomName, "0");
+            Assert.True(_world.BobGets("rj"));
+            UI_BuddyCard.Open("Bob");
+            UI_BuddyCard card = null;
+            Assert.True(_world.Wait(() => (card = UI_BuddyCard.instance) != null && card.IsOpen && UI_BuddyViewer.instance.spawnedBuddyCardAvatar != null));
+            Assert.Equal("Bob", card.userInfo.UserName);
+            card.BtnClicked_AddOrRemoveBuddy();
+            Assert.True(_world.BobGets("bar", d => d[2] == "Alice"));
+            _world.Bob("bac", "Alice", "1");
+            Assert.True(_world.Wait(() => _world.Buddies.IsBuddy("Bob")));
+        }
     }
 }

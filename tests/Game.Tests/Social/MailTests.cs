@@ -54,6 +54,28 @@ namespace Game.Tests.Social
         }
 
         [Fact]
+        public void MailIsWrittenToABuddyFromTheBuddyCard()
+        {
+            _world.BobLogsIn();
+            BuddyXtHandler.RequestBuddyAdd("Bob");
+            Assert.True(_world.BobGets("bar"));
+            _world.Bob("bac", "Alice", "1");
+            Assert.True(_world.Wait(() => _world.Buddies.IsBuddy("Bob")));
+
+            UI_BuddyCard.Open("Bob");
+            UI_BuddyCard card = null;
+            Assert.True(_world.Wait(() => (card = UI_BuddyCard.instance) != null && card.IsOpen));
+            card.BtnClicked_SendJag();
+            UI_Window_Mail_Compose compose = null;
+            Assert.True(_world.Wait(() => (compose = UI_Window_Mail_Compose.instance) != null && compose.IsOpen && compose.buttonSend.isEnabled));
+            UnityEngine.Object.FindObjectOfType<UI_Btn_JagImage>().BtnClicked_JagImage();
+            UnityEngine.Object.FindObjectOfType<UI_Btn_JagStamp>().BtnClicked_JagStamp();
+            compose.Message = "hello friend";
+            compose.BtnClicked_SendMessage();
+            Assert.True(_world.BobGets("ep", d => d[3] == "Alice" && d[4] == "18989" && d[5] == "18990" && d[7] == "hello friend"));
+        }
+
+        [Fact]
         public void ABuddyRequestCardAcceptedFromTheInboxMakesBuddies()
         {
             // Bob asks while Alice is away, so the request waits in her inbox as a buddy card.
