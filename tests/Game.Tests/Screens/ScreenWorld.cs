@@ -35,13 +35,6 @@ namespace Game.Tests.Screens
 			Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000);
 			login.BtnClicked_Skip();
 			Player.RunUntil(() => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 3000);
-			// The day's first login opens the daily gift calendar over every other window: the player closes it.
-			UI_Window_DailyGifts calendar = WaitOpen<UI_Window_DailyGifts>("UI_Window_DailyGifts");
-			if (calendar != null && calendar.IsOpen)
-			{
-				calendar.Close();
-				Player.RunUntil(() => !calendar.IsOpen, 300);
-			}
 		}
 
 		/// <summary>Undoes what Boot set outside the program's own objects.</summary>

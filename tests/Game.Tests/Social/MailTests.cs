@@ -88,6 +88,7 @@ namespace Game.Tests.Social
             CoreMessageManager.AddListener("OnLogin", m => status = m.GetParam<LoginStatus>("status"));
             NetworkManager.Login("Alice", "secret");
             Assert.True(_world.Wait(() => status == LoginStatus.Success));
+            Assert.True(_world.Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
             JagXtHandler.RequestJagList();
             Assert.True(_world.Wait(() => _world.Jags.JagList.Count == 1));
             JagInfo card = _world.Jags.JagList.First();

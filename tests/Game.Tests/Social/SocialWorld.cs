@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading;
@@ -44,11 +45,21 @@ namespace Game.Tests.Social
             Player.Run(2);
             login.BtnClicked_LogIn();
             Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 20000));
-            // The day's first login opens the daily gift calendar (over every other window): the player closes it.
-            UI_Window_DailyGifts calendar = null;
-            Assert.True(Wait(() => (calendar = AJPWWindowManager.GetWindow<UI_Window_DailyGifts>("UI_Window_DailyGifts")) != null && calendar.IsOpen));
-            calendar.Close();
-            Assert.True(Wait(() => !calendar.IsOpen));
+            // The day's first login opens its windows one after another (the news, the daily spin, the
+            // daily gift calendar last): the player closes each.
+            bool calendarClosed = false;
+            Assert.True(Wait(() =>
+            {
+                foreach (AJPWWindow window in UnityEngine.Object.FindObjectsOfType<AJPWWindow>())
+                {
+                    if (window.IsOpen && window != UI_HUD.instance && !(window is UI_Window_Account_Login))
+                    {
+                        calendarClosed |= window is UI_Window_DailyGifts;
+                        window.Close();
+                    }
+                }
+                return calendarClosed && !UnityEngine.Object.FindObjectsOfType<AJPWWindow>().Any(w => w.IsOpenOrOpening && w != UI_HUD.instance);
+            }, 20000));
             Buddies = BuddyManager.instance;
             Jags = JagManager.instance;
         }
