@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading;
@@ -45,21 +44,20 @@ namespace Game.Tests.Social
             Player.Run(2);
             login.BtnClicked_LogIn();
             Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 20000));
-            // The day's first login opens its windows one after another (the news, the daily spin, the
-            // daily gift calendar last): the player closes each.
-            bool calendarClosed = false;
+            // The day's first login opens the news, the daily spin and the daily gift calendar, one after
+            // the other: the player closes each, the calendar last.
+            UI_Window_DailyGifts calendar = null;
             Assert.True(Wait(() =>
             {
-                foreach (AJPWWindow window in UnityEngine.Object.FindObjectsOfType<AJPWWindow>())
+                foreach (string id in new[] { "UI_Window_JamaaJournal", "UI_Window_DailySpin" })
                 {
-                    if (window.IsOpen && window != UI_HUD.instance && !(window is UI_Window_Account_Login))
-                    {
-                        calendarClosed |= window is UI_Window_DailyGifts;
-                        window.Close();
-                    }
+                    FENSANOR.NGUI.AJPWWindow shown = AJPWWindowManager.GetWindow<FENSANOR.NGUI.AJPWWindow>(id);
+                    if (shown != null && shown.IsOpen) shown.Close();
                 }
-                return calendarClosed && !UnityEngine.Object.FindObjectsOfType<AJPWWindow>().Any(w => w.IsOpenOrOpening && w != UI_HUD.instance);
-            }, 20000));
+                return (calendar = AJPWWindowManager.GetWindow<UI_Window_DailyGifts>("UI_Window_DailyGifts")) != null && calendar.IsOpen;
+            }));
+            calendar.Close();
+            Assert.True(Wait(() => !calendar.IsOpen));
             Buddies = BuddyManager.instance;
             Jags = JagManager.instance;
         }
