@@ -134,6 +134,37 @@ namespace Game.Tests.Social
         }
 
         [Fact]
+        public void ALockedPacksJoinRequestIsAcceptedAndThePackRenamed()
+        {
+            PackInfo pack = Create("Wolves");
+            PackXtHandler.RequestLockPack(true);
+            Assert.True(_world.Wait(() => pack.locked));
+            _world.BobLogsIn();
+            _world.Bob("#rj", pack.packId.ToString());
+            PackJoinRequestInfo request = null;
+            Assert.True(_world.Wait(() => pack.joinRequests.TryGetValue("Bob", out request)));
+            Assert.False(request.IsInvite);
+            _packs.AcceptJoinRequest(request);
+            Assert.True(_world.BobGets("#pj", d => d[2] == "1"));
+
+            PackMembersMessage listed = null;
+            CoreMessageManager.AddListener<PackMembersMessage>("Network.#pm", m => listed = m, pack.packId.ToString());
+            PackXtHandler.RequestPackMembers(pack.packId);
+            Assert.True(_world.Wait(() => listed != null));
+            Assert.Equal(new[] { "Alice", "Bob" }, listed.Members.Select(m => m.username).OrderBy(n => n));
+
+            // A name taken is refused ("#pr" with the reason); a new one reaches every member.
+            PackRenameFailMessage refused = null;
+            CoreMessageManager.AddListener<PackRenameFailMessage>("Network.#pr", m => refused = m);
+            PackManager.RenamePack("Wolves");
+            Assert.True(_world.Wait(() => refused != null));
+            Assert.Equal(((int)PackResponse.ERROR_NAME_TAKEN).ToString(), refused.Failure);
+            PackManager.RenamePack("Howlers");
+            Assert.True(_world.Wait(() => pack.NameNotForDisplay == "Howlers"));
+            Assert.True(_world.BobGets("#fi", d => d[2] == "packRename" && d[7] == "Howlers"));
+        }
+
+        [Fact]
         public void TheHideoutsLoyaltyChestGivesOnceADay()
         {
             Create("Wolves");

@@ -130,15 +130,6 @@ namespace Game.Tests.Social
             return Wait(() => BobGot.Exists(d => d[0] == inCmd && (inCheck == null || inCheck(d))));
         }
 
-        /// <summary>
-        /// A server push that no stand-in sends (it needs a service the stand-in lacks), handed to
-        /// the program where the socket hands it over.
-        /// </summary>
-        public static void Push(params string[] inData)
-        {
-            NetworkManager.instance.OnStrMessageReceived(inData);
-        }
-
         /// <summary>True once the server got this request from Alice.</summary>
         public bool ServerGot(string inCmd, Func<string[], bool> inCheck = null)
         {
