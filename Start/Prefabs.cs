@@ -115,6 +115,7 @@ namespace GameStart
 				WindowClassMap.AddBlankParts(clothing.menuAvatarOutfits);
 				clothing.menuAvatarOutfits.maxFreeOutfitsDefId = "45801";
 				WindowClassMap.AddBlankParts(clothing.menuAvatarSwitch);
+				AddCustomizerParts(customizer);
 				return window;
 			}
 			if (key.Contains("model") || name == "world")

@@ -123,7 +123,8 @@ public static class WindowClassMap
 	/// field that can hold a part above it (the window a page system links to, a back-reference)
 	/// gets that part. Else a field of one of the program's own parts or windows gets a blank child
 	/// with that part (a window's named after its class, the id it is looked up by), filled the same
-	/// way, and its parts once more; a child window stays inactive until opened. A field named as a
+	/// way, and its parts once more (a window inside as a window of its own: a class met above is
+	/// linked, so this ends); a child window stays inactive until opened. A field named as a
 	/// prefab gets its part under an inactive holder, as a template to copy.
 	/// </summary>
 	public static void AddBlankParts(MonoBehaviour inWindow, int inDepth = 0)
@@ -196,10 +197,12 @@ public static class WindowClassMap
 						continue;
 					}
 				}
-				// A holder's window fields only link the window it is in (a page system's window); a page
-				// system's search and sort tools are the window's own, where it has them.
-				bool linkOnly = inHolderDepth > 0 && (typeof(AJPWWindow).IsAssignableFrom(fieldType) || typeof(UIWindow).IsAssignableFrom(fieldType)
-					|| (inHolder is UI_PageSystem.PageSystemInfo && fieldType != typeof(UI_PageSystem_PageCounter)));
+				// Only a window holds windows: a part's or a holder's window field links the window it is
+				// in (a page system's window). A page system's search and sort tools are the window's own,
+				// where it has them.
+				bool linkOnly = ((typeof(AJPWWindow).IsAssignableFrom(fieldType) || typeof(UIWindow).IsAssignableFrom(fieldType))
+					&& (inHolderDepth > 0 || !(inPart is AJPWWindow || inPart is UIWindow)))
+					|| (inHolder is UI_PageSystem.PageSystemInfo && fieldType != typeof(UI_PageSystem_PageCounter));
 				if (inDepth > 1 || linkOnly || !typeof(MonoBehaviour).IsAssignableFrom(fieldType))
 				{
 					continue;
@@ -261,7 +264,16 @@ public static class WindowClassMap
 					field.SetValue(inHolder, added);
 					if (ownPart)
 					{
-						AddBlankParts((MonoBehaviour)added, inDepth + 1);
+						// With the parts its class requires beside it (a colour wheel's ring menu).
+						foreach (MonoBehaviour required in part.GetComponents<MonoBehaviour>())
+						{
+							if (required != added && required.GetType().Assembly == typeof(WindowClassMap).Assembly)
+							{
+								AddBlankParts(required, inDepth + 1);
+							}
+						}
+						// A window inside is filled as a window of its own.
+						AddBlankParts((MonoBehaviour)added, window ? 0 : inDepth + 1);
 					}
 				}
 			}

@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using FENSANOR.NGUI;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// Window layouts beyond the blank parts WindowClassMap gives every window: the parts a window's
+	/// code finds on a part (a button's master, a label's tween, a tab's sprites, named buttons),
+	/// the windows inside a window, and the ids and settings a prefab holds. Blank art throughout.
+	/// </summary>
+	public static partial class Prefabs
+	{
+		static partial void AddWindowLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts)
+		{
+			// The buddy list's tabs each light one sprite (the last one while unselected).
+			ioLayouts.Add("ui_window_buddylist", inName => NewWindow<UI_BuddyList>(inName, buddies =>
+			{
+				foreach (UI_BuddyList.Tab tab in new[] { buddies.tabAllBuddies, buddies.tabOnlineBuddies, buddies.tabNearbyBuddies })
+				{
+					tab.spriteArray = new UIWidget[] { Scenes.NewChild<UISprite>(buddies.gameObject, "spriteTab") };
+				}
+			}));
+
+			// The login menu's log-in and play buttons are masters with their own label.
+			ioLayouts.Add("ui_window_account_login", inName => NewWindow<UI_Window_Account_Login>(inName, login =>
+			{
+				foreach (UIButton button in new[] { login.buttonLogin, login.buttonPlay })
+				{
+					WindowClassMap.AddBlankParts(button.gameObject.AddComponent<UI_Btn_Master>());
+				}
+			}));
+
+			// Sign-up: four step marks; its username window shows from the start, the parent email one after it.
+			ioLayouts.Add("ui_window_account_register", inName => NewWindow<UI_Window_Account_Register>(inName, register =>
+			{
+				register.steps = new GameObject[4];
+				for (int i = 0; i < register.steps.Length; i++)
+				{
+					register.steps[i] = Scenes.NewChild<UIWidget>(register.gameObject, "step" + (i + 1)).gameObject;
+				}
+				// Its birthday's month and day and the age are picked by row number.
+				UI_Window_CreateUsername.DataInput input = register.createUserName.dataInput;
+				SetRows(input.dropDownBirthdayMonth, 12);
+				SetRows(input.dropDownBirthdayDay, 31);
+				SetRows(input.dropDownAge, 99);
+				input.dropDownBirthdayMonth.currentSelection = 1;
+				input.dropDownBirthdayDay.currentSelection = 1;
+				register.createUserName.OpenOnStart = true;
+				register.createUserName.gameObject.SetActive(true);
+			}));
+
+			// The trade window: its own list (the player's trade list) and the request window (looked
+			// up by its id), which holds the list of items offered for another's item. Both lists take
+			// at most GlobalChartData's MaxTradeItems.
+			ioLayouts.Add("ui_window_trade", inName => NewWindow<UI_Window_Trade>(inName, trade =>
+			{
+				UnityEngine.Object.DestroyImmediate(trade.myTradeList.gameObject);
+				trade.myTradeList = Scenes.NewChild<UI_Window_Trade_List_Mine>(trade.gameObject, "myTradeList");
+				WindowClassMap.AddBlankParts(trade.myTradeList);
+				UI_Window_Trade_Request request = Scenes.NewChild<UI_Window_Trade_Request>(trade.gameObject, "UI_Window_Trade_Request");
+				request.gameObject.SetActive(false);
+				trade.myTradeRequestList.transform.SetParent(request.transform, false);
+				trade.myTradeRequestList.requestWindow = request;
+				WindowClassMap.AddBlankParts(request);
+				trade.myTradeList.MaxTradeItemsDefId = "45811";
+				trade.myTradeRequestList.MaxTradeItemsDefId = "45811";
+			}));
+
+			// A buddy request is answered with the accept and deny buttons.
+			ioLayouts.Add("ui_popup_confirmbuddy", inName => NewWindow<UI_ConfirmBuddy>(inName, confirm =>
+			{
+				foreach (string button in new[] { "btn_accept", "btn_deny" })
+				{
+					Scenes.NewChild<UILabel>(confirm.gameObject, button);
+				}
+			}));
+
+			// The level label bounces and tints while the XP bar fills.
+			ioLayouts.Add("ui_popup_xpnotify", inName => NewWindow<UI_Popup_XPNotify>(inName, xp =>
+			{
+				xp.labelCurrentLevel.gameObject.AddComponent<TweenColor>().enabled = false;
+			}));
+
+			// The name barrels: first, middle and last name parts (the pet's: two).
+			ioLayouts.Add("ui_window_createaname", inName => NewWindow<UI_Window_CreateAName>(inName, names =>
+			{
+				SetBarrels(names.nameGenerator.nameSelector01, names.nameGenerator.nameSelector02, names.nameGenerator.nameSelector03);
+			}));
+			ioLayouts.Add("ui_window_petshop_createname", inName => NewWindow<UI_Window_PetShop_CreateName>(inName, names =>
+			{
+				SetBarrels(names.nameGenerator.nameSelector01, names.nameGenerator.nameSelector02);
+				Scenes.NewChild<UILabel>(names.buttonNext.gameObject, "label");
+			}));
+
+			// The HUD's button skin, which each second-style button copies: its darkening and overlay parts.
+			ioLayouts.Add("ui_hud", inName => NewWindow<UI_HUD>(inName, hud =>
+			{
+				Scenes.NewChild<UISprite>(hud.skinButtonMaster2, "_darken");
+				Scenes.NewChild<UISprite>(hud.skinButtonMaster2, "_overlay");
+			}));
+
+			// The home editor's item list has its search field.
+			ioLayouts.Add("ui_window_dencustomize", inName => NewWindow<UI_DenCustomize>(inName, den =>
+			{
+				den.pageSystemInfo.uiBtnInventorySearch = NewSearch(den.gameObject);
+			}));
+		}
+
+		/// <summary>
+		/// The customiser's colour wheels: each a ring of colour buttons from its colour list (body,
+		/// second body, eyes, pattern colours); the clothing list's search field.
+		/// </summary>
+		internal static void AddCustomizerParts(UI_AvatarCustomizer inCustomizer)
+		{
+			SetUpColorWheel(inCustomizer.m_colorWheel_Color1, UIColorWheel.EColorWheelType.BODY_PRIMARY);
+			SetUpColorWheel(inCustomizer.m_colorWheel_Color2, UIColorWheel.EColorWheelType.BODY_SECONDARY);
+			SetUpColorWheel(inCustomizer.m_colorWheel_Eyes, UIColorWheel.EColorWheelType.EYES);
+			SetUpColorWheel(inCustomizer.m_colorWheel_Patterns, UIColorWheel.EColorWheelType.PATTERNS);
+			ClickThroughCollider(inCustomizer.windowClothing._refHolderForSearch.buttonClear);
+		}
+
+		private static void SetUpColorWheel(UIColorWheel inWheel, UIColorWheel.EColorWheelType inType)
+		{
+			inWheel.colorWheelType = inType;
+			UIColorWheelSpriteButton button = NewPrefab("ButtonTemplate").AddComponent<UIColorWheelSpriteButton>();
+			WindowClassMap.AddBlankParts(button);
+			inWheel.ButtonTemplate = button;
+		}
+
+		/// <summary>Each name barrel reads its own name part list, in order; its name template is a label.</summary>
+		private static void SetBarrels(params UI_SelectName[] inBarrels)
+		{
+			for (int i = 0; i < inBarrels.Length; i++)
+			{
+				inBarrels[i].BarrelIndex = i + 1;
+				inBarrels[i].labelName.gameObject.AddComponent<UILabel>();
+			}
+		}
+
+		private static void SetRows(UI_DropDownList inList, int inCount)
+		{
+			inList.useIndexAsEntry = true;
+			for (int i = 0; i < inCount; i++)
+			{
+				inList.buttonNames.Add(new UI_DropDownList.ButtonNameEntry());
+			}
+		}
+
+		/// <summary>An inventory search field: its input, and a clear button clicked through its collider.</summary>
+		private static UI_Btn_InventorySearch NewSearch(GameObject inWindow)
+		{
+			GameObject field = new GameObject("search");
+			field.SetActive(false);
+			field.transform.SetParent(inWindow.transform, false);
+			field.AddComponent<UIInput>();
+			UI_Btn_InventorySearch search = field.AddComponent<UI_Btn_InventorySearch>();
+			WindowClassMap.AddBlankParts(search);
+			ClickThroughCollider(search.buttonClear);
+			field.SetActive(true);
+			return search;
+		}
+
+		/// <summary>A button is clicked through its collider, on the UI layer (the search field sizes it).</summary>
+		private static void ClickThroughCollider(UIButton inButton)
+		{
+			inButton.gameObject.layer = LayerMask.NameToLayer("UI");
+			inButton.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		}
+
+		/// <summary>A window prefab of class T with its blank parts (a popup stacked as one), then laid out by inLayOut.</summary>
+		private static GameObject NewWindow<T>(string inName, Action<T> inLayOut) where T : AJPWWindow
+		{
+			GameObject window = NewPrefab(inName);
+			T component = window.AddComponent<T>();
+			WindowClassMap.AddBlankParts(component);
+			if (component is UIPopup)
+			{
+				component.stackType = AJPWWindow.StackType.Popup;
+			}
+			inLayOut(component);
+			return window;
+		}
+	}
+}
