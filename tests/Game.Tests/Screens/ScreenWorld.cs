@@ -19,6 +19,7 @@ namespace Game.Tests.Screens
 			Player.Reset();
 			CoreMessageManager.ClearListeners();
 			PlayerPrefs.DeleteAll();
+			CoreLocalSaveManager.instance.DeleteAll();
 			UserInfo.Clear();
 			Logs.Clear();
 			Application.logMessageReceived -= OnLog;
@@ -34,6 +35,13 @@ namespace Game.Tests.Screens
 			Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000);
 			login.BtnClicked_Skip();
 			Player.RunUntil(() => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 3000);
+			// The day's first login opens the daily gift calendar over every other window: the player closes it.
+			UI_Window_DailyGifts calendar = WaitOpen<UI_Window_DailyGifts>("UI_Window_DailyGifts");
+			if (calendar != null && calendar.IsOpen)
+			{
+				calendar.Close();
+				Player.RunUntil(() => !calendar.IsOpen, 300);
+			}
 		}
 
 		/// <summary>Undoes what Boot set outside the program's own objects.</summary>
@@ -55,15 +63,12 @@ namespace Game.Tests.Screens
 			return child;
 		}
 
-		/// <summary>Runs frames until the window with this id is registered and open.</summary>
+		/// <summary>Runs frames until the window with this id is registered and open; fails when it does not open.</summary>
 		public static T WaitOpen<T>(string inId, int inFrames = 600) where T : AJPWWindow
 		{
-			Player.RunUntil(() =>
-			{
-				T w = AJPWWindowManager.GetWindow<T>(inId);
-				return w != null && w.IsOpen;
-			}, inFrames);
-			return AJPWWindowManager.GetWindow<T>(inId);
+			T window = null;
+			Xunit.Assert.True(Player.RunUntil(() => (window = AJPWWindowManager.GetWindow<T>(inId)) != null && window.IsOpen, inFrames), inId + " did not open");
+			return window;
 		}
 
 		public static T Open<T>(string inId) where T : AJPWWindow
