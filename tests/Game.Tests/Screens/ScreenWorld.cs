@@ -35,7 +35,15 @@ namespace Game.Tests.Screens
 			Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000);
 			login.BtnClicked_Skip();
 			Player.RunUntil(() => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 3000);
-			// The day's first login opens the daily gift calendar over every other window: the player closes it.
+			// A new version's news journal comes first, then the day's first login opens the daily gift
+			// calendar over every other window: the player closes each.
+			UI_Window_JamaaJournal journal = null;
+			Player.RunUntil(() => (journal = AJPWWindowManager.GetWindow<UI_Window_JamaaJournal>("UI_Window_JamaaJournal")) != null && journal.IsOpen
+				|| AJPWWindowManager.GetWindow("UI_Window_DailyGifts") != null, 600);
+			if (journal != null && journal.IsOpen)
+			{
+				journal.Close();
+			}
 			UI_Window_DailyGifts calendar = WaitOpen<UI_Window_DailyGifts>("UI_Window_DailyGifts");
 			if (calendar != null && calendar.IsOpen)
 			{
