@@ -27,6 +27,7 @@ namespace GameStart
 	///   wait SECONDS                    runs frames
 	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
 	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input
+	///   touch X Y began|moved|ended     feeds one finger's touch
 	///   # ...                           a comment
 	/// </summary>
 	public static class Play
@@ -182,6 +183,9 @@ namespace GameStart
 					}
 					break;
 				}
+				case "touch":
+					Input.SetTouches(new Touch(0, new Vector2(float.Parse(Arg(1)), float.Parse(Arg(2))), (TouchPhase)Enum.Parse(typeof(TouchPhase), Arg(3), true)));
+					break;
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
 					break;
