@@ -94,6 +94,14 @@ namespace GameStart
 				Scenes.NewChild<UILabel>(names.buttonNext.gameObject, "label");
 			}));
 
+			// An inventory tile (a shop's, a list's): the item's icon or model on a blank tile.
+			ioLayouts.Add("ui_inventory_item", inName =>
+			{
+				GameObject tile = NewPrefab(inName);
+				WindowClassMap.AddBlankParts(tile.AddComponent<UI_InventoryItem>());
+				return tile;
+			});
+
 			// The HUD's button skin, which each second-style button copies: its darkening and overlay parts.
 			ioLayouts.Add("ui_hud", inName => NewWindow<UI_HUD>(inName, hud =>
 			{

@@ -156,6 +156,10 @@ namespace GameStart
 			{
 				main.skinManager.schemeInfos.Add(new SkinManager.SchemeInfo { label = Color.white, background = Color.white });
 			}
+			// The window skins of the gem, sapphire and ticket stores (BundleIDChartData).
+			main.skinManager.skinGems = "45812";
+			main.skinManager.skinSapphires = "45813";
+			main.skinManager.skinTickets = "45814";
 			main.buddyManager = NewChild(core, "BuddyManager").AddComponent<BuddyManager>();
 			return main;
 		}
