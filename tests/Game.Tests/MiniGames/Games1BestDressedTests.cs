@@ -125,27 +125,6 @@ namespace Game.Tests.MiniGames
 			for (int i = 0; i < 3; i++)
 				UserInfo.Me.avatarAccessories.Add(new ClothingInfo { def = new AvatarAccessoryDef { defID = "7000" + i }, invId = 7000 + i });
 			int gems = UserInfo.Me.Gems;
-			// The customiser window's bundle: the window and the panel it shows and hides.
-			AssetBundle.assetResolver = (bundle, name, type) =>
-			{
-				if (name != "UI_Window_AvatarCustomize") return GameStart.Prefabs.Resolve(bundle, name, type);
-				GameObject window = new GameObject(name);
-				window.SetActive(false);
-				ScreenWorld.Child(window, "Panel");
-				UI_AvatarCustomizer customizer = window.AddComponent<UI_AvatarCustomizer>();
-				foreach (System.Reflection.FieldInfo f in typeof(UI_AvatarCustomizer).GetFields().Where(f => f.FieldType == typeof(FENSANOR.NGUI.UIColorWheel)))
-				{
-					GameObject wheel = ScreenWorld.Child(window, f.Name);
-					FENSANOR.NGUI.UIColorWheel colors = wheel.AddComponent<FENSANOR.NGUI.UIColorWheel>();
-					colors.RingMenu = wheel.AddComponent<FENSANOR.NGUI.UIRingMenu>();
-					WindowClassMap.AddBlankParts(colors.RingMenu);
-					WindowClassMap.AddBlankParts(colors);
-					f.SetValue(customizer, colors);
-				}
-				WindowClassMap.AddBlankParts(customizer);
-				return window;
-			};
-
 			// The games list's launch: the join, then the contest's level.
 			BestDressedGameManager game = null;
 			SceneManager.SceneLoader = inScene =>
