@@ -18,7 +18,8 @@ namespace GameStart
 	///
 	///   windows                         the open windows and the current level
 	///   call CLASS METHOD [ARG ...]     calls a method of the open object of that class (a static
-	///                                   one when the class has none); MEMBER may be a dotted path
+	///                                   one when the class has none); MEMBER may be a dotted path;
+	///                                   GameServer and HelpDesk are the running stand-ins (their tools)
 	///   set CLASS MEMBER VALUE...       sets a field or property (an input's or label's text)
 	///   get CLASS MEMBER                prints a field or property (a list's items)
 	///   click CLASS CHILD               clicks the child object of that name (UICamera.Click)
@@ -30,6 +31,9 @@ namespace GameStart
 	/// </summary>
 	public static class Play
 	{
+		/// <summary>The stand-ins the start runs, by class name.</summary>
+		public static readonly Dictionary<string, object> StandIns = new Dictionary<string, object>();
+
 		public static void Run(TextReader inReader)
 		{
 			string line;
@@ -208,6 +212,10 @@ namespace GameStart
 		/// <summary>The open window of the class, else its first active object, else the class itself (for static members).</summary>
 		private static object FindObject(string inClass)
 		{
+			if (StandIns.ContainsKey(inClass))
+			{
+				return StandIns[inClass];
+			}
 			Type type = FindType(inClass);
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
 			{

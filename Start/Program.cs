@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using GameServerStandIn;
+using HelpDeskStandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -12,12 +13,18 @@ namespace GameStart
 	/// Starts the game the way the engine would: loads scene "Splash" and runs frames, printing
 	/// the game's log, until the login menu is up. Then, given a flag, it plays the user's part
 	/// with the game's own buttons: --offline goes to the hub through the fake server, --online
-	/// through the server stand-in (started here on free loopback ports, with a new account).
+	/// through the server stand-in (started here on free loopback ports, with a new account, and the
+	/// help-desk stand-in beside it).
 	/// </summary>
 	public static class Program
 	{
 		public const string ONLINE_USER = "player";
 		public const string ONLINE_PASSWORD = "secret";
+		public const string ONLINE_EMAIL = "parent@example.com";
+
+		/// <summary>The stand-ins started by --online (null otherwise).</summary>
+		public static GameServer Server { get; private set; }
+		public static HelpDesk HelpDesk { get; private set; }
 
 		public static int Main(string[] args)
 		{
@@ -25,19 +32,9 @@ namespace GameStart
 			bool online = args.Contains("--online");
 			int play = Array.IndexOf(args, "--play");
 			string script = play >= 0 && play + 1 < args.Length ? args[play + 1] : null;
-			GameServer server = null;
 			if (online)
 			{
-				server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
-				server.Start();
-				ServerSettings.webAPIURL = server.WebApiUrl;
-				ServerSettings.gameServerHost = server.Host;
-				ServerSettings.gameServerPort = server.Port;
-				// An account of the game has its first avatar (the first of the avatar chart).
-				Account account = server.CreateAccount(ONLINE_USER, ONLINE_PASSWORD);
-				AvatarDef avatar = ChartDataObject<AvatarDef, AvatarChartData>.instance.defList[0];
-				account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = avatar.defID, Name = avatar.defName });
-				Console.WriteLine("START: server stand-in on " + server.Host + ":" + server.Port + ", web API " + server.WebApiUrl + ", account " + ONLINE_USER);
+				StartStandIns();
 			}
 			try
 			{
@@ -53,14 +50,50 @@ namespace GameStart
 			}
 			finally
 			{
-				if (server != null)
-				{
-					server.Dispose();
-				}
+				StopStandIns();
 			}
 		}
 
-		private static int Run(bool inOffline, bool inOnline)
+		/// <summary>
+		/// Starts the server stand-in on free loopback ports, with the account player/secret (its parent's
+		/// e-mail on file) and its first avatar, and the help-desk stand-in beside it; points the settings at both.
+		/// </summary>
+		public static void StartStandIns()
+		{
+			Server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
+			Server.Start();
+			ServerSettings.webAPIURL = Server.WebApiUrl;
+			ServerSettings.gameServerHost = Server.Host;
+			ServerSettings.gameServerPort = Server.Port;
+			// An account of the game has its first avatar (the first of the avatar chart).
+			Account account = Server.CreateAccount(ONLINE_USER, ONLINE_PASSWORD, ONLINE_EMAIL);
+			AvatarDef avatar = ChartDataObject<AvatarDef, AvatarChartData>.instance.defList[0];
+			account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = avatar.defID, Name = avatar.defName });
+			Console.WriteLine("START: server stand-in on " + Server.Host + ":" + Server.Port + ", web API " + Server.WebApiUrl + ", account " + ONLINE_USER);
+			HelpDesk = new HelpDesk();
+			HelpDesk.Start();
+			ServerSettings.helpDeskURL = HelpDesk.Url;
+			Play.StandIns["GameServer"] = Server;
+			Play.StandIns["HelpDesk"] = HelpDesk;
+			Console.WriteLine("START: help desk stand-in on " + HelpDesk.Url);
+		}
+
+		public static void StopStandIns()
+		{
+			if (Server != null)
+			{
+				Server.Dispose();
+				HelpDesk.Dispose();
+				Server = null;
+				HelpDesk = null;
+			}
+		}
+
+		/// <summary>
+		/// Loads scene "Splash" and runs frames until the login menu is up, then (given a flag) logs in
+		/// with the menus' own buttons and runs until the hub is up; 0 once there.
+		/// </summary>
+		public static int Run(bool inOffline, bool inOnline)
 		{
 			AssetBundle.assetResolver = Prefabs.Resolve;
 			Scenes.Register();

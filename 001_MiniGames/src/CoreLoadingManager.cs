@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// Loading state of the game. IsLoading is set while a level loads (from the fade to the load
-/// screen until the fade out, or by the level loader itself); while it is set, server messages
-/// that must wait for the level are held back (QueueMessages). The fades go through the loading
+/// screen until the fade out, or by the level loader itself). Server messages that must wait for
+/// the level are held back while the level manager loads one (QueueMessages), not while the load
+/// screen only waits for a room join (a node hop, a buddy's room). The fades go through the loading
 /// screen (UI_Loading, when something listens to "OnLoadingUIClose") by the messages
 /// "OnLoadingUIOpen"/"OnLoadingUIClose", which it answers
 /// with "OnLoadingUIOpened"/"OnLoadingUIClosed".
@@ -22,11 +23,11 @@ public class CoreLoadingManager : CoreManagerBase<CoreLoadingManager>
 	public static bool IsFading { get; private set; }
 
 	/// <summary>
-	/// True while loading, or while set on purpose.
+	/// True while the level manager loads a level behind the load screen, or while set on purpose.
 	/// </summary>
 	public static bool QueueMessages
 	{
-		get { return IsLoading || _queueMessages; }
+		get { return IsLoading && LevelManager.IsLoading || _queueMessages; }
 		set { _queueMessages = value; }
 	}
 

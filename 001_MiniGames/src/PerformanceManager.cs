@@ -151,8 +151,6 @@ public class PerformanceManager : SingletonManagerBase<PerformanceManager> {
                     _endpoint = urlDef.dev;
                     break;
             }
-            GlobalDef levelDef = ChartDataObject<GlobalDef, GlobalChartData>.GetDefWithDefID("33447", true);
-            this.monitoringLevel = (PerformanceMonitoringLevel)levelDef.intValue;
             GlobalDef durationDef = ChartDataObject<GlobalDef, GlobalChartData>.GetDefWithDefID("33448", true);
             this.duration = durationDef.intValue;
             GlobalDef dataVersionDef = ChartDataObject<GlobalDef, GlobalChartData>.GetDefWithDefID("33457", true);
@@ -161,6 +159,9 @@ public class PerformanceManager : SingletonManagerBase<PerformanceManager> {
             PerformanceManager._duration = this.duration;
             _initialized = true;
         }
+        // Each new manager (after a reset) reads its own level; the rest above is kept once.
+        GlobalDef levelDef = ChartDataObject<GlobalDef, GlobalChartData>.GetDefWithDefID("33447", true);
+        this.monitoringLevel = (PerformanceMonitoringLevel)levelDef.intValue;
 
         CoreMessageManager.AddListener("OnLogin", OnLogin);
     }

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 /// (world, den, party, hideout, tutorial...) is joined first: the join request goes to the server
 /// and the level's scene is loaded when "Network.rj.success" comes back (whoever asked for the
 /// join). Menu levels, and every level while no server is connected, load at once. During a load
-/// CoreLoadingManager.IsLoading is set (server replies that must wait are held by XtRouter), the
+/// CoreLoadingManager.IsLoading and IsLoading are set (server replies that must wait are held by XtRouter), the
 /// previous level scene is unloaded, the new one is loaded beside Main by the engine's
 /// SceneManager, and "LevelLoaded" (plus "FirstLevelInit" / "FirstWorldInit" the first time) is
 /// sent. Once Core has loaded, the login level (GlobalSettingsManager.loginLevelID) is brought up.
@@ -280,7 +280,7 @@ public class RoomManager : LevelManager
 
 	/// <summary>
 	/// Loads a level's scene in place of the current one. Replies that arrive meanwhile are held
-	/// (CoreLoadingManager.IsLoading) and delivered once the load screen is gone.
+	/// (IsLoading) and delivered once the load screen is gone.
 	/// </summary>
 	public IEnumerator ActuallyLoadLevel(LevelDef inLevelDef, bool inFade = true)
 	{
@@ -292,6 +292,8 @@ public class RoomManager : LevelManager
 		{
 			yield return null;
 		}
+		// Replies that follow the join (the room's avatars) wait for the level from here on.
+		IsLoading = true;
 		while (CoreLoadingManager.IsFading)
 		{
 			yield return null;

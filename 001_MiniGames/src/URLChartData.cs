@@ -60,6 +60,6 @@ public class URLChartData : ChartDataObject<URLDef, URLChartData>
             }
         }
         // An ID with no def returns string.Empty, not the "Missing" default stored per tier.
-        return url;
+        return ServerSettings.Local(url);
     }
 }

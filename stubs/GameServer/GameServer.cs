@@ -1,9 +1,13 @@
 // Stand-in for the game's server, not the server itself: a plain local server on 127.0.0.1.
 // - Web login API (HTTP): POST login (screen_name, password), GET game_auth_token/<user>/<token>,
 //   GET available_game_servers/<region>; answers carry the tokens and the socket server's host.
+//   POST password_reset (screen_name, email: the parent's on file, once an hour), the parent's
+//   e-mail: POST game_account/<user>/resend_activation_email/<domain>, PUT game_account/<user>/user/<email>
+//   (the web token as "token"); GET / answers for the reachability check.
 // - Socket server (the line protocol of stubs/SmartFoxClientAPI Frame): zone logins, extension
 //   requests ("X" cmd room params...) answered as string arrays, a JSON "login" reply.
-// Accounts (name, password, tokens, avatars, currencies, user vars, flags) live in memory; a login
+// Accounts (name, password, tokens, avatars, currencies, user vars, flags, membership, chat type,
+// days left to activate) live in memory; a login
 // is accepted for any account made on it (CreateAccount, or a guest made with "lcg" and then
 // registered with "uar"). Levels and user var types come from the program's chart CSVs when a
 // charts folder is given.
@@ -32,6 +36,12 @@ namespace GameServerStandIn
         public bool IsGuest;
         public int PendingFlags;
         public int Gems = 100;
+        // As the program's AccountType (0 non-member, 1 member, 2 premium) and AccountChatType (0 none, 1 bubbles, 2 typed).
+        public int AccountType;
+        public int ChatType = 1;
+        // Days left to activate the account by the parent's e-mail (0: none asked, below 0: expired).
+        public int ExpiryDays;
+        public DateTime PasswordResetSent = DateTime.MinValue;
         public int Sapphires;
         public int Tickets;
         public int NextInvId = 1;
@@ -52,6 +62,8 @@ namespace GameServerStandIn
         const string FROM_SERVER = "-1";
         // Flag bits as the program's AccountPendingFlag has them.
         const int NEEDS_FAST_PASS = 1, TUTORIAL_COMPLETED = 2, ACCOUNT_REGISTERED = 4;
+        // The days a registered account has for its parent to activate it (the e-mail's link, not kept here).
+        const int ACTIVATION_DAYS = 30;
 
         readonly object _lock = new object();
         readonly Dictionary<string, Account> _accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
@@ -85,6 +97,7 @@ namespace GameServerStandIn
             _chartsFolder = inChartsFolder;
             if (inChartsFolder != null)
             {
+                ChartsFolder = inChartsFolder;
                 foreach (var row in ReadCsv(Path.Combine(inChartsFolder, "LevelChartData.csv")))
                 {
                     _levelIds.Add(row["DefID"]);
@@ -220,6 +233,7 @@ namespace GameServerStandIn
             var user = new JsonData();
             user["email"] = inAccount.Email;
             j["user"] = user;
+            if (inAccount.ExpiryDays != 0) j["expiry_in_days"] = inAccount.ExpiryDays;
             return j.ToJson();
         }
 
@@ -227,11 +241,11 @@ namespace GameServerStandIn
         {
             string[] path = inCtx.Request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
             string endpoint = path.Length > 0 ? path[0] : string.Empty;
+            string body = new StreamReader(inCtx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            var form = body.Split('&').Where(p => p.Length > 0).Select(p => p.Split(new[] { '=' }, 2))
+                .ToDictionary(p => Uri.UnescapeDataString(p[0].Replace('+', ' ')), p => p.Length > 1 ? Uri.UnescapeDataString(p[1].Replace('+', ' ')) : string.Empty);
             if (endpoint == "login" && inCtx.Request.HttpMethod == "POST")
             {
-                string body = new StreamReader(inCtx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                var form = body.Split('&').Where(p => p.Length > 0).Select(p => p.Split(new[] { '=' }, 2))
-                    .ToDictionary(p => Uri.UnescapeDataString(p[0].Replace('+', ' ')), p => p.Length > 1 ? Uri.UnescapeDataString(p[1].Replace('+', ' ')) : string.Empty);
                 string name, password;
                 form.TryGetValue("screen_name", out name);
                 form.TryGetValue("password", out password);
@@ -261,7 +275,48 @@ namespace GameServerStandIn
                 Respond(inCtx, 200, j.ToJson());
                 return;
             }
-            Respond(inCtx, 404, string.Empty);
+            if (endpoint == "password_reset" && inCtx.Request.HttpMethod == "POST")
+            {
+                // screen_name and the parent's e-mail on file; one reset mail an hour
+                string name, email;
+                form.TryGetValue("screen_name", out name);
+                form.TryGetValue("email", out email);
+                lock (_lock)
+                {
+                    Account a = GetAccount(name);
+                    if (a == null || !string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase) || a.Email.Length == 0) { Respond(inCtx, 404, "NOT FOUND"); return; }
+                    if (a.IsGuest) { Respond(inCtx, 403, "GUEST"); return; }
+                    if (DateTime.UtcNow - a.PasswordResetSent < TimeSpan.FromHours(1)) { Respond(inCtx, 429, "ALREADY SENT"); return; }
+                    a.PasswordResetSent = DateTime.UtcNow;
+                    Respond(inCtx, 200, "SENT");
+                }
+                return;
+            }
+            if (endpoint == "game_account" && path.Length >= 4)
+            {
+                // <name>/resend_activation_email/<domain> (POST), <name>/user/<email>?token=<web token> (PUT)
+                lock (_lock)
+                {
+                    Account a = GetAccount(path[1]);
+                    if (a == null || a.IsGuest) { Respond(inCtx, 404, "NOT FOUND"); return; }
+                    if (path[2] == "resend_activation_email" && inCtx.Request.HttpMethod == "POST")
+                    {
+                        Respond(inCtx, a.Email.Length > 0 ? 200 : 404, a.Email.Length > 0 ? "SENT" : "NO EMAIL");
+                        return;
+                    }
+                    if (path[2] == "user" && inCtx.Request.HttpMethod == "PUT")
+                    {
+                        if (a.WebToken == null || inCtx.Request.QueryString["token"] != a.WebToken) { Respond(inCtx, 403, "TOKEN"); return; }
+                        if (!path[3].Contains("@")) { Respond(inCtx, 400, "BAD EMAIL"); return; }
+                        a.Email = path[3];
+                        Respond(inCtx, 200, "SENT");
+                        return;
+                    }
+                }
+            }
+            // The API's root answers, for the game's reachability check.
+            if (endpoint.Length == 0) { Respond(inCtx, 200, "OK"); return; }
+            Respond(inCtx, 404, "NOT FOUND");
         }
 
         #endregion
@@ -368,11 +423,11 @@ namespace GameServerStandIn
             p["dbUserId"] = a.DbId;
             p["sfsUserId"] = inSession.SfsId;
             p["uuid"] = "uuid-" + a.DbId;
-            p["accountType"] = 0;
+            p["accountType"] = a.AccountType;
             p["isGuest"] = a.IsGuest ? 1 : 0;
             p["userNameStatus"] = a.IsGuest ? 0 : 2;
             p["pendingFlags"] = a.PendingFlags;
-            p["chatType"] = 1;
+            p["chatType"] = a.ChatType;
             p["gems"] = a.Gems;
             p["sapphires"] = a.Sapphires;
             p["tickets"] = a.Tickets;
@@ -478,6 +533,7 @@ namespace GameServerStandIn
                     a.Password = password;
                     a.IsGuest = false;
                     a.PendingFlags |= ACCOUNT_REGISTERED;
+                    a.ExpiryDays = ACTIVATION_DAYS;
                     a.WebToken = NewToken();
                     _accounts[name] = a;
                     s.Send(Answer("uar", "1", a.WebToken));
@@ -672,6 +728,10 @@ namespace GameServerStandIn
                     return;
                 case "utc":
                     if (a != null) a.PendingFlags |= TUTORIAL_COMPLETED;
+                    return;
+                case "nd":
+                    // a drain of this node: the client hops to the node it names (this one, the only node)
+                    s.Send(Answer("ndg", Host));
                     return;
                 case "fcc":
                     s.Send(Answer("fcc"));

@@ -159,12 +159,12 @@ namespace Game.Tests.Network
             int joined = 0;
             CoreMessageManager.AddListener<RoomJoinSuccessMessage>("Network.rj.success", m => joined++);
 
-            CoreLoadingManager.IsLoading = true;
+            CoreLoadingManager.QueueMessages = true;
             RoomXtHandler.RequestJoinRoom("TownCenter#0");
             Player.Run(5);
             Assert.Equal(0, joined);
 
-            CoreLoadingManager.IsLoading = false;
+            CoreLoadingManager.QueueMessages = false;
             Player.Run(2);
             Assert.Equal(1, joined);
         }

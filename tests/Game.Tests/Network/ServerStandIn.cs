@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using GameServerStandIn;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests.Network
 {
@@ -21,6 +22,38 @@ namespace Game.Tests.Network
             ServerSettings.gameServerHost = server.Host;
             ServerSettings.gameServerPort = server.Port;
             return server;
+        }
+
+        /// <summary>
+        /// A clean program started as the start does with --online: its stand-ins (account player with
+        /// its parent's e-mail; inBefore may set the account up), the splash, the login menu; then logged
+        /// in to the hub through the menu when asked.
+        /// </summary>
+        public static GameServer StartTheProgram(bool inLogIn, Action<GameServer> inBefore = null)
+        {
+            Player.Reset();
+            CoreMessageManager.ClearListeners();
+            PlayerPrefs.DeleteAll();
+            UserInfo.Clear();
+            GameStart.Program.StartStandIns();
+            if (inBefore != null) inBefore(GameStart.Program.Server);
+            Assert.Equal(0, GameStart.Program.Run(false, inLogIn));
+            return GameStart.Program.Server;
+        }
+
+        public static void StopTheProgram()
+        {
+            if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
+            GameStart.Program.StopStandIns();
+            AssetBundle.assetResolver = null;
+        }
+
+        /// <summary>The popup with this id once it is open (real time, for the replies).</summary>
+        public static FENSANOR.NGUI.UIPopup WaitPopup(string inId, int inMillis = 8000)
+        {
+            FENSANOR.NGUI.UIPopup popup = null;
+            Assert.True(RunUntil(() => (popup = AJPWWindowManager.GetWindow<FENSANOR.NGUI.UIPopup>(inId)) != null && popup.IsOpen, inMillis), "no " + inId);
+            return popup;
         }
 
         /// <summary>Runs frames, pausing for the real sockets and HTTP, until the condition holds or the time is up.</summary>

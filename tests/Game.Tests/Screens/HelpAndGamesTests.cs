@@ -25,13 +25,8 @@ namespace Game.Tests.Screens
 			_helpDesk.AddArticle("Forgot password", "Ask a parent to reset it from the parent site.");
 			// The contact and feedback forms first ask whether the web API answers; the local help desk does.
 			ServerSettings.webAPIURL = _helpDesk.Url;
+			ServerSettings.helpDeskURL = _helpDesk.Url;
 			ScreenWorld.Boot();
-			foreach (string id in new[] { "34995", "37363", "18159" })
-			{
-				URLDef def = URLChartData.GetDefWithDefID(id);
-				string path = new Uri(def.dev).AbsolutePath;
-				def.dev = def.stage = def.prod = _helpDesk.Url.TrimEnd('/') + path;
-			}
 		}
 
 		public void Dispose()
@@ -39,6 +34,7 @@ namespace Game.Tests.Screens
 			ScreenWorld.Leave();
 			_helpDesk.Dispose();
 			ServerSettings.webAPIURL = _webApiUrl;
+			ServerSettings.helpDeskURL = ServerSettings.HELP_DESK_DEFAULT_URL;
 		}
 
 		[Fact]
