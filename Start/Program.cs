@@ -30,6 +30,7 @@ namespace GameStart
 		{
 			bool offline = args.Contains("--offline");
 			bool online = args.Contains("--online");
+			Scenes.DevMode = args.Contains("--dev");
 			int play = Array.IndexOf(args, "--play");
 			string script = play >= 0 && play + 1 < args.Length ? args[play + 1] : null;
 			if (online)
@@ -38,7 +39,8 @@ namespace GameStart
 			}
 			try
 			{
-				int result = Run(offline, online);
+				// --menu: the stand-ins are up, but the user logs in (or makes an account) from the login menu.
+				int result = Run(offline, online && !args.Contains("--menu"));
 				if (script != null && (result == 0 || !(offline || online)))
 				{
 					using (TextReader reader = script == "-" ? Console.In : new StreamReader(script))
