@@ -17,29 +17,18 @@ namespace Game.Tests.Network
     public class NetworkJobTests : IDisposable
     {
         readonly GameServer _server;
-        readonly List<string> _scenes = new List<string>();
         LoginStatus? _loginStatus;
 
         public NetworkJobTests()
         {
-            _server = Network.ServerStandIn.StartClean();
-            SceneManager.SceneLoader = name => _scenes.Add(name);
-
-            var go = new GameObject("managers");
-            go.AddComponent<GlobalSettingsManager>();
-            go.AddComponent<NetworkManager>();
-            go.AddComponent<RealServerManager>();
-            go.AddComponent<FakeServerManager>();
-            go.AddComponent<AccountListManager>();
-            go.AddComponent<RoomManager>();
-            Player.Run(3);
+            // The program as the start makes it, at its login menu, with the server stand-in up.
+            _server = StartTheProgram(false);
             CoreMessageManager.AddListener("OnLogin", m => _loginStatus = m.GetParam<LoginStatus>("status"));
         }
 
         public void Dispose()
         {
-            if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
-            _server.Dispose();
+            StopTheProgram();
         }
 
         void LogIn(string inName, string inPassword)
@@ -54,20 +43,23 @@ namespace Game.Tests.Network
         }
 
         [Fact]
-        public void LogInWithNameAndPassword()
+        public void LogInWithNameAndPasswordFromTheLoginMenu()
         {
-            _server.CreateAccount("tester", "secret");
-            bool avatarList = false;
-            CoreMessageManager.AddListener("Network.al", m => avatarList = true);
+            UI_Window_Account_Login login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login);
+            login.BtnClicked_FirstPlay_LogIn();
+            login.UserName = GameStart.Program.ONLINE_USER;
+            login.Password = "wrong";
+            login.BtnClicked_LogIn();
+            FENSANOR.NGUI.UIPopup refused = WaitPopup("UI_Popup_OK");
+            Assert.Equal(LocalizationChartData.GetString("32959"), refused.Message);
+            Screens.ScreenWorld.Click(refused, "btn_ok");
 
-            LogIn("tester", "wrong");
-            Assert.Equal(LoginStatus.Error_PasswordInvalid, _loginStatus);
-
-            LogIn("tester", "secret");
-            Assert.Equal(LoginStatus.Success, _loginStatus);
+            login.Password = GameStart.Program.ONLINE_PASSWORD;
+            login.BtnClicked_LogIn();
+            Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
             Assert.True(NetworkManager.IsLoggedIn);
-            Assert.Equal("tester", UserInfo.Me.UserName);
-            Assert.Same(UserInfo.Me, UserInfo.GetByUserName("tester"));
+            Assert.Equal(GameStart.Program.ONLINE_USER, UserInfo.Me.UserName);
+            Assert.Same(UserInfo.Me, UserInfo.GetByUserName(GameStart.Program.ONLINE_USER));
         }
 
         [Fact]
@@ -147,7 +139,7 @@ namespace Game.Tests.Network
             GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
             Assert.True(RunUntil(() => levelLoaded && !CoreLoadingManager.IsLoading));
             Assert.Equal("1446", RoomManager.instance.CurrentLevelID);
-            Assert.Contains("TownCenter", _scenes);
+            Assert.NotNull(GameObject.Find("TownCenter"));
             Assert.True(RealServerManager.RoomId > 0);
         }
 
@@ -156,6 +148,9 @@ namespace Game.Tests.Network
         {
             NetworkManager.LoginToFakeServer();
             Assert.True(RunUntil(() => _loginStatus == LoginStatus.Success, 2000));
+            // In a world level (in the menu level the join's reply is let through).
+            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
+            Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
             int joined = 0;
             CoreMessageManager.AddListener<RoomJoinSuccessMessage>("Network.rj.success", m => joined++);
 
