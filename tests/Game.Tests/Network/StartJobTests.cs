@@ -89,6 +89,25 @@ namespace Game.Tests.Network
         }
 
         [Fact]
+        public void HelpFromSettingsSendsATicketToTheHelpDeskTheStartBroughtUp()
+        {
+            _server = StartTheProgram(true);
+            UI_HUD.instance.BtnClicked_Settings();
+            ScreenWorld.WaitOpen<UI_Settings>("UI_Window_Settings").BtnClicked_Help();
+            UI_Window_Help help = ScreenWorld.WaitOpen<UI_Window_Help>("UI_Window_Help");
+            help.inputSearch.Text = "lost den";
+            help.OnSearchChanged();
+            help.BtnCLicked_Search();
+            // No article answers it, so the contact form comes; it first asks whether the web API answers.
+            UI_Window_ZendeskHelp_Contact contact = null;
+            Assert.True(RunUntil(() => (contact = AJPWWindowManager.GetWindow<UI_Window_ZendeskHelp_Contact>("UI_Window_ZendeskHelp_Contact")) != null && contact.IsOpen));
+            contact.inputMessage.Text = "I cannot find my den.";
+            contact.BtnClicked_Send();
+            Assert.Equal(LocalizationChartData.GetString("18978"), WaitPopup("UI_Popup_OK").Message);
+            Assert.True(RunUntil(() => GameStart.Program.HelpDesk.Posts.Exists(p => p.Path.Contains("requests") && p.Body.Contains("find my den"))));
+        }
+
+        [Fact]
         public void AServerMoveAnnouncedHopsToTheNamedNodeAndRejoinsTheHub()
         {
             _server = StartTheProgram(true);
