@@ -161,6 +161,8 @@ namespace GameStart
 			main.skinManager.skinSapphires = "45813";
 			main.skinManager.skinTickets = "45814";
 			main.buddyManager = NewChild(core, "BuddyManager").AddComponent<BuddyManager>();
+			// The avatar selection sounds (the account-creation avatars): none, their audio is missing.
+			main.audioManager.avatarSelectSoundMapping = ScriptableObject.CreateInstance<AvatarSelectSoundMapping>();
 			return main;
 		}
 
