@@ -125,6 +125,10 @@ namespace GameStart
 				WindowClassMap.AddBlankParts(clothing.menuAvatarSwitch);
 				return window;
 			}
+			if (name == "model")
+			{
+				return DenItemModel(inAssetName);
+			}
 			if (key.Contains("model") || name == "world")
 			{
 				GameObject model = NewPrefab(inAssetName);

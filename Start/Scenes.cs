@@ -64,7 +64,8 @@ namespace GameStart
 		{
 			GameObject uiRoot = new GameObject("UI Root", typeof(UIRoot));
 			GameObject camera = NewChild(uiRoot, "Camera");
-			camera.AddComponent<Camera>();
+			// The UI camera's presses reach no world collider (those fall through to the touch manager).
+			camera.AddComponent<Camera>().cullingMask = ~LayerMask.GetMask("DenCollision", "InteractableCollision", "PlayerInteract", "Player", "WorldCollision", "TouchCollision", "UI3D");
 			camera.AddComponent<UICamera>();
 			NewChild(camera, "Windows");
 			GameObject nonWindows = NewChild(camera, "Non-Windows");
@@ -293,6 +294,7 @@ namespace GameStart
 				items.defaultFlooring = floor != null ? floor.defID : string.Empty;
 				items.defaultWallpaper = wall != null ? wall.defID : string.Empty;
 				root.AddComponent<HotSpotManager>();
+				AddDenRoom(root, level);
 			}
 			// The level's own scene objects (one partial file of Scenes a part or game group).
 			Action<GameObject, Component> fill;

@@ -160,12 +160,15 @@ public partial class FakeServerManager
 				continue;
 			}
 			pet["inDen"] = inUse;
-			states.Add(invId);
-			states.Add(inUse ? "1" : "0");
 			if (inUse)
 			{
-				states.AddRange(new[] { invId, (string)pet["defId"], (string)pet["name"], pet["created"].ToString(), "-1", "-1", "-1", "-1", "-1", "-1", "-1", "-1", "-1" });
-				states.AddRange(place);
+				pet["place"] = string.Join(",", place);
+				states.AddRange(PetInDen(pet, place));
+			}
+			else
+			{
+				states.Add(invId);
+				states.Add("0");
 			}
 			sent++;
 		}
@@ -251,13 +254,61 @@ public partial class FakeServerManager
 				continue;
 			}
 			item["placed"] = true;
-			// A portal's target comes back with its owner's name (offline only the player's own den, db id 1).
-			reply.AddRange(new[] { invId, "1", (string)item["defId"], x, y, z, rot, "-1", "-1", "-1", "-1", portal == "1" ? portal : "0", portal == "1" ? (string)Save["userName"] : string.Empty });
+			item["place"] = string.Join(",", x, y, z, rot, portal);
+			reply.AddRange(PlacedState(item));
 			sent++;
 		}
 		Store();
 		reply[2] = sent.ToString();
 		Reply(reply.ToArray());
+	}
+
+	/// <summary>
+	/// A placed item's den state: inv id, in use, def, x, y, z, packed rotation, four colours, portal
+	/// (a portal's target comes back with its owner's name: offline only the player's own den, db id 1).
+	/// </summary>
+	private string[] PlacedState(JsonData inItem)
+	{
+		string[] place = (inItem.Keys.Contains("place") ? (string)inItem["place"] : "0,0,0,0,0").Split(',');
+		bool portal = place[4] == "1";
+		return new[] { inItem["invId"].ToString(), "1", (string)inItem["defId"], place[0], place[1], place[2], place[3], "-1", "-1", "-1", "-1", portal ? "1" : "0", portal ? (string)Save["userName"] : string.Empty };
+	}
+
+	/// <summary>
+	/// After a den join: the den as its owner left it, the placed items (ds) and the pets put in the den (dda).
+	/// </summary>
+	private void PushDen()
+	{
+		System.Collections.Generic.List<string> state = new System.Collections.Generic.List<string> { "ds", FROM_SERVER, "0" };
+		JsonData items = List("items");
+		for (int k = 0; k < items.Count; k++)
+		{
+			if ((string)items[k]["kind"] == "denItem" && items[k].Keys.Contains("placed") && (bool)items[k]["placed"])
+			{
+				state.AddRange(PlacedState(items[k]));
+			}
+		}
+		state[2] = ((state.Count - 3) / 13).ToString();
+		Reply(state.ToArray());
+		System.Collections.Generic.List<string> pets = new System.Collections.Generic.List<string> { "dda", FROM_SERVER, "0" };
+		JsonData held = List("pets");
+		for (int k = 0; k < held.Count; k++)
+		{
+			if (held[k].Keys.Contains("place") && held[k].Keys.Contains("inDen") && (bool)held[k]["inDen"])
+			{
+				pets.AddRange(PetInDen(held[k], ((string)held[k]["place"]).Split(',')));
+			}
+		}
+		pets[2] = ((pets.Count - 3) / 19).ToString();
+		Reply(pets.ToArray());
+	}
+
+	/// <summary>A pet in the den: inv id, in use, its record, x, y, z, packed rotation.</summary>
+	private string[] PetInDen(JsonData inPet, string[] inPlace)
+	{
+		System.Collections.Generic.List<string> state = new System.Collections.Generic.List<string> { inPet["invId"].ToString(), "1", inPet["invId"].ToString(), (string)inPet["defId"], (string)inPet["name"], inPet["created"].ToString(), "-1", "-1", "-1", "-1", "-1", "-1", "-1", "-1", "-1" };
+		state.AddRange(inPlace);
+		return state.ToArray();
 	}
 
 	/// <summary>

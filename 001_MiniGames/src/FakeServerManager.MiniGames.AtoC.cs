@@ -101,7 +101,8 @@ public partial class FakeServerManager
 		List<KeyValuePair<string, string>> prizes = new List<KeyValuePair<string, string>>();
 		foreach (DenAccessoryDef def in ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.instance.defList)
 		{
-			if (def.itemType != DenAccessoryDef.EItemType.FLOORING && def.itemType != DenAccessoryDef.EItemType.WALLPAPER)
+			// A hotspot item is held apart from the den items (dob), so it is no den item prize.
+			if (def.itemType != DenAccessoryDef.EItemType.FLOORING && def.itemType != DenAccessoryDef.EItemType.WALLPAPER && !def.hotSpotItem)
 			{
 				prizes.Add(new KeyValuePair<string, string>("denItem", def.defID));
 			}

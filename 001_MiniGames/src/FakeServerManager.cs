@@ -495,14 +495,17 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 
 	/// <summary>
 	/// "dj" room name ("den" + owner), language flag, invisible flag, portal id. Offline only the
-	/// account's own den exists: its level is the first den room of the chart.
+	/// account's own den exists: its level is its chosen den room's (dc), else the first den room's of the
+	/// chart; the den as it was left follows.
 	/// </summary>
 	private void HandleDenJoin(string[] inParams)
 	{
 		string roomName = Param(inParams, 0);
 		string owner = roomName.StartsWith("den") ? roomName.Substring(3) : roomName;
 		List<DenDef> dens = ChartDataObject<DenDef, DenChartData>.instance.defList;
-		LevelDef level = dens.Count > 0 ? ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(dens[0].levelRef, true) : null;
+		JsonData room = Save.Keys.Contains("activeDenRoom") ? FindItem((string)Save["activeDenRoom"]) : null;
+		DenDef den = room != null ? ChartDataObject<DenDef, DenChartData>.GetDefWithDefID((string)room["defId"], true) : dens.Count > 0 ? dens[0] : null;
+		LevelDef level = den != null ? ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(den.levelRef, true) : null;
 		if (level == null || !string.Equals(owner, (string)Save["userName"], StringComparison.OrdinalIgnoreCase))
 		{
 			Reply("rj", FROM_SERVER, "0", "BSJ");
@@ -511,6 +514,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		JsonData avatars = Avatars;
 		Reply("rj", FROM_SERVER, "1", "den" + owner, level.defID, (OFFLINE_ROOM_ID + 1).ToString(), owner, "-1",
 			avatars.Count > 0 ? avatars[0]["invId"].ToString() : "0");
+		PushDen();
 	}
 
 	/// <summary>

@@ -67,7 +67,7 @@ namespace GameServerStandIn
             var prizes = new List<KeyValuePair<int, string>>();
             Row("DenAccessoryChartData", null);
             foreach (var den in _charts["DenAccessoryChartData"].Values)
-                if (Int(den, "ItemType") != DEN_ITEM_WALLPAPER && Int(den, "ItemType") != DEN_ITEM_FLOORING) prizes.Add(new KeyValuePair<int, string>(INVENTORY_DEN_ITEM, den["DefID"]));
+                if (Int(den, "ItemType") != DEN_ITEM_WALLPAPER && Int(den, "ItemType") != DEN_ITEM_FLOORING && Int(den, "HotSpotItem") == 0) prizes.Add(new KeyValuePair<int, string>(INVENTORY_DEN_ITEM, den["DefID"]));
             if (P(p, 0) != CLAW_PLUSHIE_GAME_ID)
             {
                 Row("AvatarAccessoryChartData", null);

@@ -384,6 +384,7 @@ namespace GameServerStandIn
             reply["params"] = p;
             inSession.Send("J", reply.ToJson());
             OnLoggedIn(inSession);
+            OnDenShopLoggedIn(inSession);
         }
 
         string[] Answer(string inCmd, params string[] inData)
@@ -537,14 +538,16 @@ namespace GameServerStandIn
                 }
                 case "dj":
                 {
-                    // room name "den" + owner (or + the owner's db id: a den portal); every account's den is the first den room's level
+                    // room name "den" + owner (or + the owner's db id: a den portal); the den's level is the owner's den room's (the first den room's until one is chosen)
                     string room = p.Length > 0 ? p[0] : string.Empty;
                     Account owner = GetAccount(room.StartsWith("den") ? room.Substring(3) : room) ?? _accounts.Values.FirstOrDefault(x => room == "den" + x.DbId);
-                    if (owner == null || _denLevels.Count == 0 || !_levelIds.Contains(_denLevels[0])) { s.Send(Answer("rj", "0", "BSJ")); return; }
+                    string denLevel = owner != null ? DenLevel(owner) : null;
+                    if (denLevel == null || !_levelIds.Contains(denLevel) || DenLockedTo(a, owner)) { s.Send(Answer("rj", "0", "BSJ")); return; }
                     int roomId = Math.Abs(("den" + owner.Name).GetHashCode() % 100000) + 1;
                     string avatarInvId = a != null && a.Avatars.Count > 0 ? a.Avatars[0].InvId.ToString() : "0";
-                    s.Send(Answer("rj", "1", "den" + owner.Name, _denLevels[0], roomId.ToString(), owner.Name, "-1", avatarInvId));
+                    s.Send(Answer("rj", "1", "den" + owner.Name, denLevel, roomId.ToString(), owner.Name, "-1", avatarInvId));
                     EnterRoom(s, "den" + owner.Name, roomId);
+                    PushDen(s, owner);
                     return;
                 }
                 case "sj":
@@ -697,6 +700,7 @@ namespace GameServerStandIn
         partial void HandleScreens(Session s, string inCmd, string[] p, ref bool ioHandled);
         /// <summary>After a game-zone login, and when a session ends (GameServer.Social.cs: buddy list and status).</summary>
         partial void OnLoggedIn(Session s);
+        partial void OnDenShopLoggedIn(Session s);
         partial void OnSessionEnd(Session s);
 
         /// <summary>Undoes the client's password step: base64 of the password mixed with a SHA-256 stream of the session key.</summary>

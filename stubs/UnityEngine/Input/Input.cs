@@ -64,14 +64,21 @@ namespace UnityEngine
             Player.OnFrame += EndFrame;
         }
         public static void SetTouches(params Touch[] t) { Hook(); touchList.Clear(); if (t != null) touchList.AddRange(t); }
-        public static void SetMouse(Vector3 position) { mousePosition = position; }
+        // The left button is a finger on the touch screen as well (touch 0), as a phone reports a finger both ways.
+        public static void SetMouse(Vector3 position) { if (mouseHeld[0]) Finger(position, TouchPhase.Moved); mousePosition = position; }
         public static void SetMouse(Vector3 position, int button, bool pressed)
         {
             Hook();
+            if (button == 0 && (pressed || mouseHeld[0])) Finger(position, !pressed ? TouchPhase.Ended : mouseHeld[0] ? TouchPhase.Moved : TouchPhase.Began);
             mousePosition = position;
             if (pressed && !mouseHeld[button]) mouseDown[button] = true;
             if (!pressed && mouseHeld[button]) mouseUp[button] = true;
             mouseHeld[button] = pressed;
+        }
+        static void Finger(Vector3 position, TouchPhase phase)
+        {
+            touchList.RemoveAll(t => t.fingerId == 0);
+            touchList.Add(new Touch(0, position, phase) { deltaPosition = phase == TouchPhase.Began ? Vector2.zero : (Vector2)(position - mousePosition) });
         }
         public static void PressKey(KeyCode key) { Hook(); if (held.Add(key)) down.Add(key); }
         public static void ReleaseKey(KeyCode key) => held.Remove(key);

@@ -49,11 +49,6 @@ namespace Game.Tests.DenShop
         [Fact]
         public void PutABoughtHotspotItemOnASpotThenRecycleItWithTheDenThings()
         {
-            DenShopWorld.Chart<DenAccessoryDef, DenAccessoryChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,HotSpotItem\n"
-                + "9504,TestLamp,-1,10,0,4,TestLamp,1\n");
-            DenShopWorld.Chart<DenAudioDef, DenAudioChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9601,TestSong,-1,30,0,5,TestSong\n");
             int lamp = Buy<DenHotspotItemBuyMessage>(DenAccessoryChartData.GetDefWithDefID("9504"), "dob");
             Assert.Contains(UserInfo.Me.hotspotItems, i => i.invId == lamp);
 
@@ -91,7 +86,6 @@ namespace Game.Tests.DenShop
         [Fact]
         public void ShowcaseDensListTheChartsOwners()
         {
-            DenShopWorld.Chart<EpicDenDef, EpicDenChartData>("DefID,Name,EnUserNames\n9850,TestEpic,Amber|Birch\n");
             EpicDenListMessage list = null;
             CoreMessageManager.AddListener<EpicDenListMessage>("Network.dh", m => list = m);
 

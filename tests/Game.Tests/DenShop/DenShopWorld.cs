@@ -52,8 +52,6 @@ namespace Game.Tests.DenShop
         /// </summary>
         public static PetInfo AdoptAPetAndPlaceItInTheDen()
         {
-            Chart<AvatarDef, PetChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,PetTraitRef\n9201,TestBunny,-1,200,0,50,Bunny,1\n");
             PetBuyMessage adopted = null;
             CoreMessageManager.AddListener<PetBuyMessage>("Network.pb", m => adopted = m);
             AvatarDef bunny = PetChartData.GetDefWithDefID("9201");

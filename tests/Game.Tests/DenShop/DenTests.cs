@@ -17,9 +17,6 @@ namespace Game.Tests.DenShop
 
         public DenTests()
         {
-            DenShopWorld.Chart<DenAccessoryDef, DenAccessoryChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n"
-                + "9501,TestChair,-1,20,0,5,TestChair\n9502,TestFloor,-1,0,0,0,TestFloor\n9503,TestWall,-1,0,0,0,TestWall\n");
             var go = new GameObject("den");
             go.AddComponent<DenEventManager>();
             go.AddComponent<TouchManager>();
@@ -81,8 +78,6 @@ namespace Game.Tests.DenShop
         [Fact]
         public void BuyMusicAndPlayItInTheDen()
         {
-            DenShopWorld.Chart<DenAudioDef, DenAudioChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9601,TestSong,-1,30,0,5,TestSong\n");
             DenAudioBuyMessage bought = null;
             CoreMessageManager.AddListener<DenAudioBuyMessage>("Network.dmb", m => bought = m);
             StoreManager.PurchaseItem(DenAudioChartData.GetDefWithDefID("9601"), "1", -1);

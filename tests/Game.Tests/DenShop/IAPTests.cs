@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using Game.Tests.Screens;
 using Xunit;
 
 namespace Game.Tests.DenShop
@@ -12,31 +13,21 @@ namespace Game.Tests.DenShop
     /// </summary>
     public class IAPTests : IDisposable
     {
-        readonly DenShopWorld _world = new DenShopWorld();
         IAPManager _iap;
 
         public IAPTests()
         {
             FakeStore.ClearPurchases();
-            DenShopWorld.Chart<IAPDef, IAPChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,IAPName,GooglePlayProductId,Sapphires,Type\n9401,SapphirePack,-1,0,1,-1,sapphires_small,50,0\n");
-            // In the hub level, as a purchase happens in the game.
-            UnityEngine.SceneManagement.SceneManager.SceneLoader = GameStart.Scenes.Load;
-            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelDef != null && !RoomManager.instance.IsLoadingLevel, 600));
-            var loading = new GameObject("loading");
-            loading.AddComponent<UI_Loading>();
-            _iap = new GameObject("iap").AddComponent<IAPManager>();
-            Player.Run(3);
-            // The server's list of the products on sale starts the billing set-up.
-            CoreMessageManager.SendMessage<IAPAvailableListMessage>("Network.yil", new IAPAvailableListMessage(new[] { "yil", "-1", "9401" }));
+            // The program as the start runs it, in the hub: the login's product list (yil) sets up the billing.
+            ScreenWorld.Boot();
+            _iap = SingletonManagerBase<IAPManager>.instance;
             Assert.True(DenShopWorld.Wait(() => _iap.IsInitialized));
         }
 
         public void Dispose()
         {
             FakeStore.ClearPurchases();
-            _world.Dispose();
+            ScreenWorld.Leave();
         }
 
         [Fact]

@@ -13,8 +13,6 @@ namespace Game.Tests.DenShop
         [Fact]
         public void DressAPetWithPetClothing()
         {
-            DenShopWorld.Chart<AvatarAccessoryDef, PetAccessoryChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9301,PetBow,-1,40,0,10,PetBow\n");
             AvatarAccessoryDef bow = PetAccessoryChartData.GetDefWithDefID("9301");
             Assert.True(bow.isPetAccessory);
             PetClothingBuyMessage bought = null;

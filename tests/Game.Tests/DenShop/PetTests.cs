@@ -14,8 +14,6 @@ namespace Game.Tests.DenShop
         [Fact]
         public void AdoptRenameSwitchAndRecycleAPet()
         {
-            DenShopWorld.Chart<AvatarDef, PetChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID,PetTraitRef\n9201,TestBunny,-1,200,0,50,Bunny,1\n");
             AvatarDef bunnyDef = PetChartData.GetDefWithDefID("9201");
             Assert.True(bunnyDef.isPet);
             int gems = UserInfo.Me.Gems;
@@ -35,7 +33,7 @@ namespace Game.Tests.DenShop
             PetInfo pet = adopted.PetInfo;
             Assert.Same(pet, UserInfo.Me.User.Pets.Single());
             Assert.Equal("9201", pet.defID);
-            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Gems == gems - 200));
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Gems == gems - bunnyDef.cost));
 
             // Rename with two name parts.
             PetRenameMessage renamed = null;
@@ -59,7 +57,7 @@ namespace Game.Tests.DenShop
             Assert.True(DenShopWorld.Wait(() => recycled != null));
             Assert.True(recycled.Success);
             Assert.Empty(UserInfo.Me.User.Pets);
-            Assert.Equal(gems - 200 + 50, recycled.CurrencyBalance);
+            Assert.Equal(gems - bunnyDef.cost + bunnyDef.RecycleValue, recycled.CurrencyBalance);
         }
     }
 }

@@ -54,8 +54,6 @@ namespace Game.Tests.DenShop
         [Fact]
         public void ExchangeGemsForTickets()
         {
-            DenShopWorld.Chart<CurrencyExchangeDef, CurrencyExchangeChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,ResultValue,ResultCurrencyType\n9101,GemsToTickets,-1,100,0,10,2\n");
             int gems = UserInfo.Me.Gems;
             int tickets = UserInfo.Me.Tickets;
             CurrencyExchangeMessage exchanged = null;
@@ -72,25 +70,19 @@ namespace Game.Tests.DenShop
         [Fact]
         public void TheTravelingSalesmanSetsUpShopInHisLevel()
         {
-            DenShopWorld.Chart<ListDef, ListChartData>("DefID,Name,Refs\n39776,TravelingSalesmen,\"TravelingSalesmanChartData,9950\"\n");
-            DenShopWorld.Chart<CalendarDef, CalendarChartData>("DefID,Name,Date\n9970,Always,8\n");
-            DenShopWorld.Chart<StoreDef, StoreChartData>("DefID,Name,StoreAccessoryRef\n9960,SalesmanStore,9001\n");
-            DenShopWorld.Chart<TravelingSalesmanDef, TravelingSalesmanChartData>("DefID,Name,StoreRef,CalendarRef,LevelRef\n9950,Salesman,9960,9970,1446\n");
             SceneManager.SceneLoader = name => new GameObject(name);
-            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelDef != null && RoomManager.instance.CurrentLevelDef.defID == "1446" && !RoomManager.instance.IsLoadingLevel, 600));
+            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1448"));
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelDef != null && RoomManager.instance.CurrentLevelDef.defID == "1448" && !RoomManager.instance.IsLoadingLevel, 600));
 
             // What the HUD does once the level is in.
             TravelingSalesman.Check();
 
-            Assert.True(DenShopWorld.Wait(() => UnityEngine.Object.FindObjectsOfType<StoreManager2D>().Any(m => m.storeChartDefID == "9960")));
+            Assert.True(DenShopWorld.Wait(() => UnityEngine.Object.FindObjectsOfType<StoreManager2D>().Any(m => m.storeChartDefID == "9968")));
         }
 
         [Fact]
         public void BuyAGemBundle()
         {
-            DenShopWorld.Chart<BundlePackDef, BundlePackChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType\n9701,StarterBundle,-1,100,0\n");
             int gems = UserInfo.Me.Gems;
             BundleBuyMessage bought = null;
             CoreMessageManager.AddListener<BundleBuyMessage>("Network.$bb", m => bought = m);

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using FENSANOR.NGUI;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The den and shop part of the prefabs: a den item's model (its art is missing: a blank model
+	/// with the "box_collider" child a placed item is touched, dragged and turned by) and the store
+	/// entrance's button.
+	/// </summary>
+	public static partial class Prefabs
+	{
+		static partial void AddDenShopLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts)
+		{
+			ioLayouts.Add("ui_btn_enterstore", name =>
+			{
+				GameObject prefab = NewPrefab(name);
+				UI_Btn_EnterStore enter = prefab.AddComponent<UI_Btn_EnterStore>();
+				WindowClassMap.AddBlankParts(enter);
+				UIButton button = Scenes.NewChild<UIButton>(prefab, "Button");
+				button.onClick.Add(new EventDelegate(enter, "BtnClicked"));
+				return prefab;
+			});
+		}
+
+		/// <summary>
+		/// A "Model" asset (a den item's, a den room's or a currency's model, shown in the den and the
+		/// stores): its Animator, a unit box child named "box_collider" (Interactable.CreateBoxCollider)
+		/// and the "storepivot" a store shows it by.
+		/// </summary>
+		private static GameObject DenItemModel(string inName)
+		{
+			GameObject model = NewPrefab(inName);
+			model.AddComponent<Animator>();
+			foreach (string part in new[] { "box_collider", "storepivot" })
+			{
+				new GameObject(part).transform.SetParent(model.transform, false);
+			}
+			return model;
+		}
+	}
+}
