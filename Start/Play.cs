@@ -18,7 +18,8 @@ namespace GameStart
 	///
 	///   windows                         the open windows and the current level
 	///   call CLASS METHOD [ARG ...]     calls a method of the open object of that class (a static
-	///                                   one when the class has none); MEMBER may be a dotted path
+	///                                   one when the class has none; CLASS@N: its N-th object);
+	///                                   MEMBER may be a dotted path
 	///   set CLASS MEMBER VALUE...       sets a field or property (an input's or label's text)
 	///   get CLASS MEMBER                prints a field or property (a list's items)
 	///   click CLASS CHILD               clicks the child object of that name (UICamera.Click)
@@ -65,7 +66,7 @@ namespace GameStart
 			switch (verb)
 			{
 				case "windows":
-					foreach (AJPWWindow window in UnityEngine.Object.FindObjectsOfType<AJPWWindow>().Where(w => w.IsOpen))
+					foreach (MonoBehaviour window in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(IsOpen))
 					{
 						Say("open: " + window.GetType().Name + " (" + window.name + ")");
 					}
@@ -159,7 +160,7 @@ namespace GameStart
 					else
 					{
 						Type type = FindType(name);
-						Func<bool> open = () => UnityEngine.Object.FindObjectsOfType(type).OfType<AJPWWindow>().Any(w => w.IsOpen);
+						Func<bool> open = () => UnityEngine.Object.FindObjectsOfType(type).Any(IsOpen);
 						condition = what == "gone" ? (Func<bool>)(() => !open()) : open;
 					}
 					Say(RunUntil(condition, seconds) ? "done" : "timed out");
@@ -205,20 +206,34 @@ namespace GameStart
 			return names[names.Length - 1];
 		}
 
-		/// <summary>The open window of the class, else its first active object, else the class itself (for static members).</summary>
+		/// <summary>
+		/// The open window of the class, else its first active object, else the class itself (for
+		/// static members); CLASS@N is the class's N-th object (from 0, in the order they were made).
+		/// </summary>
 		private static object FindObject(string inClass)
 		{
+			int at = inClass.IndexOf('@');
+			if (at > 0)
+			{
+				return UnityEngine.Object.FindObjectsOfType(FindType(inClass.Substring(0, at)))[int.Parse(inClass.Substring(at + 1))];
+			}
 			Type type = FindType(inClass);
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
 			{
 				UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
-				object open = found.OfType<AJPWWindow>().FirstOrDefault(w => w.IsOpen);
+				object open = found.FirstOrDefault(IsOpen);
 				if (open != null || found.Length > 0)
 				{
 					return open ?? found[0];
 				}
 			}
 			return type;
+		}
+
+		/// <summary>An open window of either generation (AJPWWindow, or the older UIWindow such as the daily spin).</summary>
+		private static bool IsOpen(object inObject)
+		{
+			return inObject is AJPWWindow ? ((AJPWWindow)inObject).IsOpen : inObject is UIWindow && ((UIWindow)inObject).IsOpen;
 		}
 
 		private static Type FindType(string inName)

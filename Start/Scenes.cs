@@ -151,6 +151,7 @@ namespace GameStart
 			// Core, and the buddy manager its buddies are children of (set at run time).
 			GameObject core = new GameObject("Core");
 			Core main = core.AddComponent<Core>();
+			main.globalSettingsManager.devMode = DevMode;
 			// The skin manager's colour schemes A-E (buttons colour by them), plain white.
 			for (int i = 0; i < 5; i++)
 			{
@@ -166,8 +167,8 @@ namespace GameStart
 		static partial void AddMainScreens(GameObject inUIRoot);
 
 		/// <summary>
-		/// The minigame scenes: each root holds the game's manager (with its minigame def id) and
-		/// the minigame popups.
+		/// The minigame scenes: each root holds the game's manager (with its minigame def id), the
+		/// minigame popups and the game's scene objects (see Scenes.MiniGames.cs).
 		/// </summary>
 		public static readonly Dictionary<string, KeyValuePair<string, string>> MiniGameRoots = new Dictionary<string, KeyValuePair<string, string>>
 		{
@@ -261,6 +262,7 @@ namespace GameStart
 			root.AddComponent<LevelBase>();
 			KeyValuePair<string, string> game;
 			Component manager = null;
+			MiniGames.MiniGamePopupUIManager popups = null;
 			if (MiniGameRoots.TryGetValue(inSceneName, out game))
 			{
 				Type type = typeof(Core).Assembly.GetType(game.Key);
@@ -272,11 +274,7 @@ namespace GameStart
 					{
 						id.SetValue(manager, game.Value);
 					}
-					Type popups = typeof(Core).Assembly.GetType("MiniGames.MiniGamePopupUIManager");
-					if (popups != null)
-					{
-						NewChild(root, "MiniGamePopupUI").AddComponent(popups);
-					}
+					popups = AddMiniGamePopups(root);
 				}
 				else
 				{
@@ -301,6 +299,11 @@ namespace GameStart
 			if (LevelScenes.TryGetValue(inSceneName, out fill))
 			{
 				fill(root, manager);
+			}
+			if (manager != null)
+			{
+				// The scene references the game reads that its own part left unset (Scenes.MiniGames.cs).
+				FinishMiniGameScene(root, manager, popups);
 			}
 			root.SetActive(true);
 			if (inSceneName == "Login")
