@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using MiniGames;
 using MiniGames.FourGem;
+using MiniGames.Overflow;
 using UnityEngine;
 
 namespace GameStart
@@ -23,10 +24,13 @@ namespace GameStart
 	///     it: a reference of a type that an object under the root already has (one made in step 3)
 	///     points at that object; otherwise one object a game class (shared by every reference of that
 	///     class, its own references filled in turn), a blank object for any other component or
-	///     GameObject, 4 elements for an empty array; all made under the root. A step-3 fill may call
-	///     FillScene itself first and then adjust what it made: it only fills what is null;
+	///     GameObject (a UI_Tick on its UILabel), 4 elements for an empty array; all made under the
+	///     root. A step-3 fill may call FillScene itself first and then adjust what it made: it only
+	///     fills what is null;
 	///  5. the popups' uiActions: the game's own MiniGameUIActions (the class in the manager's
 	///     namespace), the object under the root if there is one.
+	/// A test loads a level through this with Games3Scene.Level&lt;T&gt;("MG_Game") (or the whole
+	/// program's SharedUtils.LoadMiniGame with SceneManager.SceneLoader = Scenes.Load).
 	/// </summary>
 	public static partial class Scenes
 	{
@@ -34,6 +38,55 @@ namespace GameStart
 		static partial void AddMiniGameScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
 			ioScenes.Add("MG_FourGem", FourGemScene);
+			ioScenes.Add("MG_ClawMachine", ClawMachineScene);
+			ioScenes.Add("MG_Overflow", OverflowScene);
+		}
+
+		/// <summary>
+		/// Overflow: the game's settings (each tier a path of five pipes, no loops, extra pipes or
+		/// decorations, 3 gems a tile; the Master timer 60 s); a 9 x 6 board made from the tile
+		/// prefab (a pipe graphic a tap turns, its collider); the water; the shore above the top row
+		/// (the gate and a shore tile beside it in each other column); the gem pool.
+		/// </summary>
+		private static void OverflowScene(GameObject inRoot, Component inManager)
+		{
+			OverflowGameManager game = (OverflowGameManager)inManager;
+			OverflowGameManager.DifficultySettings tier = new OverflowGameManager.DifficultySettings { solutionLengthMin = 5, solutionLengthMax = 5, gemsAwardedPerTile = 3, levelCount = 10 };
+			typeof(MiniGameBase<OverflowGameManager, OverflowData>).GetField("_miniGameData", BindingFlags.Instance | BindingFlags.NonPublic)
+				.SetValue(game, new OverflowData { difficulties = new[] { tier, tier, tier, tier, tier }, masterLevelTime = 60f });
+			OverflowTile tile = ScenePrefab<OverflowTile>("OverflowTile");
+			tile.gameObject.AddComponent<BoxCollider>();
+			TileAnimator turner = tile.gameObject.AddComponent<TileAnimator>();
+			turner.tileGFX = tile.tileGFXContainer;
+			turner.verticalMovementCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			game.grid = NewChild<OverflowGrid>(inRoot, "Grid");
+			game.grid.width = 9;
+			game.grid.height = 6;
+			game.grid.tilePrefab = tile.gameObject;
+			game.waterTrail = NewChild<OverflowWaterTrail>(inRoot, "Water");
+			game.waterTrail.trailSpeed = 4f;
+			game.waterTrail.segmentsPerTile = 4;
+			game.shorelineManager = NewChild<OverflowShorelineManager>(inRoot, "Shore");
+			game.shorelineManager.shoreTiles = new GameObject[8];
+			for (int i = 0; i < 8; i++)
+			{
+				game.shorelineManager.shoreTiles[i] = NewChild(inRoot, "Shore" + i);
+			}
+			game.gemManager = NewChild<OverflowGemManager>(inRoot, "Gems");
+			game.gemManager.poolSize = 4;
+		}
+
+		/// <summary>
+		/// The claw machine (its pay step, issue 28 item 8): the scene's parts, each button light a
+		/// lit/unlit texture on its renderer.
+		/// </summary>
+		private static void ClawMachineScene(GameObject inRoot, Component inManager)
+		{
+			FillScene(inManager, inRoot);
+			foreach (ClawButtonBlink light in inRoot.GetComponentsInChildren<ClawButtonBlink>(true))
+			{
+				light.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
+			}
 		}
 
 		/// <summary>
@@ -260,7 +313,13 @@ namespace GameStart
 							return s.Value;
 						}
 					}
-					Component c = NewChild(root, inName).AddComponent(inType);
+					GameObject go = NewChild(root, inName);
+					if (inType == typeof(UI_Tick))
+					{
+						// A counter counts up the label it sits on.
+						go.AddComponent<UILabel>();
+					}
+					Component c = go.AddComponent(inType);
 					if (IsGameType(inType))
 					{
 						if (inShare)
