@@ -118,6 +118,10 @@ namespace GameStart
 				AddCustomizerParts(customizer);
 				return window;
 			}
+			if (name == "model")
+			{
+				return DenItemModel(inAssetName);
+			}
 			if (key.Contains("model") || name == "world")
 			{
 				GameObject model = NewPrefab(inAssetName);
