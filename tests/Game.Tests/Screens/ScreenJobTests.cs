@@ -124,12 +124,15 @@ namespace Game.Tests.Screens
 		}
 
 		[Fact]
-		public void WhatNextAfterTheTutorialShowsAfterTheNewsJournalAndItsGamesOptionOpensTheGamesWindow()
+		public void TheNewsJournalShowsItsPagesAsTabsThenWhatNextAfterTheTutorialAndItsGamesOptionOpensTheGamesWindow()
 		{
 			// The version the tutorial's end sets, before the first world's popups: the news
-			// journal (JamaaJournalChartData) comes first, the what-next popup once it closes.
+			// journal (JamaaJournalChartData, a tab a page) comes first, the what-next popup once it closes.
 			UserVarXtHandler.SetUserVar("27872", 1, true);
-			ScreenWorld.WaitOpen<UI_Window_JamaaJournal>("UI_Window_JamaaJournal").Close();
+			UI_Window_JamaaJournal journal = ScreenWorld.WaitOpen<UI_Window_JamaaJournal>("UI_Window_JamaaJournal");
+			Assert.Equal(JamaaJournalChartData.instance.defList[0].pageList.Count, journal.gridTabs.GetComponentsInChildren<UI_Btn_JamaaJournalTab>().Length);
+			Assert.Equal(journal.gridTabs.GetComponentsInChildren<UI_Btn_JamaaJournalTab>()[0], journal.selectedTab);
+			journal.Close();
 			UI_Popup_WhatNext whatNext = ScreenWorld.WaitOpen<UI_Popup_WhatNext>("UI_Popup_WhatNext");
 			UI_Btn_WhatNext[] buttons = whatNext.grid.GetComponentsInChildren<UI_Btn_WhatNext>();
 			Assert.Equal(whatNext.options.Length, buttons.Length);
@@ -137,6 +140,28 @@ namespace Game.Tests.Screens
 			UICamera.Click(games.gameObject);
 			Assert.NotNull(ScreenWorld.WaitOpen<UI_Window_Games>("UI_Window_Games"));
 			Assert.False(whatNext != null && whatNext.IsOpen);
+		}
+
+		[Fact]
+		public void TheHudsLanguageButtonIsAnsweredAndTheGameStartsAgainAtTheLoginMenu()
+		{
+			UI_HUD.instance.BtnClicked_BackToOriginLanguage();
+			Assert.True(Player.RunUntil(() => UI_HUD.instance == null || !UI_HUD.instance.IsOpen, 600));
+			ScreenWorld.WaitOpen<UI_Window_Account_Login>(UIWindowId.Login);
+			// The game comes back to the room it left.
+			Assert.Equal("TownCenter", NetworkManager.AutoLoginRoomName);
+		}
+
+		[Fact]
+		public void TheLoadingScreenShowsATipWhileAGameLoads()
+		{
+			UI_HUD.instance.BtnClicked_Games();
+			ScreenWorld.WaitOpen<UI_Window_Games>("UI_Window_Games");
+			UI_Btn_MiniGame tile = null;
+			Assert.True(Player.RunUntil(() => (tile = UnityEngine.Object.FindObjectOfType<UI_Btn_MiniGame>()) != null, 300));
+			tile.BtnClicked_PlayGame();
+			List<string> tips = LoadingChartData.GetDefWithDefID("20594").localizationRef.ConvertAll(LocalizationChartData.GetString);
+			Assert.True(Player.RunUntil(() => tips.Contains(UI_Loading.instance.labelBody.text), 300));
 		}
 
 		[Fact]
@@ -185,6 +210,18 @@ namespace Game.Tests.Screens
 			{
 				def.volume = chartVolume;
 			}
+
+			// The smoke menu: a wrong press starts the sequence again; the whole sequence
+			// (GlobalChartData 20597) opens its developer login window.
+			UI_SmokeMenu smoke = UnityEngine.Object.FindObjectOfType<UI_SmokeMenu>();
+			smoke.BtnClicked_SmokeEnable1();
+			smoke.BtnClicked_SmokeEnable3();
+			Assert.False(smoke.windowSmokeLogin.IsOpen);
+			foreach (char digit in GlobalChartData.GetStringWithDefID("20597"))
+			{
+				typeof(UI_SmokeMenu).GetMethod("BtnClicked_SmokeEnable" + digit).Invoke(smoke, null);
+			}
+			Assert.True(smoke.windowSmokeLogin.IsOpen);
 		}
 	}
 }

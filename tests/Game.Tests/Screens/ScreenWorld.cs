@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using FENSANOR.NGUI;
+using GameServerStandIn;
 using GameStart;
 using UnityEngine;
 
@@ -35,6 +36,30 @@ namespace Game.Tests.Screens
 			Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000);
 			login.BtnClicked_Skip();
 			Player.RunUntil(() => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 3000);
+		}
+
+		/// <summary>
+		/// The program as the start runs it with --online: the server stand-in (on free loopback
+		/// ports) with an account and its avatar, logged in through the login menu, in the hub.
+		/// </summary>
+		public static GameServer BootOnline(string inUser)
+		{
+			GameServer server = Network.ServerStandIn.StartClean();
+			CoreLocalSaveManager.instance.DeleteAll();
+			Account account = server.CreateAccount(inUser, "secret");
+			account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = "1", Name = inUser });
+			AssetBundle.assetResolver = Prefabs.Resolve;
+			Scenes.Register();
+			Scenes.CreateMain();
+			UI_Window_Account_Login login = null;
+			Xunit.Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000));
+			login.BtnClicked_FirstPlay_LogIn();
+			login.UserName = inUser;
+			login.Password = "secret";
+			Player.Run(2);
+			login.BtnClicked_LogIn();
+			Xunit.Assert.True(Network.ServerStandIn.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 15000));
+			return server;
 		}
 
 		/// <summary>Undoes what Boot set outside the program's own objects.</summary>
