@@ -13,6 +13,7 @@ namespace GameStart
 	/// the game's log, until the login menu is up. Then, given a flag, it plays the user's part
 	/// with the game's own buttons: --offline goes to the hub through the fake server, --online
 	/// through the server stand-in (started here on free loopback ports, with a new account).
+	/// --dev makes it a development build (the settings' devMode: the debug menu shows).
 	/// </summary>
 	public static class Program
 	{
