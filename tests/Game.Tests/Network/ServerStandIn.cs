@@ -14,6 +14,7 @@ namespace Game.Tests.Network
             Player.Reset();
             CoreMessageManager.ClearListeners();
             PlayerPrefs.DeleteAll();
+            CoreLocalSaveManager.instance.DeleteAll();
             UserInfo.Clear();
             var server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
             server.Start();

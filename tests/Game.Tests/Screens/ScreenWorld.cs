@@ -15,7 +15,12 @@ namespace Game.Tests.Screens
 	{
 		public static readonly List<string> Logs = new List<string>();
 
-		public static void Boot()
+		/// <summary>
+		/// Logs in offline as the start does and closes the first login's windows (the news journal's
+		/// new issue, then the daily gift calendar), unless inClosePopups is false (they come up
+		/// over the hub after it).
+		/// </summary>
+		public static void Boot(bool inClosePopups = true)
 		{
 			Player.Reset();
 			CoreMessageManager.ClearListeners();
@@ -36,12 +41,17 @@ namespace Game.Tests.Screens
 			Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000);
 			login.BtnClicked_Skip();
 			Player.RunUntil(() => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 3000);
-			// The day's first login opens the daily gift calendar over every other window: the player closes it.
-			UI_Window_DailyGifts calendar = WaitOpen<UI_Window_DailyGifts>("UI_Window_DailyGifts");
-			if (calendar != null && calendar.IsOpen)
+			if (!inClosePopups)
 			{
-				calendar.Close();
-				Player.RunUntil(() => !calendar.IsOpen, 300);
+				return;
+			}
+			// The first login opens the news journal's new issue, then the day's daily gift calendar
+			// over every other window: the player closes them.
+			foreach (string id in new[] { "UI_Window_JamaaJournal", "UI_Window_DailyGifts" })
+			{
+				AJPWWindow window = WaitOpen<AJPWWindow>(id);
+				window.Close();
+				Player.RunUntil(() => !window.IsOpen, 300);
 			}
 		}
 
@@ -52,7 +62,6 @@ namespace Game.Tests.Screens
 		public static GameServer BootOnline(string inUser)
 		{
 			GameServer server = Network.ServerStandIn.StartClean();
-			CoreLocalSaveManager.instance.DeleteAll();
 			Account account = server.CreateAccount(inUser, "secret");
 			account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = "1", Name = inUser });
 			AssetBundle.assetResolver = Prefabs.Resolve;

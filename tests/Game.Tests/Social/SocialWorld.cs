@@ -44,7 +44,11 @@ namespace Game.Tests.Social
             Player.Run(2);
             login.BtnClicked_LogIn();
             Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 20000));
-            // The day's first login opens the daily gift calendar (over every other window): the player closes it.
+            // The first login opens the news journal's new issue, then the day's daily gift calendar
+            // (over every other window): the player closes them.
+            UI_Window_JamaaJournal journal = null;
+            Assert.True(Wait(() => (journal = AJPWWindowManager.GetWindow<UI_Window_JamaaJournal>("UI_Window_JamaaJournal")) != null && journal.IsOpen));
+            journal.Close();
             UI_Window_DailyGifts calendar = null;
             Assert.True(Wait(() => (calendar = AJPWWindowManager.GetWindow<UI_Window_DailyGifts>("UI_Window_DailyGifts")) != null && calendar.IsOpen));
             calendar.Close();
