@@ -65,6 +65,16 @@ namespace Game.Tests.Screens
 		}
 
 		[Fact]
+		public void FeedbackFormPostsTheMessage()
+		{
+			UI_Window_Feedback.Open(UI_Window_Feedback.FeedbackType.MessageBoard);
+			UI_Window_Feedback feedback = ScreenWorld.WaitOpen<UI_Window_Feedback>("UI_Window_Feedback");
+			feedback.Message = "The new map is great";
+			feedback.BtnClicked_Send();
+			Assert.True(RunUntil(() => _helpDesk.Posts.Exists(p => p.Path == "/feedback" && p.Body.Contains("map"))));
+		}
+
+		[Fact]
 		public void GamesListOpensThePvpListBuiltFromTheChartWhoseGameTheAvatarHosts()
 		{
 			UI_HUD.instance.BtnClicked_Games();
