@@ -211,7 +211,7 @@ namespace Game.Tests.Screens
 	{
 		public LoginPopupTests()
 		{
-			ScreenWorld.Boot(false);
+			ScreenWorld.Boot();
 		}
 
 		public void Dispose()

@@ -15,12 +15,7 @@ namespace Game.Tests.Screens
 	{
 		public static readonly List<string> Logs = new List<string>();
 
-		/// <summary>
-		/// Logs in offline as the start does and closes the first login's windows (the news journal's
-		/// new issue, then the daily gift calendar), unless inClosePopups is false (they come up
-		/// over the hub after it).
-		/// </summary>
-		public static void Boot(bool inClosePopups = true)
+		public static void Boot()
 		{
 			Player.Reset();
 			CoreMessageManager.ClearListeners();
@@ -41,18 +36,6 @@ namespace Game.Tests.Screens
 			Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000);
 			login.BtnClicked_Skip();
 			Player.RunUntil(() => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 3000);
-			if (!inClosePopups)
-			{
-				return;
-			}
-			// The first login opens the news journal's new issue, then the day's daily gift calendar
-			// over every other window: the player closes them.
-			foreach (string id in new[] { "UI_Window_JamaaJournal", "UI_Window_DailyGifts" })
-			{
-				AJPWWindow window = WaitOpen<AJPWWindow>(id);
-				window.Close();
-				Player.RunUntil(() => !window.IsOpen, 300);
-			}
 		}
 
 		/// <summary>
