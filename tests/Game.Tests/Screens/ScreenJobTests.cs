@@ -204,20 +204,6 @@ namespace Game.Tests.Screens
 			}
 			Assert.True(smoke.windowSmokeLogin.IsOpen);
 		}
-	}
-
-	/// <summary>The windows the first world shows after the login, one after the other (GameUIManager's queue).</summary>
-	public class LoginPopupTests : IDisposable
-	{
-		public LoginPopupTests()
-		{
-			ScreenWorld.Boot();
-		}
-
-		public void Dispose()
-		{
-			ScreenWorld.Leave();
-		}
 
 		[Fact]
 		public void TheNewsJournalShowsItsPagesAsTabsThenWhatNextAfterTheTutorialAndItsGamesOptionOpensTheGamesWindow()
