@@ -15,6 +15,7 @@ namespace GameStart
 	/// with the game's own buttons: --offline goes to the hub through the fake server, --online
 	/// through the server stand-in (started here on free loopback ports, with a new account, and the
 	/// help-desk stand-in beside it).
+	/// --dev makes it a development build (the settings' devMode: the debug menu shows).
 	/// </summary>
 	public static class Program
 	{
