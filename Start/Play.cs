@@ -17,6 +17,7 @@ namespace GameStart
 	/// prefab's button calls), called by name.
 	///
 	///   windows                         the open windows and the current level
+	///   (a CLASS may be CLASS@OBJECT: that class's part on the active object of that name)
 	///   call CLASS METHOD [ARG ...]     calls a method of the open object of that class (a static
 	///                                   one when the class has none); MEMBER may be a dotted path
 	///   set CLASS MEMBER VALUE...       sets a field or property (an input's or label's text)
@@ -25,7 +26,12 @@ namespace GameStart
 	///   labels CLASS                    prints the texts of the labels under the object
 	///   wait SECONDS                    runs frames
 	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
-	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input
+	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input (mouse OBJECT [down|up]:
+	///                                   at an active object by name, as the main camera sees it)
+	///   touch X Y                       a tap: a touch begins at the screen point for one frame
+	///   frames N                        runs N frames (1/60 s of game time each)
+	///   trigger OBJECT OTHER            the engine's physics: two active objects (by name) meet, each
+	///                                   gets OnTriggerEnter with the other's collider
 	///   # ...                           a comment
 	/// </summary>
 	public static class Play
@@ -170,10 +176,14 @@ namespace GameStart
 					break;
 				case "mouse":
 				{
-					Vector3 position = new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f);
-					if (inWords.Count > 3)
+					// A screen point, or an active object (by name) as the main camera sees it.
+					float x;
+					int rest = float.TryParse(Arg(1), out x) ? 3 : 2;
+					Vector3 position = rest == 3 ? new Vector3(x, float.Parse(Arg(2)), 0f) : Camera.main.WorldToScreenPoint(Named(Arg(1)).transform.position);
+					position.z = 0f;
+					if (inWords.Count > rest)
 					{
-						Input.SetMouse(position, 0, inWords[3] == "down");
+						Input.SetMouse(position, 0, inWords[rest] == "down");
 					}
 					else
 					{
@@ -184,9 +194,37 @@ namespace GameStart
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
 					break;
+				case "touch":
+					Input.SetTouches(new Touch(0, new Vector2(float.Parse(Arg(1)), float.Parse(Arg(2))), TouchPhase.Began));
+					Player.Step();
+					Input.SetTouches();
+					break;
+				case "frames":
+					for (int i = int.Parse(Arg(1)); i > 0; i--)
+					{
+						Player.Step();
+					}
+					break;
+				case "trigger":
+				{
+					GameObject one = Named(Arg(1)), other = Named(Arg(2));
+					one.SendMessage("OnTriggerEnter", other.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+					other.SendMessage("OnTriggerEnter", one.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+					break;
+				}
 				default:
 					throw new ArgumentException("unknown command " + verb);
 			}
+		}
+
+		private static GameObject Named(string inName)
+		{
+			GameObject found = GameObject.Find(inName);
+			if (found == null)
+			{
+				throw new ArgumentException("no active object " + inName);
+			}
+			return found;
 		}
 
 		/// <summary>The object a dotted member path ends on (the class's object, or the type for a static member), and the last name.</summary>
@@ -208,6 +246,12 @@ namespace GameStart
 		/// <summary>The open window of the class, else its first active object, else the class itself (for static members).</summary>
 		private static object FindObject(string inClass)
 		{
+			int at = inClass.IndexOf('@');
+			if (at > 0)
+			{
+				// CLASS@OBJECT: that class's part on the active object of that name.
+				return Named(inClass.Substring(at + 1)).GetComponent(FindType(inClass.Substring(0, at)));
+			}
 			Type type = FindType(inClass);
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
 			{
@@ -300,6 +344,19 @@ namespace GameStart
 			if (inType.IsEnum)
 			{
 				return Enum.Parse(inType, inText, true);
+			}
+			if (typeof(BaseDef).IsAssignableFrom(inType))
+			{
+				// A chart row by its def id (the XDef of chart XChartData).
+				Type chart = FindType(inType.Name.Substring(0, inType.Name.Length - 3) + "ChartData");
+				return chart.GetMethod("GetDefWithDefID", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).Invoke(null, new object[] { inText, false });
+			}
+			if (inType == typeof(Vector3) || inType == typeof(Vector2))
+			{
+				// A point: "x,y" or "x,y,z".
+				float[] v = inText.Split(',').Select(f => float.Parse(f, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+				Vector3 point = new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f);
+				return inType == typeof(Vector2) ? (object)(Vector2)point : point;
 			}
 			if (inType == typeof(GameObject) || typeof(Component).IsAssignableFrom(inType))
 			{

@@ -497,13 +497,16 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
         Clear();
     }
 
-    // Entering a world, den, party, hideout or tutorial level puts the local avatar on the level's spawn point.
+    // Entering a world, den, party, hideout or tutorial level puts the local avatar on the level's spawn point;
+    // entering a minigame takes the world's avatars away.
     private void OnLevelLoaded(Message inMessage) {
         LevelDef level = RoomManager.instance != null ? RoomManager.instance.CurrentLevelDef : null;
         UserInfo me = UserInfo.Me.User;
         if (me == null) return;
         if (me.CurrentAvInfo == null) me.CurrentAvInfo = me.GetAvatarByInvId(me.AvatarInvId) ?? (me.AvatarList.Count > 0 ? me.AvatarList[0] : null);
         if (level == null || LevelBase.instance == null || me.CurrentAvInfo == null) return;
+        // A minigame level holds no world actors (a game puts its own players on its board).
+        if (level.levelType == ELevelType.MINIGAME) { Clear(); return; }
         if (level.levelType != ELevelType.WORLD && level.levelType != ELevelType.DEN && level.levelType != ELevelType.PARTY && level.levelType != ELevelType.HIDEOUT && level.levelType != ELevelType.TUTORIAL) return;
         Transform spawn = LevelBase.instance.defaultSpawnPoint;
         CreateLocal(spawn.position, spawn.rotation);

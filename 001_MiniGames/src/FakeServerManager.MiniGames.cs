@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
+using LitJson;
 
 /// <summary>
 /// The offline server's minigame answers besides the join, gems and payment: leaving a game (ml),
-/// PVP invites (mp) and the games' own messages (mm, one block a game). Offline the player is
-/// alone, so nobody can take an invite and a game's message goes back to the player only.
+/// PVP invites (mp), the games' own messages (mm, one block a game) and the day's treasure hunts
+/// (js, jl, jc, jf). Offline the player is alone, so nobody can take an invite and a game's message
+/// goes back to the player only.
 /// </summary>
 public partial class FakeServerManager
 {
@@ -36,6 +39,13 @@ public partial class FakeServerManager
 				break;
 			case "mm":
 				HandleMiniGameMessage(Param(inParams, 0), Param(inParams, 1), inParams, ref ioHandled);
+				break;
+			case "js":
+			case "jl":
+			case "jc":
+			case "jf":
+				HandleTreasureHuntRequest(inCmd, inParams);
+				ioHandled = true;
 				break;
 		}
 	}
@@ -80,11 +90,13 @@ public partial class FakeServerManager
 			case "start":
 			{
 				string huntDefID = Param(inParams, 2);
-				if (ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID(huntDefID, true) == null)
+				if (ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID(huntDefID, true) == null || HuntedToday(huntDefID))
 				{
 					Reply("mm", FROM_SERVER, "nostart", "1");
 					return;
 				}
+				TreasureHuntsToday.Add(huntDefID);
+				Store();
 				_treasureHuntChests.Clear();
 				while (_treasureHuntChests.Count < TREASURE_HUNT_CHESTS)
 				{
@@ -121,6 +133,98 @@ public partial class FakeServerManager
 				break;
 			}
 		}
+	}
+
+	/// <summary>
+	/// The hunts of the day (TreasureHuntHandler's requests): "js" avatar inv id, hunt: the hunt
+	/// (a row of TreasureHuntChartData, not yet hunted today) starts for an avatar of a kind it
+	/// allows ("jerr" else); "jl": today's hunts; "jc" hunt: cancels it (1 when it was on today's
+	/// list); "jf" hunt: finishes it (1, no prize chest). Today's hunts are kept in the save.
+	/// </summary>
+	private void HandleTreasureHuntRequest(string inCmd, string[] inParams)
+	{
+		string huntDefID = inCmd == "js" ? Param(inParams, 1) : Param(inParams, 0);
+		JsonData today = TreasureHuntsToday;
+		bool onToday = HuntedToday(huntDefID);
+		switch (inCmd)
+		{
+			case "js":
+			{
+				TreasureHuntDef hunt = ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID(huntDefID, true);
+				bool allowed = false;
+				JsonData avatars = Avatars;
+				for (int i = 0; i < avatars.Count; i++)
+				{
+					allowed |= hunt != null && avatars[i]["invId"].ToString() == Param(inParams, 0) && hunt.allowedAvatars.Contains((string)avatars[i]["defId"]);
+				}
+				if (!allowed || onToday)
+				{
+					Reply("jerr", FROM_SERVER, allowed ? "1" : "0");
+					return;
+				}
+				Reply("js", FROM_SERVER, "1", huntDefID);
+				break;
+			}
+			case "jl":
+			{
+				List<string> reply = new List<string> { "jl", FROM_SERVER };
+				for (int i = 0; i < today.Count; i++)
+				{
+					reply.Add((string)today[i]);
+				}
+				Reply(reply.ToArray());
+				break;
+			}
+			case "jc":
+			{
+				JsonData kept = new JsonData();
+				kept.SetJsonType(JsonType.Array);
+				for (int i = 0; i < today.Count; i++)
+				{
+					if ((string)today[i] != huntDefID)
+					{
+						kept.Add((string)today[i]);
+					}
+				}
+				Save["treasureHuntsToday"] = kept;
+				Store();
+				Reply("jc", FROM_SERVER, onToday ? "1" : "0", huntDefID);
+				break;
+			}
+			case "jf":
+				Reply("jf", FROM_SERVER, onToday ? "1" : "0", huntDefID, "0");
+				break;
+		}
+	}
+
+	/// <summary>The hunts started today (a hunt goes on the list when its board is dealt).</summary>
+	private JsonData TreasureHuntsToday
+	{
+		get
+		{
+			string day = DateTime.UtcNow.ToString("yyyy-MM-dd");
+			if (!Save.Keys.Contains("treasureHuntDay") || (string)Save["treasureHuntDay"] != day)
+			{
+				JsonData hunts = new JsonData();
+				hunts.SetJsonType(JsonType.Array);
+				Save["treasureHuntDay"] = day;
+				Save["treasureHuntsToday"] = hunts;
+			}
+			return Save["treasureHuntsToday"];
+		}
+	}
+
+	private bool HuntedToday(string inHuntDefID)
+	{
+		JsonData today = TreasureHuntsToday;
+		for (int i = 0; i < today.Count; i++)
+		{
+			if ((string)today[i] == inHuntDefID)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	private void AddTreasureHuntGems(int inGems)

@@ -1,5 +1,5 @@
 using System.Linq;
-using Game.Tests.DenShop;
+using MiniGames;
 using MiniGames.TreasureHunt;
 using UnityEngine;
 using Xunit;
@@ -11,51 +11,15 @@ namespace Game.Tests.MiniGames
 		#region TreasureHunt
 
 		[Fact]
-		public void TreasureHuntKeysLiftTheFogChestsAreClaimedInRevealOrderThenTheHuntEnds()
+		public void TreasureHuntFromTheHudKeysLiftTheFogChestsAreClaimedInRevealOrderThenTheHuntIsDoneForTheDay()
 		{
-			// The hunt's "start" puts the player's avatar (actor def 22116) on the board: the start's
-			// actor prefabs answer the bundle.
-			AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
-			try
-			{
-				PlayAHunt();
-			}
-			finally
-			{
-				AssetBundle.assetResolver = null;
-			}
-		}
-
-		private void PlayAHunt()
-		{
-			DenShopWorld.Chart<TreasureHuntDef, TreasureHuntChartData>("DefID,Name,AllowedAvatars\n5001,TestHunt,\n");
-			TreasureHuntsGameManager game = Launch<TreasureHuntsGameManager>("20979", g =>
-			{
-				FillScene(g);
-				g.input = g.gameObject.AddComponent<TreasureHuntsInputHandler>();
-				GameObject fog = Prefab("fog");
-				Child(fog.transform, "Lock_Box").AddComponent<Animator>();
-				g._objFog = new[] { fog };
-				foreach (string chest in new[] { "_objTreasureChest", "_objTreasureChestItem", "_objTreasureChestSapphire" })
-				{
-					GameObject prefab = Prefab(chest);
-					Child(prefab.transform, "Treasure_Chest").AddComponent<Animator>();
-					SetSceneField(g, chest, prefab);
-				}
-				g.uiManager = Child<TreasureHunts_UI_Manager>(g, "ui");
-				FillScene(g.uiManager);
-				g.uiManager.closeButton = Child<UIButton>(g.uiManager, "close");
-				g.uiManager.popup_treasureHuntCongratulations.SetActive(false);
-				g.uiManager.moreInfo = Child<UI_MoreInfo>(g.uiManager, "moreInfo");
-				g.uiManager.moreInfo.label = Child<UILabel>(g.uiManager.moreInfo, "label");
-			});
-
-			// The start's managers that put an actor on the board.
-			GameObject managers = new GameObject("actorManagers");
-			managers.AddComponent<BundleManager>();
-			managers.AddComponent<AvatarManager>();
-			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
-			Player.Run(10);
+			// The HUD's treasure hunt button opens the hunt's level with today's hunt listed.
+			UI_HUD.instance.BtnClicked_TreasureHunts();
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is TreasureHuntsGameManager && MiniGameBase.baseInstance.IsManagedStarted, 600));
+			TreasureHuntsGameManager game = (TreasureHuntsGameManager)MiniGameBase.baseInstance;
+			TreasureHunts_UI_Manager ui = game.uiManager;
+			Assert.True(Player.RunUntil(() => ui.popup_treasureHuntSelectionWindow.activeSelf, 60));
+			TreasureHuntSelectionItem hunt = ui.gridSelection.GetComponentInChildren<TreasureHuntSelectionItem>();
 
 			// The player picks the hunt: the server deals the keys and hides the gem chests.
 			string[] start = null;
@@ -66,22 +30,34 @@ namespace Game.Tests.MiniGames
 					start = data;
 			});
 			int gems = UserInfo.Me.Gems;
-			game.uiManager.HandleBtnClicked_StartHunt(TreasureHuntChartData.GetDefWithDefID("5001"));
-			Assert.True(Player.RunUntil(() => start != null && game.CanTouchTap(), 30));
-			Assert.Equal(start[4], game.uiManager.labelKeys.text);
+			hunt.BtnClicked_GO();
+			Assert.True(Player.RunUntil(() => start != null && game.CanTouchTap(), 60));
+			Assert.Equal(start[4], ui.labelKeys.text);
 
-			// Each tap on fog uses a key: the three chests (cells row*5+column) and two empty cells;
-			// a tap with no key left does nothing.
+			// Each tap on the board's fog uses a key: the three chests (cells row*5+column) and two
+			// empty cells; a tap with no key left does nothing.
+			Touchable board = game.inputCollider.GetComponent<Touchable>();
 			int[] chests = { int.Parse(start[7]), int.Parse(start[9]), int.Parse(start[11]) };
-			int[] empties = Enumerable.Range(0, 20).Where(c => !chests.Contains(c)).Take(2).ToArray();
-			foreach (int cell in chests.Concat(empties).Concat(new[] { empties[0] + 1 }))
-				game.HandleTouchTap(new Vector3(cell % 5, 0f, -(cell / 5)));
-			Assert.Equal("0", game.uiManager.labelKeys.text);
+			int[] empties = Enumerable.Range(0, 20).Where(c => !chests.Contains(c)).Take(3).ToArray();
+			foreach (int cell in chests.Concat(empties))
+			{
+				board.startTouchPos = Screen(game.gameCamera, new Vector3(cell % 5, 0f, -(cell / 5)));
+				game.inputCollider.TouchRelease(board);
+			}
+			Assert.Equal("0", ui.labelKeys.text);
 
 			// The chests open one at a time, each claimed from the server; the hunt ends when all
 			// are claimed: 25 gems a chest and 5 to 15 an empty cell, paid by the server.
-			Assert.True(Player.RunUntil(() => game.uiManager.popup_treasureHuntCongratulations.activeSelf, 600));
+			Assert.True(Player.RunUntil(() => ui.popup_treasureHuntCongratulations.activeSelf, 600));
 			Assert.InRange(UserInfo.Me.Gems - gems, 75 + 10, 75 + 30);
+
+			// Today's hunt is done: the list is empty, and the HUD has no hunt left for today.
+			ui.BtnClicked_Closed();
+			Player.Run(5);
+			Assert.Empty(ui.gridSelection.GetComponentsInChildren<TreasureHuntSelectionItem>());
+			ui.BtnClicked_CloseTreasureHuntSelectionWindow();
+			Assert.True(BackInTheHub());
+			Assert.Empty(UI_HUD.instance.GetTreasureHuntsAvailableToday(false));
 		}
 
 		#endregion

@@ -16,7 +16,8 @@ namespace MiniGames.Sorting
         BadB,
         BadC,
 
-        // Generic receptacles (values from 7 up) take every item.
-        Generic_1,
+        // A generic receptacle (this value or above, the incinerator) takes every item: the phantoms
+        // (Bad and up) are burnt, a good item (below) counts as a miss.
+        Generic_1 = Bad,
     }
 }

@@ -1,0 +1,534 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using MiniGames;
+using MiniGames.SkeeBall;
+using MiniGames.SmoothieMachine;
+using MiniGames.Sorting;
+using MiniGames.TouchPool;
+using MiniGames.TreasureHunt;
+using MiniGames.UI;
+using MiniGames.WhackAPhantom;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The scenes of the minigames S–Z and the treasure hunt: each game's own objects under its level
+	/// root, as the scene files would hold them (blank art; the objects the code reads, casts at,
+	/// finds by name or instantiates, and the tweens whose ends call the UI managers back).
+	/// </summary>
+	public static partial class Scenes
+	{
+		static partial void AddMiniGameScenesStoZ(Dictionary<string, Action<GameObject, Component>> ioScenes)
+		{
+			ioScenes.Add("MG_SkeeBall", (root, manager) => FillSkeeBall((SkeeBall_GameManager)manager));
+			ioScenes.Add("MG_SmoothieMachine", (root, manager) => FillSmoothieMachine((SMGameManager)manager));
+			ioScenes.Add("MG_Sorting", (root, manager) => FillSorting((SortingGameManager)manager));
+			ioScenes.Add("MG_TouchPool", (root, manager) => FillTouchPool((TouchPoolGame)manager));
+			ioScenes.Add("MG_TreasureHunt", (root, manager) => FillTreasureHunt((TreasureHuntsGameManager)manager));
+			ioScenes.Add("MG_WhackAPhantom", (root, manager) => FillWhackAPhantom((WhackAPhantom_GameManager)manager));
+		}
+
+		#region Shared parts
+
+		/// <summary>The game's camera (tagged as the main one), at a place looking the given way.</summary>
+		private static Camera GameCamera(GameObject inRoot, Vector3 inPosition, Vector3 inEuler)
+		{
+			Camera camera = NewChild<Camera>(inRoot, "GameCamera");
+			camera.tag = "MainCamera";
+			camera.transform.position = inPosition;
+			camera.transform.rotation = Quaternion.Euler(inEuler);
+			return camera;
+		}
+
+		/// <summary>A prefab the game instantiates: active, under an inactive holder (copies come up active).</summary>
+		private static GameObject Template(GameObject inRoot, string inName, params Type[] inComponents)
+		{
+			Transform holder = inRoot.transform.Find("Prefabs");
+			if (holder == null)
+			{
+				holder = NewChild(inRoot, "Prefabs").transform;
+				holder.gameObject.SetActive(false);
+			}
+			GameObject prefab = new GameObject(inName, inComponents);
+			prefab.transform.SetParent(holder, false);
+			return prefab;
+		}
+
+		private static T Template<T>(GameObject inRoot, string inName, params Type[] inComponents) where T : Component
+		{
+			return Template(inRoot, inName, inComponents).AddComponent<T>();
+		}
+
+		/// <summary>A trigger box the game's objects meet (its physics reports them).</summary>
+		private static BoxCollider Trigger(GameObject inParent, string inName, Vector3 inPosition)
+		{
+			BoxCollider box = NewChild<BoxCollider>(inParent, inName);
+			box.isTrigger = true;
+			box.transform.localPosition = inPosition;
+			return box;
+		}
+
+		private static MeshRenderer Mesh(GameObject inParent, string inName)
+		{
+			MeshRenderer mesh = NewChild<MeshRenderer>(inParent, inName);
+			mesh.sharedMaterial = new Material((Shader)null);
+			return mesh;
+		}
+
+		/// <summary>
+		/// A game UI manager's parts (labels, groups, popups: see WindowClassMap.AddBlankParts); its
+		/// popups ("pop..." groups) are closed until the game opens them, its counters have labels.
+		/// </summary>
+		private static T GameUI<T>(GameObject inRoot, string inName) where T : MonoBehaviour
+		{
+			T ui = NewChild<T>(inRoot, inName);
+			WindowClassMap.AddBlankParts(ui);
+			foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (field.FieldType == typeof(GameObject) && field.Name.StartsWith("pop", StringComparison.Ordinal))
+				{
+					((GameObject)field.GetValue(ui)).SetActive(false);
+				}
+				else if (field.FieldType == typeof(UI_Tick))
+				{
+					// A counter ticks on its own label.
+					((UI_Tick)field.GetValue(ui)).gameObject.AddComponent<UILabel>();
+				}
+			}
+			return ui;
+		}
+
+		/// <summary>
+		/// A tween of a popup (tween group inGroup, short, no visible change) whose end calls the UI
+		/// manager's method, as the popups' tweens do in the scene.
+		/// </summary>
+		private static void PopupTween(GameObject inPopup, int inGroup, MonoBehaviour inTarget, string inMethod)
+		{
+			TweenAlpha tween = inPopup.AddComponent<TweenAlpha>();
+			tween.tweenGroup = inGroup;
+			tween.duration = 0.25f;
+			tween.enabled = false;
+			if (inMethod != null)
+			{
+				EventDelegate.Add(tween.onFinished, new EventDelegate(inTarget, inMethod));
+			}
+		}
+
+		/// <summary>A counter that ticks up on its label.</summary>
+		private static UI_Tick Ticker(GameObject inParent, string inName)
+		{
+			GameObject ticker = NewChild(inParent, inName);
+			ticker.AddComponent<UILabel>();
+			return ticker.AddComponent<UI_Tick>();
+		}
+
+		/// <summary>The carnival games' results: score and tickets (gems) counting up, no animation.</summary>
+		private static MGUICarnivalResultsGroup CarnivalResults(GameObject inUI)
+		{
+			MGUICarnivalResultsGroup results = NewChild<MGUICarnivalResultsGroup>(inUI, "Results");
+			SetField(results, "_scoreTicker", Ticker(results.gameObject, "Score"));
+			SetField(results, "_ticketsEarnedTicker", Ticker(results.gameObject, "Tickets"));
+			return results;
+		}
+
+		/// <summary>A serialized private field, as the scene file sets it.</summary>
+		private static void SetField(object inTarget, string inField, object inValue)
+		{
+			FieldInfo field = null;
+			for (Type type = inTarget.GetType(); field == null && type != null; type = type.BaseType)
+			{
+				field = type.GetField(inField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			}
+			field.SetValue(inTarget, inValue);
+		}
+
+		#endregion
+
+		#region WhackAPhantom
+
+		/// <summary>
+		/// Nine holes (3 by 3, 2 apart) under a camera looking down, the phantom the game puts in each,
+		/// the level data (a phantom a second: black ones, a gold one and a red one each ten), and the
+		/// UI with its ask-to-play, how-to-play and results popups.
+		/// </summary>
+		private static void FillWhackAPhantom(WhackAPhantom_GameManager inGame)
+		{
+			GameObject root = inGame.gameObject;
+			inGame.gameCamera = GameCamera(root, new Vector3(0f, 10f, 0f), new Vector3(90f, 0f, 0f));
+			WhackAPhantom_GameData_Scriptable data = ScriptableObject.CreateInstance<WhackAPhantom_GameData_Scriptable>();
+			WhackAPhantom_GameData.Games game = new WhackAPhantom_GameData.Games();
+			inGame.holes = new WhackAPhantom_Hole[9];
+			for (int i = 0; i < inGame.holes.Length; i++)
+			{
+				WhackAPhantom_Hole hole = NewChild<WhackAPhantom_Hole>(root, "Hole" + i);
+				hole.transform.position = new Vector3((i % 3 - 1) * 2f, 0f, (1 - i / 3) * 2f);
+				hole.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1f, 1.5f);
+				hole.goodHitFX = hole.badHitFX = hole.goldenHitFX = hole.holeHitFX = Template<ParticleSystem>(root, "HitFX");
+				inGame.holes[i] = hole;
+				WhackAPhantom_GameData.Tiles tiles = new WhackAPhantom_GameData.Tiles();
+				tiles.tile.Add(new WhackAPhantom_GameData.Tile { holeIndex = i, phantomType = (int)WhackAPhantom_Mole.EPhantomType.Black });
+				data.tiles.Add(tiles);
+			}
+			foreach (WhackAPhantom_Mole.EPhantomType special in new[] { WhackAPhantom_Mole.EPhantomType.Yellow, WhackAPhantom_Mole.EPhantomType.Red })
+			{
+				WhackAPhantom_GameData.Tiles tiles = new WhackAPhantom_GameData.Tiles();
+				tiles.tile.Add(new WhackAPhantom_GameData.Tile { holeIndex = 4, phantomType = (int)special });
+				data.tiles.Add(tiles);
+			}
+			for (int i = 0; i < 44; i++)
+			{
+				int tile = i % 10 == 4 ? 9 : i % 10 == 7 ? 10 : i % 9;
+				game.game.Add(new WhackAPhantom_GameData.Game { delay = 1f, tileIndex = tile });
+			}
+			data.games.Add(game);
+			inGame.gameData = data;
+
+			WhackAPhantom_Mole mole = Template<WhackAPhantom_Mole>(root, "Phantom");
+			mole.standardPhantom = NewChild(mole.gameObject, "Standard");
+			mole.goldenPhantom = NewChild(mole.gameObject, "Golden");
+			mole.badPhantom = NewChild(mole.gameObject, "Bad");
+			mole.standardAnimator = mole.standardPhantom.AddComponent<Animator>();
+			mole.goldenAnimator = mole.goldenPhantom.AddComponent<Animator>();
+			mole.badAnimator = mole.badPhantom.AddComponent<Animator>();
+			inGame.mole = mole;
+
+			WhackAPhantom_UIManager ui = GameUI<WhackAPhantom_UIManager>(root, "UI");
+			UnityEngine.Object.DestroyImmediate(ui.pop_pointBurst.gameObject);
+			ui.pop_pointBurst = null;
+			UnityEngine.Object.DestroyImmediate(ui._group_results.gameObject);
+			ui._group_results = CarnivalResults(ui.gameObject);
+			PopupTween(ui.pop_playAgain, (int)WhackAPhantomTween.AskToPlayOpen, ui, null);
+			PopupTween(ui.pop_playAgain, (int)WhackAPhantomTween.AskToPlayClose, ui, "playAgainPopupClose_tweenComplete");
+			PopupTween(ui.pop_howToPlay, (int)WhackAPhantomTween.HowToPlayPopOpen, ui, null);
+			PopupTween(ui.pop_howToPlay, (int)WhackAPhantomTween.HowToPlayPopClose, ui, "howToPlayPopupClose_tweenComplete");
+			inGame.uiManager = ui;
+		}
+
+		#endregion
+
+		#region SkeeBall
+
+		/// <summary>
+		/// The lane: the launcher (its aim and charge meshes), the ball and the rack's feed balls,
+		/// the jump trigger and the ring triggers (10 to 300, the 300 in the moving top cup), the
+		/// lit-ring highlights and the lights, the follow-camera places, and the UI with its popups.
+		/// </summary>
+		private static void FillSkeeBall(SkeeBall_GameManager inGame)
+		{
+			GameObject root = inGame.gameObject;
+			inGame.gameCamera = GameCamera(root, new Vector3(0f, 3f, -6f), new Vector3(20f, 0f, 0f));
+			inGame.launcher = NewChild<SkeeBall_Launcher>(root, "Launcher");
+			inGame.launcher.launcher = Mesh(inGame.launcher.gameObject, "Aim").gameObject;
+			inGame.launcher.launcherEdge = Mesh(inGame.launcher.gameObject, "Charge").gameObject;
+			inGame.feedLocators = new Transform[5];
+			for (int i = 0; i < inGame.feedLocators.Length; i++)
+			{
+				inGame.feedLocators[i] = NewChild(root, "Feed" + i).transform;
+				inGame.feedLocators[i].position = new Vector3(1.5f, 0f, -0.5f * i);
+			}
+			inGame.gameBoardCollider = NewChild<BoxCollider>(root, "Board");
+			inGame.triggerGravityEnable = Trigger(root, "Jump", new Vector3(0f, 0f, 4f));
+			inGame.triggerPoints10 = Trigger(root, "Points10", new Vector3(0f, 1f, 8f));
+			inGame.triggerPoints25 = Trigger(root, "Points25", new Vector3(0f, 1.5f, 9f));
+			inGame.triggerPoints50 = Trigger(root, "Points50", new Vector3(0f, 2f, 10f));
+			inGame.triggerPoints100 = Trigger(root, "Points100", new Vector3(0f, 2.5f, 11f));
+			inGame.triggerPoints250center = Trigger(root, "Points250Center", new Vector3(0f, 3f, 12f));
+			inGame.triggerPoints250left = Trigger(root, "Points250Left", new Vector3(-1.5f, 3f, 12f));
+			inGame.triggerPoints250right = Trigger(root, "Points250Right", new Vector3(1.5f, 3f, 12f));
+			inGame.topCup = NewChild(root, "TopCup").transform;
+			inGame.topCup.localPosition = new Vector3(0f, 3.5f, 13f);
+			inGame.triggerPoints300 = Trigger(root, "Points300", new Vector3(0f, 3.5f, 13f));
+			inGame.topCupRingHiLight = NewChild(root, "TopCupLit").transform;
+			inGame.ringHiLights = new GameObject[7];
+			for (int i = 0; i < inGame.ringHiLights.Length; i++)
+			{
+				inGame.ringHiLights[i] = NewChild(root, "RingLit" + i);
+			}
+			inGame.cameraFollowPositionLeft = NewChild(root, "FollowLeft").transform;
+			inGame.cameraFollowPositionRight = NewChild(root, "FollowRight").transform;
+			inGame.lightsMesh = Mesh(root, "Lights");
+			inGame.lightsFlashMesh = Mesh(root, "LightsFlash");
+			inGame.holeInOneFX = Template<ParticleSystem>(root, "HoleInOneFX");
+			inGame.bonusHoleInOneFX = Template(root, "BonusHoleInOneFX");
+
+			GameObject ball = Template(root, "GameBall", typeof(Rigidbody), typeof(MeshRenderer), typeof(SphereCollider));
+			inGame.gameBallPrefab = ball.AddComponent<SkeeBall_GameBall>();
+			inGame.gameBallPrefab.rBody = ball.GetComponent<Rigidbody>();
+			inGame.gameBallPrefab.mCollider = ball.GetComponent<Collider>();
+			inGame.gameBallPrefab.mRenderer = ball.GetComponent<MeshRenderer>();
+			inGame.feedBallPrefab = Template<SkeeBall_FeedBall>(root, "FeedBall");
+
+			SkeeBall_UIManager ui = GameUI<SkeeBall_UIManager>(root, "UI");
+			UnityEngine.Object.DestroyImmediate(ui.pop_pointBurst.gameObject);
+			ui.pop_pointBurst = null;
+			UnityEngine.Object.DestroyImmediate(ui._group_results.gameObject);
+			ui._group_results = CarnivalResults(ui.gameObject);
+			PopupTween(ui.pop_playAgain, 7200, ui, null);
+			PopupTween(ui.pop_playAgain, 7201, ui, "playAgainPopupClose_tweenComplete");
+			PopupTween(ui.pop_howToPlay, 7000, ui, null);
+			PopupTween(ui.pop_howToPlay, 7001, ui, "howToPlayPopupClose_tweenComplete");
+			inGame.uiManager = ui;
+		}
+
+		#endregion
+
+		#region SmoothieMachine
+
+		/// <summary>
+		/// The machine (its lights and rays), the fruit highlights it finds by name, the four fruits
+		/// it drops (named as the catch reads them), the cup the player moves with its five smoothie
+		/// layers, the splash of a wrong fruit, a camera facing the machine, and the UI.
+		/// </summary>
+		private static void FillSmoothieMachine(SMGameManager inGame)
+		{
+			GameObject root = inGame.gameObject;
+			inGame.cam = GameCamera(root, new Vector3(0f, 1f, -10f), Vector3.zero);
+			inGame.enjoyText = NewChild(root, "Enjoy");
+			inGame.closeButton = NewChild(root, "CloseButton");
+			inGame.smoothieMachineObject = NewChild(root, "SmoothieMachine");
+			inGame.smoothieMachineObject.transform.position = new Vector3(0f, 4f, 0f);
+			NewChild(inGame.smoothieMachineObject, "Machine_Lights").SetActive(false);
+			NewChild(inGame.smoothieMachineObject, "Rays").SetActive(false);
+			inGame.fruitHighlight = NewChild(root, "FruitHighlights");
+			string[] fruits = { "Strawberry", "Orange", "Grape", "Banana" };
+			foreach (string fruit in fruits)
+			{
+				NewChild(inGame.fruitHighlight, "SM_" + fruit + "_Highlight").SetActive(false);
+			}
+			// The floor under the cup, where a missed fruit lands.
+			Trigger(root, "Floor", new Vector3(0f, -4f, 0f)).gameObject.AddComponent<SMSmoothieMachine>();
+			inGame.smoothieSplash = Template(root, "Splash", typeof(ParticleSystem));
+			NewChild<ParticleSystem>(inGame.smoothieSplash, "Goop");
+			inGame.smoothieCup = NewChild(root, "SmoothieCup");
+			inGame.smoothieCup.transform.position = new Vector3(0f, -2f, 0f);
+			inGame.smoothieCup.AddComponent<BoxCollider>().isTrigger = true;
+			inGame.smoothieCup.AddComponent<SMCup>();
+			GameObject layers = NewChild(inGame.smoothieCup, "Smoothie");
+			for (int i = 1; i <= 5; i++)
+			{
+				Mesh(layers, "Smoothie_0" + i).gameObject.SetActive(false);
+			}
+			GameObject[] drops = new GameObject[fruits.Length];
+			for (int i = 0; i < fruits.Length; i++)
+			{
+				drops[i] = Template(root, "SM_" + fruits[i], typeof(Rigidbody), typeof(BoxCollider), typeof(SMFruit));
+			}
+			inGame.smStrawberry = drops[0];
+			inGame.smOrange = drops[1];
+			inGame.smGrape = drops[2];
+			inGame.smBanana = drops[3];
+			inGame.uiManager = GameUI<SMUIManager>(root, "UI");
+			inGame.uiManager.popup_pickAFlavor.SetActive(false);
+			inGame.uiManager.popup_fillYourCupWith.SetActive(false);
+			inGame.uiManager.popup_QuitConfirmation.SetActive(false);
+		}
+
+		#endregion
+
+		#region Sorting
+
+		/// <summary>
+		/// One belt (top) with its spawner of items A, B and C and phantoms, four bins (A, B, C and
+		/// the phantom incinerator), the item pool, the drag-and-drop input on the game's layer, the
+		/// waves, and the UI with its how-to-play, wave results and end screens.
+		/// </summary>
+		private static void FillSorting(SortingGameManager inGame)
+		{
+			GameObject root = inGame.gameObject;
+			int gameLayer = LayerMask.NameToLayer("MiniGame");
+			inGame.gameCamera = GameCamera(root, new Vector3(0f, 0f, -10f), Vector3.zero);
+			inGame.sortingItemParent = NewChild(root, "Items").transform;
+			inGame.poolManager = NewChild<GameObjectPoolManager>(root, "Pool");
+			SortingItemType[] types = { SortingItemType.A, SortingItemType.B, SortingItemType.C, SortingItemType.Bad };
+			GameObject[] items = new GameObject[types.Length];
+			for (int i = 0; i < types.Length; i++)
+			{
+				items[i] = Template(root, "Item" + types[i], typeof(Rigidbody), typeof(BoxCollider));
+				items[i].layer = gameLayer;
+				items[i].tag = "MiniGame_Pickup";
+				items[i].AddComponent<SortingItem>().sortingType = types[i];
+			}
+			inGame.poolManager.objectsToPool = new GameObjectPoolManager.ObjectPool[types.Length];
+			for (int i = 0; i < types.Length; i++)
+			{
+				inGame.poolManager.objectsToPool[i] = new GameObjectPoolManager.ObjectPool { prefab = items[i], poolSize = 10 };
+			}
+			SortingItemSpawner spawner = NewChild<SortingItemSpawner>(root, "Spawner");
+			spawner.transform.position = new Vector3(-6f, 2f, 0f);
+			spawner.enabled = false;
+			spawner.anim = spawner.gameObject.AddComponent<Animation>();
+			spawner.blinkyLight = new Material((Shader)null);
+			spawner.items = new[] { items[0], items[1], items[2] };
+			spawner.badItems = new[] { items[3] };
+			inGame.spawners = new[] { spawner };
+			ConveyorBelt belt = NewChild<ConveyorBelt>(root, "Belt");
+			belt.transform.position = new Vector3(0f, 1.5f, 0f);
+			inGame.conveyors = new[] { belt };
+			for (int i = 0; i < types.Length; i++)
+			{
+				SortingReceptacle bin = Trigger(root, "Bin" + types[i], new Vector3(i * 3f - 4.5f, -3f, 0f)).gameObject.AddComponent<SortingReceptacle>();
+				bin.receivingType = types[i] == SortingItemType.Bad ? SortingItemType.Generic_1 : types[i];
+			}
+			inGame.waves = new[]
+			{
+				new SortingGameManager.WaveInfo { matchGoal = 5, conveyors = new[] { new SortingGameManager.ConveyorInfo { position = SortingGameManager.ConveyorPosition.Top, speed = 1f, spawnInterval = 2f } } },
+				new SortingGameManager.WaveInfo { matchGoal = 8, conveyors = new[] { new SortingGameManager.ConveyorInfo { position = SortingGameManager.ConveyorPosition.Top, speed = 1.5f, spawnInterval = 1.5f } } }
+			};
+
+			SortingInputManager sorting = NewChild<SortingInputManager>(root, "SortingInput");
+			sorting.sortingItemLayerName = "MiniGame";
+			sorting.foregroundLayerName = "MiniGame";
+			MinigamePhysicsInteractor input = NewChild<MinigamePhysicsInteractor>(root, "Input");
+			input.enabled = false;
+			input.gameCamera = inGame.gameCamera;
+			input.primaryInteractionLayer = 1 << gameLayer;
+			MinigamePhysicsInteractor.TouchTracker tracker = new MinigamePhysicsInteractor.TouchTracker();
+			tracker.point = NewChild(input.gameObject, "TouchPoint");
+			tracker.point.AddComponent<Rigidbody>().isKinematic = true;
+			tracker.trail = NewChild<TrailRenderer>(input.gameObject, "Trail");
+			input.touchTrackers = new[] { tracker };
+			input.onMinigameObjectTouched.AddListener(sorting.OnMiniGameObjectTouched);
+			input.onMinigameObjectReleased.AddListener(sorting.OnMiniGameObjectReleased);
+			inGame.inputManager = input;
+
+			SortingUIManager ui = GameUI<SortingUIManager>(root, "UI");
+			ui.uiCamera = NewChild<Camera>(ui.gameObject, "UICamera");
+			ui.hearts = new[] { NewChild(ui.gameObject, "Heart0"), NewChild(ui.gameObject, "Heart1"), NewChild(ui.gameObject, "Heart2") };
+			foreach (UILabel_Flashup flashup in new[] { ui.matchFlashupPrefab, ui.missFlashupPrefab })
+			{
+				flashup.gameObject.AddComponent<UILabel>();
+				flashup.uiRoot = ui.gameObject;
+			}
+			ui.howToPlayScreen.SetActive(false);
+			ui.waveResultsScreen.SetActive(false);
+			ui.endGameScreen.SetActive(false);
+			inGame.uiManager = ui;
+		}
+
+		#endregion
+
+		#region TouchPool
+
+		/// <summary>
+		/// The pool under a camera looking down (the touch input is on the camera), one creature of
+		/// each kind in its spawn places, the gems a logged creature spills, and the UI.
+		/// </summary>
+		private static void FillTouchPool(TouchPoolGame inGame)
+		{
+			GameObject root = inGame.gameObject;
+			int gameLayer = LayerMask.NameToLayer("MiniGame");
+			int kinds = (int)CreatureType.Count;
+			SetField(inGame, "creatureCounts", new int[kinds]);
+			SetField(inGame, "creatureCaptures", new int[kinds]);
+			SetField(inGame, "creatureRewardRedeemed", new bool[kinds]);
+			inGame.gameCamera = GameCamera(root, new Vector3(0f, 10f, 0f), new Vector3(90f, 0f, 0f));
+			TouchPoolInput input = inGame.gameCamera.gameObject.AddComponent<TouchPoolInput>();
+			input.interactLayerMask = 1 << gameLayer;
+			input.touchPlaneNormal = Vector3.up;
+			input.cameraBounds = new Rect(0f, 0f, 6f, 3f);
+			input.rippleContainer = NewChild(root, "Ripples").transform;
+			input.onCreatureCaptured.AddListener(inGame.OnCreatureCaptured);
+			input.onGemPickUp.AddListener(inGame.OnGemCollected);
+			inGame.inputManager = input;
+			inGame.gemContainer = NewChild(root, "Gems").transform;
+			GameObject gem = Template(root, "Gem", typeof(Rigidbody), typeof(SphereCollider));
+			gem.layer = gameLayer;
+			FloatingGem floating = gem.AddComponent<FloatingGem>();
+			floating.fadeTween = gem.AddComponent<DOTweenAnimator>();
+			floating.colors = new[] { new Material((Shader)null) };
+			inGame.gemPrefabs = new[] { gem };
+
+			CreatureManager creatures = NewChild<CreatureManager>(root, "Creatures");
+			creatures.minAnimals = creatures.maxAnimals = 1;
+			Func<CreatureType, int, Creature> kind = (type, id) =>
+			{
+				Creature creature = Template<Creature>(root, type + "" + id, typeof(Rigidbody), typeof(SphereCollider), typeof(UnityEngine.AI.NavMeshAgent));
+				creature.gameObject.layer = gameLayer;
+				creature.xBoundary = 8f;
+				creature.zBoundary = 4f;
+				creature.GetComponent<Rigidbody>().isKinematic = true;
+				creature.creatureType = type;
+				creature.creatureID = id;
+				return creature;
+			};
+			creatures.crabs = new[] { kind(CreatureType.HermitCrab, 0) };
+			creatures.horseShoeCrabs = new[] { kind(CreatureType.HorseshoeCrab, 0) };
+			creatures.seaRays = new[] { kind(CreatureType.Ray, 0) };
+			creatures.slugs = new[] { kind(CreatureType.SeaSlug, 0) };
+			creatures.seaStars = new[] { kind(CreatureType.SeaStar, 0) };
+			creatures.seaUrchins = new[] { kind(CreatureType.SeaUrchin, 0) };
+			creatures.goldenRay = kind(CreatureType.Ray, 5);
+			creatures.spawnLocation = new GameObject[12];
+			for (int i = 0; i < creatures.spawnLocation.Length; i++)
+			{
+				creatures.spawnLocation[i] = NewChild(root, "Spawn" + i);
+				creatures.spawnLocation[i].transform.position = new Vector3((i % 4) * 2.5f - 3.75f, 0f, (i / 4) * 2f - 2f);
+			}
+			inGame.creatureManager = creatures;
+			TouchPoolUI ui = GameUI<TouchPoolUI>(root, "UI");
+			// A point burst a kind of creature (its count on its label), copied when one is logged.
+			ui.creaturePointBurts = new GameObject[kinds];
+			for (int i = 0; i < kinds; i++)
+			{
+				ui.creaturePointBurts[i] = NewChild(ui.obj_pointBurst, "PointBurst" + (CreatureType)i);
+				NewChild<UILabel>(ui.creaturePointBurts[i], "Count");
+				ui.creaturePointBurts[i].SetActive(false);
+			}
+			inGame.uiManager = ui;
+		}
+
+		#endregion
+
+		#region TreasureHunt
+
+		/// <summary>
+		/// The hunt's board (4 rows of 5 cells, one apart) with the collider the taps are cast at (on
+		/// the default layer, which the cast's mask, GetLayer.PlayerInteract()'s index 21, holds), the
+		/// fog, chest and gem prefabs the board is built from (with the lock box and chest the game
+		/// finds by name), the avatar's place, and the UI: the hunt list with its item prefab, keys,
+		/// instructions and congratulations.
+		/// </summary>
+		private static void FillTreasureHunt(TreasureHuntsGameManager inGame)
+		{
+			GameObject root = inGame.gameObject;
+			inGame.gameCamera = GameCamera(root, new Vector3(2f, 10f, -1.5f), new Vector3(90f, 0f, 0f));
+			inGame.input = root.AddComponent<TreasureHuntsInputHandler>();
+			inGame._gameBoard = NewChild(root, "Board");
+			BoxCollider board = NewChild<BoxCollider>(inGame._gameBoard, "BoardInput");
+			board.center = new Vector3(2f, 0f, -1.5f);
+			board.size = new Vector3(5f, 0.1f, 4f);
+			board.gameObject.AddComponent<Touchable>().UsesTouchLayerID = "34330";
+			inGame.inputCollider = board.gameObject.AddComponent<TreasureHuntsCollider>();
+			GameObject fog = Template(root, "Fog");
+			NewChild(fog, "Lock_Box").AddComponent<Animator>();
+			inGame._objFog = new[] { fog };
+			GameObject[] chests = new GameObject[3];
+			for (int i = 0; i < chests.Length; i++)
+			{
+				chests[i] = Template(root, "Chest" + i);
+				NewChild(chests[i], "Treasure_Chest").AddComponent<Animator>();
+			}
+			inGame._objTreasureChest = chests[0];
+			inGame._objTreasureChestItem = chests[1];
+			inGame._objTreasureChestSapphire = chests[2];
+			inGame._objTreasureGemsSmall = Template(root, "GemsSmall");
+			inGame._objTreasureGemsMedium = Template(root, "GemsMedium");
+			inGame._objTreasureGemsLarge = Template(root, "GemsLarge");
+			inGame._avatarPos = NewChild(root, "AvatarPosition");
+			inGame._keyPF = Template(root, "Key");
+			inGame._selectionHighlight = NewChild(root, "SelectionHighlight");
+
+			TreasureHunts_UI_Manager ui = GameUI<TreasureHunts_UI_Manager>(root, "UI");
+			ui.moreInfo.tween = NewChild<TweenScale>(ui.moreInfo.gameObject, "Tween");
+			ui.popup_treasureHuntInstructions.SetActive(false);
+			ui.popup_treasureHuntCongratulations.SetActive(false);
+			ui.popup_treasureHuntSelectionWindow.SetActive(false);
+			ui.groupLoading.SetActive(false);
+			inGame.uiManager = ui;
+		}
+
+		#endregion
+	}
+}
