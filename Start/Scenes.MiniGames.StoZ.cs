@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using MiniGames;
+using MiniGames.GemBreaker;
 using MiniGames.SkeeBall;
 using MiniGames.SmoothieMachine;
 using MiniGames.Sorting;
@@ -116,6 +117,23 @@ namespace GameStart
 			}
 		}
 
+		/// <summary>
+		/// The point burst a hit shows: its points and multiplier labels, flashing up over the hit on
+		/// the game's UI, then gone.
+		/// </summary>
+		private static GemBreakerPointBurst PointBurst(GameObject inRoot, GameObject inUI)
+		{
+			GemBreakerPointBurst burst = Template<GemBreakerPointBurst>(inRoot, "PointBurst", typeof(UILabel));
+			burst.pointsContainer = NewChild(burst.gameObject, "Points");
+			burst.pointsLabel = NewChild<UILabel>(burst.pointsContainer, "Label");
+			burst.multiplierContainer = NewChild(burst.gameObject, "Multiplier");
+			burst.multiplierLabel = NewChild<UILabel>(burst.multiplierContainer, "Label");
+			UILabel_Flashup flashup = burst.gameObject.AddComponent<UILabel_Flashup>();
+			flashup.uiRoot = inUI;
+			flashup.autoDestruct = true;
+			return burst;
+		}
+
 		/// <summary>A counter that ticks up on its label.</summary>
 		private static UI_Tick Ticker(GameObject inParent, string inName)
 		{
@@ -196,7 +214,7 @@ namespace GameStart
 
 			WhackAPhantom_UIManager ui = GameUI<WhackAPhantom_UIManager>(root, "UI");
 			UnityEngine.Object.DestroyImmediate(ui.pop_pointBurst.gameObject);
-			ui.pop_pointBurst = null;
+			ui.pop_pointBurst = PointBurst(root, ui.gameObject);
 			UnityEngine.Object.DestroyImmediate(ui._group_results.gameObject);
 			ui._group_results = CarnivalResults(ui.gameObject);
 			PopupTween(ui.pop_playAgain, (int)WhackAPhantomTween.AskToPlayOpen, ui, null);
@@ -262,7 +280,7 @@ namespace GameStart
 
 			SkeeBall_UIManager ui = GameUI<SkeeBall_UIManager>(root, "UI");
 			UnityEngine.Object.DestroyImmediate(ui.pop_pointBurst.gameObject);
-			ui.pop_pointBurst = null;
+			ui.pop_pointBurst = PointBurst(root, ui.gameObject);
 			UnityEngine.Object.DestroyImmediate(ui._group_results.gameObject);
 			ui._group_results = CarnivalResults(ui.gameObject);
 			PopupTween(ui.pop_playAgain, 7200, ui, null);
@@ -439,6 +457,7 @@ namespace GameStart
 			floating.fadeTween = gem.AddComponent<DOTweenAnimator>();
 			floating.colors = new[] { new Material((Shader)null) };
 			inGame.gemPrefabs = new[] { gem };
+			inGame.gemCollectedPrefab = Template(root, "GemCollected", typeof(ParticleSystem));
 
 			CreatureManager creatures = NewChild<CreatureManager>(root, "Creatures");
 			creatures.minAnimals = creatures.maxAnimals = 1;

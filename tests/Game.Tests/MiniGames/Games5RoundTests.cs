@@ -259,20 +259,22 @@ namespace Game.Tests.MiniGames
 			// ray comes.
 			Creature ray = game.creatureManager.GetComponentsInChildren<Creature>().First(c => c.creatureType == CreatureType.Ray);
 			HoldOn(game, ray);
-			int spilled = game.gemContainer.childCount;
+			int spilled = game.gemContainer.GetComponentsInChildren<FloatingGem>().Length;
 			Assert.InRange(spilled, 5, 15);
 			Assert.Equal(1, game.GetCreatureCount(CreatureType.Ray));
 			Assert.True(game.GetCreatureCaptured(CreatureType.Ray, 0));
 			Assert.Contains(game.creatureManager.GetComponentsInChildren<Creature>(), c => c.creatureType == CreatureType.Ray);
 
-			// The touch goes after the rising gems: each it touches is collected.
-			for (int frames = 0; game.gemContainer.childCount > 0 && frames < 600; frames++)
+			// The touch goes after the rising gems: each it touches is collected (and a creature it
+			// stays on meanwhile is logged too).
+			FloatingGem[] rising;
+			for (int frames = 0; (rising = game.gemContainer.GetComponentsInChildren<FloatingGem>()).Length > 0 && frames < 600; frames++)
 			{
-				Input.SetMouse(Screen(game.gameCamera, game.gemContainer.GetChild(0).position), 0, true);
+				Input.SetMouse(Screen(game.gameCamera, rising[0].transform.position), 0, true);
 				Player.Step();
 			}
 			int earned = game.GemsEarned;
-			Assert.Equal(spilled, earned);
+			Assert.InRange(earned, spilled, spilled + 30);
 			Assert.Equal(earned.ToString(), game.uiManager.lbl_numGems.text);
 			Input.SetMouse(Vector3.zero, 0, false);
 
@@ -300,7 +302,7 @@ namespace Game.Tests.MiniGames
 			golden = UnityEngine.Object.Instantiate(game.creatureManager.goldenRay, golden.transform.position, Quaternion.identity, game.creatureManager.transform);
 			Player.Run(2);
 			HoldOn(game, golden);
-			Assert.Equal(30, game.gemContainer.childCount);
+			Assert.Equal(30, game.gemContainer.GetComponentsInChildren<FloatingGem>().Length);
 			Assert.True(game.GetCreatureCaptured(CreatureType.Ray, 5));
 		}
 
