@@ -431,7 +431,8 @@ namespace GameStart
 
 		/// <summary>
 		/// The pool under a camera looking down (the touch input is on the camera), one creature of
-		/// each kind in its spawn places, the gems a logged creature spills, and the UI.
+		/// each kind in its spawn places, the gems a logged creature spills, and the UI (its point
+		/// bursts and the creatures' pictures on the fact popup).
 		/// </summary>
 		private static void FillTouchPool(TouchPoolGame inGame)
 		{
@@ -447,6 +448,14 @@ namespace GameStart
 			input.touchPlaneNormal = Vector3.up;
 			input.cameraBounds = new Rect(0f, 0f, 6f, 3f);
 			input.rippleContainer = NewChild(root, "Ripples").transform;
+			// The water's ripples under a touch, and the distortion they draw through.
+			input.rippleFx = NewChild<ParticleSystem>(root, "RippleFX");
+			input.rippleDistortion = Template(root, "Ripple", typeof(MeshRenderer), typeof(RippleFade));
+			input.rippleDirectionDistortion = Template(root, "RippleDirection", typeof(MeshRenderer), typeof(RippleDirection));
+			input.distortionCamera = NewChild<Camera>(inGame.gameCamera.gameObject, "DistortionCamera");
+			input.distortionOverlay = Mesh(root, "DistortionOverlay");
+			input.distortionOverlayImage = NewChild<UnityEngine.UI.RawImage>(root, "DistortionOverlayImage");
+			input.distortionOverlayImage.material = new Material((Shader)null);
 			input.onCreatureCaptured.AddListener(inGame.OnCreatureCaptured);
 			input.onGemPickUp.AddListener(inGame.OnGemCollected);
 			inGame.inputManager = input;
@@ -487,6 +496,12 @@ namespace GameStart
 			}
 			inGame.creatureManager = creatures;
 			TouchPoolUI ui = GameUI<TouchPoolUI>(root, "UI");
+			// A creature kind's picture on its fact popup (blank art).
+			ui.creatureTextures = new Texture[kinds];
+			for (int i = 0; i < kinds; i++)
+			{
+				ui.creatureTextures[i] = new Texture2D(1, 1);
+			}
 			// A point burst a kind of creature (its count on its label), copied when one is logged.
 			ui.creaturePointBurts = new GameObject[kinds];
 			for (int i = 0; i < kinds; i++)

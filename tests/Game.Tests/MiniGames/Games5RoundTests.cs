@@ -265,6 +265,14 @@ namespace Game.Tests.MiniGames
 			Assert.True(game.GetCreatureCaptured(CreatureType.Ray, 0));
 			Assert.Contains(game.creatureManager.GetComponentsInChildren<Creature>(), c => c.creatureType == CreatureType.Ray);
 
+			// A creature logged for the first time shows its fact (the game waits meanwhile).
+			Assert.True(Player.RunUntil(() => game.uiManager.pop_FunFact.activeSelf, 120));
+			Assert.True(game.IsPaused());
+			string[] facts = { "Hermit crabs", "Horseshoe crabs", "Rays", "Sea slugs", "A sea star", "Sea urchins" };
+			Assert.Contains(facts, f => game.uiManager.funfactUI.factDescription.text.StartsWith(f));
+			game.uiManager.BtnClicked_CloseFunFact();
+			Assert.False(game.IsPaused());
+
 			// The touch goes after the rising gems: each it touches is collected (and a creature it
 			// stays on meanwhile is logged too).
 			FloatingGem[] rising;
