@@ -29,7 +29,8 @@ namespace GameStart
 	///   wait SECONDS                    runs frames
 	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
 	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input (mouse OBJECT [down|up]:
-	///                                   at an active object by name, as the main camera sees it)
+	///                                   at an active object by name, as the main camera, else the
+	///                                   player camera, sees it)
 	///   touch X Y [began|moved|ended]   one finger's touch in that phase; without one, a tap (the
 	///                                   touch begins at the screen point for one frame)
 	///   frames N                        runs N frames (1/60 s of game time each)
@@ -185,7 +186,7 @@ namespace GameStart
 					// A screen point, or an active object (by name) as the main camera sees it.
 					float x;
 					int rest = float.TryParse(Arg(1), out x) ? 3 : 2;
-					Vector3 position = rest == 3 ? new Vector3(x, float.Parse(Arg(2)), 0f) : Camera.main.WorldToScreenPoint(Named(Arg(1)).transform.position);
+					Vector3 position = rest == 3 ? new Vector3(x, float.Parse(Arg(2)), 0f) : (Camera.main ?? PlayerCamera.instance.CachedCamera).WorldToScreenPoint(Named(Arg(1)).transform.position);
 					position.z = 0f;
 					if (inWords.Count > rest)
 					{

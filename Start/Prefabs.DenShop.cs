@@ -14,6 +14,15 @@ namespace GameStart
 	{
 		static partial void AddDenShopLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts)
 		{
+			// The home editor fills its furniture list when enabled: its copy is made inactive, like a
+			// bundled window's, so that it wakes up once, when the window manager shows it.
+			Func<string, GameObject> denCustomize = ioLayouts["ui_window_dencustomize"];
+			ioLayouts["ui_window_dencustomize"] = name =>
+			{
+				GameObject prefab = denCustomize(name);
+				prefab.SetActive(false);
+				return prefab;
+			};
 			ioLayouts.Add("ui_btn_enterstore", name =>
 			{
 				GameObject prefab = NewPrefab(name);

@@ -65,7 +65,7 @@ namespace GameStart
 			GameObject uiRoot = new GameObject("UI Root", typeof(UIRoot));
 			GameObject camera = NewChild(uiRoot, "Camera");
 			// The UI camera's presses reach no world collider (those fall through to the touch manager).
-			camera.AddComponent<Camera>().cullingMask = ~LayerMask.GetMask("DenCollision", "InteractableCollision", "PlayerInteract", "Player", "WorldCollision", "TouchCollision", "UI3D");
+			camera.AddComponent<Camera>().cullingMask = ~LayerMask.GetMask("CameraCollision", "DenCollision", "InteractableCollision", "Player", "PlayerInteract", "TouchCollision", "TouchCollisionLocal", "TouchCollisionPanZoom", "UI3D", "WorldCollision");
 			camera.AddComponent<UICamera>();
 			NewChild(camera, "Windows");
 			GameObject nonWindows = NewChild(camera, "Non-Windows");

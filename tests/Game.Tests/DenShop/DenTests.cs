@@ -1,16 +1,13 @@
 using System;
 using System.Linq;
+using Game.Tests.Screens;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.DenShop
 {
-    /// <summary>
-    /// Den: a bought den item placed through customize mode (DenManager.CustomizeDen ->
-    /// DenItemManager -> ds) comes back from the server as den state and stands in the den; a pet
-    /// placed the same way (dda); lock and music.
-    /// </summary>
+    /// <summary>Den: a pet placed through customize mode (dda); lock and music.</summary>
     public class DenTests : IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();
@@ -28,30 +25,6 @@ namespace Game.Tests.DenShop
         }
 
         public void Dispose() { _world.Dispose(); }
-
-        [Fact]
-        public void PlaceABoughtItemAndItStandsInTheDen()
-        {
-            DenAccessoryDef chairDef = DenAccessoryChartData.GetDefWithDefID("9501");
-            DenItemBuyMessage bought = null;
-            CoreMessageManager.AddListener<DenItemBuyMessage>("Network.dib", m => bought = m);
-            StoreManager.PurchaseItem(chairDef, "1", 0);
-            Assert.True(DenShopWorld.Wait(() => bought != null));
-            Assert.True(bought.Success);
-            var chair = (DenAccessoryInfo)UserInfo.Me.AddItemToInventory(chairDef, 0, bought.InventoryID);
-
-            DenStateMessage state = null;
-            CoreMessageManager.AddListener<DenStateMessage>("Network.ds", m => state = m);
-            SingletonManagerBase<DenManager>.instance.CustomizeDen(true);
-            SingletonManagerBase<DenItemManager>.instance.ModifyDenState(chair, null, true, false);
-            SingletonManagerBase<DenManager>.instance.CustomizeDen(false);
-
-            Assert.True(DenShopWorld.Wait(() => state != null));
-            DenItemState placed = state.StateList.Single(s => s.invID == chair.invId);
-            Assert.True(placed.inUse);
-            Assert.Equal("9501", placed.defID);
-            Assert.True(DenShopWorld.Wait(() => UnityEngine.Object.FindObjectsOfType<DenItem>().Any(d => d.denAccessoryInfo != null && d.denAccessoryInfo.invId == chair.invId)));
-        }
 
         [Fact]
         public void PutAPetInTheDen()
@@ -90,6 +63,69 @@ namespace Game.Tests.DenShop
             DenXtHandler.SetDenAudio(bought.InventoryID);
             Assert.True(DenShopWorld.Wait(() => switched != null));
             Assert.Equal("9601", switched.AudioDefID);
+        }
+    }
+
+    /// <summary>
+    /// Den from the start (offline): a chair bought at the hub's furniture store, placed from the home
+    /// editor's furniture list, dragged with the finger and turned with its button; the server keeps it
+    /// (ds) and it stands there again on the next visit.
+    /// </summary>
+    public class DenPlacingTests : IDisposable
+    {
+        public DenPlacingTests() { ScreenWorld.Boot(); }
+
+        public void Dispose() { ScreenWorld.Leave(); }
+
+        [Fact]
+        public void BuyAChairPlaceDragAndTurnItAndItIsThereOnTheNextVisit()
+        {
+            UnityEngine.Object.FindObjectOfType<UI_Btn_EnterStore>().BtnClicked();
+            Assert.True(DenShopWorld.Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen && UnityEngine.Object.FindObjectOfType<UI_ShopItem>() != null, 600));
+            UnityEngine.Object.FindObjectOfType<UI_ShopItem>().BtnClicked_Item();
+            Assert.True(DenShopWorld.Wait(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
+            UI_Popup_StoreItem.instance.BtnClicked_Buy();
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.denAccessories.Count == 1));
+
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading && Avatar_Local.instance != null && Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld, 3000));
+            UI_HUD.instance.BtnClicked_Mode_Customize();
+            UI_DenItem listed = null;
+            Assert.True(DenShopWorld.Wait(() => (listed = UnityEngine.Object.FindObjectOfType<UI_DenItem>()) != null, 600));
+            listed.BtnClicked_Select();
+            DenItem chair = null;
+            Assert.True(DenShopWorld.Wait(() => (chair = DenItemManager.denItem) != null && chair.touchable != null, 600));
+
+            // Held a moment, then moved: the chair follows the finger over the floor.
+            Camera camera = PlayerCamera.instance.CachedCamera;
+            Vector3 at = camera.WorldToScreenPoint(chair.transform.position), from = chair.transform.position;
+            at.z = 0f;
+            Input.SetMouse(at, 0, true);
+            Player.RunSeconds(1f);
+            for (int i = 1; i <= 5; i++)
+            {
+                Input.SetMouse(at + new Vector3(40f * i, 0f, 0f));
+                Player.Run(2);
+            }
+            Input.SetMouse(at + new Vector3(200f, 0f, 0f), 0, false);
+            Player.Run(5);
+            Assert.True(Vector3.Distance(chair.transform.position, from) > 0.5f);
+            float turn = chair.transform.eulerAngles.y;
+            UI_DenCustomize.instance.BtnClicked_RotateItemR();
+            Assert.Equal((turn + 45f) % 360f, chair.transform.eulerAngles.y, 1);
+            Vector3 placed = chair.transform.position;
+            DenStateMessage kept = null;
+            CoreMessageManager.AddListener<DenStateMessage>("Network.ds", m => kept = m);
+            UI_DenCustomize.instance.BtnClicked_Mode_CustomizeClose();
+            Assert.True(DenShopWorld.Wait(() => kept != null));
+
+            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 3000));
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading && (chair = UnityEngine.Object.FindObjectOfType<DenItem>()) != null, 3000));
+            Assert.Equal(placed.x, chair.transform.position.x, 1);
+            Assert.Equal(placed.z, chair.transform.position.z, 1);
+            Assert.Equal((turn + 45f) % 360f, chair.transform.eulerAngles.y, 1);
         }
     }
 
