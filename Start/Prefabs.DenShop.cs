@@ -23,6 +23,14 @@ namespace GameStart
 				prefab.SetActive(false);
 				return prefab;
 			};
+			// The pet shop's name step starts in its create mode (a rename opens it in edit mode).
+			Func<string, GameObject> petName = ioLayouts["ui_window_petshop_createname"];
+			ioLayouts["ui_window_petshop_createname"] = name =>
+			{
+				GameObject prefab = petName(name);
+				prefab.GetComponent<UI_Window_PetShop_CreateName>().mode = UI_Window_CreateAName.Mode.CREATE;
+				return prefab;
+			};
 			ioLayouts.Add("ui_btn_enterstore", name =>
 			{
 				GameObject prefab = NewPrefab(name);
@@ -32,6 +40,14 @@ namespace GameStart
 				button.onClick.Add(new EventDelegate(enter, "BtnClicked"));
 				return prefab;
 			});
+		}
+
+		/// <summary>The pet shop's pet (actor 30212) walks in and out with its clips "petEnter" and "petExit" (blank).</summary>
+		private static void AddShopPetAnimation(GameObject inPet)
+		{
+			Animation animation = inPet.AddComponent<Animation>();
+			animation.AddClip(new AnimationClip(), "petEnter");
+			animation.AddClip(new AnimationClip(), "petExit");
 		}
 
 		/// <summary>

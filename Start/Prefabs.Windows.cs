@@ -162,7 +162,7 @@ namespace GameStart
 			GameObject field = new GameObject("search");
 			field.SetActive(false);
 			field.transform.SetParent(inWindow.transform, false);
-			field.AddComponent<UIInput>();
+			field.AddComponent<UIInput>().label = Scenes.NewChild<UILabel>(field, "Label");
 			UI_Btn_InventorySearch search = field.AddComponent<UI_Btn_InventorySearch>();
 			WindowClassMap.AddBlankParts(search);
 			ClickThroughCollider(search.buttonClear);

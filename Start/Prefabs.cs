@@ -159,6 +159,10 @@ namespace GameStart
 				{
 					pet.stateMachine = prefab.AddComponent<Actor_Pet_StateMachine>();
 				}
+				else if (name == "pet_ui")
+				{
+					AddShopPetAnimation(prefab);
+				}
 				actor = pet;
 			}
 			else

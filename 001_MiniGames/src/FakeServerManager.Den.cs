@@ -55,14 +55,15 @@ public partial class FakeServerManager
 	}
 
 	/// <summary>
-	/// After the login: the account's clothing (ii), den items (dil) and den music (dml) from the
-	/// save, as the server sends them.
+	/// After the login: the account's clothing (ii), den items (dil), den music (dml), den rooms
+	/// (drl) and pets (pl) from the save, as the server sends them.
 	/// </summary>
 	private void PushInventory()
 	{
 		System.Collections.Generic.List<string> clothing = new System.Collections.Generic.List<string> { "ii", FROM_SERVER, "0" };
 		System.Collections.Generic.List<string> denItems = new System.Collections.Generic.List<string> { "dil", FROM_SERVER, "0" };
 		System.Collections.Generic.List<string> music = new System.Collections.Generic.List<string> { "dml", FROM_SERVER, "0" };
+		System.Collections.Generic.List<string> rooms = new System.Collections.Generic.List<string> { "drl", FROM_SERVER, "0" };
 		JsonData items = List("items");
 		for (int k = 0; k < items.Count; k++)
 		{
@@ -80,14 +81,26 @@ public partial class FakeServerManager
 				case "denAudio":
 					music.AddRange(new[] { invId, defId });
 					break;
+				case "denRoom":
+					// inv id, def, the room's own music (none)
+					rooms.AddRange(new[] { invId, defId, "0" });
+					break;
 			}
 		}
 		clothing[2] = ((clothing.Count - 3) / 7).ToString();
 		denItems[2] = ((denItems.Count - 3) / 7).ToString();
 		music[2] = ((music.Count - 3) / 2).ToString();
+		rooms[2] = ((rooms.Count - 3) / 3).ToString();
 		Reply(clothing.ToArray());
 		Reply(denItems.ToArray());
 		Reply(music.ToArray());
+		Reply(rooms.ToArray());
+		System.Collections.Generic.List<string> pets = new System.Collections.Generic.List<string> { "pl", FROM_SERVER, (string)Save["userName"], List("pets").Count.ToString() };
+		for (int k = 0; k < List("pets").Count; k++)
+		{
+			pets.AddRange(PetRecord(List("pets")[k]));
+		}
+		Reply(pets.ToArray());
 	}
 
 	/// <summary>
@@ -306,9 +319,19 @@ public partial class FakeServerManager
 	/// <summary>A pet in the den: inv id, in use, its record, x, y, z, packed rotation.</summary>
 	private string[] PetInDen(JsonData inPet, string[] inPlace)
 	{
-		System.Collections.Generic.List<string> state = new System.Collections.Generic.List<string> { inPet["invId"].ToString(), "1", inPet["invId"].ToString(), (string)inPet["defId"], (string)inPet["name"], inPet["created"].ToString(), "-1", "-1", "-1", "-1", "-1", "-1", "-1", "-1", "-1" };
+		System.Collections.Generic.List<string> state = new System.Collections.Generic.List<string> { inPet["invId"].ToString(), "1" };
+		state.AddRange(PetRecord(inPet));
 		state.AddRange(inPlace);
 		return state.ToArray();
+	}
+
+	/// <summary>A pet's record: inv id, def, name, created, its look (two body colours, eye colour, eye), three traits, toy, food.</summary>
+	private string[] PetRecord(JsonData inPet)
+	{
+		System.Collections.Generic.List<string> record = new System.Collections.Generic.List<string> { inPet["invId"].ToString(), (string)inPet["defId"], (string)inPet["name"], inPet["created"].ToString() };
+		record.AddRange(inPet.Keys.Contains("look") ? ((string)inPet["look"]).Split(',') : new[] { "-1", "-1", "-1", "-1" });
+		record.AddRange(new[] { "-1", "-1", "-1", "-1", "-1" });
+		return record.ToArray();
 	}
 
 	/// <summary>

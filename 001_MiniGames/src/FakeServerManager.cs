@@ -828,11 +828,18 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		pet["defId"] = def.defID;
 		pet["name"] = Param(inParams, 2) + "|" + Param(inParams, 3);
 		pet["created"] = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+		pet["look"] = string.Join(",", Param(inParams, 4), Param(inParams, 5), Param(inParams, 6), Param(inParams, 7));
 		List("pets").Add(pet);
 		Store();
+		// The new pet's three traits, favourite toy (a plain den item) and food: the charts' first.
+		List<PetTraitDef> traits = ChartDataObject<PetTraitDef, PetTraitChartData>.instance.defList;
+		DenAccessoryDef toy = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.instance.defList.Find(d => d.itemType == DenAccessoryDef.EItemType.GENERIC && !d.hotSpotItem);
+		List<PetFoodDef> foods = ChartDataObject<PetFoodDef, PetFoodChartData>.instance.defList;
 		Reply("pb", FROM_SERVER, "1", Balance(def.CurrencyType).ToString(), ((int)def.CurrencyType).ToString(),
 			invId.ToString(), def.defID, (string)pet["name"], pet["created"].ToString(),
-			Param(inParams, 4), Param(inParams, 5), Param(inParams, 6), Param(inParams, 7), "-1", "-1", "-1", "-1", "-1");
+			Param(inParams, 4), Param(inParams, 5), Param(inParams, 6), Param(inParams, 7),
+			traits.Count > 0 ? traits[0].defID : "-1", traits.Count > 1 ? traits[1].defID : "-1", traits.Count > 2 ? traits[2].defID : "-1",
+			toy != null ? toy.defID : "-1", foods.Count > 0 ? foods[0].defID : "-1");
 	}
 
 	private void HandlePetSwitch(string[] inParams)
