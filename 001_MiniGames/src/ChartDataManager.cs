@@ -21,5 +21,8 @@ public class ChartDataManager : CoreChartDataManager
 		{
 			yield return GCR.instance.StartCoroutine(audioChartData.Init());
 		}
+		// Hotspot groups find their den items, then hotspot locations their groups.
+		yield return GCR.instance.StartCoroutine(ChartDataObject<HotSpotGroupDef, HotSpotGroupChartData>.instance.Init());
+		yield return GCR.instance.StartCoroutine(ChartDataObject<HotSpotLocationDef, HotSpotLocationChartData>.instance.Init());
 	}
 }
