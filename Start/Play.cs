@@ -166,7 +166,7 @@ namespace GameStart
 					Func<bool> condition;
 					if (what == "level")
 					{
-						condition = () => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == name && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading;
+						condition = () => SingletonManagerBase<RoomManager>.instance != null && SingletonManagerBase<RoomManager>.instance.CurrentLevelID == name && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading;
 					}
 					else
 					{

@@ -47,6 +47,14 @@ namespace GameStart
 				SetRows(input.dropDownAge, 99);
 				input.dropDownBirthdayMonth.currentSelection = 1;
 				input.dropDownBirthdayDay.currentSelection = 1;
+				// Four suggested names for a taken one (BtnClicked_Suggestion1-4).
+				UI_Window_CreateUsername names = register.createUserName;
+				names.suggestionButtons = new UI_Window_CreateUsername.SuggestionButton[4];
+				for (int i = 0; i < names.suggestionButtons.Length; i++)
+				{
+					UILabel label = Scenes.NewChild<UILabel>(names.groupSuggestions.gameObject, "suggestion" + (i + 1));
+					names.suggestionButtons[i] = new UI_Window_CreateUsername.SuggestionButton { label = label, gameObject = label.gameObject };
+				}
 				register.createUserName.OpenOnStart = true;
 				register.createUserName.gameObject.SetActive(true);
 			}));
@@ -87,6 +95,8 @@ namespace GameStart
 			ioLayouts.Add("ui_window_createaname", inName => NewWindow<UI_Window_CreateAName>(inName, names =>
 			{
 				SetBarrels(names.nameGenerator.nameSelector01, names.nameGenerator.nameSelector02, names.nameGenerator.nameSelector03);
+				// It names a new avatar unless opened to rename one (Open(Mode.EDIT)).
+				names.mode = UI_Window_CreateAName.Mode.CREATE;
 			}));
 			ioLayouts.Add("ui_window_petshop_createname", inName => NewWindow<UI_Window_PetShop_CreateName>(inName, names =>
 			{
@@ -144,6 +154,10 @@ namespace GameStart
 			{
 				inBarrels[i].BarrelIndex = i + 1;
 				inBarrels[i].labelName.gameObject.AddComponent<UILabel>();
+				// The names' grid scrolls in the barrel's view (a panel), centring the picked name.
+				inBarrels[i].scrollView.gameObject.AddComponent<UIPanel>();
+				inBarrels[i].grid.transform.SetParent(inBarrels[i].scrollView.transform, false);
+				inBarrels[i].centerOnChild = inBarrels[i].grid.gameObject.AddComponent<UICenterOnChild>();
 			}
 		}
 

@@ -318,8 +318,18 @@ namespace GameStart
 			root.SetActive(true);
 			if (inSceneName == "Login")
 			{
-				// The login scene's own content: the login menu.
-				AJPWWindowManager.OpenWindow<UI_Window_Account_Login>(UIWindowId.Login, null);
+				// The login scene's own content: with auto-login on (a start, a registration) the last
+				// saved account signs in with its token (LoginHelper goes on to the tutorial or a room,
+				// or opens the login menu with the error); else the login menu.
+				AccountListItem saved = AccountListManager.instance.GetFirstAccount();
+				if (NetworkManager.AutoLogin && saved != null && !string.IsNullOrEmpty(saved.Token))
+				{
+					LoginHelper.LoginWithToken(saved.Username, saved.Token);
+				}
+				else
+				{
+					AJPWWindowManager.OpenWindow<UI_Window_Account_Login>(UIWindowId.Login, null);
+				}
 			}
 			return root;
 		}

@@ -63,56 +63,6 @@ namespace Game.Tests.Network
         }
 
         [Fact]
-        public void PlayAsGuestThenCheckANameAndRegister()
-        {
-            _server.CreateAccount("taken", "secret");
-            CreateGuestAccountMessage guest = null;
-            CoreMessageManager.AddListener<CreateGuestAccountMessage>("Network.lcg", m => guest = m);
-            NetworkManager.LoginToCreateAccount();
-            Assert.True(RunUntil(() => RealServerManager.instance.IsLoggedIn));
-            AccountXtHandler.RequestCreateGuestAccount(new CreateAccountInfo { avDefID = "1", avNameDefID1 = "11", avNameDefID2 = "12", avNameDefID3 = "13" });
-            Assert.True(RunUntil(() => guest != null));
-            Assert.Equal(CreateGuestAccountStatus.Success, guest.Status);
-            Assert.True(_server.GetAccount(guest.Username).IsGuest);
-
-            // As the avatar-create window does: drop the account-zone connection, let the drop
-            // settle (the game clears the user data 0.5 s after a drop), then log in.
-            NetworkManager.Disconnect(DisconnectReason.Manual);
-            RunUntil(() => !NetworkManager.IsConnected);
-            Player.RunSeconds(1);
-            _loginStatus = null;
-            NetworkManager.LoginWithGameAuthToken(guest.Username, guest.AuthToken);
-            Assert.True(RunUntil(() => _loginStatus != null));
-            Assert.Equal(LoginStatus.Success, _loginStatus);
-            Assert.True(UserInfo.Me.IsGuest);
-
-            AvatarFastPassMessage fastPass = null;
-            CoreMessageManager.AddListener<AvatarFastPassMessage>("Network.afp", m => fastPass = m);
-            AvatarXtHandler.RequestAvatarFastPass("2", "21", "22", "23");
-            Assert.True(RunUntil(() => fastPass != null));
-            Assert.True(fastPass.Success);
-            Assert.Equal("2", _server.GetAccount(guest.Username).Avatars[0].DefId);
-
-            var names = new List<UserNameAvailableMessage>();
-            CoreMessageManager.AddListener<UserNameAvailableMessage>("Network.uua", m => names.Add(m));
-            AccountXtHandler.RequestUserNameAvailableToRegister("taken");
-            Assert.True(RunUntil(() => names.Count == 1));
-            Assert.Equal(UserNameAvailableStatus.Taken, names[0].Status);
-            Assert.Equal("taken1", names[0].Suggestions[0]);
-            AccountXtHandler.RequestUserNameAvailableToRegister("freshname");
-            Assert.True(RunUntil(() => names.Count == 2));
-            Assert.Equal(UserNameAvailableStatus.Success, names[1].Status);
-
-            RegisterAccountMessage registered = null;
-            CoreMessageManager.AddListener<RegisterAccountMessage>("Network.uar", m => registered = m);
-            AccountXtHandler.RequestRegisterAccount(new RegisterAccountInfo { userName = "freshname", email = "a@b.c", password = "pass1234" });
-            Assert.True(RunUntil(() => registered != null));
-            Assert.Equal(RegisterAccountStatus.Success, registered.Status);
-            Assert.Equal("pass1234", _server.GetAccount("freshname").Password);
-            Assert.False(_server.GetAccount("freshname").IsGuest);
-        }
-
-        [Fact]
         public void LogInOfflineThroughTheFakeServer()
         {
             NetworkManager.LoginToFakeServer();

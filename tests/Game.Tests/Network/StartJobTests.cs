@@ -107,6 +107,117 @@ namespace Game.Tests.Network
             Assert.True(RunUntil(() => GameStart.Program.HelpDesk.Posts.Exists(p => p.Path.Contains("requests") && p.Body.Contains("find my den"))));
         }
 
+        /// <summary>Settings, log out, Yes: back at the login menu, its saved accounts kept.</summary>
+        static UI_Window_Account_Login LogOut()
+        {
+            UI_HUD.instance.BtnClicked_Settings();
+            ScreenWorld.WaitOpen<UI_Settings>("UI_Window_Settings").BtnClicked_LogOut();
+            ScreenWorld.Click(WaitPopup("UI_Popup_YesNo"), "btn_yes");
+            UI_Window_Account_Login login = null;
+            Assert.True(RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen && RoomManager.instance.CurrentLevelID == "1470"));
+            return login;
+        }
+
+        static void InTheHubAs(string inName)
+        {
+            Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UserInfo.Me.UserName == inName));
+        }
+
+        [Fact]
+        public void TheLoginMenuPlaysASavedAccountByItsTokenAndItsListPicksAnother()
+        {
+            _server = StartTheProgram(true, s =>
+            {
+                Account friend = s.CreateAccount("friend", "secret");
+                friend.Avatars.Add(new GameServerStandIn.Avatar { InvId = friend.NextInvId++, DefId = "1", Name = "Wolf" });
+            });
+            // A second account joins the saved list from the list's add button.
+            UI_Window_Account_Login login = LogOut();
+            login.BtnClicked_NotMe();
+            Assert.True(RunUntil(() => login.windowAccountList.IsOpen));
+            login.windowAccountList.BtnClicked_AddAccount();
+            login.BtnClicked_FirstPlay_LogIn();
+            login.UserName = "friend";
+            login.Password = "secret";
+            login.BtnClicked_LogIn();
+            InTheHubAs("friend");
+
+            // Play logs the last account in with its saved token, no password asked.
+            login = LogOut();
+            Assert.Equal("friend", login.SelectedAccount.Username);
+            login.BtnClicked_PlayNow();
+            InTheHubAs("friend");
+
+            // The list's other account asks for its password, then logs in.
+            login = LogOut();
+            login.BtnClicked_NotMe();
+            UI_Btn_AccountSelect player = null;
+            Assert.True(RunUntil(() => (player = login.windowAccountList.GetComponentsInChildren<UI_Btn_AccountSelect>().FirstOrDefault(b => b.account != null && b.account.Username == GameStart.Program.ONLINE_USER)) != null));
+            player.BtnClicked_AccountButton();
+            login.BtnClicked_PlayNow();
+            login.Password = GameStart.Program.ONLINE_PASSWORD;
+            Player.Run(2);
+            login.BtnClicked_LogIn();
+            InTheHubAs(GameStart.Program.ONLINE_USER);
+        }
+
+        [Fact]
+        public void ANewPlayerMakesAGuestWithAStartingAvatarThenRegistersItFromSettings()
+        {
+            _server = StartTheProgram(false);
+            // First play, start new: the starting avatars (ListChartData 18724), the second picked.
+            AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login).BtnClicked_FirstPlay_StartNew();
+            UI_Window_AvatarCreate create = ScreenWorld.WaitOpen<UI_Window_AvatarCreate>("UI_Window_AvatarCreate");
+            UI_Btn_AvatarSelect[] avatars = null;
+            Assert.True(RunUntil(() => (avatars = create.GetComponentsInChildren<UI_Btn_AvatarSelect>()).Length == ListChartData.GetDefWithDefID("18724").refs.Count && avatars[1].spawnedAvatar != null));
+            string picked = avatars[1].avatarDef.defID;
+            avatars[1].BtnClicked_AvatarButton();
+            Assert.True(RunUntil(() => !string.IsNullOrEmpty(create.labelAvatarName.text)));
+            create.BtnClicked_CreateAccount_Next();
+            UI_Window_CreateAName names = ScreenWorld.WaitOpen<UI_Window_CreateAName>("UI_Window_CreateAName");
+            Assert.True(RunUntil(() => names.nameGenerator.nameSelector03.localizedID != "-1"));
+            names.BtnClicked_OK();
+            Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "18713" && !CoreLoadingManager.IsLoading));
+            Assert.True(UserInfo.Me.IsGuest);
+            Account guest = _server.GetAccount(UserInfo.Me.UserName);
+            Assert.Equal(picked, guest.Avatars[0].DefId);
+            Assert.DoesNotContain("-1", guest.Avatars[0].Name);
+
+            // Settings, create account: birthday, a taken name (suggestions), a free one, the
+            // password, a parent e-mail without @ (refused), then a right one.
+            UI_HUD.instance.BtnClicked_Settings();
+            ScreenWorld.WaitOpen<UI_Settings>("UI_Window_Settings").BtnClicked_CreateAccount();
+            UI_Window_CreateUsername user = ScreenWorld.WaitOpen<UI_Window_CreateUsername>("UI_Window_CreateUsername");
+            user.BtnClicked_Next();
+            user.UserName = GameStart.Program.ONLINE_USER;
+            user.OnUserNameChanged();
+            Assert.True(RunUntil(() => user.userinputUsername.CurrentState == UI_UserInput.STATE.NO));
+            Assert.Equal(GameStart.Program.ONLINE_USER + "1", user.suggestionButtons[0].label.text);
+            user.UserName = "wolfrider";
+            user.OnUserNameChanged();
+            Assert.True(RunUntil(() => user.userinputUsername.CurrentState == UI_UserInput.STATE.YES));
+            user.BtnClicked_Next();
+            user.Password = user.PasswordConfirm = "moon1234";
+            user.BtnClicked_Next();
+            UI_Window_ParentEmail parent = ScreenWorld.WaitOpen<UI_Window_ParentEmail>("UI_Window_ParentEmail");
+            parent.ParentEmail = parent.ParentEmailConfirm = "mum";
+            parent.BtnClicked_CreateAccount();
+            FENSANOR.NGUI.UIPopup refused = WaitPopup("UI_Popup_OK");
+            Assert.Equal(LocalizationChartData.GetString("3577"), refused.Message);
+            ScreenWorld.Click(refused, "btn_ok");
+            parent = ScreenWorld.WaitOpen<UI_Window_ParentEmail>("UI_Window_ParentEmail");
+            parent.ParentEmail = parent.ParentEmailConfirm = "mum@example.com";
+            parent.BtnClicked_CreateAccount();
+
+            // Registered, the game resets and logs the account in by its new token.
+            Assert.True(RunUntil(() => RoomManager.instance != null && RoomManager.instance.CurrentLevelID == "18713" && UserInfo.Me.UserName == "wolfrider" && !CoreLoadingManager.IsLoading, 15000));
+            Assert.False(UserInfo.Me.IsGuest);
+            Account registered = _server.GetAccount("wolfrider");
+            Assert.Same(guest, registered);
+            Assert.Equal("moon1234", registered.Password);
+            Assert.Equal("mum@example.com", registered.Email);
+        }
+
         [Fact]
         public void AServerMoveAnnouncedHopsToTheNamedNodeAndRejoinsTheHub()
         {
