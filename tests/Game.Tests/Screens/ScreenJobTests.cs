@@ -134,6 +134,20 @@ namespace Game.Tests.Screens
 		}
 
 		[Fact]
+		public void TheCurrencyBarsSapphiresAndTicketsOpenTheirNeedPopupsAndGetTicketsGoesToTheCarnival()
+		{
+			UI_HUD.instance.currency.BtnCLicked_Sapphires();
+			UI_Popup_NeedSapphires sapphires = ScreenWorld.WaitOpen<UI_Popup_NeedSapphires>("UI_Popup_NeedSapphires");
+			// The bonus of the smallest sapphire offer (IAPChartData 36748).
+			Assert.Equal("+" + IAPChartData.GetDefWithDefID("36748").sapphires, sapphires.labelSapphireBonus.text);
+			sapphires.Close();
+
+			UI_HUD.instance.currency.BtnClicked_Tickets();
+			ScreenWorld.WaitOpen<UI_Popup_NeedTickets>("UI_Popup_NeedTickets").BtnCLicked_GetTickets();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "37842" && !CoreLoadingManager.IsLoading, 600));
+		}
+
+		[Fact]
 		public void TheLoadingScreenShowsATipWhileAGameLoads()
 		{
 			UI_HUD.instance.BtnClicked_Games();

@@ -35,6 +35,8 @@ namespace Game.Tests.Screens
 			// Level 1 takes 100 points (GlobalChartData PointsPerLevel): the level-up shows larger.
 			MinigameXtHandler.GiveGems(5, game.defID);
 			Assert.True(Player.RunUntil(() => UserInfo.Me.User.level == 1 && notify.tweenShow.localScale.x == 1.2f, 120));
+			// Once the bar has filled, the popup shows the new level.
+			Assert.True(Player.RunUntil(() => notify.labelCurrentLevel.text == "1", 300));
 			Assert.Equal(0, UserInfo.Me.PointsTowardNext);
 
 			// The XP window (the own name bar's click) shows the total and one of its phrases (ListChartData 45549).
