@@ -86,6 +86,8 @@ namespace GameStart
 			// The name barrels: first, middle and last name parts (the pet's: two).
 			ioLayouts.Add("ui_window_createaname", inName => NewWindow<UI_Window_CreateAName>(inName, names =>
 			{
+				// Opened by the avatar window as it is, it names a new avatar.
+				names.mode = UI_Window_CreateAName.Mode.CREATE;
 				SetBarrels(names.nameGenerator.nameSelector01, names.nameGenerator.nameSelector02, names.nameGenerator.nameSelector03);
 			}));
 			ioLayouts.Add("ui_window_petshop_createname", inName => NewWindow<UI_Window_PetShop_CreateName>(inName, names =>
@@ -137,18 +139,20 @@ namespace GameStart
 			inWheel.ButtonTemplate = button;
 		}
 
-		/// <summary>Each name barrel reads its own name part list, in order; its name template is a label.</summary>
+		/// <summary>Each name barrel reads its own name part list, in order, and centres the picked name; its name template is a label.</summary>
 		private static void SetBarrels(params UI_SelectName[] inBarrels)
 		{
 			for (int i = 0; i < inBarrels.Length; i++)
 			{
 				inBarrels[i].BarrelIndex = i + 1;
+				inBarrels[i].centerOnChild = NewScrollList(inBarrels[i].scrollView, inBarrels[i].grid);
 				inBarrels[i].labelName.gameObject.AddComponent<UILabel>();
 			}
 		}
 
 		private static void SetRows(UI_DropDownList inList, int inCount)
 		{
+			inList.centerOnChild = NewScrollList(inList.scrollview, inList.grid);
 			inList.useIndexAsEntry = true;
 			for (int i = 0; i < inCount; i++)
 			{
@@ -156,13 +160,24 @@ namespace GameStart
 			}
 		}
 
-		/// <summary>An inventory search field: its input, and a clear button clicked through its collider.</summary>
+		/// <summary>
+		/// A scrolled list as the widget library lays it out: its grid under the scroll view's panel,
+		/// centred on a child by the centring part on the grid.
+		/// </summary>
+		private static UICenterOnChild NewScrollList(UIScrollView inScrollView, UIGrid inGrid)
+		{
+			inScrollView.gameObject.AddComponent<UIPanel>();
+			inGrid.transform.SetParent(inScrollView.transform, false);
+			return inGrid.gameObject.AddComponent<UICenterOnChild>();
+		}
+
+		/// <summary>An inventory search field: its input with its label, and a clear button clicked through its collider.</summary>
 		private static UI_Btn_InventorySearch NewSearch(GameObject inWindow)
 		{
 			GameObject field = new GameObject("search");
 			field.SetActive(false);
 			field.transform.SetParent(inWindow.transform, false);
-			field.AddComponent<UIInput>();
+			field.AddComponent<UIInput>().label = Scenes.NewChild<UILabel>(field, "label");
 			UI_Btn_InventorySearch search = field.AddComponent<UI_Btn_InventorySearch>();
 			WindowClassMap.AddBlankParts(search);
 			ClickThroughCollider(search.buttonClear);
