@@ -86,12 +86,13 @@ namespace GameStart
 			// The name barrels: first, middle and last name parts (the pet's: two).
 			ioLayouts.Add("ui_window_createaname", inName => NewWindow<UI_Window_CreateAName>(inName, names =>
 			{
-				// Opened by the avatar window as it is, it names a new avatar.
+				// Opened as it is (by the avatar window, the pet shop), it names a new avatar or pet.
 				names.mode = UI_Window_CreateAName.Mode.CREATE;
 				SetBarrels(names.nameGenerator.nameSelector01, names.nameGenerator.nameSelector02, names.nameGenerator.nameSelector03);
 			}));
 			ioLayouts.Add("ui_window_petshop_createname", inName => NewWindow<UI_Window_PetShop_CreateName>(inName, names =>
 			{
+				names.mode = UI_Window_CreateAName.Mode.CREATE;
 				SetBarrels(names.nameGenerator.nameSelector01, names.nameGenerator.nameSelector02);
 				Scenes.NewChild<UILabel>(names.buttonNext.gameObject, "label");
 			}));

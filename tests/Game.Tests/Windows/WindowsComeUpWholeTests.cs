@@ -74,5 +74,25 @@ namespace Game.Tests.Windows
 			Assert.Equal("btn_accept", confirm.LastButton);
 			Assert.True(Player.RunUntil(() => !confirm.IsOpen, 600));
 		}
+
+		[Fact]
+		public void TheNameWindowNamesAnAvatarFromItsThreeBarrels()
+		{
+			// Each barrel holds its name part list; the name is the picked parts, first, second and third.
+			UI_Window_CreateAName.Open();
+			UI_Window_CreateAName names = ScreenWorld.WaitOpen<UI_Window_CreateAName>("UI_Window_CreateAName");
+			Assert.True(Player.RunUntil(() => !string.IsNullOrEmpty(names.generatedName), 600));
+			string[] picked = null;
+			string name = null;
+			names.OnNameSelected += (n, id1, id2, id3) => { name = n; picked = new[] { id1, id2, id3 }; };
+			names.BtnClicked_OK();
+
+			string[] lists = { "17383", "17382", "17384" };
+			for (int i = 0; i < 3; i++)
+			{
+				Assert.Contains(picked[i], ListChartData.GetListWithDefID(lists[i]));
+			}
+			Assert.Equal(LocalizationChartData.GetString(picked[0]) + " " + LocalizationChartData.GetString(picked[1]) + LocalizationChartData.GetString(picked[2]), name);
+		}
 	}
 }
