@@ -23,6 +23,7 @@ namespace GameStart
 	{
 		static partial void AddMiniGameScenesStoZ(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
+			ioScenes.Add("MG_Scooped", (root, manager) => FillScooped((MiniGames.Scooped.ScoopedGameManager)manager));
 			ioScenes.Add("MG_SkeeBall", (root, manager) => FillSkeeBall((SkeeBall_GameManager)manager));
 			ioScenes.Add("MG_SmoothieMachine", (root, manager) => FillSmoothieMachine((SMGameManager)manager));
 			ioScenes.Add("MG_Sorting", (root, manager) => FillSorting((SortingGameManager)manager));
@@ -222,6 +223,106 @@ namespace GameStart
 			PopupTween(ui.pop_howToPlay, (int)WhackAPhantomTween.HowToPlayPopOpen, ui, null);
 			PopupTween(ui.pop_howToPlay, (int)WhackAPhantomTween.HowToPlayPopClose, ui, "howToPlayPopupClose_tweenComplete");
 			inGame.uiManager = ui;
+		}
+
+		#endregion
+
+		#region Scooped
+
+		private static Material[] Materials(int inCount)
+		{
+			Material[] materials = new Material[inCount];
+			for (int i = 0; i < inCount; i++)
+			{
+				materials[i] = new Material((Shader)null);
+			}
+			return materials;
+		}
+
+		private static GameObject[] Children(GameObject inParent, string inName, int inCount)
+		{
+			GameObject[] children = new GameObject[inCount];
+			for (int i = 0; i < inCount; i++)
+			{
+				children[i] = NewChild(inParent, inName + i);
+			}
+			return children;
+		}
+
+		/// <summary>A cone that scoops and toppings drop onto (the scoop prefab: a flavour material each, a topping each).</summary>
+		private static MiniGames.Scooped.IceCreamCone Cone(GameObject inRoot, string inName)
+		{
+			MiniGames.Scooped.IceCreamCone cone = NewChild<MiniGames.Scooped.IceCreamCone>(inRoot, inName);
+			cone.maxScoops = 7;
+			cone.coneSuccessFX = NewChild(cone.gameObject, "Success");
+			MiniGames.Scooped.IceCreamScoop scoop = Template<MiniGames.Scooped.IceCreamScoop>(inRoot, "Scoop");
+			scoop.iceCream = new MiniGames.Scooped.IceCreamScoop.Scoop { scoop = NewChild(scoop.gameObject, "IceCream") };
+			scoop.iceCream.scoopRenderer = scoop.iceCream.scoop.AddComponent<MeshRenderer>();
+			scoop.iceCreamFail = new MiniGames.Scooped.IceCreamScoop.Scoop { scoop = NewChild(scoop.gameObject, "IceCreamFail") };
+			scoop.iceCreamFail.scoopRenderer = scoop.iceCreamFail.scoop.AddComponent<MeshRenderer>();
+			scoop.toppings = Children(scoop.gameObject, "Topping", 3);
+			scoop.toppingsNoScoop = Children(scoop.gameObject, "ToppingNoScoop", 3);
+			scoop.toppingsFail = Children(scoop.gameObject, "ToppingFail", 3);
+			scoop.flavors = Materials(6);
+			scoop.fx = Children(scoop.gameObject, "FX", 6);
+			cone.scoopPrefab = scoop;
+			return cone;
+		}
+
+		/// <summary>
+		/// The parlour: a camera over the counter, whose tubs and toppings (one a selection, on the
+		/// game's layer) the taps are cast at; the key cone showing the order; each player's seat, cone,
+		/// head tracking, winner effect and the five finished cones on display (a scoop shown for each
+		/// selection); and the UI.
+		/// </summary>
+		private static void FillScooped(MiniGames.Scooped.ScoopedGameManager inGame)
+		{
+			GameObject root = inGame.gameObject;
+			inGame.gameCamera = GameCamera(root, new Vector3(0f, 10f, 0f), new Vector3(90f, 0f, 0f));
+			inGame.keyCone = Cone(root, "KeyCone");
+			int n = 0;
+			foreach (MiniGames.Scooped.ScoopedGameManager.Player player in new[] { inGame.player1, inGame.player2 })
+			{
+				n++;
+				player.position = NewChild(root, "Seat" + n).transform;
+				player.cone = Cone(root, "Cone" + n);
+				player.headTrackingBase = NewChild(root, "Look" + n).transform;
+				player.headTracker = NewChild<FollowTarget>(root, "Head" + n);
+				player.winnerFX = NewChild(root, "Winner" + n);
+				player.finishedCones = new MiniGames.Scooped.DisplayCone[inGame.coneCount];
+				for (int c = 0; c < inGame.coneCount; c++)
+				{
+					MiniGames.Scooped.DisplayCone done = NewChild<MiniGames.Scooped.DisplayCone>(root, "Done" + n + c);
+					done.scoops = new MiniGames.Scooped.DisplayScoop[7];
+					for (int k = 0; k < done.scoops.Length; k++)
+					{
+						MiniGames.Scooped.DisplayScoop scoop = NewChild<MiniGames.Scooped.DisplayScoop>(done.gameObject, "Scoop" + k);
+						scoop.flavors = Materials(6);
+						scoop.scoopRenderer = scoop.gameObject.AddComponent<MeshRenderer>();
+						scoop.toppings = new Animation[3];
+						for (int t = 0; t < 3; t++)
+						{
+							scoop.toppings[t] = NewChild<Animation>(scoop.gameObject, "Topping" + t);
+						}
+						done.scoops[k] = scoop;
+					}
+					done.gameObject.SetActive(false);
+					player.finishedCones[c] = done;
+				}
+			}
+			// The counter: a tub or a topping a selection, in a row under the camera.
+			for (int i = 0; i < 9; i++)
+			{
+				MiniGames.Scooped.ScoopedSelection tub = NewChild<MiniGames.Scooped.ScoopedSelection>(root, "Tub" + (MiniGames.Scooped.ScoopedSelectionType)i);
+				tub.selectionType = (MiniGames.Scooped.ScoopedSelectionType)i;
+				tub.gameObject.layer = LayerMask.NameToLayer("MiniGame");
+				tub.transform.position = new Vector3(i * 1.5f - 6f, 0f, 0f);
+				tub.gameObject.AddComponent<BoxCollider>();
+			}
+			inGame.uiManager = GameUI<MiniGames.Scooped.ScoopedUIManager>(root, "UI");
+			// What the players' HUDs call out on a right and a wrong cone (ListChartData).
+			inGame.uiManager.positiveTextListDef = "90177";
+			inGame.uiManager.negativeTextListDef = "90180";
 		}
 
 		#endregion
