@@ -1,4 +1,4 @@
-// Stand-in for the game engine's player loop (not the engine): frames (each enabled camera's scripts hear OnPostRender once it is drawn), Time, message dispatch, Invoke, destruction.
+// Stand-in for the game engine's player loop (not the engine): frames (each enabled camera's scripts hear OnPostRender once it is drawn), fixed steps (with contact messages, Physics/Contacts.cs), Time, message dispatch, Invoke, destruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,6 +32,7 @@ namespace UnityEngine
                     if (n == 100) { Time.fixedTimeD = Time.timeD; break; }
                     Time.BeginFixed();
                     Lifecycle.Broadcast(Lifecycle.M.FixedUpdate);
+                    Contacts.Step();
                     Coroutines.Run(Coroutines.Phase.Fixed);
                     Time.EndFixed();
                     Lifecycle.FlushDestroys();
@@ -163,6 +164,7 @@ namespace UnityEngine
         internal static void Added(Component c)
         {
             if (HasAny(Table(c.GetType()))) live.Add(c);
+            Contacts.Added(c);
             if (!c.gameObjectRef.activeInHierarchy) return;
             Awake(c);
             if (IsOn(c) && !c.destroyed && c.gameObjectRef.activeInHierarchy) Enable(c);
@@ -319,7 +321,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             foreach (var a in assets.ToArray()) a.destroyed = true;
-            assets.Clear(); live.Clear(); deadLive = 0; pendingStart.Clear(); destroyQueue.Clear(); delayed.Clear();
+            assets.Clear(); live.Clear(); Contacts.Clear(); deadLive = 0; pendingStart.Clear(); destroyQueue.Clear(); delayed.Clear();
         }
     }
 

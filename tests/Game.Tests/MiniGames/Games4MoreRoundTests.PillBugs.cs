@@ -49,7 +49,8 @@ namespace Game.Tests.MiniGames
 			{
 				// Level 1-1: one row of four peg cells; 5 pegs on easy make 2 blue pegs (the
 				// other two cells become multi pegs); 6 bugs.
-				PillBugsData.GameData level = new PillBugsData.GameData { level = "1-1", pegs = 5, easy = 6 };
+				// The board sits above the bug's flight in the frames the test runs: the test tells of its hits.
+				PillBugsData.GameData level = new PillBugsData.GameData { level = "1-1", pegs = 5, easy = 6, boardOffset = 5f };
 				level.gameboardInfo = new[] { new PillBugsData.GameboardInfo { value = new[] { 2, 2, 2, 2 }, order = new int[4] } };
 				g.pillBugsData = ScriptableObject.CreateInstance<PillBugsData_Scriptable>();
 				g.pillBugsData.gamedata.Add(level);

@@ -96,6 +96,7 @@ namespace Game.Tests.MiniGames
 				{
 					BoxCollider c = Child<BoxCollider>(inOwner, f.Name);
 					c.isTrigger = true;
+					c.transform.localPosition = Vector3.down * 100f;	// off the balls' lane: only the test's own message reaches the ball
 					f.SetValue(inOwner, c);
 				}
 				else if (t == typeof(MeshRenderer))
