@@ -3,9 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using FENSANOR.NGUI;
+using LitJson;
+using SmartFoxClientAPI;
 using UnityEngine;
 
 namespace GameStart
@@ -28,6 +31,11 @@ namespace GameStart
 	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
 	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input
 	///   touch X Y began|moved|ended     feeds one finger's touch
+	///   other login                     (--online) the second player, Program.FRIEND_USER, logs in on a
+	///                                   socket client of its own (as another player's game) and joins
+	///                                   the player's room
+	///   other send CMD [ARG ...]        sends an extension request as the second player
+	///   other got                       prints what the second player received since the last look
 	///   # ...                           a comment
 	/// </summary>
 	public static class Play
@@ -57,6 +65,10 @@ namespace GameStart
 				}
 				// The frame the command's changes show in.
 				Step(0.05f);
+			}
+			if (_other != null)
+			{
+				_other.Disconnect();
 			}
 		}
 
@@ -188,6 +200,21 @@ namespace GameStart
 					break;
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
+					break;
+				case "other" when Arg(1) == "login":
+					OtherLogin();
+					break;
+				case "other" when _other == null:
+					throw new ArgumentException("the other player is not logged in (other login)");
+				case "other" when Arg(1) == "send":
+					_other.SendXtMessage(Arg(2), inWords.Skip(3).ToArray(), -1);
+					break;
+				case "other" when Arg(1) == "got":
+					foreach (string[] data in _otherGot)
+					{
+						Say("other got: " + string.Join(" ", data));
+					}
+					_otherGot.Clear();
 					break;
 				default:
 					throw new ArgumentException("unknown command " + verb);
@@ -386,6 +413,57 @@ namespace GameStart
 			return words;
 		}
 
+		private static SmartFoxClient _other;
+		private static readonly List<string[]> _otherGot = new List<string[]>();
+
+		/// <summary>The second player's web login (its game token), then its socket's login and the player's room.</summary>
+		private static void OtherLogin()
+		{
+			string body;
+			using (HttpClient http = new HttpClient())
+			{
+				FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "screen_name", Program.FRIEND_USER }, { "password", Program.ONLINE_PASSWORD } });
+				body = http.PostAsync(ServerSettings.webAPIURL + "login", form).Result.Content.ReadAsStringAsync().Result;
+			}
+			JsonData answer = JsonMapper.ToObject(body);
+			if (!answer.IsObject || !answer.Keys.Contains("game_auth_token"))
+			{
+				throw new ArgumentException("the web login refused " + Program.FRIEND_USER + ": " + body);
+			}
+			string token = (string)answer["game_auth_token"];
+			string login = null;
+			_otherGot.Clear();
+			_other = new SmartFoxClient();
+			_other.OnConnection += (ok, error) =>
+			{
+				if (ok)
+				{
+					_other.Login("game", Program.FRIEND_USER, token, 0);
+				}
+			};
+			_other.OnExtensionResponse += (data, type) =>
+			{
+				if (type == SmartFoxClient.XtMsgType.Json)
+				{
+					login = (string)data;
+				}
+				else
+				{
+					_otherGot.Add((string[])data);
+				}
+			};
+			_other.Connect(ServerSettings.gameServerHost, ServerSettings.gameServerPort);
+			if (!RunUntil(() => login != null, 10f) || !(bool)JsonMapper.ToObject(login)["success"])
+			{
+				_other.Disconnect();
+				_other = null;
+				throw new ArgumentException("the socket login of " + Program.FRIEND_USER + " failed: " + login);
+			}
+			string room = SingletonManagerBase<RoomManager>.instance.CurrentRoomName;
+			_other.SendXtMessage("rj", new[] { room }, -1);
+			Say("other: " + Program.FRIEND_USER + " is logged in and joins room " + room);
+		}
+
 		private static MonoBehaviour _host;
 
 		private static MonoBehaviour CoroutineHost()
@@ -423,6 +501,10 @@ namespace GameStart
 				if (DateTime.UtcNow > end)
 				{
 					return false;
+				}
+				if (_other != null)
+				{
+					_other.ProcessEventQueue();
 				}
 				Player.Step();
 				Thread.Sleep(1);

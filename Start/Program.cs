@@ -12,12 +12,14 @@ namespace GameStart
 	/// Starts the game the way the engine would: loads scene "Splash" and runs frames, printing
 	/// the game's log, until the login menu is up. Then, given a flag, it plays the user's part
 	/// with the game's own buttons: --offline goes to the hub through the fake server, --online
-	/// through the server stand-in (started here on free loopback ports, with a new account).
+	/// through the server stand-in (started here on free loopback ports, with a new account and a
+	/// friend's, whom --play's "other" commands act as).
 	/// </summary>
 	public static class Program
 	{
 		public const string ONLINE_USER = "player";
 		public const string ONLINE_PASSWORD = "secret";
+		public const string FRIEND_USER = "friend";
 
 		public static int Main(string[] args)
 		{
@@ -34,11 +36,15 @@ namespace GameStart
 				ServerSettings.webAPIURL = server.WebApiUrl;
 				ServerSettings.gameServerHost = server.Host;
 				ServerSettings.gameServerPort = server.Port;
-				// An account of the game has its first avatar (the first of the avatar chart).
-				Account account = server.CreateAccount(ONLINE_USER, ONLINE_PASSWORD);
+				// An account of the game has its first avatar (the first of the avatar chart): the
+				// player's, and a friend's that --play's "other" commands act as.
 				AvatarDef avatar = ChartDataObject<AvatarDef, AvatarChartData>.instance.defList[0];
-				account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = avatar.defID, Name = avatar.defName });
-				Console.WriteLine("START: server stand-in on " + server.Host + ":" + server.Port + ", web API " + server.WebApiUrl + ", account " + ONLINE_USER);
+				foreach (string name in new[] { ONLINE_USER, FRIEND_USER })
+				{
+					Account account = server.CreateAccount(name, ONLINE_PASSWORD);
+					account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = avatar.defID, Name = avatar.defName });
+				}
+				Console.WriteLine("START: server stand-in on " + server.Host + ":" + server.Port + ", web API " + server.WebApiUrl + ", accounts " + ONLINE_USER + " and " + FRIEND_USER);
 			}
 			try
 			{
