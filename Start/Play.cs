@@ -21,16 +21,23 @@ namespace GameStart
 	///
 	///   windows                         the open windows and the current level
 	///   call CLASS METHOD [ARG ...]     calls a method of the open object of that class (a static
-	///                                   one when the class has none; CLASS@N: its N-th object);
-	///                                   MEMBER may be a dotted path
+	///                                   one when the class has none; CLASS@N: its N-th object;
+	///                                   CLASS@OBJECT: its part on the active object of that name);
+	///                                   MEMBER may be a dotted path; GameServer and HelpDesk are
+	///                                   the running stand-ins (their tools)
 	///   set CLASS MEMBER VALUE...       sets a field or property (an input's or label's text)
 	///   get CLASS MEMBER                prints a field or property (a list's items)
 	///   click CLASS CHILD               clicks the child object of that name (UICamera.Click)
 	///   labels CLASS                    prints the texts of the labels under the object
 	///   wait SECONDS                    runs frames
 	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
-	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input
-	///   touch X Y began|moved|ended     feeds one finger's touch
+	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input (mouse OBJECT [down|up]:
+	///                                   at an active object by name, as the main camera sees it)
+	///   touch X Y [began|moved|ended]   one finger's touch in that phase; without one, a tap (the
+	///                                   touch begins at the screen point for one frame)
+	///   frames N                        runs N frames (1/60 s of game time each)
+	///   trigger OBJECT OTHER            the engine's physics: two active objects (by name) meet, each
+	///                                   gets OnTriggerEnter with the other's collider
 	///   other login                     (--online) the second player, Program.FRIEND_USER, logs in on a
 	///                                   socket client of its own (as another player's game) and joins
 	///                                   the player's room
@@ -40,6 +47,9 @@ namespace GameStart
 	/// </summary>
 	public static class Play
 	{
+		/// <summary>The stand-ins the start runs, by class name.</summary>
+		public static readonly Dictionary<string, object> StandIns = new Dictionary<string, object>();
+
 		public static void Run(TextReader inReader)
 		{
 			string line;
@@ -184,10 +194,14 @@ namespace GameStart
 					break;
 				case "mouse":
 				{
-					Vector3 position = new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f);
-					if (inWords.Count > 3)
+					// A screen point, or an active object (by name) as the main camera sees it.
+					float x;
+					int rest = float.TryParse(Arg(1), out x) ? 3 : 2;
+					Vector3 position = rest == 3 ? new Vector3(x, float.Parse(Arg(2)), 0f) : Camera.main.WorldToScreenPoint(Named(Arg(1)).transform.position);
+					position.z = 0f;
+					if (inWords.Count > rest)
 					{
-						Input.SetMouse(position, 0, inWords[3] == "down");
+						Input.SetMouse(position, 0, inWords[rest] == "down");
 					}
 					else
 					{
@@ -195,12 +209,32 @@ namespace GameStart
 					}
 					break;
 				}
-				case "touch":
-					Input.SetTouches(new Touch(0, new Vector2(float.Parse(Arg(1)), float.Parse(Arg(2))), (TouchPhase)Enum.Parse(typeof(TouchPhase), Arg(3), true)));
-					break;
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
 					break;
+				case "touch":
+					if (inWords.Count > 3)
+					{
+						Input.SetTouches(new Touch(0, new Vector2(float.Parse(Arg(1)), float.Parse(Arg(2))), (TouchPhase)Enum.Parse(typeof(TouchPhase), Arg(3), true)));
+						break;
+					}
+					Input.SetTouches(new Touch(0, new Vector2(float.Parse(Arg(1)), float.Parse(Arg(2))), TouchPhase.Began));
+					Player.Step();
+					Input.SetTouches();
+					break;
+				case "frames":
+					for (int i = int.Parse(Arg(1)); i > 0; i--)
+					{
+						Player.Step();
+					}
+					break;
+				case "trigger":
+				{
+					GameObject one = Named(Arg(1)), other = Named(Arg(2));
+					one.SendMessage("OnTriggerEnter", other.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+					other.SendMessage("OnTriggerEnter", one.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+					break;
+				}
 				case "other" when Arg(1) == "login":
 					OtherLogin();
 					break;
@@ -221,6 +255,16 @@ namespace GameStart
 			}
 		}
 
+		private static GameObject Named(string inName)
+		{
+			GameObject found = GameObject.Find(inName);
+			if (found == null)
+			{
+				throw new ArgumentException("no active object " + inName);
+			}
+			return found;
+		}
+
 		/// <summary>The object a dotted member path ends on (the class's object, or the type for a static member), and the last name.</summary>
 		private static string Resolve(string inClass, string inPath, out object outTarget)
 		{
@@ -239,14 +283,23 @@ namespace GameStart
 
 		/// <summary>
 		/// The open window of the class, else its first active object, else the class itself (for
-		/// static members); CLASS@N is the class's N-th object (from 0, in the order they were made).
+		/// static members); CLASS@N is the class's N-th object (from 0, in the order they were made),
+		/// CLASS@OBJECT its part on the active object of that name.
 		/// </summary>
 		private static object FindObject(string inClass)
 		{
+			if (StandIns.ContainsKey(inClass))
+			{
+				return StandIns[inClass];
+			}
 			int at = inClass.IndexOf('@');
 			if (at > 0)
 			{
-				return UnityEngine.Object.FindObjectsOfType(FindType(inClass.Substring(0, at)))[int.Parse(inClass.Substring(at + 1))];
+				// CLASS@N: the class's N-th object; CLASS@OBJECT: its part on the active object of that name.
+				int index;
+				Type part = FindType(inClass.Substring(0, at));
+				string which = inClass.Substring(at + 1);
+				return int.TryParse(which, out index) ? UnityEngine.Object.FindObjectsOfType(part)[index] : Named(which).GetComponent(part);
 			}
 			Type type = FindType(inClass);
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
@@ -346,6 +399,19 @@ namespace GameStart
 			if (inType.IsEnum)
 			{
 				return Enum.Parse(inType, inText, true);
+			}
+			if (typeof(BaseDef).IsAssignableFrom(inType))
+			{
+				// A chart row by its def id (the XDef of chart XChartData).
+				Type chart = FindType(inType.Name.Substring(0, inType.Name.Length - 3) + "ChartData");
+				return chart.GetMethod("GetDefWithDefID", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).Invoke(null, new object[] { inText, false });
+			}
+			if (inType == typeof(Vector3) || inType == typeof(Vector2))
+			{
+				// A point: "x,y" or "x,y,z".
+				float[] v = inText.Split(',').Select(f => float.Parse(f, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+				Vector3 point = new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f);
+				return inType == typeof(Vector2) ? (object)(Vector2)point : point;
 			}
 			if (inType == typeof(GameObject) || typeof(Component).IsAssignableFrom(inType))
 			{

@@ -115,7 +115,12 @@ namespace GameStart
 				WindowClassMap.AddBlankParts(clothing.menuAvatarOutfits);
 				clothing.menuAvatarOutfits.maxFreeOutfitsDefId = "45801";
 				WindowClassMap.AddBlankParts(clothing.menuAvatarSwitch);
+				AddCustomizerParts(customizer);
 				return window;
+			}
+			if (name == "model")
+			{
+				return DenItemModel(inAssetName);
 			}
 			if (key.Contains("model") || name == "world")
 			{

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using GameServerStandIn;
+using HelpDeskStandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -13,13 +14,19 @@ namespace GameStart
 	/// the game's log, until the login menu is up. Then, given a flag, it plays the user's part
 	/// with the game's own buttons: --offline goes to the hub through the fake server, --online
 	/// through the server stand-in (started here on free loopback ports, with a new account and a
-	/// friend's, whom --play's "other" commands act as).
+	/// friend's, and the help-desk stand-in beside it).
+	/// --dev makes it a development build (the settings' devMode: the debug menu shows).
 	/// </summary>
 	public static class Program
 	{
 		public const string ONLINE_USER = "player";
 		public const string ONLINE_PASSWORD = "secret";
+		public const string ONLINE_EMAIL = "parent@example.com";
 		public const string FRIEND_USER = "friend";
+
+		/// <summary>The stand-ins started by --online (null otherwise).</summary>
+		public static GameServer Server { get; private set; }
+		public static HelpDesk HelpDesk { get; private set; }
 
 		public static int Main(string[] args)
 		{
@@ -28,27 +35,14 @@ namespace GameStart
 			Scenes.DevMode = args.Contains("--dev");
 			int play = Array.IndexOf(args, "--play");
 			string script = play >= 0 && play + 1 < args.Length ? args[play + 1] : null;
-			GameServer server = null;
 			if (online)
 			{
-				server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
-				server.Start();
-				ServerSettings.webAPIURL = server.WebApiUrl;
-				ServerSettings.gameServerHost = server.Host;
-				ServerSettings.gameServerPort = server.Port;
-				// An account of the game has its first avatar (the first of the avatar chart): the
-				// player's, and a friend's that --play's "other" commands act as.
-				AvatarDef avatar = ChartDataObject<AvatarDef, AvatarChartData>.instance.defList[0];
-				foreach (string name in new[] { ONLINE_USER, FRIEND_USER })
-				{
-					Account account = server.CreateAccount(name, ONLINE_PASSWORD);
-					account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = avatar.defID, Name = avatar.defName });
-				}
-				Console.WriteLine("START: server stand-in on " + server.Host + ":" + server.Port + ", web API " + server.WebApiUrl + ", accounts " + ONLINE_USER + " and " + FRIEND_USER);
+				StartStandIns();
 			}
 			try
 			{
-				int result = Run(offline, online);
+				// --menu: the stand-ins are up, but the user logs in (or makes an account) from the login menu.
+				int result = Run(offline, online && !args.Contains("--menu"));
 				if (script != null && (result == 0 || !(offline || online)))
 				{
 					using (TextReader reader = script == "-" ? Console.In : new StreamReader(script))
@@ -60,14 +54,54 @@ namespace GameStart
 			}
 			finally
 			{
-				if (server != null)
-				{
-					server.Dispose();
-				}
+				StopStandIns();
 			}
 		}
 
-		private static int Run(bool inOffline, bool inOnline)
+		/// <summary>
+		/// Starts the server stand-in on free loopback ports, with the account player/secret (its parent's
+		/// e-mail on file) and its first avatar, a friend's account friend/secret (whom --play's "other"
+		/// commands act as), and the help-desk stand-in beside it; points the settings at both.
+		/// </summary>
+		public static void StartStandIns()
+		{
+			Server = new GameServer(Path.Combine(Application.dataPath, "Resources", "Charts"));
+			Server.Start();
+			ServerSettings.webAPIURL = Server.WebApiUrl;
+			ServerSettings.gameServerHost = Server.Host;
+			ServerSettings.gameServerPort = Server.Port;
+			// An account of the game has its first avatar (the first of the avatar chart): the
+			// player's, and a friend's that --play's "other" commands act as.
+			AvatarDef avatar = ChartDataObject<AvatarDef, AvatarChartData>.instance.defList[0];
+			foreach (Account account in new[] { Server.CreateAccount(ONLINE_USER, ONLINE_PASSWORD, ONLINE_EMAIL), Server.CreateAccount(FRIEND_USER, ONLINE_PASSWORD) })
+			{
+				account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = avatar.defID, Name = avatar.defName });
+			}
+			Console.WriteLine("START: server stand-in on " + Server.Host + ":" + Server.Port + ", web API " + Server.WebApiUrl + ", accounts " + ONLINE_USER + " and " + FRIEND_USER);
+			HelpDesk = new HelpDesk();
+			HelpDesk.Start();
+			ServerSettings.helpDeskURL = HelpDesk.Url;
+			Play.StandIns["GameServer"] = Server;
+			Play.StandIns["HelpDesk"] = HelpDesk;
+			Console.WriteLine("START: help desk stand-in on " + HelpDesk.Url);
+		}
+
+		public static void StopStandIns()
+		{
+			if (Server != null)
+			{
+				Server.Dispose();
+				HelpDesk.Dispose();
+				Server = null;
+				HelpDesk = null;
+			}
+		}
+
+		/// <summary>
+		/// Loads scene "Splash" and runs frames until the login menu is up, then (given a flag) logs in
+		/// with the menus' own buttons and runs until the hub is up; 0 once there.
+		/// </summary>
+		public static int Run(bool inOffline, bool inOnline)
 		{
 			AssetBundle.assetResolver = Prefabs.Resolve;
 			Scenes.Register();

@@ -64,7 +64,8 @@ namespace GameStart
 		{
 			GameObject uiRoot = new GameObject("UI Root", typeof(UIRoot));
 			GameObject camera = NewChild(uiRoot, "Camera");
-			camera.AddComponent<Camera>();
+			// The UI camera's presses reach no world collider (those fall through to the touch manager).
+			camera.AddComponent<Camera>().cullingMask = ~LayerMask.GetMask("DenCollision", "InteractableCollision", "PlayerInteract", "Player", "WorldCollision", "TouchCollision", "UI3D");
 			camera.AddComponent<UICamera>();
 			NewChild(camera, "Windows");
 			GameObject nonWindows = NewChild(camera, "Non-Windows");
@@ -156,7 +157,13 @@ namespace GameStart
 			{
 				main.skinManager.schemeInfos.Add(new SkinManager.SchemeInfo { label = Color.white, background = Color.white });
 			}
+			// The window skins of the gem, sapphire and ticket stores (BundleIDChartData).
+			main.skinManager.skinGems = "45812";
+			main.skinManager.skinSapphires = "45813";
+			main.skinManager.skinTickets = "45814";
 			main.buddyManager = NewChild(core, "BuddyManager").AddComponent<BuddyManager>();
+			// The avatar selection sounds (the account-creation avatars): none, their audio is missing.
+			main.audioManager.avatarSelectSoundMapping = ScriptableObject.CreateInstance<AvatarSelectSoundMapping>();
 			return main;
 		}
 
@@ -295,6 +302,7 @@ namespace GameStart
 				items.defaultFlooring = floor != null ? floor.defID : string.Empty;
 				items.defaultWallpaper = wall != null ? wall.defID : string.Empty;
 				root.AddComponent<HotSpotManager>();
+				AddDenRoom(root, level);
 			}
 			// The level's own scene objects (one partial file of Scenes a part or game group).
 			Action<GameObject, Component> fill;
