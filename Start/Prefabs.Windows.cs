@@ -63,6 +63,7 @@ namespace GameStart
 				request.gameObject.SetActive(false);
 				trade.myTradeRequestList.transform.SetParent(request.transform, false);
 				trade.myTradeRequestList.requestWindow = request;
+				request.requestList = trade.myTradeRequestList;
 				WindowClassMap.AddBlankParts(request);
 				trade.myTradeList.MaxTradeItemsDefId = "45811";
 				trade.myTradeRequestList.MaxTradeItemsDefId = "45811";

@@ -94,5 +94,17 @@ namespace Game.Tests.Windows
 			}
 			Assert.Equal(LocalizationChartData.GetString(picked[0]) + " " + LocalizationChartData.GetString(picked[1]) + LocalizationChartData.GetString(picked[2]), name);
 		}
+
+		[Fact]
+		public void AskingForAnotherPlayersItemOpensTheTradeWindowsRequestWindowWithIt()
+		{
+			// The buddy card's trade button: the trade window in request mode, its request window
+			// (looked up by its id) showing the asked-for item.
+			UI_Window_Trade_Request.Open(UserInfo.Me, new TradeItem(TradeItemType.DenAccessory, "9501", 1, null, null, null, null));
+			UI_Window_Trade_Request request = ScreenWorld.WaitOpen<UI_Window_Trade_Request>("UI_Window_Trade_Request");
+			Assert.True(ScreenWorld.WaitOpen<UI_Window_Trade>(UIWindowId.Trade).IsOpen);
+			Assert.Equal("9501", request.TradeItem.defId);
+			Assert.Same(request.requestList, AJPWWindowManager.GetWindow<UI_Window_Trade>(UIWindowId.Trade).myTradeRequestList);
+		}
 	}
 }
