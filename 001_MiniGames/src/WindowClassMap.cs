@@ -121,8 +121,8 @@ public static class WindowClassMap
 	/// empty lists and arrays become empty ones. A [Serializable] holder of the program's (a struct or
 	/// class of settings and parts) is filled the same way, its parts under the part that holds it. A
 	/// field that can hold a part above it (the window a page system links to, a back-reference)
-	/// gets that part. Else a field of one of the program's own parts or windows gets a blank child
-	/// with that part (a window's named after its class, the id it is looked up by), filled the same
+	/// gets that part. Else a field of one of the program's own parts, or a window's field of a window,
+	/// gets a blank child with that part (a window's named after its class, the id it is looked up by), filled the same
 	/// way, and its parts once more (a window inside as a window of its own: a class met above is
 	/// linked, so this ends); a child window stays inactive until opened. A field named as a
 	/// prefab gets its part under an inactive holder, as a template to copy.
