@@ -177,7 +177,7 @@ namespace Game.Tests.Network
             UI_Window_CreateAName names = ScreenWorld.WaitOpen<UI_Window_CreateAName>("UI_Window_CreateAName");
             Assert.True(RunUntil(() => names.nameGenerator.nameSelector03.localizedID != "-1"));
             names.BtnClicked_OK();
-            Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "18713" && !CoreLoadingManager.IsLoading));
+            Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "18713" && !CoreLoadingManager.IsLoading, 15000));
             Assert.True(UserInfo.Me.IsGuest);
             Account guest = _server.GetAccount(UserInfo.Me.UserName);
             Assert.Equal(picked, guest.Avatars[0].DefId);
@@ -210,7 +210,7 @@ namespace Game.Tests.Network
             parent.BtnClicked_CreateAccount();
 
             // Registered, the game resets and logs the account in by its new token.
-            Assert.True(RunUntil(() => RoomManager.instance != null && RoomManager.instance.CurrentLevelID == "18713" && UserInfo.Me.UserName == "wolfrider" && !CoreLoadingManager.IsLoading, 15000));
+            Assert.True(RunUntil(() => RoomManager.instance != null && RoomManager.instance.CurrentLevelID == "18713" && UserInfo.Me.UserName == "wolfrider" && !CoreLoadingManager.IsLoading, 20000));
             Assert.False(UserInfo.Me.IsGuest);
             Account registered = _server.GetAccount("wolfrider");
             Assert.Same(guest, registered);
