@@ -9,7 +9,6 @@ using MiniGames.Breakout;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
 using MiniGames.Cookoff;
-using MiniGames.CottonCandy;
 using MiniGames.FingerDodge;
 using MiniGames.HiddenImage;
 using MiniGames.HorseRacePVP;
@@ -38,102 +37,6 @@ namespace Game.Tests.MiniGames
 				Games3Scene.Fill(g, new Dictionary<Type, object> { { typeof(T), g } }, 4);
 			}, inPVP, inLaunch: true);
 		}
-
-		#region ArtStudio
-
-		private static Renderer Quad(string inName)
-		{
-			MeshRenderer quad = new GameObject(inName).AddComponent<MeshRenderer>();
-			quad.material = new Material(Shader.Find("Unlit/Texture"));
-			return quad;
-		}
-
-		private static Camera CanvasCamera(string inName)
-		{
-			Camera cam = new GameObject(inName).AddComponent<Camera>();
-			cam.orthographic = true;
-			cam.orthographicSize = 0.5f;
-			cam.transform.position = new Vector3(0f, 0f, -10f);
-			return cam;
-		}
-
-		[Fact]
-		public void ArtStudioStrokeUndoesAndRedoesAndTheCanvasIsAutosavedUntilTheGameIsLeft()
-		{
-			PaintingGameManager game = Launch<PaintingGameManager>("90101", g =>
-			{
-				// The scene's settings: eight brush sizes, no default colours, an autosave every 5 s.
-				SetSceneField(g, "_miniGameData", new PaintingGameData
-				{
-					brushPointSizes = new List<float> { 2f, 4f, 6f, 8f, 10f, 12f, 14f, 16f },
-					defaultColors = new List<PaintingUI.ColorHistoryInfo>(),
-					maxFreeMoveBrushCount = 8,
-					autoSaveInterval = 5f,
-				});
-				// The canvas: its quads seen by orthographic cameras, one paint brush.
-				ArtCanvas canvas = new GameObject("canvas").AddComponent<ArtCanvas>();
-				canvas.canvasSize = new Vector2(64f, 48f);
-				canvas.surfaceTarget = Quad("surface");
-				canvas.canvasBase = Quad("base");
-				canvas.canvasBase2 = Quad("base2");
-				canvas.surfaceCamera = CanvasCamera("surfaceCamera");
-				canvas.fullCanvasCamera = CanvasCamera("canvasCamera");
-				canvas.thumbnailCamera = CanvasCamera("thumbnailCamera");
-				canvas.submissionCamera = CanvasCamera("submissionCamera");
-				canvas.thumbnailHeight = 24;
-				canvas.submissionHeight = 48;
-				canvas.strokeContainer = new GameObject("strokes").transform;
-				canvas.colorPicker = new GameObject("colorPicker").AddComponent<ColorPickerUI>();
-				canvas.colorPicker.onColorPicked = new ColorPickedEvent();
-				canvas.colorPicker.colorSelection = new GameObject("swatch").AddComponent<UITexture>();
-				canvas.colorPicker.colorSelection.mainTexture = new Texture2D(8, 8);
-				canvas.brushes = new List<ArtBrush> { Prefab("brush").AddComponent<ArtBrush>() };
-				canvas.onStrokeStarted = new UnityEvent();
-				canvas.onStrokeFinished = new StrokeFinishedEvent();
-				canvas.onStrokeFinished.AddListener(g.OnStrokeFinished);
-				g.artCanvas = canvas;
-				g.uiManager = new GameObject("ui").AddComponent<PaintingUI>();
-				foreach (System.Reflection.FieldInfo f in typeof(PaintingUI).GetFields())
-				{
-					if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) && f.GetValue(g.uiManager) == null)
-						f.SetValue(g.uiManager, Activator.CreateInstance(f.FieldType));
-				}
-			});
-			string autoSave = "ArtStudioPainting_Auto_default";
-			Assert.True(game.IsBlankCanvas);
-
-			// A stroke across the middle of the canvas: the canvas is painted and unsaved.
-			Vector2 middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
-			PaintInputInfo touch = new PaintInputInfo { touchId = 0 };
-			touch.positions.Add(middle);
-			game.artCanvas.OnPaintStart(touch);
-			touch.positions[0] = middle + new Vector2(40f, 0f);
-			game.artCanvas.OnPaintMove(touch);
-			game.artCanvas.OnPaintEnd(touch);
-			Assert.False(game.IsBlankCanvas);
-			Assert.True(game.HasUnsavedChanages);
-			Assert.True(game.uiManager.undoButton.enabled);
-
-			// Undo takes it away; undo again brings it back.
-			game.uiManager.BtnClicked_Undo();
-			Assert.True(game.IsBlankCanvas);
-			Assert.True(game.artCanvas.DidUndo);
-			game.uiManager.BtnClicked_Undo();
-			Assert.False(game.IsBlankCanvas);
-
-			// Past the autosave interval the painting is saved with its checksum ...
-			Assert.Empty(SharedUtils.Load(autoSave) ?? new byte[0]);
-			Player.RunSeconds(6f);
-			byte[] saved = SharedUtils.Load(autoSave);
-			Assert.NotEmpty(saved);
-			Assert.Equal(SharedUtils.CalculateCheckSum(saved), CoreLocalSaveManager.instance.GetString(autoSave + "_CheckSum", false));
-
-			// ... and leaving the game the normal way removes it.
-			game.ExitGame();
-			Assert.Empty(SharedUtils.Load(autoSave) ?? new byte[0]);
-		}
-
-		#endregion
 
 		#region BestGuess
 
@@ -344,56 +247,6 @@ namespace Game.Tests.MiniGames
 
 		#endregion
 
-		#region ClawMachine
-
-		[Fact]
-		public void ClawMachineServerDecidesEachPaidPlayAndAWonPrizeGoesToTheInventory()
-		{
-			Claw3DGameManager game = Launch<Claw3DGameManager>("27649", g =>
-			{
-				// The crane over the prizes: the claw drops a unit below its start and holds a moment.
-				g.clawDropDistY = -1f;
-				g.clawDropSpeed = 10f;
-				g.clawDropDelay = 0.1f;
-				g.clawHoldDelay = 0.2f;
-				g.crane = new GameObject("crane").transform;
-				g.craneClaw = new GameObject("claw").transform;
-				g.craneClaw.SetParent(g.crane, false);
-				g.clawLeft = new GameObject("clawLeft").AddComponent<TweenRotation>();
-				g.clawRight = new GameObject("clawRight").AddComponent<TweenRotation>();
-				g.clawBaseRigidBody = new GameObject("clawBase").AddComponent<Rigidbody>();
-				g.buttonBlink = Quad("button").gameObject.AddComponent<ClawButtonBlink>();
-				g.resultsObj = new GameObject("results", typeof(TweenScale));
-				g.randomPrizeObjects = new[] { Prefab("prize") };
-				g.prizeTypes = new GameObject[0];
-			});
-			int gems = UserInfo.Me.Gems;
-
-			// Play after play (25 gems each), the server's answer decides it: a loss brings the
-			// pay menu back; a win gives the machine's prize (offline: the chair, the one den item
-			// that is not a floor or a wall, or one of the shipped clothes).
-			bool won = false;
-			for (int play = 1; play <= 30 && !won; play++)
-			{
-				Assert.True(game.menuPopUp.activeSelf);
-				game.MenuYes();
-				Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems - 25 * play, 60));
-				Player.Run(2);
-				game.DropCrane();
-				Player.Step();
-				game.OpenClawFinished();
-				Assert.True(Player.RunUntil(() => game.resultsObj.activeSelf, 600));
-				won = game.resultsLabelWin.activeSelf;
-				game.ShowResultsTextFinished();
-				Assert.Equal(won ? EWinCondition.SUCCESS : EWinCondition.FAILURE, game.winCondition);
-				Assert.True(Player.RunUntil(() => game.menuPopUp.activeSelf, 60));
-			}
-			Assert.True(won);
-			Assert.True(UserInfo.Me.User.denAccessories.Exists(d => d.def.defID == "9501") || UserInfo.Me.User.avatarAccessories.Count == 1);
-		}
-
-		#endregion
-
 		#region Cookoff
 
 		/// <summary>The start's managers that put an actor in the game (from its actor prefabs).</summary>
@@ -499,89 +352,6 @@ namespace Game.Tests.MiniGames
 			{
 				AssetBundle.assetResolver = null;
 			}
-		}
-
-		#endregion
-
-		#region CottonCandy
-
-		[Fact]
-		public void CottonCandyThreeSugarsSpunOntoTheConeAreSavedAsThePersistentEmote()
-		{
-			Floss[] layers = new Floss[4];
-			CottonCandy_GM game = Launch<CottonCandy_GM>("90109", g =>
-			{
-				g.mainCam = new GameObject("cam").AddComponent<Camera>();
-				g.mainCam.gameObject.AddComponent<Animator>();
-				g.machineMat = new Material(Shader.Find("Unlit/Texture"));
-				g.machineCenterMat = new Material(Shader.Find("Unlit/Texture"));
-				g.flossMaterial = new Material(Shader.Find("Unlit/Texture"));
-				g.cone = new GameObject("cone", typeof(Animator));
-				g.coneCollider = g.cone.AddComponent<BoxCollider>();
-				g.cone.tag = "Player";
-				g.cones = new GameObject[6];
-				for (int i = 0; i < 6; i++)
-					g.cones[i] = Prefab("cone" + i);
-				g.sugar = Prefab("sugar");
-				g.sugar2 = Prefab("sugar2");
-				g.sugar3 = Prefab("sugar3");
-				foreach (GameObject blob in new[] { g.sugar, g.sugar2, g.sugar3 })
-					blob.AddComponent<Animator>();
-				g.sugarBoxes = new[] { new GameObject("box", typeof(BoxCollider)) };
-				g.boxColliders = new BoxCollider[0];
-				// The spun floss: four pieces, each with a top, middle and bottom layer that the
-				// cone winds off in turn.
-				g.floss = new GameObject("floss");
-				List<GameObject> models = new List<GameObject>();
-				for (int i = 0; i < layers.Length; i++)
-				{
-					layers[i] = new GameObject("piece" + i).AddComponent<Floss>();
-					layers[i].transform.SetParent(g.floss.transform, false);
-					layers[i].cc = g;
-					layers[i].topFloss = new GameObject("top");
-					layers[i].midFloss = new GameObject("mid");
-					layers[i].bottomFloss = new GameObject("bottom");
-					models.AddRange(new[] { layers[i].topFloss, layers[i].midFloss, layers[i].bottomFloss });
-				}
-				g.flossModels = models.ToArray();
-			});
-
-			// The heart cone is picked (style 3).
-			Cones heart = new GameObject("heart").AddComponent<Cones>();
-			heart.cc = game;
-			heart.myConeType = ConeType.Heart;
-			heart.gameObject.SendMessage("OnMouseDown");
-			Assert.True(game.cones[3].activeSelf);
-
-			// Three sugars, blue, yellow and red: each is spun (the machine's animation event), then
-			// the cone passes through every piece of floss: in and out of its three layers.
-			game.machineCenter.AddComponent<FlossSwitcher>().cc = game;
-			foreach (SugarColor color in new[] { SugarColor.Blue, SugarColor.Yellow, SugarColor.Red })
-			{
-				SugarBoxes box = new GameObject(color.ToString()).AddComponent<SugarBoxes>();
-				box.cc = game;
-				box.mySugarColor = color;
-				box.gameObject.SendMessage("OnMouseDown");
-				game.machineCenter.SendMessage("ChangeFloss");
-				Assert.True(game.floss.activeSelf);
-				foreach (Floss piece in layers)
-				{
-					for (int pass = 0; pass < 3; pass++)
-					{
-						piece.gameObject.SendMessage("OnTriggerEnter", game.coneCollider);
-						piece.gameObject.SendMessage("OnTriggerExit", game.coneCollider);
-					}
-				}
-				Player.Step();
-			}
-
-			// Blue, yellow, red makes style 1; the candy (cone 3, style 1, the three sugars) is
-			// saved as the cotton candy emote, and the game goes back to the town.
-			Assert.Equal(3, game.sugarBlob);
-			Assert.Equal("37896", UserInfo.Me.PendingPersistentEmoteDefId);
-			int[] candy = SharedUtils.GetPersistentEmoteIndicesFromInt(int.Parse(UserInfo.Me.PendingPersistentEmoteData));
-			Assert.Equal(new[] { 3, 1, 3, 5, 7 }, candy.Take(5).ToArray());
-			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 300));
 		}
 
 		#endregion

@@ -1,0 +1,316 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using MiniGames.ArtStudio;
+using MiniGames.ClawMachine;
+using MiniGames.CottonCandy;
+using MiniGames.DogJump;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The levels of the minigames ArtStudio to DogJump: each game's own scene part (step 3 of
+	/// Scenes.MiniGames.cs), the objects its round reads that the shared scene filler cannot make.
+	/// </summary>
+	public static partial class Scenes
+	{
+		static partial void AddMiniGameScenesAtoL(Dictionary<string, Action<GameObject, Component>> ioScenes)
+		{
+			ioScenes.Add("MG_ArtStudio", ArtStudioScene);
+			ioScenes.Add("MG_ClawMachine", ClawMachineScene);
+			ioScenes.Add("MG_CottonCandy", CottonCandyScene);
+			ioScenes.Add("MG_DogJump", DogJumpScene);
+		}
+
+		/// <summary>
+		/// ArtStudio: the game's settings (eight brush sizes, a small brush pool, an autosave every
+		/// 120 s); the canvas (its quads seen by orthographic cameras, a brush a brush type, the
+		/// colour picker and its swatch) and the input that paints on it with the mouse; the
+		/// painting UI (an icon and a highlight a brush type and size, eight colour slots) with its
+		/// save screen of 16 thumbnails; the scene's events wired as the game's handlers.
+		/// </summary>
+		private static void ArtStudioScene(GameObject inRoot, Component inManager)
+		{
+			PaintingGameManager game = (PaintingGameManager)inManager;
+			typeof(MiniGames.MiniGameBase<PaintingGameManager, PaintingGameData>).GetField("_miniGameData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game, new PaintingGameData
+			{
+				brushPointSizes = new List<float> { 4f, 8f, 12f, 16f, 24f, 32f, 48f, 64f },
+				defaultColors = new List<PaintingUI.ColorHistoryInfo>(),
+				maxFreeMoveBrushCount = 64,
+			});
+			ArtCanvas canvas = game.artCanvas = NewChild<ArtCanvas>(inRoot, "Canvas");
+			canvas.canvasSize = new Vector2(320f, 240f);
+			canvas.thumbnailHeight = 60;
+			canvas.submissionHeight = 240;
+			canvas.surfaceTarget = Quad(canvas.gameObject, "Surface");
+			canvas.canvasBase = Quad(canvas.gameObject, "Base");
+			canvas.canvasBase2 = Quad(canvas.gameObject, "Base2");
+			canvas.surfaceCamera = CanvasCamera(canvas.gameObject, "SurfaceCamera");
+			canvas.fullCanvasCamera = CanvasCamera(canvas.gameObject, "CanvasCamera");
+			canvas.thumbnailCamera = CanvasCamera(canvas.gameObject, "ThumbnailCamera");
+			canvas.submissionCamera = CanvasCamera(canvas.gameObject, "SubmissionCamera");
+			canvas.strokeContainer = NewChild(canvas.gameObject, "Strokes").transform;
+			canvas.brushes = new List<ArtBrush>();
+			foreach (BrushType type in Enum.GetValues(typeof(BrushType)))
+			{
+				canvas.brushes.Add(Prefabs.NewPrefab("Brush" + type).AddComponent<ArtBrush>());
+			}
+			PaintingUI ui = game.uiManager = NewChild<PaintingUI>(inRoot, "UI");
+			ColorPickerUI picker = canvas.colorPicker = ui.colorPicker = NewChild<ColorPickerUI>(ui.gameObject, "ColorPicker");
+			picker.colorSelection = NewChild<UITexture>(picker.gameObject, "Swatch");
+			picker.colorSelection.mainTexture = new Texture2D(8, 8);
+			picker.onColorPicked = new ColorPickedEvent();
+			picker.onColorPicked.AddListener(ui.OnColorPicked);
+			picker.onInvalidInitialPick = new UnityEngine.Events.UnityEvent();
+			picker.onInvalidInitialPick.AddListener(ui.OnInvalidColorPicked);
+			canvas.onStrokeStarted = new UnityEngine.Events.UnityEvent();
+			canvas.onStrokeStarted.AddListener(game.OnStrokeStarted);
+			canvas.onStrokeFinished = new StrokeFinishedEvent();
+			canvas.onStrokeFinished.AddListener(game.OnStrokeFinished);
+			canvas.onDisabledInputHandled = new UnityEngine.Events.UnityEvent();
+			canvas.onDisabledInputHandled.AddListener(game.OnCanvasHandledDisabledInput);
+			ArtCanvasInput input = NewChild<ArtCanvasInput>(inRoot, "CanvasInput");
+			input.onPaintStart = new PaintEvent();
+			input.onPaintStart.AddListener(canvas.OnPaintStart);
+			input.onPaintMove = new PaintEvent();
+			input.onPaintMove.AddListener(canvas.OnPaintMove);
+			input.onPaintEnd = new PaintEvent();
+			input.onPaintEnd.AddListener(canvas.OnPaintEnd);
+			input.onZoomPan = new ZoomPanEvent();
+			input.onZoomPan.AddListener(canvas.OnZoomPan);
+			input.onZoomPanEnd = new ZoomPanEvent();
+			input.onZoomPanEnd.AddListener(canvas.OnZoomPanEnd);
+			int brushTypes = Enum.GetValues(typeof(BrushType)).Length, brushSizes = Enum.GetValues(typeof(BrushSize)).Length;
+			ui.activeIcons = Blanks(ui.gameObject, "ActiveIcon", brushTypes);
+			ui.activeHighlight = Blanks(ui.gameObject, "ActiveHighlight", brushTypes);
+			ui.currentSizeIcons = Blanks(ui.gameObject, "SizeIcon", brushSizes);
+			ui.currentSizeHighlight = Blanks(ui.gameObject, "SizeHighlight", brushSizes);
+			ui.activeIcons_TintInformation = new List<GameObject>();
+			ui.activeIcons_toolSelectPickerPopup_TintInformation = new List<GameObject>();
+			ui.currentSizeIcons_TintInformation = new List<GameObject>();
+			ui.currentSizeIcons_sizeSelectPopup_TintInformation = new List<GameObject>();
+			ui.colorHistorySprites = Blanks(ui.gameObject, "ColorHistory", 8).ConvertAll(go => go.AddComponent<UITexture>());
+			ui.colorFavoriteSprites = Blanks(ui.gameObject, "ColorFavorite", 8).ConvertAll(go => go.AddComponent<UITexture>());
+			ui.colorFavoriteHighlights = Blanks(ui.gameObject, "ColorFavoriteHighlight", 8).ConvertAll(go => go.AddComponent<UITexture>());
+			PaintingSaveLoadScreen saves = ui.saveLoadScreen = NewChild<PaintingSaveLoadScreen>(ui.gameObject, "SaveLoadScreen");
+			saves.thumbnails = new List<PaintingSaveThumbnail>();
+			for (int i = 0; i < 16; i++)
+			{
+				PaintingSaveThumbnail thumbnail = NewChild<PaintingSaveThumbnail>(saves.gameObject, "Thumbnail" + i);
+				thumbnail.thumbnailIndex = i;
+				thumbnail.uiTexture = thumbnail.gameObject.AddComponent<UITexture>();
+				saves.thumbnails.Add(thumbnail);
+			}
+			saves.onSaveSuccess = new UnityEngine.Events.UnityEvent();
+			saves.onSaveSuccess.AddListener(ui.ShowSaveSuccessPopup);
+			saves.onSaveFail = new UnityEngine.Events.UnityEvent();
+			saves.onSaveFail.AddListener(ui.ShowSaveFailurePopup);
+			saves.onLoadFail = new UnityEngine.Events.UnityEvent();
+			saves.onLoadFail.AddListener(ui.ShowLoadFailurePopup);
+			FillScene(saves, saves.gameObject, 1);
+			saves.gameObject.SetActive(false);
+			// The yes/no popup: its message, its yes, no and ok buttons (each a label under its
+			// button) and its cancel button.
+			ui.yesNoPopup = NewChild(ui.gameObject, "YesNoPopup");
+			ui.messageText = NewChild<UILabel>(ui.yesNoPopup, "Message");
+			ui.buttonTextYes = NewChild<UILabel>(NewChild(ui.yesNoPopup, "ButtonYes"), "Label");
+			ui.buttonTextNo = NewChild<UILabel>(NewChild(ui.yesNoPopup, "ButtonNo"), "Label");
+			ui.buttonTextOk = NewChild<UILabel>(NewChild(ui.yesNoPopup, "ButtonOk"), "Label");
+			ui.cancelButton = NewChild(ui.yesNoPopup, "ButtonCancel");
+			// The tools and popups start hidden.
+			FillScene(ui, ui.gameObject, 1);
+			foreach (GameObject hidden in new[] { ui.colorPickerContainer, ui.brushToolsContainer, ui.eraserToolsContainer, ui.brushSizePopup, ui.recyclePopup, ui.quitPopup, ui.yesNoPopup, ui.saveLoadScreen_firstSavePop })
+			{
+				hidden.SetActive(false);
+			}
+		}
+
+		private static Renderer Quad(GameObject inParent, string inName)
+		{
+			MeshRenderer quad = NewChild<MeshRenderer>(inParent, inName);
+			quad.material = new Material(Shader.Find("Unlit/Texture"));
+			return quad;
+		}
+
+		private static Camera CanvasCamera(GameObject inParent, string inName)
+		{
+			Camera camera = NewChild<Camera>(inParent, inName);
+			camera.orthographic = true;
+			camera.orthographicSize = 0.5f;
+			camera.transform.position = new Vector3(0f, 0f, -10f);
+			return camera;
+		}
+
+		/// <summary>inCount blank objects under inParent (a list of the scene's icons or slots).</summary>
+		private static List<GameObject> Blanks(GameObject inParent, string inName, int inCount)
+		{
+			List<GameObject> blanks = new List<GameObject>();
+			for (int i = 0; i < inCount; i++)
+			{
+				blanks.Add(NewChild(inParent, inName + i));
+			}
+			return blanks;
+		}
+
+		/// <summary>
+		/// ClawMachine: the crane (its claw, whose two halves open and close as tweens that wait to
+		/// be played, the prize holder under it), the claw base's body, the drop button's light,
+		/// the prizes a win shows (a prefab, the prize machine's set active); the pay menu and the
+		/// short-of-gems popup; the "go" text and the results, whose tweens end in the game's
+		/// GoTextFinished and ShowResultsTextFinished; the machine's bounds and speeds.
+		/// </summary>
+		private static void ClawMachineScene(GameObject inRoot, Component inManager)
+		{
+			Claw3DGameManager game = (Claw3DGameManager)inManager;
+			game.moveSpeed = 1f;
+			game.boundsX = 2f;
+			game.boundsFrontZ = -1f;
+			game.boundsBackZ = 1f;
+			game.clawDropDistY = -1f;
+			game.clawDropSpeed = 4f;
+			game.clawDropDelay = 0.1f;
+			game.clawHoldDelay = 0.3f;
+			GameObject machine = NewChild(inRoot, "Machine");
+			machine.transform.position = new Vector3(0f, 0f, -100f);
+			game.crane = NewChild(machine, "Crane").transform;
+			game.craneClaw = NewChild(game.crane.gameObject, "Claw").transform;
+			game.giftTrans = NewChild(game.craneClaw.gameObject, "GiftHolder").transform;
+			game.clawLeft = NewChild<TweenRotation>(game.craneClaw.gameObject, "ClawLeft");
+			game.clawRight = NewChild<TweenRotation>(game.craneClaw.gameObject, "ClawRight");
+			foreach (UITweener half in new[] { game.clawLeft, game.clawRight })
+			{
+				half.duration = 0.3f;
+				half.enabled = false;
+			}
+			EventDelegate.Add(game.clawLeft.onFinished, game.OpenClawFinished);
+			game.clawBaseRigidBody = NewChild<Rigidbody>(machine, "ClawBase");
+			game.clawBaseRigidBody.isKinematic = true;
+			game.joystick = NewChild(machine, "Joystick").transform;
+			game.buttonBlink = NewChild<ClawButtonBlink>(machine, "DropButtonLight");
+			game.buttonBlink.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
+			GameObject prizes = NewChild(machine, "Prizes");
+			game.prizeTypes = new[] { NewChild(prizes, "Plushies"), NewChild(prizes, "PrizeBoxes") };
+			game.randomPrizeObjects = new[] { Prefabs.NewPrefab("PrizeBox") };
+			game.defaultPrize = game.randomPrizeObjects[0];
+			GameObject ui = NewChild(inRoot, "UI");
+			game.menuPopUp = NewChild(ui, "MenuPopUp");
+			game.menuPopLabel = NewChild<UILabel>(game.menuPopUp, "Label");
+			game.notEnoughGemsPopUp = NewChild(ui, "NotEnoughGemsPopUp");
+			game.playerGems = NewChild<UILabel>(ui, "PlayerGems").gameObject.AddComponent<UI_Tick>();
+			game.goTextObj = NewChild(ui, "GoText");
+			EventDelegate.Add(NewTween(game.goTextObj).onFinished, game.GoTextFinished);
+			game.resultsObj = NewChild(ui, "Results");
+			EventDelegate.Add(NewTween(game.resultsObj).onFinished, game.ShowResultsTextFinished);
+			game.resultsLabelWin = NewChild(game.resultsObj, "Win");
+			game.resultsLabelLose = NewChild(game.resultsObj, "Lose");
+			game.resultsObj.SetActive(false);
+			game.goTextObj.SetActive(false);
+			game.popup_QuitConfirmation = NewChild(ui, "QuitConfirmation");
+			game.popup_QuitConfirmation.SetActive(false);
+		}
+
+		/// <summary>A one-second scale tween that plays when its object is shown.</summary>
+		private static UITweener NewTween(GameObject inObject)
+		{
+			TweenScale tween = inObject.AddComponent<TweenScale>();
+			tween.from = tween.to = Vector3.one;
+			return tween;
+		}
+
+		/// <summary>
+		/// CottonCandy: the cone stand (a selector a cone type, which the player clicks), the cone
+		/// on its holder (a capsule trigger tagged Player, the six cone models), the eight sugar
+		/// boxes, the machine (its centre's spin ends in FlossSwitcher.ChangeFloss; its collider
+		/// tilts the cone down into the floss, ConeTilt), the spun floss: four pieces, each with a
+		/// top, middle and bottom layer, and the three sugar blobs that grow on the cone.
+		/// </summary>
+		private static void CottonCandyScene(GameObject inRoot, Component inManager)
+		{
+			CottonCandy_GM game = (CottonCandy_GM)inManager;
+			game.mainCam = NewChild<Camera>(inRoot, "MainCamera");
+			game.mainCam.gameObject.AddComponent<Animator>();
+			foreach (string material in new[] { "machineMat", "machineCenterMat", "flossMaterial", "sugarMaterial" })
+			{
+				typeof(CottonCandy_GM).GetField(material).SetValue(game, new Material(Shader.Find("Unlit/Texture")));
+			}
+			// The machine stands behind the UI camera, whose rays (all layers) would otherwise
+			// take its colliders for UI under the pointer.
+			GameObject machine = NewChild(inRoot, "Machine");
+			machine.transform.position = new Vector3(0f, 0f, -100f);
+			game.coneStand = NewChild(machine, "ConeStand");
+			game.coneStand.AddComponent<Animator>();
+			game.cone = NewChild(machine, "Cone");
+			Animator coneAnimator = game.cone.AddComponent<Animator>();
+			game.cone.tag = "Player";
+			game.coneCollider = game.cone.AddComponent<CapsuleCollider>();
+			((CapsuleCollider)game.coneCollider).isTrigger = true;
+			game.cones = new GameObject[6];
+			List<BoxCollider> coneBoxes = new List<BoxCollider>();
+			foreach (ConeType type in Enum.GetValues(typeof(ConeType)))
+			{
+				Cones selector = NewChild<Cones>(game.coneStand, type.ToString());
+				coneBoxes.Add(selector.gameObject.AddComponent<BoxCollider>());
+				selector.myConeType = type;
+				selector.cc = game;
+				game.cones[(int)type] = NewChild(game.cone, "Cone" + (int)type);
+				game.cones[(int)type].SetActive(false);
+			}
+			GameObject boxes = NewChild(machine, "SugarBoxes");
+			List<GameObject> sugarBoxes = new List<GameObject>();
+			foreach (SugarColor color in Enum.GetValues(typeof(SugarColor)))
+			{
+				SugarBoxes box = NewChild<SugarBoxes>(boxes, color.ToString());
+				box.gameObject.AddComponent<BoxCollider>();
+				box.mySugarColor = color;
+				box.cc = game;
+				sugarBoxes.Add(box.gameObject);
+			}
+			game.sugarBoxes = sugarBoxes.ToArray();
+			game.boxColliders = coneBoxes.ToArray();
+			game.machineCenter = NewChild(machine, "MachineCenter");
+			game.machineCenter.AddComponent<Animator>();
+			game.machineCenter.AddComponent<FlossSwitcher>().cc = game;
+			game.machineCollider = NewChild(machine, "MachineCollider");
+			game.machineCollider.AddComponent<BoxCollider>();
+			ConeTilt tilt = game.machineCollider.AddComponent<ConeTilt>();
+			tilt.cone = coneAnimator;
+			tilt.coneCollider = game.coneCollider;
+			game.floss = NewChild(machine, "Floss");
+			List<GameObject> models = new List<GameObject>();
+			for (int i = 0; i < 4; i++)
+			{
+				Floss piece = NewChild<Floss>(game.floss, "Piece" + i);
+				piece.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+				piece.cc = game;
+				piece.topFloss = NewChild(piece.gameObject, "Top");
+				piece.midFloss = NewChild(piece.gameObject, "Mid");
+				piece.bottomFloss = NewChild(piece.gameObject, "Bottom");
+				models.AddRange(new[] { piece.topFloss, piece.midFloss, piece.bottomFloss });
+			}
+			game.flossModels = models.ToArray();
+			foreach (string blob in new[] { "sugar", "sugar2", "sugar3" })
+			{
+				GameObject sugar = NewChild(game.cone, blob);
+				sugar.AddComponent<Animator>();
+				sugar.SetActive(false);
+				typeof(CottonCandy_GM).GetField(blob).SetValue(game, sugar);
+			}
+		}
+
+		/// <summary>
+		/// DogJump: the dog's spawner (DogJumpReset, the pet prefab it puts at the origin), the
+		/// swipe launcher that reads the mouse and moves that dog, the camera that follows it.
+		/// </summary>
+		private static void DogJumpScene(GameObject inRoot, Component inManager)
+		{
+			DogJumpManager game = (DogJumpManager)inManager;
+			DogJumpReset reset = NewChild<DogJumpReset>(inRoot, "DogJumpReset");
+			reset.pet = Prefabs.NewPrefab("Dog");
+			reset.launcher = NewChild<DogJumpLauncher>(inRoot, "DogJumpLauncher");
+			reset.launcher.newPet = reset;
+			game.gameCamera = NewChild<Camera>(inRoot, "GameCamera");
+			game.gameCamera.gameObject.AddComponent<PVPDogCameraFollow>().targetNew = reset;
+		}
+	}
+}

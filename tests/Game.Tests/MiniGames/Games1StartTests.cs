@@ -1,0 +1,200 @@
+using System;
+using System.Linq;
+using Game.Tests.Screens;
+using MiniGames;
+using MiniGames.ArtStudio;
+using MiniGames.ClawMachine;
+using MiniGames.CottonCandy;
+using MiniGames.DogJump;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.MiniGames
+{
+	/// <summary>
+	/// Rounds of the games ArtStudio to DogJump as the program plays them: launched with
+	/// SharedUtils.LoadMiniGame (a games list tile's call), the level made by the start's scene
+	/// loader, the game fed the input it reads, to its result and back to the world.
+	/// </summary>
+	public class Games1StartTests : IDisposable
+	{
+		private int _startGems;
+
+		public void Dispose()
+		{
+			ScreenWorld.Leave();
+		}
+
+		/// <summary>
+		/// The program as the start runs it, in the town; the game launched from there, its level
+		/// made by the start's scene loader (Start/Scenes.cs).
+		/// </summary>
+		private T FromStart<T>(string inMiniGameID) where T : MiniGameBase
+		{
+			ScreenWorld.Boot();
+			_startGems = UserInfo.Me.Gems;
+			SharedUtils.LoadMiniGame(inMiniGameID);
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading, 600));
+			Player.Run(2);
+			return (T)MiniGameBase.baseInstance;
+		}
+
+		/// <summary>The gems the server has added to the account since the game was launched.</summary>
+		private int GemsEarned()
+		{
+			Player.Run(6);
+			return UserInfo.Me.Gems - _startGems;
+		}
+
+		/// <summary>The mouse pressed at one point and let go at another, a few frames apart.</summary>
+		private static void Swipe(Vector2 inFrom, Vector2 inTo)
+		{
+			Input.SetMouse(inFrom, 0, true);
+			Player.Run(3);
+			Input.SetMouse(inTo, 0, false);
+			Player.Run(3);
+		}
+
+		/// <summary>
+		/// The back button pressed until the game asks to quit (the login's popups close first),
+		/// answered yes: the game's level is left for the town.
+		/// </summary>
+		private static void QuitToTheWorld()
+		{
+			FENSANOR.NGUI.UIPopup popup = null;
+			for (int i = 0; i < 6 && (popup = UnityEngine.Object.FindObjectOfType<FENSANOR.NGUI.UIPopup>()) == null; i++)
+			{
+				Input.TapKey(KeyCode.Escape);
+				Player.Run(3);
+			}
+			Assert.NotNull(popup);
+			UICamera.Click(Array.Find(popup.GetComponentsInChildren<Transform>(true), t => t.name == "btn_yes").gameObject);
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
+		}
+
+		[Fact]
+		public void ArtStudioAMouseStrokePaintsUndoTakesItBackAndTheSaveBeforeLeavingKeepsThePainting()
+		{
+			PaintingGameManager game = FromStart<PaintingGameManager>("90101");
+			Assert.True(game.IsBlankCanvas);
+
+			// A stroke with the mouse (held past the wait for a second finger): the canvas is
+			// painted and unsaved; undo takes it away, undo again brings it back.
+			Input.SetMouse(new Vector2(400f, 300f), 0, true);
+			Player.RunSeconds(0.5f);
+			Input.SetMouse(new Vector2(500f, 310f));
+			Player.Run(3);
+			Input.SetMouse(new Vector2(500f, 310f), 0, false);
+			Player.Run(3);
+			Assert.False(game.IsBlankCanvas);
+			Assert.True(game.HasUnsavedChanages);
+			game.uiManager.BtnClicked_Undo();
+			Assert.True(game.IsBlankCanvas);
+			game.uiManager.BtnClicked_Undo();
+			Assert.False(game.IsBlankCanvas);
+
+			// Leaving asks to save first: yes, into the first slot; once saved the game is left.
+			game.uiManager.BtnClicked_Exit();
+			game.uiManager.BtnClicked_PopupYes();
+			PaintingSaveLoadScreen saves = game.uiManager.saveLoadScreen;
+			saves.BtnClicked_Thumbnail(saves.thumbnails[0]);
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
+			Assert.NotEmpty(SharedUtils.Load("ArtStudioPainting_default_0"));
+		}
+
+		[Fact]
+		public void ClawMachineServerDecidesEachPaidPlayAndAWonPrizeGoesToTheInventory()
+		{
+			Claw3DGameManager game = FromStart<Claw3DGameManager>("27649");
+			int gems = UserInfo.Me.Gems, prizes = UserInfo.Me.User.denAccessories.Count + UserInfo.Me.User.avatarAccessories.Count;
+
+			// Play after play (25 gems each): the crane is steered, dropped (space), and the
+			// server's answer decides it; the results show and the pay menu comes back.
+			bool won = false;
+			for (int play = 1; play <= 40 && !won; play++)
+			{
+				Assert.True(game.menuPopUp.activeSelf);
+				game.MenuYes();
+				Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems - 25 * play, 60));
+				Input.SetAxis("Horizontal", 1f);
+				Player.RunSeconds(0.3f);
+				Input.SetAxis("Horizontal", 0f);
+				Input.TapKey(KeyCode.Space);
+				Assert.True(Player.RunUntil(() => game.resultsObj.activeSelf, 600));
+				won = game.resultsLabelWin.activeSelf;
+				Assert.True(Player.RunUntil(() => game.menuPopUp.activeSelf, 600));
+				Assert.Equal(won ? EWinCondition.SUCCESS : EWinCondition.FAILURE, game.winCondition);
+			}
+
+			// A win gives the machine's prize (offline: a den item or one of the shipped clothes).
+			Assert.True(won);
+			Player.Run(6);
+			Assert.Equal(prizes + 1, UserInfo.Me.User.denAccessories.Count + UserInfo.Me.User.avatarAccessories.Count);
+			game.MenuNo();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
+		}
+
+		/// <summary>A click on the scene (off the UI), then the engine's OnMouseDown on the object clicked.</summary>
+		private static void Click(Component inObject)
+		{
+			Input.SetMouse(new Vector2(400f, 300f), 0, true);
+			Player.Step();
+			Input.SetMouse(new Vector2(400f, 300f), 0, false);
+			Player.Step();
+			inObject.SendMessage("OnMouseDown");
+		}
+
+		[Fact]
+		public void CottonCandyThreeSugarsSpunOntoTheConeAreKeptAsTheCottonCandyEmote()
+		{
+			CottonCandy_GM game = FromStart<CottonCandy_GM>("90109");
+			Player.RunSeconds(1.5f);
+
+			// The heart cone (style 3), then three sugars, blue, yellow and red: each is spun (the
+			// machine's animation event) and the tilted cone passes three times through each of
+			// the four pieces of floss.
+			Click(UnityEngine.Object.FindObjectsOfType<Cones>().Single(c => c.myConeType == ConeType.Heart));
+			Assert.Equal(3, game.coneStyle);
+			foreach (SugarColor color in new[] { SugarColor.Blue, SugarColor.Yellow, SugarColor.Red })
+			{
+				Click(UnityEngine.Object.FindObjectsOfType<SugarBoxes>().Single(b => b.mySugarColor == color));
+				game.machineCenter.SendMessage("ChangeFloss");
+				game.machineCollider.SendMessage("OnMouseEnter");
+				foreach (Floss piece in game.floss.GetComponentsInChildren<Floss>())
+				{
+					for (int pass = 0; pass < 3; pass++)
+					{
+						piece.SendMessage("OnTriggerEnter", game.coneCollider);
+						piece.SendMessage("OnTriggerExit", game.coneCollider);
+					}
+				}
+				Player.Step();
+			}
+
+			// Blue, yellow, red makes style 1; the candy (cone 3, style 1, the three sugars) is
+			// kept as the cotton candy emote, and the game goes back to the town.
+			Assert.Equal(3, game.sugarBlob);
+			Assert.Equal("37896", UserInfo.Me.PendingPersistentEmoteDefId);
+			int[] candy = SharedUtils.GetPersistentEmoteIndicesFromInt(int.Parse(UserInfo.Me.PendingPersistentEmoteData));
+			Assert.Equal(new[] { 3, 1, 3, 5, 7 }, candy.Take(5).ToArray());
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
+		}
+
+		[Fact]
+		public void DogJumpEachPressAddsEnergyAndASwipeUpLaunchesTheDogThatFar()
+		{
+			FromStart<DogJumpManager>("90110");
+			Transform dog = UnityEngine.Object.FindObjectOfType<DogJumpReset>().dogPrefab;
+
+			// A sideways swipe does not launch; a second press and a swipe up do: 2 presses × 2
+			// energy × 5 = 20 units along, landing 0.7 below the start.
+			Swipe(new Vector2(100f, 100f), new Vector2(300f, 110f));
+			Assert.Equal(Vector3.zero, dog.position);
+			Swipe(new Vector2(100f, 100f), new Vector2(110f, 300f));
+			Player.RunSeconds(21f);
+			Assert.Equal(new Vector3(20f, -0.7f, 0f), dog.position);
+
+			QuitToTheWorld();
+		}
+	}
+}
