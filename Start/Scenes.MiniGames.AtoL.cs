@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using MiniGames.ArtStudio;
+using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
 using MiniGames.CottonCandy;
 using MiniGames.DogJump;
@@ -18,7 +19,9 @@ namespace GameStart
 		static partial void AddMiniGameScenesAtoL(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
 			ioScenes.Add("MG_ArtStudio", ArtStudioScene);
-			ioScenes.Add("MG_ClawMachine", ClawMachineScene);
+			// The whole machine (the shared part's ClawMachineScene makes only its pay step's parts).
+			ioScenes["MG_ClawMachine"] = ClawMachineLevel;
+			ioScenes.Add("MG_CarnivalDarts", CarnivalDartsScene);
 			ioScenes.Add("MG_CottonCandy", CottonCandyScene);
 			ioScenes.Add("MG_DogJump", DogJumpScene);
 		}
@@ -43,9 +46,9 @@ namespace GameStart
 			canvas.canvasSize = new Vector2(320f, 240f);
 			canvas.thumbnailHeight = 60;
 			canvas.submissionHeight = 240;
-			canvas.surfaceTarget = Quad(canvas.gameObject, "Surface");
-			canvas.canvasBase = Quad(canvas.gameObject, "Base");
-			canvas.canvasBase2 = Quad(canvas.gameObject, "Base2");
+			canvas.surfaceTarget = CanvasQuad(canvas.gameObject, "Surface");
+			canvas.canvasBase = CanvasQuad(canvas.gameObject, "Base");
+			canvas.canvasBase2 = CanvasQuad(canvas.gameObject, "Base2");
 			canvas.surfaceCamera = CanvasCamera(canvas.gameObject, "SurfaceCamera");
 			canvas.fullCanvasCamera = CanvasCamera(canvas.gameObject, "CanvasCamera");
 			canvas.thumbnailCamera = CanvasCamera(canvas.gameObject, "ThumbnailCamera");
@@ -82,17 +85,17 @@ namespace GameStart
 			input.onZoomPanEnd = new ZoomPanEvent();
 			input.onZoomPanEnd.AddListener(canvas.OnZoomPanEnd);
 			int brushTypes = Enum.GetValues(typeof(BrushType)).Length, brushSizes = Enum.GetValues(typeof(BrushSize)).Length;
-			ui.activeIcons = Blanks(ui.gameObject, "ActiveIcon", brushTypes);
-			ui.activeHighlight = Blanks(ui.gameObject, "ActiveHighlight", brushTypes);
-			ui.currentSizeIcons = Blanks(ui.gameObject, "SizeIcon", brushSizes);
-			ui.currentSizeHighlight = Blanks(ui.gameObject, "SizeHighlight", brushSizes);
+			ui.activeIcons = BlankList(ui.gameObject, "ActiveIcon", brushTypes);
+			ui.activeHighlight = BlankList(ui.gameObject, "ActiveHighlight", brushTypes);
+			ui.currentSizeIcons = BlankList(ui.gameObject, "SizeIcon", brushSizes);
+			ui.currentSizeHighlight = BlankList(ui.gameObject, "SizeHighlight", brushSizes);
 			ui.activeIcons_TintInformation = new List<GameObject>();
 			ui.activeIcons_toolSelectPickerPopup_TintInformation = new List<GameObject>();
 			ui.currentSizeIcons_TintInformation = new List<GameObject>();
 			ui.currentSizeIcons_sizeSelectPopup_TintInformation = new List<GameObject>();
-			ui.colorHistorySprites = Blanks(ui.gameObject, "ColorHistory", 8).ConvertAll(go => go.AddComponent<UITexture>());
-			ui.colorFavoriteSprites = Blanks(ui.gameObject, "ColorFavorite", 8).ConvertAll(go => go.AddComponent<UITexture>());
-			ui.colorFavoriteHighlights = Blanks(ui.gameObject, "ColorFavoriteHighlight", 8).ConvertAll(go => go.AddComponent<UITexture>());
+			ui.colorHistorySprites = BlankList(ui.gameObject, "ColorHistory", 8).ConvertAll(go => go.AddComponent<UITexture>());
+			ui.colorFavoriteSprites = BlankList(ui.gameObject, "ColorFavorite", 8).ConvertAll(go => go.AddComponent<UITexture>());
+			ui.colorFavoriteHighlights = BlankList(ui.gameObject, "ColorFavoriteHighlight", 8).ConvertAll(go => go.AddComponent<UITexture>());
 			PaintingSaveLoadScreen saves = ui.saveLoadScreen = NewChild<PaintingSaveLoadScreen>(ui.gameObject, "SaveLoadScreen");
 			saves.thumbnails = new List<PaintingSaveThumbnail>();
 			for (int i = 0; i < 16; i++)
@@ -126,7 +129,7 @@ namespace GameStart
 			}
 		}
 
-		private static Renderer Quad(GameObject inParent, string inName)
+		private static Renderer CanvasQuad(GameObject inParent, string inName)
 		{
 			MeshRenderer quad = NewChild<MeshRenderer>(inParent, inName);
 			quad.material = new Material(Shader.Find("Unlit/Texture"));
@@ -143,7 +146,7 @@ namespace GameStart
 		}
 
 		/// <summary>inCount blank objects under inParent (a list of the scene's icons or slots).</summary>
-		private static List<GameObject> Blanks(GameObject inParent, string inName, int inCount)
+		private static List<GameObject> BlankList(GameObject inParent, string inName, int inCount)
 		{
 			List<GameObject> blanks = new List<GameObject>();
 			for (int i = 0; i < inCount; i++)
@@ -154,13 +157,76 @@ namespace GameStart
 		}
 
 		/// <summary>
+		/// CarnivalDarts: the bow (its bounds and speed, where a loaded dart sits), the dart prefab
+		/// (its trail, its trigger), the balloon prefab (three colours with their pop effects, a
+		/// letter a letter of PHANTOM, the ammo sign, its swaying tween, its trigger), one row of
+		/// three balloon spawners ahead of the bow, the pool both come from; the carnival results.
+		/// </summary>
+		private static void CarnivalDartsScene(GameObject inRoot, Component inManager)
+		{
+			CarnivalDartsGameManager game = (CarnivalDartsGameManager)inManager;
+			GameObject range = NewChild(inRoot, "Range");
+			range.transform.position = new Vector3(0f, 0f, -100f);
+			CarnivalDartsProjectile dart = ScenePrefab<CarnivalDartsProjectile>("Dart");
+			dart.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			CarnivalDartsWeapon bow = NewChild<CarnivalDartsWeapon>(range, "Bow");
+			SetField(bow, "_xBounds", new Vector2(-4f, 4f));
+			SetField(bow, "_speedFalloff", AnimationCurve.Linear(0f, 1f, 1f, 1f));
+			SetField(bow, "_projectilePrefab", dart);
+			SetField(bow, "_projectileParent", NewChild(bow.gameObject, "Loaded").transform);
+			SetField(bow, "_anim", bow.gameObject.AddComponent<Animator>());
+			SetField(game, "_weapon", bow);
+			CarnivalDartsBalloonTarget balloon = ScenePrefab<CarnivalDartsBalloonTarget>("Balloon");
+			balloon.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			GameObject[] colours = new GameObject[3], pops = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+			{
+				colours[i] = NewChild(balloon.gameObject, "Colour" + i);
+				pops[i] = NewChild(balloon.gameObject, "Pop" + i);
+				NewChild<UILabel>(pops[i], "Points");
+			}
+			SetField(balloon, "_colorObjects", colours);
+			SetField(balloon, "_fxObjects", pops);
+			List<KeyGameObjectPair> letters = new List<KeyGameObjectPair>();
+			foreach (char letter in "PHANTOM")
+			{
+				letters.Add(new KeyGameObjectPair(NewChild(balloon.gameObject, "Letter" + letter), letter));
+			}
+			SetField(balloon, "_letterObjects", letters);
+			SetField(balloon, "_tween", NewChild<TweenRotation>(balloon.gameObject, "Sway"));
+			GameObjectPoolManager pool = NewChild<GameObjectPoolManager>(inRoot, "Pool");
+			pool.objectsToPool = new[]
+			{
+				new GameObjectPoolManager.ObjectPool { prefab = dart.gameObject, poolSize = 3 },
+				new GameObjectPoolManager.ObjectPool { prefab = balloon.gameObject, poolSize = 6 },
+			};
+			// Ready before the game's start spawns from it (the game starts first under the root).
+			pool.InitializePools();
+			SetField(game, "_objectPool", pool);
+			CarnivalDartsTargetGroup row = NewChild<CarnivalDartsTargetGroup>(range, "Balloons");
+			List<CarnivalDartsTargetSpawner> spawners = new List<CarnivalDartsTargetSpawner>();
+			for (int i = 0; i < 3; i++)
+			{
+				CarnivalDartsTargetSpawner spawner = NewChild<CarnivalDartsTargetSpawner>(row.gameObject, "Spawner" + i);
+				spawner.transform.localPosition = new Vector3(2f * (i - 1), 1f, 10f);
+				SetField(spawner, "_targetPrefab", balloon);
+				spawners.Add(spawner);
+			}
+			SetField(row, "_spawners", spawners);
+			SetField(game, "_targetGroups", new List<CarnivalDartsTargetGroup> { row });
+			CarnivalDartsUIManager ui = NewChild<CarnivalDartsUIManager>(inRoot, "UI");
+			SetField(ui, "_group_results", CarnivalResults(ui.gameObject));
+			SetField(game, "_uiManager", ui);
+		}
+
+		/// <summary>
 		/// ClawMachine: the crane (its claw, whose two halves open and close as tweens that wait to
 		/// be played, the prize holder under it), the claw base's body, the drop button's light,
 		/// the prizes a win shows (a prefab, the prize machine's set active); the pay menu and the
 		/// short-of-gems popup; the "go" text and the results, whose tweens end in the game's
 		/// GoTextFinished and ShowResultsTextFinished; the machine's bounds and speeds.
 		/// </summary>
-		private static void ClawMachineScene(GameObject inRoot, Component inManager)
+		private static void ClawMachineLevel(GameObject inRoot, Component inManager)
 		{
 			Claw3DGameManager game = (Claw3DGameManager)inManager;
 			game.moveSpeed = 1f;
@@ -199,9 +265,9 @@ namespace GameStart
 			game.notEnoughGemsPopUp = NewChild(ui, "NotEnoughGemsPopUp");
 			game.playerGems = NewChild<UILabel>(ui, "PlayerGems").gameObject.AddComponent<UI_Tick>();
 			game.goTextObj = NewChild(ui, "GoText");
-			EventDelegate.Add(NewTween(game.goTextObj).onFinished, game.GoTextFinished);
+			EventDelegate.Add(ShowTween(game.goTextObj).onFinished, game.GoTextFinished);
 			game.resultsObj = NewChild(ui, "Results");
-			EventDelegate.Add(NewTween(game.resultsObj).onFinished, game.ShowResultsTextFinished);
+			EventDelegate.Add(ShowTween(game.resultsObj).onFinished, game.ShowResultsTextFinished);
 			game.resultsLabelWin = NewChild(game.resultsObj, "Win");
 			game.resultsLabelLose = NewChild(game.resultsObj, "Lose");
 			game.resultsObj.SetActive(false);
@@ -211,7 +277,7 @@ namespace GameStart
 		}
 
 		/// <summary>A one-second scale tween that plays when its object is shown.</summary>
-		private static UITweener NewTween(GameObject inObject)
+		private static UITweener ShowTween(GameObject inObject)
 		{
 			TweenScale tween = inObject.AddComponent<TweenScale>();
 			tween.from = tween.to = Vector3.one;

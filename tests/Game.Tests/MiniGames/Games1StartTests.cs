@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using Game.Tests.Screens;
 using MiniGames;
+using MiniGames.UI;
 using MiniGames.ArtStudio;
+using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
 using MiniGames.CottonCandy;
 using MiniGames.DogJump;
@@ -100,6 +102,76 @@ namespace Game.Tests.MiniGames
 			saves.BtnClicked_Thumbnail(saves.thumbnails[0]);
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 			Assert.NotEmpty(SharedUtils.Load("ArtStudioPainting_default_0"));
+		}
+
+		[Fact]
+		public void CarnivalDartsPaidPlayEndsWhenTheDartsAreGoneAndPaysScoreOver200()
+		{
+			CarnivalDartsGameManager game = FromStart<CarnivalDartsGameManager>("90106");
+			int gems = UserInfo.Me.Gems;
+
+			// The play costs 5 gems; once paid, the how-to-play screen opens and its close starts
+			// the round.
+			MGUICancelConfirmGroup confirm = UnityEngine.Object.FindObjectOfType<MGUICancelConfirmGroup>();
+			Assert.True(confirm.IsOpen);
+			confirm.BtnClicked_Confirm();
+			Player.Run(6);
+			Assert.Equal(gems - 5, UserInfo.Me.Gems);
+			MGUIGroup howToPlay = (MGUIGroup)Games3Scene.GetField(Games3Scene.GetField(game, "_uiManager"), "_group_HowToPlay");
+			Assert.True(howToPlay.IsOpen);
+			howToPlay.Close();
+			Player.RunSeconds(1.5f);
+
+			// Two darts fired (space) hit two balloons (the engine's trigger): 100 points each;
+			// the other eight fly past.
+			CarnivalDartsWeapon weapon = (CarnivalDartsWeapon)Games3Scene.GetField(game, "_weapon");
+			for (int dart = 0; dart < 10; dart++)
+			{
+				Input.TapKey(KeyCode.Space);
+				Player.RunSeconds(0.2f);
+				if (dart < 2)
+				{
+					GameObject fired = GameObject.Find("/Dart"), balloon = GameObject.Find("Spawner" + dart + "/Balloon");
+					fired.SendMessage("OnTriggerEnter", balloon.GetComponent<Collider>());
+				}
+				Player.RunSeconds(1.1f);
+			}
+			Assert.Equal(200, game.Score);
+			Assert.Equal(0, weapon.CurrentAmmo);
+
+			// The last dart gone, the round ends: 200 / 200 = 1 gem, and the results show it.
+			Player.RunSeconds(12f);
+			Assert.Equal(1, UserInfo.Me.Gems - (gems - 5));
+			Assert.True(((MGUIGroup)Games3Scene.GetField(Games3Scene.GetField(game, "_uiManager"), "_group_results")).IsOpen);
+		}
+
+		[Fact]
+		public void CarnivalDartsLetterMissedComesBackButACollectedOneIsNotOfferedAgain()
+		{
+			CarnivalDartsGameManager game = FromStart<CarnivalDartsGameManager>("90106");
+
+			// Letters are handed out in order; a balloon that floats away gives its letter back
+			// (to the end of the list).
+			Assert.Equal('P', game.GetAvailableLetter());
+			game.ReportLetterSpawned('P');
+			Assert.Equal('H', game.GetAvailableLetter());
+			game.ReportLetterDespawned('P');
+			game.ReportLetterSpawned('H');
+			game.ReportLetterSpawned('A');
+			game.ReportLetterSpawned('N');
+			game.ReportLetterSpawned('T');
+			game.ReportLetterSpawned('O');
+			game.ReportLetterSpawned('M');
+			Assert.Equal('P', game.GetAvailableLetter());
+
+			// A popped letter is worth 1000 more for each one collected before it, and its
+			// balloon leaving afterwards does not give it back.
+			Assert.Equal(1000, game.GetLetterPointValue());
+			game.ReportLetterCollected('H');
+			game.ReportLetterDespawned('H');
+			Assert.Equal(2000, game.GetLetterPointValue());
+			game.ReportLetterSpawned('P');
+			Assert.Equal('0', game.GetAvailableLetter());
 		}
 
 		[Fact]
