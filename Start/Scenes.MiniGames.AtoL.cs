@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using MiniGames.ArtStudio;
+using MiniGames.BestDressed;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
 using MiniGames.CottonCandy;
@@ -21,6 +22,7 @@ namespace GameStart
 			ioScenes.Add("MG_ArtStudio", ArtStudioScene);
 			// The whole machine (the shared part's ClawMachineScene makes only its pay step's parts).
 			ioScenes["MG_ClawMachine"] = ClawMachineLevel;
+			ioScenes.Add("MG_BestDressed", BestDressedScene);
 			ioScenes.Add("MG_CarnivalDarts", CarnivalDartsScene);
 			ioScenes.Add("MG_CottonCandy", CottonCandyScene);
 			ioScenes.Add("MG_DogJump", DogJumpScene);
@@ -154,6 +156,107 @@ namespace GameStart
 				blanks.Add(NewChild(inParent, inName + i));
 			}
 			return blanks;
+		}
+
+		/// <summary>
+		/// BestDressed: the game's music and sounds; three trophies (a cup, its base, its light with
+		/// a glow); the stage: ten seats (Avatar_Pos_01..10), the arches and the ground; the UI: a
+		/// light over each seat, the four emote buttons and an emote bubble a seat (its four emotes),
+		/// the practice popup's window, ten results rows (a status sprite, a background, the
+		/// player's and the others' layouts, each a placed, an unplaced and a spare row of place,
+		/// name, votes and gems). The customiser is a window the game opens, not part of the scene.
+		/// </summary>
+		private static void BestDressedScene(GameObject inRoot, Component inManager)
+		{
+			BestDressedGameManager game = (BestDressedGameManager)inManager;
+			BestDressedAudio audio = NewChild<BestDressedAudio>(inRoot, "Audio");
+			audio.bestDressedMusic = new CoreAudioClip();
+			audio.muffledMusic = new CoreAudioClip();
+			audio.newThemeMusic = new CoreAudioClip();
+			foreach (FieldInfo field in typeof(BestDressedAudio).GetFields())
+			{
+				if (field.FieldType == typeof(CoreAudioSource))
+				{
+					GameObject source = NewChild(audio.gameObject, field.Name);
+					source.AddComponent<AudioSource>();
+					field.SetValue(audio, source.AddComponent<CoreAudioSource>());
+				}
+			}
+			GameObject[] trophies = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+			{
+				trophies[i] = NewChild(inRoot, "Trophy" + (i + 1));
+				NewChild(trophies[i], "Cup");
+				NewChild(trophies[i], "Base");
+				NewChild(NewChild(trophies[i], "Light"), "Glow");
+				trophies[i].SetActive(false);
+			}
+			game.trophy1st = trophies[0];
+			game.trophy2nd = trophies[1];
+			game.trophy3rd = trophies[2];
+			game._avatarPositions = NewChild(inRoot, "AvatarPositions");
+			for (int i = 1; i <= 10; i++)
+			{
+				NewChild(game._avatarPositions, "Avatar_Pos_" + (i == 10 ? "10" : "0" + i));
+			}
+			game.arches = CanvasQuad(inRoot, "Arches").gameObject;
+			game.ground = CanvasQuad(inRoot, "Ground").gameObject;
+			BestDressedUIManager ui = game.uiManager = NewChild<BestDressedUIManager>(inRoot, "UI");
+			FillScene(ui, ui.gameObject, 2);
+			NewChild(ui.gameObject, "Panel").transform.SetSiblingIndex(0);
+			for (int i = 0; i < 10; i++)
+			{
+				GameObject light = CanvasQuad(ui.lights, "Light" + i).gameObject;
+				light.AddComponent<UVScroll>();
+				GameObject bubble = NewChild(ui.grp_EmoteBubbles, "Bubble" + i);
+				for (int j = 0; j < 5; j++)
+				{
+					NewChild(bubble, "Emote" + j);
+				}
+				bubble.AddComponent<BestDressedEmote>();
+			}
+			for (int i = 0; i < 4; i++)
+			{
+				NewChild<UIButton>(ui.grp_emoticonButtons, "Emote" + i);
+			}
+			NewChild(ui.grp_practicePop, "Window");
+			for (int i = 1; i <= 10; i++)
+			{
+				GameObject row = (GameObject)typeof(BestDressedUIManager).GetField("grp_results_" + (i == 10 ? "10" : "0" + i)).GetValue(ui);
+				NewChild<UISprite>(row, "Status");
+				NewChild(row, "Background");
+				foreach (string layout in new[] { "You", "NotYou" })
+				{
+					GameObject group = NewChild(row, layout);
+					foreach (string kind in new[] { "Placed", "NotPlaced", "Spare" })
+					{
+						GameObject labels = NewChild(group, kind);
+						foreach (string label in new[] { "Place", "Name", "Votes", "Gems" })
+						{
+							NewChild<UILabel>(labels, label);
+						}
+					}
+				}
+			}
+			// The scene filler would take the customiser for a scene part: a placeholder with its parts
+			// (in the prefab holder, never awake) stands in for it and is let go as the level wakes.
+			game.avatarCustomizer = Prefabs.NewPrefab("CustomizerPlaceholder").AddComponent<UI_AvatarCustomizer>();
+			FillScene(game.avatarCustomizer, game.avatarCustomizer.gameObject);
+			NewChild<LevelWake>(inRoot, "CustomizerIsAWindow").onWake = () => game.avatarCustomizer = null;
+		}
+
+		/// <summary>
+		/// Runs a level's last scene step as the level wakes, after the shared scene filler (step 4)
+		/// has filled every null reference.
+		/// </summary>
+		private class LevelWake : MonoBehaviour
+		{
+			public Action onWake;
+
+			private void Awake()
+			{
+				onWake();
+			}
 		}
 
 		/// <summary>
