@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using MiniGames.ArtStudio;
 using MiniGames.BestDressed;
+using MiniGames.BestGuess;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
 using MiniGames.CottonCandy;
@@ -23,6 +24,7 @@ namespace GameStart
 			// The whole machine (the shared part's ClawMachineScene makes only its pay step's parts).
 			ioScenes["MG_ClawMachine"] = ClawMachineLevel;
 			ioScenes.Add("MG_BestDressed", BestDressedScene);
+			ioScenes.Add("MG_BestGuess", BestGuessScene);
 			ioScenes.Add("MG_CarnivalDarts", CarnivalDartsScene);
 			ioScenes.Add("MG_CottonCandy", CottonCandyScene);
 			ioScenes.Add("MG_DogJump", DogJumpScene);
@@ -256,6 +258,45 @@ namespace GameStart
 			private void Awake()
 			{
 				onWake();
+			}
+		}
+
+		/// <summary>
+		/// BestGuess: the true side of the floor (a trigger the player's avatar walks into, its
+		/// checks and its crosses), the right and wrong answer effects, the quiz UI with its popups
+		/// hidden until shown; the game's sounds play from their own sources.
+		/// </summary>
+		private static void BestGuessScene(GameObject inRoot, Component inManager)
+		{
+			BestGuessGameManager game = (BestGuessGameManager)inManager;
+			GameObject floor = NewChild(inRoot, "Floor");
+			floor.transform.position = new Vector3(0f, 0f, -100f);
+			TrueTrigger side = game._triggerVolume = NewChild<TrueTrigger>(floor, "TrueSide");
+			side.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			side._game = game;
+			side.trueObjects = new[] { NewChild(side.gameObject, "Checks"), NewChild(side.gameObject, "TruePawprint") };
+			side.falseObjects = new[] { NewChild(side.gameObject, "Crosses"), NewChild(side.gameObject, "FalsePawprint") };
+			game._trueFX = NewChild(floor, "TrueFX");
+			game._falseFX = NewChild(floor, "FalseFX");
+			BestGuess_UIManagerScript ui = game.uiManager = NewChild<BestGuess_UIManagerScript>(inRoot, "UI");
+			ui._game = game;
+			FillScene(game, inRoot);
+			foreach (GameObject popup in new[] { ui.obj_howToPlayPopup, ui.obj_endGamePopup, ui.obj_intraRoundGemBalancePop, ui.obj_joiningRoundInProgress, ui.obj_correctTextPopup, ui.obj_incorrectTextPopup })
+			{
+				popup.SetActive(false);
+			}
+			SceneSounds(inRoot);
+		}
+
+		/// <summary>Each sound of the scene (CoreAudioSource) plays from an audio source beside it.</summary>
+		private static void SceneSounds(GameObject inRoot)
+		{
+			foreach (CoreAudioSource sound in inRoot.GetComponentsInChildren<CoreAudioSource>(true))
+			{
+				if (sound.GetComponent<AudioSource>() == null)
+				{
+					sound.gameObject.AddComponent<AudioSource>();
+				}
 			}
 		}
 

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The offline server's answers for the games A–C: the claw machine's pay and prize ("cp", "cw")
-/// and the best dressed contest ("ms", then "go", "re", "ve"). Offline the player is alone: the
-/// contest's other seats are the server's AI players, whose votes the player's game sends.
+/// The offline server's answers for the games A–C: the claw machine's pay and prize ("cp", "cw"),
+/// the best dressed contest ("ms", then "go", "re", "ve") and the true-or-false quiz BestGuess
+/// ("ms", then "init", "te"). Offline the player is alone: the contest's other seats are the
+/// server's AI players, whose votes the player's game sends.
 /// </summary>
 public partial class FakeServerManager
 {
@@ -19,6 +20,22 @@ public partial class FakeServerManager
 		else if (inCmd == "mm" && Param(inParams, 0) == BEST_DRESSED_GAME_ID)
 		{
 			HandleBestDressed(Param(inParams, 1), inParams);
+			ioHandled = true;
+		}
+		else if (inCmd == "ml")
+		{
+			// Leaving ends the quiz (the leave itself is answered with the other games').
+			_bestGuessRound++;
+		}
+		else if (inCmd == "ms" && Param(inParams, 0) == BEST_GUESS_GAME_ID)
+		{
+			// The player: seat, user id, database id (the login's), name.
+			Reply("ms", FROM_SERVER, "0", "1", "1", (string)Save["userName"]);
+			ioHandled = true;
+		}
+		else if (inCmd == "mm" && Param(inParams, 0) == BEST_GUESS_GAME_ID)
+		{
+			HandleBestGuess(Param(inParams, 1), Param(inParams, 2));
 			ioHandled = true;
 		}
 		else if (inCmd == "mm" && (Param(inParams, 1) == "cp" || Param(inParams, 1) == "cw"))
@@ -221,6 +238,79 @@ public partial class FakeServerManager
 			return true;
 		}
 		return false;
+	}
+
+	#endregion
+	#region Best guess
+
+	/// <summary>
+	/// The quiz (BestGuessGameManager): its statements are ListChartData 90400, pairs of a statement
+	/// and its explanation (LocalizationChartData ids; "0" for a true statement, which has none).
+	/// A question is open 10 s, the next comes 3 s after the answer; a round is 10 questions.
+	/// </summary>
+	private const string BEST_GUESS_GAME_ID = "90103";
+	private const string BEST_GUESS_QUESTIONS_LIST_ID = "90400";
+	private const int BEST_GUESS_QUESTION_SECONDS = 10;
+	private const float BEST_GUESS_NEXT_QUESTION_SECONDS = 3f;
+	private const int BEST_GUESS_ROUND_QUESTIONS = 10;
+
+	/// <summary>Counts the quizzes begun; a question due for one that was left is dropped.</summary>
+	private int _bestGuessRound;
+	private int _bestGuessQuestion = -1;
+	private int _bestGuessStreak;
+	private int _bestGuessAsked;
+	private int _bestGuessRight;
+
+	/// <summary>
+	/// "init" (the how-to-play is closed): "start", then the first question ("tq" seconds,
+	/// statement, explanation or empty for a true one). "te" the player's choice (1 true, 0
+	/// false): "ta" seat, streak, right (1/0), questions asked this round, right this round; the
+	/// next question follows.
+	/// </summary>
+	private void HandleBestGuess(string inGameCmd, string inChoice)
+	{
+		List<string> questions = ListChartData.GetListWithDefID(BEST_GUESS_QUESTIONS_LIST_ID);
+		if (inGameCmd == "init")
+		{
+			_bestGuessRound++;
+			_bestGuessStreak = _bestGuessAsked = _bestGuessRight = 0;
+			Reply("mm", FROM_SERVER, "start");
+			AskBestGuess(questions);
+		}
+		else if (inGameCmd == "te" && _bestGuessQuestion >= 0)
+		{
+			bool right = (inChoice == "1") == (questions[_bestGuessQuestion * 2 + 1] == "0");
+			_bestGuessStreak = right ? _bestGuessStreak + 1 : 0;
+			_bestGuessAsked++;
+			_bestGuessRight += right ? 1 : 0;
+			Reply("mm", FROM_SERVER, "ta", "0", _bestGuessStreak.ToString(), right ? "1" : "0", _bestGuessAsked.ToString(), _bestGuessRight.ToString());
+			if (_bestGuessAsked >= BEST_GUESS_ROUND_QUESTIONS)
+			{
+				_bestGuessAsked = _bestGuessRight = 0;
+			}
+			_bestGuessQuestion = -1;
+			StartCoroutine(AskBestGuessLater(_bestGuessRound, questions));
+		}
+	}
+
+	private void AskBestGuess(List<string> inQuestions)
+	{
+		if (inQuestions.Count < 2)
+		{
+			return;
+		}
+		_bestGuessQuestion = Random.Range(0, inQuestions.Count / 2);
+		string explanation = inQuestions[_bestGuessQuestion * 2 + 1];
+		Reply("mm", FROM_SERVER, "tq", BEST_GUESS_QUESTION_SECONDS.ToString(), inQuestions[_bestGuessQuestion * 2], explanation == "0" ? string.Empty : explanation);
+	}
+
+	private System.Collections.IEnumerator AskBestGuessLater(int inRound, List<string> inQuestions)
+	{
+		yield return new WaitForSeconds(BEST_GUESS_NEXT_QUESTION_SECONDS);
+		if (inRound == _bestGuessRound)
+		{
+			AskBestGuess(inQuestions);
+		}
 	}
 
 	#endregion

@@ -1,10 +1,13 @@
 // Stand-in for the game's server (minigames A–C part), not the server itself: the claw machine
 // ("cp" pays a play and decides it, "cw" gives the won prize as a gift) and the best dressed
 // contest ("ms" seats the player, "go" fills the other seats with AI players and starts a round,
-// "re" starts the vote, "ve" counts the votes into the results). State lives in memory per session.
+// "re" starts the vote, "ve" counts the votes into the results) and the true-or-false quiz
+// BestGuess ("ms" seats the player, "init" starts, "te" is answered "ta" and the next question
+// follows). State lives in memory per session.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace GameServerStandIn
 {
@@ -15,6 +18,14 @@ namespace GameServerStandIn
         const int GIFT_FROM_MINIGAME = 4, INVENTORY_DEN_ITEM = 0, INVENTORY_CLOTHING = 2; // the program's GiftFromType, InventoryType
         const int DEN_ITEM_WALLPAPER = 4, DEN_ITEM_FLOORING = 5; // the program's DenAccessoryDef.EItemType
         const int BEST_DRESSED_SEATS = 10, BEST_DRESSED_AI_LOOKS = 11, BEST_DRESSED_ROUND_SECONDS = 60, BEST_DRESSED_VOTE_SECONDS = 20;
+
+        const string BEST_GUESS_GAME_ID = "90103", BEST_GUESS_QUESTIONS_LIST_ID = "90400";
+        const int BEST_GUESS_QUESTION_SECONDS = 10, BEST_GUESS_NEXT_QUESTION_MS = 3000, BEST_GUESS_ROUND_QUESTIONS = 10;
+
+        // a session's quiz: its round (counted, so a question due for a quiz left is dropped), the
+        // open question (-1 none), the streak, the questions asked and right this round
+        class BestGuessQuiz { public int Round, Question = -1, Streak, Asked, Right; }
+        readonly Dictionary<Session, BestGuessQuiz> _bestGuess = new Dictionary<Session, BestGuessQuiz>();
 
         // the prize of a session's last paid claw play (inventory type, def id)
         readonly Dictionary<Session, KeyValuePair<int, string>> _clawPrizes = new Dictionary<Session, KeyValuePair<int, string>>();
@@ -28,6 +39,22 @@ namespace GameServerStandIn
                 // one player: seat, user id, name, avatar def
                 ioHandled = true;
                 s.Send(Answer("ms", "1", "0", s.SfsId.ToString(), a.Name, a.Avatars.Count > 0 ? a.Avatars[0].DefId : "-1"));
+            }
+            else if (inCmd == "ms" && P(p, 0) == BEST_GUESS_GAME_ID)
+            {
+                // the player: seat, user id, database id, name
+                ioHandled = true;
+                s.Send(Answer("ms", "0", s.SfsId.ToString(), a.DbId.ToString(), a.Name));
+            }
+            else if (inCmd == "mm" && P(p, 0) == BEST_GUESS_GAME_ID)
+            {
+                ioHandled = true;
+                BestGuess(s, P(p, 1), P(p, 2));
+            }
+            else if (inCmd == "ml")
+            {
+                // leaving ends the quiz (the leave is answered with the other games')
+                lock (_bestGuess) if (_bestGuess.ContainsKey(s)) _bestGuess[s].Round++;
             }
             else if (inCmd == "mm" && P(p, 0) == BEST_DRESSED_GAME_ID)
             {
@@ -142,6 +169,54 @@ namespace GameServerStandIn
             if ((type != "1" && type != "2") || !int.TryParse(P(p, ioIndex++), out seat) || seat < 0 || seat >= ioVotes.Length) return false;
             ioVotes[seat]++;
             return true;
+        }
+
+        /// <summary>
+        /// "init": "start" and the first question ("tq" seconds, statement, explanation or empty for
+        /// a true statement; ListChartData 90400: pairs of statement and explanation, "0" for a true
+        /// one). "te" the choice (1 true): "ta" seat, streak, right (1/0), asked and right this round
+        /// (10 questions), then the next question after 3 s.
+        /// </summary>
+        void BestGuess(Session s, string inCmd, string inChoice)
+        {
+            string path = Path.Combine(ChartsFolder, "ListChartData.csv");
+            string[] list = File.Exists(path) ? File.ReadAllLines(path).Select(l => l.Replace("\"", string.Empty).Split(',')).FirstOrDefault(c => c[0] == BEST_GUESS_QUESTIONS_LIST_ID) : null;
+            List<string> questions = list != null ? list.Skip(3).Where(q => q.Length > 0).ToList() : new List<string>();
+            BestGuessQuiz quiz;
+            lock (_bestGuess)
+            {
+                if (!_bestGuess.TryGetValue(s, out quiz)) _bestGuess[s] = quiz = new BestGuessQuiz();
+                if (inCmd == "init")
+                {
+                    quiz.Round++;
+                    quiz.Streak = quiz.Asked = quiz.Right = 0;
+                    s.Send(Answer("mm", "start"));
+                    AskBestGuess(s, quiz, questions);
+                }
+                else if (inCmd == "te" && quiz.Question >= 0)
+                {
+                    bool right = (inChoice == "1") == (questions[quiz.Question * 2 + 1] == "0");
+                    quiz.Streak = right ? quiz.Streak + 1 : 0;
+                    quiz.Asked++;
+                    quiz.Right += right ? 1 : 0;
+                    s.Send(Answer("mm", "ta", "0", quiz.Streak.ToString(), right ? "1" : "0", quiz.Asked.ToString(), quiz.Right.ToString()));
+                    if (quiz.Asked >= BEST_GUESS_ROUND_QUESTIONS) quiz.Asked = quiz.Right = 0;
+                    quiz.Question = -1;
+                    int round = quiz.Round;
+                    Task.Delay(BEST_GUESS_NEXT_QUESTION_MS).ContinueWith(t =>
+                    {
+                        lock (_bestGuess) if (quiz.Round == round && s.Open) AskBestGuess(s, quiz, questions);
+                    });
+                }
+            }
+        }
+
+        void AskBestGuess(Session s, BestGuessQuiz inQuiz, List<string> inQuestions)
+        {
+            if (inQuestions.Count < 2) return;
+            inQuiz.Question = _random.Next(inQuestions.Count / 2);
+            string explanation = inQuestions[inQuiz.Question * 2 + 1];
+            s.Send(Answer("mm", "tq", BEST_GUESS_QUESTION_SECONDS.ToString(), inQuestions[inQuiz.Question * 2], explanation == "0" ? string.Empty : explanation));
         }
     }
 }

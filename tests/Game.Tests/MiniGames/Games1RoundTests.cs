@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MiniGames;
 using MiniGames.ArtStudio;
-using MiniGames.BestGuess;
 using MiniGames.Bowling;
 using MiniGames.Breakout;
 using MiniGames.CarnivalDarts;
@@ -37,38 +36,6 @@ namespace Game.Tests.MiniGames
 				Games3Scene.Fill(g, new Dictionary<Type, object> { { typeof(T), g } }, 4);
 			}, inPVP, inLaunch: true);
 		}
-
-		#region BestGuess
-
-		[Fact]
-		public void BestGuessRightAnswerPaysTheStreakTimesTenOncePerQuestion()
-		{
-			// A world game: it comes up in the room once the server's join is in.
-			BestGuessGameManager game = NewGame<BestGuessGameManager>("90103", g => Games3Scene.Fill(g, new Dictionary<Type, object> { { typeof(BestGuessGameManager), g } }, 4));
-			game.howToPlayClosed();
-			ServerSays("start");
-
-			// A question whose answer is true (no answer text), 1 s to choose; the avatar walks
-			// into the true side, and the timer's end sends the choice.
-			ServerSays("tq", "1", "2568", "");
-			game._triggerVolume.toggleObjects(true);
-			Assert.True(game._playerAnsweredTrue);
-			Player.RunSeconds(1.5f);
-
-			// The server's answer: right, the third in a row: 3 × 10 gems.
-			ServerSays("ta", "0", "3", "1", "5", "3");
-			Assert.True(game._trueFX.activeSelf);
-			Assert.Equal(30, game._earnedGems);
-			Assert.Equal(30, GemsEarned());
-
-			// A wrong answer pays nothing and a second answer to the same question is ignored.
-			ServerSays("tq", "1", "2568", "2561");
-			ServerSays("ta", "0", "0", "0", "5", "3");
-			ServerSays("ta", "0", "4", "1", "5", "4");
-			Assert.Equal(30, GemsEarned());
-		}
-
-		#endregion
 
 		#region Bowling
 

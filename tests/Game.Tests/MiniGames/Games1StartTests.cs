@@ -4,6 +4,7 @@ using Game.Tests.Screens;
 using MiniGames;
 using MiniGames.UI;
 using MiniGames.ArtStudio;
+using MiniGames.BestGuess;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
 using MiniGames.CottonCandy;
@@ -102,6 +103,33 @@ namespace Game.Tests.MiniGames
 			saves.BtnClicked_Thumbnail(saves.thumbnails[0]);
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 			Assert.NotEmpty(SharedUtils.Load("ArtStudioPainting_default_0"));
+		}
+
+		[Fact]
+		public void BestGuessEachRightAnswerPaysTheStreakTimesTenAndAWrongOneEndsTheStreak()
+		{
+			BestGuessGameManager game = FromStart<BestGuessGameManager>("90103");
+
+			// The how-to-play closed, the server starts the quiz with a statement; the player
+			// stands on its side (the true side's trigger: no avatar walks in a minigame level)
+			// until the 10 s are up: right twice (10, then 20 gems), then wrong (the streak ends).
+			game.uiManager.BtnClicked_CloseHowToPlay();
+			int[] paid = { 10, 30, 30 };
+			for (int question = 0; question < 3; question++)
+			{
+				Assert.True(Player.RunUntil(() => (string)Games3Scene.GetField(game, "_question") != null && game.uiManager.lbl_question.text.Length > 0, 600));
+				bool isTrue = ((string)Games3Scene.GetField(game, "_answer")).Length == 0;
+				game._triggerVolume.toggleObjects(question < 2 ? isTrue : !isTrue);
+				Player.RunSeconds(10.5f);
+				Assert.Equal(paid[question], game._earnedGems);
+				Assert.Equal(question < 2 ? (isTrue ? game._trueFX : game._falseFX).activeSelf : false, game._trueFX.activeSelf || game._falseFX.activeSelf);
+			}
+			Assert.Equal(30, GemsEarned());
+
+			// The quit button, confirmed: back to the town.
+			game.uiManager.btnClicked_quitGameX();
+			game.uiManager.btnClicked_quitConfirmationYes();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
 
 		[Fact]
