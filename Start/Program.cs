@@ -13,8 +13,8 @@ namespace GameStart
 	/// Starts the game the way the engine would: loads scene "Splash" and runs frames, printing
 	/// the game's log, until the login menu is up. Then, given a flag, it plays the user's part
 	/// with the game's own buttons: --offline goes to the hub through the fake server, --online
-	/// through the server stand-in (started here on free loopback ports, with a new account, and the
-	/// help-desk stand-in beside it).
+	/// through the server stand-in (started here on free loopback ports, with a new account and a
+	/// friend's, and the help-desk stand-in beside it).
 	/// --dev makes it a development build (the settings' devMode: the debug menu shows).
 	/// </summary>
 	public static class Program
@@ -22,6 +22,7 @@ namespace GameStart
 		public const string ONLINE_USER = "player";
 		public const string ONLINE_PASSWORD = "secret";
 		public const string ONLINE_EMAIL = "parent@example.com";
+		public const string FRIEND_USER = "friend";
 
 		/// <summary>The stand-ins started by --online (null otherwise).</summary>
 		public static GameServer Server { get; private set; }
@@ -59,7 +60,8 @@ namespace GameStart
 
 		/// <summary>
 		/// Starts the server stand-in on free loopback ports, with the account player/secret (its parent's
-		/// e-mail on file) and its first avatar, and the help-desk stand-in beside it; points the settings at both.
+		/// e-mail on file) and its first avatar, a friend's account friend/secret (whom --play's "other"
+		/// commands act as), and the help-desk stand-in beside it; points the settings at both.
 		/// </summary>
 		public static void StartStandIns()
 		{
@@ -68,11 +70,14 @@ namespace GameStart
 			ServerSettings.webAPIURL = Server.WebApiUrl;
 			ServerSettings.gameServerHost = Server.Host;
 			ServerSettings.gameServerPort = Server.Port;
-			// An account of the game has its first avatar (the first of the avatar chart).
-			Account account = Server.CreateAccount(ONLINE_USER, ONLINE_PASSWORD, ONLINE_EMAIL);
+			// An account of the game has its first avatar (the first of the avatar chart): the
+			// player's, and a friend's that --play's "other" commands act as.
 			AvatarDef avatar = ChartDataObject<AvatarDef, AvatarChartData>.instance.defList[0];
-			account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = avatar.defID, Name = avatar.defName });
-			Console.WriteLine("START: server stand-in on " + Server.Host + ":" + Server.Port + ", web API " + Server.WebApiUrl + ", account " + ONLINE_USER);
+			foreach (Account account in new[] { Server.CreateAccount(ONLINE_USER, ONLINE_PASSWORD, ONLINE_EMAIL), Server.CreateAccount(FRIEND_USER, ONLINE_PASSWORD) })
+			{
+				account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = avatar.defID, Name = avatar.defName });
+			}
+			Console.WriteLine("START: server stand-in on " + Server.Host + ":" + Server.Port + ", web API " + Server.WebApiUrl + ", accounts " + ONLINE_USER + " and " + FRIEND_USER);
 			HelpDesk = new HelpDesk();
 			HelpDesk.Start();
 			ServerSettings.helpDeskURL = HelpDesk.Url;
