@@ -30,6 +30,7 @@ namespace GameStart
 	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
 	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input (mouse OBJECT [down|up]:
 	///                                   at an active object by name, as the main camera sees it)
+	///   tap X Y                         the mouse pressed at a screen point for two frames, then released
 	///   touch X Y [began|moved|ended]   one finger's touch in that phase; without one, a tap (the
 	///                                   touch begins at the screen point for one frame)
 	///   frames N                        runs N frames (1/60 s of game time each)
@@ -197,6 +198,13 @@ namespace GameStart
 					}
 					break;
 				}
+				case "tap":
+					// The mouse pressed at a screen point for two frames, then released: a quick tap.
+					Input.SetMouse(new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f), 0, true);
+					Player.Step();
+					Player.Step();
+					Input.SetMouse(new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f), 0, false);
+					break;
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
 					break;

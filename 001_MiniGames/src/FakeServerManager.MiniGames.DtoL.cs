@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The offline server's answers for the games D–L that the server runs: the horse race (90116).
+/// The offline server's answers for the games D–L that the server runs: the horse race (90116)
+/// and the journey (90119, JourneysMineSweeper, see JOURNEY below).
 /// Offline the player rides alone in lane 0 and the game's AI riders, which the client runs from
 /// the race seed, take the other lanes. The race starts once the player is ready ("ready") and has
 /// seen the intro ("intro"); the riders are placed in the order the client reports them crossing
@@ -46,6 +47,11 @@ public partial class FakeServerManager
 		else if (inCmd == "mm" && Param(inParams, 0) == HORSE_RACE_GAME_ID)
 		{
 			HandleHorseRace(Param(inParams, 1), inParams);
+			ioHandled = true;
+		}
+		else if (inCmd == "mm" && Param(inParams, 0) == JOURNEY_GAME_ID)
+		{
+			HandleJourney(Param(inParams, 1), inParams);
 			ioHandled = true;
 		}
 	}
@@ -147,4 +153,185 @@ public partial class FakeServerManager
 			Reply(inData);
 		}
 	}
+
+	#region Journey
+
+	/// <summary>
+	/// The journey (JourneysMineSweeper): the board of the first journey of TreasureHuntChartData
+	/// (its difficulty's rows, columns, phantoms and treasure chance). The player starts in the
+	/// left column with the cells around him open, the exit in the right column; "move" opens a
+	/// fogged cell beside an open one (an empty cell with no phantom beside it opens its
+	/// neighbours too) or walks to an open cell; a treasure walked onto is grabbed and its gems
+	/// paid; a phantom ends the walk; "jf" at the exit is answered without a prize (the journey
+	/// names none).
+	/// </summary>
+	private const string JOURNEY_GAME_ID = "90119";
+	private const int JOURNEY_OPEN_RADIUS = 1;
+	// TreasureHuntCellEntities and TreasureHuntTreasureTypes: empty, exit, phantom; small to large.
+	private const int JOURNEY_EMPTY = 1, JOURNEY_EXIT = 2, JOURNEY_PHANTOM = 3, JOURNEY_TREASURE_SMALL = 5;
+	private static readonly int[] JOURNEY_TREASURE_GEMS = { 10, 25, 50 };
+
+	private int[,] _journeyCells;
+	private bool[,] _journeyOpen;
+	private int _journeyX, _journeyY;
+	private bool _journeyOver = true;
+
+	private void HandleJourney(string inGameCmd, string[] inParams)
+	{
+		switch (inGameCmd)
+		{
+			case "start":
+				StartJourney();
+				break;
+			case "move":
+			{
+				int x, y, fromX, fromY;
+				if (_journeyOver || !int.TryParse(Param(inParams, 2), out x) || !int.TryParse(Param(inParams, 3), out y) || !int.TryParse(Param(inParams, 4), out fromX)
+					|| !int.TryParse(Param(inParams, 5), out fromY) || !JourneyMove(x, y, fromX, fromY))
+				{
+					Reply("mm", FROM_SERVER, "move", "0");
+				}
+				break;
+			}
+			case "jf":
+				if (_journeyCells != null && _journeyCells[_journeyY, _journeyX] == JOURNEY_EXIT)
+				{
+					_journeyOver = true;
+					Reply("mm", FROM_SERVER, "jf", "0");
+				}
+				break;
+		}
+	}
+
+	/// <summary>"start" journey def id, open radius, the player's cell, the exit's cell.</summary>
+	private void StartJourney()
+	{
+		TreasureHuntDef journey = ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.instance.defList.Find(d => ChartDataObject<TreasureHuntDifficultyDef, TreasureHuntDifficultyChartData>.GetDefWithDefID(d.treasureHuntDifficultyRef, true) != null);
+		if (journey == null)
+		{
+			return;
+		}
+		TreasureHuntDifficultyDef difficulty = ChartDataObject<TreasureHuntDifficultyDef, TreasureHuntDifficultyChartData>.GetDefWithDefID(journey.treasureHuntDifficultyRef);
+		int rows = difficulty.gridSizeRow, columns = difficulty.gridSizeColumn;
+		_journeyCells = new int[rows, columns];
+		_journeyOpen = new bool[rows, columns];
+		_journeyX = 0;
+		_journeyY = Random.Range(0, rows);
+		int exitY = Random.Range(0, rows);
+		List<int> free = new List<int>();
+		for (int y = 0; y < rows; y++)
+		{
+			for (int x = 0; x < columns; x++)
+			{
+				_journeyCells[y, x] = JOURNEY_EMPTY;
+				_journeyOpen[y, x] = Mathf.Abs(x - _journeyX) <= JOURNEY_OPEN_RADIUS && Mathf.Abs(y - _journeyY) <= JOURNEY_OPEN_RADIUS;
+				if (!_journeyOpen[y, x] && !(x == columns - 1 && y == exitY))
+				{
+					free.Add(y * columns + x);
+				}
+			}
+		}
+		_journeyCells[exitY, columns - 1] = JOURNEY_EXIT;
+		_journeyOpen[exitY, columns - 1] = true;
+		for (int i = 0; i < difficulty.phantomCount && free.Count > 0; i++)
+		{
+			int cell = free[Random.Range(0, free.Count)];
+			free.Remove(cell);
+			_journeyCells[cell / columns, cell % columns] = JOURNEY_PHANTOM;
+		}
+		foreach (int cell in free)
+		{
+			if (Random.Range(0, 100) < difficulty.treasureChance)
+			{
+				_journeyCells[cell / columns, cell % columns] = JOURNEY_TREASURE_SMALL + Random.Range(0, JOURNEY_TREASURE_GEMS.Length);
+			}
+		}
+		_journeyOver = false;
+		Reply("mm", FROM_SERVER, "start", journey.defID, JOURNEY_OPEN_RADIUS.ToString(), _journeyX.ToString(), _journeyY.ToString(), (columns - 1).ToString(), exitY.ToString());
+	}
+
+	/// <summary>The phantoms beside a cell (of its eight neighbours).</summary>
+	private int JourneyWarnings(int inX, int inY)
+	{
+		int count = 0;
+		for (int y = inY - 1; y <= inY + 1; y++)
+		{
+			for (int x = inX - 1; x <= inX + 1; x++)
+			{
+				if (y >= 0 && x >= 0 && y < _journeyCells.GetLength(0) && x < _journeyCells.GetLength(1) && _journeyCells[y, x] == JOURNEY_PHANTOM)
+				{
+					count++;
+				}
+			}
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// "move" to the cell x y (an open cell, or a fogged one from the open cell beside it): its
+	/// content, the cell, where the player stands, its warnings, then the cells it opened (x, y,
+	/// warnings, content); a treasure there is grabbed ("treasure" x y warnings type gems).
+	/// </summary>
+	private bool JourneyMove(int inX, int inY, int inFromX, int inFromY)
+	{
+		int rows = _journeyCells.GetLength(0), columns = _journeyCells.GetLength(1);
+		if (inX < 0 || inY < 0 || inX >= columns || inY >= rows)
+		{
+			return false;
+		}
+		List<string> opened = new List<string>();
+		if (!_journeyOpen[inY, inX])
+		{
+			if (inFromX < 0 || inFromY < 0 || inFromX >= columns || inFromY >= rows || !_journeyOpen[inFromY, inFromX] || Mathf.Abs(inFromX - inX) + Mathf.Abs(inFromY - inY) != 1)
+			{
+				return false;
+			}
+			_journeyOpen[inY, inX] = true;
+			if (_journeyCells[inY, inX] == JOURNEY_PHANTOM)
+			{
+				_journeyOver = true;
+				_journeyX = inFromX;
+				_journeyY = inFromY;
+				Reply("mm", FROM_SERVER, "move", JOURNEY_PHANTOM.ToString(), inX.ToString(), inY.ToString(), inFromX.ToString(), inFromY.ToString(), JourneyWarnings(inX, inY).ToString(), "0");
+				return true;
+			}
+			List<int> open = new List<int> { inY * columns + inX };
+			for (int i = 0; i < open.Count; i++)
+			{
+				int cx = open[i] % columns, cy = open[i] / columns;
+				if (JourneyWarnings(cx, cy) > 0 || _journeyCells[cy, cx] != JOURNEY_EMPTY)
+				{
+					continue;
+				}
+				for (int y = cy - 1; y <= cy + 1; y++)
+				{
+					for (int x = cx - 1; x <= cx + 1; x++)
+					{
+						if (y >= 0 && x >= 0 && y < rows && x < columns && !_journeyOpen[y, x])
+						{
+							_journeyOpen[y, x] = true;
+							open.Add(y * columns + x);
+							opened.AddRange(new[] { x.ToString(), y.ToString(), JourneyWarnings(x, y).ToString(), _journeyCells[y, x].ToString() });
+						}
+					}
+				}
+			}
+		}
+		_journeyX = inX;
+		_journeyY = inY;
+		int content = _journeyCells[inY, inX], warnings = JourneyWarnings(inX, inY);
+		List<string> reply = new List<string> { "mm", FROM_SERVER, "move", content.ToString(), inX.ToString(), inY.ToString(), inX.ToString(), inY.ToString(), warnings.ToString(), (opened.Count / 4).ToString() };
+		reply.AddRange(opened);
+		Reply(reply.ToArray());
+		if (content >= JOURNEY_TREASURE_SMALL)
+		{
+			_journeyCells[inY, inX] = JOURNEY_EMPTY;
+			int gems = JOURNEY_TREASURE_GEMS[content - JOURNEY_TREASURE_SMALL];
+			Reply("mm", FROM_SERVER, "treasure", inX.ToString(), inY.ToString(), warnings.ToString(), content.ToString(), gems.ToString());
+			AddTreasureHuntGems(gems);
+		}
+		return true;
+	}
+
+	#endregion
 }

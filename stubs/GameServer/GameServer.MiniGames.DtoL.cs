@@ -5,6 +5,11 @@
 // countdown ("cs", then "rs") once every rider has seen the intro; jumps, boosts, emotes and
 // positions go to the other riders, and the finish order (riders and AI riders as the clients
 // report them crossing the line) gives the places ("rr"). The next race follows the results.
+// And the journey (game 90119, JourneysMineSweeper): a board a player, from the first journey of
+// TreasureHuntChartData and its difficulty (rows, columns, phantoms, treasure chance); "move" opens
+// fogged cells (an empty cell with no phantom beside it opens its neighbours) or walks, a treasure
+// walked onto is grabbed ("treasure") and paid, a phantom ends the walk, "jf" at the exit has no
+// prize (the journey names none).
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -36,6 +41,12 @@ namespace GameServerStandIn
         partial void HandleGamesDtoL(Session s, string inCmd, string[] p, ref bool ioHandled)
         {
             if (ioHandled || s.Account == null) return;
+            if (inCmd == "mm" && p.Length > 1 && p[0] == JOURNEY_GAME_ID)
+            {
+                ioHandled = true;
+                HandleJourney(s, p[1], p.Skip(2).ToArray());
+                return;
+            }
             HorseRace race = _horseRaces.FirstOrDefault(r => r.Lanes.Contains(s));
             if (inCmd == "ml")
             {
@@ -199,6 +210,144 @@ namespace GameServerStandIn
             {
                 lock (_lock) if (race.Game == game && !race.Racing && race.Lanes.Any(o => o != null)) StartHorseRace(race);
             });
+        }
+
+        const string JOURNEY_GAME_ID = "90119";
+        const int JOURNEY_OPEN_RADIUS = 1;
+        // the program's TreasureHuntCellEntities and TreasureHuntTreasureTypes: empty, exit, phantom; small to large
+        const int JOURNEY_EMPTY = 1, JOURNEY_EXIT = 2, JOURNEY_PHANTOM = 3, JOURNEY_TREASURE_SMALL = 5;
+        static readonly int[] JOURNEY_TREASURE_GEMS = { 10, 25, 50 };
+
+        class Journey
+        {
+            public int[,] Cells;
+            public bool[,] Open;
+            public int X, Y;
+            public bool Over;
+        }
+
+        readonly Dictionary<Session, Journey> _journeys = new Dictionary<Session, Journey>();
+
+        void HandleJourney(Session s, string inCmd, string[] p)
+        {
+            Journey j;
+            _journeys.TryGetValue(s, out j);
+            int x, y, fromX, fromY;
+            switch (inCmd)
+            {
+                case "start":
+                    StartJourney(s);
+                    break;
+                case "move":
+                    if (j == null || j.Over || p.Length < 4 || !int.TryParse(p[0], out x) || !int.TryParse(p[1], out y) || !int.TryParse(p[2], out fromX)
+                        || !int.TryParse(p[3], out fromY) || !JourneyMove(s, j, x, y, fromX, fromY))
+                        s.Send(Answer("mm", "move", "0"));
+                    break;
+                case "jf":
+                    if (j != null && j.Cells[j.Y, j.X] == JOURNEY_EXIT)
+                    {
+                        j.Over = true;
+                        s.Send(Answer("mm", "jf", "0"));
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>"start" journey def id, open radius, the player's cell, the exit's cell.</summary>
+        void StartJourney(Session s)
+        {
+            var journey = _chartsFolder == null ? null : ReadCsv(System.IO.Path.Combine(_chartsFolder, "TreasureHuntChartData.csv")).FirstOrDefault(r => Row("TreasureHuntDifficultyChartData", P(r, "JourneyDifficultyRef")) != null);
+            if (journey == null) return;
+            var difficulty = Row("TreasureHuntDifficultyChartData", journey["JourneyDifficultyRef"]);
+            int rows = int.Parse(difficulty["GridSizeRow"]), columns = int.Parse(difficulty["GridSizeColumn"]);
+            var j = new Journey { Cells = new int[rows, columns], Open = new bool[rows, columns], X = 0, Y = _random.Next(rows) };
+            int exitY = _random.Next(rows);
+            var free = new List<int>();
+            for (int y = 0; y < rows; y++)
+                for (int x = 0; x < columns; x++)
+                {
+                    j.Cells[y, x] = JOURNEY_EMPTY;
+                    j.Open[y, x] = System.Math.Abs(x - j.X) <= JOURNEY_OPEN_RADIUS && System.Math.Abs(y - j.Y) <= JOURNEY_OPEN_RADIUS;
+                    if (!j.Open[y, x] && !(x == columns - 1 && y == exitY)) free.Add(y * columns + x);
+                }
+            j.Cells[exitY, columns - 1] = JOURNEY_EXIT;
+            j.Open[exitY, columns - 1] = true;
+            for (int i = int.Parse(difficulty["PhantomCount"]); i > 0 && free.Count > 0; i--)
+            {
+                int cell = free[_random.Next(free.Count)];
+                free.Remove(cell);
+                j.Cells[cell / columns, cell % columns] = JOURNEY_PHANTOM;
+            }
+            int chance = int.Parse(difficulty["TreasureChance"]);
+            foreach (int cell in free)
+                if (_random.Next(100) < chance) j.Cells[cell / columns, cell % columns] = JOURNEY_TREASURE_SMALL + _random.Next(JOURNEY_TREASURE_GEMS.Length);
+            _journeys[s] = j;
+            s.Send(Answer("mm", "start", journey["DefID"], JOURNEY_OPEN_RADIUS.ToString(), j.X.ToString(), j.Y.ToString(), (columns - 1).ToString(), exitY.ToString()));
+        }
+
+        /// <summary>The phantoms among a cell's eight neighbours.</summary>
+        static int JourneyWarnings(Journey j, int inX, int inY)
+        {
+            int count = 0;
+            for (int y = inY - 1; y <= inY + 1; y++)
+                for (int x = inX - 1; x <= inX + 1; x++)
+                    if (y >= 0 && x >= 0 && y < j.Cells.GetLength(0) && x < j.Cells.GetLength(1) && j.Cells[y, x] == JOURNEY_PHANTOM) count++;
+            return count;
+        }
+
+        /// <summary>
+        /// "move" to x y (an open cell, or a fogged one from the open cell beside it): its content, the
+        /// cell, where the player stands, its warnings, then the cells it opened (x, y, warnings,
+        /// content); a treasure there is grabbed ("treasure" x y warnings type gems) and paid.
+        /// </summary>
+        bool JourneyMove(Session s, Journey j, int inX, int inY, int inFromX, int inFromY)
+        {
+            int rows = j.Cells.GetLength(0), columns = j.Cells.GetLength(1);
+            if (inX < 0 || inY < 0 || inX >= columns || inY >= rows) return false;
+            var opened = new List<string>();
+            if (!j.Open[inY, inX])
+            {
+                if (inFromX < 0 || inFromY < 0 || inFromX >= columns || inFromY >= rows || !j.Open[inFromY, inFromX]
+                    || System.Math.Abs(inFromX - inX) + System.Math.Abs(inFromY - inY) != 1) return false;
+                j.Open[inY, inX] = true;
+                if (j.Cells[inY, inX] == JOURNEY_PHANTOM)
+                {
+                    j.Over = true;
+                    j.X = inFromX;
+                    j.Y = inFromY;
+                    s.Send(Answer("mm", "move", JOURNEY_PHANTOM.ToString(), inX.ToString(), inY.ToString(), inFromX.ToString(), inFromY.ToString(), JourneyWarnings(j, inX, inY).ToString(), "0"));
+                    return true;
+                }
+                var open = new List<int> { inY * columns + inX };
+                for (int i = 0; i < open.Count; i++)
+                {
+                    int cx = open[i] % columns, cy = open[i] / columns;
+                    if (JourneyWarnings(j, cx, cy) > 0 || j.Cells[cy, cx] != JOURNEY_EMPTY) continue;
+                    for (int y = cy - 1; y <= cy + 1; y++)
+                        for (int x = cx - 1; x <= cx + 1; x++)
+                            if (y >= 0 && x >= 0 && y < rows && x < columns && !j.Open[y, x])
+                            {
+                                j.Open[y, x] = true;
+                                open.Add(y * columns + x);
+                                opened.AddRange(new[] { x.ToString(), y.ToString(), JourneyWarnings(j, x, y).ToString(), j.Cells[y, x].ToString() });
+                            }
+                }
+            }
+            j.X = inX;
+            j.Y = inY;
+            int content = j.Cells[inY, inX], warnings = JourneyWarnings(j, inX, inY);
+            var reply = new List<string> { "move", content.ToString(), inX.ToString(), inY.ToString(), inX.ToString(), inY.ToString(), warnings.ToString(), (opened.Count / 4).ToString() };
+            reply.AddRange(opened);
+            s.Send(Answer("mm", reply.ToArray()));
+            if (content >= JOURNEY_TREASURE_SMALL)
+            {
+                j.Cells[inY, inX] = JOURNEY_EMPTY;
+                int gems = JOURNEY_TREASURE_GEMS[content - JOURNEY_TREASURE_SMALL];
+                s.Send(Answer("mm", "treasure", inX.ToString(), inY.ToString(), warnings.ToString(), content.ToString(), gems.ToString()));
+                s.Account.Gems += gems;
+                s.Send(Answer("cu", "0", s.Account.Gems.ToString()));
+            }
+            return true;
         }
     }
 }

@@ -5,6 +5,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+// The UI takes the frame's presses before the game's scripts read the frame's input (the touch
+// manager reads touches only once the UI's fall-through press has told it the world is touched).
+[DefaultExecutionOrder(-100)]
 public class UICamera : MonoBehaviour
 {
     /// <summary>State of one pointer (the mouse or a finger).</summary>

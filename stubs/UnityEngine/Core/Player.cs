@@ -231,9 +231,21 @@ namespace UnityEngine
             if (deadLive > 64 && deadLive > live.Count / 4) { live.RemoveAll(c => c.destroyed); deadLive = 0; }
             return live.ToArray();
         }
+        static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
+        // A script's DefaultExecutionOrder (0 without one).
+        static int Order(Component c)
+        {
+            int o;
+            if (!orders.TryGetValue(c.GetType(), out o))
+                orders[c.GetType()] = o = c.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+            return o;
+        }
+        // Scripts with a lower DefaultExecutionOrder run first; the others in the order they came.
         internal static void Broadcast(M m)
         {
-            foreach (var c in Live())
+            Component[] all = Live();
+            if (Array.Exists(all, c => Order(c) != 0)) all = all.OrderBy(Order).ToArray();
+            foreach (var c in all)
                 if (c.started && c.enabledCalled && !c.destroyed && Table(c.GetType())[(int)m] != null) Call(c, m);
         }
         // The frame is drawn: the scripts on each enabled camera's object hear OnPostRender.

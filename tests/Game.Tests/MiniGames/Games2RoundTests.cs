@@ -13,6 +13,7 @@ using MiniGames.MadLibs;
 using MiniGames.Match3;
 using MiniGames.MatchingCube;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.MiniGames
@@ -27,6 +28,7 @@ namespace Game.Tests.MiniGames
 		public new void Dispose()
 		{
 			AssetBundle.assetResolver = null;
+			Screens.ScreenWorld.Leave();
 			base.Dispose();
 		}
 
@@ -55,6 +57,38 @@ namespace Game.Tests.MiniGames
 				inSceneObjects(g);
 				Games3Scene.Fill(g, new Dictionary<Type, object> { { typeof(T), g } }, 4);
 			}, false, true, ActorManagers);
+		}
+
+		private int _gemsAtLaunch;
+
+		/// <summary>
+		/// The program as the start runs it (offline, in the hub), then the game launched as the
+		/// program launches it (SharedUtils.LoadMiniGame), its level made by the start's scene loader
+		/// (Start/Scenes.cs).
+		/// </summary>
+		private T Level<T>(string inMiniGameID) where T : MiniGameBase
+		{
+			Screens.ScreenWorld.Boot();
+			// The boot made scene Main itself (the start loads it from the splash, which marks it loaded).
+			typeof(LevelManager).GetProperty("mainSceneLoaded").SetValue(null, true);
+			_gemsAtLaunch = UserInfo.Me.Gems;
+			SharedUtils.LoadMiniGame(inMiniGameID);
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading && !CoreLoadingManager.IsLoading, 3000));
+			Player.Run(2);
+			return (T)MiniGameBase.baseInstance;
+		}
+
+		/// <summary>The gems the server has added to the account since the game was launched.</summary>
+		private int GemsSinceLaunch()
+		{
+			Player.Run(6);
+			return UserInfo.Me.Gems - _gemsAtLaunch;
+		}
+
+		/// <summary>The player taps the scene object of that name under inParent (the UI camera's click).</summary>
+		private static void Tap(Component inParent, string inName)
+		{
+			UICamera.Click(inParent.GetComponentsInChildren<Transform>(true).First(t => t.name == inName).gameObject);
 		}
 
 		#region FallingPhantoms
@@ -357,77 +391,76 @@ namespace Game.Tests.MiniGames
 
 		#region JourneysMineSweeper
 
-		private JourneysMineSweeperGameManager NewMineSweeper()
+		/// <summary>The journey from the start, its board dealt by the offline server.</summary>
+		private JourneysMineSweeperGameManager NewJourney()
 		{
-			return NewGame<JourneysMineSweeperGameManager>("90119", g =>
+			JourneysMineSweeperGameManager game = Level<JourneysMineSweeperGameManager>("90119");
+			Assert.True(Player.RunUntil(() => game.CanTouchTap(), 120));
+			return game;
+		}
+
+		/// <summary>A tap on the board's cell x, row y (the ground point the game's collider passes on).</summary>
+		private static void TapCell(JourneysMineSweeperGameManager inGame, int inX, int inY)
+		{
+			inGame.HandleTouchTap(new Vector3(inX, 0f, -inY));
+			Player.Run(3);
+		}
+
+		[Fact]
+		public void JourneysMineSweeperPaysEachTreasureWalkedOntoUntilAPhantomOrTheExitEndsTheWalk()
+		{
+			JourneysMineSweeperGameManager game = NewJourney();
+			int[,] open = (int[,])Games3Scene.GetField(game, "_revealedStatus");
+			Assert.Equal(new[] { 2, 5 }, new[] { open.GetLength(0), open.GetLength(1) });
+			Assert.Equal(4f, game._objExit.transform.localPosition.x);
+
+			// The player walks the fogged cells column by column, each from the open cell beside it.
+			for (int x = 2; x < 5 && game.CanTouchTap(); x++)
 			{
-				g.gameCamera = new GameObject("camera").AddComponent<Camera>();
-				g.uiManager = new GameObject("ui").AddComponent<JourneysMineSweeper_UI_Manager>();
-				g.uiManager.labelGems = new GameObject("gems").AddComponent<UILabel>();
-				g.input = g.gameObject.AddComponent<JourneysMineSweeperInputHandler>();
-				g._gameBoard = new GameObject("board");
-				g._objBoundaryRight = new GameObject("boundary");
-				g._objAvatar = Prefab("avatar");
-				g._objExit = new GameObject("exit");
-				g._objPhantom1 = Prefab("phantom");
-				g._objTreasureSmall = Prefab("small");
-				g._objTreasureMedium = Prefab("medium");
-				g._objTreasureLarge = Prefab("large");
-				g._objTapMarker = Prefab("marker");
-				g._objFog = new[] { Prefab("fog") };
-				g._objGroundcover = new[] { Prefab("cover") };
-				g._objWarning = new[] { Prefab("warn1"), Prefab("warn2") };
-			});
+				for (int y = 0; y < 2 && game.CanTouchTap(); y++)
+				{
+					TapCell(game, x, y);
+					Assert.True(game.CanTouchTap() || open[y, x] == 1);
+				}
+			}
+			Assert.Null(Player.LastException);
+
+			// A phantom ends the walk (the board holds one), or the exit is reached: taps go unanswered.
+			Assert.False(game.CanTouchTap());
+			GameObject phantom = game._gameBoard.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(o => o.name == "Phantom");
+			Assert.True(phantom != null || (int)Games3Scene.GetField(game, "_gameState") == 3);
+
+			// Each treasure walked onto was paid as the counter shows; the close button leaves.
+			Assert.Equal(int.Parse(game.uiManager.labelGems.text), GemsSinceLaunch());
+			game.uiManager.BtnClicked_Closed();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446" && !LevelManager.IsLoading, 300));
 		}
 
 		[Fact]
-		public void JourneysMineSweeperCollectsTreasureUntilAPhantomEndsTheWalk()
+		public void JourneysMineSweeperMovesOnlyNextToOpenCellsAndFlagsOnlyFog()
 		{
-			JourneysMineSweeperGameManager game = NewMineSweeper();
-			Assert.False(game.CanTouchTap());
+			JourneysMineSweeperGameManager game = NewJourney();
+			int[,] open = (int[,])Games3Scene.GetField(game, "_revealedStatus");
 
-			// The server builds a 2×5 board: the player at (0,0) sees one cell around him, the
-			// exit at (4,0) is shown, the rest is fog.
-			ServerSays("start", "5001", "1", "0", "0", "4", "0");
+			// Column 3 lies two cells from the open start area: a tap there asks nothing.
+			int row = open[0, 4] == 1 ? 0 : 1;
+			TapCell(game, 3, row);
 			Assert.True(game.CanTouchTap());
-			Assert.Equal(2.5f, game._objBoundaryRight.transform.localPosition.x);
+			Assert.Equal(0, open[row, 3]);
 
-			// A tap on the fogged cell (2,0) asks to move there from its revealed neighbour; taps
-			// wait for the answer.
-			game.HandleTouchTap(new Vector3(2f, 0f, 0f));
-			Assert.False(game.CanTouchTap());
-
-			// The server's answer: the cell holds a small treasure worth 25 gems, grabbed at once.
-			ServerSays("move", ((int)TreasureHuntTreasureTypes.TreasureType_Small).ToString(), "2", "0", "1", "0", "0", "0");
-			Assert.True(game.CanTouchTap());
-			ServerSays("treasure", "2", "0", "0", ((int)TreasureHuntTreasureTypes.TreasureType_Small).ToString(), "25");
-			Assert.Equal("25", game.uiManager.labelGems.text);
-
-			// The next fogged cell hides a phantom: the walk is over, taps are ignored.
-			game.HandleTouchTap(new Vector3(3f, 0f, 0f));
-			ServerSays("move", ((int)TreasureHuntCellEntities.EntityType_MapTreasurePhantom).ToString(), "3", "0", "2", "0", "0", "0");
-			Assert.False(game.CanTouchTap());
-			Assert.Equal("25", game.uiManager.labelGems.text);
-		}
-
-		[Fact]
-		public void JourneysMineSweeperRefusedMoveUnlocksTapsAndFlagsToggleOnFog()
-		{
-			JourneysMineSweeperGameManager game = NewMineSweeper();
-			ServerSays("start", "5001", "1", "0", "0", "4", "0");
-
-			// A flag only goes on fog, and a second hold takes it off again.
-			game.HandleTouchTapHold(new Vector3(3f, 0f, -1f));
+			// A hold flags that fogged cell, a second takes the flag off; an open cell takes none.
+			game.HandleTouchTapHold(new Vector3(3f, 0f, -row));
 			Assert.Contains(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
-			game.HandleTouchTapHold(new Vector3(3f, 0f, -1f));
+			game.HandleTouchTapHold(new Vector3(3f, 0f, -row));
 			Player.Step();
 			Assert.DoesNotContain(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
+			game.HandleTouchTapHold(new Vector3(1f, 0f, 0f));
+			Assert.DoesNotContain(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
 
-			// A revealed cell right beside the player is a direct move; a refused move ("0")
-			// unlocks the taps.
-			game.HandleTouchTap(new Vector3(1f, 0f, -1f));
-			Assert.False(game.CanTouchTap());
-			ServerSays("move", "0");
+			// A flagged fogged cell is not walked into.
+			game.HandleTouchTapHold(new Vector3(2f, 0f, 0f));
+			TapCell(game, 2, 0);
+			Assert.Equal(0, open[0, 2]);
 			Assert.True(game.CanTouchTap());
 		}
 
@@ -591,75 +624,38 @@ namespace Game.Tests.MiniGames
 
 		#region HotCocoaMachine
 
-		private static GameObject[] Objects(string inName, int inCount)
-		{
-			return Enumerable.Range(0, inCount).Select(i => Prefab(inName + i)).ToArray();
-		}
-
-		private static HCMCup NewCup(string inName)
-		{
-			HCMCup cup = new GameObject(inName).AddComponent<HCMCup>();
-			cup.cups = new[] { new HCMCup.Cup { cupColors = Objects("mug", 2) }, new HCMCup.Cup { cupColors = Objects("tall", 2) } };
-			return cup;
-		}
-
 		[Fact]
 		public void HotCocoaMachineLaunchedFromTheTownSavesTheFiveChoicesAsTheKeepsakeEmoteAndGoesBack()
 		{
-			HCMGameManager game = NewGame<HCMGameManager>("90118", g =>
-			{
-				g.selectedCup = NewCup("selected");
-				g.cupSelector = new GameObject("cupTray").AddComponent<HCMCupSelector>();
-				g.cupSelector.cups = new[] { NewCup("cup0"), NewCup("cup1") };
-				g.cocoaSelector = new GameObject("cocoa").AddComponent<HCMCocoaSelector>();
-				g.toppingSelector1 = new GameObject("topping1").AddComponent<HCMPrimaryToppingSelector>();
-				g.toppingSelector2 = new GameObject("topping2").AddComponent<HCMSecondaryToppingSelector>();
-				g.pourEffect = new GameObject("pour").AddComponent<HCMPourEffect>();
-				g.pourEffect.pourEffects = Objects("pour", 3);
-				g.temperatureHotEffect = Prefab("hot");
-				g.temperatureWarmEffect = Prefab("warm");
-				g.topping1EffectCream = Prefab("cream");
-				g.topping1EffectMarshmallows = Prefab("marsh");
-				g.cocoaSelections = Objects("cocoa", 3);
-				g.lever = new GameObject("lever").AddComponent<HCMLever>();
-				g.lever.animator = g.lever.gameObject.AddComponent<Animator>();
-				g.steamTemperatureFX = new GameObject("steam").AddComponent<ParticleSystem>();
-				g.cocoaMachineAnimator = new GameObject("machine").AddComponent<Animator>();
-				g.liquidAnimator = new GameObject("liquid").AddComponent<Animator>();
-				g.toppings2Parent = Prefab("toppings2");
-				g.finalSelectionTween = new GameObject("final").AddComponent<TweenPosition>();
-				g.enjoyText = Prefab("enjoy");
-				g.closeButton = new GameObject("close");
-				g.secondaryToppingsCream = Objects("creamTop", 6);
-				g.secondaryToppingsMarshmallows = Objects("marshTop", 6);
-			}, false, true);
+			HCMGameManager game = Level<HCMGameManager>("90118");
 			Assert.Equal("91118", RoomManager.instance.CurrentLevelDef.defID);
 			Player.RunSeconds(1f);
 
 			// The tall cup (1), then its second colour (1): emote index 1 × 2 colours + 1 = 3.
-			game.cupSelector.Selected(1, 0);
-			game.cupSelector.Selected(1, 1);
+			UICamera.Click(game.cupSelector.cups[1].gameObject);
+			game.cupSelector.OnSwapColorClicked();
+			game.cupSelector.OnSelectColorClicked();
 			Assert.True(game.selectedCup.cups[1].cupColors[1].activeSelf);
 			Player.RunSeconds(2.5f);
 
 			// Dark cocoa, poured hot (the lever stays up).
-			game.cocoaSelector.Selected(HCMCocoaSelector.CocoaType.DarkBrown);
+			Tap(game.cocoaSelector, "DarkBrown");
 			Player.RunSeconds(3.5f);
 			Assert.True(game.temperatureHotEffect.activeSelf);
 			Assert.True(game.pourEffect.pourEffects[1].activeSelf);
 
 			// Marshmallows, then chocolate chips: a secondary topping is stored per primary,
 			// chips (2) on marshmallows is 2 × 2 + 1 = 5.
-			game.toppingSelector1.Selected(HCMPrimaryToppingSelector.PrimaryToppingType.Marshmallow);
+			Tap(game.toppingSelector1, "Marshmallow");
 			Player.Step();
-			game.toppingSelector2.Selected(HCMSecondaryToppingSelector.SecondaryToppingType.ChocolateChips);
+			Tap(game.toppingSelector2, "ChocolateChips");
 			Player.RunSeconds(0.5f);
 
 			Assert.True(game.secondaryToppingsMarshmallows[2].activeSelf);
 			Assert.Equal("3578", UserInfo.Me.PendingPersistentEmoteDefId);
 			int expected = SharedUtils.GetIntFromPersistentEmoteIndices(new[] { 3, 1, 1, 5, 0 });
 			Assert.Equal(expected.ToString(), UserInfo.Me.PendingPersistentEmoteData);
-			Assert.Equal(0, GemsEarned());
+			Assert.Equal(0, GemsSinceLaunch());
 
 			// The game then leaves for the level the player came from.
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446", 300));

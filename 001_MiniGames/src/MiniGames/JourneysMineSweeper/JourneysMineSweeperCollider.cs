@@ -4,10 +4,13 @@ namespace MiniGames.JourneysMineSweeper
 {
 	/// <summary>
 	/// The play area's touch receiver (its Touchable passes the touch steps here): a tap asks the
-	/// game to move there, a hold toggles a flag, a drag scrolls the board.
+	/// game to move there, a hold (once it has lasted HOLD_SECONDS; the touch manager passes the
+	/// hold every frame) toggles a flag, a drag scrolls the board.
 	/// </summary>
 	public class JourneysMineSweeperCollider : MonoBehaviour
 	{
+		private const float HOLD_SECONDS = 0.5f;
+
 		private JourneysMineSweeperGameManager _game;
 
 		private void Start()
@@ -25,7 +28,8 @@ namespace MiniGames.JourneysMineSweeper
 		public void TouchHold(Touchable inTouchable)
 		{
 			Vector3 point;
-			if (_game != null && _game.CanTouchTap() && GroundPoint(inTouchable.startTouchPos, out point))
+			if (_game != null && _game.CanTouchTap() && inTouchable.downTime >= HOLD_SECONDS && inTouchable.downTime - Time.deltaTime < HOLD_SECONDS
+				&& GroundPoint(inTouchable.startTouchPos, out point))
 				_game.HandleTouchTapHold(point);
 		}
 

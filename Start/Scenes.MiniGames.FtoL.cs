@@ -1,0 +1,321 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using MiniGames.FallingPhantoms;
+using MiniGames.FingerDodge;
+using MiniGames.HotCocoaMachine;
+using MiniGames.JourneysMineSweeper;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The levels of the minigames FallingPhantoms to LongShot (issue 29): each game's own scene part
+	/// (see Scenes.MiniGames.cs for the order a minigame level is built in). Blank art; real objects
+	/// where the code reads them.
+	/// </summary>
+	public static partial class Scenes
+	{
+		static partial void AddMiniGameScenesFtoL(Dictionary<string, Action<GameObject, Component>> ioScenes)
+		{
+			ioScenes.Add("MG_FallingPhantoms", FallingPhantomsScene);
+			ioScenes.Add("MG_FingerDodge", FingerDodgeScene);
+			ioScenes.Add("MG_HotCocoaMachine", HotCocoaMachineScene);
+			ioScenes.Add("MG_JourneysMineSweeper", JourneysMineSweeperScene);
+		}
+
+		/// <summary>A scene reference the game keeps in a private serialized field (of its class or a base).</summary>
+		private static void SetSceneField(object inTarget, string inField, object inValue)
+		{
+			for (Type t = inTarget.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(inField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					f.SetValue(inTarget, inValue);
+					return;
+				}
+			}
+			throw new ArgumentException("no field " + inField);
+		}
+
+		/// <summary>A blank material renderer on a new child.</summary>
+		private static T Painted<T>(GameObject inParent, string inName) where T : Renderer
+		{
+			T r = NewChild<T>(inParent, inName);
+			r.material = new Material(Shader.Find("Unlit/Texture"));
+			return r;
+		}
+
+		/// <summary>
+		/// The game's camera looking at the play field from -10 along z (orthographic, 12 high) and
+		/// the field's touch area at z 0 (layer TouchCollision) that the input casts at.
+		/// </summary>
+		private static Camera GameCamera(GameObject inRoot, Vector3 inTouchSize)
+		{
+			Camera cam = NewChild<Camera>(inRoot, "GameCamera");
+			cam.orthographic = true;
+			cam.orthographicSize = 6f;
+			cam.transform.position = new Vector3(0f, 4f, -10f);
+			BoxCollider touch = NewChild<BoxCollider>(inRoot, "TouchArea");
+			touch.gameObject.layer = LayerMask.NameToLayer("TouchCollision");
+			touch.size = inTouchSize;
+			return cam;
+		}
+
+		/// <summary>
+		/// FallingPhantoms: the camera and the ground's touch area; the ground (tag Ground) the
+		/// phantoms die on; the clock (its hand, face and warning colours); the bonus gem bags at
+		/// either side; the phantom pool, made from the phantom prefab (its capsule and body, the
+		/// graphics under PhantomFP, a fire trail) and an explosion effect.
+		/// </summary>
+		private static void FallingPhantomsScene(GameObject inRoot, Component inManager)
+		{
+			FallingPhantomsGameManager game = (FallingPhantomsGameManager)inManager;
+			game.gameCamera = GameCamera(inRoot, new Vector3(24f, 12f, 0.1f));
+			game.gemRewards = new int[8];
+			BoxCollider ground = NewChild<BoxCollider>(inRoot, "Ground");
+			ground.tag = "Ground";
+			ground.isTrigger = true;
+			ground.size = new Vector3(40f, 1f, 4f);
+			ground.transform.position = new Vector3(0f, -1.5f, 0f);
+			game.clock = NewChild<FallingPhantomsClock>(inRoot, "Clock");
+			game.clock.warningColorChange = new Gradient();
+			game.clock.clockRenderer = Painted<MeshRenderer>(game.clock.gameObject, "Face");
+			game.bonusGemManager = NewChild<FallingPhantomsBonusGems>(inRoot, "BonusGems");
+			game.bonusGemManager.bonusGemLeft = NewChild(inRoot, "BonusGemLeft");
+			game.bonusGemManager.bonusGemLeft.transform.position = new Vector3(-9f, 0f, 0f);
+			game.bonusGemManager.bonusGemRight = NewChild(inRoot, "BonusGemRight");
+			game.bonusGemManager.bonusGemRight.transform.position = new Vector3(9f, 0f, 0f);
+			FallingPhantomsPool pool = NewChild<FallingPhantomsPool>(inRoot, "Pool");
+			pool.PreMadePool = new GameObject[0];
+			pool.createIfPoolEmpty = true;
+			GameObject phantom = Prefabs.NewPrefab("FallingPhantom");
+			phantom.AddComponent<CapsuleCollider>().isTrigger = true;
+			phantom.AddComponent<Rigidbody>().useGravity = false;
+			FallingPhantom fp = phantom.AddComponent<FallingPhantom>();
+			GameObject gfx = NewChild(phantom, "PhantomFP");
+			SetSceneField(fp, "skinnedPhantomGFX", NewChild<SkinnedMeshRenderer>(gfx, "Body"));
+			SetSceneField(fp, "skinnedPhantomDepthPrePass", NewChild<SkinnedMeshRenderer>(gfx, "Depth"));
+			fp.phantomTrailFX = new[] { NewChild<ParticleSystem>(phantom, "Trail").gameObject };
+			pool.phantomPrefab = phantom;
+			pool.phantomExplodeFXPrefab = Prefabs.NewPrefab("PhantomExplode");
+			pool.phantomExplodeFXPrefab.AddComponent<ParticleSystem>();
+		}
+	
+		/// <summary>A goal line prefab of FingerDodge: its label and its effects.</summary>
+		private static GameObject FingerDodgeLine(string inName, bool inPersonalBest)
+		{
+			GameObject prefab = Prefabs.NewPrefab(inName);
+			FingerDodgeGoalLine line = prefab.AddComponent<FingerDodgeGoalLine>();
+			line.distanceGoalLabel = NewChild<UILabel>(prefab, "Label");
+			line.lineObjectFX = NewChild(prefab, "LineFX");
+			line.goalCompleteFX = NewChild(prefab, "CompleteFX");
+			line.goalCompleteFX.SetActive(false);
+			line.fxDuration = 1f;
+			line.isPersonalBest = inPersonalBest;
+			return prefab;
+		}
+
+		/// <summary>
+		/// FingerDodge: the touch area in front of the UI camera (the finger's press, drag and lift);
+		/// the player's mark (tag Player, its trigger circle) inside the level scroller, which climbs
+		/// at the level's speed with the camera following it; the obstacle spawner, its one level of
+		/// 4-high patterns (a phantom on the left, a gem in the middle) and its goal lines; the ground
+		/// tiles; the fade and the game-over text, whose tweens end in the game's FaderFinished and
+		/// GameOverTextFinished.
+		/// </summary>
+		private static void FingerDodgeScene(GameObject inRoot, Component inManager)
+		{
+			FingerDodgeGameManager game = (FingerDodgeGameManager)inManager;
+			FingerDodgeLevelScroller scroller = NewChild<FingerDodgeLevelScroller>(inRoot, "LevelScroller");
+			FingerDodgePlayer player = NewChild<FingerDodgePlayer>(scroller.gameObject, "Player");
+			player.tag = "Player";
+			player.trail = NewChild(player.gameObject, "Trail");
+			player.gameObject.AddComponent<CircleCollider2D>().radius = 0.3f;
+			player.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+			FingerDodgeCameraFollow follow = NewChild<FingerDodgeCameraFollow>(inRoot, "GameCamera");
+			follow.gameCam = follow.gameObject.AddComponent<Camera>();
+			follow.target = scroller.transform;
+			follow.camStartPos = new Vector3(0f, 0f, -10f);
+			follow.cameraZoom = -10f;
+			follow.anchorList = new UIAnchor[0];
+			follow.transform.position = follow.camStartPos;
+
+			game.touchControls = NewChild(inRoot, "TouchControls");
+			game.touchControls.transform.position = new Vector3(0f, 0f, 5f);
+			game.touchControls.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 0.1f);
+			FingerDodgeTouchHandler touch = game.touchControls.AddComponent<FingerDodgeTouchHandler>();
+			touch.player = player.transform;
+			touch.playerCam = follow.gameCam;
+
+			FingerDodgeObjectSpawner spawner = NewChild<FingerDodgeObjectSpawner>(scroller.transform.parent.gameObject, "ObjectSpawner");
+			spawner.lineGoal = FingerDodgeLine("LineGoal", false);
+			spawner.lineHighScore = FingerDodgeLine("LineHighScore", true);
+			spawner.lineSessionScore = FingerDodgeLine("LineSessionScore", true);
+			spawner.spawnStartY = 6f;
+			spawner.spawnYGap = 2f;
+			spawner.spawnBufferY = 10f;
+			GameObject tile = Prefabs.NewPrefab("Pattern");
+			ObjectPatternSpawner pattern = tile.AddComponent<ObjectPatternSpawner>();
+			pattern.patternObjects = tile.AddComponent<PatternObjects>();
+			pattern.patternObjects.gridObjectList = new GridObjectTypeList();
+			pattern.patternObjects.gridObjectList.Add(new GridObjectType());
+			GameObject phantom = NewChild(tile, "Phantom");
+			phantom.transform.localPosition = new Vector3(-3f, 0f, 0f);
+			phantom.AddComponent<BoxCollider2D>().isTrigger = true;
+			FingerDodgePickUp gem = NewChild<FingerDodgePickUp>(tile, "Gem");
+			gem.worth = 1;
+			gem.GemFX = NewChild(gem.gameObject, "GemFX");
+			gem.GemFX.SetActive(false);
+			gem.GemModel = NewChild(gem.gameObject, "GemModel");
+			gem.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+			spawner.spawnList = new List<ObjectSet> { new ObjectSet { levelScrollSpeed = 2f, distanceThreshold = 50f, bonusGems = 5, spawnTiles = new List<GameObject> { tile } } };
+			spawner.spawnTestList = new List<ObjectSet>();
+			spawner.endLevelSpeedIncrement = 0.5f;
+			FingerDodgeLevelSpawner ground = NewChild<FingerDodgeLevelSpawner>(inRoot, "TerrainSpawner");
+			ground.terrainTypes = new List<GameObject> { Prefabs.NewPrefab("Ground") };
+			ground.terrainElements = new List<GameObject>();
+			ground.groundTileHeight = 10f;
+
+			game.uiController = NewChild<FingerDodgeUIController>(inRoot, "UIController");
+			game.uiController.tweenFade = game.uiController.gameObject.AddComponent<TweenAlpha>();
+			game.uiController.tweenFade.duration = 0.5f;
+			game.uiController.tweenFade.enabled = false;
+			game.uiController.tweenFade.onFinished.Add(new EventDelegate(game, "FaderFinished"));
+			game.gameOverPopUpText = NewChild(inRoot, "GameOverText");
+			game.gameOverPopUpText.SetActive(false);
+			TweenScale gameOver = game.gameOverPopUpText.AddComponent<TweenScale>();
+			gameOver.duration = 1.5f;
+			gameOver.onFinished.Add(new EventDelegate(game, "GameOverTextFinished"));
+		}
+	
+		/// <summary>A cup of the hot cocoa machine: two cup types in two colours each, each colour a painted model.</summary>
+		private static HCMCup HotCocoaCup(GameObject inParent, string inName)
+		{
+			HCMCup cup = NewChild<HCMCup>(inParent, inName);
+			cup.cups = new HCMCup.Cup[2];
+			for (int type = 0; type < 2; type++)
+			{
+				cup.cups[type] = new HCMCup.Cup { cupColors = new GameObject[2] };
+				for (int color = 0; color < 2; color++)
+				{
+					cup.cups[type].cupColors[color] = Painted<MeshRenderer>(cup.gameObject, "Cup" + type + "Color" + color).gameObject;
+				}
+			}
+			return cup;
+		}
+
+		/// <summary>A choice the player taps (its highlight and the collider the UI camera hits), named after its type.</summary>
+		private static T HotCocoaChoice<T>(GameObject inParent, string inName) where T : HCMSelectHiglight
+		{
+			T choice = NewChild<T>(inParent, inName);
+			choice.gameObject.AddComponent<BoxCollider>();
+			choice.highlight = NewChild(choice.gameObject, "Highlight");
+			return choice;
+		}
+
+		/// <summary>
+		/// The hot cocoa machine: the cup tray (two cups the player taps, then the cup's colour);
+		/// the drinks, the primary and the secondary toppings to tap, each a choice named after its
+		/// type; the temperature lever, dragged up or down; the cup being made, the pour, the
+		/// machine's lights (main light, cup light, beats) and the toppings shown on the cup.
+		/// </summary>
+		private static void HotCocoaMachineScene(GameObject inRoot, Component inManager)
+		{
+			HCMGameManager game = (HCMGameManager)inManager;
+			game.selectedCup = HotCocoaCup(inRoot, "SelectedCup");
+			game.cupSelector = NewChild<HCMCupSelector>(inRoot, "CupTray");
+			game.cupSelector.cups = new HCMCup[2];
+			for (int i = 0; i < 2; i++)
+			{
+				game.cupSelector.cups[i] = HotCocoaCup(game.cupSelector.gameObject, "Cup" + i);
+				game.cupSelector.cups[i].gameObject.AddComponent<HCMSelectHighlightCup>();
+				game.cupSelector.cups[i].gameObject.AddComponent<BoxCollider>();
+			}
+			game.cocoaSelector = NewChild<HCMCocoaSelector>(inRoot, "Cocoa");
+			foreach (HCMCocoaSelector.CocoaType type in Enum.GetValues(typeof(HCMCocoaSelector.CocoaType)))
+			{
+				HotCocoaChoice<HCMSelectHiglightCocoa>(game.cocoaSelector.gameObject, type.ToString()).cocoaType = type;
+			}
+			game.toppingSelector1 = NewChild<HCMPrimaryToppingSelector>(inRoot, "Toppings1");
+			foreach (HCMPrimaryToppingSelector.PrimaryToppingType type in Enum.GetValues(typeof(HCMPrimaryToppingSelector.PrimaryToppingType)))
+			{
+				HotCocoaChoice<HCMSelectHiglightPrimaryTopping>(game.toppingSelector1.gameObject, type.ToString()).toppingType = type;
+			}
+			game.toppingSelector2 = NewChild<HCMSecondaryToppingSelector>(inRoot, "Toppings2");
+			foreach (HCMSecondaryToppingSelector.SecondaryToppingType type in Enum.GetValues(typeof(HCMSecondaryToppingSelector.SecondaryToppingType)))
+			{
+				HotCocoaChoice<HCMSelectHiglightSecondaryTopping>(game.toppingSelector2.gameObject, type.ToString()).toppingType = type;
+			}
+			game.cocoaSelector.show = false;
+			game.toppingSelector1.show = false;
+			game.toppingSelector2.show = false;
+			game.lever = NewChild<HCMLever>(inRoot, "Lever");
+			game.lever.animator = game.lever.gameObject.AddComponent<Animator>();
+			game.lever.gameObject.AddComponent<BoxCollider>();
+			game.pourEffect = NewChild<HCMPourEffect>(inRoot, "Pour");
+			game.pourEffect.pourEffects = new GameObject[3];
+			game.cocoaSelections = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+			{
+				game.pourEffect.pourEffects[i] = NewChild(game.pourEffect.gameObject, "Pour" + i);
+				game.cocoaSelections[i] = NewChild(inRoot, "CocoaSelection" + i);
+			}
+			game.secondaryToppingsCream = new GameObject[6];
+			game.secondaryToppingsMarshmallows = new GameObject[6];
+			game.toppings2Parent = NewChild(inRoot, "Toppings2OnCup");
+			for (int i = 0; i < 6; i++)
+			{
+				game.secondaryToppingsCream[i] = NewChild(game.toppings2Parent, "OnCream" + i);
+				game.secondaryToppingsMarshmallows[i] = NewChild(game.toppings2Parent, "OnMarshmallows" + i);
+			}
+			game.machineLights = NewChild<HCMLights>(inRoot, "Lights");
+			game.machineLights.mainLight = Painted<MeshRenderer>(game.machineLights.gameObject, "MainLight");
+			game.machineLights.lightOnCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			game.machineLights.sequenceBeats = new[] { 0.25f, 0.25f, 0.25f, 0.25f };
+			game.machineLights.selectedCup = game.selectedCup;
+			game.machineLights.lever = game.lever;
+			game.steamWorkingFX = NewChild<ParticleSystem>(inRoot, "SteamWorking");
+			game.steamTemperatureFX = NewChild<ParticleSystem>(inRoot, "SteamTemperature");
+		}
+	
+		/// <summary>
+		/// The journey (JourneysMineSweeper): the camera looking down on the board (cell x, row y at
+		/// x, 0, -y; orthographic, 3 cells half-height, centred on cell 2 between rows 0 and 1);
+		/// the board's ground (layer TouchCollision, which the UI camera passes by), whose touchable (World layer) passes taps, holds and drags to the
+		/// game's collider; the avatar, exit and right boundary; the prefabs the board is built
+		/// from (fog, tap marker, phantom, three treasures, ground cover, two warnings).
+		/// </summary>
+		private static void JourneysMineSweeperScene(GameObject inRoot, Component inManager)
+		{
+			JourneysMineSweeperGameManager game = (JourneysMineSweeperGameManager)inManager;
+			game.gameCamera = NewChild<Camera>(inRoot, "GameCamera");
+			game.gameCamera.orthographic = true;
+			game.gameCamera.orthographicSize = 3f;
+			game.gameCamera.transform.localPosition = new Vector3(2f, 10f, -0.5f);
+			game.gameCamera.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+			game._gameBoard = NewChild(inRoot, "Board");
+			game.inputCollider = NewChild<JourneysMineSweeperCollider>(game._gameBoard, "Ground");
+			game.inputCollider.gameObject.layer = LayerMask.NameToLayer("TouchCollision");
+			BoxCollider ground = game.inputCollider.gameObject.AddComponent<BoxCollider>();
+			ground.center = new Vector3(10f, 0f, -10f);
+			ground.size = new Vector3(40f, 0.1f, 40f);
+			Touchable touch = game.inputCollider.gameObject.AddComponent<Touchable>();
+			touch.UsesTouchLayerID = "34330";
+			touch.customCamera = game.gameCamera;
+			game.input = game.gameObject.AddComponent<JourneysMineSweeperInputHandler>();
+			game._objBoundaryRight = NewChild(game._gameBoard, "BoundaryRight");
+			game._objExit = NewChild(game._gameBoard, "Exit");
+			game._objAvatar = Prefabs.NewPrefab("JourneyAvatar");
+			game._objPhantom1 = Prefabs.NewPrefab("JourneyPhantom");
+			game._objTreasureSmall = Prefabs.NewPrefab("JourneyTreasureSmall");
+			game._objTreasureMedium = Prefabs.NewPrefab("JourneyTreasureMedium");
+			game._objTreasureLarge = Prefabs.NewPrefab("JourneyTreasureLarge");
+			game._objTapMarker = Prefabs.NewPrefab("JourneyMarker");
+			game._objFog = new[] { Prefabs.NewPrefab("JourneyFog") };
+			game._objGroundcover = new[] { Prefabs.NewPrefab("JourneyGroundCover") };
+			game._objWarning = new[] { Prefabs.NewPrefab("JourneyWarning1"), Prefabs.NewPrefab("JourneyWarning2") };
+		}
+	}
+}
