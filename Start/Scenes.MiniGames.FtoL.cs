@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using MiniGames;
 using MiniGames.FallingPhantoms;
 using MiniGames.FingerDodge;
+using MiniGames.HorseRace;
 using MiniGames.HotCocoaMachine;
 using MiniGames.JourneysMineSweeper;
 using UnityEngine;
@@ -20,6 +22,7 @@ namespace GameStart
 		{
 			ioScenes.Add("MG_FallingPhantoms", FallingPhantomsScene);
 			ioScenes.Add("MG_FingerDodge", FingerDodgeScene);
+			ioScenes.Add("MG_HorseRace", HorseRaceScene);
 			ioScenes.Add("MG_HotCocoaMachine", HotCocoaMachineScene);
 			ioScenes.Add("MG_JourneysMineSweeper", JourneysMineSweeperScene);
 		}
@@ -316,6 +319,48 @@ namespace GameStart
 			game._objFog = new[] { Prefabs.NewPrefab("JourneyFog") };
 			game._objGroundcover = new[] { Prefabs.NewPrefab("JourneyGroundCover") };
 			game._objWarning = new[] { Prefabs.NewPrefab("JourneyWarning1"), Prefabs.NewPrefab("JourneyWarning2") };
+		}
+	
+		/// <summary>A child a count, each one further along z (named after the parent, numbered).</summary>
+		private static GameObject WithChildren(GameObject inParent, string inName, int inCount, Action<GameObject> inEachChild = null)
+		{
+			GameObject parent = NewChild(inParent, inName);
+			for (int i = 0; i < inCount; i++)
+			{
+				GameObject child = NewChild(parent, inName + i);
+				child.transform.localPosition = new Vector3(0f, 0f, i);
+				if (inEachChild != null)
+				{
+					inEachChild(child);
+				}
+			}
+			return parent;
+		}
+
+		/// <summary>
+		/// The horse race: the hurdle prefabs (three kinds in six looks, each with its collider),
+		/// the six lanes and their progress markers (three parts each), the boost effect, the start
+		/// arrows and the results panel with its fun fact.
+		/// </summary>
+		private static void HorseRaceScene(GameObject inRoot, Component inManager)
+		{
+			HorseRaceGameManager game = (HorseRaceGameManager)inManager;
+			game.HurdlePrefabs = WithChildren(inRoot, "Hurdles", 18, h => NewChild<BoxCollider>(h, "Collider"));
+			game.playerPositions = WithChildren(inRoot, "Lanes", 6);
+			game.progressBar = WithChildren(inRoot, "Progress", 6, m =>
+			{
+				for (int i = 0; i < 3; i++)
+				{
+					NewChild(m, "Part" + i);
+				}
+			});
+			game.boost = Prefabs.NewPrefab("Boost");
+			NewChild<TweenColor>(game.boost, "Glow");
+			game.startArrows = NewChild(NewChild(inRoot, "StartArrowsHolder"), "StartArrows");
+			game.uiManager = NewChild<HorseRaceUIManager>(inRoot, "UI");
+			game.uiManager.group_roundResults = WithChildren(game.uiManager.gameObject, "Results", 3);
+			MiniGameFactUI facts = game.uiManager.group_roundResults.transform.GetChild(2).gameObject.AddComponent<MiniGameFactUI>();
+			facts.factImage = NewChild<UITexture>(facts.gameObject, "FactImage");
 		}
 	}
 }

@@ -54,6 +54,26 @@ public partial class FakeServerManager
 		}
 	}
 
+	/// <summary>The four colour ids of a clothing item's colour set (its first when none was chosen), "-1" where it has none.</summary>
+	private static string[] ClothingColors(string inDefID, string inColorIndex)
+	{
+		string[] colors = { "-1", "-1", "-1", "-1" };
+		AvatarAccessoryDef def = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(inDefID, true);
+		int index;
+		if (!int.TryParse(inColorIndex, out index) || index < 0)
+		{
+			index = 0;
+		}
+		if (def != null && index < def.colorDefIDs.Count)
+		{
+			for (int i = 0; i < colors.Length && i < def.colorDefIDs[index].Count; i++)
+			{
+				colors[i] = def.colorDefIDs[index][i];
+			}
+		}
+		return colors;
+	}
+
 	/// <summary>
 	/// After the login: the account's clothing (ii), den items (dil) and den music (dml) from the
 	/// save, as the server sends them.
@@ -70,8 +90,10 @@ public partial class FakeServerManager
 			switch ((string)items[k]["kind"])
 			{
 				case "clothing":
-					// def, inv id, four colours, the avatars wearing it
-					clothing.AddRange(new[] { defId, invId, "-1", "-1", "-1", "-1", items[k].Keys.Contains("wornBy") ? (string)items[k]["wornBy"] : string.Empty });
+					// def, inv id, four colours (the colour set bought), the avatars wearing it
+					clothing.AddRange(new[] { defId, invId });
+					clothing.AddRange(ClothingColors(defId, items[k].Keys.Contains("color") ? (string)items[k]["color"] : null));
+					clothing.Add(items[k].Keys.Contains("wornBy") ? (string)items[k]["wornBy"] : string.Empty);
 					break;
 				case "denItem":
 					// inv id, def, placed, four colours

@@ -21,12 +21,18 @@ namespace GameServerStandIn
             return outfits;
         }
 
-        /// <summary>"ii": the account's clothing (def, inv id, four colours, the avatars wearing it joined with '|'); "iol": the saved outfits, each a count and its ids.</summary>
+        /// <summary>"ii": the account's clothing (def, inv id, its four colours, the avatars wearing it joined with '|'); "iol": the saved outfits, each a count and its ids.</summary>
         void PushClothing(Session s)
         {
             var items = Hold(s.Account).Items.Where(x => x.Kind == "clothing").ToList();
             var ii = new List<string> { items.Count.ToString() };
-            foreach (Item item in items) ii.AddRange(new[] { item.DefId, item.InvId.ToString(), "-1", "-1", "-1", "-1", string.Join("|", item.WornBy) });
+            foreach (Item item in items)
+            {
+                // its colours: the first colour set of the chart's ColorList ("-1" where it has none)
+                var row = Row("AvatarAccessoryChartData", item.DefId);
+                var colors = (row != null && row.ContainsKey("ColorList") ? row["ColorList"].Split('|')[0].Split(',') : new string[0]).Concat(Enumerable.Repeat("-1", 4)).Take(4);
+                ii.AddRange(new[] { item.DefId, item.InvId.ToString() }.Concat(colors).Concat(new[] { string.Join("|", item.WornBy) }));
+            }
             s.Send(Answer("ii", ii.ToArray()));
             List<string> outfits = Outfits(s.Account);
             var iol = new List<string> { outfits.Count.ToString() };

@@ -124,7 +124,8 @@ namespace GameServerStandIn
             for (int i = 1; i < lines.Length; i++)
             {
                 if (lines[i].Trim().Length == 0) continue;
-                string[] cells = lines[i].Split(',');
+                // a quoted cell may hold commas
+                string[] cells = System.Text.RegularExpressions.Regex.Split(lines[i], ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)").Select(c => c.Trim().Trim('"')).ToArray();
                 var row = new Dictionary<string, string>();
                 for (int c = 0; c < header.Length && c < cells.Length; c++) row[header[c].Trim()] = cells[c].Trim();
                 if (row.ContainsKey("DefID") && row.ContainsKey("Name")) yield return row;

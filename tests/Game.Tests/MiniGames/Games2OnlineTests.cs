@@ -20,12 +20,12 @@ namespace Game.Tests.MiniGames
 
 		public Games2OnlineTests()
 		{
-			_server = StartClean();
+			_server = Screens.ScreenWorld.BootOnline("rider");
 		}
 
 		public void Dispose()
 		{
-			AssetBundle.assetResolver = null;
+			Screens.ScreenWorld.Leave();
 			if (RealServerManager.instance != null)
 				RealServerManager.instance.Disconnect();
 			_server.Dispose();
@@ -34,44 +34,12 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void HorseRaceOnTheServerStandInRunsTheRaceAndPaysThePlace()
 		{
-			HorseRaceGameManager game = null;
-			string gameScene = RoomManager.FindLevelDef(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID("90116").levelRef).UnityLevelName;
-			SceneManager.SceneLoader = inScene =>
-			{
-				GameObject root = new GameObject(inScene);
-				if (inScene != gameScene)
-				{
-					root.AddComponent<LevelBase>();
-					return;
-				}
-				root.SetActive(false);
-				root.AddComponent<LevelBase>();
-				game = root.AddComponent<HorseRaceGameManager>();
-				game.miniGameID = "90116";
-				Games2RoundTests.HorseRaceScene(game);
-				Games3Scene.Fill(game, new Dictionary<Type, object> { { typeof(HorseRaceGameManager), game } }, 4);
-				root.SetActive(true);
-			};
-			GameObject managers = new GameObject("managers");
-			managers.AddComponent<GlobalSettingsManager>();
-			managers.AddComponent<NetworkManager>();
-			managers.AddComponent<RealServerManager>();
-			managers.AddComponent<FakeServerManager>();
-			managers.AddComponent<AccountListManager>();
-			managers.AddComponent<RoomManager>();
-			Player.Run(3);
-			Games2RoundTests.ActorManagers();
-
-			// The rider logs in and starts the race: the stand-in seats the rider in lane 0, the AI
-			// riders in the others.
-			_server.CreateAccount("rider", "secret");
-			LoginStatus? status = null;
-			CoreMessageManager.AddListener("OnLogin", m => status = m.GetParam<LoginStatus>("status"));
-			NetworkManager.Login("rider", "secret");
-			Assert.True(RunUntil(() => status == LoginStatus.Success));
-			MinigameXtHandler.Init();
+			// The rider, logged in from the start, starts the race: the stand-in seats the rider in
+			// lane 0, the AI riders in the others.
 			int gems = _server.GetAccount("rider").Gems;
 			SharedUtils.LoadMiniGame("90116");
+			HorseRaceGameManager game = null;
+			Assert.True(RunUntil(() => (game = MiniGameBase.baseInstance as HorseRaceGameManager) != null, 30000));
 			Assert.True(RunUntil(() => game != null && game._gameState == HorseRaceGameManager.GameState.RACING, 30000));
 
 			// The race is run to the line; the stand-in places the riders and the rider is paid

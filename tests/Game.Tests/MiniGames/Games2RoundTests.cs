@@ -301,51 +301,10 @@ namespace Game.Tests.MiniGames
 		/// <summary>The gems of 1st to 6th place (MiniGameBalanceChartData 30406 ... 30414).</summary>
 		internal static readonly int[] HORSE_RACE_PLACE_GEMS = { 150, 100, 75, 50, 40, 30 };
 
-		private static GameObject WithChildren(string inName, int inCount, Action<GameObject> inEachChild = null)
-		{
-			GameObject parent = new GameObject(inName);
-			for (int i = 0; i < inCount; i++)
-			{
-				GameObject child = new GameObject(inName + i);
-				child.transform.SetParent(parent.transform, false);
-				child.transform.localPosition = new Vector3(0f, 0f, i);
-				if (inEachChild != null)
-					inEachChild(child);
-			}
-			return parent;
-		}
-
-		/// <summary>
-		/// The race's scene: the hurdle prefabs (three kinds in six looks, each with its collider),
-		/// the six lanes and their progress markers, the boost effect, the start arrows and the
-		/// results panel with its fun fact.
-		/// </summary>
-		internal static void HorseRaceScene(HorseRaceGameManager g)
-		{
-			// The player's clothing (the charts hold none), which the AI riders are dressed in.
-			for (int i = 0; i < 3; i++)
-				UserInfo.Me.avatarAccessories.Add(new ClothingInfo { def = new AvatarAccessoryDef { defID = "7000" + i }, invId = 7000 + i, color1DefID = "3001", color2DefID = "3001", color3DefID = "3001" });
-			g.HurdlePrefabs = WithChildren("hurdle", 18, h => Child<BoxCollider>(h, "collider"));
-			g.playerPositions = WithChildren("lane", 6);
-			g.progressBar = WithChildren("marker", 6, m =>
-			{
-				for (int i = 0; i < 3; i++)
-					new GameObject("part" + i).transform.SetParent(m.transform, false);
-			});
-			g.boost = Prefab("boost");
-			Child<TweenColor>(g.boost, "glow");
-			g.startArrows = new GameObject("arrows");
-			g.startArrows.transform.SetParent(new GameObject("arrowsHolder").transform, false);
-			g.uiManager = new GameObject("ui").AddComponent<HorseRaceUIManager>();
-			g.uiManager.group_roundResults = WithChildren("results", 3);
-			MiniGameFactUI facts = g.uiManager.group_roundResults.transform.GetChild(2).gameObject.AddComponent<MiniGameFactUI>();
-			facts.factImage = Child<UITexture>(facts.gameObject, "picture");
-		}
-
 		[Fact]
 		public void HorseRaceServerPlacesTheRidersInTheOrderTheyCrossTheLineAndPaysThePlace()
 		{
-			HorseRaceGameManager game = Launch<HorseRaceGameManager>("90116", HorseRaceScene);
+			HorseRaceGameManager game = Level<HorseRaceGameManager>("90116");
 
 			// The server seats the player in lane 0 with AI riders in the others; once the player
 			// is ready and the intro has run, the countdown and the start.
@@ -381,7 +340,7 @@ namespace Game.Tests.MiniGames
 						Assert.True(a._finishPlace < b._finishPlace);
 				}
 			}
-			Assert.Equal(HORSE_RACE_PLACE_GEMS[game._myPlayer._finishPlace - 1], GemsEarned());
+			Assert.Equal(HORSE_RACE_PLACE_GEMS[game._myPlayer._finishPlace - 1], GemsSinceLaunch());
 
 			// The next race follows the results.
 			Assert.True(Player.RunUntil(() => game._gameState == HorseRaceGameManager.GameState.RACE_INTRO, 60 * 12));

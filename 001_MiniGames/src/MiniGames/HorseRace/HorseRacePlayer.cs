@@ -393,7 +393,8 @@ namespace MiniGames.HorseRace
       AvatarInfo avatarInfo = _avatar.avatar.info as AvatarInfo;
       avatarInfo.SetRandomLook();
       List<ClothingInfo> appliedClothes = new List<ClothingInfo>();
-      int total = Random.Range(3, 6);
+      // Dressed from the player's clothing: none when the player owns none.
+      int total = _theGame._avatarAccessories.Count > 0 ? Random.Range(3, 6) : 0;
       for (int i = 0; i < total; i++)
       {
         appliedClothes.Add(_theGame._avatarAccessories[(int)(Random.value * _theGame._avatarAccessories.Count)]);
