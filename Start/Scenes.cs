@@ -318,11 +318,11 @@ namespace GameStart
 			root.SetActive(true);
 			if (inSceneName == "Login")
 			{
-				// The login scene's own content: with auto-login on (a start, a registration) the last
-				// saved account signs in with its token (LoginHelper goes on to the tutorial or a room,
-				// or opens the login menu with the error); else the login menu.
+				// The login scene's own content: first after a start (or a reset: a registration), with
+				// auto-login on, the last saved account signs in with its token (LoginHelper goes on to
+				// the tutorial or a room, or opens the login menu with the error); else the login menu.
 				AccountListItem saved = AccountListManager.instance.GetFirstAccount();
-				if (NetworkManager.AutoLogin && saved != null && !string.IsNullOrEmpty(saved.Token))
+				if (NetworkManager.AutoLogin && saved != null && !string.IsNullOrEmpty(saved.Token) && RoomManager.instance.PreviousLevelDef == null)
 				{
 					LoginHelper.LoginWithToken(saved.Username, saved.Token);
 				}

@@ -35,6 +35,7 @@ namespace Game.Tests.Network
             Player.Reset();
             CoreMessageManager.ClearListeners();
             PlayerPrefs.DeleteAll();
+            CoreLocalSaveManager.instance.DeleteAll();
             UserInfo.Clear();
             GameStart.Program.StartStandIns();
             if (inBefore != null) inBefore(GameStart.Program.Server);

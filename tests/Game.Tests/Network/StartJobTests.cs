@@ -159,6 +159,14 @@ namespace Game.Tests.Network
             Player.Run(2);
             login.BtnClicked_LogIn();
             InTheHubAs(GameStart.Program.ONLINE_USER);
+
+            // A forced relogin's Yes goes back to the login menu, whose Play logs in again.
+            _server.Announce("__FORCE_RELOGIN__", "2");
+            FENSANOR.NGUI.UIPopup relog = WaitPopup("UI_Popup_YesNo");
+            ScreenWorld.Click(relog, "btn_yes");
+            Assert.True(RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen && RoomManager.instance.CurrentLevelID == "1470"));
+            login.BtnClicked_PlayNow();
+            InTheHubAs(GameStart.Program.ONLINE_USER);
         }
 
         [Fact]
