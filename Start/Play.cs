@@ -38,6 +38,8 @@ namespace GameStart
 	///   frames N                        runs N frames (1/60 s of game time each)
 	///   trigger OBJECT OTHER            the engine's physics: two active objects (by name) meet, each
 	///                                   gets OnTriggerEnter with the other's collider
+	///   drag OBJECT ONTO                the engine's event system: a drag from one active object
+	///                                   (by name) dropped on another
 	///   other login                     (--online) the second player, Program.FRIEND_USER, logs in on a
 	///                                   socket client of its own (as another player's game) and joins
 	///                                   the player's room
@@ -233,6 +235,18 @@ namespace GameStart
 					GameObject one = Named(Arg(1)), other = Named(Arg(2));
 					one.SendMessage("OnTriggerEnter", other.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
 					other.SendMessage("OnTriggerEnter", one.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+					break;
+				}
+				case "drag":
+				{
+					// The engine's event system: a drag from one active object (it may hand out the
+					// object dragged) dropped on another.
+					GameObject from = Named(Arg(1)), onto = Named(Arg(2));
+					UnityEngine.EventSystems.PointerEventData drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerDrag = from };
+					UnityEngine.EventSystems.ExecuteEvents.Execute(from, drag, UnityEngine.EventSystems.ExecuteEvents.beginDragHandler);
+					UnityEngine.EventSystems.ExecuteEvents.Execute(drag.pointerDrag, drag, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+					UnityEngine.EventSystems.ExecuteEvents.Execute(onto, drag, UnityEngine.EventSystems.ExecuteEvents.dropHandler);
+					UnityEngine.EventSystems.ExecuteEvents.Execute(drag.pointerDrag, drag, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
 					break;
 				}
 				case "other" when Arg(1) == "login":

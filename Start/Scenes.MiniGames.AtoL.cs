@@ -6,6 +6,7 @@ using MiniGames.BestDressed;
 using MiniGames.BestGuess;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
+using MiniGames.Cookoff;
 using MiniGames.CottonCandy;
 using MiniGames.DogJump;
 using UnityEngine;
@@ -26,6 +27,7 @@ namespace GameStart
 			ioScenes.Add("MG_BestDressed", BestDressedScene);
 			ioScenes.Add("MG_BestGuess", BestGuessScene);
 			ioScenes.Add("MG_CarnivalDarts", CarnivalDartsScene);
+			ioScenes.Add("MG_Cookoff", CookoffScene);
 			ioScenes.Add("MG_CottonCandy", CottonCandyScene);
 			ioScenes.Add("MG_DogJump", DogJumpScene);
 		}
@@ -426,6 +428,59 @@ namespace GameStart
 			TweenScale tween = inObject.AddComponent<TweenScale>();
 			tween.from = tween.to = Vector3.one;
 			return tween;
+		}
+
+		/// <summary>
+		/// Cookoff: the main camera, the kitchen's events; the levels (the theatre, none of its
+		/// stages here, and the juice hut's first stage: two customers at two counter places, each
+		/// wanting a candy bar, A and B, within 10 s); the candy bar orders, the customer (its
+		/// order bubble) and the two tips, as prefabs; a shelf a candy bar that hands one out as it
+		/// is dragged; the results' gem count ticking.
+		/// </summary>
+		private static void CookoffScene(GameObject inRoot, Component inManager)
+		{
+			CookoffGameManager game = (CookoffGameManager)inManager;
+			GameObject kitchen = NewChild(inRoot, "Kitchen");
+			kitchen.transform.position = new Vector3(0f, 0f, -100f);
+			NewChild<Camera>(kitchen, "Main Camera").tag = "MainCamera";
+			NewChild<CookoffEventManager>(inRoot, "Events");
+			CookoffStageData stage = ScriptableObject.CreateInstance<CookoffStageData>();
+			SetField(stage, "_userVarDefID", "40108");
+			stage.CustomerPositions.AddRange(new[] { Vector3.zero, Vector3.right });
+			stage.TipPositions.AddRange(stage.CustomerPositions);
+			BasicItemType[] bars = { BasicItemType.CandyBarA, BasicItemType.CandyBarB };
+			CookoffOrderItem[] barOrders = { CookoffOrderItem.CandyBarAOrder, CookoffOrderItem.CandyBarBOrder };
+			CookoffOrder[] orders = new CookoffOrder[Enum.GetValues(typeof(CookoffOrderItem)).Length];
+			for (int i = 0; i < 2; i++)
+			{
+				CustomerData customer = new CustomerData { SlotIndex = i };
+				SetField(customer, "_waitDuration", 10f);
+				customer.OrderList.Add(barOrders[i]);
+				stage.Customers.Add(customer);
+				CookoffBasicItemOrder order = ScenePrefab<CookoffBasicItemOrder>(bars[i] + "Order");
+				SetField(order, "_itemType", bars[i]);
+				orders[MiniGames.EnumListAttribute.EnumValueToIndex(barOrders[i])] = order;
+				CookoffBasicItem bar = Prefabs.NewPrefab(bars[i].ToString()).AddComponent<CookoffBasicItem>();
+				bar.gameObject.AddComponent<BoxCollider>();
+				SetField(bar, "_itemType", bars[i]);
+				CookoffItemProducer shelf = NewChild<CookoffItemProducer>(kitchen, bars[i] + "Shelf");
+				shelf.gameObject.AddComponent<BoxCollider>();
+				SetField(shelf, "_itemPrefab", bar);
+			}
+			CookoffLevelData hut = new CookoffLevelData();
+			hut.StageConfigurations.Add(stage);
+			SetField(game, "_levelObjects", new[] { new CookoffLevelData(), hut });
+			SetField(game, "_cookoffOrderPrefabs", orders);
+			CookoffCustomer customerPrefab = ScenePrefab<CookoffCustomer>("Customer");
+			customerPrefab.gameObject.AddComponent<CookoffTutorialProcessor>();
+			GameObject orderGroup = (GameObject)typeof(CookoffCustomer).GetField("_orderGroup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(customerPrefab);
+			orderGroup.transform.SetParent(NewChild(customerPrefab.gameObject, "Bubble").transform, false);
+			SetField(game, "_customerPrefab", customerPrefab);
+			SetField(game, "_smallTipPrefab", ScenePrefab<CookoffTip>("SmallTip"));
+			SetField(game, "_largeTipPrefab", ScenePrefab<CookoffTip>("LargeTip"));
+			FillScene(game, inRoot);
+			game.UIManager.lbl_levelComplete_header.localizationDefID = "2552";
+			game.UIManager.lbl_levelComplete_gemsThisRound.gameObject.AddComponent<UI_Tick>();
 		}
 
 		/// <summary>
