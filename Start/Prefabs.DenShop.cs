@@ -23,14 +23,6 @@ namespace GameStart
 				prefab.SetActive(false);
 				return prefab;
 			};
-			// The pet shop's name step starts in its create mode (a rename opens it in edit mode).
-			Func<string, GameObject> petName = ioLayouts["ui_window_petshop_createname"];
-			ioLayouts["ui_window_petshop_createname"] = name =>
-			{
-				GameObject prefab = petName(name);
-				prefab.GetComponent<UI_Window_PetShop_CreateName>().mode = UI_Window_CreateAName.Mode.CREATE;
-				return prefab;
-			};
 			ioLayouts.Add("ui_btn_enterstore", name =>
 			{
 				GameObject prefab = NewPrefab(name);

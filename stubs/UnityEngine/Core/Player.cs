@@ -1,4 +1,4 @@
-// Stand-in for the game engine's player loop (not the engine): frames (each enabled camera's scripts hear OnPostRender once it is drawn), Time, message dispatch, Invoke, destruction.
+// Stand-in for the game engine's player loop (not the engine): frames (each enabled camera's scripts hear OnPostRender once it is drawn), fixed steps (with contact messages, Physics/Contacts.cs), Time, message dispatch, Invoke, destruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,6 +32,7 @@ namespace UnityEngine
                     if (n == 100) { Time.fixedTimeD = Time.timeD; break; }
                     Time.BeginFixed();
                     Lifecycle.Broadcast(Lifecycle.M.FixedUpdate);
+                    Contacts.Step();
                     Coroutines.Run(Coroutines.Phase.Fixed);
                     Time.EndFixed();
                     Lifecycle.FlushDestroys();
@@ -163,6 +164,7 @@ namespace UnityEngine
         internal static void Added(Component c)
         {
             if (HasAny(Table(c.GetType()))) live.Add(c);
+            Contacts.Added(c);
             if (!c.gameObjectRef.activeInHierarchy) return;
             Awake(c);
             if (IsOn(c) && !c.destroyed && c.gameObjectRef.activeInHierarchy) Enable(c);
@@ -231,9 +233,21 @@ namespace UnityEngine
             if (deadLive > 64 && deadLive > live.Count / 4) { live.RemoveAll(c => c.destroyed); deadLive = 0; }
             return live.ToArray();
         }
+        static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
+        // A script's DefaultExecutionOrder (0 without one).
+        static int Order(Component c)
+        {
+            int o;
+            if (!orders.TryGetValue(c.GetType(), out o))
+                orders[c.GetType()] = o = c.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+            return o;
+        }
+        // Scripts with a lower DefaultExecutionOrder run first; the others in the order they came.
         internal static void Broadcast(M m)
         {
-            foreach (var c in Live())
+            Component[] all = Live();
+            if (Array.Exists(all, c => Order(c) != 0)) all = all.OrderBy(Order).ToArray();
+            foreach (var c in all)
                 if (c.started && c.enabledCalled && !c.destroyed && Table(c.GetType())[(int)m] != null) Call(c, m);
         }
         // The frame is drawn: the scripts on each enabled camera's object hear OnPostRender.
@@ -319,7 +333,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             foreach (var a in assets.ToArray()) a.destroyed = true;
-            assets.Clear(); live.Clear(); deadLive = 0; pendingStart.Clear(); destroyQueue.Clear(); delayed.Clear();
+            assets.Clear(); live.Clear(); Contacts.Clear(); deadLive = 0; pendingStart.Clear(); destroyQueue.Clear(); delayed.Clear();
         }
     }
 
