@@ -4,6 +4,7 @@ using System.Reflection;
 using MiniGames;
 using MiniGames.FallingPhantoms;
 using MiniGames.FingerDodge;
+using MiniGames.GemBreaker;
 using MiniGames.HorseRace;
 using MiniGames.HotCocoaMachine;
 using MiniGames.JourneysMineSweeper;
@@ -22,6 +23,7 @@ namespace GameStart
 		{
 			ioScenes.Add("MG_FallingPhantoms", FallingPhantomsScene);
 			ioScenes.Add("MG_FingerDodge", FingerDodgeScene);
+			ioScenes.Add("MG_GemBreaker", GemBreakerScene);
 			ioScenes.Add("MG_HorseRace", HorseRaceScene);
 			ioScenes.Add("MG_HotCocoaMachine", HotCocoaMachineScene);
 			ioScenes.Add("MG_JourneysMineSweeper", JourneysMineSweeperScene);
@@ -361,6 +363,80 @@ namespace GameStart
 			game.uiManager.group_roundResults = WithChildren(game.uiManager.gameObject, "Results", 3);
 			MiniGameFactUI facts = game.uiManager.group_roundResults.transform.GetChild(2).gameObject.AddComponent<MiniGameFactUI>();
 			facts.factImage = NewChild<UITexture>(facts.gameObject, "FactImage");
+		}
+	
+		/// <summary>A gem of GemBreaker: its body, its grid and wall circles, its seven colours.</summary>
+		private static GemBreakerGem GemBreakerGemParts(GemBreakerGem inGem)
+		{
+			inGem.rb = inGem.gameObject.AddComponent<Rigidbody2D>();
+			inGem.gemCollider = NewChild<CircleCollider2D>(inGem.gameObject, "GemCollider");
+			inGem.wallCollider = NewChild<CircleCollider2D>(inGem.gameObject, "WallCollider");
+			inGem.colors = new ColorInfo[7];
+			return inGem;
+		}
+
+		/// <summary>A wall of the GemBreaker board (layer DenCollision, which a gem in flight bounces off).</summary>
+		private static BoxCollider2D GemBreakerWall(GameObject inGrid, string inName, Vector2 inSize)
+		{
+			BoxCollider2D wall = NewChild<BoxCollider2D>(inGrid, inName);
+			wall.gameObject.layer = LayerMask.NameToLayer("DenCollision");
+			wall.size = inSize;
+			return wall;
+		}
+
+		/// <summary>
+		/// GemBreaker: its settings (no prize levels, no score bursts, a launch speed); the camera
+		/// (orthographic, 7 half-height, centred at 4, -2, under a holder it shakes); the level
+		/// select's scroll view; the board's grid of 3 playable rows of 8 columns (cells made from
+		/// the cell prefab, its circle on layer WorldCollision), its walls and ceiling; the launcher
+		/// below it (its click sound), its gem prefab and the two previews; two levels (a phantom hanging from two
+		/// blue gems with a blue gem below it; two blues, a bomb and a phantom on the top row), whose
+		/// labels are B blue, R red, P phantom, X bomb, - empty.
+		/// </summary>
+		private static void GemBreakerScene(GameObject inRoot, Component inManager)
+		{
+			GemBreakerGame game = (GemBreakerGame)inManager;
+			SetSceneField(game, "_miniGameData", new GemBreakerData { prizeLevels = new int[0], showScoreBursts = false, launchSpeed = 12f });
+			game.uiManager = NewChild<GemBreakerUI>(inRoot, "UI");
+			GameObject levelSelect = NewChild(game.uiManager.gameObject, "LevelSelect");
+			levelSelect.AddComponent<UIPanel>();
+			game.uiManager.levelSelectScrollView = levelSelect.AddComponent<UIScrollView>();
+			GemBreakerGridCell cell = ScenePrefab<GemBreakerGridCell>("GemBreakerCell");
+			cell.gameObject.layer = LayerMask.NameToLayer("WorldCollision");
+			cell.gameObject.AddComponent<CircleCollider2D>().radius = 0.5f;
+			game.board = NewChild<GemBreakerBoard>(inRoot, "Board");
+			game.board.grid = NewChild<GemBreakerGrid>(game.board.gameObject, "Grid");
+			game.board.grid.playableRows = 3;
+			game.board.grid.gridCellPrefab = cell;
+			game.board.grid.leftWall = GemBreakerWall(game.board.grid.gameObject, "LeftWall", new Vector2(0.2f, 40f));
+			game.board.grid.rightWall = GemBreakerWall(game.board.grid.gameObject, "RightWall", new Vector2(0.2f, 40f));
+			game.board.grid.ceiling = GemBreakerWall(game.board.grid.gameObject, "Ceiling", new Vector2(8f, 0.2f));
+			game.gameCamera = NewChild<Camera>(NewChild(inRoot, "CameraShake"), "GameCamera");
+			game.gameCamera.orthographic = true;
+			game.gameCamera.orthographicSize = 7f;
+			game.gameCamera.transform.localPosition = new Vector3(4f, -2f, -10f);
+			game.launcher = NewChild<GemLauncher>(inRoot, "Launcher");
+			game.launcher.transform.localPosition = new Vector3(4f, -8f, 0f);
+			game.launcher.clickSound = NewChild<CoreAudioSource>(game.launcher.gameObject, "ClickSound");
+			game.launcher.clickSound.gameObject.AddComponent<AudioSource>();
+			game.launcher.gemPrefab = GemBreakerGemParts(ScenePrefab<GemBreakerGem>("GemBreakerGem"));
+			game.launcher.gemPreview1 = GemBreakerGemParts(NewChild<GemBreakerGem>(game.launcher.gameObject, "Preview1"));
+			game.launcher.gemPreview2 = GemBreakerGemParts(NewChild<GemBreakerGem>(game.launcher.gameObject, "Preview2"));
+			game.levelManager = NewChild<GemBreakerLevels>(inRoot, "Levels");
+			game.levelManager._levelItems = ScriptableObject.CreateInstance<GemBreakerLevelLayoutData>();
+			game.levelManager._levelItems.items = new[]
+			{
+				new GemLevelItem(GemColors.Blue, 'B', Color.blue, "blue"),
+				new GemLevelItem(GemColors.Red, 'R', Color.red, "red"),
+				new GemLevelItem(GemColors.Phantom, 'P', Color.black, "phantom"),
+				new GemLevelItem(GemColors.Bomb, 'X', Color.gray, "bomb"),
+				new GemLevelItem(GemColors.Empty, '-', Color.clear, "empty"),
+			};
+			game.levelManager.levelLayouts = new[]
+			{
+				new GemLevelLayout { levelMode = true, layout = "BB------\nP------\nB-------", startingRows = 3 },
+				new GemLevelLayout { levelMode = true, layout = "BBXP----\n-------\n--------", startingRows = 3 },
+			};
 		}
 	}
 }

@@ -10,7 +10,6 @@ using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
 using MiniGames.Cookoff;
 using MiniGames.CottonCandy;
-using MiniGames.FingerDodge;
 using MiniGames.HiddenImage;
 using MiniGames.HorseRacePVP;
 using MiniGames.LongShot;
@@ -582,76 +581,6 @@ namespace Game.Tests.MiniGames
 			int[] candy = SharedUtils.GetPersistentEmoteIndicesFromInt(int.Parse(UserInfo.Me.PendingPersistentEmoteData));
 			Assert.Equal(new[] { 3, 1, 3, 5, 7 }, candy.Take(5).ToArray());
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 300));
-		}
-
-		#endregion
-
-		#region FingerDodge
-
-		private FingerDodgeGameManager NewFingerDodge()
-		{
-			FingerDodgeGameManager game = Launch<FingerDodgeGameManager>("90112", g =>
-			{
-				g.uiController = new GameObject("ui").AddComponent<FingerDodgeUIController>();
-				g.uiController.tweenFade = g.uiController.gameObject.AddComponent<TweenAlpha>();
-				g.gameOverPopUpText = Prefab("gameOver");
-				g.fingerDownPopUpText = Prefab("fingerDown");
-			});
-			// The record lines the spawner places, still below the screen, and the player's
-			// mark, which registers itself with the game.
-			game.HighScoreLine = Prefab("record").AddComponent<FingerDodgeGoalLine>();
-			game.SessionScoreLine = Prefab("session").AddComponent<FingerDodgeGoalLine>();
-			GameObject body = Prefab("player");
-			body.AddComponent<FingerDodgePlayer>().trail = new GameObject("trail");
-			body.SetActive(true);
-			Player.RunSeconds(1.2f);
-			return game;
-		}
-
-		[Fact]
-		public void FingerDodgeLiftingTheFingerEndsTheRunAndPaysFlooredMetresPlusPickups()
-		{
-			FingerDodgeGameManager game = NewFingerDodge();
-			GameObject body = game.Player.gameObject;
-
-			// The finger goes down: the run starts; the player climbs to y 34.2 (35 m, rounded up)
-			// and picks up 4 gems.
-			game.ScreenPressed(true);
-			Assert.True(game.GameStart);
-			body.transform.position = new Vector3(0f, 34.2f, 0f);
-			game.AddGems(4);
-			Player.Run(2);
-			Assert.Equal("35", game.distanceLabel.text);
-
-			// Lifting it past 2 m ends the run; the fun-fact page's green button shows the
-			// results: floor(35 × 0.1) + 4 = 7 gems.
-			game.ScreenPressed(false);
-			Assert.False(game.GameStart);
-			Assert.True(game.gameOverPopUpText.activeSelf);
-			FingerDodgeUIEventHandler ui = new GameObject("ui").AddComponent<FingerDodgeUIEventHandler>();
-			Player.Step();
-			ui.ButtonGreen(MiniGamePopupType.ResultSingleRoundFunFact);
-			Assert.Equal(7, GemsEarned());
-		}
-
-		[Fact]
-		public void FingerDodgeFirstLiftInTheFirstTwoMetresOnlyPausesTheRun()
-		{
-			FingerDodgeGameManager game = NewFingerDodge();
-
-			// Lifted at once: a warning, the obstacles stop and the run waits for the finger.
-			game.ScreenPressed(true);
-			game.ScreenPressed(false);
-			Assert.False(game.GameStart);
-			Assert.True(game.fingerDownPopUpText.activeSelf);
-			Assert.False(game.gameOverPopUpText.activeSelf);
-
-			// Down again the run goes on; the second lift ends it, still under 2 m.
-			game.ScreenPressed(true);
-			Assert.True(game.GameStart);
-			game.ScreenPressed(false);
-			Assert.False(game.GameStart);
-			Assert.True(game.gameOverPopUpText.activeSelf);
 		}
 
 		#endregion

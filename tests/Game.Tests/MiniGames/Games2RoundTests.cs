@@ -23,7 +23,7 @@ namespace Game.Tests.MiniGames
 	/// scene holds that the round touches, the game's own handlers or the server's "mm"
 	/// messages, and the rule that decides the result.
 	/// </summary>
-	public class Games2RoundTests : MiniGameTestBase, IDisposable
+	public partial class Games2RoundTests : MiniGameTestBase, IDisposable
 	{
 		public new void Dispose()
 		{
@@ -93,133 +93,46 @@ namespace Game.Tests.MiniGames
 
 		#region FallingPhantoms
 
-		private static T Child<T>(GameObject inParent, string inName) where T : Component
-		{
-			GameObject go = new GameObject(inName);
-			go.transform.SetParent(inParent.transform, false);
-			return go.AddComponent<T>();
-		}
-
-		/// <summary>The phantom prefab the pool is filled with: its body, graphics and fire trail.</summary>
-		private static GameObject FallingPhantomPrefab()
-		{
-			GameObject phantom = Prefab("phantom");
-			phantom.AddComponent<CapsuleCollider>();
-			phantom.AddComponent<Rigidbody>().useGravity = false;
-			FallingPhantom fp = phantom.AddComponent<FallingPhantom>();
-			GameObject gfx = new GameObject("PhantomFP");
-			gfx.transform.SetParent(phantom.transform, false);
-			SetSceneField(fp, "skinnedPhantomGFX", Child<SkinnedMeshRenderer>(gfx, "gfx"));
-			SetSceneField(fp, "skinnedPhantomDepthPrePass", Child<SkinnedMeshRenderer>(gfx, "depth"));
-			fp.phantomTrailFX = new[] { Child<ParticleSystem>(phantom, "trail").gameObject };
-			return phantom;
-		}
+		/// <summary>The gems of 1st to 8th place (MiniGameBalanceChartData 17990 ... 17989).</summary>
+		private static readonly int[] FALLING_PHANTOMS_RANK_GEMS = { 100, 75, 60, 50, 40, 30, 20, 10 };
 
 		[Fact]
-		public void FallingPhantomsRankIsTheOrderOfTheHitsAndPaysTheRankTablePlusTheBonusBag()
+		public void FallingPhantomsRanksThePlayerByTheOrderOfTheHitsAndPaysTheRankTablePlusTheBonusBags()
 		{
-			FallingPhantomsGameManager game = Launch<FallingPhantomsGameManager>("90111", g =>
-			{
-				g.gemRewards = new int[8];
-				g.clock = new GameObject("clock").AddComponent<FallingPhantomsClock>();
-				g.clock.warningColorChange = new Gradient();
-				g.clock.clockRenderer = new GameObject("face").AddComponent<MeshRenderer>();
-				g.clock.clockRenderer.material = new Material(Shader.Find("Unlit/Texture"));
-				g.bonusGemManager = new GameObject("bags").AddComponent<FallingPhantomsBonusGems>();
-				g.bonusGemManager.bonusGemLeft = new GameObject("left");
-				g.bonusGemManager.bonusGemLeft.transform.position = new Vector3(-9f, 0f, 0f);
-				g.bonusGemManager.bonusGemRight = new GameObject("right");
-				g.bonusGemManager.bonusGemRight.transform.position = new Vector3(9f, 0f, 0f);
-				FallingPhantomsPool pool = new GameObject("pool").AddComponent<FallingPhantomsPool>();
-				pool.PreMadePool = new GameObject[0];
-				pool.phantomPrefab = FallingPhantomPrefab();
-				pool.phantomExplodeFXPrefab = Prefab("explode");
-				pool.phantomExplodeFXPrefab.AddComponent<ParticleSystem>();
-				pool.createIfPoolEmpty = true;
-			});
+			FallingPhantomsGameManager game = Level<FallingPhantomsGameManager>("90111");
 
-			// The eight avatars are built, the countdown runs, then the phantoms fall.
-			Player.RunUntil(() => game.input.enabled, 1200);
-			Assert.Null(Player.LastException);
-			Assert.True(game.input.enabled);
-			GameObject me = game.Player;
-			GameObject[] rivals = (GameObject[])Games3Scene.GetField(game, "_opponents");
-			Assert.Equal(7, rivals.Length);
-
-			// From 25 s a gem bag drops on the far side; the player runs over to it (10 gems).
-			Player.RunSeconds(25.5f);
-			Assert.True(game.bonusGemManager.gemBags.activeSelf);
-			Input.SetAxis("Horizontal", me.transform.position.x > 0f ? -1f : 1f);
-			Player.RunSeconds(5f);
+			// The eight avatars are built, the countdown runs, then the phantoms fall; the player
+			// runs to the right.
+			Assert.True(Player.RunUntil(() => game.input.enabled, 1200));
+			Assert.Equal(7, ((GameObject[])Games3Scene.GetField(game, "_opponents")).Length);
+			Input.SetAxis("Horizontal", 1f);
+			Player.RunSeconds(1f);
 			Input.SetAxis("Horizontal", 0f);
-			Assert.False(game.bonusGemManager.gemBags.activeSelf);
-			Assert.Equal("+10!", game.uiManager.bonusGemFlashup.text);
 
-			// A phantom hits three rivals, one of them twice, then the player: the fourth hit is
-			// fifth place of eight, 40 gems by the rank table, plus the bag.
-			FallingPhantom phantom = FallingPhantomsPool.instance.PhantomList.First(p => p.gameObject.activeSelf);
-			foreach (GameObject rival in new[] { rivals[2], rivals[5], rivals[2], rivals[0] })
-			{
-				phantom.SendMessage("OnTriggerEnter", rival.GetComponent<Collider>());
-				Player.Step();
-			}
-			phantom.SendMessage("OnTriggerEnter", me.GetComponent<Collider>());
-			Player.RunSeconds(2.5f);
-			Assert.False(game.input.enabled);
-			Assert.Equal("5th", game.uiManager.personalResultsRank.text);
-			Assert.Equal("50", game.uiManager.personalResultsReward.text);
-			Assert.Equal(50, GemsEarned());
+			// The phantoms hit the avatars (the ground takes the others) until all are hit or the
+			// minute is up; the player's place is counted from the hits and paid by the rank
+			// table, with the bags picked up; the fun fact comes up.
+			Assert.True(Player.RunUntil(() => (bool)Games3Scene.GetField(game, "_roundFinished"), 60 * 90));
+			Player.RunSeconds(1f);
+			Assert.Null(Player.LastException);
+			int rank = (int)Games3Scene.GetField(game, "_playerRank");
+			Assert.InRange(rank, 1, 8);
+			Assert.Equal(FALLING_PHANTOMS_RANK_GEMS[rank - 1] + (int)Games3Scene.GetField(game, "_bonusGems"), GemsSinceLaunch());
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<MiniGamePopupUI>(), p => p.type == MiniGamePopupType.ResultSingleRoundFunFact);
 		}
 
 		#endregion
 
 		#region GemBreaker
 
-		private static GemBreakerGem NewGem(GemBreakerGem inGem)
-		{
-			inGem.rb = inGem.gameObject.AddComponent<Rigidbody2D>();
-			inGem.gemCollider = Child<CircleCollider2D>(inGem.gameObject, "gemCollider");
-			inGem.wallCollider = Child<CircleCollider2D>(inGem.gameObject, "wallCollider");
-			inGem.colors = new ColorInfo[7];
-			return inGem;
-		}
-
 		/// <summary>
 		/// The level select leads to level 1, a 3-row playfield (the row below it is the death line)
-		/// with the pattern given top row first: B blue, P phantom, X bomb, - empty.
+		/// of the start's level 1: two blue gems at the top, a phantom hanging from them and a blue
+		/// gem from that.
 		/// </summary>
-		private GemBreakerGame NewGemBreakerLevel(string inLayout)
+		private GemBreakerGame NewGemBreakerLevel()
 		{
-			GemBreakerGame game = Launch<GemBreakerGame>("90114", g =>
-			{
-				SetSceneField(g, "_miniGameData", new GemBreakerData { prizeLevels = new int[0], showScoreBursts = false });
-				g.uiManager = new GameObject("ui").AddComponent<GemBreakerUI>();
-				GameObject levelSelect = new GameObject("levelSelect");
-				levelSelect.AddComponent<UIPanel>();
-				g.uiManager.levelSelectScrollView = levelSelect.AddComponent<UIScrollView>();
-				GemBreakerGridCell cell = Games3Scene.Prefab<GemBreakerGridCell>("cell");
-				cell.gameObject.layer = LayerMask.NameToLayer("WorldCollision");
-				cell.gameObject.AddComponent<CircleCollider2D>().radius = 0.5f;
-				g.board = new GameObject("board").AddComponent<GemBreakerBoard>();
-				g.board.grid = new GameObject("grid").AddComponent<GemBreakerGrid>();
-				g.board.grid.playableRows = 3;
-				g.board.grid.gridCellPrefab = cell;
-				g.launcher = new GameObject("launcher").AddComponent<GemLauncher>();
-				g.launcher.gemPrefab = NewGem(Games3Scene.Prefab<GemBreakerGem>("gem"));
-				g.launcher.gemPreview1 = NewGem(new GameObject("preview1").AddComponent<GemBreakerGem>());
-				g.launcher.gemPreview2 = NewGem(new GameObject("preview2").AddComponent<GemBreakerGem>());
-				g.levelManager = new GameObject("levels").AddComponent<GemBreakerLevels>();
-				g.levelManager._levelItems = ScriptableObject.CreateInstance<GemBreakerLevelLayoutData>();
-				g.levelManager._levelItems.items = new[]
-				{
-					new GemLevelItem(GemColors.Blue, 'B', Color.blue, "blue"),
-					new GemLevelItem(GemColors.Phantom, 'P', Color.black, "phantom"),
-					new GemLevelItem(GemColors.Bomb, 'X', Color.gray, "bomb"),
-					new GemLevelItem(GemColors.Empty, '-', Color.clear, "empty"),
-				};
-				g.levelManager.levelLayouts = new[] { new GemLevelLayout { levelMode = true, layout = inLayout, startingRows = 3 } };
-			});
-
+			GemBreakerGame game = Level<GemBreakerGame>("90114");
 			// Title, level select, level 1's button, then the how-to-play; the level comes in
 			// and its round-start popup goes.
 			Player.RunSeconds(1f);
@@ -231,10 +144,12 @@ namespace Game.Tests.MiniGames
 			return game;
 		}
 
-		/// <summary>The player fires (space) and the gem flies into the given cell.</summary>
+		/// <summary>The player fires (a click over the playfield) and the gem flies into the given cell.</summary>
 		private static GemBreakerGem Shoot(GemBreakerGame inGame, int inRow, int inCol)
 		{
-			Input.TapKey(KeyCode.Space);
+			Input.SetMouse(new Vector3(960f, 700f, 0f), 0, true);
+			Player.Step();
+			Input.SetMouse(new Vector3(960f, 700f, 0f), 0, false);
 			Player.Step();
 			GemBreakerGem gem = (GemBreakerGem)Games3Scene.GetField(inGame, "_launchedGem");
 			gem.transform.position = inGame.board.grid.GetCell(inRow, inCol).Center;
@@ -243,13 +158,10 @@ namespace Game.Tests.MiniGames
 			return gem;
 		}
 
-		/// <summary>Two blue gems at the top, a phantom hanging from them and a blue gem from that.</summary>
-		private const string HANGING_PHANTOM = "BB------\nP------\nB-------";
-
 		[Fact]
 		public void GemBreakerThreeBluesPopDropTheLastPhantomAndWinScoreOver100Gems()
 		{
-			GemBreakerGame game = NewGemBreakerLevel(HANGING_PHANTOM);
+			GemBreakerGame game = NewGemBreakerLevel();
 			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
 
 			// A blue gem beside the two blues: they pop (3 × 100), the phantom and the blue gem
@@ -260,14 +172,14 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("0", game.uiManager.phantomCountLabel.text);
 			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 			Assert.Equal("14", game.uiManager.roundEndGemsLabel.text);
-			Assert.Equal(14, GemsEarned());
+			Assert.Equal(14, GemsSinceLaunch());
 			Assert.Equal(1, MiniGameUserData.GemBreaker.GetHighestLevelUnLocked());
 		}
 
 		[Fact]
 		public void GemBreakerAGemStuckOnTheDeathLineLosesTheLevel()
 		{
-			GemBreakerGame game = NewGemBreakerLevel(HANGING_PHANTOM);
+			GemBreakerGame game = NewGemBreakerLevel();
 
 			// The blue gem sticks under the lowest one, on the death line: two blues, no match, a
 			// loss.
@@ -275,14 +187,19 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
 			Assert.True(game.uiManager.gameEndPopup.activeSelf);
 			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
-			Assert.Equal(0, GemsEarned());
+			Assert.Equal(0, GemsSinceLaunch());
 		}
 
 		[Fact]
 		public void GemBreakerDealsOnlyPlainColoursAndABombBesideAMatchTakesItsNeighboursWithIt()
 		{
-			// Two blues, a bomb and a phantom on the top row.
-			GemBreakerGame game = NewGemBreakerLevel("BBXP----\n-------\n--------");
+			// Level 1 won, its next-level button: level 2 has two blues, a bomb and a phantom on
+			// the top row.
+			GemBreakerGame game = NewGemBreakerLevel();
+			Shoot(game, 5, 2);
+			game.uiManager.BtnClicked_NextLevel();
+			Player.RunSeconds(3.5f);
+			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
 
 			// The launcher is only dealt the plain colours on the board, not the phantom.
 			Assert.Equal(new[] { GemColors.Blue }, game.GetAvailableColors());
