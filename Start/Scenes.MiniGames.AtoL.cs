@@ -1,0 +1,581 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using MiniGames.ArtStudio;
+using MiniGames.BestDressed;
+using MiniGames.BestGuess;
+using MiniGames.CarnivalDarts;
+using MiniGames.ClawMachine;
+using MiniGames.Cookoff;
+using MiniGames.CottonCandy;
+using MiniGames.DogJump;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The levels of the minigames ArtStudio to DogJump: each game's own scene part (step 3 of
+	/// Scenes.MiniGames.cs), the objects its round reads that the shared scene filler cannot make.
+	/// </summary>
+	public static partial class Scenes
+	{
+		static partial void AddMiniGameScenesAtoL(Dictionary<string, Action<GameObject, Component>> ioScenes)
+		{
+			ioScenes.Add("MG_ArtStudio", ArtStudioScene);
+			// The whole machine (the shared part's ClawMachineScene makes only its pay step's parts).
+			ioScenes["MG_ClawMachine"] = ClawMachineLevel;
+			ioScenes.Add("MG_BestDressed", BestDressedScene);
+			ioScenes.Add("MG_BestGuess", BestGuessScene);
+			ioScenes.Add("MG_CarnivalDarts", CarnivalDartsScene);
+			ioScenes.Add("MG_Cookoff", CookoffScene);
+			ioScenes.Add("MG_CottonCandy", CottonCandyScene);
+			ioScenes.Add("MG_DogJump", DogJumpScene);
+		}
+
+		/// <summary>
+		/// ArtStudio: the game's settings (eight brush sizes, a small brush pool, an autosave every
+		/// 120 s); the canvas (its quads seen by orthographic cameras, a brush a brush type, the
+		/// colour picker and its swatch) and the input that paints on it with the mouse; the
+		/// painting UI (an icon and a highlight a brush type and size, eight colour slots) with its
+		/// save screen of 16 thumbnails; the scene's events wired as the game's handlers.
+		/// </summary>
+		private static void ArtStudioScene(GameObject inRoot, Component inManager)
+		{
+			PaintingGameManager game = (PaintingGameManager)inManager;
+			typeof(MiniGames.MiniGameBase<PaintingGameManager, PaintingGameData>).GetField("_miniGameData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game, new PaintingGameData
+			{
+				brushPointSizes = new List<float> { 4f, 8f, 12f, 16f, 24f, 32f, 48f, 64f },
+				defaultColors = new List<PaintingUI.ColorHistoryInfo>(),
+				maxFreeMoveBrushCount = 64,
+			});
+			ArtCanvas canvas = game.artCanvas = NewChild<ArtCanvas>(inRoot, "Canvas");
+			canvas.canvasSize = new Vector2(320f, 240f);
+			canvas.thumbnailHeight = 60;
+			canvas.submissionHeight = 240;
+			canvas.surfaceTarget = CanvasQuad(canvas.gameObject, "Surface");
+			canvas.canvasBase = CanvasQuad(canvas.gameObject, "Base");
+			canvas.canvasBase2 = CanvasQuad(canvas.gameObject, "Base2");
+			canvas.surfaceCamera = CanvasCamera(canvas.gameObject, "SurfaceCamera");
+			canvas.fullCanvasCamera = CanvasCamera(canvas.gameObject, "CanvasCamera");
+			canvas.thumbnailCamera = CanvasCamera(canvas.gameObject, "ThumbnailCamera");
+			canvas.submissionCamera = CanvasCamera(canvas.gameObject, "SubmissionCamera");
+			canvas.strokeContainer = NewChild(canvas.gameObject, "Strokes").transform;
+			canvas.brushes = new List<ArtBrush>();
+			foreach (BrushType type in Enum.GetValues(typeof(BrushType)))
+			{
+				canvas.brushes.Add(Prefabs.NewPrefab("Brush" + type).AddComponent<ArtBrush>());
+			}
+			PaintingUI ui = game.uiManager = NewChild<PaintingUI>(inRoot, "UI");
+			ColorPickerUI picker = canvas.colorPicker = ui.colorPicker = NewChild<ColorPickerUI>(ui.gameObject, "ColorPicker");
+			picker.colorSelection = NewChild<UITexture>(picker.gameObject, "Swatch");
+			picker.colorSelection.mainTexture = new Texture2D(8, 8);
+			picker.onColorPicked = new ColorPickedEvent();
+			picker.onColorPicked.AddListener(ui.OnColorPicked);
+			picker.onInvalidInitialPick = new UnityEngine.Events.UnityEvent();
+			picker.onInvalidInitialPick.AddListener(ui.OnInvalidColorPicked);
+			canvas.onStrokeStarted = new UnityEngine.Events.UnityEvent();
+			canvas.onStrokeStarted.AddListener(game.OnStrokeStarted);
+			canvas.onStrokeFinished = new StrokeFinishedEvent();
+			canvas.onStrokeFinished.AddListener(game.OnStrokeFinished);
+			canvas.onDisabledInputHandled = new UnityEngine.Events.UnityEvent();
+			canvas.onDisabledInputHandled.AddListener(game.OnCanvasHandledDisabledInput);
+			ArtCanvasInput input = NewChild<ArtCanvasInput>(inRoot, "CanvasInput");
+			input.onPaintStart = new PaintEvent();
+			input.onPaintStart.AddListener(canvas.OnPaintStart);
+			input.onPaintMove = new PaintEvent();
+			input.onPaintMove.AddListener(canvas.OnPaintMove);
+			input.onPaintEnd = new PaintEvent();
+			input.onPaintEnd.AddListener(canvas.OnPaintEnd);
+			input.onZoomPan = new ZoomPanEvent();
+			input.onZoomPan.AddListener(canvas.OnZoomPan);
+			input.onZoomPanEnd = new ZoomPanEvent();
+			input.onZoomPanEnd.AddListener(canvas.OnZoomPanEnd);
+			int brushTypes = Enum.GetValues(typeof(BrushType)).Length, brushSizes = Enum.GetValues(typeof(BrushSize)).Length;
+			ui.activeIcons = BlankList(ui.gameObject, "ActiveIcon", brushTypes);
+			ui.activeHighlight = BlankList(ui.gameObject, "ActiveHighlight", brushTypes);
+			ui.currentSizeIcons = BlankList(ui.gameObject, "SizeIcon", brushSizes);
+			ui.currentSizeHighlight = BlankList(ui.gameObject, "SizeHighlight", brushSizes);
+			ui.activeIcons_TintInformation = new List<GameObject>();
+			ui.activeIcons_toolSelectPickerPopup_TintInformation = new List<GameObject>();
+			ui.currentSizeIcons_TintInformation = new List<GameObject>();
+			ui.currentSizeIcons_sizeSelectPopup_TintInformation = new List<GameObject>();
+			ui.colorHistorySprites = BlankList(ui.gameObject, "ColorHistory", 8).ConvertAll(go => go.AddComponent<UITexture>());
+			ui.colorFavoriteSprites = BlankList(ui.gameObject, "ColorFavorite", 8).ConvertAll(go => go.AddComponent<UITexture>());
+			ui.colorFavoriteHighlights = BlankList(ui.gameObject, "ColorFavoriteHighlight", 8).ConvertAll(go => go.AddComponent<UITexture>());
+			PaintingSaveLoadScreen saves = ui.saveLoadScreen = NewChild<PaintingSaveLoadScreen>(ui.gameObject, "SaveLoadScreen");
+			saves.thumbnails = new List<PaintingSaveThumbnail>();
+			for (int i = 0; i < 16; i++)
+			{
+				PaintingSaveThumbnail thumbnail = NewChild<PaintingSaveThumbnail>(saves.gameObject, "Thumbnail" + i);
+				thumbnail.thumbnailIndex = i;
+				thumbnail.uiTexture = thumbnail.gameObject.AddComponent<UITexture>();
+				saves.thumbnails.Add(thumbnail);
+			}
+			saves.onSaveSuccess = new UnityEngine.Events.UnityEvent();
+			saves.onSaveSuccess.AddListener(ui.ShowSaveSuccessPopup);
+			saves.onSaveFail = new UnityEngine.Events.UnityEvent();
+			saves.onSaveFail.AddListener(ui.ShowSaveFailurePopup);
+			saves.onLoadFail = new UnityEngine.Events.UnityEvent();
+			saves.onLoadFail.AddListener(ui.ShowLoadFailurePopup);
+			FillScene(saves, saves.gameObject, 1);
+			saves.gameObject.SetActive(false);
+			// The yes/no popup: its message, its yes, no and ok buttons (each a label under its
+			// button) and its cancel button.
+			ui.yesNoPopup = NewChild(ui.gameObject, "YesNoPopup");
+			ui.messageText = NewChild<UILabel>(ui.yesNoPopup, "Message");
+			ui.buttonTextYes = NewChild<UILabel>(NewChild(ui.yesNoPopup, "ButtonYes"), "Label");
+			ui.buttonTextNo = NewChild<UILabel>(NewChild(ui.yesNoPopup, "ButtonNo"), "Label");
+			ui.buttonTextOk = NewChild<UILabel>(NewChild(ui.yesNoPopup, "ButtonOk"), "Label");
+			ui.cancelButton = NewChild(ui.yesNoPopup, "ButtonCancel");
+			// The tools and popups start hidden.
+			FillScene(ui, ui.gameObject, 1);
+			foreach (GameObject hidden in new[] { ui.colorPickerContainer, ui.brushToolsContainer, ui.eraserToolsContainer, ui.brushSizePopup, ui.recyclePopup, ui.quitPopup, ui.yesNoPopup, ui.saveLoadScreen_firstSavePop })
+			{
+				hidden.SetActive(false);
+			}
+		}
+
+		private static Renderer CanvasQuad(GameObject inParent, string inName)
+		{
+			MeshRenderer quad = NewChild<MeshRenderer>(inParent, inName);
+			quad.material = new Material(Shader.Find("Unlit/Texture"));
+			return quad;
+		}
+
+		private static Camera CanvasCamera(GameObject inParent, string inName)
+		{
+			Camera camera = NewChild<Camera>(inParent, inName);
+			camera.orthographic = true;
+			camera.orthographicSize = 0.5f;
+			camera.transform.position = new Vector3(0f, 0f, -10f);
+			return camera;
+		}
+
+		/// <summary>inCount blank objects under inParent (a list of the scene's icons or slots).</summary>
+		private static List<GameObject> BlankList(GameObject inParent, string inName, int inCount)
+		{
+			List<GameObject> blanks = new List<GameObject>();
+			for (int i = 0; i < inCount; i++)
+			{
+				blanks.Add(NewChild(inParent, inName + i));
+			}
+			return blanks;
+		}
+
+		/// <summary>
+		/// BestDressed: the game's music and sounds; three trophies (a cup, its base, its light with
+		/// a glow); the stage: ten seats (Avatar_Pos_01..10), the arches and the ground; the UI: a
+		/// light over each seat, the four emote buttons and an emote bubble a seat (its four emotes),
+		/// the practice popup's window, ten results rows (a status sprite, a background, the
+		/// player's and the others' layouts, each a placed, an unplaced and a spare row of place,
+		/// name, votes and gems). The customiser is a window the game opens, not part of the scene.
+		/// </summary>
+		private static void BestDressedScene(GameObject inRoot, Component inManager)
+		{
+			BestDressedGameManager game = (BestDressedGameManager)inManager;
+			BestDressedAudio audio = NewChild<BestDressedAudio>(inRoot, "Audio");
+			audio.bestDressedMusic = new CoreAudioClip();
+			audio.muffledMusic = new CoreAudioClip();
+			audio.newThemeMusic = new CoreAudioClip();
+			foreach (FieldInfo field in typeof(BestDressedAudio).GetFields())
+			{
+				if (field.FieldType == typeof(CoreAudioSource))
+				{
+					GameObject source = NewChild(audio.gameObject, field.Name);
+					source.AddComponent<AudioSource>();
+					field.SetValue(audio, source.AddComponent<CoreAudioSource>());
+				}
+			}
+			GameObject[] trophies = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+			{
+				trophies[i] = NewChild(inRoot, "Trophy" + (i + 1));
+				NewChild(trophies[i], "Cup");
+				NewChild(trophies[i], "Base");
+				NewChild(NewChild(trophies[i], "Light"), "Glow");
+				trophies[i].SetActive(false);
+			}
+			game.trophy1st = trophies[0];
+			game.trophy2nd = trophies[1];
+			game.trophy3rd = trophies[2];
+			game._avatarPositions = NewChild(inRoot, "AvatarPositions");
+			for (int i = 1; i <= 10; i++)
+			{
+				NewChild(game._avatarPositions, "Avatar_Pos_" + (i == 10 ? "10" : "0" + i));
+			}
+			game.arches = CanvasQuad(inRoot, "Arches").gameObject;
+			game.ground = CanvasQuad(inRoot, "Ground").gameObject;
+			BestDressedUIManager ui = game.uiManager = NewChild<BestDressedUIManager>(inRoot, "UI");
+			FillScene(ui, ui.gameObject, 2);
+			NewChild(ui.gameObject, "Panel").transform.SetSiblingIndex(0);
+			for (int i = 0; i < 10; i++)
+			{
+				GameObject light = CanvasQuad(ui.lights, "Light" + i).gameObject;
+				light.AddComponent<UVScroll>();
+				GameObject bubble = NewChild(ui.grp_EmoteBubbles, "Bubble" + i);
+				for (int j = 0; j < 5; j++)
+				{
+					NewChild(bubble, "Emote" + j);
+				}
+				bubble.AddComponent<BestDressedEmote>();
+			}
+			for (int i = 0; i < 4; i++)
+			{
+				NewChild<UIButton>(ui.grp_emoticonButtons, "Emote" + i);
+			}
+			NewChild(ui.grp_practicePop, "Window");
+			for (int i = 1; i <= 10; i++)
+			{
+				GameObject row = (GameObject)typeof(BestDressedUIManager).GetField("grp_results_" + (i == 10 ? "10" : "0" + i)).GetValue(ui);
+				NewChild<UISprite>(row, "Status");
+				NewChild(row, "Background");
+				foreach (string layout in new[] { "You", "NotYou" })
+				{
+					GameObject group = NewChild(row, layout);
+					foreach (string kind in new[] { "Placed", "NotPlaced", "Spare" })
+					{
+						GameObject labels = NewChild(group, kind);
+						foreach (string label in new[] { "Place", "Name", "Votes", "Gems" })
+						{
+							NewChild<UILabel>(labels, label);
+						}
+					}
+				}
+			}
+			// The scene filler would take the customiser for a scene part: a placeholder with its parts
+			// (in the prefab holder, never awake) stands in for it and is let go as the level wakes.
+			game.avatarCustomizer = Prefabs.NewPrefab("CustomizerPlaceholder").AddComponent<UI_AvatarCustomizer>();
+			FillScene(game.avatarCustomizer, game.avatarCustomizer.gameObject);
+			NewChild<LevelWake>(inRoot, "CustomizerIsAWindow").onWake = () => game.avatarCustomizer = null;
+		}
+
+		/// <summary>
+		/// Runs a level's last scene step as the level wakes, after the shared scene filler (step 4)
+		/// has filled every null reference.
+		/// </summary>
+		private class LevelWake : MonoBehaviour
+		{
+			public Action onWake;
+
+			private void Awake()
+			{
+				onWake();
+			}
+		}
+
+		/// <summary>
+		/// BestGuess: the true side of the floor (a trigger the player's avatar walks into, its
+		/// checks and its crosses), the right and wrong answer effects, the quiz UI with its popups
+		/// hidden until shown; the game's sounds play from their own sources.
+		/// </summary>
+		private static void BestGuessScene(GameObject inRoot, Component inManager)
+		{
+			BestGuessGameManager game = (BestGuessGameManager)inManager;
+			GameObject floor = NewChild(inRoot, "Floor");
+			floor.transform.position = new Vector3(0f, 0f, -100f);
+			TrueTrigger side = game._triggerVolume = NewChild<TrueTrigger>(floor, "TrueSide");
+			side.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			side._game = game;
+			side.trueObjects = new[] { NewChild(side.gameObject, "Checks"), NewChild(side.gameObject, "TruePawprint") };
+			side.falseObjects = new[] { NewChild(side.gameObject, "Crosses"), NewChild(side.gameObject, "FalsePawprint") };
+			game._trueFX = NewChild(floor, "TrueFX");
+			game._falseFX = NewChild(floor, "FalseFX");
+			BestGuess_UIManagerScript ui = game.uiManager = NewChild<BestGuess_UIManagerScript>(inRoot, "UI");
+			ui._game = game;
+			FillScene(game, inRoot);
+			foreach (GameObject popup in new[] { ui.obj_howToPlayPopup, ui.obj_endGamePopup, ui.obj_intraRoundGemBalancePop, ui.obj_joiningRoundInProgress, ui.obj_correctTextPopup, ui.obj_incorrectTextPopup })
+			{
+				popup.SetActive(false);
+			}
+			SceneSounds(inRoot);
+		}
+
+		/// <summary>Each sound of the scene (CoreAudioSource) plays from an audio source beside it.</summary>
+		private static void SceneSounds(GameObject inRoot)
+		{
+			foreach (CoreAudioSource sound in inRoot.GetComponentsInChildren<CoreAudioSource>(true))
+			{
+				if (sound.GetComponent<AudioSource>() == null)
+				{
+					sound.gameObject.AddComponent<AudioSource>();
+				}
+			}
+		}
+
+		/// <summary>
+		/// CarnivalDarts: the bow (its bounds and speed, where a loaded dart sits), the dart prefab
+		/// (its trail, its trigger), the balloon prefab (three colours with their pop effects, a
+		/// letter a letter of PHANTOM, the ammo sign, its swaying tween, its trigger), one row of
+		/// three balloon spawners ahead of the bow, the pool both come from; the carnival results.
+		/// </summary>
+		private static void CarnivalDartsScene(GameObject inRoot, Component inManager)
+		{
+			CarnivalDartsGameManager game = (CarnivalDartsGameManager)inManager;
+			GameObject range = NewChild(inRoot, "Range");
+			range.transform.position = new Vector3(0f, 0f, -100f);
+			CarnivalDartsProjectile dart = ScenePrefab<CarnivalDartsProjectile>("Dart");
+			dart.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			CarnivalDartsWeapon bow = NewChild<CarnivalDartsWeapon>(range, "Bow");
+			SetField(bow, "_xBounds", new Vector2(-4f, 4f));
+			SetField(bow, "_speedFalloff", AnimationCurve.Linear(0f, 1f, 1f, 1f));
+			SetField(bow, "_projectilePrefab", dart);
+			SetField(bow, "_projectileParent", NewChild(bow.gameObject, "Loaded").transform);
+			SetField(bow, "_anim", bow.gameObject.AddComponent<Animator>());
+			SetField(game, "_weapon", bow);
+			CarnivalDartsBalloonTarget balloon = ScenePrefab<CarnivalDartsBalloonTarget>("Balloon");
+			balloon.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			GameObject[] colours = new GameObject[3], pops = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+			{
+				colours[i] = NewChild(balloon.gameObject, "Colour" + i);
+				pops[i] = NewChild(balloon.gameObject, "Pop" + i);
+				NewChild<UILabel>(pops[i], "Points");
+			}
+			SetField(balloon, "_colorObjects", colours);
+			SetField(balloon, "_fxObjects", pops);
+			List<KeyGameObjectPair> letters = new List<KeyGameObjectPair>();
+			foreach (char letter in "PHANTOM")
+			{
+				letters.Add(new KeyGameObjectPair(NewChild(balloon.gameObject, "Letter" + letter), letter));
+			}
+			SetField(balloon, "_letterObjects", letters);
+			SetField(balloon, "_tween", NewChild<TweenRotation>(balloon.gameObject, "Sway"));
+			GameObjectPoolManager pool = NewChild<GameObjectPoolManager>(inRoot, "Pool");
+			pool.objectsToPool = new[]
+			{
+				new GameObjectPoolManager.ObjectPool { prefab = dart.gameObject, poolSize = 3 },
+				new GameObjectPoolManager.ObjectPool { prefab = balloon.gameObject, poolSize = 6 },
+			};
+			// Ready before the game's start spawns from it (the game starts first under the root).
+			pool.InitializePools();
+			SetField(game, "_objectPool", pool);
+			CarnivalDartsTargetGroup row = NewChild<CarnivalDartsTargetGroup>(range, "Balloons");
+			List<CarnivalDartsTargetSpawner> spawners = new List<CarnivalDartsTargetSpawner>();
+			for (int i = 0; i < 3; i++)
+			{
+				CarnivalDartsTargetSpawner spawner = NewChild<CarnivalDartsTargetSpawner>(row.gameObject, "Spawner" + i);
+				spawner.transform.localPosition = new Vector3(2f * (i - 1), 1f, 10f);
+				SetField(spawner, "_targetPrefab", balloon);
+				spawners.Add(spawner);
+			}
+			SetField(row, "_spawners", spawners);
+			SetField(game, "_targetGroups", new List<CarnivalDartsTargetGroup> { row });
+			CarnivalDartsUIManager ui = NewChild<CarnivalDartsUIManager>(inRoot, "UI");
+			SetField(ui, "_group_results", CarnivalResults(ui.gameObject));
+			SetField(game, "_uiManager", ui);
+		}
+
+		/// <summary>
+		/// ClawMachine: the crane (its claw, whose two halves open and close as tweens that wait to
+		/// be played, the prize holder under it), the claw base's body, the drop button's light,
+		/// the prizes a win shows (a prefab, the prize machine's set active); the pay menu and the
+		/// short-of-gems popup; the "go" text and the results, whose tweens end in the game's
+		/// GoTextFinished and ShowResultsTextFinished; the machine's bounds and speeds.
+		/// </summary>
+		private static void ClawMachineLevel(GameObject inRoot, Component inManager)
+		{
+			Claw3DGameManager game = (Claw3DGameManager)inManager;
+			game.moveSpeed = 1f;
+			game.boundsX = 2f;
+			game.boundsFrontZ = -1f;
+			game.boundsBackZ = 1f;
+			game.clawDropDistY = -1f;
+			game.clawDropSpeed = 4f;
+			game.clawDropDelay = 0.1f;
+			game.clawHoldDelay = 0.3f;
+			GameObject machine = NewChild(inRoot, "Machine");
+			machine.transform.position = new Vector3(0f, 0f, -100f);
+			game.crane = NewChild(machine, "Crane").transform;
+			game.craneClaw = NewChild(game.crane.gameObject, "Claw").transform;
+			game.giftTrans = NewChild(game.craneClaw.gameObject, "GiftHolder").transform;
+			game.clawLeft = NewChild<TweenRotation>(game.craneClaw.gameObject, "ClawLeft");
+			game.clawRight = NewChild<TweenRotation>(game.craneClaw.gameObject, "ClawRight");
+			foreach (UITweener half in new[] { game.clawLeft, game.clawRight })
+			{
+				half.duration = 0.3f;
+				half.enabled = false;
+			}
+			EventDelegate.Add(game.clawLeft.onFinished, game.OpenClawFinished);
+			game.clawBaseRigidBody = NewChild<Rigidbody>(machine, "ClawBase");
+			game.clawBaseRigidBody.isKinematic = true;
+			game.joystick = NewChild(machine, "Joystick").transform;
+			game.buttonBlink = NewChild<ClawButtonBlink>(machine, "DropButtonLight");
+			game.buttonBlink.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
+			GameObject prizes = NewChild(machine, "Prizes");
+			game.prizeTypes = new[] { NewChild(prizes, "Plushies"), NewChild(prizes, "PrizeBoxes") };
+			game.randomPrizeObjects = new[] { Prefabs.NewPrefab("PrizeBox") };
+			game.defaultPrize = game.randomPrizeObjects[0];
+			GameObject ui = NewChild(inRoot, "UI");
+			game.menuPopUp = NewChild(ui, "MenuPopUp");
+			game.menuPopLabel = NewChild<UILabel>(game.menuPopUp, "Label");
+			game.notEnoughGemsPopUp = NewChild(ui, "NotEnoughGemsPopUp");
+			game.playerGems = NewChild<UILabel>(ui, "PlayerGems").gameObject.AddComponent<UI_Tick>();
+			game.goTextObj = NewChild(ui, "GoText");
+			EventDelegate.Add(ShowTween(game.goTextObj).onFinished, game.GoTextFinished);
+			game.resultsObj = NewChild(ui, "Results");
+			EventDelegate.Add(ShowTween(game.resultsObj).onFinished, game.ShowResultsTextFinished);
+			game.resultsLabelWin = NewChild(game.resultsObj, "Win");
+			game.resultsLabelLose = NewChild(game.resultsObj, "Lose");
+			game.resultsObj.SetActive(false);
+			game.goTextObj.SetActive(false);
+			game.popup_QuitConfirmation = NewChild(ui, "QuitConfirmation");
+			game.popup_QuitConfirmation.SetActive(false);
+		}
+
+		/// <summary>A one-second scale tween that plays when its object is shown.</summary>
+		private static UITweener ShowTween(GameObject inObject)
+		{
+			TweenScale tween = inObject.AddComponent<TweenScale>();
+			tween.from = tween.to = Vector3.one;
+			return tween;
+		}
+
+		/// <summary>
+		/// Cookoff: the main camera, the kitchen's events; the levels (the theatre, none of its
+		/// stages here, and the juice hut's first stage: two customers at two counter places, each
+		/// wanting a candy bar, A and B, within 10 s); the candy bar orders, the customer (its
+		/// order bubble) and the two tips, as prefabs; a shelf a candy bar that hands one out as it
+		/// is dragged; the results' gem count ticking.
+		/// </summary>
+		private static void CookoffScene(GameObject inRoot, Component inManager)
+		{
+			CookoffGameManager game = (CookoffGameManager)inManager;
+			GameObject kitchen = NewChild(inRoot, "Kitchen");
+			kitchen.transform.position = new Vector3(0f, 0f, -100f);
+			NewChild<Camera>(kitchen, "Main Camera").tag = "MainCamera";
+			NewChild<CookoffEventManager>(inRoot, "Events");
+			CookoffStageData stage = ScriptableObject.CreateInstance<CookoffStageData>();
+			SetField(stage, "_userVarDefID", "40108");
+			stage.CustomerPositions.AddRange(new[] { Vector3.zero, Vector3.right });
+			stage.TipPositions.AddRange(stage.CustomerPositions);
+			BasicItemType[] bars = { BasicItemType.CandyBarA, BasicItemType.CandyBarB };
+			CookoffOrderItem[] barOrders = { CookoffOrderItem.CandyBarAOrder, CookoffOrderItem.CandyBarBOrder };
+			CookoffOrder[] orders = new CookoffOrder[Enum.GetValues(typeof(CookoffOrderItem)).Length];
+			for (int i = 0; i < 2; i++)
+			{
+				CustomerData customer = new CustomerData { SlotIndex = i };
+				SetField(customer, "_waitDuration", 10f);
+				customer.OrderList.Add(barOrders[i]);
+				stage.Customers.Add(customer);
+				CookoffBasicItemOrder order = ScenePrefab<CookoffBasicItemOrder>(bars[i] + "Order");
+				SetField(order, "_itemType", bars[i]);
+				orders[MiniGames.EnumListAttribute.EnumValueToIndex(barOrders[i])] = order;
+				CookoffBasicItem bar = Prefabs.NewPrefab(bars[i].ToString()).AddComponent<CookoffBasicItem>();
+				bar.gameObject.AddComponent<BoxCollider>();
+				SetField(bar, "_itemType", bars[i]);
+				CookoffItemProducer shelf = NewChild<CookoffItemProducer>(kitchen, bars[i] + "Shelf");
+				shelf.gameObject.AddComponent<BoxCollider>();
+				SetField(shelf, "_itemPrefab", bar);
+			}
+			CookoffLevelData hut = new CookoffLevelData();
+			hut.StageConfigurations.Add(stage);
+			SetField(game, "_levelObjects", new[] { new CookoffLevelData(), hut });
+			SetField(game, "_cookoffOrderPrefabs", orders);
+			CookoffCustomer customerPrefab = ScenePrefab<CookoffCustomer>("Customer");
+			customerPrefab.gameObject.AddComponent<CookoffTutorialProcessor>();
+			GameObject orderGroup = (GameObject)typeof(CookoffCustomer).GetField("_orderGroup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(customerPrefab);
+			orderGroup.transform.SetParent(NewChild(customerPrefab.gameObject, "Bubble").transform, false);
+			SetField(game, "_customerPrefab", customerPrefab);
+			SetField(game, "_smallTipPrefab", ScenePrefab<CookoffTip>("SmallTip"));
+			SetField(game, "_largeTipPrefab", ScenePrefab<CookoffTip>("LargeTip"));
+			FillScene(game, inRoot);
+			game.UIManager.lbl_levelComplete_header.localizationDefID = "2552";
+			game.UIManager.lbl_levelComplete_gemsThisRound.gameObject.AddComponent<UI_Tick>();
+		}
+
+		/// <summary>
+		/// CottonCandy: the cone stand (a selector a cone type, which the player clicks), the cone
+		/// on its holder (a capsule trigger tagged Player, the six cone models), the eight sugar
+		/// boxes, the machine (its centre's spin ends in FlossSwitcher.ChangeFloss; its collider
+		/// tilts the cone down into the floss, ConeTilt), the spun floss: four pieces, each with a
+		/// top, middle and bottom layer, and the three sugar blobs that grow on the cone.
+		/// </summary>
+		private static void CottonCandyScene(GameObject inRoot, Component inManager)
+		{
+			CottonCandy_GM game = (CottonCandy_GM)inManager;
+			game.mainCam = NewChild<Camera>(inRoot, "MainCamera");
+			game.mainCam.gameObject.AddComponent<Animator>();
+			foreach (string material in new[] { "machineMat", "machineCenterMat", "flossMaterial", "sugarMaterial" })
+			{
+				typeof(CottonCandy_GM).GetField(material).SetValue(game, new Material(Shader.Find("Unlit/Texture")));
+			}
+			// The machine stands behind the UI camera, whose rays (all layers) would otherwise
+			// take its colliders for UI under the pointer.
+			GameObject machine = NewChild(inRoot, "Machine");
+			machine.transform.position = new Vector3(0f, 0f, -100f);
+			game.coneStand = NewChild(machine, "ConeStand");
+			game.coneStand.AddComponent<Animator>();
+			game.cone = NewChild(machine, "Cone");
+			Animator coneAnimator = game.cone.AddComponent<Animator>();
+			game.cone.tag = "Player";
+			game.coneCollider = game.cone.AddComponent<CapsuleCollider>();
+			((CapsuleCollider)game.coneCollider).isTrigger = true;
+			game.cones = new GameObject[6];
+			List<BoxCollider> coneBoxes = new List<BoxCollider>();
+			foreach (ConeType type in Enum.GetValues(typeof(ConeType)))
+			{
+				Cones selector = NewChild<Cones>(game.coneStand, type.ToString());
+				coneBoxes.Add(selector.gameObject.AddComponent<BoxCollider>());
+				selector.myConeType = type;
+				selector.cc = game;
+				game.cones[(int)type] = NewChild(game.cone, "Cone" + (int)type);
+				game.cones[(int)type].SetActive(false);
+			}
+			GameObject boxes = NewChild(machine, "SugarBoxes");
+			List<GameObject> sugarBoxes = new List<GameObject>();
+			foreach (SugarColor color in Enum.GetValues(typeof(SugarColor)))
+			{
+				SugarBoxes box = NewChild<SugarBoxes>(boxes, color.ToString());
+				box.gameObject.AddComponent<BoxCollider>();
+				box.mySugarColor = color;
+				box.cc = game;
+				sugarBoxes.Add(box.gameObject);
+			}
+			game.sugarBoxes = sugarBoxes.ToArray();
+			game.boxColliders = coneBoxes.ToArray();
+			game.machineCenter = NewChild(machine, "MachineCenter");
+			game.machineCenter.AddComponent<Animator>();
+			game.machineCenter.AddComponent<FlossSwitcher>().cc = game;
+			game.machineCollider = NewChild(machine, "MachineCollider");
+			game.machineCollider.AddComponent<BoxCollider>();
+			ConeTilt tilt = game.machineCollider.AddComponent<ConeTilt>();
+			tilt.cone = coneAnimator;
+			tilt.coneCollider = game.coneCollider;
+			game.floss = NewChild(machine, "Floss");
+			List<GameObject> models = new List<GameObject>();
+			for (int i = 0; i < 4; i++)
+			{
+				Floss piece = NewChild<Floss>(game.floss, "Piece" + i);
+				piece.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+				piece.cc = game;
+				piece.topFloss = NewChild(piece.gameObject, "Top");
+				piece.midFloss = NewChild(piece.gameObject, "Mid");
+				piece.bottomFloss = NewChild(piece.gameObject, "Bottom");
+				models.AddRange(new[] { piece.topFloss, piece.midFloss, piece.bottomFloss });
+			}
+			game.flossModels = models.ToArray();
+			foreach (string blob in new[] { "sugar", "sugar2", "sugar3" })
+			{
+				GameObject sugar = NewChild(game.cone, blob);
+				sugar.AddComponent<Animator>();
+				sugar.SetActive(false);
+				typeof(CottonCandy_GM).GetField(blob).SetValue(game, sugar);
+			}
+		}
+
+		/// <summary>
+		/// DogJump: the dog's spawner (DogJumpReset, the pet prefab it puts at the origin), the
+		/// swipe launcher that reads the mouse and moves that dog, the camera that follows it.
+		/// </summary>
+		private static void DogJumpScene(GameObject inRoot, Component inManager)
+		{
+			DogJumpManager game = (DogJumpManager)inManager;
+			DogJumpReset reset = NewChild<DogJumpReset>(inRoot, "DogJumpReset");
+			reset.pet = Prefabs.NewPrefab("Dog");
+			reset.launcher = NewChild<DogJumpLauncher>(inRoot, "DogJumpLauncher");
+			reset.launcher.newPet = reset;
+			game.gameCamera = NewChild<Camera>(inRoot, "GameCamera");
+			game.gameCamera.gameObject.AddComponent<PVPDogCameraFollow>().targetNew = reset;
+		}
+	}
+}
