@@ -1,4 +1,5 @@
 using System.Collections;
+using UnityEngine;
 
 namespace MiniGames
 {
@@ -15,11 +16,18 @@ namespace MiniGames
 		protected Avatar_Local LocalAvatar { get; private set; }
 
 		/// <summary>
-		/// Waits until the room has spawned the local player's avatar, which plays the game by
-		/// walking in the room.
+		/// Waits until the room has spawned the local player's avatar (in the game's own level it
+		/// spawns it), which plays the game by walking in the room.
 		/// </summary>
 		protected IEnumerator InitializePlayerAvatar()
 		{
+			if (Avatar_Local.instance == null && LevelBase.instance != null)
+			{
+				// The game's own level (a minigame level holds no world actors): the avatar comes in
+				// on its spawn point.
+				Transform spawn = LevelBase.instance.defaultSpawnPoint;
+				AvatarManager.CreateLocal(spawn.position, spawn.rotation);
+			}
 			while (Avatar_Local.instance == null)
 				yield return null;
 			LocalAvatar = Avatar_Local.instance;

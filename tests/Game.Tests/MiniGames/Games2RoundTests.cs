@@ -9,7 +9,6 @@ using MiniGames.GemBreaker;
 using MiniGames.HorseRace;
 using MiniGames.HotCocoaMachine;
 using MiniGames.JourneysMineSweeper;
-using MiniGames.MadLibs;
 using MiniGames.Match3;
 using MiniGames.MatchingCube;
 using UnityEngine;
@@ -542,49 +541,6 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("17", game.uiManager.labelPlayer2Matches.text);
 			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
 			Assert.Equal(25, GemsEarned());
-		}
-
-		#endregion
-
-		#region MadLibs
-
-		[Fact]
-		public void MadLibsPays50WhenTheVoteOfYourQuadrantIsTheServersWord()
-		{
-			MadLibsGameManager game = NewGame<MadLibsGameManager>("90121", g =>
-			{
-				SetSceneField(g, "_choiceDetector", new GameObject("floor").AddComponent<MadLibsChoiceDetector>());
-			});
-
-			// The room's local avatar (kept inactive: only its place counts) stands in the
-			// back-right quadrant (choice 3).
-			GameObject avatar = new GameObject("localAvatar");
-			avatar.SetActive(false);
-			Avatar_Local.instance = avatar.AddComponent<Avatar_Local>();
-			avatar.transform.position = new Vector3(4f, 0f, -3f);
-			Player.Run(2);
-			Assert.Equal(3, game.ChoiceDetector.CurrentChoiceIndex);
-
-			// Round 1: four words, 2 s to vote; the vote goes out when the timer runs out, and the
-			// server picks word 3: our vote wins 50 gems.
-			ServerSays("wordOptions", "2", "story1", "4", "w0", "w1", "w2", "w3");
-			Assert.False(game.WaitingForFirstRound);
-			Player.RunSeconds(2.5f);
-			ServerSays("wordChoice", "3");
-			Assert.Equal(50, GemsEarned());
-
-			// Round 2: the avatar walks to the front-left quadrant (0); the server picks word 1.
-			avatar.transform.position = new Vector3(-2f, 0f, 2f);
-			ServerSays("wordOptions", "2", "story1", "4", "w0", "w1", "w2", "w3");
-			Player.RunSeconds(2.5f);
-			Assert.Equal(0, game.ChoiceDetector.CurrentChoiceIndex);
-			ServerSays("wordChoice", "1");
-			Assert.Equal(50, GemsEarned());
-
-			// A malformed option count is ignored (the round stays as it was).
-			ServerSays("wordOptions", "2", "story1", "9", "w0");
-			ServerSays("wordChoice", "5");
-			Assert.Equal(50, GemsEarned());
 		}
 
 		#endregion

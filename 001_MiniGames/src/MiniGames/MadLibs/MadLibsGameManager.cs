@@ -77,6 +77,11 @@ namespace MiniGames.MadLibs
 		{
 			_choiceSentToServer = inWordChoiceIndex;
 			MinigameXtHandler.SendMessage(miniGameID, new string[]{ "optionVote", inWordChoiceIndex.ToString()});
+			if(_fakeServer != null)
+			{
+				// the round's server in the scene counts the vote
+				_fakeServer.ReceiveOptionVote(inWordChoiceIndex);
+			}
 		}
 
 		private void AwardGems()
