@@ -1,5 +1,4 @@
 using System.Linq;
-using GestureRecognizer;
 using MiniGames.PhantomPhrenzy;
 using UnityEngine;
 using Xunit;
@@ -9,54 +8,49 @@ namespace Game.Tests.MiniGames
 {
 	public partial class Games4MoreRoundTests
 	{
+		/// <summary>The player's finger draws a stroke through the points (down, moves, up).</summary>
+		private static void Stroke(params Vector2[] inPoints)
+		{
+			Input.SetMouse(inPoints[0], 0, true);
+			Player.Step();
+			foreach (Vector2 point in inPoints.Skip(1))
+			{
+				Input.SetMouse(point, 0, true);
+				Player.Step();
+			}
+			Input.SetMouse(inPoints[inPoints.Length - 1], 0, false);
+			Player.Step();
+		}
+
 		[Fact]
 		public void PhantomPhrenzyClearingTheLastLevelWinsAndPaysItsComboScoreAsGems()
 		{
-			PhrenzyGame game = NewGame<PhrenzyGame>("90133", g =>
-			{
-				ActorManagers();
-				SetField(g, "_miniGameData", new PhrenzyData { basePhantomHitScore = 2500, comboCooldown = 2f, scorePerGem_Group10Thousand = new[] { 100 } });
-				// One level of one wave: a phantom that one horizontal stroke defeats.
-				Enemy phantom = Prefab<Enemy>("phantom");
-				phantom.gameObject.AddComponent<Rigidbody>();
-				phantom.gestures = new[] { GestureTypes.Horizontal };
-				g.enemyManager = new GameObject("enemies").AddComponent<EnemyManager>();
-				g.enemyManager.enemyPrefabs = new[] { phantom };
-				g.levelData = new GameObject("levels").AddComponent<PhrenzyLevelData>();
-				WaveSet waves = new WaveSet();
-				waves.spawnPoints.Add(new GameObject("spawn").transform);
-				Wave wave = new Wave();
-				wave.spawns.Add(new SingleSpawn { phantom = EnemyType.Proto, time = 0.1f, gestures = "-" });
-				waves.waves.Add(wave);
-				g.levelData.levels.Add(new Level { medium = waves, cameraNode = new GameObject("cameraNode").transform });
-				g.gestureManager = new GameObject("gestures").AddComponent<GestureManager>();
-				g.gestureManager.enemyUIPrefab = Prefab<EnemyGestureUI>("enemyUI");
-				g.player = new GameObject("player").AddComponent<PhrenzyPlayer>();
-				g.player.gameObject.AddComponent<Animator>();
-			});
+			Input.Reset();
+			PhrenzyGame game = Level<PhrenzyGame>("MG_PhantomPhrenzy");
+			ActorManagers();
+			Player.Run(2);
 			game.MiniGameInit();
 
 			// Medium: the story book opens on chapter 0 and is closed, then the level starts.
+			Assert.True(Player.RunUntil(() => game.uiManager.titleScreen.activeSelf, 60));
 			game.uiManager.BtnClicked_DifficultyMedium();
-			Player.Step();
-			game.uiManager.OnStoryPopupOpened();
-			Player.Run(2);
+			Assert.True(Player.RunUntil(() => game.uiManager.IsStoryBookOpen, 300));
 			game.uiManager.BtnClicked_closeStoryMode();
-			game.uiManager.OnStoryPopupClosed();
-			Player.RunSeconds(3.5f);
-			Enemy enemy = Object.FindObjectsOfType<Enemy>().Single(e => e.gameObject.name.Contains("Clone"));
+			Enemy enemy = null;
+			Assert.True(Player.RunUntil(() => (enemy = Object.FindObjectsOfType<Enemy>().FirstOrDefault(e => e.Activated)) != null, 600));
 			// The game's pet (36414) stands at the player's pet spot.
 			Assert.Equal(game.player.petNode, ((ActorBase)GetField(game.player, "_pet")).transform.parent);
 
-			// The phantom reaches the activator; one horizontal stroke defeats it: level cleared.
-			GameObject activator = new GameObject("activator");
-			activator.AddComponent<EnemyActivator>();
-			enemy.gameObject.SendMessage("OnTriggerEnter", activator.AddComponent<BoxCollider>());
+			// The phantom has crossed the activator; a vertical stroke misses it, one horizontal
+			// stroke defeats it: the level is cleared.
+			Stroke(new Vector2(400f, 200f), new Vector2(400f, 260f), new Vector2(400f, 320f), new Vector2(400f, 380f));
+			Player.RunSeconds(0.2f);
+			Assert.Equal(1, enemy.Health);
 			Assert.Empty(GemsSent());
-			game.OnGestureRecognized(null, new Result("Horizontal", 1f));
+			Stroke(new Vector2(200f, 300f), new Vector2(280f, 300f), new Vector2(360f, 300f), new Vector2(440f, 300f));
 
 			// 2500 points at 100 a gem.
-			Assert.Equal(2500, game.scoreManager.TotalScore);
+			Assert.True(Player.RunUntil(() => GemsSent().Length > 0, 300));
 			Assert.Equal(new[] { 25 }, GemsSent());
 			Assert.True(game.DifficultyHardUnlocked);
 		}

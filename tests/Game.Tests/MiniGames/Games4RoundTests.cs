@@ -167,65 +167,43 @@ namespace Game.Tests.MiniGames
 
 		#region PhantomBlast
 
-		private static GameObject BlastLevel(string inName)
+		/// <summary>A level from the level select: it loads, the how-to-play closes, the start button starts it.</summary>
+		private static void PlayBlastLevel(PhantomBlastGameManager inGame, int inLevel)
 		{
-			GameObject level = new GameObject(inName);
-			level.SetActive(false);
-			level.AddComponent<PhantomBlastLevel>().startPosition = level.transform;
-			return level;
-		}
-
-		private static void CollectGem(PhantomBlastGameManager inGame)
-		{
-			GameObject gem = new GameObject("gem");
-			PhantomBlastCollidableObject pickup = gem.AddComponent<PhantomBlastCollidableObject>();
-			pickup.collideEffect = PhantomBlastCollidableObject.CollideEffect.Gem;
-			pickup.meshObject = new GameObject("mesh");
-			pickup.pickupFX = new GameObject("fx");
-			pickup.HasCollided(inGame.playerBall.GetComponent<Collider>());
+			inGame.uiManager.BtnClicked_Menu();
+			EventDelegate.Execute(inGame.uiManager.pagedLevelSelectScreen.levelButtons[inLevel].GetComponent<UIButton>().onClick);
+			Player.RunSeconds(2.5f);
+			inGame.uiManager.BtnClicked_Continue();
 			Player.Step();
+			inGame.uiManager.BtnClicked_StartLevel();
+			// The finger drags up from where it touched: the ball rolls ahead over the gem to the finish.
+			Input.SetMouse(new Vector3(400f, 300f, 0f), 0, true);
+			Player.Step();
+			Input.SetMouse(new Vector3(400f, 400f, 0f), 0, true);
+			Assert.True(Player.RunUntil(() => inGame.uiManager.successPopup.gameObject.activeSelf, 600));
+			Input.SetMouse(new Vector3(400f, 400f, 0f), 0, false);
+			Player.Step();
+			inGame.uiManager.successPopup.gameObject.SetActive(false);
 		}
 
 		[Fact]
 		public void PhantomBlastPaysGemsTimesTheStarMultiplierPlusTheNewStarsBonus()
 		{
-			PhantomBlastGameManager game = NewGame<PhantomBlastGameManager>("90132", g =>
-			{
-				SetField(g, "_miniGameData", new PhantomBlastData { gemStarPayouts = new[] { 5, 10, 20 }, gemStarMultipliers = new[] { 1, 2, 3 }, gemPickupValue = 1 });
-				g.levelManager = new GameObject("levels").AddComponent<PhantomBlastLevelManager>();
-				g.levelManager.levelList = new[] { BlastLevel("level1"), BlastLevel("level2") };
-				g.playerBall = new GameObject("ball").AddComponent<PlayerBall>();
-				g.playerBall.gameObject.AddComponent<SphereCollider>();
-				// The scene wires the ball's finish event to the game.
-				g.playerBall.onLevelFinish = new UnityEngine.Events.UnityEvent();
-				g.playerBall.onLevelFinish.AddListener(g.OnLevelFinished);
-			});
+			Input.Reset();
+			PhantomBlastGameManager game = Level<PhantomBlastGameManager>("MG_PhantomBlast");
 			game.MiniGameInit();
-			GameObject finish = new GameObject("finish");
-			finish.tag = "Finish";
-			Collider finishLine = finish.AddComponent<BoxCollider>();
+			Player.Run(5);
+			Assert.True(game.uiManager.startScreenContainer.activeSelf);
+			game.uiManager.BtnClicked_StartGame();
 
-			// Level 2, finished well under its three-star time (30 s) with two gems: the gems count
+			// Level 1, finished well under its three-star time (20 s) with its gem: the gem counts
 			// three times, and all three stars are new (5 + 10 + 20).
-			game.LoadLevel(1);
-			Player.RunSeconds(2.5f);
-			game.StartLevel();
-			CollectGem(game);
-			CollectGem(game);
-			Player.RunSeconds(1f);
-			System.Threading.Thread.Sleep(5);
-			game.playerBall.OnTriggerEnter(finishLine);
-			Assert.Equal(new[] { 2 * 3 + 35 }, GemsSent());
+			PlayBlastLevel(game, 0);
+			Assert.Equal(new[] { 1 * 3 + 35 }, GemsSent());
 
-			// The same level again with one gem: no star is new, so only the gems count.
-			game.ReloadLevel();
-			Player.RunSeconds(2.5f);
-			game.StartLevel();
-			CollectGem(game);
-			System.Threading.Thread.Sleep(5);
-			game.playerBall.OnTriggerEnter(finishLine);
-			game.playerBall.OnTriggerEnter(finishLine);
-			Assert.Equal(new[] { 41, 3 }, GemsSent());
+			// The same level again: no star is new, so only the gem counts.
+			PlayBlastLevel(game, 0);
+			Assert.Equal(new[] { 38, 3 }, GemsSent());
 		}
 
 		[Fact]

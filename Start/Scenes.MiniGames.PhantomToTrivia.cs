@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using MiniGames;
+using GestureRecognizer;
+using MiniGames.PhantomBlast;
+using MiniGames.PhantomPhrenzy;
+using MiniGames.UI;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// The scenes of the minigames PhantomBlast to PvpTrivia: each game's own objects under its
+	/// level root, as the scene files would hold them (blank art; the objects the code reads, casts
+	/// at, finds by name, meets in its physics or instantiates). The shared helpers (Template,
+	/// Trigger, GameUI, SetField) are the S–Z file's.
+	/// </summary>
+	public static partial class Scenes
+	{
+		static partial void AddMiniGameScenesPhantomToTrivia(Dictionary<string, Action<GameObject, Component>> ioScenes)
+		{
+			ioScenes.Add("MG_PhantomBlast", (root, manager) => FillPhantomBlast(root, (PhantomBlastGameManager)manager));
+			ioScenes.Add("MG_PhantomPhrenzy", (root, manager) => FillPhantomPhrenzy(root, (PhrenzyGame)manager));
+		}
+
+		#region PhantomBlast
+
+		/// <summary>
+		/// PhantomBlast: the game's settings (gems a pickup, the star payouts and multipliers); two
+		/// levels, each a straight run from its start to a finish trigger 20 m ahead with a gem on
+		/// the way; the player (the ball: its body and collider, tagged Player; its graphics), the
+		/// follow camera behind it that the touch steering is turned by, the touch controller; the
+		/// UI with its start screen and a level button a level (its click loads the level).
+		/// </summary>
+		private static void FillPhantomBlast(GameObject inRoot, PhantomBlastGameManager inGame)
+		{
+			SetField(inGame, "_miniGameData", new PhantomBlastData { gemStarPayouts = new[] { 5, 10, 20 }, gemStarMultipliers = new[] { 1, 2, 3 }, gemPickupValue = 1 });
+			inGame.levelManager = NewChild<PhantomBlastLevelManager>(inRoot, "Levels");
+			inGame.levelManager.levelList = new GameObject[2];
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject level = Template(inRoot, "Level" + (i + 1));
+				PhantomBlastLevel blast = level.AddComponent<PhantomBlastLevel>();
+				blast.startPosition = NewChild(level, "Start").transform;
+				BoxCollider finish = Trigger(level, "Finish", new Vector3(0f, 0f, 20f));
+				finish.size = new Vector3(20f, 10f, 1f);
+				finish.tag = "Finish";
+				GameObject gem = Trigger(level, "Gem", new Vector3(0f, 0f, 8f)).gameObject;
+				gem.GetComponent<BoxCollider>().size = new Vector3(4f, 4f, 1f);
+				PhantomBlastCollidableObject pickup = gem.AddComponent<PhantomBlastCollidableObject>();
+				pickup.isTrigger = true;
+				pickup.collisionTriggerNames = new[] { "Player" };
+				pickup.collideEffect = PhantomBlastCollidableObject.CollideEffect.Gem;
+				pickup.meshObject = NewChild(gem, "Mesh");
+				pickup.pickupFX = NewChild(gem, "PickupFX");
+				pickup.pickupFX.SetActive(false);
+				foreach (Transform part in level.GetComponentsInChildren<Transform>(true))
+				{
+					part.gameObject.layer = LayerMask.NameToLayer("WorldCollision");
+				}
+				inGame.levelManager.levelList[i] = level;
+			}
+
+			inGame.player = NewChild(inRoot, "Player");
+			inGame.playerBall = NewChild<PlayerBall>(inGame.player, "Ball");
+			inGame.playerBall.tag = "Player";
+			inGame.playerBall.gameObject.layer = LayerMask.NameToLayer("Player");
+			inGame.playerBall.gameObject.AddComponent<Rigidbody>();
+			inGame.playerBall.gameObject.AddComponent<SphereCollider>();
+			inGame.playerBall.fxTransform = NewChild(inGame.player, "BallFX").transform;
+			inGame.playerBall.onLevelFinish = new UnityEngine.Events.UnityEvent();
+			inGame.playerBall.onLevelFinish.AddListener(inGame.OnLevelFinished);
+			inGame.tempPlayer = NewChild<TempPlayer>(inRoot, "TempPlayer");
+			inGame.tempPlayer.ball = inGame.playerBall;
+			inGame.tempPlayer.playerGFX = NewChild(inGame.player, "BallGFX");
+			inGame.tempPlayer.playerRotateNode = NewChild(inGame.tempPlayer.playerGFX, "Rotate");
+			Camera camera = GameCamera(inRoot, new Vector3(0f, 3f, -6f), new Vector3(20f, 0f, 0f));
+			inGame.tempPlayer.followCam = camera.gameObject;
+			inGame.tempPlayer.followHeight = 3f;
+			inGame.tempPlayer.followSpeed = 5f;
+			inGame.tempPlayer.minCamDistance = 6f;
+			inGame.tempPlayer.maxCamDistance = 8f;
+			inGame.tempPlayer.moveForce = 12f;
+			inGame.tempPlayer.reverseDragMax = 1f;
+			inGame.playerCameraRig = NewChild<PhantomBlastCameraRig>(inRoot, "CameraRig");
+			inGame.playerCameraRig.target = inGame.playerBall.transform;
+			inGame.playerCameraRig.gameCamera = camera;
+
+			inGame.inputManager = NewChild<PhantomBlastInput>(inRoot, "Input");
+			inGame.inputManager.touchController = NewChild<PhantomBlastTouchController>(inRoot, "Touch");
+			inGame.inputManager.touchController.uiCamera = camera;
+			inGame.inputManager.touchController.uiRoot = NewChild<UIRoot>(inRoot, "UIRoot");
+			inGame.inputManager.touchController.uiRoot.manualHeight = Screen.height;
+
+			inGame.uiManager = GameUI<PhantomBlastUIManager>(inRoot, "UI");
+			inGame.uiManager.startScreenContainer.SetActive(false);
+			inGame.uiManager.levelSelectContainer.SetActive(false);
+			inGame.uiManager.obj_HowToPlay.SetActive(false);
+			inGame.uiManager.failurePopupContainer.SetActive(false);
+			inGame.uiManager.optionsPopupContainer.SetActive(false);
+			inGame.uiManager.popupQuitConfirmation.SetActive(false);
+			inGame.uiManager.successPopup.gameObject.SetActive(false);
+			inGame.uiManager.successPopup.gemsTick.gameObject.AddComponent<UILabel>();
+			PagedLevelSelectScreen pages = inGame.uiManager.pagedLevelSelectScreen;
+			pages.levelButtons = new GameObject[2];
+			for (int i = 0; i < 2; i++)
+			{
+				PhantomBlastUI_LevelButton button = NewChild<PhantomBlastUI_LevelButton>(inGame.uiManager.levelSelectContainer, "LevelButton" + i);
+				WindowClassMap.AddBlankParts(button);
+				button.stars = Children(button.gameObject, "Star", 3);
+				int index = i;
+				EventDelegate.Add(button.gameObject.AddComponent<UIButton>().onClick, () => inGame.LoadLevel(pages.GetLevelForButton(index)));
+				pages.levelButtons[i] = button.gameObject;
+			}
+		}
+
+		#endregion
+
+		#region PhantomPhrenzy
+
+		/// <summary>A stroke the gesture library knows: its points, evenly spaced from one end to the other.</summary>
+		private static Gesture StrokeTemplate(string inName, Vector2 inFrom, Vector2 inTo)
+		{
+			Point[] points = new Point[8];
+			for (int i = 0; i < points.Length; i++)
+			{
+				Vector2 at = Vector2.Lerp(inFrom, inTo, i / 7f);
+				points[i] = new Point(0, at.x, at.y);
+			}
+			return new Gesture(points, inName);
+		}
+
+		/// <summary>
+		/// PhantomPhrenzy: the game's settings (points a hit, the combo time, gems a band); one
+		/// level whose waves (the same for each difficulty) send one phantom from a spawn point
+		/// 20 m ahead toward the pet; an activator volume half way (a phantom crossing it can be
+		/// struck); the player at the level's camera node with the pet spot 2 m ahead, its hit
+		/// volume there (a phantom reaching it hurts the pet); the game camera; the stroke input
+		/// with its library (horizontal and vertical strokes) calling the game on each gesture, the
+		/// phantoms' gesture labels on a canvas; the UI with its story book and how-to-play, whose
+		/// tweens' ends tell the UI they opened and closed.
+		/// </summary>
+		private static void FillPhantomPhrenzy(GameObject inRoot, PhrenzyGame inGame)
+		{
+			SetField(inGame, "_miniGameData", new PhrenzyData { basePhantomHitScore = 2500, baseBossHitScore = 5000, comboCooldown = 2f, scorePerGem_Group10Thousand = new[] { 100 } });
+			inGame.gameCam = GameCamera(inRoot, new Vector3(0f, 2f, -3f), new Vector3(10f, 0f, 0f));
+
+			Enemy phantom = Template<Enemy>(inRoot, "Phantom", typeof(Rigidbody), typeof(SphereCollider));
+			phantom.GetComponent<Rigidbody>().isKinematic = true;
+			phantom.gestures = new[] { GestureTypes.Horizontal };
+			phantom.minGestures = phantom.maxGestures = 1;
+			phantom.iconContainer = NewChild(phantom.gameObject, "Icons").transform;
+			phantom.phantomGfx = NewChild(phantom.gameObject, "Gfx").transform;
+			phantom.explosionFxPrefab = Template(inRoot, "PhantomExplosion");
+			inGame.enemyManager = NewChild<EnemyManager>(inRoot, "Enemies");
+			inGame.enemyManager.enemyPrefabs = new[] { phantom, phantom, phantom, phantom, phantom };
+			inGame.enemyManager.playerHitEffectFalloff = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+
+			inGame.levelData = NewChild<PhrenzyLevelData>(inRoot, "Levels");
+			GameObject level = NewChild(inRoot, "Level1");
+			WaveSet waves = new WaveSet();
+			waves.spawnPoints.Add(NewChild(level, "SpawnPoint").transform);
+			waves.spawnPoints[0].localPosition = new Vector3(0f, 0f, 20f);
+			Wave wave = new Wave();
+			wave.spawns.Add(new SingleSpawn { phantom = EnemyType.Proto, time = 0.5f, gestures = "-" });
+			waves.waves.Add(wave);
+			inGame.levelData.levels.Add(new Level { easy = waves, medium = waves, hard = waves, expert = waves, levelContainer = level, cameraNode = NewChild(level, "CameraNode").transform });
+			BoxCollider activator = Trigger(level, "Activator", new Vector3(0f, 0f, 12f));
+			activator.size = new Vector3(20f, 10f, 1f);
+			activator.gameObject.AddComponent<EnemyActivator>();
+
+			inGame.player = NewChild<PhrenzyPlayer>(inRoot, "Player");
+			inGame.player.gameObject.AddComponent<Animator>();
+			inGame.player.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			inGame.player.petNode = NewChild(inGame.player.gameObject, "PetNode").transform;
+			inGame.player.petNode.localPosition = new Vector3(0f, 0f, 2f);
+			inGame.player.cameraNode = inGame.gameCam.transform;
+			inGame.player.hitTriggerVolume = Trigger(inGame.player.petNode.gameObject, "HitVolume", Vector3.zero).gameObject;
+			inGame.player.gestureIndicatorPrefabs = new GameObject[(int)GestureTypes.Count];
+			GestureIcon icon = Template<GestureIcon>(inRoot, "GestureIcon");
+			icon.gestureIcons = new GameObject[(int)GestureTypes.Count];
+			icon.gestureIconWidths = new float[(int)GestureTypes.Count];
+			for (int i = 0; i < (int)GestureTypes.Count; i++)
+			{
+				inGame.player.gestureIndicatorPrefabs[i] = Template(inRoot, "GestureIndicator" + (GestureTypes)i);
+				icon.gestureIcons[i] = NewChild(icon.gameObject, ((GestureTypes)i).ToString());
+				icon.gestureIconWidths[i] = 20f;
+			}
+
+			inGame.gestureManager = NewChild<GestureManager>(inRoot, "Gestures");
+			inGame.gestureManager.library = new GestureLibrary();
+			inGame.gestureManager.library.Gestures.Add(StrokeTemplate("Horizontal", new Vector2(0f, 0f), new Vector2(100f, 0f)));
+			inGame.gestureManager.library.Gestures.Add(StrokeTemplate("Vertical", new Vector2(0f, 0f), new Vector2(0f, 100f)));
+			inGame.gestureManager.strokeCamera = inGame.gameCam;
+			inGame.gestureManager.gestureIconPrefab = icon;
+			inGame.gestureManager.gestureIcons = new GestureIcon[(int)GestureTypes.Count];
+			for (int i = 0; i < (int)GestureTypes.Count; i++)
+			{
+				inGame.gestureManager.gestureIcons[i] = icon;
+			}
+			inGame.gestureManager.enemyUIPrefab = Template<EnemyGestureUI>(inRoot, "EnemyUI", typeof(RectTransform));
+			inGame.gestureManager.enemyUICanvas = NewChild<Canvas>(inRoot, "EnemyUICanvas");
+			inGame.gestureManager.OnGestureRecognition = new OnGestureRecognizeEvent();
+			inGame.gestureManager.OnGestureRecognition.AddListener((gesture, result) => inGame.OnGestureRecognized(gesture, result));
+			// The stroke input the scene uses is the gesture manager; the continuous one stays off.
+			inGame.continuousGestureManager = NewChild<ContinuousGestureManager>(inRoot, "ContinuousGestures");
+			inGame.continuousGestureManager.gameObject.SetActive(false);
+
+			PhrenzyUI ui = inGame.uiManager = GameUI<PhrenzyUI>(inRoot, "UI");
+			ui.titleScreen.SetActive(false);
+			ui.obj_HUD.SetActive(false);
+			ui.storyPopup.chapters = Children(ui.storyPopup.gameObject, "Chapter", 2);
+			ui.storyPopup.gameObject.SetActive(false);
+			PopupTween(ui.storyPopup.gameObject, 7400, ui, "OnStoryPopupOpened");
+			PopupTween(ui.storyPopup.gameObject, 7401, ui, "OnStoryPopupClosed");
+			PopupTween(ui.pop_howToPlay, 7300, ui, "OnHowToPlayPopupOpened");
+			PopupTween(ui.pop_howToPlay, 7301, ui, "OnHowToPlayPopupClosed");
+			EventDelegate.Add(ui.pop_howToPlay.GetComponents<TweenAlpha>()[1].onFinished, new EventDelegate(ui, "TweenComplete_HowToPlayOut"));
+			foreach (GameObject tutorial in new[] { ui.horizontalGestureTutorial, ui.verticalGestureTutorial, ui.pop_levelCompleteWin, ui.pop_levelCompleteFail, ui.pop_quitConfirmation, ui.pop_titleScreenQuitConfirmation })
+			{
+				tutorial.SetActive(false);
+			}
+		}
+
+		#endregion
+	}
+}
