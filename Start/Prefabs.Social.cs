@@ -6,7 +6,7 @@ namespace GameStart
 {
 	/// <summary>
 	/// The social part's window layouts: the bubble chat window with its category colours (one
-	/// plain pair, black on white, that every category wraps to), mail writing and the daily gift calendar.
+	/// plain pair, black on white, that every category wraps to), the game invite and the daily gift calendar.
 	/// </summary>
 	public static partial class Prefabs
 	{
@@ -20,16 +20,8 @@ namespace GameStart
 				bubbleChat.categoryColors = new[] { new UI_Window_BubbleChat.BubbleColors { bg = Color.white, label = Color.black } };
 				return window;
 			});
-			ioLayouts.Add("ui_window_mail_compose", inName =>
-			{
-				// Writing mail: its card and stamp lists list the cards and stamps alone (no first object before them).
-				GameObject window = NewPrefab(inName);
-				UI_Window_Mail_Compose compose = window.AddComponent<UI_Window_Mail_Compose>();
-				WindowClassMap.AddBlankParts(compose);
-				compose.pageSystemInfoImage.firstObjectInList = null;
-				compose.pageSystemInfoStamp.firstObjectInList = null;
-				return window;
-			});
+			// A game invite's text names the inviter (LocalizationChartData 45860).
+			ioLayouts.Add("ui_popup_gameinvite", inName => NewWindow<UI_Popup_GameInvite>(inName, invite => invite.localizationDefID = "45860"));
 			ioLayouts.Add("ui_window_dailygifts", inName =>
 			{
 				// The daily gift calendar: a gift button turns its model (the spin script on the

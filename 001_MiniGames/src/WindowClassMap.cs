@@ -145,6 +145,12 @@ public static class WindowClassMap
 				continue;
 			}
 
+			// A page list's first object is the window's own extra button, where it has one: left empty.
+			if (inHolder is UI_PageSystem.PageSystemInfo && field.Name == "firstObjectInList")
+			{
+				continue;
+			}
+
 			object value = field.GetValue(inHolder);
 			Type fieldType = field.FieldType;
 			if (fieldType.IsArray)

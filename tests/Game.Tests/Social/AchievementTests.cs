@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.Social
@@ -18,9 +17,6 @@ namespace Game.Tests.Social
         [Fact]
         public void ProgressCompletesAnAchievementWhoseRewardIsThenCollected()
         {
-            var groups = ScriptableObject.CreateInstance<AchievementGroupChartData>();
-            groups.LoadCSV("DefID,Name,CategoryRef,LocalizedName,AchievementsRefArray\n700,Photos,-1,-1,46001\n");
-            groups.SetInstance();
             var completed = new List<Achievement>();
             CoreMessageManager.AddListener("OnAchievementCompleted", m => completed.Add(m.GetParam<Achievement>("achievement")));
 
