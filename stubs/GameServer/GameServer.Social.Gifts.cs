@@ -2,7 +2,8 @@
 // trade between two players. A gift (given by GiveGift, the moderators' tool, or by a code that
 // AddGiftCode made, the code service) waits on the account until it is redeemed into an item of the
 // account's holdings (GameServer.DenShop.cs); the daily gift ("gd") is today's row of the program's
-// DailyGiftChartData.csv, once per its user var bit. Trade moves items between two accounts. Packs:
+// DailyGiftChartData.csv, once per its user var bit. Trade moves items between two accounts once
+// the owner and then the asker said yes ("tra" each). Packs:
 // the name and crest checks, create, search and join, kept in memory (the rest: GameServer.Social.Packs.cs).
 // The moderators' tools push an announcement, a discipline and a chat warning.
 using System;
@@ -29,6 +30,8 @@ namespace GameServerStandIn
             public Account From, To;
             public int[] Wanted;
             public List<int[]> Offered;
+            /// <summary>The owner said yes: the asker's own yes ("tra") now completes it.</summary>
+            public bool Accepted;
         }
 
         class Pack
@@ -284,28 +287,38 @@ namespace GameServerStandIn
                 }
                 case "tra":
                 {
-                    Trade trade = _trades.FirstOrDefault(t => t.To == a);
-                    if (trade == null) return true;
-                    if (HeldForTrade(a, trade.Wanted) == null || trade.Offered.Any(o => HeldForTrade(trade.From, o) == null))
+                    // the owner's yes goes to the asker, whose own yes then moves the items
+                    Trade asked = _trades.FirstOrDefault(t => t.To == a && !t.Accepted);
+                    if (asked != null)
                     {
-                        EndTrade(trade, trade.From, TRADE_NOT_AVAILABLE);
+                        Session asker = Online(asked.From);
+                        if (asker == null) { EndTrade(asked, null, 0); s.Send(Answer("trf", TRADE_NOT_AVAILABLE.ToString())); return true; }
+                        asked.Accepted = true;
+                        asker.Send(Answer("tra"));
+                        return true;
+                    }
+                    Trade trade = _trades.FirstOrDefault(t => t.From == a && t.Accepted);
+                    if (trade == null) return true;
+                    Account owner = trade.To;
+                    if (HeldForTrade(owner, trade.Wanted) == null || trade.Offered.Any(o => HeldForTrade(a, o) == null))
+                    {
+                        EndTrade(trade, owner, TRADE_NOT_AVAILABLE);
                         s.Send(Answer("trf", TRADE_NOT_AVAILABLE.ToString()));
                         return true;
                     }
                     _trades.Remove(trade);
-                    Session from = Online(trade.From);
-                    if (from != null) from.Send(Answer("tra"));
                     // "tc": what each gave (type, old inv id), then what each got
-                    var toGot = trade.Offered.Select(o => Move(trade.From, a, o)).ToList();
-                    var fromGot = Move(a, trade.From, trade.Wanted);
-                    var toDone = new List<string> { "1", trade.Wanted[0].ToString(), trade.Wanted[1].ToString(), toGot.Count.ToString() };
-                    toDone.AddRange(toGot.SelectMany(x => x));
-                    s.Send(Answer("tc", toDone.ToArray()));
-                    var fromDone = new List<string> { trade.Offered.Count.ToString() };
-                    fromDone.AddRange(trade.Offered.SelectMany(o => new[] { o[0].ToString(), o[1].ToString() }));
-                    fromDone.Add("1");
-                    fromDone.AddRange(fromGot);
-                    if (from != null) from.Send(Answer("tc", fromDone.ToArray()));
+                    var ownerGot = trade.Offered.Select(o => Move(a, owner, o)).ToList();
+                    var askerGot = Move(owner, a, trade.Wanted);
+                    var ownerDone = new List<string> { "1", trade.Wanted[0].ToString(), trade.Wanted[1].ToString(), ownerGot.Count.ToString() };
+                    ownerDone.AddRange(ownerGot.SelectMany(x => x));
+                    Session at = Online(owner);
+                    if (at != null) at.Send(Answer("tc", ownerDone.ToArray()));
+                    var askerDone = new List<string> { trade.Offered.Count.ToString() };
+                    askerDone.AddRange(trade.Offered.SelectMany(o => new[] { o[0].ToString(), o[1].ToString() }));
+                    askerDone.Add("1");
+                    askerDone.AddRange(askerGot);
+                    s.Send(Answer("tc", askerDone.ToArray()));
                     return true;
                 }
                 case "trr":

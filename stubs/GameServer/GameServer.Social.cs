@@ -1,4 +1,4 @@
-// Stand-in for the game's server (social part), not the server itself: room chat, buddies and the block list,
+// Stand-in for the game's server (social part), not the server itself: room chat, buddies, where a player is and the block list,
 // mail (jags), achievements, and the list and status pushes at login and logout (gifts and trade:
 // GameServer.Social.Gifts.cs). State lives in
 // memory per account name; achievements come from the program's AchievementsChartData.csv.
@@ -111,6 +111,18 @@ namespace GameServerStandIn
                 case "bu":
                     s.Send(Answer("bu", other != null ? other.Name : arg, other != null && Social(a).Blocked.Remove(other.Name) ? "1" : "0"));
                     return;
+                case "br":
+                {
+                    // where a player is: room, its level, display name and text id, minigame flag; "Unknown" offline or in a game
+                    Session at = other != null ? Online(other) : null;
+                    string room = at != null ? at.Room : null;
+                    string level = null;
+                    if (room != null && room.StartsWith("den", StringComparison.Ordinal)) level = DenLevel(GetAccount(room.Substring(3)) ?? other);
+                    else if (room != null && !_levelIdsByName.TryGetValue(room.Split('#')[0].Replace('.', '/'), out level) && _levelIds.Contains(room.Split('#')[0])) level = room.Split('#')[0];
+                    if (level == null) s.Send(Answer("br", "Unknown", "-1", string.Empty, "-1", "0"));
+                    else s.Send(Answer("br", room, level, room.StartsWith("den", StringComparison.Ordinal) ? room.Substring(3) : room.Split('#')[0], "-1", "0"));
+                    return;
+                }
                 case "brj":
                 {
                     Session at = other != null && Social(a).Buddies.Contains(other.Name) ? Online(other) : null;

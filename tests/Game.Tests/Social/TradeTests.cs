@@ -1,17 +1,17 @@
-using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests.Social
 {
     /// <summary>
-    /// Trade between Alice (the program, through TradeXtHandler and TradeManager) and Bob (a bare
-    /// client) on the server stand-in: trade lists ("ts", "tl"), a request ("tr") and its answer
-    /// ("tra" → "tc" moves the items, "trr" → "trf"). Each starts with a chair gift redeemed.
+    /// Trade between Alice (the program, through its trade windows) and Bob (a bare client) on the
+    /// server stand-in: Alice's trade list ("ts", "tl"), a request ("tr"), the owner's and then the
+    /// asker's yes ("tra" each, "tc" moves the items), a no ("trr" → "trf"). Each starts with a
+    /// chair gift redeemed on both sides.
     /// </summary>
     public class TradeTests : System.IDisposable
     {
         readonly SocialWorld _world = new SocialWorld();
-        DenAccessoryInfo _aliceItem;
         string _bobItem;
 
         public TradeTests()
@@ -20,7 +20,6 @@ namespace Game.Tests.Social
             Assert.True(_world.Wait(() => UserInfo.Me.gifts.Count == 1));
             foreach (GiftInfo g in UserInfo.Me.gifts.Values) GiftXtHandler.RedeemGift(g.id, true);
             Assert.True(_world.Wait(() => UserInfo.Me.User.denAccessories.Count == 1));
-            _aliceItem = UserInfo.Me.User.denAccessories[0];
             _world.BobLogsIn();
             string gift = _world.Server.GiveGift("Bob", (int)InventoryType.DenAccessory, "9501", (int)GiftFromType.Moderator).ToString();
             _world.Bob("gr", gift, "1");
@@ -30,43 +29,84 @@ namespace Game.Tests.Social
 
         public void Dispose() { _world.Dispose(); }
 
-        [Fact]
-        public void BobsListedChairForAlicesFloorAccepted()
+        T Open<T>(string inId) where T : FENSANOR.NGUI.AJPWWindow
         {
-            _world.Bob("ts", "0", "1", ((int)TradeItemType.DenAccessory).ToString(), _bobItem);
-            Assert.True(_world.Wait(() => _world.Server.Received.Exists(r => r[0] == "Bob" && r[1] == "ts")));
-            UserInfo bob = UserInfo.Create("Bob", UserNameStatus.Moderated);
-            TradeXtHandler.RequestTradeList("Bob");
-            Assert.True(_world.Wait(() => bob.tradeItems != null && bob.tradeItems.Count == 1));
-            Assert.Equal("9501", bob.tradeItems[0].defId);
+            T window = null;
+            Assert.True(_world.Wait(() => (window = AJPWWindowManager.GetWindow<T>(inId)) != null && window.IsOpen));
+            return window;
+        }
 
-            bool? success = null;
-            CoreMessageManager.AddListener("Network.tresp", m => success = m.GetParam<bool>("success"));
-            TradeManager.RequestTrade(bob, bob.tradeItems[0], new List<TradeItem> { TradeItem.CreateFromInfo(_aliceItem) });
-            Assert.True(_world.BobGets("tr", d => d[2] == "Alice" && d[10] == "9502"));
-            _world.Bob("tra");
-            Assert.True(_world.Wait(() => TradeManager.currentTrade == null));
-            Assert.True(success);
-            Assert.Equal("9501", Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
-            Assert.True(_world.BobGets("tc", d => d[7] == "9502"));
+        /// <summary>The trade window's den item tab: Alice's own items in its grid (not yet on a list).</summary>
+        UI_Trade_Item[] DenItemsInGrid(UI_Window_Trade inWindow)
+        {
+            inWindow.TabClicked_DenItems();
+            UI_Trade_Item[] items = null;
+            _world.Wait(() => (items = inWindow.GetComponentsInChildren<UI_Trade_Item>().Where(i => i.GetComponentInParent<UI_PageSystemItem>() != null).ToArray()).Length > 0);
+            return items;
         }
 
         [Fact]
-        public void AliceRefusesBobsRequest()
+        public void AliceListsHerFloorDeclinesBobsFirstRequestAndAcceptsTheNext()
         {
-            TradeXtHandler.RequestSetTrade(new List<TradeItem> { TradeItem.CreateFromInfo(_aliceItem) }, new List<TradeItem>());
+            UI_HUD.instance.BtnClicked_OpenTradeWindow();
+            UI_Window_Trade window = Open<UI_Window_Trade>(UIWindowId.Trade);
+            Assert.True(_world.Wait(() => window.myTradeList.gameObject.activeInHierarchy));
+            Assert.Single(DenItemsInGrid(window)).BtnClicked_Item();
+            Assert.Single(window.myTradeList.tradeItems);
+            window.BtnClicked_Close();
             Assert.True(_world.ServerGot("ts"));
-            TradeInfo asked = null;
-            CoreMessageManager.AddListener("OnTradeRequest", m => asked = m.GetParam<TradeInfo>("trade"));
-            _world.Bob("tr", "Alice", ((int)TradeItemType.DenAccessory).ToString(), "0", "0", "0", "1", "0", _bobItem);
-            Assert.True(_world.Wait(() => asked != null));
-            Assert.Equal(_aliceItem.invId, asked.requestedItem.invId);
-            Assert.Equal("9501", asked.offeredItems[0].defId);
+            _world.Bob("tl", "Alice");
+            Assert.True(_world.BobGets("tl", d => d.Contains("9502")));
 
-            TradeManager.CancelOrRejectTrade();
+            string ask = ((int)TradeItemType.DenAccessory).ToString();
+            _world.Bob("tr", "Alice", ask, "0", "0", "0", "1", "0", _bobItem);
+            UI_Window_Trade_Requested requested = Open<UI_Window_Trade_Requested>("UI_Window_Trade_Requested");
+            Assert.Equal("Bob", requested.labelFromUser.text);
+            requested.BtnClicked_No();
             Assert.True(_world.BobGets("trf", d => d[2] == ((int)TradeFailureType.Rejected).ToString()));
             Assert.Null(TradeManager.currentTrade);
-            Assert.Single(UserInfo.Me.User.denAccessories);
+
+            // A second request shows again; this one Alice takes, then Bob confirms.
+            _world.Bob("tr", "Alice", ask, "0", "0", "0", "1", "0", _bobItem);
+            requested = Open<UI_Window_Trade_Requested>("UI_Window_Trade_Requested");
+            requested.BtnClicked_Yes();
+            Assert.True(_world.BobGets("tra"));
+            _world.Bob("tra");
+            Open<UI_Window_Trade_Success>("UI_Popup_Trade_Success");
+            Assert.Equal("9501", Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
+            Assert.True(_world.BobGets("tc", d => d.Contains("9502")));
+        }
+
+        [Fact]
+        public void AliceAsksForBobsChairFromHisBuddyCardAndConfirmsHisYes()
+        {
+            _world.Bob("ts", "0", "1", ((int)TradeItemType.DenAccessory).ToString(), _bobItem);
+            _world.Bob("rj", RoomManager.instance.CurrentRoomName, "0");
+            Assert.True(_world.BobGets("rj"));
+            UI_BuddyCard.Open("Bob");
+            UI_BuddyCard card = Open<UI_BuddyCard>("UI_Window_BuddyCard");
+            Assert.True(_world.Wait(() => UI_BuddyViewer.instance.spawnedBuddyCardAvatar != null));
+            card.ToggleTradeList();
+            UI_Trade_Item bobs = null;
+            Assert.True(_world.Wait(() => (bobs = card.GetComponentInChildren<UI_Trade_Item>()) != null && bobs.assigned));
+            bobs.BtnClicked_Item();
+            UI_Window_Trade_Request request = Open<UI_Window_Trade_Request>("UI_Window_Trade_Request");
+            UI_Window_Trade window = Open<UI_Window_Trade>(UIWindowId.Trade);
+
+            // Nothing offered yet: the request window says so and sends nothing.
+            request.BtnClicked_Trade();
+            Assert.True(_world.Wait(() => AJPWWindowManager.GetWindow<FENSANOR.NGUI.UIPopup>("UI_Popup_OK") != null));
+            Assert.DoesNotContain(_world.Server.Received, r => r[0] == "Alice" && r[1] == "tr");
+
+            Assert.Single(DenItemsInGrid(window)).BtnClicked_Item();
+            request.BtnClicked_Trade();
+            Assert.True(_world.BobGets("tr", d => d[2] == "Alice" && d.Contains("9502")));
+            _world.Bob("tra");
+            Open<UI_Window_Trade_Confirm>("UI_Window_Trade_Confirm").BtnClicked_Yes();
+            Open<UI_Window_Trade_Success>("UI_Popup_Trade_Success");
+            Assert.Null(TradeManager.currentTrade);
+            Assert.Equal("9501", Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
+            Assert.True(_world.BobGets("tc", d => d.Contains("9502")));
         }
     }
 }
