@@ -1,6 +1,6 @@
 // Stand-in for the game's server (PVP part), not the server itself: two players' games. An invite
 // ("mp" game 0 name) goes to the named player online ("mp" game 0 inviter, name status), or ends at
-// once ("mp" game 1) when nobody can take it; a "1" from either side (the inviter's cancel, the
+// once ("mp" game 1) when nobody can take it or the game is not in the minigame chart; a "1" from either side (the inviter's cancel, the
 // invitee's decline) ends it for the other. The invitee's accept ("mp" game 0), or another player
 // joining a hosted game ("mcp" game 0 host), starts the game for both: the game's level as a room
 // ("rj"), a gem serial ("mg") and the start ("ms" game, the inviter's seat 0, both user ids, then
@@ -53,7 +53,7 @@ namespace GameServerStandIn
             {
                 ioHandled = true;
                 Session other = FindPvpPlayer(p[2]);
-                if (invite != null || other == null || other == s || _pvpGames.Any(g => !g.Started && (g.Inviter == other || g.Invitee == other)))
+                if (invite != null || other == null || other == s || MiniGameLevel(gameId) == null || _pvpGames.Any(g => !g.Started && (g.Inviter == other || g.Invitee == other)))
                 {
                     s.Send(Answer("mp", gameId, "1"));
                     return;
@@ -72,7 +72,7 @@ namespace GameServerStandIn
             {
                 ioHandled = true;
                 Session host = FindPvpPlayer(p[2]);
-                if (invite != null || host == null || host == s || _pvpGames.Any(g => !g.Started && (g.Inviter == host || g.Invitee == host)))
+                if (invite != null || host == null || host == s || MiniGameLevel(gameId) == null || _pvpGames.Any(g => !g.Started && (g.Inviter == host || g.Invitee == host)))
                 {
                     s.Send(Answer("mp", gameId, "1"));
                     return;
@@ -224,7 +224,8 @@ namespace GameServerStandIn
             return a != null ? Online(a) : null;
         }
 
-        void StartPvp(PvpGame inGame)
+        /// <summary>The level of a game in the minigame chart, or null for a game that is not there.</summary>
+        string MiniGameLevel(string inGameId)
         {
             if (_miniGameLevels == null)
             {
@@ -234,7 +235,13 @@ namespace GameServerStandIn
                         if (row.ContainsKey("LevelRef")) _miniGameLevels[row["DefID"]] = row["LevelRef"];
             }
             string level;
-            if (!_miniGameLevels.TryGetValue(inGame.GameId, out level) || !_levelIds.Contains(level))
+            return _miniGameLevels.TryGetValue(inGameId, out level) && _levelIds.Contains(level) ? level : null;
+        }
+
+        void StartPvp(PvpGame inGame)
+        {
+            string level = MiniGameLevel(inGame.GameId);
+            if (level == null)
             {
                 _pvpGames.Remove(inGame);
                 inGame.Inviter.Send(Answer("mp", inGame.GameId, "1"));
