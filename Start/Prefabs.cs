@@ -114,6 +114,9 @@ namespace GameStart
 				clothing.gameObject.SetActive(true);
 				WindowClassMap.AddBlankParts(clothing.menuAvatarOutfits);
 				clothing.menuAvatarOutfits.maxFreeOutfitsDefId = "45801";
+				// The sort button the outfits menu restores is the one chosen when it opens; the prefab holds none.
+				UnityEngine.Object.DestroyImmediate(clothing.menuAvatarOutfits.lastSorted.gameObject);
+				clothing.menuAvatarOutfits.lastSorted = null;
 				WindowClassMap.AddBlankParts(clothing.menuAvatarSwitch);
 				AddCustomizerParts(customizer);
 				return window;

@@ -19,7 +19,7 @@ namespace GameStart
 		static partial void AddWorldScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
 			ioScenes.Add("Tutorial", (root, manager) => CreateTutorial(root));
-			// The hub's facts sign (FactsChartData 24501) and movie screen (MovieChartData 24502) beside the spawn point.
+			// The hub's facts sign (FactsChartData 24501), movie screen (MovieChartData 24502) and clothing store beside the spawn point.
 			Action<GameObject, Component> hub;
 			ioScenes.TryGetValue("TownCenter", out hub);
 			ioScenes["TownCenter"] = (root, manager) =>
@@ -32,6 +32,11 @@ namespace GameStart
 				GameObject screen = NewChild(root, "MovieScreen");
 				screen.transform.localPosition = new Vector3(-2f, 0f, 2f);
 				screen.AddComponent<MoviePlayer>().movieDefID = "24502";
+				// The clothing store (StoreChartData 18101, the store the customiser's shopping popup names).
+				GameObject store = NewChild(root, "Store_Clothing");
+				store.transform.position = new Vector3(-4f, 0f, 6f);
+				store.AddComponent<StoreManager2D>().storeChartDefID = "18101";
+				NewChild<UI_EnterStoreButton>(store, "EnterClothingStore");
 			};
 			ioScenes.Add("EBook_Wolf", (root, manager) => CreateEBook(root, "90191", "24401", "24402"));
 		}

@@ -135,27 +135,8 @@ public partial class FakeServerManager
 				}
 			}
 		}
-		bool switched = false;
-		for (int k = 1; k < avatars.Count; k++)
-		{
-			if (avatars[k]["invId"].ToString() == newAvatarInvId)
-			{
-				JsonData av = avatars[k];
-				RemoveAt(avatars, k);
-				JsonData reordered = new JsonData();
-				reordered.SetJsonType(JsonType.Array);
-				reordered.Add(av);
-				for (int n = 0; n < avatars.Count; n++)
-				{
-					reordered.Add(avatars[n]);
-				}
-				Save["avatars"] = reordered;
-				switched = true;
-				break;
-			}
-		}
 		Store();
-		if (switched)
+		if (avatars.Count > 0 && avatars[0]["invId"].ToString() != newAvatarInvId)
 		{
 			HandleAvatarSwitch(new string[] { newAvatarInvId });
 		}

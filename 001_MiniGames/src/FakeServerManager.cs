@@ -634,6 +634,17 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		{
 			if ((int)avatars[i]["invId"] == invId)
 			{
+				JsonData av = avatars[i];
+				RemoveAt(avatars, i);
+				JsonData reordered = new JsonData();
+				reordered.SetJsonType(JsonType.Array);
+				reordered.Add(av);
+				for (int n = 0; n < avatars.Count; n++)
+				{
+					reordered.Add(avatars[n]);
+				}
+				Save["avatars"] = reordered;
+				Store();
 				Reply("as", FROM_SERVER, "1", "1", invId.ToString());
 				return;
 			}

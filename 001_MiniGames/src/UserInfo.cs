@@ -607,6 +607,15 @@ public class UserInfo
 			ClothingInfo c = new ClothingInfo();
 			c.def = inDef;
 			c.invId = inInvId;
+			// In the colours the buyer chose (the def's colour set of that index).
+			List<List<string>> colors = ((AvatarAccessoryDef)inDef).colorDefIDs;
+			if (inColorIndex >= 0 && inColorIndex < colors.Count && colors[inColorIndex].Count >= 4)
+			{
+				c.color1DefID = colors[inColorIndex][0];
+				c.color2DefID = colors[inColorIndex][1];
+				c.color3DefID = colors[inColorIndex][2];
+				c.color4DefID = colors[inColorIndex][3];
+			}
 			(((AvatarAccessoryDef)inDef).isPetAccessory ? petClothing : avatarAccessories).Add(c);
 			return c;
 		}
