@@ -80,7 +80,7 @@ namespace Game.Tests.DenShop
         [Fact]
         public void BuyAChairPlaceDragAndTurnItAndItIsThereOnTheNextVisit()
         {
-            UnityEngine.Object.FindObjectOfType<UI_Btn_EnterStore>().BtnClicked();
+            GameObject.Find("Store_Furniture/EnterStore").GetComponentInChildren<UI_Btn_EnterStore>().BtnClicked();
             Assert.True(DenShopWorld.Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen && UnityEngine.Object.FindObjectOfType<UI_ShopItem>() != null, 600));
             UnityEngine.Object.FindObjectOfType<UI_ShopItem>().BtnClicked_Item();
             Assert.True(DenShopWorld.Wait(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
