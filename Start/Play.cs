@@ -112,6 +112,10 @@ namespace GameStart
 					{
 						throw new ArgumentException("no method " + method + " on " + type.Name + " taking " + args.Count + " arguments");
 					}
+					if (!info.IsStatic && target is Type)
+					{
+						throw new ArgumentException("no open " + type.Name);
+					}
 					ParameterInfo[] parameters = info.GetParameters();
 					object[] values = parameters.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
 					object result = info.Invoke(info.IsStatic ? null : target, values);
