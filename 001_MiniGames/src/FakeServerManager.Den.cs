@@ -76,7 +76,7 @@ public partial class FakeServerManager
 
 	/// <summary>
 	/// After the login: the account's clothing (ii), den items (dil), den music (dml), den rooms
-	/// (drl) and pets (pl) from the save, as the server sends them.
+	/// (drl), hotspot items (dol), pet clothing (ipi) and pets (pl) from the save, as the server sends them.
 	/// </summary>
 	private void PushInventory()
 	{
@@ -84,6 +84,8 @@ public partial class FakeServerManager
 		System.Collections.Generic.List<string> denItems = new System.Collections.Generic.List<string> { "dil", FROM_SERVER, "0" };
 		System.Collections.Generic.List<string> music = new System.Collections.Generic.List<string> { "dml", FROM_SERVER, "0" };
 		System.Collections.Generic.List<string> rooms = new System.Collections.Generic.List<string> { "drl", FROM_SERVER, "0" };
+		System.Collections.Generic.List<string> hotspotItems = new System.Collections.Generic.List<string> { "dol", FROM_SERVER, "0" };
+		System.Collections.Generic.List<string> petClothing = new System.Collections.Generic.List<string> { "ipi", FROM_SERVER, "0" };
 		JsonData items = List("items");
 		for (int k = 0; k < items.Count; k++)
 		{
@@ -107,22 +109,34 @@ public partial class FakeServerManager
 					// inv id, def, the room's own music (none)
 					rooms.AddRange(new[] { invId, defId, "0" });
 					break;
+				case "hotspot":
+					// inv id, def, four colours
+					hotspotItems.AddRange(new[] { invId, defId, "-1", "-1", "-1", "-1" });
+					break;
+				case "petClothing":
+					// def, inv id, four colours, the pets wearing it
+					petClothing.AddRange(new[] { defId, invId, "-1", "-1", "-1", "-1", items[k].Keys.Contains("wornBy") ? (string)items[k]["wornBy"] : string.Empty });
+					break;
 			}
 		}
 		clothing[2] = ((clothing.Count - 3) / 7).ToString();
 		denItems[2] = ((denItems.Count - 3) / 7).ToString();
 		music[2] = ((music.Count - 3) / 2).ToString();
 		rooms[2] = ((rooms.Count - 3) / 3).ToString();
+		hotspotItems[2] = ((hotspotItems.Count - 3) / 6).ToString();
+		petClothing[2] = ((petClothing.Count - 3) / 7).ToString();
 		Reply(clothing.ToArray());
 		Reply(denItems.ToArray());
 		Reply(music.ToArray());
 		Reply(rooms.ToArray());
+		Reply(hotspotItems.ToArray());
 		System.Collections.Generic.List<string> pets = new System.Collections.Generic.List<string> { "pl", FROM_SERVER, (string)Save["userName"], List("pets").Count.ToString() };
 		for (int k = 0; k < List("pets").Count; k++)
 		{
 			pets.AddRange(PetRecord(List("pets")[k]));
 		}
 		Reply(pets.ToArray());
+		Reply(petClothing.ToArray());
 	}
 
 	/// <summary>

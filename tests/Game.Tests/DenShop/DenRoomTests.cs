@@ -23,8 +23,8 @@ namespace Game.Tests.DenShop
             StoreManager.PurchaseItem(inDef, "1", 0);
             Assert.True(DenShopWorld.Wait(() => bought != null));
             Assert.True(bought.Success);
-            // What the store item popup does with a successful buy.
-            UserInfo.Me.AddItemToInventory(inDef, 0, bought.InventoryID);
+            // The next login brings it into the inventory.
+            DenShopWorld.Relogin();
             return bought.InventoryID;
         }
 
@@ -32,7 +32,7 @@ namespace Game.Tests.DenShop
         public void ChangeToABoughtDenRoom()
         {
             string loadedScene = null;
-            SceneManager.SceneLoader = name => { loadedScene = name; new GameObject(name); };
+            SceneManager.SceneLoader = name => { loadedScene = name; GameStart.Scenes.Load(name); };
             DenDef room = DenChartData.GetDefWithDefID("9810");
             int invId = Buy<DenRoomBuyMessage>(room, "drb");
             DenSwitchMessage switched = null;

@@ -7,7 +7,7 @@ namespace Game.Tests.DenShop
     /// <summary>
     /// The running program for the den/shop jobs: the managers the start makes, logged in offline
     /// to the program's fake server (a fresh local account with FakeServerManager.STARTING_GEMS
-    /// gems), plus the item charts a job needs loaded from CSV rows.
+    /// gems).
     /// </summary>
     public class DenShopWorld : IDisposable
     {
@@ -38,12 +38,7 @@ namespace Game.Tests.DenShop
         {
             NetworkManager.Disconnect(DisconnectReason.Manual);
             PlayerPrefs.DeleteAll();
-            // Charts a test replaced load their shipped rows again on next use.
-            foreach (Action reset in _chartResets) reset();
-            _chartResets.Clear();
         }
-
-        static readonly System.Collections.Generic.List<Action> _chartResets = new System.Collections.Generic.List<Action>();
 
         /// <summary>Runs frames until the condition holds (the fake server answers on the next frame).</summary>
         /// <summary>
@@ -73,12 +68,20 @@ namespace Game.Tests.DenShop
             return Player.RunUntil(inCondition, inFrames);
         }
 
-        public static void Chart<TDef, TChart>(string inCsv) where TDef : BaseDef, new() where TChart : ChartDataObject<TDef, TChart>
+        /// <summary>
+        /// Logs out and in again: the fake server's login brings back what it holds (a buy made
+        /// outside the store popup reaches the inventory so).
+        /// </summary>
+        public static void Relogin()
         {
-            var chart = ScriptableObject.CreateInstance<TChart>();
-            chart.LoadCSV(inCsv);
-            chart.SetInstance();
-            _chartResets.Add(() => typeof(ChartDataObject<TDef, TChart>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null));
+            NetworkManager.Disconnect(DisconnectReason.Manual);
+            Player.RunSeconds(1);
+            UserInfo.Clear();
+            bool loggedIn = false;
+            CoreMessageManager.AddListener("OnLogin", m => loggedIn = true);
+            NetworkManager.LoginToFakeServer();
+            Assert.True(Wait(() => loggedIn, 300));
+            Player.Run(10);
         }
     }
 }

@@ -73,6 +73,12 @@ namespace Game.Tests.DenShop
             Account account = _server.CreateAccount("denowner", "secret");
             Account other = _server.CreateAccount("neighbour", "secret");
             LogIn("denowner");
+            DenLockGetMessage lockState = null;
+            CoreMessageManager.AddListener<DenLockGetMessage>("Network.dpg", m => lockState = m);
+            DenXtHandler.RequestDenLockSet(true, false);
+            DenXtHandler.RequestDenLockGet("denowner");
+            Assert.True(RunUntil(() => lockState != null));
+            Assert.True(lockState.IsLocked);
             // The shipped chart row 9501: 20 gems, recycled for 5.
             DenAccessoryDef chair = DenAccessoryChartData.GetDefWithDefID("9501");
 
@@ -82,30 +88,23 @@ namespace Game.Tests.DenShop
             Assert.True(RunUntil(() => bought != null));
             Assert.True(bought.Success);
             Assert.True(RunUntil(() => UserInfo.Me.Gems == 80));
-            var info = (DenAccessoryInfo)UserInfo.Me.AddItemToInventory(chair, 0, bought.InventoryID);
+            int invId = bought.InventoryID;
 
             DenStateMessage state = null;
             CoreMessageManager.AddListener<DenStateMessage>("Network.ds", m => state = m);
-            DenXtHandler.RequestDenStateChanges(new System.Collections.Generic.List<DenItemState> { new DenItemState(info.invId, true, "9501", "-1", "-1", "-1", "-1", new Vector3(1, 0, 2), Vector3.zero, other.DbId, string.Empty) });
+            DenXtHandler.RequestDenStateChanges(new System.Collections.Generic.List<DenItemState> { new DenItemState(invId, true, "9501", "-1", "-1", "-1", "-1", new Vector3(1, 0, 2), Vector3.zero, other.DbId, string.Empty) });
             Assert.True(RunUntil(() => state != null));
-            Assert.Equal(info.invId, state.StateList[0].invID);
+            Assert.Equal(invId, state.StateList[0].invID);
             Assert.True(state.StateList[0].inUse);
             // Placed as a portal: its target comes back named.
             Assert.Equal("neighbour", state.StateList[0].portalUsername);
 
             DenItemRecycleMessage recycled = null;
             CoreMessageManager.AddListener<DenItemRecycleMessage>("Network.dir", m => recycled = m);
-            DenXtHandler.RecycleDenAccessory(info.invId);
+            DenXtHandler.RecycleDenAccessory(invId);
             Assert.True(RunUntil(() => recycled != null));
             Assert.Equal(85, account.Gems);
             Assert.Empty(UserInfo.Me.denAccessories);
-
-            DenLockGetMessage lockState = null;
-            CoreMessageManager.AddListener<DenLockGetMessage>("Network.dpg", m => lockState = m);
-            DenXtHandler.RequestDenLockSet(true, false);
-            DenXtHandler.RequestDenLockGet("denowner");
-            Assert.True(RunUntil(() => lockState != null));
-            Assert.True(lockState.IsLocked);
         }
     }
 }

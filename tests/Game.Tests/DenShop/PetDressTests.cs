@@ -22,7 +22,7 @@ namespace Game.Tests.DenShop
 
             Assert.True(DenShopWorld.Wait(() => bought != null));
             Assert.True(bought.Success);
-            UserInfo.Me.AddItemToInventory(bow, 0, bought.InventoryID);
+            DenShopWorld.Relogin();
             Assert.Contains(UserInfo.Me.petClothing, i => i.invId == bought.InventoryID);
 
             PetClothingUseMessage used = null;

@@ -16,9 +16,8 @@ namespace Game.Tests.DenShop
         [Fact]
         public void BuyClothingWithGemsThenTheBalanceDrops()
         {
-            DenShopWorld.Chart<AvatarAccessoryDef, AvatarAccessoryChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9001,TestHat,-1,150,0,30,TestHat\n");
-            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID("9001");
+            // The shipped hat: 10 gems.
+            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID("24201");
             int gems = UserInfo.Me.Gems;
             ClothingBuyMessage bought = null;
             CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => bought = m);
@@ -27,20 +26,19 @@ namespace Game.Tests.DenShop
 
             Assert.True(DenShopWorld.Wait(() => bought != null));
             Assert.True(bought.Success);
-            Assert.Equal(gems - 150, bought.CurrencyBalance);
-            Assert.Equal(gems - 150, UserInfo.Me.Gems);
+            Assert.Equal(gems - 10, bought.CurrencyBalance);
+            Assert.Equal(gems - 10, UserInfo.Me.Gems);
         }
 
         [Fact]
         public void NotEnoughGemsAsksForGemsAndSendsNoBuy()
         {
-            DenShopWorld.Chart<AvatarAccessoryDef, AvatarAccessoryChartData>(
-                "DefID,Name,LocalizedName,Cost,CurrencyType,RecycleValue,BundleID\n9002,GoldCrown,-1,999999,0,30,GoldCrown\n");
+            // The shipped crown costs more gems than a new player has.
             int gems = UserInfo.Me.Gems;
             bool replied = false;
             CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => replied = true);
 
-            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID("9002"), "1", 0);
+            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID("24204"), "1", 0);
             Player.Run(10);
 
             Assert.False(replied);
@@ -70,7 +68,7 @@ namespace Game.Tests.DenShop
         [Fact]
         public void TheTravelingSalesmanSetsUpShopInHisLevel()
         {
-            SceneManager.SceneLoader = name => new GameObject(name);
+            SceneManager.SceneLoader = GameStart.Scenes.Load;
             GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1448"));
             Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelDef != null && RoomManager.instance.CurrentLevelDef.defID == "1448" && !RoomManager.instance.IsLoadingLevel, 600));
 
