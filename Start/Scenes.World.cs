@@ -19,7 +19,7 @@ namespace GameStart
 		static partial void AddWorldScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
 			ioScenes.Add("Tutorial", (root, manager) => CreateTutorial(root));
-			// The hub's facts sign (FactsChartData 24501), movie screen (MovieChartData 24502) and clothing store beside the spawn point.
+			// The hub's facts sign (FactsChartData 24501), movie screen (MovieChartData 24502), clothing store and book spot beside the spawn point.
 			Action<GameObject, Component> hub;
 			ioScenes.TryGetValue("TownCenter", out hub);
 			ioScenes["TownCenter"] = (root, manager) =>
@@ -37,6 +37,8 @@ namespace GameStart
 				store.transform.position = new Vector3(-4f, 0f, 6f);
 				store.AddComponent<StoreManager2D>().storeChartDefID = "18101";
 				NewChild<UI_EnterStoreButton>(store, "EnterClothingStore");
+				// A book spot: near it the e-book button comes up, which opens the e-book shelf.
+				NewChild(root, "BookSpot").AddComponent<EBookSplash>().transform.localPosition = new Vector3(0f, 0f, 4f);
 			};
 			ioScenes.Add("EBook_Wolf", (root, manager) => CreateEBook(root, "90191", "24401", "24402"));
 		}

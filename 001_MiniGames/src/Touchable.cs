@@ -133,8 +133,46 @@ public class Touchable : MonoBehaviour
 	}
 
 	public void TouchStart() { Pass("TouchStart"); }
-	public void TouchHold() { Pass("TouchHold"); }
-	public void TouchRelease() { Pass("TouchRelease"); }
+	private bool _dragging;
+
+	/// <summary>
+	/// While held: a draggable that the manager never selects (so never drags) drags itself once its
+	/// drag timer, set to timeBeforeDrag when the touch began, has run out, following the touch.
+	/// </summary>
+	public void TouchHold()
+	{
+		Pass("TouchHold");
+		TouchManager cManager = SingletonManagerBase<TouchManager>.instance;
+		if (!isDraggable || isSelectable || cManager == null || cManager.TouchingTouchable != this)
+		{
+			return;
+		}
+		if (dragTimer > 0f)
+		{
+			dragTimer -= Time.deltaTime;
+			return;
+		}
+		previousTouchPos = currentTouchPos;
+		currentTouchPos = cManager.CurrentTouchPos;
+		deltaFromTouchStart = currentTouchPos - startTouchPos;
+		deltaFromPreviousTouch = currentTouchPos - previousTouchPos;
+		if (!_dragging)
+		{
+			_dragging = true;
+			TouchDragStart();
+		}
+		TouchDrag();
+	}
+
+	public void TouchRelease()
+	{
+		Pass("TouchRelease");
+		if (_dragging)
+		{
+			_dragging = false;
+			TouchDragRelease();
+		}
+	}
 	public void TouchTap() { Pass("TouchTap"); }
 	public void TouchSelect() { Pass("TouchSelect"); }
 	public void TouchDeselect() { Pass("TouchDeselect"); }
