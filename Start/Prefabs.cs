@@ -50,6 +50,8 @@ namespace GameStart
 		static partial void AddDenShopLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddScreenLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddMiniGameLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		/// <summary>A den item model's parts of a hideout item (key: the bundle's asset path, lower case).</summary>
+		static partial void AddHideoutItemParts(string inKey, GameObject ioModel);
 
 		public static UnityEngine.Object Resolve(AssetBundle inBundle, string inAssetName, Type inType)
 		{
@@ -120,7 +122,9 @@ namespace GameStart
 			}
 			if (name == "model")
 			{
-				return DenItemModel(inAssetName);
+				GameObject denItem = DenItemModel(inAssetName);
+				AddHideoutItemParts(key, denItem);
+				return denItem;
 			}
 			if (key.Contains("model") || name == "world")
 			{

@@ -7,8 +7,8 @@ namespace GameStart
 	/// <summary>
 	/// The social part's scene objects: in Main the buddy viewer (the buddy card's and the buddy
 	/// confirm popup's avatar, shown through the avatar viewer's places); in the pack hideout (level
-	/// 45959, a den of its own kind) one statue a pack allegiance, which starts a pack of that
-	/// allegiance when touched.
+	/// 45959, a den of its own kind) the spawn points of its loyalty chest and gem tree and one statue
+	/// a pack allegiance, which starts a pack of that allegiance when touched.
 	/// </summary>
 	public static partial class Scenes
 	{
@@ -16,6 +16,12 @@ namespace GameStart
 		{
 			ioScenes.Add("PackHideout", (inRoot, inManager) =>
 			{
+				// Where the hideout spawns its loyalty chest and gem tree, a few steps before the player.
+				DenManager.HideoutInfo hideout = inRoot.GetComponent<DenManager>().hideoutInfo;
+				hideout.chestSpawnPoint = NewChild<Transform>(inRoot, "HideoutChestSpawnPoint");
+				hideout.chestSpawnPoint.position = new Vector3(-3f, 0f, 3f);
+				hideout.gemTreeSpawnPoint = NewChild<Transform>(inRoot, "HideoutGemTreeSpawnPoint");
+				hideout.gemTreeSpawnPoint.position = new Vector3(3f, 0f, 3f);
 				foreach (PackAlpha alpha in Enum.GetValues(typeof(PackAlpha)))
 				{
 					if (alpha != PackAlpha.ANY)

@@ -76,9 +76,10 @@ public class RoomManager : LevelManager
 		get { return IsType(ELevelType.DEN); }
 	}
 
+	/// <summary>In a pack's hideout room (not the hideout level a player without a pack starts one in).</summary>
 	public bool IsHideout
 	{
-		get { return IsType(ELevelType.HIDEOUT); }
+		get { return IsType(ELevelType.HIDEOUT) && CurrentRoomName != null && CurrentRoomName.StartsWith("hideout_", StringComparison.Ordinal); }
 	}
 
 	public bool IsUsersDen
@@ -138,7 +139,9 @@ public class RoomManager : LevelManager
 	}
 
 	/// <summary>
-	/// A level that is a room on the server is joined before it loads.
+	/// A level that is a room on the server is joined before it loads. A pack's hideout is joined
+	/// through the pack (LoadHideoutLevel); loaded by its id, it is where a player without a pack
+	/// starts one, alone.
 	/// </summary>
 	public static bool IsServerRoom(LevelDef inDef)
 	{
@@ -147,6 +150,7 @@ public class RoomManager : LevelManager
 			case ELevelType.MAIN_MENU:
 			case ELevelType.MINIGAME:
 			case ELevelType.EDITOR:
+			case ELevelType.HIDEOUT:
 				return false;
 			default:
 				return true;

@@ -349,6 +349,8 @@ namespace GameServerStandIn
                     pack.Members[a.Name] = 2;
                     _packs.Add(pack);
                     s.Send(Answer("#pc", new[] { "1" }.Concat(PackMember(pack, a.Name)).Concat(PackRecord(pack)).ToArray()));
+                    // a new member's hideout chest and gem tree
+                    s.Send(Loot(a));
                     return true;
                 }
                 case "#ps":

@@ -44,6 +44,7 @@ namespace GameServerStandIn
             inPack.Members[s.Account.Name] = PACK_MEMBER;
             string[] member = PackMember(inPack, s.Account.Name);
             s.Send(Answer("#pj", new[] { "1" }.Concat(member).Concat(PackRecord(inPack)).ToArray()));
+            s.Send(Loot(s.Account));
             foreach (string name in inPack.Members.Keys.Where(n => !string.Equals(n, s.Account.Name, StringComparison.OrdinalIgnoreCase)))
             {
                 Session at = Online(GetAccount(name));
@@ -276,7 +277,7 @@ namespace GameServerStandIn
                     // the player's pack's hideout: the room of his pack on the hideout level (the level chart's first of type 9)
                     var level = ReadCsv(Path.Combine(_chartsFolder ?? string.Empty, "LevelChartData.csv")).FirstOrDefault(r => P(r, "LevelType") == "9");
                     if (pack == null || level == null) { s.Send(Answer("rj", "0", "BSJ")); return true; }
-                    string room = "hideout" + pack.Id;
+                    string room = "hideout_" + pack.Id;
                     int roomId = Math.Abs(room.GetHashCode() % 100000) + 1;
                     s.Send(Answer("rj", "1", room, level["DefID"], roomId.ToString(), level["Name"], "-1", a.Avatars.Count > 0 ? a.Avatars[0].InvId.ToString() : "0"));
                     EnterRoom(s, room, roomId);

@@ -65,6 +65,35 @@ namespace Game.Tests.Social
             Assert.True(_world.BobGets("bar", d => d[2] == "Alice"));
             _world.Bob("bac", "Alice", "1");
             Assert.True(_world.Wait(() => _world.Buddies.IsBuddy("Bob")));
+            UI_Popup_BuddyRequestAccepted accepted = null;
+            Assert.True(_world.Wait(() => (accepted = AJPWWindowManager.GetWindow<UI_Popup_BuddyRequestAccepted>("UI_Popup_BuddyRequestAccepted")) != null && accepted.IsOpen));
+            Assert.Equal("Bob is now your buddy!", accepted.Message);
+            // It plays and closes by itself.
+            Assert.True(_world.Wait(() => !accepted.IsOpen));
+        }
+
+        [Fact]
+        public void BobsRequestIsAcceptedWithTheConfirmPopupsButton()
+        {
+            _world.BobLogsIn();
+            _world.Bob("ba", "Alice");
+            UI_ConfirmBuddy confirm = null;
+            Assert.True(_world.Wait(() => (confirm = AJPWWindowManager.GetWindow<UI_ConfirmBuddy>("UI_Popup_ConfirmBuddy")) != null && confirm.IsOpen));
+            Assert.Equal("Bob wants to be your buddy!", confirm.Message);
+            UICamera.Click(System.Array.Find(confirm.GetComponentsInChildren<UnityEngine.Transform>(true), t => t.name == "btn_accept").gameObject);
+            Assert.True(_world.BobGets("bac", d => d[2] == "Alice"));
+            Assert.True(_world.Wait(() => _world.Buddies.IsBuddy("Bob") && !confirm.IsOpen));
+
+            // The buddy list's Online tab lists him while he is online, and not once he has left.
+            UI_HUD.instance.BtnClicked_OpenBuddyList();
+            UI_BuddyList list = null;
+            Assert.True(_world.Wait(() => (list = AJPWWindowManager.GetWindow<UI_BuddyList>("UI_Window_BuddyList")) != null && list.IsOpen));
+            list.BtnClicked_OnlineBuddies();
+            System.Func<int> onlineRows = () => list.gridOnlineBuddies.GetComponentsInChildren<UI_BuddyRow>().Length;
+            Assert.True(_world.Wait(() => list.groupOnlineBuddies.activeInHierarchy && onlineRows() == 1));
+            Assert.Equal("Bob", list.gridOnlineBuddies.GetComponentInChildren<UI_BuddyRow>().buddyInfo.UserInfo.UserName);
+            _world.BobLogsOut();
+            Assert.True(_world.Wait(() => onlineRows() == 0));
         }
     }
 }
