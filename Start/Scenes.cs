@@ -65,7 +65,7 @@ namespace GameStart
 			GameObject uiRoot = new GameObject("UI Root", typeof(UIRoot));
 			GameObject camera = NewChild(uiRoot, "Camera");
 			// The UI camera's presses reach no world collider (those fall through to the touch manager).
-			camera.AddComponent<Camera>().cullingMask = ~LayerMask.GetMask("DenCollision", "InteractableCollision", "PlayerInteract", "Player", "WorldCollision", "TouchCollision", "UI3D");
+			camera.AddComponent<Camera>().cullingMask = ~LayerMask.GetMask("CameraCollision", "DenCollision", "InteractableCollision", "Player", "PlayerInteract", "TouchCollision", "TouchCollisionLocal", "TouchCollisionPanZoom", "UI3D", "WorldCollision");
 			camera.AddComponent<UICamera>();
 			NewChild(camera, "Windows");
 			GameObject nonWindows = NewChild(camera, "Non-Windows");
@@ -318,8 +318,18 @@ namespace GameStart
 			root.SetActive(true);
 			if (inSceneName == "Login")
 			{
-				// The login scene's own content: the login menu.
-				AJPWWindowManager.OpenWindow<UI_Window_Account_Login>(UIWindowId.Login, null);
+				// The login scene's own content: first after a start (or a reset: a registration), with
+				// auto-login on, the last saved account signs in with its token (LoginHelper goes on to
+				// the tutorial or a room, or opens the login menu with the error); else the login menu.
+				AccountListItem saved = AccountListManager.instance.GetFirstAccount();
+				if (NetworkManager.AutoLogin && saved != null && !string.IsNullOrEmpty(saved.Token) && RoomManager.instance.PreviousLevelDef == null)
+				{
+					LoginHelper.LoginWithToken(saved.Username, saved.Token);
+				}
+				else
+				{
+					AJPWWindowManager.OpenWindow<UI_Window_Account_Login>(UIWindowId.Login, null);
+				}
 			}
 			return root;
 		}

@@ -9,10 +9,10 @@ using MiniGames.GemBreaker;
 using MiniGames.HorseRace;
 using MiniGames.HotCocoaMachine;
 using MiniGames.JourneysMineSweeper;
-using MiniGames.MadLibs;
 using MiniGames.Match3;
 using MiniGames.MatchingCube;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.MiniGames
@@ -22,11 +22,12 @@ namespace Game.Tests.MiniGames
 	/// scene holds that the round touches, the game's own handlers or the server's "mm"
 	/// messages, and the rule that decides the result.
 	/// </summary>
-	public class Games2RoundTests : MiniGameTestBase, IDisposable
+	public partial class Games2RoundTests : MiniGameTestBase, IDisposable
 	{
 		public new void Dispose()
 		{
 			AssetBundle.assetResolver = null;
+			Screens.ScreenWorld.Leave();
 			base.Dispose();
 		}
 
@@ -57,135 +58,80 @@ namespace Game.Tests.MiniGames
 			}, false, true, ActorManagers);
 		}
 
+		private int _gemsAtLaunch;
+
+		/// <summary>
+		/// The program as the start runs it (offline, in the hub), then the game launched as the
+		/// program launches it (SharedUtils.LoadMiniGame), its level made by the start's scene loader
+		/// (Start/Scenes.cs).
+		/// </summary>
+		private T Level<T>(string inMiniGameID) where T : MiniGameBase
+		{
+			Screens.ScreenWorld.Boot();
+			// The boot made scene Main itself (the start loads it from the splash, which marks it loaded).
+			typeof(LevelManager).GetProperty("mainSceneLoaded").SetValue(null, true);
+			_gemsAtLaunch = UserInfo.Me.Gems;
+			SharedUtils.LoadMiniGame(inMiniGameID);
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading && !CoreLoadingManager.IsLoading, 3000));
+			Player.Run(2);
+			return (T)MiniGameBase.baseInstance;
+		}
+
+		/// <summary>The gems the server has added to the account since the game was launched.</summary>
+		private int GemsSinceLaunch()
+		{
+			Player.Run(6);
+			return UserInfo.Me.Gems - _gemsAtLaunch;
+		}
+
+		/// <summary>The player taps the scene object of that name under inParent (the UI camera's click).</summary>
+		private static void Tap(Component inParent, string inName)
+		{
+			UICamera.Click(inParent.GetComponentsInChildren<Transform>(true).First(t => t.name == inName).gameObject);
+		}
+
 		#region FallingPhantoms
 
-		private static T Child<T>(GameObject inParent, string inName) where T : Component
-		{
-			GameObject go = new GameObject(inName);
-			go.transform.SetParent(inParent.transform, false);
-			return go.AddComponent<T>();
-		}
-
-		/// <summary>The phantom prefab the pool is filled with: its body, graphics and fire trail.</summary>
-		private static GameObject FallingPhantomPrefab()
-		{
-			GameObject phantom = Prefab("phantom");
-			phantom.AddComponent<CapsuleCollider>();
-			phantom.AddComponent<Rigidbody>().useGravity = false;
-			FallingPhantom fp = phantom.AddComponent<FallingPhantom>();
-			GameObject gfx = new GameObject("PhantomFP");
-			gfx.transform.SetParent(phantom.transform, false);
-			SetSceneField(fp, "skinnedPhantomGFX", Child<SkinnedMeshRenderer>(gfx, "gfx"));
-			SetSceneField(fp, "skinnedPhantomDepthPrePass", Child<SkinnedMeshRenderer>(gfx, "depth"));
-			fp.phantomTrailFX = new[] { Child<ParticleSystem>(phantom, "trail").gameObject };
-			return phantom;
-		}
+		/// <summary>The gems of 1st to 8th place (MiniGameBalanceChartData 17990 ... 17989).</summary>
+		private static readonly int[] FALLING_PHANTOMS_RANK_GEMS = { 100, 75, 60, 50, 40, 30, 20, 10 };
 
 		[Fact]
-		public void FallingPhantomsRankIsTheOrderOfTheHitsAndPaysTheRankTablePlusTheBonusBag()
+		public void FallingPhantomsRanksThePlayerByTheOrderOfTheHitsAndPaysTheRankTablePlusTheBonusBags()
 		{
-			FallingPhantomsGameManager game = Launch<FallingPhantomsGameManager>("90111", g =>
-			{
-				g.gemRewards = new int[8];
-				g.clock = new GameObject("clock").AddComponent<FallingPhantomsClock>();
-				g.clock.warningColorChange = new Gradient();
-				g.clock.clockRenderer = new GameObject("face").AddComponent<MeshRenderer>();
-				g.clock.clockRenderer.material = new Material(Shader.Find("Unlit/Texture"));
-				g.bonusGemManager = new GameObject("bags").AddComponent<FallingPhantomsBonusGems>();
-				g.bonusGemManager.bonusGemLeft = new GameObject("left");
-				g.bonusGemManager.bonusGemLeft.transform.position = new Vector3(-9f, 0f, 0f);
-				g.bonusGemManager.bonusGemRight = new GameObject("right");
-				g.bonusGemManager.bonusGemRight.transform.position = new Vector3(9f, 0f, 0f);
-				FallingPhantomsPool pool = new GameObject("pool").AddComponent<FallingPhantomsPool>();
-				pool.PreMadePool = new GameObject[0];
-				pool.phantomPrefab = FallingPhantomPrefab();
-				pool.phantomExplodeFXPrefab = Prefab("explode");
-				pool.phantomExplodeFXPrefab.AddComponent<ParticleSystem>();
-				pool.createIfPoolEmpty = true;
-			});
+			FallingPhantomsGameManager game = Level<FallingPhantomsGameManager>("90111");
 
-			// The eight avatars are built, the countdown runs, then the phantoms fall.
-			Player.RunUntil(() => game.input.enabled, 1200);
-			Assert.Null(Player.LastException);
-			Assert.True(game.input.enabled);
-			GameObject me = game.Player;
-			GameObject[] rivals = (GameObject[])Games3Scene.GetField(game, "_opponents");
-			Assert.Equal(7, rivals.Length);
-
-			// From 25 s a gem bag drops on the far side; the player runs over to it (10 gems).
-			Player.RunSeconds(25.5f);
-			Assert.True(game.bonusGemManager.gemBags.activeSelf);
-			Input.SetAxis("Horizontal", me.transform.position.x > 0f ? -1f : 1f);
-			Player.RunSeconds(5f);
+			// The eight avatars are built, the countdown runs, then the phantoms fall; the player
+			// runs to the right.
+			Assert.True(Player.RunUntil(() => game.input.enabled, 1200));
+			Assert.Equal(7, ((GameObject[])Games3Scene.GetField(game, "_opponents")).Length);
+			Input.SetAxis("Horizontal", 1f);
+			Player.RunSeconds(1f);
 			Input.SetAxis("Horizontal", 0f);
-			Assert.False(game.bonusGemManager.gemBags.activeSelf);
-			Assert.Equal("+10!", game.uiManager.bonusGemFlashup.text);
 
-			// A phantom hits three rivals, one of them twice, then the player: the fourth hit is
-			// fifth place of eight, 40 gems by the rank table, plus the bag.
-			FallingPhantom phantom = FallingPhantomsPool.instance.PhantomList.First(p => p.gameObject.activeSelf);
-			foreach (GameObject rival in new[] { rivals[2], rivals[5], rivals[2], rivals[0] })
-			{
-				phantom.SendMessage("OnTriggerEnter", rival.GetComponent<Collider>());
-				Player.Step();
-			}
-			phantom.SendMessage("OnTriggerEnter", me.GetComponent<Collider>());
-			Player.RunSeconds(2.5f);
-			Assert.False(game.input.enabled);
-			Assert.Equal("5th", game.uiManager.personalResultsRank.text);
-			Assert.Equal("50", game.uiManager.personalResultsReward.text);
-			Assert.Equal(50, GemsEarned());
+			// The phantoms hit the avatars (the ground takes the others) until all are hit or the
+			// minute is up; the player's place is counted from the hits and paid by the rank
+			// table, with the bags picked up; the fun fact comes up.
+			Assert.True(Player.RunUntil(() => (bool)Games3Scene.GetField(game, "_roundFinished"), 60 * 90));
+			Player.RunSeconds(1f);
+			Assert.Null(Player.LastException);
+			int rank = (int)Games3Scene.GetField(game, "_playerRank");
+			Assert.InRange(rank, 1, 8);
+			Assert.Equal(FALLING_PHANTOMS_RANK_GEMS[rank - 1] + (int)Games3Scene.GetField(game, "_bonusGems"), GemsSinceLaunch());
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<MiniGamePopupUI>(), p => p.type == MiniGamePopupType.ResultSingleRoundFunFact);
 		}
 
 		#endregion
 
 		#region GemBreaker
 
-		private static GemBreakerGem NewGem(GemBreakerGem inGem)
-		{
-			inGem.rb = inGem.gameObject.AddComponent<Rigidbody2D>();
-			inGem.gemCollider = Child<CircleCollider2D>(inGem.gameObject, "gemCollider");
-			inGem.wallCollider = Child<CircleCollider2D>(inGem.gameObject, "wallCollider");
-			inGem.colors = new ColorInfo[7];
-			return inGem;
-		}
-
 		/// <summary>
 		/// The level select leads to level 1, a 3-row playfield (the row below it is the death line)
-		/// with the pattern given top row first: B blue, P phantom, X bomb, - empty.
+		/// of the start's level 1: two blue gems at the top, a phantom hanging from them and a blue
+		/// gem from that.
 		/// </summary>
-		private GemBreakerGame NewGemBreakerLevel(string inLayout)
+		private GemBreakerGame NewGemBreakerLevel()
 		{
-			GemBreakerGame game = Launch<GemBreakerGame>("90114", g =>
-			{
-				SetSceneField(g, "_miniGameData", new GemBreakerData { prizeLevels = new int[0], showScoreBursts = false });
-				g.uiManager = new GameObject("ui").AddComponent<GemBreakerUI>();
-				GameObject levelSelect = new GameObject("levelSelect");
-				levelSelect.AddComponent<UIPanel>();
-				g.uiManager.levelSelectScrollView = levelSelect.AddComponent<UIScrollView>();
-				GemBreakerGridCell cell = Games3Scene.Prefab<GemBreakerGridCell>("cell");
-				cell.gameObject.layer = LayerMask.NameToLayer("WorldCollision");
-				cell.gameObject.AddComponent<CircleCollider2D>().radius = 0.5f;
-				g.board = new GameObject("board").AddComponent<GemBreakerBoard>();
-				g.board.grid = new GameObject("grid").AddComponent<GemBreakerGrid>();
-				g.board.grid.playableRows = 3;
-				g.board.grid.gridCellPrefab = cell;
-				g.launcher = new GameObject("launcher").AddComponent<GemLauncher>();
-				g.launcher.gemPrefab = NewGem(Games3Scene.Prefab<GemBreakerGem>("gem"));
-				g.launcher.gemPreview1 = NewGem(new GameObject("preview1").AddComponent<GemBreakerGem>());
-				g.launcher.gemPreview2 = NewGem(new GameObject("preview2").AddComponent<GemBreakerGem>());
-				g.levelManager = new GameObject("levels").AddComponent<GemBreakerLevels>();
-				g.levelManager._levelItems = ScriptableObject.CreateInstance<GemBreakerLevelLayoutData>();
-				g.levelManager._levelItems.items = new[]
-				{
-					new GemLevelItem(GemColors.Blue, 'B', Color.blue, "blue"),
-					new GemLevelItem(GemColors.Phantom, 'P', Color.black, "phantom"),
-					new GemLevelItem(GemColors.Bomb, 'X', Color.gray, "bomb"),
-					new GemLevelItem(GemColors.Empty, '-', Color.clear, "empty"),
-				};
-				g.levelManager.levelLayouts = new[] { new GemLevelLayout { levelMode = true, layout = inLayout, startingRows = 3 } };
-			});
-
+			GemBreakerGame game = Level<GemBreakerGame>("90114");
 			// Title, level select, level 1's button, then the how-to-play; the level comes in
 			// and its round-start popup goes.
 			Player.RunSeconds(1f);
@@ -197,10 +143,12 @@ namespace Game.Tests.MiniGames
 			return game;
 		}
 
-		/// <summary>The player fires (space) and the gem flies into the given cell.</summary>
+		/// <summary>The player fires (a click over the playfield) and the gem flies into the given cell.</summary>
 		private static GemBreakerGem Shoot(GemBreakerGame inGame, int inRow, int inCol)
 		{
-			Input.TapKey(KeyCode.Space);
+			Input.SetMouse(new Vector3(960f, 700f, 0f), 0, true);
+			Player.Step();
+			Input.SetMouse(new Vector3(960f, 700f, 0f), 0, false);
 			Player.Step();
 			GemBreakerGem gem = (GemBreakerGem)Games3Scene.GetField(inGame, "_launchedGem");
 			gem.transform.position = inGame.board.grid.GetCell(inRow, inCol).Center;
@@ -209,13 +157,10 @@ namespace Game.Tests.MiniGames
 			return gem;
 		}
 
-		/// <summary>Two blue gems at the top, a phantom hanging from them and a blue gem from that.</summary>
-		private const string HANGING_PHANTOM = "BB------\nP------\nB-------";
-
 		[Fact]
 		public void GemBreakerThreeBluesPopDropTheLastPhantomAndWinScoreOver100Gems()
 		{
-			GemBreakerGame game = NewGemBreakerLevel(HANGING_PHANTOM);
+			GemBreakerGame game = NewGemBreakerLevel();
 			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
 
 			// A blue gem beside the two blues: they pop (3 × 100), the phantom and the blue gem
@@ -226,14 +171,14 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("0", game.uiManager.phantomCountLabel.text);
 			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 			Assert.Equal("14", game.uiManager.roundEndGemsLabel.text);
-			Assert.Equal(14, GemsEarned());
+			Assert.Equal(14, GemsSinceLaunch());
 			Assert.Equal(1, MiniGameUserData.GemBreaker.GetHighestLevelUnLocked());
 		}
 
 		[Fact]
 		public void GemBreakerAGemStuckOnTheDeathLineLosesTheLevel()
 		{
-			GemBreakerGame game = NewGemBreakerLevel(HANGING_PHANTOM);
+			GemBreakerGame game = NewGemBreakerLevel();
 
 			// The blue gem sticks under the lowest one, on the death line: two blues, no match, a
 			// loss.
@@ -241,14 +186,19 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
 			Assert.True(game.uiManager.gameEndPopup.activeSelf);
 			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
-			Assert.Equal(0, GemsEarned());
+			Assert.Equal(0, GemsSinceLaunch());
 		}
 
 		[Fact]
 		public void GemBreakerDealsOnlyPlainColoursAndABombBesideAMatchTakesItsNeighboursWithIt()
 		{
-			// Two blues, a bomb and a phantom on the top row.
-			GemBreakerGame game = NewGemBreakerLevel("BBXP----\n-------\n--------");
+			// Level 1 won, its next-level button: level 2 has two blues, a bomb and a phantom on
+			// the top row.
+			GemBreakerGame game = NewGemBreakerLevel();
+			Shoot(game, 5, 2);
+			game.uiManager.BtnClicked_NextLevel();
+			Player.RunSeconds(3.5f);
+			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
 
 			// The launcher is only dealt the plain colours on the board, not the phantom.
 			Assert.Equal(new[] { GemColors.Blue }, game.GetAvailableColors());
@@ -267,51 +217,10 @@ namespace Game.Tests.MiniGames
 		/// <summary>The gems of 1st to 6th place (MiniGameBalanceChartData 30406 ... 30414).</summary>
 		internal static readonly int[] HORSE_RACE_PLACE_GEMS = { 150, 100, 75, 50, 40, 30 };
 
-		private static GameObject WithChildren(string inName, int inCount, Action<GameObject> inEachChild = null)
-		{
-			GameObject parent = new GameObject(inName);
-			for (int i = 0; i < inCount; i++)
-			{
-				GameObject child = new GameObject(inName + i);
-				child.transform.SetParent(parent.transform, false);
-				child.transform.localPosition = new Vector3(0f, 0f, i);
-				if (inEachChild != null)
-					inEachChild(child);
-			}
-			return parent;
-		}
-
-		/// <summary>
-		/// The race's scene: the hurdle prefabs (three kinds in six looks, each with its collider),
-		/// the six lanes and their progress markers, the boost effect, the start arrows and the
-		/// results panel with its fun fact.
-		/// </summary>
-		internal static void HorseRaceScene(HorseRaceGameManager g)
-		{
-			// The player's clothing (the charts hold none), which the AI riders are dressed in.
-			for (int i = 0; i < 3; i++)
-				UserInfo.Me.avatarAccessories.Add(new ClothingInfo { def = new AvatarAccessoryDef { defID = "7000" + i }, invId = 7000 + i, color1DefID = "3001", color2DefID = "3001", color3DefID = "3001" });
-			g.HurdlePrefabs = WithChildren("hurdle", 18, h => Child<BoxCollider>(h, "collider"));
-			g.playerPositions = WithChildren("lane", 6);
-			g.progressBar = WithChildren("marker", 6, m =>
-			{
-				for (int i = 0; i < 3; i++)
-					new GameObject("part" + i).transform.SetParent(m.transform, false);
-			});
-			g.boost = Prefab("boost");
-			Child<TweenColor>(g.boost, "glow");
-			g.startArrows = new GameObject("arrows");
-			g.startArrows.transform.SetParent(new GameObject("arrowsHolder").transform, false);
-			g.uiManager = new GameObject("ui").AddComponent<HorseRaceUIManager>();
-			g.uiManager.group_roundResults = WithChildren("results", 3);
-			MiniGameFactUI facts = g.uiManager.group_roundResults.transform.GetChild(2).gameObject.AddComponent<MiniGameFactUI>();
-			facts.factImage = Child<UITexture>(facts.gameObject, "picture");
-		}
-
 		[Fact]
 		public void HorseRaceServerPlacesTheRidersInTheOrderTheyCrossTheLineAndPaysThePlace()
 		{
-			HorseRaceGameManager game = Launch<HorseRaceGameManager>("90116", HorseRaceScene);
+			HorseRaceGameManager game = Level<HorseRaceGameManager>("90116");
 
 			// The server seats the player in lane 0 with AI riders in the others; once the player
 			// is ready and the intro has run, the countdown and the start.
@@ -347,7 +256,7 @@ namespace Game.Tests.MiniGames
 						Assert.True(a._finishPlace < b._finishPlace);
 				}
 			}
-			Assert.Equal(HORSE_RACE_PLACE_GEMS[game._myPlayer._finishPlace - 1], GemsEarned());
+			Assert.Equal(HORSE_RACE_PLACE_GEMS[game._myPlayer._finishPlace - 1], GemsSinceLaunch());
 
 			// The next race follows the results.
 			Assert.True(Player.RunUntil(() => game._gameState == HorseRaceGameManager.GameState.RACE_INTRO, 60 * 12));
@@ -357,77 +266,76 @@ namespace Game.Tests.MiniGames
 
 		#region JourneysMineSweeper
 
-		private JourneysMineSweeperGameManager NewMineSweeper()
+		/// <summary>The journey from the start, its board dealt by the offline server.</summary>
+		private JourneysMineSweeperGameManager NewJourney()
 		{
-			return NewGame<JourneysMineSweeperGameManager>("90119", g =>
+			JourneysMineSweeperGameManager game = Level<JourneysMineSweeperGameManager>("90119");
+			Assert.True(Player.RunUntil(() => game.CanTouchTap(), 120));
+			return game;
+		}
+
+		/// <summary>A tap on the board's cell x, row y (the ground point the game's collider passes on).</summary>
+		private static void TapCell(JourneysMineSweeperGameManager inGame, int inX, int inY)
+		{
+			inGame.HandleTouchTap(new Vector3(inX, 0f, -inY));
+			Player.Run(3);
+		}
+
+		[Fact]
+		public void JourneysMineSweeperPaysEachTreasureWalkedOntoUntilAPhantomOrTheExitEndsTheWalk()
+		{
+			JourneysMineSweeperGameManager game = NewJourney();
+			int[,] open = (int[,])Games3Scene.GetField(game, "_revealedStatus");
+			Assert.Equal(new[] { 2, 5 }, new[] { open.GetLength(0), open.GetLength(1) });
+			Assert.Equal(4f, game._objExit.transform.localPosition.x);
+
+			// The player walks the fogged cells column by column, each from the open cell beside it.
+			for (int x = 2; x < 5 && game.CanTouchTap(); x++)
 			{
-				g.gameCamera = new GameObject("camera").AddComponent<Camera>();
-				g.uiManager = new GameObject("ui").AddComponent<JourneysMineSweeper_UI_Manager>();
-				g.uiManager.labelGems = new GameObject("gems").AddComponent<UILabel>();
-				g.input = g.gameObject.AddComponent<JourneysMineSweeperInputHandler>();
-				g._gameBoard = new GameObject("board");
-				g._objBoundaryRight = new GameObject("boundary");
-				g._objAvatar = Prefab("avatar");
-				g._objExit = new GameObject("exit");
-				g._objPhantom1 = Prefab("phantom");
-				g._objTreasureSmall = Prefab("small");
-				g._objTreasureMedium = Prefab("medium");
-				g._objTreasureLarge = Prefab("large");
-				g._objTapMarker = Prefab("marker");
-				g._objFog = new[] { Prefab("fog") };
-				g._objGroundcover = new[] { Prefab("cover") };
-				g._objWarning = new[] { Prefab("warn1"), Prefab("warn2") };
-			});
+				for (int y = 0; y < 2 && game.CanTouchTap(); y++)
+				{
+					TapCell(game, x, y);
+					Assert.True(game.CanTouchTap() || open[y, x] == 1);
+				}
+			}
+			Assert.Null(Player.LastException);
+
+			// A phantom ends the walk (the board holds one), or the exit is reached: taps go unanswered.
+			Assert.False(game.CanTouchTap());
+			GameObject phantom = game._gameBoard.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(o => o.name == "Phantom");
+			Assert.True(phantom != null || (int)Games3Scene.GetField(game, "_gameState") == 3);
+
+			// Each treasure walked onto was paid as the counter shows; the close button leaves.
+			Assert.Equal(int.Parse(game.uiManager.labelGems.text), GemsSinceLaunch());
+			game.uiManager.BtnClicked_Closed();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446" && !LevelManager.IsLoading, 300));
 		}
 
 		[Fact]
-		public void JourneysMineSweeperCollectsTreasureUntilAPhantomEndsTheWalk()
+		public void JourneysMineSweeperMovesOnlyNextToOpenCellsAndFlagsOnlyFog()
 		{
-			JourneysMineSweeperGameManager game = NewMineSweeper();
-			Assert.False(game.CanTouchTap());
+			JourneysMineSweeperGameManager game = NewJourney();
+			int[,] open = (int[,])Games3Scene.GetField(game, "_revealedStatus");
 
-			// The server builds a 2×5 board: the player at (0,0) sees one cell around him, the
-			// exit at (4,0) is shown, the rest is fog.
-			ServerSays("start", "5001", "1", "0", "0", "4", "0");
+			// Column 3 lies two cells from the open start area: a tap there asks nothing.
+			int row = open[0, 4] == 1 ? 0 : 1;
+			TapCell(game, 3, row);
 			Assert.True(game.CanTouchTap());
-			Assert.Equal(2.5f, game._objBoundaryRight.transform.localPosition.x);
+			Assert.Equal(0, open[row, 3]);
 
-			// A tap on the fogged cell (2,0) asks to move there from its revealed neighbour; taps
-			// wait for the answer.
-			game.HandleTouchTap(new Vector3(2f, 0f, 0f));
-			Assert.False(game.CanTouchTap());
-
-			// The server's answer: the cell holds a small treasure worth 25 gems, grabbed at once.
-			ServerSays("move", ((int)TreasureHuntTreasureTypes.TreasureType_Small).ToString(), "2", "0", "1", "0", "0", "0");
-			Assert.True(game.CanTouchTap());
-			ServerSays("treasure", "2", "0", "0", ((int)TreasureHuntTreasureTypes.TreasureType_Small).ToString(), "25");
-			Assert.Equal("25", game.uiManager.labelGems.text);
-
-			// The next fogged cell hides a phantom: the walk is over, taps are ignored.
-			game.HandleTouchTap(new Vector3(3f, 0f, 0f));
-			ServerSays("move", ((int)TreasureHuntCellEntities.EntityType_MapTreasurePhantom).ToString(), "3", "0", "2", "0", "0", "0");
-			Assert.False(game.CanTouchTap());
-			Assert.Equal("25", game.uiManager.labelGems.text);
-		}
-
-		[Fact]
-		public void JourneysMineSweeperRefusedMoveUnlocksTapsAndFlagsToggleOnFog()
-		{
-			JourneysMineSweeperGameManager game = NewMineSweeper();
-			ServerSays("start", "5001", "1", "0", "0", "4", "0");
-
-			// A flag only goes on fog, and a second hold takes it off again.
-			game.HandleTouchTapHold(new Vector3(3f, 0f, -1f));
+			// A hold flags that fogged cell, a second takes the flag off; an open cell takes none.
+			game.HandleTouchTapHold(new Vector3(3f, 0f, -row));
 			Assert.Contains(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
-			game.HandleTouchTapHold(new Vector3(3f, 0f, -1f));
+			game.HandleTouchTapHold(new Vector3(3f, 0f, -row));
 			Player.Step();
 			Assert.DoesNotContain(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
+			game.HandleTouchTapHold(new Vector3(1f, 0f, 0f));
+			Assert.DoesNotContain(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
 
-			// A revealed cell right beside the player is a direct move; a refused move ("0")
-			// unlocks the taps.
-			game.HandleTouchTap(new Vector3(1f, 0f, -1f));
-			Assert.False(game.CanTouchTap());
-			ServerSays("move", "0");
+			// A flagged fogged cell is not walked into.
+			game.HandleTouchTapHold(new Vector3(2f, 0f, 0f));
+			TapCell(game, 2, 0);
+			Assert.Equal(0, open[0, 2]);
 			Assert.True(game.CanTouchTap());
 		}
 
@@ -546,120 +454,40 @@ namespace Game.Tests.MiniGames
 
 		#endregion
 
-		#region MadLibs
-
-		[Fact]
-		public void MadLibsPays50WhenTheVoteOfYourQuadrantIsTheServersWord()
-		{
-			MadLibsGameManager game = NewGame<MadLibsGameManager>("90121", g =>
-			{
-				SetSceneField(g, "_choiceDetector", new GameObject("floor").AddComponent<MadLibsChoiceDetector>());
-			});
-
-			// The room's local avatar (kept inactive: only its place counts) stands in the
-			// back-right quadrant (choice 3).
-			GameObject avatar = new GameObject("localAvatar");
-			avatar.SetActive(false);
-			Avatar_Local.instance = avatar.AddComponent<Avatar_Local>();
-			avatar.transform.position = new Vector3(4f, 0f, -3f);
-			Player.Run(2);
-			Assert.Equal(3, game.ChoiceDetector.CurrentChoiceIndex);
-
-			// Round 1: four words, 2 s to vote; the vote goes out when the timer runs out, and the
-			// server picks word 3: our vote wins 50 gems.
-			ServerSays("wordOptions", "2", "story1", "4", "w0", "w1", "w2", "w3");
-			Assert.False(game.WaitingForFirstRound);
-			Player.RunSeconds(2.5f);
-			ServerSays("wordChoice", "3");
-			Assert.Equal(50, GemsEarned());
-
-			// Round 2: the avatar walks to the front-left quadrant (0); the server picks word 1.
-			avatar.transform.position = new Vector3(-2f, 0f, 2f);
-			ServerSays("wordOptions", "2", "story1", "4", "w0", "w1", "w2", "w3");
-			Player.RunSeconds(2.5f);
-			Assert.Equal(0, game.ChoiceDetector.CurrentChoiceIndex);
-			ServerSays("wordChoice", "1");
-			Assert.Equal(50, GemsEarned());
-
-			// A malformed option count is ignored (the round stays as it was).
-			ServerSays("wordOptions", "2", "story1", "9", "w0");
-			ServerSays("wordChoice", "5");
-			Assert.Equal(50, GemsEarned());
-		}
-
-		#endregion
-
 		#region HotCocoaMachine
-
-		private static GameObject[] Objects(string inName, int inCount)
-		{
-			return Enumerable.Range(0, inCount).Select(i => Prefab(inName + i)).ToArray();
-		}
-
-		private static HCMCup NewCup(string inName)
-		{
-			HCMCup cup = new GameObject(inName).AddComponent<HCMCup>();
-			cup.cups = new[] { new HCMCup.Cup { cupColors = Objects("mug", 2) }, new HCMCup.Cup { cupColors = Objects("tall", 2) } };
-			return cup;
-		}
 
 		[Fact]
 		public void HotCocoaMachineLaunchedFromTheTownSavesTheFiveChoicesAsTheKeepsakeEmoteAndGoesBack()
 		{
-			HCMGameManager game = NewGame<HCMGameManager>("90118", g =>
-			{
-				g.selectedCup = NewCup("selected");
-				g.cupSelector = new GameObject("cupTray").AddComponent<HCMCupSelector>();
-				g.cupSelector.cups = new[] { NewCup("cup0"), NewCup("cup1") };
-				g.cocoaSelector = new GameObject("cocoa").AddComponent<HCMCocoaSelector>();
-				g.toppingSelector1 = new GameObject("topping1").AddComponent<HCMPrimaryToppingSelector>();
-				g.toppingSelector2 = new GameObject("topping2").AddComponent<HCMSecondaryToppingSelector>();
-				g.pourEffect = new GameObject("pour").AddComponent<HCMPourEffect>();
-				g.pourEffect.pourEffects = Objects("pour", 3);
-				g.temperatureHotEffect = Prefab("hot");
-				g.temperatureWarmEffect = Prefab("warm");
-				g.topping1EffectCream = Prefab("cream");
-				g.topping1EffectMarshmallows = Prefab("marsh");
-				g.cocoaSelections = Objects("cocoa", 3);
-				g.lever = new GameObject("lever").AddComponent<HCMLever>();
-				g.lever.animator = g.lever.gameObject.AddComponent<Animator>();
-				g.steamTemperatureFX = new GameObject("steam").AddComponent<ParticleSystem>();
-				g.cocoaMachineAnimator = new GameObject("machine").AddComponent<Animator>();
-				g.liquidAnimator = new GameObject("liquid").AddComponent<Animator>();
-				g.toppings2Parent = Prefab("toppings2");
-				g.finalSelectionTween = new GameObject("final").AddComponent<TweenPosition>();
-				g.enjoyText = Prefab("enjoy");
-				g.closeButton = new GameObject("close");
-				g.secondaryToppingsCream = Objects("creamTop", 6);
-				g.secondaryToppingsMarshmallows = Objects("marshTop", 6);
-			}, false, true);
+			HCMGameManager game = Level<HCMGameManager>("90118");
 			Assert.Equal("91118", RoomManager.instance.CurrentLevelDef.defID);
 			Player.RunSeconds(1f);
 
 			// The tall cup (1), then its second colour (1): emote index 1 × 2 colours + 1 = 3.
-			game.cupSelector.Selected(1, 0);
-			game.cupSelector.Selected(1, 1);
+			UICamera.Click(game.cupSelector.cups[1].gameObject);
+			game.cupSelector.OnSwapColorClicked();
+			game.cupSelector.OnSelectColorClicked();
 			Assert.True(game.selectedCup.cups[1].cupColors[1].activeSelf);
 			Player.RunSeconds(2.5f);
 
 			// Dark cocoa, poured hot (the lever stays up).
-			game.cocoaSelector.Selected(HCMCocoaSelector.CocoaType.DarkBrown);
+			Tap(game.cocoaSelector, "DarkBrown");
 			Player.RunSeconds(3.5f);
 			Assert.True(game.temperatureHotEffect.activeSelf);
 			Assert.True(game.pourEffect.pourEffects[1].activeSelf);
 
 			// Marshmallows, then chocolate chips: a secondary topping is stored per primary,
 			// chips (2) on marshmallows is 2 × 2 + 1 = 5.
-			game.toppingSelector1.Selected(HCMPrimaryToppingSelector.PrimaryToppingType.Marshmallow);
+			Tap(game.toppingSelector1, "Marshmallow");
 			Player.Step();
-			game.toppingSelector2.Selected(HCMSecondaryToppingSelector.SecondaryToppingType.ChocolateChips);
+			Tap(game.toppingSelector2, "ChocolateChips");
 			Player.RunSeconds(0.5f);
 
 			Assert.True(game.secondaryToppingsMarshmallows[2].activeSelf);
 			Assert.Equal("3578", UserInfo.Me.PendingPersistentEmoteDefId);
 			int expected = SharedUtils.GetIntFromPersistentEmoteIndices(new[] { 3, 1, 1, 5, 0 });
 			Assert.Equal(expected.ToString(), UserInfo.Me.PendingPersistentEmoteData);
-			Assert.Equal(0, GemsEarned());
+			Assert.Equal(0, GemsSinceLaunch());
 
 			// The game then leaves for the level the player came from.
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446", 300));
