@@ -42,6 +42,7 @@ namespace GameStart
 	///                                   gets OnTriggerEnter with the other's collider
 	///   drag OBJECT ONTO                the engine's event system: a drag from one active object
 	///                                   (by name) dropped on another
+	///   (an object by name: the first active one; NAME#N the N-th, from 0, such as a prefab's clones)
 	///   other login                     (--online) the second player, Program.FRIEND_USER, logs in on a
 	///                                   socket client of its own (as another player's game) and joins
 	///                                   the player's room
@@ -278,9 +279,13 @@ namespace GameStart
 			}
 		}
 
+		/// <summary>The active object of that name; NAME#N: the N-th of them (from 0, in the order they were made), such as a prefab's clones.</summary>
 		private static GameObject Named(string inName)
 		{
-			GameObject found = GameObject.Find(inName);
+			int hash = inName.LastIndexOf('#');
+			GameObject found = hash > 0
+				? UnityEngine.Object.FindObjectsOfType<GameObject>().Where(go => go.name == inName.Substring(0, hash)).ElementAtOrDefault(int.Parse(inName.Substring(hash + 1)))
+				: GameObject.Find(inName);
 			if (found == null)
 			{
 				throw new ArgumentException("no active object " + inName);

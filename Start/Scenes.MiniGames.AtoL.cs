@@ -4,6 +4,7 @@ using System.Reflection;
 using MiniGames.ArtStudio;
 using MiniGames.BestDressed;
 using MiniGames.BestGuess;
+using MiniGames.Breakout;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
 using MiniGames.Cookoff;
@@ -26,6 +27,7 @@ namespace GameStart
 			ioScenes["MG_ClawMachine"] = ClawMachineLevel;
 			ioScenes.Add("MG_BestDressed", BestDressedScene);
 			ioScenes.Add("MG_BestGuess", BestGuessScene);
+			ioScenes.Add("MG_Breakout", BreakoutScene);
 			ioScenes.Add("MG_CarnivalDarts", CarnivalDartsScene);
 			ioScenes.Add("MG_Cookoff", CookoffScene);
 			ioScenes.Add("MG_CottonCandy", CottonCandyScene);
@@ -303,6 +305,122 @@ namespace GameStart
 		}
 
 		/// <summary>
+		/// Breakout: the game's settings (no prize levels); two levels of nine columns, 4 x 2 units a
+		/// block (the first: a red block in the middle and a yellow one at the right edge); the
+		/// board's walls (each a 2D collider its side names), the camera over it, the input that moves
+		/// the paddle; the paddle, ball (a trigger on a body, unseen by rays) and block prefabs; the
+		/// UI: the level select's buttons in a scroll view, the results' counters, the how-to-play
+		/// and results popups, which tween out into the manager's handlers.
+		/// </summary>
+		private static void BreakoutScene(GameObject inRoot, Component inManager)
+		{
+			BreakoutGameManager game = (BreakoutGameManager)inManager;
+			SetField(game, "_miniGameData", new BreakoutGameData { prizeLevels = new int[0] });
+			game.allLevelsData = ScriptableObject.CreateInstance<BreakoutData_Scriptable>();
+			game.allLevelsData.levels = new[] { BreakoutLevel(0, 0, 0, 0, 2, 0, 0, 0, 4), BreakoutLevel(2, 3, 4, 5, 6, 7, 8, 50, 53) };
+			GameObject board = NewChild(inRoot, "Board");
+			board.transform.position = new Vector3(0f, 0f, -100f);
+			game.gameCamera = NewChild<Camera>(board, "GameCamera");
+			game.gameCamera.orthographic = true;
+			game.gameCamera.orthographicSize = 22f;
+			game.gameCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
+			BreakoutLevelManager levels = game.levelManager = NewChild<BreakoutLevelManager>(board, "LevelManager");
+			levels.columnWidth = 4f;
+			levels.rowHeight = 2f;
+			levels.levelTop = BreakoutPart<BoxCollider2D>(board, "WallTop", BreakoutData.EBoardData.WALL_TOP, new Vector3(0f, 20f), new Vector3(40f, 1f, 1f));
+			levels.levelBottom = BreakoutPart<BoxCollider2D>(board, "WallBottom", BreakoutData.EBoardData.WALL_BOTTOM, new Vector3(0f, -20f), new Vector3(40f, 1f, 1f));
+			levels.levelLeft = BreakoutPart<BoxCollider2D>(board, "WallLeft", BreakoutData.EBoardData.WALL_LEFT, Vector3.zero, new Vector3(1f, 44f, 1f));
+			levels.levelRight = BreakoutPart<BoxCollider2D>(board, "WallRight", BreakoutData.EBoardData.WALL_RIGHT, Vector3.zero, new Vector3(1f, 44f, 1f));
+			levels.paddle = (BreakoutPaddle)BreakoutPart<BoxCollider2D>(Prefabs.NewPrefab("Paddle"), null, BreakoutData.EBoardData.PADDLE, Vector3.zero, Vector3.one).GetComponent<BreakoutCollidableObject>();
+			levels.paddle.paddleAnimator = levels.paddle.gameObject.AddComponent<Animator>();
+			// The ball the level manager copies is read (its collider's radius) as well: it is parked
+			// far above the board, still, on the paddle prefab.
+			BreakoutBall ball = levels.ball = (BreakoutBall)BreakoutPart<CircleCollider2D>(board, "Ball", BreakoutData.EBoardData.BALL, new Vector3(0f, 1000f), Vector3.one).GetComponent<BreakoutCollidableObject>();
+			ball.Paddle = levels.paddle;
+			ball.myCol = ball.GetComponent<Collider2D>();
+			ball.myCol.isTrigger = true;
+			ball.ballRB = ball.gameObject.AddComponent<Rigidbody2D>();
+			ball.ballRB.isKinematic = true;
+			ball.gameObject.layer = 2;
+			ball.powerBallFX = Prefabs.NewPrefab("PowerBallFX").AddComponent<ParticleSystem>();
+			levels.enemyBouncy = ScenePrefab<BreakoutEnemy>("EnemyBouncy");
+			levels.enemyBlockDropper = ScenePrefab<BreakoutEnemy>("EnemyBlockDropper");
+			levels.enemyFloaty = ScenePrefab<BreakoutEnemy>("EnemyFloaty");
+			levels.powerup = ScenePrefab<BreakoutPowerup>("Powerup");
+			levels.block = BreakoutBlockPrefab("Block");
+			levels.blockX2 = BreakoutBlockPrefab("BlockX2");
+			levels.blockX0 = BreakoutBlockPrefab("BlockX0");
+			foreach (string material in new[] { "blockMaterial", "blockHighlight", "blockGemHighlight" })
+			{
+				typeof(BreakoutLevelManager).GetField(material).SetValue(levels, new Material(Shader.Find("Unlit/Texture")));
+			}
+			game.inputHandler = NewChild<BreakoutInputHandler>(board, "Input");
+			game.inputHandler.gameCamera = game.gameCamera;
+			game.inputHandler.gameObject.SetActive(false);
+			BreakoutUIManager ui = game.uiManager = NewChild<BreakoutUIManager>(inRoot, "UI");
+			ui.levelSelectScrollView = NewChild<UIPanel>(ui.gameObject, "LevelSelect").gameObject.AddComponent<UIScrollView>();
+			ui.levelImages = new Texture2D[game.allLevelsData.levels.Length];
+			FillScene(game, inRoot);
+			foreach (UILabel counter in new[] { ui.lbl_levelResultsGems_win, ui.lbl_levelResultsPoints_win, ui.lbl_levelResultsGems_fail, ui.lbl_levelResultsPoints_fail })
+			{
+				counter.gameObject.AddComponent<UI_Tick>();
+			}
+			BreakoutTween(ui.pop_infoTitleScreen, 7301, ui.BtnClicked_titleScreenInfoClose_tweenComplete);
+			BreakoutTween(ui.pop_levelResultsWin, 7101, ui.BtnClicked_gotoMenuScreen_tweenComplete);
+			BreakoutTween(ui.pop_levelResultsFail, 7101, ui.BtnClicked_gotoMenuScreen_tweenComplete);
+			foreach (GameObject hidden in new[] { ui.obj_TitleScreen, ui.pop_infoTitleScreen, ui.pop_321Go, ui.obj_IngameUI, ui.pop_levelResultsWin, ui.pop_levelResultsFail, ui.pop_quitConfirmation, ui.pop_returnToMenu })
+			{
+				hidden.SetActive(false);
+			}
+		}
+
+		/// <summary>A Breakout level: one row of nine columns (each an EBoardData value, 0 for none).</summary>
+		private static BreakoutData.BreakoutLevelData BreakoutLevel(params int[] inRow)
+		{
+			BreakoutData.BreakoutLevelData level = new BreakoutData.BreakoutLevelData(1);
+			level.rowsInfo[0] = new BreakoutData.BreakoutLevelData.rowInfo { columnsInfo = inRow };
+			return level;
+		}
+
+		/// <summary>A part of the Breakout board: its 2D collider, what the ball takes it for, where it stands and its size.</summary>
+		private static T BreakoutPart<T>(GameObject inParent, string inName, BreakoutData.EBoardData inType, Vector3 inPosition, Vector3 inScale) where T : Collider2D
+		{
+			GameObject part = inName == null ? inParent : NewChild(inParent, inName);
+			part.transform.localPosition = inPosition;
+			part.transform.localScale = inScale;
+			System.Type type = inType == BreakoutData.EBoardData.PADDLE ? typeof(BreakoutPaddle) : inType == BreakoutData.EBoardData.BALL ? typeof(BreakoutBall) : typeof(BreakoutCollidableObject);
+			((BreakoutCollidableObject)part.AddComponent(type)).collidableType = inType;
+			return part.AddComponent<T>();
+		}
+
+		/// <summary>A Breakout block prefab: its collider and renderers, two cracks that show once it is hit.</summary>
+		private static BreakoutBlock BreakoutBlockPrefab(string inName)
+		{
+			BreakoutBlock block = Prefabs.NewPrefab(inName).AddComponent<BreakoutBlock>();
+			block.myCol = block.gameObject.AddComponent<BoxCollider2D>();
+			block.myRenderer = block.gameObject.AddComponent<MeshRenderer>();
+			block.highlightRenderer = NewChild<MeshRenderer>(block.gameObject, "Highlight");
+			block.gemHighlightRenderer = NewChild<MeshRenderer>(block.gameObject, "GemHighlight");
+			block.cracks = new[] { NewChild(block.gameObject, "Crack0"), NewChild(block.gameObject, "Crack1") };
+			block.blockAppearCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			foreach (GameObject crack in block.cracks)
+			{
+				crack.SetActive(false);
+			}
+			return block;
+		}
+
+		/// <summary>A Breakout popup's out tween (its group), ending in the manager's handler.</summary>
+		private static void BreakoutTween(GameObject inPopup, int inGroup, EventDelegate.Callback inDone)
+		{
+			UITweener tween = ShowTween(NewChild(inPopup, "Tween" + inGroup));
+			tween.duration = 0.25f;
+			tween.tweenGroup = inGroup;
+			tween.enabled = false;
+			EventDelegate.Add(tween.onFinished, inDone);
+		}
+
+		/// <summary>
 		/// CarnivalDarts: the bow (its bounds and speed, where a loaded dart sits), the dart prefab
 		/// (its trail, its trigger), the balloon prefab (three colours with their pop effects, a
 		/// letter a letter of PHANTOM, the ammo sign, its swaying tween, its trigger), one row of
@@ -478,9 +596,42 @@ namespace GameStart
 			SetField(game, "_customerPrefab", customerPrefab);
 			SetField(game, "_smallTipPrefab", ScenePrefab<CookoffTip>("SmallTip"));
 			SetField(game, "_largeTipPrefab", ScenePrefab<CookoffTip>("LargeTip"));
+			CookoffUIManager ui = NewChild<CookoffUIManager>(inRoot, "UI");
+			ui._stageSelectGrid = NewChild<UIGrid>(inRoot, "StageSelectGrid");
+			ui._stageSelectBtnPrefab = NewChild<CookoffUIStageSelectButton>(ui._stageSelectGrid.gameObject, "StageButton");
+			SetField(game, "_uiManager", ui);
 			FillScene(game, inRoot);
-			game.UIManager.lbl_levelComplete_header.localizationDefID = "2552";
-			game.UIManager.lbl_levelComplete_gemsThisRound.gameObject.AddComponent<UI_Tick>();
+			ui.lbl_levelComplete_header.localizationDefID = ui.lbl_yourGoal_level.localizationDefID = "40120";
+			ui.lbl_levelComplete_gemsThisRound.gameObject.AddComponent<UI_Tick>();
+			ui._stageSelectBtnPrefab.gameObject.SetActive(false);
+			// Each screen and popup tweens in and out by its group, the out tween ending in the
+			// manager's handler; the popups start hidden.
+			GameObject quit = (GameObject)typeof(CookoffUIManager).GetField("_pop_quitGameConfirmation", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui);
+			CookoffTweens(ui._screen_levelSelect, 3, ui._levelSelect_tweenIn_tweenComplete, 4, null);
+			CookoffTweens(ui._screen_stageSelect, 10003, ui._stageSelect_TweenIn_tweenComplete, 10004, ui._stageSelect_tweenOut_tweenComplete);
+			CookoffTweens(ui._hud, 6800, null, 6801, ui.HUD_tweenOut_tweenComplete);
+			CookoffTweens(ui._pop_yourGoal, 7100, null, 7101, ui._yourGoal_tweenOut_tweenComplete);
+			CookoffTweens(quit, 7200, null, 7201, ui._quitGameConfrimation_tweenOut_tweenComplete);
+			CookoffTweens(ui._pop_levelComplete, 7300, null, 7301, ui._levelComplete_tweenOut_tweenComplete);
+			CookoffTweens(ui._pop_howToPlay, 7400, null, 7401, ui._howToPlay_tweenOut_tweenComplete);
+			CookoffTweens(ui._pop_CMRconf, 7600, null, 7601, ui._CMRconf_tweenOut_tweenComplete);
+		}
+
+		/// <summary>A Cookoff screen's in and out tweens (their groups, what each ends in); it starts hidden.</summary>
+		private static void CookoffTweens(GameObject inScreen, int inIn, EventDelegate.Callback inInDone, int inOut, EventDelegate.Callback inOutDone)
+		{
+			foreach ((int group, EventDelegate.Callback done) in new[] { (inIn, inInDone), (inOut, inOutDone) })
+			{
+				UITweener tween = ShowTween(NewChild(inScreen, "Tween" + group));
+				tween.duration = 0.25f;
+				tween.tweenGroup = group;
+				tween.enabled = false;
+				if (done != null)
+				{
+					EventDelegate.Add(tween.onFinished, done);
+				}
+			}
+			inScreen.SetActive(false);
 		}
 
 		/// <summary>

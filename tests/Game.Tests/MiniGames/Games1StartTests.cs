@@ -5,11 +5,14 @@ using MiniGames;
 using MiniGames.UI;
 using MiniGames.ArtStudio;
 using MiniGames.BestGuess;
+using MiniGames.Breakout;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
+using MiniGames.Cookoff;
 using MiniGames.CottonCandy;
 using MiniGames.DogJump;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests.MiniGames
@@ -133,6 +136,41 @@ namespace Game.Tests.MiniGames
 		}
 
 		[Fact]
+		public void BreakoutBallFallingPastThePaddleCostsALifeAndClearingTheBlocksWinsScoreOver50Gems()
+		{
+			BreakoutGameManager game = FromStart<BreakoutGameManager>("90105");
+			BreakoutUIManager ui = game.uiManager;
+
+			// The title's play, then level 1 (a red block in the middle, a yellow one at the right
+			// edge); its how-to-play, then 3, 2, 1, go: the ball goes up from the paddle.
+			Player.RunSeconds(1f);
+			ui.BtnClicked_playGame();
+			ui.TitleScreenExit_tweenCompete();
+			UnityEngine.Object.FindObjectOfType<BreakoutUILevelSelectButton>().BtnClicked_LevelSelected();
+			Player.RunSeconds(0.5f);
+			ui.BtnClicked_titleScreenInfoClose();
+			Player.RunSeconds(4.5f);
+
+			// The paddle kept at the right edge: the ball breaks the red block (200) and falls past
+			// it, a life is lost; the next ball goes up from there into the yellow one, the first
+			// block of that life (200): only blocks are gone, the level is won.
+			Input.SetAxis("Horizontal", 1f);
+			Player.RunSeconds(15f);
+			Input.SetAxis("Horizontal", 0f);
+			Assert.Equal(2, game.Lives);
+			Assert.Equal(BreakoutGameManager.EgameState.levelOver, game.gameState);
+			Assert.True(ui.pop_levelResultsWin.activeSelf);
+			Assert.Equal("400", ui.lbl_score.text);
+			Assert.Equal(8, GemsEarned());
+			Assert.Equal(1, game.LevelsUnlocked);
+
+			// The close button, exit: back to the town.
+			ui.BtnClicked_CloseGame();
+			ui.BtnClicked_QuitConfirmationExit();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
+		}
+
+		[Fact]
 		public void CarnivalDartsPaidPlayEndsWhenTheDartsAreGoneAndPaysScoreOver200()
 		{
 			CarnivalDartsGameManager game = FromStart<CarnivalDartsGameManager>("90106");
@@ -231,6 +269,64 @@ namespace Game.Tests.MiniGames
 			Player.Run(6);
 			Assert.Equal(prizes + 1, UserInfo.Me.User.denAccessories.Count + UserInfo.Me.User.avatarAccessories.Count);
 			game.MenuNo();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
+		}
+
+		/// <summary>The engine's event system: a drag from one object (it may hand out the object dragged) dropped on another.</summary>
+		private static void Drag(GameObject inFrom, GameObject inOnto)
+		{
+			PointerEventData drag = new PointerEventData(EventSystem.current) { pointerDrag = inFrom };
+			ExecuteEvents.Execute(inFrom, drag, ExecuteEvents.beginDragHandler);
+			ExecuteEvents.Execute(drag.pointerDrag, drag, ExecuteEvents.dragHandler);
+			ExecuteEvents.Execute(inOnto, drag, ExecuteEvents.dropHandler);
+			ExecuteEvents.Execute(drag.pointerDrag, drag, ExecuteEvents.endDragHandler);
+		}
+
+		[Fact]
+		public void CookoffOrdersServedEarlyTipTenLateFiveAndThreeQuartersOfTheTipsMakeTwoStars()
+		{
+			CookoffGameManager game = FromStart<CookoffGameManager>("90108");
+			CookoffUIManager ui = game.UIManager;
+
+			// The juice hut, its first stage: its how-to-play, then its goal (two customers, 10
+			// gems each at most); play starts it and the two walk up to the counter.
+			ui.btnClicked_levelSelect_melvillesHut();
+			Player.RunSeconds(0.5f);
+			ui.btnClicked_stageSelect_selectStage(UnityEngine.Object.FindObjectOfType<CookoffUIStageSelectButton>());
+			Player.RunSeconds(0.5f);
+			ui.btnClicked_howToPlay_close();
+			Assert.Equal("20", ui.lbl_yourGoal_gemCount.text);
+			ui.btnClicked_yourGoalPop_play();
+			CookoffCustomer[] customers = null;
+			Assert.True(Player.RunUntil(() => (customers = UnityEngine.Object.FindObjectsOfType<CookoffCustomer>()).Length == 2 && customers.All(c => c.enabled), 120));
+			CookoffCustomer first = customers.Single(c => c.transform.position.x < 0.5f);
+			CookoffCustomer second = customers.Single(c => c != first);
+			GameObject barsA = GameObject.Find("CandyBarAShelf"), barsB = GameObject.Find("CandyBarBShelf");
+
+			// The first wants candy bar A: a B is refused; an A at once tips 10; the second gets
+			// its B after 7 of its 10 s: 5.
+			Drag(barsB, first.gameObject);
+			Player.Run(2);
+			Assert.True(first.enabled);
+			Drag(barsA, first.gameObject);
+			Player.RunSeconds(7f);
+			Drag(barsB, second.gameObject);
+			Player.RunSeconds(2f);
+			CookoffTip[] tips = UnityEngine.Object.FindObjectsOfType<CookoffTip>();
+			Assert.Equal(new[] { 5, 10 }, tips.Select(t => t.TipAmount).OrderBy(t => t).ToArray());
+			foreach (CookoffTip tip in tips)
+				ExecuteEvents.Execute(tip.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+
+			// Both have left: 15 of the 20 possible is 75 %, two stars; the tips are paid as gems.
+			Player.RunSeconds(6f);
+			Assert.Equal(2, game._rankCache["40108"]);
+			Assert.Equal("15", ui.lbl_levelComplete_gemsThisRound.text);
+			Assert.Equal(15, GemsEarned());
+
+			// The results' menu, the close button, yes: back to the town.
+			ui.btnClicked_levelComplete_toMenu();
+			ui.BtnClicked_TryClose();
+			ui.BtnClicked_QuitGameConfirmation_Yes();
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
 
