@@ -6,6 +6,7 @@ using MiniGames.FallingPhantoms;
 using MiniGames.FingerDodge;
 using MiniGames.GemBreaker;
 using MiniGames.HorseRace;
+using MiniGames.HorseRacePVP;
 using MiniGames.HotCocoaMachine;
 using MiniGames.JourneysMineSweeper;
 using UnityEngine;
@@ -25,6 +26,7 @@ namespace GameStart
 			ioScenes.Add("MG_FingerDodge", FingerDodgeScene);
 			ioScenes.Add("MG_GemBreaker", GemBreakerScene);
 			ioScenes.Add("MG_HorseRace", HorseRaceScene);
+			ioScenes.Add("MG_HorseRacePVP", HorseRacePVPScene);
 			ioScenes.Add("MG_HotCocoaMachine", HotCocoaMachineScene);
 			ioScenes.Add("MG_JourneysMineSweeper", JourneysMineSweeperScene);
 		}
@@ -365,6 +367,64 @@ namespace GameStart
 			facts.factImage = NewChild<UITexture>(facts.gameObject, "FactImage");
 		}
 	
+		/// <summary>
+		/// HorseRacePVP: the camera (the main one, 10 back from the lanes); the rider prefab (its trigger box on a kinematic body, the boost glow, the
+		/// emote bubble, the indicator, a splash effect a hurdle type), the two lanes, the three
+		/// stages' hurdles (three kinds each: a trigger box 2.5 wide, its centre), the ground tile,
+		/// and the countdown text whose ReadySetGo tween ends in the race's start.
+		/// </summary>
+		private static void HorseRacePVPScene(GameObject inRoot, Component inManager)
+		{
+			HorseRacePVPGameManager game = (HorseRacePVPGameManager)inManager;
+			GameObject rider = Prefabs.NewPrefab("HorseRacePVPPlayer");
+			BoxCollider body = rider.AddComponent<BoxCollider>();
+			body.isTrigger = true;
+			body.size = new Vector3(1f, 2f, 1f);
+			rider.AddComponent<Rigidbody>().isKinematic = true;
+			game.PlayerPrefab = rider.AddComponent<HorseRacePVPPlayer>();
+			SetSceneField(game.PlayerPrefab, "_collider", body);
+			GameObject boost = NewChild(rider, "Boost");
+			NewChild<TweenColor>(boost, "Glow");
+			SetSceneField(game.PlayerPrefab, "_boost", boost);
+			SetSceneField(game.PlayerPrefab, "_emoteBubble", NewChild(rider, "EmoteBubble"));
+			SetSceneField(game.PlayerPrefab, "_playerIndicator", NewChild(rider, "Indicator"));
+			List<GameObject> splashes = (List<GameObject>)typeof(HorseRacePVPPlayer).GetField("_hurdleFX", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.PlayerPrefab);
+			foreach (HorseRacePVPHurdle.HurdleType type in Enum.GetValues(typeof(HorseRacePVPHurdle.HurdleType)))
+			{
+				NewChild(rider, "Splash" + type).SetActive(false);
+				splashes.Add(rider.transform.Find("Splash" + type).gameObject);
+			}
+			game.gameCamera = NewChild<Camera>(inRoot, "GameCamera");
+			game.gameCamera.tag = "MainCamera";
+			game.gameCamera.transform.position = new Vector3(0f, 1f, -10f);
+			game.playerPositions = WithChildren(inRoot, "Lanes", 2);
+			for (int stage = 0; stage < 3; stage++)
+			{
+				StageObjectList hurdles = new StageObjectList { objectList = new List<GameObject>() };
+				for (int kind = 0; kind < 3; kind++)
+				{
+					GameObject hurdle = Prefabs.NewPrefab("Hurdle" + stage + kind);
+					BoxCollider box = NewChild<BoxCollider>(hurdle, "Collider");
+					box.isTrigger = true;
+					box.size = new Vector3(2.5f, 2f, 2f);
+					HorseRacePVPHurdle h = hurdle.AddComponent<HorseRacePVPHurdle>();
+					h.type = (HorseRacePVPHurdle.HurdleType)kind;
+					h.HurdleCenter = NewChild(hurdle, "Center").transform;
+					SetSceneField(h, "_collider", box);
+					hurdles.objectList.Add(hurdle);
+				}
+				game._hurdlePrefabs.Add(hurdles);
+			}
+			game._groundTile = Prefabs.NewPrefab("HorseRacePVPGroundTile").AddComponent<HorseRacePVPGroundTile>();
+			game.uiManager = NewChild<HorseRacePVPUIManager>(inRoot, "UI");
+			game.uiManager.group_startRaceText = NewChild(game.uiManager.gameObject, "StartRaceText");
+			TweenScale countdown = game.uiManager.group_startRaceText.AddComponent<TweenScale>();
+			countdown.tweenGroup = UITweenType.ReadySetGo;
+			countdown.duration = 3f;
+			countdown.enabled = false;
+			countdown.onFinished.Add(new EventDelegate(game.uiManager.OnCountdownEnded));
+		}
+
 		/// <summary>A gem of GemBreaker: its body, its grid and wall circles, its seven colours.</summary>
 		private static GemBreakerGem GemBreakerGemParts(GemBreakerGem inGem)
 		{

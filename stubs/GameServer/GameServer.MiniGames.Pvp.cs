@@ -247,6 +247,7 @@ namespace GameServerStandIn
             Session[] seats = { inGame.Inviter, inGame.Invitee };
             string[] start = { inGame.GameId, "0", seats[0].SfsId.ToString(), seats[1].SfsId.ToString(),
                 PvpAvatar(seats[0]), seats[0].Account.Name, PvpAvatar(seats[1]), seats[1].Account.Name };
+            PvpStartFtoL(inGame, ref start);
             foreach (Session o in seats)
             {
                 // out of the world room, into the game's
@@ -257,6 +258,9 @@ namespace GameServerStandIn
                 o.Send(Answer("ms", start));
             }
         }
+
+        /// <summary>A game's own start (each part's file), in place of the plain one.</summary>
+        partial void PvpStartFtoL(PvpGame inGame, ref string[] ioStart);
 
         static string PvpAvatar(Session s)
         {

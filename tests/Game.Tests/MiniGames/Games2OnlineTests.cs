@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using GameServerStandIn;
 using MiniGames;
 using MiniGames.HorseRace;
+using MiniGames.HorseRacePVP;
+using SmartFoxClientAPI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -25,6 +29,8 @@ namespace Game.Tests.MiniGames
 
 		public void Dispose()
 		{
+			if (_bob != null)
+				_bob.Disconnect();
 			Screens.ScreenWorld.Leave();
 			if (RealServerManager.instance != null)
 				RealServerManager.instance.Disconnect();
@@ -50,5 +56,102 @@ namespace Game.Tests.MiniGames
 			Assert.True(RunUntil(() => _server.GetAccount("rider").Gems != gems));
 			Assert.Equal(Games2RoundTests.HORSE_RACE_PLACE_GEMS[place - 1], _server.GetAccount("rider").Gems - gems);
 		}
+
+		#region HorseRacePVP
+
+		private SmartFoxClient _bob;
+		private readonly List<string[]> _bobGot = new List<string[]>();
+
+		private bool Wait(Func<bool> inCondition, int inMillis = 8000)
+		{
+			return RunUntil(() => { _bob.ProcessEventQueue(); return inCondition(); }, inMillis);
+		}
+
+		private void Bob(string inCmd, params string[] inParams)
+		{
+			_bob.SendXtMessage(inCmd, inParams, -1);
+		}
+
+		/// <summary>
+		/// Bob, a second player on a socket client of his own, invites the rider to HorseRacePVP;
+		/// the rider accepts from the invite popup and the program loads the game's level.
+		/// </summary>
+		private HorseRacePVPGameManager BobInvitesTheRider()
+		{
+			_server.CreateAccount("Bob", "secret").Avatars.Add(new Avatar { InvId = 1, DefId = "1", Name = "Bob" });
+			string body;
+			using (HttpClient http = new HttpClient())
+			{
+				FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "screen_name", "Bob" }, { "password", "secret" } });
+				body = http.PostAsync(_server.WebApiUrl + "login", form).Result.Content.ReadAsStringAsync().Result;
+			}
+			_bob = new SmartFoxClient();
+			bool loggedIn = false;
+			_bob.OnConnection += (ok, error) => _bob.Login("game", "Bob", (string)LitJson.JsonMapper.ToObject(body)["game_auth_token"], 0);
+			_bob.OnExtensionResponse += (data, type) =>
+			{
+				if (type == SmartFoxClient.XtMsgType.Json) loggedIn = true;
+				else _bobGot.Add((string[])data);
+			};
+			_bob.Connect(_server.Host, _server.Port);
+			Assert.True(Wait(() => loggedIn));
+
+			Bob("mp", "90117", "0", "rider");
+			UI_Popup_GameInvite invite = null;
+			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
+			invite.BtnClicked_Accept();
+			HorseRacePVPGameManager game = null;
+			Assert.True(Wait(() => (game = MiniGameBase.baseInstance as HorseRacePVPGameManager) != null && !CoreLoadingManager.IsLoading && game.Player != null, 30000));
+			return game;
+		}
+
+		[Fact]
+		public void HorseRacePVPTheFirstOverTheLineWinsAndIsPaidTheWinAndItsPickups()
+		{
+			HorseRacePVPGameManager game = BobInvitesTheRider();
+			int gems = _server.GetAccount("rider").Gems;
+
+			// Bob invited, so Bob picks the stage (the rider waits); both horses walk to the
+			// start, both are ready, the countdown runs and the race begins.
+			Assert.Equal("Bob", game.Opponent._username);
+			Bob("mm", "90117", "stageSelect", "1");
+			Assert.True(Wait(() => game.SelectedLevelIndex == 1 && game.State == HorseRacePVPGameManager.GameState.WAITING_FOR_START, 20000));
+			Bob("mm", "90117", "ready");
+			Assert.True(Wait(() => game.State == HorseRacePVPGameManager.GameState.RACING, 20000));
+
+			// The rider jumps (space) and boosts; Bob's horse slows to a trot. The rider crosses
+			// the line first: a win, 250 gems and the pickups, paid by the server.
+			Input.TapKey(KeyCode.Space);
+			game.uiManager.btnPressedBoost();
+			Bob("mm", "90117", "position", "100", "100", "650");
+			Assert.True(Wait(() => game.GameHasEnded && _server.GetAccount("rider").Gems != gems, 60000));
+			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
+			Assert.InRange(game.TotalGemsEarned, 250, 400);
+			Assert.Equal(gems + game.TotalGemsEarned, _server.GetAccount("rider").Gems);
+			Assert.True(_bobGot.Exists(d => d[2] == "position"));
+
+			// The results close to the rematch question; no rematch: back to the world.
+			game.uiManager.BtnClicked_CloseResults();
+			MiniGamePopupUIManager.Instance.popupAlertChoiceRematch.BtnClicked_Red();
+			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 20000));
+		}
+
+		[Fact]
+		public void HorseRacePVPTheOpponentLeavingBeforeTheRaceIsAWinPaidAsATie()
+		{
+			HorseRacePVPGameManager game = BobInvitesTheRider();
+			int gems = _server.GetAccount("rider").Gems;
+
+			// Bob leaves while he still has the stage to pick: the rider wins by his quit and is
+			// paid the tie's 125 gems; the results close straight back to the world.
+			Bob("ml");
+			Assert.True(Wait(() => game.GameHasEnded && _server.GetAccount("rider").Gems != gems, 20000));
+			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
+			Assert.Equal(gems + 125, _server.GetAccount("rider").Gems);
+			game.uiManager.BtnClicked_CloseResults();
+			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 20000));
+		}
+
+		#endregion
 	}
 }
