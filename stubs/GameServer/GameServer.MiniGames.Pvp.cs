@@ -18,7 +18,7 @@ namespace GameServerStandIn
 {
     public partial class GameServer
     {
-        class PvpGame
+        partial class PvpGame
         {
             public string GameId;
             public Session Inviter, Invitee;
@@ -34,6 +34,9 @@ namespace GameServerStandIn
         }
 
         readonly List<PvpGame> _pvpGames = new List<PvpGame>();
+        // a game's own rules (one partial file a game group): its messages, its "ms" layout
+        partial void PvpGameMessage(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
+        partial void PvpGameStart(PvpGame inGame, ref string[] ioStart);
         Dictionary<string, string> _miniGameLevels;
 
         void HandlePvp(Session s, string inCmd, string[] p, ref bool ioHandled)
@@ -86,7 +89,9 @@ namespace GameServerStandIn
                 ioHandled = true;
                 lock (game)
                 {
-                    if (!(game.GameId == FOUR_GEM_GAME_ID && FourGem(game, s, p)))
+                    bool handled = game.GameId == FOUR_GEM_GAME_ID && FourGem(game, s, p);
+                    PvpGameMessage(game, s, p, ref handled);
+                    if (!handled)
                         PvpMessage(game, s, p);
                 }
             }
@@ -247,6 +252,7 @@ namespace GameServerStandIn
             Session[] seats = { inGame.Inviter, inGame.Invitee };
             string[] start = { inGame.GameId, "0", seats[0].SfsId.ToString(), seats[1].SfsId.ToString(),
                 PvpAvatar(seats[0]), seats[0].Account.Name, PvpAvatar(seats[1]), seats[1].Account.Name };
+            PvpGameStart(inGame, ref start);
             foreach (Session o in seats)
             {
                 // out of the world room, into the game's

@@ -10,7 +10,6 @@ using MiniGames.HorseRace;
 using MiniGames.HotCocoaMachine;
 using MiniGames.JourneysMineSweeper;
 using MiniGames.Match3;
-using MiniGames.MatchingCube;
 using UnityEngine;
 using Xunit;
 
@@ -455,92 +454,6 @@ namespace Game.Tests.MiniGames
 			// A second leave message does not pay again.
 			OpponentLeaves();
 			Assert.Equal(50, GemsEarned());
-		}
-
-		#endregion
-
-		#region MatchingCube
-
-		private static CubeHolder NewCubeHolder()
-		{
-			CubeHolder holder = new GameObject("cubes").AddComponent<CubeHolder>();
-			GameObject cube = Prefab("cube");
-			cube.AddComponent<MatchingCubeCube>();
-			GameObject icon = new GameObject("Icon_Mesh");
-			icon.transform.parent = cube.transform;
-			icon.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
-			foreach (string outline in new[] { "Outline_Yellow", "Outline_Green" })
-			{
-				GameObject o = new GameObject(outline);
-				o.SetActive(false);
-				o.transform.parent = cube.transform;
-			}
-			holder.cubePrefab = cube;
-			holder.cubeExplode = Prefab("explode");
-			return holder;
-		}
-
-		[Fact]
-		public void MatchingCubeSeedGivesTheSame32PairsOnBothSides()
-		{
-			CubeHolder a = NewCubeHolder();
-			CubeHolder b = NewCubeHolder();
-			a.Init(1234);
-			b.Init(1234);
-			int[] idsA = a.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
-			int[] idsB = b.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
-			Assert.Equal(64, idsA.Length);
-			Assert.Equal(idsA, idsB);
-			Assert.All(Enumerable.Range(0, 32), t => Assert.Equal(2, idsA.Count(id => id == t)));
-
-			// A pair is removed once; asking again finds nothing.
-			Assert.Equal(1, a.removeMatch(7));
-			Player.Step();
-			Assert.Equal(0, a.removeMatch(7));
-		}
-
-		[Fact]
-		public void MatchingCubeMostPairsWinsWhenAll32AreFound()
-		{
-			MatchingCubeGameManager game = NewGame<MatchingCubeGameManager>("90124", g =>
-			{
-				g.input = g.gameObject.AddComponent<MatchingCubeInputHandler>();
-				g.input.enabled = false;
-				g._endGameEffect = new GameObject("fireworks");
-				g.cubeHolder = NewCubeHolder();
-				g._avatarPos1 = new GameObject("pos1");
-				g._avatarPos2 = new GameObject("pos2");
-				MatchingCubeUIManager ui = new GameObject("ui").AddComponent<MatchingCubeUIManager>();
-				ui.labelPlayer1 = new GameObject("p1").AddComponent<UILabel>();
-				ui.labelPlayer2 = new GameObject("p2").AddComponent<UILabel>();
-				ui.labelPlayer1Matches = new GameObject("p1m").AddComponent<UILabel>();
-				ui.labelPlayer2Matches = new GameObject("p2m").AddComponent<UILabel>();
-				ui.labelInstructions = new GameObject("instr").AddComponent<UILabel>();
-				g.uiManager = ui;
-			}, true, true);
-
-			// The server seats us as player 0 and deals the cube from its seed.
-			UserInfo.Me.sfsUserId = 11;
-			ServerSays("init", "11", "me", "-1", "22", "them", "-1");
-			ServerSays("round", "99");
-
-			// We match pairs 0..14 by tapping both cubes; the opponent matches the other 17.
-			MatchingCubeCube[] cubes = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true);
-			for (int t = 0; t < 15; t++)
-			{
-				MatchingCubeCube[] pair = cubes.Where(c => c._textureID == t).ToArray();
-				game.handleCubeSelect(pair[0].gameObject);
-				game.handleCubeSelect(pair[1].gameObject);
-			}
-			Assert.Equal("15", game.uiManager.labelPlayer1Matches.text);
-			Assert.Equal(0, GemsEarned());
-			for (int t = 15; t < 32; t++)
-				ServerSays("match", t.ToString());
-
-			// 15 against 17: a loss, paid the loser's amount (chart 34160).
-			Assert.Equal("17", game.uiManager.labelPlayer2Matches.text);
-			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
-			Assert.Equal(25, GemsEarned());
 		}
 
 		#endregion

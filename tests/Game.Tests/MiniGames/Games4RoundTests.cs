@@ -318,68 +318,46 @@ namespace Game.Tests.MiniGames
 
 		#region PVPWoodChop
 
-		private static PVPWoodChopTreeTile ClearTile()
+		[Theory]
+		[InlineData(5, 3, false, EWinCondition.SUCCESS, 250)]
+		[InlineData(1, 3, false, EWinCondition.FAILURE, 100)]
+		[InlineData(1, 3, true, EWinCondition.SUCCESS, 250)]
+		public void PVPWoodChopMoreChopsIn15SecondsWinsAndAnOpponentWhoQuitsLosesEvenAhead(int inMine, int inTheirs, bool inTheyQuit, EWinCondition inResult, int inGems)
 		{
-			GameObject go = new GameObject("tile");
-			go.SetActive(false);
-			PVPWoodChopTreeTile_Simple tile = go.AddComponent<PVPWoodChopTreeTile_Simple>();
-			SetField(tile, "_obstacles", new GameObject[0]);
-			SetField(tile, "_obstacleFX", new GameObject[0]);
-			return tile;
-		}
-
-		private static PVPWoodChopPlayer WoodChopper(PVPWoodChopGameManager inGame, bool inLocal, PVPWoodChopTreeTile inTile)
-		{
-			PVPWoodChopTree tree = new GameObject("tree").AddComponent<PVPWoodChopTree>();
-			SetField(tree, "_isLocal", inLocal);
-			SetField(tree, "_tilePrefabs", new List<PVPWoodChopTreeTile> { inTile });
-			PVPWoodChopPlayer player = new GameObject(inLocal ? "player" : "opponent").AddComponent<PVPWoodChopPlayer>();
-			SetField(player, "_isLocal", inLocal);
-			SetField(player, "_targetTree", tree);
-			Fill(tree, new Dictionary<System.Type, object> { { typeof(PVPWoodChopGameManager), inGame } }, 1);
-			Fill(player, new Dictionary<System.Type, object> { { typeof(PVPWoodChopGameManager), inGame } }, 1);
-			return player;
-		}
-
-		[Fact]
-		public void PVPWoodChopMoreChopsIn15SecondsWins()
-		{
-			PVPWoodChopPlayer me = null;
-			PVPWoodChopGameManager game = NewGame<PVPWoodChopGameManager>("90130", g =>
-			{
-				SetField(g, "_miniGameData", new PVPWoodChopData { gemProbability = 0f });
-				PVPWoodChopTreeTile tile = ClearTile();
-				GameObjectPoolManager pool = new GameObject("pool").AddComponent<GameObjectPoolManager>();
-				pool.objectsToPool = new[] { new GameObjectPoolManager.ObjectPool { prefab = tile.gameObject, poolSize = 10 } };
-				SetField(g, "_pool", pool);
-				me = WoodChopper(g, true, tile);
-				WoodChopper(g, false, tile);
-			});
+			Input.Reset();
+			PVPWoodChopGameManager game = Level<PVPWoodChopGameManager>("MG_PVPWoodChop");
 			game.MiniGameInit();
 			ServerStarts("90130", "me", "them", "7");
-			Player.Run(3);
-			game.ReportHowToPlayClosed();
+			// The how-to-play closes by itself (10 s); both are ready, then the 3 s countdown.
+			Player.RunSeconds(10.5f);
 			ServerSays("start");
-			game.ReportStartCountdownComplete();
+			Player.RunSeconds(3.5f);
+			Assert.Equal(15, game.GameplayTimer);
 
-			// Five chops against the opponent's three, on clear tiles.
-			for (int i = 0; i < 5; i++)
+			// The player chops with the arrow keys (a branch stuns for 2 s); the opponent's chops
+			// come from the server.
+			for (int i = 0; i < 600 && game.PlayerScore < inMine; i++)
 			{
-				me.DoChop(i % 2 == 0 ? Direction.Left : Direction.Right);
+				Input.TapKey(i % 4 < 2 ? KeyCode.LeftArrow : KeyCode.RightArrow);
 				Player.Step();
 			}
-			for (int i = 0; i < 3; i++)
+			Assert.Equal(inMine, game.PlayerScore);
+			for (int i = 0; i < inTheirs; i++)
 			{
 				ServerSays("chop", "1");
 			}
-			Assert.Equal(5, game.PlayerScore);
-			Assert.Equal(3, game.OpponentScore);
+			Assert.Equal(inTheirs, game.OpponentScore);
+			if (inTheyQuit)
+			{
+				OpponentLeaves();
+			}
 			Assert.Empty(GemsSent());
 
-			Player.RunSeconds(15f);
-			Player.RunSeconds(2f);
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.Equal(new[] { 250 }, GemsSent());
+			// Time is up: the result, paid with the gems picked up on the way.
+			Player.RunSeconds(17f);
+			Assert.Equal(inResult, game.winCondition);
+			Assert.Single(GemsSent());
+			Assert.InRange(GemsSent()[0], inGems, inGems + 50);
 		}
 
 		#endregion
@@ -454,67 +432,79 @@ namespace Game.Tests.MiniGames
 
 		#region PVPHotAirBalloon
 
-		[Fact]
-		public void PVPHotAirBalloonOpponentsBalloonFollowsTheServerThroughItsThreeStages()
+		/// <summary>The finger at a screen point, held or lifted, for a frame.</summary>
+		private static void Finger(float inX, float inY, bool inHeld)
 		{
-			PVPHotAirBalloonGameManager game = NewGame<PVPHotAirBalloonGameManager>("90128");
+			Input.SetMouse(new Vector3(inX, inY, 0f), 0, inHeld);
+			Player.Step();
+		}
+
+		[Fact]
+		public void PVPHotAirBalloonTapsFillTheBalloonStrokesCutItsRopesASwipeFloatsItAndTheOpponentsFollowsTheServer()
+		{
+			Input.Reset();
+			PVPHotAirBalloonGameManager game = Level<PVPHotAirBalloonGameManager>("MG_PVPHotAirBalloon");
 			game.MiniGameInit();
-
-			// The opponent's balloon as the scene holds it: inflate, three ropes, float.
-			GameObject holder = new GameObject("opponentBalloon");
-			holder.SetActive(false);
-			PVPHotAirBalloonBlowUp blowUp = holder.AddComponent<PVPHotAirBalloonBlowUp>();
-			SetField(blowUp, "_isLocal", false);
-			SetField(blowUp, "_targetScale", 1f);
-			PVPHotAirBalloonCutRopes cutRopes = holder.AddComponent<PVPHotAirBalloonCutRopes>();
-			SetField(cutRopes, "_isLocal", false);
-			List<PVPHotAirBalloonRope> ropes = Enumerable.Range(0, 3).Select(i => new GameObject("rope" + i).AddComponent<PVPHotAirBalloonRope>()).ToList();
-			SetField(cutRopes, "_ropes", ropes);
-			PVPHotAirBalloonFloatUp floatUp = holder.AddComponent<PVPHotAirBalloonFloatUp>();
-			PVPHotAirBalloonBalloonController balloon = holder.AddComponent<PVPHotAirBalloonBalloonController>();
-			SetField(balloon, "_blowUp", blowUp);
-			SetField(balloon, "_cutRopes", cutRopes);
-			SetField(balloon, "_floatUp", floatUp);
-			Fill(blowUp, new Dictionary<System.Type, object>(), 1);
-			holder.SetActive(true);
+			ServerStarts("90128", "0", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
+			Transform mine = game.player1.position.parent, theirs = game.player2.position.parent;
+			PVPHotAirBalloonBlowUp blowUp = mine.GetComponent<PVPHotAirBalloonBlowUp>();
 			Player.Step();
+			// A tap before the race starts pumps nothing.
+			Finger(679f, 400f, true);
+			Finger(679f, 400f, false);
 			Assert.False(blowUp.enabled);
 
-			// The server starts the round: the balloon inflates as the opponent pumps; a broken
-			// pump (NaN) is ignored; at full size the ropes come next.
+			// Both are ready: the server starts the race. Quick taps on the screen fill the envelope.
+			game.GetComponentInChildren<PVPHotAirBalloonUIManager>().BtnClicked_CloseHowToPlay();
 			ServerSays("start");
-			Assert.True(blowUp.enabled);
-			ServerSays("pump", "0.5", "0.1");
-			Player.Step();
-			Assert.True(blowUp.Progress > 0.4f && blowUp.Progress < 0.6f);
-			ServerSays("pump", "NaN", "0.1");
-			Assert.True(blowUp.Progress < 0.6f);
-			ServerSays("pump", "1", "0.2");
-			Player.Step();
+			for (int i = 0; i < 60 && blowUp.enabled; i++)
+			{
+				Finger(679f, 400f, true);
+				Finger(679f, 400f, false);
+			}
 			Assert.False(blowUp.enabled);
-			Assert.True(cutRopes.enabled);
+			Assert.Equal(Vector3.one, mine.Find("Envelope").localScale);
 
-			// Ropes: a repeat and an unknown rope change nothing; the third cut frees the balloon.
-			ServerSays("cutrope", "0");
-			ServerSays("cutrope", "0");
-			ServerSays("cutrope", "7");
-			ServerSays("cutrope", "1");
-			Assert.True(cutRopes.enabled);
-			ServerSays("cutrope", "2");
-			Assert.All(ropes, r => Assert.False(r.gameObject.activeSelf));
-			Assert.True(floatUp.enabled);
+			// A stroke above the ropes cuts nothing; one sideways stroke across each rope cuts it.
+			Finger(581f, 1000f, true);
+			Finger(637f, 1000f, true);
+			Finger(637f, 1000f, false);
+			Assert.True(mine.Find("Rope0").gameObject.activeSelf);
+			foreach (float x in new[] { 581f, 651f, 721f })
+			{
+				Finger(x, 400f, true);
+				Finger(x + 56f, 400f, true);
+				Finger(x + 56f, 400f, false);
+			}
+			Assert.All(new[] { "Rope0", "Rope1", "Rope2" }, r => Assert.False(mine.Find(r).gameObject.activeSelf));
 
-			// The opponent's swipe pushes it up.
-			float y = holder.transform.position.y;
+			// A swipe up floats it.
+			Finger(679f, 300f, true);
+			Finger(679f, 700f, true);
+			Finger(679f, 700f, false);
+			Player.Run(30);
+			Assert.True(mine.position.y > 1f);
+
+			// The opponent's balloon follows the server: pumped full (a broken pump is ignored),
+			// its ropes cut (a repeat and an unknown rope change nothing), pushed up by its swipe.
+			ServerSays("pump", "NaN", "0.1");
+			ServerSays("pump", "1", "1");
+			Player.Run(2);
+			foreach (string rope in new[] { "0", "0", "7", "1", "2" })
+			{
+				ServerSays("cutrope", rope);
+				Player.Step();
+			}
+			Assert.All(new[] { "Rope0", "Rope1", "Rope2" }, r => Assert.False(theirs.Find(r).gameObject.activeSelf));
 			ServerSays("swipe", "40");
 			Player.Run(5);
-			Assert.True(holder.transform.position.y > y);
+			Assert.True(theirs.position.y > 0f);
 		}
 
 		[Fact]
 		public void PVPHotAirBalloonOpponentLeavingEndsTheMatchAsAWinPaidTheWinnersGems()
 		{
-			PVPHotAirBalloonGameManager game = NewGame<PVPHotAirBalloonGameManager>("90128");
+			PVPHotAirBalloonGameManager game = Level<PVPHotAirBalloonGameManager>("MG_PVPHotAirBalloon");
 			game.MiniGameInit();
 			ServerStarts("room", "0", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
 			Player.Run(5);

@@ -106,7 +106,7 @@ namespace MiniGames.PVPWoodChop
 					_gameplayStarted = false;
 					_winCondition = EWinCondition.NOT_AVAILABLE;
 					// An opponent who left counts as a win even if they were ahead on score.
-					if (OpponentLeft || _playerScore > _opponentScore)
+					if (OpponentQuit || _playerScore > _opponentScore)
 						_winCondition = EWinCondition.SUCCESS;
 					else if (_opponentScore > _playerScore)
 						_winCondition = EWinCondition.FAILURE;
@@ -189,7 +189,7 @@ namespace MiniGames.PVPWoodChop
 			base.HandleLeaveMessage(inParams);
 
 			// Only covers an opponent leaving before play starts; during play the timer end
-			// settles the result through OpponentLeft.
+			// settles the result through OpponentQuit.
 			if (!_gameplayStarted && _winCondition == EWinCondition.NOT_AVAILABLE)
             	GCR.instance.StartCoroutine(HandleEndGame(EWinCondition.SUCCESS));
 		}
