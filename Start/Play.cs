@@ -32,12 +32,16 @@ namespace GameStart
 	///   wait SECONDS                    runs frames
 	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
 	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input (mouse OBJECT [down|up]:
-	///                                   at an active object by name, as the main camera sees it)
+	///                                   at an active object by name, as the main camera, else the
+	///                                   player camera, sees it)
+	///   tap X Y                         the mouse pressed at a screen point for two frames, then released
 	///   touch X Y [began|moved|ended]   one finger's touch in that phase; without one, a tap (the
 	///                                   touch begins at the screen point for one frame)
 	///   frames N                        runs N frames (1/60 s of game time each)
 	///   trigger OBJECT OTHER            the engine's physics: two active objects (by name) meet, each
 	///                                   gets OnTriggerEnter with the other's collider
+	///   drag OBJECT ONTO                the engine's event system: a drag from one active object
+	///                                   (by name) dropped on another
 	///   other login                     (--online) the second player, Program.FRIEND_USER, logs in on a
 	///                                   socket client of its own (as another player's game) and joins
 	///                                   the player's room
@@ -178,7 +182,7 @@ namespace GameStart
 					Func<bool> condition;
 					if (what == "level")
 					{
-						condition = () => SingletonManagerBase<RoomManager>.instance.CurrentLevelID == name && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading;
+						condition = () => SingletonManagerBase<RoomManager>.instance != null && SingletonManagerBase<RoomManager>.instance.CurrentLevelID == name && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading;
 					}
 					else
 					{
@@ -197,7 +201,7 @@ namespace GameStart
 					// A screen point, or an active object (by name) as the main camera sees it.
 					float x;
 					int rest = float.TryParse(Arg(1), out x) ? 3 : 2;
-					Vector3 position = rest == 3 ? new Vector3(x, float.Parse(Arg(2)), 0f) : Camera.main.WorldToScreenPoint(Named(Arg(1)).transform.position);
+					Vector3 position = rest == 3 ? new Vector3(x, float.Parse(Arg(2)), 0f) : (Camera.main ?? PlayerCamera.instance.CachedCamera).WorldToScreenPoint(Named(Arg(1)).transform.position);
 					position.z = 0f;
 					if (inWords.Count > rest)
 					{
@@ -209,6 +213,13 @@ namespace GameStart
 					}
 					break;
 				}
+				case "tap":
+					// The mouse pressed at a screen point for two frames, then released: a quick tap.
+					Input.SetMouse(new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f), 0, true);
+					Player.Step();
+					Player.Step();
+					Input.SetMouse(new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f), 0, false);
+					break;
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
 					break;
@@ -233,6 +244,18 @@ namespace GameStart
 					GameObject one = Named(Arg(1)), other = Named(Arg(2));
 					one.SendMessage("OnTriggerEnter", other.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
 					other.SendMessage("OnTriggerEnter", one.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+					break;
+				}
+				case "drag":
+				{
+					// The engine's event system: a drag from one active object (it may hand out the
+					// object dragged) dropped on another.
+					GameObject from = Named(Arg(1)), onto = Named(Arg(2));
+					UnityEngine.EventSystems.PointerEventData drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerDrag = from };
+					UnityEngine.EventSystems.ExecuteEvents.Execute(from, drag, UnityEngine.EventSystems.ExecuteEvents.beginDragHandler);
+					UnityEngine.EventSystems.ExecuteEvents.Execute(drag.pointerDrag, drag, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+					UnityEngine.EventSystems.ExecuteEvents.Execute(onto, drag, UnityEngine.EventSystems.ExecuteEvents.dropHandler);
+					UnityEngine.EventSystems.ExecuteEvents.Execute(drag.pointerDrag, drag, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
 					break;
 				}
 				case "other" when Arg(1) == "login":

@@ -14,6 +14,15 @@ namespace GameStart
 	{
 		static partial void AddDenShopLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts)
 		{
+			// The home editor fills its furniture list when enabled: its copy is made inactive, like a
+			// bundled window's, so that it wakes up once, when the window manager shows it.
+			Func<string, GameObject> denCustomize = ioLayouts["ui_window_dencustomize"];
+			ioLayouts["ui_window_dencustomize"] = name =>
+			{
+				GameObject prefab = denCustomize(name);
+				prefab.SetActive(false);
+				return prefab;
+			};
 			ioLayouts.Add("ui_btn_enterstore", name =>
 			{
 				GameObject prefab = NewPrefab(name);
@@ -23,6 +32,14 @@ namespace GameStart
 				button.onClick.Add(new EventDelegate(enter, "BtnClicked"));
 				return prefab;
 			});
+		}
+
+		/// <summary>The pet shop's pet (actor 30212) walks in and out with its clips "petEnter" and "petExit" (blank).</summary>
+		private static void AddShopPetAnimation(GameObject inPet)
+		{
+			Animation animation = inPet.AddComponent<Animation>();
+			animation.AddClip(new AnimationClip(), "petEnter");
+			animation.AddClip(new AnimationClip(), "petExit");
 		}
 
 		/// <summary>
