@@ -4,6 +4,8 @@ using MiniGames;
 using GestureRecognizer;
 using MiniGames.PhantomBlast;
 using MiniGames.PhantomPhrenzy;
+using MiniGames.PhantomRunner;
+using MiniGames.PhantomVortexGame;
 using MiniGames.UI;
 using UnityEngine;
 
@@ -21,6 +23,28 @@ namespace GameStart
 		{
 			ioScenes.Add("MG_PhantomBlast", (root, manager) => FillPhantomBlast(root, (PhantomBlastGameManager)manager));
 			ioScenes.Add("MG_PhantomPhrenzy", (root, manager) => FillPhantomPhrenzy(root, (PhrenzyGame)manager));
+			ioScenes.Add("MG_PhantomRunner", (root, manager) => FillPhantomRunner(root, (PhantomRunGameManager)manager));
+			ioScenes.Add("MG_PhantomVortex", (root, manager) => FillPhantomVortex(root, (PVGameManager)manager));
+		}
+
+		/// <summary>A game's audio object: its sound sources, each playing through an audio source of its own.</summary>
+		private static T GameAudio<T>(GameObject inRoot) where T : Component
+		{
+			return WithSounds(NewChild<T>(inRoot, "Audio"));
+		}
+
+		/// <summary>An object's sound sources (its other parts too, if unset), under it, each with its audio source.</summary>
+		private static T WithSounds<T>(T inObject) where T : Component
+		{
+			FillScene(inObject, inObject.gameObject, 1);
+			foreach (CoreAudioSource source in inObject.GetComponentsInChildren<CoreAudioSource>(true))
+			{
+				if (source.GetComponent<AudioSource>() == null)
+				{
+					source.gameObject.AddComponent<AudioSource>();
+				}
+			}
+			return inObject;
 		}
 
 		#region PhantomBlast
@@ -220,6 +244,125 @@ namespace GameStart
 			{
 				tutorial.SetActive(false);
 			}
+		}
+
+		#endregion
+
+		#region PhantomRunner
+
+		/// <summary>A thing on a runner tile the player meets: its body (kinematic), its trigger, its kind.</summary>
+		private static GameObject RunObject(GameObject inTile, string inName, PhantomRunObject.PhantomRunObjectType inType, Vector3 inPosition)
+		{
+			BoxCollider box = Trigger(inTile, inName, inPosition);
+			box.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			box.gameObject.AddComponent<PhantomRunObject>().type = inType;
+			box.gameObject.layer = LayerMask.NameToLayer("MiniGame");
+			return box.gameObject;
+		}
+
+		/// <summary>A runner tile: 20 m of ground (its top at y 0) and its path point.</summary>
+		private static TerrainTile RunTile(GameObject inRoot, string inName)
+		{
+			TerrainTile tile = Template<TerrainTile>(inRoot, inName);
+			tile.length = 20f;
+			BoxCollider ground = NewChild<BoxCollider>(tile.gameObject, "Ground");
+			ground.center = new Vector3(10f, -0.5f, 0f);
+			ground.size = new Vector3(20f, 1f, 10f);
+			NewChild(NewChild(tile.gameObject, "Path_0"), "Point").transform.localPosition = new Vector3(20f, 0f, 0f);
+			return tile;
+		}
+
+		/// <summary>
+		/// PhantomRunner: the mover the run follows and the player (a character controller 1 m up,
+		/// its ray point) that runs behind it; the phantom at the mover; the side camera; the touch
+		/// input; the level generator, whose tiles (the tutorial's too) each hold a gem 6 m in and a
+		/// phantom wall (a tap breaks it, running into it hurts) at 14 m, 8 m/s, and its checkpoint tile; the pool
+		/// the tiles come from; the game's audio (its tension music plays when the player is hurt).
+		/// </summary>
+		private static void FillPhantomRunner(GameObject inRoot, PhantomRunGameManager inGame)
+		{
+			inGame.gameMover = NewChild<PhantomRunGameMover>(inRoot, "Mover");
+			inGame.player = NewChild<PhantomRunPlayer>(inRoot, "Player");
+			inGame.player.transform.position = new Vector3(0f, 1f, 0f);
+			inGame.player.gameObject.AddComponent<CharacterController>();
+			inGame.player.raycastPoint = NewChild(inGame.player.gameObject, "RaycastPoint").transform;
+			inGame.player.raycastPoint.localPosition = new Vector3(0f, 1f, 0f);
+			inGame.player.avatarScale = 1f;
+			inGame.player.footstepDirtObject = Template(inRoot, "FootstepDirt");
+			inGame.phantomFollower = NewChild<PhantomRunFollower>(inRoot, "Phantom");
+			inGame.phantomFollower.cameraAnchor = inGame.gameMover.gameObject;
+			Camera camera = GameCamera(inRoot, new Vector3(0f, 2f, -12f), Vector3.zero);
+			inGame.gameCamera = camera.gameObject.AddComponent<PhantomRunCamera>();
+			inGame.gameCamera.cameraOffset = new Vector3(4f, 2f, -12f);
+			inGame.input = NewChild<PhantomRunInput>(inRoot, "Input");
+			inGame.input.touchPoint = NewChild(inRoot, "TouchPoint");
+			inGame.input.touchPoint.AddComponent<Rigidbody>().isKinematic = true;
+			inGame.input.touchTrail = NewChild<TrailRenderer>(inRoot, "TouchTrail");
+			GameAudio<PhantomRunAudio>(inRoot);
+
+			inGame.levelGenerator = NewChild<PhantomRunLevelGenerator>(inRoot, "Level");
+			TerrainTile tile = RunTile(inRoot, "TileWall");
+			RunObject(tile.gameObject, "Gem", PhantomRunObject.PhantomRunObjectType.Gem, new Vector3(6f, 1f, 0f));
+			GameObject wall = RunObject(tile.gameObject, "Wall", PhantomRunObject.PhantomRunObjectType.Wall, new Vector3(14f, 1f, 0f));
+			wall.GetComponent<BoxCollider>().size = new Vector3(1f, 3f, 3f);
+			wall.AddComponent<PhantomWall>();
+			inGame.levelGenerator.templates = new[] { new PhantomRunLevelGenerator.Template { distanceThreshold = 1000f, targetSpeed = 8f, tiles = new[] { tile.gameObject } } };
+			// The first run begins on the tutorial's tiles (here the same tile, no tutorial panels).
+			inGame.levelGenerator.tutorialTempates = new PhantomRunLevelGenerator.Template { targetSpeed = 8f, tiles = new[] { tile.gameObject } };
+			inGame.levelGenerator.checkPointTile = RunTile(inRoot, "TileCheckpoint").gameObject;
+			inGame.levelGenerator.nextGroundTilePos = Vector3.zero;
+		}
+
+		#endregion
+
+		#region PhantomVortex
+
+		/// <summary>
+		/// PhantomVortex: a 20 m board under a camera looking straight down (12 m up to the screen's
+		/// top edge) and its ground, which the torch follows the pointer on; the prefabs the game
+		/// makes (the phantom with its sounds, the candy, the light shaft with its animator, the torch); the UI with
+		/// its title, info, results and quit popups, whose tweens' ends close them, and the results'
+		/// counters.
+		/// </summary>
+		private static void FillPhantomVortex(GameObject inRoot, PVGameManager inGame)
+		{
+			inGame.boardDimensions = new Vector3(20f, 0f, 20f);
+			inGame.randCandyRot = 45f;
+			inGame.gameCamera = GameCamera(inRoot, new Vector3(0f, 20f, 0f), new Vector3(90f, 0f, 0f));
+			inGame.gameCamera.orthographic = true;
+			inGame.gameCamera.orthographicSize = 12f;
+			BoxCollider ground = NewChild<BoxCollider>(inRoot, "Ground");
+			ground.gameObject.layer = LayerMask.NameToLayer("MiniGame");
+			ground.center = new Vector3(0f, -0.5f, 0f);
+			ground.size = new Vector3(60f, 1f, 60f);
+
+			inGame.phantom = WithSounds(Template<PhantomMover>(inRoot, "Phantom", typeof(Animator)));
+			inGame.candy = Template<CandyEndGame>(inRoot, "Candy");
+			inGame.lightTrap = Template<PhantomKiller>(inRoot, "LightShaft");
+			inGame.lightTrap.animator = inGame.lightTrap.gameObject.AddComponent<Animator>();
+			inGame.torch = Template<TorchMover>(inRoot, "Torch");
+			inGame.torch.moveSpeed = 20f;
+			inGame.torch.collisionLayer = LayerMask.GetMask("MiniGame");
+
+			PhantomVortexUIManager ui = inGame.uiManager = GameUI<PhantomVortexUIManager>(inRoot, "UI");
+			ui.obj_TitleScreen.SetActive(false);
+			ui.obj_IngameUI.SetActive(false);
+			ui.phantomIcons = Children(ui.obj_IngameUI, "PhantomIcon", PVGameManager.MAX_PHANTOMS);
+			ui.phantomChecks = Children(ui.obj_IngameUI, "PhantomCheck", PVGameManager.MAX_PHANTOMS);
+			foreach (UILabel counter in new[] { ui.lbl_levelResultsGemsEarned_win, ui.lbl_levelResultsTotalGems_win, ui.lbl_levelResultsPhantomsTotal_win,
+				ui.lbl_levelResultsGemsEarned_fail, ui.lbl_levelResultsTotalGems_fail, ui.lbl_levelResultsPhantomsTotal_fail })
+			{
+				counter.gameObject.AddComponent<UI_Tick>();
+			}
+			PopupTween(ui.obj_TitleScreen, 10002, ui, "TitleScreenClose_tweenCompete");
+			PopupTween(ui.pop_infoTitleScreen, 7300, ui, null);
+			PopupTween(ui.pop_infoTitleScreen, 7301, ui, "InfoScreenClose_tweenComplete");
+			PopupTween(ui.pop_levelResultsWin, 7100, ui, null);
+			PopupTween(ui.pop_levelResultsWin, 7101, ui, "LevelResultsWinNext_tweenComplete");
+			PopupTween(ui.pop_levelResultsFail, 7100, ui, null);
+			PopupTween(ui.pop_levelResultsFail, 7101, ui, "LevelResultsRetry_tweenComplete");
+			PopupTween(ui.pop_quitConfirmation, 7200, ui, null);
+			PopupTween(ui.pop_quitConfirmation, 7201, ui, "QuitConfirmationStay_tweenCompete");
 		}
 
 		#endregion

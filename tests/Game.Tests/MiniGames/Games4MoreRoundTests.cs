@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using MiniGames;
 using MiniGames.PhantomRunner;
 using UnityEngine;
@@ -43,63 +44,40 @@ namespace Game.Tests.MiniGames
 			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
 		}
 
-		private static void Touch(Component inBody, PhantomRunObject.PhantomRunObjectType inType)
-		{
-			GameObject thing = new GameObject(inType.ToString());
-			thing.AddComponent<Rigidbody>();
-			thing.AddComponent<PhantomRunObject>().type = inType;
-			inBody.gameObject.SendMessage("OnTriggerEnter", thing.AddComponent<BoxCollider>());
-		}
-
 		[Fact]
 		public void PhantomRunnerDistanceIsTheScoreAndTheUnpaidGemsArePaidWhenThePhantomCatchesUp()
 		{
-			PhantomRunGameManager game = NewGame<PhantomRunGameManager>("90134", g =>
-			{
-				ActorManagers();
-				PhantomRunLevelGenerator level = new GameObject("level").AddComponent<PhantomRunLevelGenerator>();
-				TerrainTile tile = Prefab<TerrainTile>("tile");
-				tile.length = 20f;
-				level.templates = new[] { new PhantomRunLevelGenerator.Template { distanceThreshold = 1000f, targetSpeed = 8f, tiles = new[] { tile.gameObject } } };
-				level.tutorialTempates = new PhantomRunLevelGenerator.Template { targetSpeed = 6f, tiles = new[] { tile.gameObject } };
-				level.testTemplate = new PhantomRunLevelGenerator.Template { tiles = new GameObject[0] };
-				level.checkPointTile = Prefab<TerrainTile>("checkpoint").gameObject;
-				level.backgroundObstacles = new GameObject[0];
-				g.levelGenerator = level;
-				g.player = new GameObject("player").AddComponent<PhantomRunPlayer>();
-				g.player.gameObject.AddComponent<CharacterController>();
-				g.gameCamera = new GameObject("camera").AddComponent<PhantomRunCamera>();
-				g.gameCamera.gameObject.AddComponent<Camera>();
-			});
-			Player.Run(10);
+			Input.Reset();
+			PhantomRunGameManager game = Level<PhantomRunGameManager>("MG_PhantomRunner");
+			ActorManagers();
+			Player.Run(2);
 			game.MiniGameInit();
-			Player.RunSeconds(1f);
+			Assert.True(Player.RunUntil(() => game.uiManager.startScreen.activeSelf, 600));
 			Assert.NotNull(GetField(game, "_playerObj"));
 
-			// The start screen's button starts the run; after 2 s the runner has gone some way.
+			// The start screen's button starts the run; a tap on the first wall ahead breaks it,
+			// so the runner passes it unhurt and picks up the gems on the way.
 			game.uiManager.BtnClicked_BeginRun();
-			Player.RunSeconds(2f);
-			int distance = (int)game.GetPlayerDistance();
-			Assert.True(distance > 10, "ran " + distance);
-
-			// A gem is picked up (held, under a batch of 250), then three boulders: the phantom
-			// catches the runner.
-			Touch(game.player, PhantomRunObject.PhantomRunObjectType.Gem);
+			Player.Step();
+			PhantomWall wall = UnityEngine.Object.FindObjectsOfType<PhantomWall>().OrderBy(w => w.transform.position.x).First(w => w.transform.position.x > 0f);
+			Vector3 onWall = game.gameCamera.GetComponent<Camera>().WorldToScreenPoint(wall.transform.position);
+			Input.SetMouse(onWall, 0, true);
+			Player.Step();
+			Input.SetMouse(onWall, 0, false);
+			Player.Step();
+			Assert.True(wall.wallBroken);
+			Assert.True(Player.RunUntil(() => game.player.transform.position.x > wall.transform.position.x + 2f, 600));
+			Assert.Equal(3, game.player.health);
 			Assert.Empty(GemsSent());
-			for (int i = 0; i < 3; i++)
-			{
-				Touch(game.player, PhantomRunObject.PhantomRunObjectType.Boulder);
-				Player.RunSeconds(1.2f);
-			}
-			Assert.Equal(0, game.player.health);
-			Player.RunSeconds(2.5f);
 
-			// The unpaid gem is paid, and the distance run is the high score.
-			Assert.Equal(new[] { 1 }, GemsSent());
-			Assert.True(game.FactUIOpen);
-			int run = (int)game.GetPlayerDistance();
-			Assert.True(run >= distance);
-			Assert.Equal(run, MiniGameUserData.PhantomRunner.GetHighScore());
+			// The next three walls hurt the runner: the phantom catches up.
+			Assert.True(Player.RunUntil(() => game.FactUIOpen, 3000));
+			Assert.Equal(0, game.player.health);
+
+			// The gems held (under a batch of 250) are paid, and the distance run is the high score.
+			Assert.True(game.EarnedGems >= 3);
+			Assert.Equal(new[] { game.EarnedGems }, GemsSent());
+			Assert.Equal((int)game.GetPlayerDistance(), MiniGameUserData.PhantomRunner.GetHighScore());
 		}
 	}
 }

@@ -225,27 +225,33 @@ namespace Game.Tests.MiniGames
 
 		private static PVGameManager NewVortex()
 		{
-			PVGameManager game = NewGame<PVGameManager>("90135", g =>
-			{
-				g.boardDimensions = new Vector3(20f, 0f, 20f);
-				g.phantom = Prefab<PhantomMover>("phantom");
-				g.candy = Prefab<CandyEndGame>("candy");
-				g.lightTrap = Prefab<PhantomKiller>("lightShaft");
-				g.torch = Prefab<TorchMover>("torch");
-			});
+			Input.Reset();
+			PVGameManager game = Level<PVGameManager>("MG_PhantomVortex");
 			game.MiniGameInit();
 			return game;
 		}
 
-		private static PhantomMover CatchOnePhantom(PVGameManager inGame)
+		/// <summary>
+		/// The player holds the torch just behind the next phantom, on its far side from a lit
+		/// shaft: the phantom flees from the torch into the shaft.
+		/// </summary>
+		private static void CatchOnePhantom(PVGameManager inGame)
 		{
 			PhantomMover phantom = null;
 			Assert.True(Player.RunUntil(() => (phantom = Object.FindObjectsOfType<PhantomMover>().FirstOrDefault(p => p.gameObject.activeInHierarchy)) != null, 300), "" + Player.LastException);
-			// The player steers the phantom into a lit shaft.
 			PhantomKiller shaft = inGame.lights.First(l => l != null && l.state == PhantomKiller.EState.on);
-			phantom.transform.position = shaft.transform.parent.position;
-			Player.Run(3);
-			return phantom;
+			Vector3 lit = shaft.transform.parent.position;
+			Assert.True(Player.RunUntil(() =>
+			{
+				if (shaft.state == PhantomKiller.EState.off)
+				{
+					return true;
+				}
+				Vector3 away = phantom.transform.position - lit;
+				away.y = 0f;
+				Input.SetMouse(inGame.gameCamera.WorldToScreenPoint(phantom.transform.position + away.normalized * 1.2f));
+				return false;
+			}, 3000));
 		}
 
 		[Fact]

@@ -90,7 +90,7 @@ namespace MiniGames.PhantomVortexGame
 
             // The viewport point (0.5, 0, 0.5) puts the torch at the bottom-centre of the view,
             // 0.5 units in front of the camera.
-            gameTorch = Instantiate(torch, gameCamera.ViewportToWorldPoint(new Vector3(0.5f, 0f, 0.5f)), Quaternion.identity);
+            gameTorch = Instantiate(torch, gameCamera.ViewportToWorldPoint(new Vector3(0.5f, 0f, 0.5f)), Quaternion.identity, transform);
 
             uiManager.obj_IngameUI.SetActive(true);
             startLevel();
