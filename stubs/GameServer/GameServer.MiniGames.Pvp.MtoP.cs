@@ -19,7 +19,7 @@ namespace GameServerStandIn
             public Session RematchAsker;
         }
 
-        partial void PvpGameStart(PvpGame inGame, ref string[] ioStart)
+        partial void PvpStartMtoP(PvpGame inGame, ref string[] ioStart)
         {
             if (inGame.GameId == WOOD_CHOP_GAME_ID)
             {
@@ -28,7 +28,7 @@ namespace GameServerStandIn
             }
         }
 
-        partial void PvpGameMessage(PvpGame inGame, Session s, string[] p, ref bool ioHandled)
+        partial void PvpMessageMtoP(PvpGame inGame, Session s, string[] p, ref bool ioHandled)
         {
             if (ioHandled) return;
             if (inGame.GameId == MATCHING_CUBE_GAME_ID && p[1] == "ready")

@@ -34,9 +34,9 @@ namespace GameServerStandIn
         }
 
         readonly List<PvpGame> _pvpGames = new List<PvpGame>();
-        // a game's own rules (one partial file a game group): its messages, its "ms" layout
-        partial void PvpGameMessage(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
-        partial void PvpGameStart(PvpGame inGame, ref string[] ioStart);
+        // a game group's own rules (one partial file and one hook pair a group: Pvp<Start|Message><Group>)
+        partial void PvpMessageMtoP(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
+        partial void PvpStartMtoP(PvpGame inGame, ref string[] ioStart);
         Dictionary<string, string> _miniGameLevels;
 
         void HandlePvp(Session s, string inCmd, string[] p, ref bool ioHandled)
@@ -90,7 +90,7 @@ namespace GameServerStandIn
                 lock (game)
                 {
                     bool handled = game.GameId == FOUR_GEM_GAME_ID && FourGem(game, s, p);
-                    PvpGameMessage(game, s, p, ref handled);
+                    PvpMessageMtoP(game, s, p, ref handled);
                     if (!handled)
                         PvpMessage(game, s, p);
                 }
@@ -260,7 +260,7 @@ namespace GameServerStandIn
             string[] start = { inGame.GameId, "0", seats[0].SfsId.ToString(), seats[1].SfsId.ToString(),
                 PvpAvatar(seats[0]), seats[0].Account.Name, PvpAvatar(seats[1]), seats[1].Account.Name };
             PvpStartFtoL(inGame, ref start);
-            PvpGameStart(inGame, ref start);
+            PvpStartMtoP(inGame, ref start);
             foreach (Session o in seats)
             {
                 // out of the world room, into the game's
