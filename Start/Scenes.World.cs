@@ -6,7 +6,8 @@ namespace GameStart
 {
 	/// <summary>
 	/// The world's levels: the new player's tutorial (18713) with its guide, helpers, paths, chest
-	/// and exit gate; the e-book level (91190) with its book and cameras.
+	/// and exit gate; the e-book level (91190) with its book and cameras; the hub's facts sign, movie
+	/// screen, clothing store and book spot; the beach's journey-book item.
 	/// </summary>
 	public static partial class Scenes
 	{
@@ -39,6 +40,22 @@ namespace GameStart
 				NewChild<UI_EnterStoreButton>(store, "EnterClothingStore");
 				// A book spot: near it the e-book button comes up, which opens the e-book shelf.
 				NewChild(root, "BookSpot").AddComponent<EBookSplash>().transform.localPosition = new Vector3(0f, 0f, 4f);
+			};
+			// The beach's journey-book item: a crab (JourneyBookItemChartData 24605) beside the spawn point,
+			// shown for 30 s after a 1 s wait, again and again; the camera window photographs it.
+			Action<GameObject, Component> beach;
+			ioScenes.TryGetValue("Beach", out beach);
+			ioScenes["Beach"] = (root, manager) =>
+			{
+				beach?.Invoke(root, manager);
+				JourneybookItem crab = NewChild<JourneybookItem>(root, "Crab");
+				crab.itemID = "24605";
+				crab.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+				WindowClassMap.AddBlankParts(crab);
+				crab.itemAnim.clip = new AnimationClip { name = "Walk" };
+				crab.itemAnim.clip.SetLength(30f);
+				NewChild<JourneybookItemManager>(root, "JourneybookItems").JourneybookItemGroups = new List<JourneybookItemManager.JourneybookItemGroup> {
+					new JourneybookItemManager.JourneybookItemGroup { items = new List<JourneybookItem> { crab }, minDelay = 1f, maxDelay = 1f } };
 			};
 			ioScenes.Add("EBook_Wolf", (root, manager) => CreateEBook(root, "90191", "24401", "24402"));
 		}

@@ -39,6 +39,7 @@ namespace Game.Tests.MiniGames
 			GameObject managers = new GameObject("actorManagers");
 			managers.AddComponent<GlobalSettingsManager>();
 			managers.AddComponent<BundleManager>();
+			managers.AddComponent<ObjectCacheManager>();
 			managers.AddComponent<AvatarManager>();
 			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
 		}

@@ -44,9 +44,8 @@ namespace Game.Tests.World
         [Fact]
         public void AnEBookFromTheShelfIsLaunchedLikeAMiniGameAndLeftBackToTheHub()
         {
-            // A book spot near the avatar shows the floating e-book button; it opens the shelf.
-            EBookSplash spot = new GameObject("BookSpot").AddComponent<EBookSplash>();
-            spot.transform.position = Avatar_Local.instance.transform.position;
+            // The hub's book spot, near the avatar's spawn point, shows the floating e-book button; it opens the shelf.
+            EBookSplash spot = UnityEngine.Object.FindObjectOfType<EBookSplash>();
             Assert.True(Player.RunUntil(() => spot.Button != null && spot.Button.gameObject.activeSelf, 10));
             spot.Button.BtnClicked_EBook();
             UI_Window_EBook shelf = ScreenWorld.WaitOpen<UI_Window_EBook>("UI_Window_EBook");
@@ -65,8 +64,39 @@ namespace Game.Tests.World
             Assert.True(Player.RunUntil(() => EBookGAF.instance != null && EBookQuizGame.instance != null && EBookCamera3D.instance != null, 60));
             Assert.Equal(6, EBookGAF.instance.pages.Length);
             Assert.Equal("Where do wolves live together?", EBookQuizGame.instance.quiz[0].labelQuestion.text);
+
+            // A swipe to the left turns to the next page, a short one does not; swiped page by page to the last.
+            Player.RunSeconds(1f);
+            Swipe(-10f);
+            Assert.Equal(0, TurnedPages());
+            for (int page = 1; page <= EBookGAF.instance.pages.Length; page++)
+            {
+                Swipe(-300f);
+                Assert.True(Player.RunUntil(() => TurnedPages() == page, 300));
+            }
             EBookCamera3D.instance.BtnClicked_Close();
             Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 600));
+        }
+
+        /// <summary>The e-book's pages that lie turned (at 180 degrees).</summary>
+        static int TurnedPages()
+        {
+            return EBookGAF.instance.pages.Count(p => Mathf.Abs(Mathf.DeltaAngle(p.transform.localEulerAngles.y, 180f)) < 0.01f);
+        }
+
+        /// <summary>The mouse pressed at the screen's middle, moved by inDX in three steps and let go.</summary>
+        static void Swipe(float inDX)
+        {
+            Vector3 at = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            Input.SetMouse(at, 0, true);
+            Player.Run(3);
+            for (int i = 1; i <= 3; i++)
+            {
+                Input.SetMouse(at + new Vector3(inDX * i / 3f, 0f, 0f), 0, true);
+                Player.Run(3);
+            }
+            Input.SetMouse(at + new Vector3(inDX, 0f, 0f), 0, false);
+            Player.RunSeconds(2f);
         }
 
         [Fact]
@@ -101,32 +131,20 @@ namespace Game.Tests.World
         [Fact]
         public void PhotographingARevealedJourneyBookItemRecordsItAndShowsItsFact()
         {
-            // An item in front of the camera, revealed by the level's item manager (its reveal lasts its clip).
-            Camera camera = PlayerCamera.instance.CachedCamera;
-            GameObject itemObject = new GameObject("Butterfly");
-            itemObject.SetActive(false);
-            itemObject.transform.position = camera.transform.position + camera.transform.forward * 8f;
-            JourneybookItem item = itemObject.AddComponent<JourneybookItem>();
-            item.itemID = "24604";
-            WindowClassMap.AddBlankParts(item);
-            item.itemAnim.clip = new AnimationClip { name = "Flutter" };
-            item.itemAnim.clip.SetLength(30f);
-            itemObject.SetActive(true);
-            JourneybookItemManager items = new GameObject("JourneybookItems").AddComponent<JourneybookItemManager>();
-            items.JourneybookItemGroups = new List<JourneybookItemManager.JourneybookItemGroup> {
-                new JourneybookItemManager.JourneybookItemGroup { items = new List<JourneybookItem> { item }, minDelay = 1f, maxDelay = 1f } };
-            Assert.True(Player.RunUntil(() => item.IsRevealed, 10));
+            // The beach's crab, beside the avatar, shows itself a second after the level comes up.
+            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1448"));
+            Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1448" && !CoreLoadingManager.IsLoading && Avatar_Local.instance != null, 3000));
+            JourneybookItem crab = UnityEngine.Object.FindObjectOfType<JourneybookItem>();
+            GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_JamCam"));
+            UI_Window_JamCam camera = ScreenWorld.WaitOpen<UI_Window_JamCam>("UI_Window_JamCam");
 
-            // What the camera window does when its shutter is pressed: the item in the frame is photographed.
-            Rect frame = new Rect(0f, 0f, Screen.width, Screen.height);
-            items.CheckForItemsInCamera(camera, frame);
-            Assert.True(item.IsInCameraView);
-            items.OnPhotoTaken();
-            Assert.True(UserInfo.Me.GetUserVarBit("24607", 0));
+            // The camera window frames it; its shutter records it and shows its fact.
+            Assert.True(Player.RunUntil(() => crab.IsRevealed && crab.IsInCameraView, 300));
+            camera.BtnClicked_TakePic();
+            Assert.True(UserInfo.Me.GetUserVarBit("24607", 1));
             UI_Window_JourneybookFact fact = null;
-            Assert.True(Player.RunUntil(() => (fact = AJPWWindowManager.GetWindow("UI_Window_JourneybookFact") as UI_Window_JourneybookFact) != null && fact.title.text == "Blue butterfly", 120));
-            Assert.Equal("It tastes with its feet.", fact.content.text);
-            Assert.False(items.WillShowFact());
+            Assert.True(Player.RunUntil(() => (fact = AJPWWindowManager.GetWindow("UI_Window_JourneybookFact") as UI_Window_JourneybookFact) != null && fact.title.text == "Red crab", 120));
+            Assert.Equal("It walks sideways.", fact.content.text);
         }
 
         [Fact]
