@@ -10,6 +10,7 @@ using MiniGames.ClawMachine;
 using MiniGames.Cookoff;
 using MiniGames.CottonCandy;
 using MiniGames.DogJump;
+using MiniGames.HiddenImage;
 using UnityEngine;
 
 namespace GameStart
@@ -32,6 +33,7 @@ namespace GameStart
 			ioScenes.Add("MG_Cookoff", CookoffScene);
 			ioScenes.Add("MG_CottonCandy", CottonCandyScene);
 			ioScenes.Add("MG_DogJump", DogJumpScene);
+			ioScenes.Add("MG_HiddenImage", HiddenImageScene);
 		}
 
 		/// <summary>
@@ -418,6 +420,88 @@ namespace GameStart
 			tween.tweenGroup = inGroup;
 			tween.enabled = false;
 			EventDelegate.Add(tween.onFinished, inDone);
+		}
+
+		/// <summary>
+		/// HiddenImage: the game's settings (the items a round hides and the stars of the last round
+		/// for each of the six levels, three star payouts, no prize levels); the camera over the
+		/// picture (the main camera) and the input that clicks and drags on it; eight things to find
+		/// (each a small box mesh that rays hit, its name a localization row), kept inactive as the
+		/// level manager's originals; six level templates, each twelve spawn places in a grid and the
+		/// picture behind them; the foreground that fades out, the hint mask; the UI: the level
+		/// select (its scroll view, centring and page prefab), the results' counters, the popups'
+		/// out tweens into the manager's handlers, the popups hidden.
+		/// </summary>
+		private static void HiddenImageScene(GameObject inRoot, Component inManager)
+		{
+			HiddenImageGameManager game = (HiddenImageGameManager)inManager;
+			SetField(game, "_miniGameData", new HiddenImageData
+			{
+				gemStarPayouts = new[] { 5, 10, 15 },
+				Round1ItemsToFind = new[] { 2, 2, 2, 2, 2, 2 },
+				Round2ItemsToFind = new[] { 2, 2, 2, 2, 2, 2 },
+				Round3ItemsToFind = new[] { 3, 3, 3, 3, 3, 3 },
+				Round4ItemsFor2Star = new[] { 3, 3, 3, 3, 3, 3 },
+				Round4ItemsFor3Star = new[] { 4, 4, 4, 4, 4, 4 },
+				prizeLevels = new int[0],
+			});
+			game.hiddenObjectDisappearCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			game.gameCamera = NewChild<Camera>(inRoot, "GameCamera");
+			game.gameCamera.gameObject.tag = "MainCamera";
+			game.UICamera = NewChild<Camera>(inRoot, "UICamera");
+			game.inputHandler = NewChild<HiddenImageInputHandler>(inRoot, "Input");
+			game.inputHandler.gameCamera = game.gameCamera;
+			HiddenImageLevelManager levels = game.levelManager = NewChild<HiddenImageLevelManager>(inRoot, "LevelManager");
+			levels.selectableObjects = NewChild(inRoot, "SelectableObjects");
+			levels.selectableObjects.SetActive(false);
+			Mesh box = new Mesh { vertices = new[] { new Vector3(-1f, -1f, -0.2f), new Vector3(1f, 1f, 0.2f) } };
+			for (int i = 0; i < 8; i++)
+			{
+				HiddenImageSelectableObject thing = NewChild<HiddenImageSelectableObject>(levels.selectableObjects, "Thing" + i);
+				thing.displayNameID = (33101 + i).ToString();
+				thing.gameObject.AddComponent<MeshFilter>().sharedMesh = box;
+				thing.gameObject.AddComponent<MeshCollider>().sharedMesh = box;
+				thing.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
+			}
+			HiddenImageLevelBackground picture = HiddenImagePicture(Prefabs.NewPrefab("Picture"));
+			levels.foreground = HiddenImagePicture(NewChild(inRoot, "Foreground"));
+			levels.levelTemplates = new HiddenImageLevel[6];
+			for (int i = 0; i < levels.levelTemplates.Length; i++)
+			{
+				HiddenImageLevel level = levels.levelTemplates[i] = NewChild<HiddenImageLevel>(inRoot, "Level" + (i + 1));
+				level.backGround = picture;
+				for (int place = 0; place < 12; place++)
+				{
+					NewChild<HiddenImageObjectSpawnLocation>(level.gameObject, "Place" + place).transform.position = new Vector3(-18f + 12f * (place % 4), -12f + 12f * (place / 4), 0f);
+				}
+			}
+			game.hintMask = Prefabs.NewPrefab("HintMask").AddComponent<HiddenImageHintMask>();
+			game.hintMask.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
+			HiddenImageUIManager ui = game.uiManager = NewChild<HiddenImageUIManager>(inRoot, "UI");
+			ui.levelSelectCenterOnChild = NewChild<UICenterOnChild>(ui.gameObject, "LevelSelect");
+			ui.levelSelectCenterOnChild.gameObject.AddComponent<UIScrollView>();
+			ui.levelSelectCenterOnChild.gameObject.AddComponent<HiddenImageUILevelSelectManager>().levelPagePrefab = ScenePrefab<HiddenImageUILevelSelectPage>("LevelPage");
+			FillScene(game, inRoot);
+			foreach (UILabel counter in new[] { ui.lbl_xxxItemsFoundGems, ui.lbl_xHintsLeftGems, ui.lbl_totalGemsEarned, ui.lbl_xxxItemsFoundGemsFinalRound, ui.lbl_xHintsLeftGemsFinalRound, ui.lbl_starGemsEarnedFinalRound, ui.lbl_totalGemsEarnedFinalRound })
+			{
+				counter.gameObject.AddComponent<UI_Tick>();
+			}
+			BreakoutTween(ui.pop_infoTitleScreen, 7301, ui.BtnClicked_titleScreenInfoClose_tweenComplete);
+			BreakoutTween(ui.pop_infoMenuScreen, 7401, ui.BtnClicked_levelSelectInfoClose_tweenComplete);
+			BreakoutTween(ui.pop_roundComplete, 7001, ui.btnClicked_playNextLevel_tweenComplete);
+			BreakoutTween(ui.pop_roundComplete, 7101, ui.BtnClicked_gotoMenuScreen_tweenComplete);
+			BreakoutTween(ui.pop_finalRoundComplete, 7101, ui.BtnClicked_gotoMenuScreen_tweenComplete);
+			foreach (GameObject hidden in new[] { ui.obj_TitleScreen, ui.obj_SelectLevelScreen, ui.obj_IngameUI, ui.obj_WrongClick, ui.tex_theIcon.gameObject, ui.pop_roundComplete, ui.pop_finalRoundComplete, ui.pop_infoTitleScreen, ui.pop_infoMenuScreen, ui.pop_beginningRoundInfo, ui.pop_findXNext, ui.pop_quitConfirmation, ui.pop_returnToMenu, ui.pop_321Go })
+			{
+				hidden.SetActive(false);
+			}
+		}
+
+		/// <summary>A HiddenImage picture (the level's background or the foreground): a renderer whose colour it fades.</summary>
+		private static HiddenImageLevelBackground HiddenImagePicture(GameObject inObject)
+		{
+			inObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
+			return inObject.AddComponent<HiddenImageLevelBackground>();
 		}
 
 		/// <summary>

@@ -6,7 +6,6 @@ using MiniGames.ArtStudio;
 using MiniGames.Bowling;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
-using MiniGames.HiddenImage;
 using MiniGames.HorseRacePVP;
 using MiniGames.LongShot;
 using MiniGames.UI;
@@ -51,57 +50,6 @@ namespace Game.Tests.MiniGames
 			ServerSays("gameover", inWinner.ToString());
 			Assert.Equal(inResult, game.winCondition);
 			Assert.Equal(inGems, GemsEarned());
-		}
-
-		#endregion
-
-		#region HiddenImage
-
-		private static HiddenImageSelectableObject HiddenObject(string inNameID)
-		{
-			// The level places each object under a wrapper that shrinks away when it is found.
-			GameObject wrapper = new GameObject("wrapper");
-			GameObject go = new GameObject(inNameID);
-			go.transform.SetParent(wrapper.transform, false);
-			HiddenImageSelectableObject o = go.AddComponent<HiddenImageSelectableObject>();
-			o.displayNameID = inNameID;
-			return o;
-		}
-
-		[Fact]
-		public void HiddenImageRoundPaysFiveAFindTwoWhenHintedAndABonusForEachHintLeft()
-		{
-			HiddenImageGameManager game = Launch<HiddenImageGameManager>("90115", g =>
-			{
-				g.hintMask = Prefab("hintMask").AddComponent<HiddenImageHintMask>();
-				g.hintMask.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
-			});
-
-			// The round's results panel counts its gem labels up.
-			foreach (UILabel label in new[] { game.uiManager.lbl_xxxItemsFoundGems, game.uiManager.lbl_xHintsLeftGems, game.uiManager.lbl_totalGemsEarned })
-				label.gameObject.AddComponent<UI_Tick>();
-
-			// Round 1 of the first level: two objects to find, the clock not used.
-			HiddenImageSelectableObject first = HiddenObject("2568");
-			HiddenImageSelectableObject second = HiddenObject("2561");
-			SetSceneField(game.levelManager, "_hiddenHISOs", new List<HiddenImageSelectableObject> { first, second });
-			game.gameMode = 0;
-			game.gameState = HiddenImageGameManager.EgameState.gameRunning;
-
-			// A hint shows the first object: found with it, it pays 2 gems.
-			game.BtnClicked_ShowHint();
-			Assert.True(first.inHintMode);
-			game.HitObject = first;
-			Player.Step();
-			Assert.Equal("2", game.uiManager.lbl_gems.text);
-
-			// The second is found unaided (5 gems): the round is over and pays 2 + 5 plus 5 for
-			// each of the 2 hints left = 17 gems.
-			game.HitObject = second;
-			Player.Step();
-			Assert.Equal(HiddenImageGameManager.EgameState.roundOver, game.gameState);
-			Assert.Equal(17, GemsEarned());
-			Assert.Equal(1, game.gameMode);
 		}
 
 		#endregion

@@ -11,6 +11,7 @@ using MiniGames.ClawMachine;
 using MiniGames.Cookoff;
 using MiniGames.CottonCandy;
 using MiniGames.DogJump;
+using MiniGames.HiddenImage;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -18,7 +19,7 @@ using Xunit;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// Rounds of the games ArtStudio to DogJump as the program plays them: launched with
+	/// Rounds of the games ArtStudio to DogJump and HiddenImage as the program plays them: launched with
 	/// SharedUtils.LoadMiniGame (a games list tile's call), the level made by the start's scene
 	/// loader, the game fed the input it reads, to its result and back to the world.
 	/// </summary>
@@ -391,6 +392,66 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(new Vector3(20f, -0.7f, 0f), dog.position);
 
 			QuitToTheWorld();
+		}
+
+		/// <summary>The mouse pressed and let go on a thing of the picture, where the game's camera sees it.</summary>
+		private static void ClickOn(HiddenImageGameManager inGame, Component inThing)
+		{
+			Vector3 point = inGame.gameCamera.WorldToScreenPoint(inThing.transform.position);
+			Input.SetMouse(point, 0, true);
+			Player.Run(2);
+			Input.SetMouse(point, 0, false);
+			// The touch ends, the input handler casts its ray, the game takes the thing hit.
+			Player.Run(3);
+		}
+
+		[Fact]
+		public void HiddenImageRoundPaysFiveAFindTwoWhenHintedAndABonusForEachHintLeft()
+		{
+			HiddenImageGameManager game = FromStart<HiddenImageGameManager>("90115");
+			HiddenImageUIManager ui = game.uiManager;
+
+			// The title's play, the first level's play; its how-to-play closed, the round's goal,
+			// 3, 2, 1, go: two things to find.
+			ui.BtnClicked_playGame();
+			ui.BtnClicked_playLevel();
+			Player.RunSeconds(0.5f);
+			ui.BtnClicked_titleScreenInfoClose();
+			Assert.True(Player.RunUntil(() => game.gameState == HiddenImageGameManager.EgameState.gameRunning, 1200));
+			Assert.Equal("Find 2 things", ui.lbl_roundBeginDescription.text);
+			HiddenImageSelectableObject first = game.levelManager.HiddenHISOs[0], second = game.levelManager.HiddenHISOs[1];
+			Assert.Equal(first.displayName, ui.lbl_objective.text);
+
+			// Another thing of the picture clicked: its name shows as a wrong click, no gems.
+			HiddenImageSelectableObject other = UnityEngine.Object.FindObjectsOfType<HiddenImageSelectableObject>()
+				.First(o => o.GetComponent<MeshCollider>() != null && !game.levelManager.HiddenHISOs.Contains(o));
+			ClickOn(game, other);
+			Assert.True(ui.obj_WrongClick.activeSelf);
+			Assert.Equal(other.displayName, ui.lbl_WrongClick.text);
+			Player.RunSeconds(1.5f);
+
+			// A hint shows the first: found with it, it pays 2 gems; the next is asked for
+			// (Clicks wait a second after the hint button.)
+			game.BtnClicked_ShowHint();
+			Player.RunSeconds(1.2f);
+			ClickOn(game, first);
+			Assert.Equal("2", ui.lbl_gems.text);
+			Assert.True(Player.RunUntil(() => ui.lbl_objective.text == second.displayName, 600));
+
+			// The second found unaided (5 gems): the round is over and pays 2 + 5 plus 5 for each
+			// of the 2 hints left = 17 gems; the next round is the level's second.
+			ClickOn(game, second);
+			Assert.Equal(HiddenImageGameManager.EgameState.roundOver, game.gameState);
+			Assert.True(ui.pop_roundComplete.activeSelf);
+			Assert.Equal(17, GemsEarned());
+			Assert.Equal(1, game.gameMode);
+
+			// The results' menu button, the close button, exit: back to the town.
+			ui.BtnClicked_gotoMenuScreen();
+			Assert.True(Player.RunUntil(() => game.gameState == HiddenImageGameManager.EgameState.levelSelect, 600));
+			ui.BtnClicked_CloseGame();
+			ui.BtnClicked_QuitConfirmationExit();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
 	}
 }
