@@ -36,7 +36,8 @@ namespace GameStart
 	///                                   player camera, sees it)
 	///   tap X Y                         the mouse pressed at a screen point for two frames, then released
 	///   touch X Y [began|moved|ended]   one finger's touch in that phase; without one, a tap (the
-	///                                   touch begins at the screen point for one frame)
+	///                                   touch begins at the screen point for one frame); touch OBJECT:
+	///                                   a tap at an active object by name, as the main camera sees it
 	///   frames N                        runs N frames (1/60 s of game time each)
 	///   trigger OBJECT OTHER            the engine's physics: two active objects (by name) meet, each
 	///                                   gets OnTriggerEnter with the other's collider
@@ -223,6 +224,15 @@ namespace GameStart
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
 					break;
+				case "touch" when !float.TryParse(Arg(1), out _):
+				{
+					// at an active object by name, as the main camera sees it: a tap
+					Vector3 at = Camera.main.WorldToScreenPoint(Named(Arg(1)).transform.position);
+					Input.SetTouches(new Touch(0, new Vector2(at.x, at.y), TouchPhase.Began));
+					Player.Step();
+					Input.SetTouches();
+					break;
+				}
 				case "touch":
 					if (inWords.Count > 3)
 					{

@@ -4,6 +4,7 @@ using System.Linq;
 using MiniGames;
 using MiniGames.MadLibs;
 using MiniGames.MatchingCube;
+using MiniGames.PVPCheckers;
 using MiniGames.PVPHotAirBalloon;
 using MiniGames.PVPWoodChop;
 using MiniGames.UI;
@@ -22,6 +23,7 @@ namespace GameStart
 		static partial void AddMiniGameScenesMtoP(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
 			ioScenes.Add("MG_MadLibs", (root, manager) => FillMadLibs(root, (MadLibsGameManager)manager));
+			ioScenes.Add("MG_PVPCheckers", (root, manager) => FillCheckers(root, (CheckerManager)manager));
 			ioScenes.Add("MG_MatchingCube", (root, manager) => FillMatchingCube(root, (MatchingCubeGameManager)manager));
 			ioScenes.Add("MG_PVPHotAirBalloon", (root, manager) => FillHotAirBalloon(root, (PVPHotAirBalloonGameManager)manager));
 			ioScenes.Add("MG_PVPWoodChop", (root, manager) => FillWoodChop(root, (PVPWoodChopGameManager)manager));
@@ -49,6 +51,86 @@ namespace GameStart
 				SetField(sign, "_wordLabel", NewChild<UILabel>(sign.gameObject, "Word"));
 				SetField(sign, "_geyser", geyser);
 			}
+		}
+
+		#endregion
+
+		#region PVPCheckers
+
+		/// <summary>
+		/// PVPCheckers: the board's 32 dark squares on the ground (row r, column c at x 2c + r % 2,
+		/// z r; row 0 the player's side), each a unit box that the touches cast at, with its move
+		/// highlight; the camera above it looking down; the two pieces (the player's and the
+		/// opponent's), the coin pile and gem bag a capture drops, the two avatars' platforms; the
+		/// results' gem counters tick.
+		/// </summary>
+		private static void FillCheckers(GameObject inRoot, CheckerManager inGame)
+		{
+			GameBoard board = NewChild<GameBoard>(inRoot, "GameBoard");
+			board.gameCamera = GameCamera(inRoot, new Vector3(3.5f, 12f, 3.5f), new Vector3(90f, 0f, 0f));
+			board.alphaCoin = CheckerPiecePrefab(inRoot, "AlphaCoin", CheckerPiece.CheckerType.Player);
+			board.phantomCoin = CheckerPiecePrefab(inRoot, "PhantomCoin", CheckerPiece.CheckerType.NetworkPlayer);
+			GameObject highlight = Template(inRoot, "CellHighlight");
+			board.boardSquares = new List<GameBoardCell>();
+			for (int row = 0; row < 8; row++)
+			{
+				for (int col = 0; col < 4; col++)
+				{
+					GameBoardCell cell = NewChild<GameBoardCell>(board.gameObject, "Cell" + row + col);
+					cell.transform.position = new Vector3(2 * col + row % 2, 0f, row);
+					cell.gameObject.AddComponent<BoxCollider>();
+					cell.highlightPrefab = highlight;
+					board.boardSquares.Add(cell);
+				}
+			}
+			inGame.gameBoard = board;
+			inGame.player1 = CheckersSeat(inRoot, "Player1", -2f);
+			inGame.player2 = CheckersSeat(inRoot, "Player2", 9f);
+			inGame.coinPile = Template(inRoot, "CoinPile");
+			inGame.gemBag = Template(inRoot, "GemBag");
+			CheckersMinigameUIManager ui = NewChild<CheckersMinigameUIManager>(inRoot, "UI");
+			inGame.uiManager = ui;
+			FillScene(inGame, inRoot);
+			foreach (UILabel label in new[] { ui.lbl_resultsPop_gemsEarned, ui.lbl_resultsPop_bonusGems, ui.lbl_resultsPop_totalGemsEarned })
+			{
+				label.gameObject.AddComponent<UI_Tick>();
+			}
+		}
+
+		/// <summary>A side's platform (the avatar's seat) beside the board, its turn highlight off.</summary>
+		private static CheckerManager.Player CheckersSeat(GameObject inRoot, string inName, float inZ)
+		{
+			GameObject platform = NewChild(inRoot, inName + "Platform");
+			platform.transform.position = new Vector3(3.5f, 0f, inZ);
+			GameObject highlight = NewChild(platform, "Highlight");
+			highlight.SetActive(false);
+			return new CheckerManager.Player { platformPosition = platform.transform, platformHighlight = highlight };
+		}
+
+		/// <summary>A piece: its standard and king looks (the king hidden) with their animators and clips, its highlights and explosions (off), its body (moved by tweens, not by gravity).</summary>
+		private static CheckerPiece CheckerPiecePrefab(GameObject inRoot, string inName, CheckerPiece.CheckerType inType)
+		{
+			CheckerPiece piece = Template<CheckerPiece>(inRoot, inName);
+			piece.checkerType = inType;
+			piece.standard = NewChild(piece.gameObject, "Standard");
+			piece.standardAnim = piece.standard.AddComponent<Animator>();
+			piece.king = NewChild(piece.gameObject, "King");
+			piece.king.SetActive(false);
+			piece.kingAnim = piece.king.AddComponent<Animator>();
+			piece.standardBreak = new AnimationClip();
+			piece.standardJump = new AnimationClip();
+			piece.kingDie = new AnimationClip();
+			piece.kingJump = new AnimationClip();
+			piece.kingKing = new AnimationClip();
+			piece.rb = piece.gameObject.AddComponent<Rigidbody>();
+			piece.rb.isKinematic = true;
+			foreach (string part in new[] { "coinHighlight", "kingHighlight", "blueHighlight", "coinExplosion", "kingExplosion" })
+			{
+				GameObject child = NewChild(piece.gameObject, part);
+				child.SetActive(false);
+				typeof(CheckerPiece).GetField(part).SetValue(piece, child);
+			}
+			return piece;
 		}
 
 		#endregion

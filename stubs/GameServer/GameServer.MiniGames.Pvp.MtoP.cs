@@ -3,6 +3,9 @@
 // two names (the inviter first) and the seed both trees grow from; a rematch ask ("mr") goes to the
 // opponent with the seed of the next trees (one seed for both asks). MatchingCube (90124): once both
 // are "ready" the cube is dealt to both ("round" and the seed both deal their 64 cubes from).
+// Checkers (90127): once both are "ready" both get "start" and the seat that moves first (seat 0,
+// then the seats take turns to begin each rematch); a player's "endTurn" gives the opponent
+// "startTurn"; moves, emotes, chat and "gameover" go to the opponent as they are.
 using System.Collections.Generic;
 
 namespace GameServerStandIn
@@ -11,12 +14,15 @@ namespace GameServerStandIn
     {
         const string WOOD_CHOP_GAME_ID = "90130";
         const string MATCHING_CUBE_GAME_ID = "90124";
+        const string CHECKERS_GAME_ID = "90127";
 
         partial class PvpGame
         {
             // the seed of the next round both sides deal from; who asked for the rematch first
             public string Seed;
             public Session RematchAsker;
+            // Checkers: the rounds started so far (the seat that begins alternates)
+            public int Rounds;
         }
 
         partial void PvpGameStart(PvpGame inGame, ref string[] ioStart)
@@ -41,6 +47,22 @@ namespace GameServerStandIn
                     string seed = _random.Next(1, 100000).ToString();
                     foreach (Session o in inGame.Seats) o.Send(Answer("mm", "round", seed));
                 }
+            }
+            if (inGame.GameId == CHECKERS_GAME_ID && p[1] == "ready")
+            {
+                ioHandled = true;
+                inGame.Ready.Add(s);
+                if (inGame.Ready.Count == 2)
+                {
+                    inGame.Ready.Clear();
+                    string first = (inGame.Rounds++ % 2).ToString();
+                    foreach (Session o in inGame.Seats) o.Send(Answer("mm", "start", first));
+                }
+            }
+            if (inGame.GameId == CHECKERS_GAME_ID && p[1] == "endTurn")
+            {
+                ioHandled = true;
+                inGame.Opponent(s).Send(Answer("mm", "startTurn"));
             }
             if (inGame.GameId == WOOD_CHOP_GAME_ID && p[1] == "mr")
             {

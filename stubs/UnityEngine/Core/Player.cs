@@ -291,6 +291,9 @@ namespace UnityEngine
                 }
                 var gos = new List<GameObject>();
                 Subtree(go, gos, false);
+                // children are destroyed before their parent (the transform, a parent's first
+                // component, takes its children with it)
+                gos.Reverse();
                 foreach (var g in gos)
                 {
                     foreach (var c in g.components.ToArray()) Dispose(c);

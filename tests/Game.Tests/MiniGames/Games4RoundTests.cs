@@ -511,7 +511,7 @@ namespace Game.Tests.MiniGames
 		[InlineData("-1", EWinCondition.TIE)]
 		public void PVPCheckersServersGameOverPaysAtLeastTheMinimumInFifties(string inWinner, EWinCondition inResult)
 		{
-			CheckerManager game = NewGame<CheckerManager>("90127");
+			CheckerManager game = Level<CheckerManager>("MG_PVPCheckers");
 			game.MiniGameInit();
 			// We invited (seat 0); the opponent is seat 1.
 			ServerStarts("90127", "room", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
