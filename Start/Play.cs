@@ -38,8 +38,6 @@ namespace GameStart
 	///   touch X Y [began|moved|ended]   one finger's touch in that phase; without one, a tap (the
 	///                                   touch begins at the screen point for one frame)
 	///   frames N                        runs N frames (1/60 s of game time each)
-	///   trigger OBJECT OTHER            the engine's physics: two active objects (by name) meet, each
-	///                                   gets OnTriggerEnter with the other's collider
 	///   drag OBJECT ONTO                the engine's event system: a drag from one active object
 	///                                   (by name) dropped on another
 	///   other login                     (--online) the second player, Program.FRIEND_USER, logs in on a
@@ -239,13 +237,6 @@ namespace GameStart
 						Player.Step();
 					}
 					break;
-				case "trigger":
-				{
-					GameObject one = Named(Arg(1)), other = Named(Arg(2));
-					one.SendMessage("OnTriggerEnter", other.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-					other.SendMessage("OnTriggerEnter", one.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-					break;
-				}
 				case "drag":
 				{
 					// The engine's event system: a drag from one active object (it may hand out the

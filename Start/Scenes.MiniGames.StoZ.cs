@@ -331,8 +331,9 @@ namespace GameStart
 
 		/// <summary>
 		/// The lane: the launcher (its aim and charge meshes), the ball and the rack's feed balls,
-		/// the jump trigger and the ring triggers (10 to 300, the 300 in the moving top cup), the
-		/// lit-ring highlights and the lights, the follow-camera places, and the UI with its popups.
+		/// the jump trigger, the ring triggers (25 to 300, the 300 in the moving top cup), the board
+		/// behind them with the 10, the lit-ring highlights and the lights, the follow-camera
+		/// places, and the UI with its popups.
 		/// </summary>
 		private static void FillSkeeBall(SkeeBall_GameManager inGame)
 		{
@@ -347,18 +348,29 @@ namespace GameStart
 				inGame.feedLocators[i] = NewChild(root, "Feed" + i).transform;
 				inGame.feedLocators[i].position = new Vector3(1.5f, 0f, -0.5f * i);
 			}
-			inGame.gameBoardCollider = NewChild<BoxCollider>(root, "Board");
+			// The back of the alley: a ball that flies past the rings lands on it, then drops into the 10.
+			BoxCollider board = NewChild<BoxCollider>(root, "Board");
+			board.transform.localPosition = new Vector3(0f, 15f, 12.5f);
+			board.size = new Vector3(40f, 40f, 1f);
+			inGame.gameBoardCollider = board;
+			inGame.triggerPoints10 = Trigger(root, "Points10", board.transform.localPosition);
+			((BoxCollider)inGame.triggerPoints10).size = new Vector3(40f, 40f, 2f);
+			// The jump at the lane's end, across its width.
 			inGame.triggerGravityEnable = Trigger(root, "Jump", new Vector3(0f, 0f, 4f));
-			inGame.triggerPoints10 = Trigger(root, "Points10", new Vector3(0f, 1f, 8f));
-			inGame.triggerPoints25 = Trigger(root, "Points25", new Vector3(0f, 1.5f, 9f));
-			inGame.triggerPoints50 = Trigger(root, "Points50", new Vector3(0f, 2f, 10f));
-			inGame.triggerPoints100 = Trigger(root, "Points100", new Vector3(0f, 2.5f, 11f));
-			inGame.triggerPoints250center = Trigger(root, "Points250Center", new Vector3(0f, 3f, 12f));
-			inGame.triggerPoints250left = Trigger(root, "Points250Left", new Vector3(-1.5f, 3f, 12f));
-			inGame.triggerPoints250right = Trigger(root, "Points250Right", new Vector3(1.5f, 3f, 12f));
-			inGame.topCup = NewChild(root, "TopCup").transform;
-			inGame.topCup.localPosition = new Vector3(0f, 3.5f, 13f);
-			inGame.triggerPoints300 = Trigger(root, "Points300", new Vector3(0f, 3.5f, 13f));
+			((BoxCollider)inGame.triggerGravityEnable).size = new Vector3(8f, 2f, 1f);
+			// The rings' openings in a row across the back, 10 degrees of aim apart (the ball leaves
+			// the jump in a straight line: the aim picks the ring); the top cup moves a little in its place.
+			inGame.triggerPoints250left = Ring(root, "Points250Left", -30f);
+			inGame.triggerPoints100 = Ring(root, "Points100", -20f);
+			inGame.triggerPoints50 = Ring(root, "Points50", -10f);
+			inGame.triggerPoints25 = Ring(root, "Points25", 0f);
+			inGame.triggerPoints250center = Ring(root, "Points250Center", 10f);
+			inGame.triggerPoints250right = Ring(root, "Points250Right", 20f);
+			inGame.triggerPoints300 = Ring(root, "Points300", 30f);
+			inGame.topCup = NewChild(NewChild(root, "TopCupRail"), "TopCup").transform;
+			inGame.topCup.parent.localPosition = inGame.triggerPoints300.transform.localPosition;
+			inGame.topCupMoveDistance = 0.3f;
+			inGame.topCupMoveSpeed = 0.5f;
 			inGame.topCupRingHiLight = NewChild(root, "TopCupLit").transform;
 			inGame.ringHiLights = new GameObject[7];
 			for (int i = 0; i < inGame.ringHiLights.Length; i++)
@@ -391,6 +403,14 @@ namespace GameStart
 			inGame.uiManager = ui;
 		}
 
+		/// <summary>A ring's opening at the back of the lane, at that aim from the launcher.</summary>
+		private static BoxCollider Ring(GameObject inRoot, string inName, float inAim)
+		{
+			BoxCollider ring = Trigger(inRoot, inName, new Vector3(10.5f * Mathf.Tan(inAim * Mathf.Deg2Rad), 15f, 10.5f));
+			ring.size = new Vector3(1f, 30f, 1f);
+			return ring;
+		}
+
 		#endregion
 
 		#region SmoothieMachine
@@ -417,7 +437,9 @@ namespace GameStart
 				NewChild(inGame.fruitHighlight, "SM_" + fruit + "_Highlight").SetActive(false);
 			}
 			// The floor under the cup, where a missed fruit lands.
-			Trigger(root, "Floor", new Vector3(0f, -4f, 0f)).gameObject.AddComponent<SMSmoothieMachine>();
+			BoxCollider floor = Trigger(root, "Floor", new Vector3(0f, -4f, 0f));
+			floor.size = new Vector3(10f, 1f, 4f);
+			floor.gameObject.AddComponent<SMSmoothieMachine>();
 			inGame.smoothieSplash = Template(root, "Splash", typeof(ParticleSystem));
 			NewChild<ParticleSystem>(inGame.smoothieSplash, "Goop");
 			inGame.smoothieCup = NewChild(root, "SmoothieCup");
@@ -485,9 +507,12 @@ namespace GameStart
 			ConveyorBelt belt = NewChild<ConveyorBelt>(root, "Belt");
 			belt.transform.position = new Vector3(0f, 1.5f, 0f);
 			inGame.conveyors = new[] { belt };
+			// Each bin's opening reaches from the belts to the camera, where a held item is carried.
 			for (int i = 0; i < types.Length; i++)
 			{
-				SortingReceptacle bin = Trigger(root, "Bin" + types[i], new Vector3(i * 3f - 4.5f, -3f, 0f)).gameObject.AddComponent<SortingReceptacle>();
+				BoxCollider opening = Trigger(root, "Bin" + types[i], new Vector3(i * 3f - 4.5f, -3f, 0f));
+				opening.size = new Vector3(2.5f, 2f, 10f);
+				SortingReceptacle bin = opening.gameObject.AddComponent<SortingReceptacle>();
 				bin.receivingType = types[i] == SortingItemType.Bad ? SortingItemType.Generic_1 : types[i];
 			}
 			inGame.waves = new[]
@@ -503,9 +528,12 @@ namespace GameStart
 			input.enabled = false;
 			input.gameCamera = inGame.gameCamera;
 			input.primaryInteractionLayer = 1 << gameLayer;
+			// The finger's plane: the held items' depth, in front of the belts.
+			input.touchPlaneDistance = -4f;
 			MinigamePhysicsInteractor.TouchTracker tracker = new MinigamePhysicsInteractor.TouchTracker();
 			tracker.point = NewChild(input.gameObject, "TouchPoint");
-			tracker.point.AddComponent<Rigidbody>().isKinematic = true;
+			// The point follows the finger by its velocity and carries the picked item on its joint.
+			tracker.point.AddComponent<Rigidbody>().useGravity = false;
 			tracker.trail = NewChild<TrailRenderer>(input.gameObject, "Trail");
 			input.touchTrackers = new[] { tracker };
 			input.onMinigameObjectTouched.AddListener(sorting.OnMiniGameObjectTouched);

@@ -104,6 +104,9 @@ namespace GameServerStandIn
         /// </summary>
         void PvpMessage(PvpGame inGame, Session s, string[] p)
         {
+            bool handled = false;
+            PvpMessageStoZ(inGame, s, p, ref handled);
+            if (handled) return;
             if (p[1] == "init")
             {
                 s.Send(Answer("mm", PvpPlayers(inGame, "init")));
@@ -123,6 +126,10 @@ namespace GameServerStandIn
                 inGame.Opponent(s).Send(Answer("mm", p.Skip(1).ToArray()));
             }
         }
+
+        // a group of games may give its start its own shape and answer its own messages (GameServer.MiniGames.Pvp.<Group>.cs)
+        partial void PvpStartStoZ(PvpGame inGame, ref string[] ioStart);
+        partial void PvpMessageStoZ(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
 
         string[] PvpPlayers(PvpGame inGame, string inCmd)
         {
@@ -247,6 +254,7 @@ namespace GameServerStandIn
             Session[] seats = { inGame.Inviter, inGame.Invitee };
             string[] start = { inGame.GameId, "0", seats[0].SfsId.ToString(), seats[1].SfsId.ToString(),
                 PvpAvatar(seats[0]), seats[0].Account.Name, PvpAvatar(seats[1]), seats[1].Account.Name };
+            PvpStartStoZ(inGame, ref start);
             foreach (Session o in seats)
             {
                 // out of the world room, into the game's

@@ -1,5 +1,6 @@
 // Stand-in for the game engine's 3D colliders, rigidbodies, joints and character controller (not the engine): they hold their settings;
-// bounds come from the transform and the collider's shape; there is no collision response.
+// bounds come from the transform and the collider's shape; there is no collision response. A joint other than a spring holds its
+// anchor and the connected body's together each physics step (the leading body carries the other; it turns freely).
 using System;
 using System.Collections.Generic;
 
@@ -331,6 +332,16 @@ namespace UnityEngine
         public Vector3 anchor { get; set; }
         public Vector3 connectedAnchor { get; set; }
         public Vector3 axis { get; set; } = Vector3.right;
+
+        // The body that leads (kinematic, else the faster) carries the other: the connected body to this joint's anchor, or this object's body to the connected anchor.
+        void FixedUpdate()
+        {
+            Rigidbody other = connectedBody, own = GetComponent<Rigidbody>();
+            if (this is SpringJoint || other == null || !other.gameObject.activeInHierarchy) return;
+            Vector3 gap = transform.TransformPoint(anchor) - other.transform.TransformPoint(connectedAnchor);
+            if (!other.isKinematic && (own == null || own.isKinematic || own.velocity.sqrMagnitude >= other.velocity.sqrMagnitude)) other.transform.position += gap;
+            else if (own != null && !own.isKinematic) own.transform.position -= gap;
+        }
     }
 
     public class HingeJoint : Joint

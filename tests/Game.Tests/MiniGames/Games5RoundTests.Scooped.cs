@@ -1,48 +1,109 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
+using GameServerStandIn;
 using MiniGames;
 using MiniGames.Scooped;
+using SmartFoxClientAPI;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Network.ServerStandIn;
 
 namespace Game.Tests.MiniGames
 {
-	public partial class Games5RoundTests
+	/// <summary>
+	/// Scooped, the PVP ice-cream race, on the server stand-in: the program logged in as the
+	/// scooper, a rival on a socket client of its own who invites the scooper.
+	/// </summary>
+	public class Games5ScoopedTests : IDisposable
 	{
-		#region Scooped
+		private readonly GameServer _server = Screens.ScreenWorld.BootOnline("scooper");
+		private SmartFoxClient _rival;
+		private readonly List<string[]> _rivalGot = new List<string[]>();
+
+		public void Dispose()
+		{
+			Input.Reset();
+			Screens.ScreenWorld.Leave();
+			if (_rival != null)
+				_rival.Disconnect();
+			if (RealServerManager.instance != null)
+				RealServerManager.instance.Disconnect();
+			_server.Dispose();
+		}
+
+		private bool Wait(Func<bool> inCondition, int inMillis = 15000)
+		{
+			return RunUntil(() => { _rival.ProcessEventQueue(); return inCondition(); }, inMillis);
+		}
+
+		private void RivalLogsIn()
+		{
+			Account account = _server.CreateAccount("rival", "secret");
+			account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = "1", Name = "rival" });
+			string body;
+			using (HttpClient http = new HttpClient())
+			{
+				FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "screen_name", "rival" }, { "password", "secret" } });
+				body = http.PostAsync(_server.WebApiUrl + "login", form).Result.Content.ReadAsStringAsync().Result;
+			}
+			bool loggedIn = false;
+			_rival = new SmartFoxClient();
+			_rival.OnConnection += (ok, error) => _rival.Login("game", "rival", (string)LitJson.JsonMapper.ToObject(body)["game_auth_token"], 0);
+			_rival.OnExtensionResponse += (data, type) =>
+			{
+				if (type == SmartFoxClient.XtMsgType.Json)
+					loggedIn = true;
+				else
+					_rivalGot.Add((string[])data);
+			};
+			_rival.Connect(_server.Host, _server.Port);
+			Assert.True(Wait(() => loggedIn));
+		}
+
+		private bool RivalGot(string inCmd, params string[] inData)
+		{
+			return Wait(() => _rivalGot.Any(d => d[0] == "mm" && d[2] == inCmd && inData.All(d.Contains)));
+		}
 
 		[Fact]
-		public void ScoopedFirstToFillTheFiveSeededConesWinsAndIsPaidTheWinnersGems()
+		public void ScoopedByInviteFirstToFillTheFiveSeededConesWinsAndIsPaidTheWinnersGems()
 		{
-			ScoopedGameManager game = Launch<ScoopedGameManager>("90150");
-			int gems = UserInfo.Me.Gems;
-
-			// The server pairs the player with a rival and gives the seed the five cones are built
-			// from (sent again with "mr": offline the rivals' avatars, which the game waits for
-			// before it builds the cones from the pairing's seed, cannot load yet), then starts.
-			// (The server stand-in's start has its own layout, which Scooped does not read: these
-			// messages come as the game reads them.)
-			UserInfo me = UserInfo.Me.User;
-			CoreMessageManager.SendMessageOld("Network.ms", "message", new[] { "ms", "-1", "90150", me.sfsUserId.ToString(), "999", me.CurrentAvInfo.invId.ToString(), me.UserName, "1", "rival", "4242" });
-			MiniGameTestBase.ServerSays("mr", "4242");
-			MiniGameTestBase.ServerSays("start");
-			Player.RunSeconds(2f);
-			var cones = (System.Collections.Generic.List<ScoopedSelectionType>[])typeof(ScoopedGameManager).GetField("_cones", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
+			// The rival invites the scooper, who accepts: the server starts the game for both with
+			// the seed the five cones are built from; the how-to-play shows.
+			RivalLogsIn();
+			int gems = _server.GetAccount("scooper").Gems;
+			_rival.SendXtMessage("mp", new[] { "90150", "0", "scooper" }, -1);
+			UI_Popup_GameInvite invite = null;
+			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
+			invite.BtnClicked_Accept();
+			ScoopedGameManager game = null;
+			FieldInfo conesField = typeof(ScoopedGameManager).GetField("_cones", BindingFlags.Instance | BindingFlags.NonPublic);
+			Assert.True(Wait(() => (game = MiniGameBase.baseInstance as ScoopedGameManager) != null && conesField.GetValue(game) != null && game.uiManager.howToPlay.activeSelf));
+			var cones = (List<ScoopedSelectionType>[])conesField.GetValue(game);
 			Assert.Equal(new[] { 1, 2, 4, 5, 7 }, cones.Select(c => c.Count).ToArray());
 
-			// A wrong tub empties the cone; then the player taps every cone's flavours and toppings
-			// in order on the counter and fills the five cones first.
+			// Both close the how-to-play: the server starts the round.
+			game.uiManager.BtnClicked_CloseHowToPlay();
+			_rival.SendXtMessage("mm", new[] { "90150", "ready" }, -1);
+			Assert.True(RivalGot("start"));
+			Player.RunSeconds(2f);
+
+			// A wrong tub empties the cone; then the scooper taps every cone's flavours and toppings
+			// in order on the counter and fills the five cones first; the rival sees the right taps.
 			ScoopedSelection[] counter = game.GetComponentsInChildren<ScoopedSelection>();
 			Action<ScoopedSelectionType> tap = type =>
 			{
-				Vector3 p = Screen(game.gameCamera, counter.First(c => c.selectionType == type).transform.position);
-				Input.SetMouse(p, 0, true);
+				Vector3 p = game.gameCamera.WorldToScreenPoint(counter.First(c => c.selectionType == type).transform.position);
+				Input.SetMouse(new Vector3(p.x, p.y, 0f), 0, true);
 				Player.Step();
-				Input.SetMouse(p, 0, false);
+				Input.SetMouse(new Vector3(p.x, p.y, 0f), 0, false);
 				Player.Step();
 			};
-			tap((ScoopedSelectionType)(((int)cones[0][0] + 1) % 6));
+			ScoopedSelectionType wrong = (ScoopedSelectionType)(((int)cones[0][0] + 1) % 6);
+			tap(wrong);
 			Player.RunSeconds(1f);
 			foreach (var cone in cones)
 				foreach (ScoopedSelectionType type in cone)
@@ -51,11 +112,11 @@ namespace Game.Tests.MiniGames
 					Player.RunSeconds(0.6f);
 				}
 
-			// The winner's gems (chart 27301: 15) come from the server.
-			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + 15, 400));
-			Assert.True(game.player1.winnerFX.activeSelf);
+			// The rival hears the scooper is done; the winner's gems (chart 27301: 15) are paid.
+			Assert.True(RivalGot("sc_click", ((int)cones[4].Last()).ToString()));
+			Assert.True(RivalGot("sc_done"));
+			Assert.True(Wait(() => _server.GetAccount("scooper").Gems == gems + 15));
+			Assert.True((game.player1.playerIndex == 0 ? game.player1 : game.player2).winnerFX.activeSelf);
 		}
-
-		#endregion
 	}
 }

@@ -61,13 +61,6 @@ namespace Game.Tests.MiniGames
 			Input.SetTouches();
 		}
 
-		/// <summary>The engine's physics: the two objects meet (each is told of the other's collider).</summary>
-		private static void Meet(GameObject inOne, GameObject inOther)
-		{
-			inOne.SendMessage("OnTriggerEnter", inOther.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-			inOther.SendMessage("OnTriggerEnter", inOne.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-		}
-
 		#region WhackAPhantom
 
 		[Fact]
@@ -118,6 +111,34 @@ namespace Game.Tests.MiniGames
 
 		#region SmoothieMachine
 
+		/// <summary>
+		/// The mouse held on the cup's row, frame by frame: the cup goes under the next fruit coming
+		/// down to it when that is an inFruit, else to the far side, until an inFruit falls in.
+		/// </summary>
+		private static void CatchWithTheCup(SMGameManager inGame, string inFruit)
+		{
+			GameObject aimed = null;
+			for (int frames = 0; frames < 3000; frames++)
+			{
+				if (aimed != null && !aimed.activeSelf)
+					aimed = null;
+				SMFruit next = UnityEngine.Object.FindObjectsOfType<SMFruit>().Where(f => f.transform.position.y > -3.2f).OrderBy(f => f.transform.position.y).FirstOrDefault();
+				float x = inGame.smoothieCup.transform.position.x;
+				if (next != null && next.transform.position.y < 1.5f)
+				{
+					float at = next.transform.position.x;
+					bool wanted = next.name.StartsWith(inFruit, StringComparison.Ordinal);
+					aimed = wanted ? next.gameObject : aimed;
+					x = wanted ? at : at < 0f ? 1.5f : -1.5f;
+				}
+				Input.SetMouse(Screen(inGame.cam, new Vector3(x, inGame.smoothieCup.transform.position.y, 0f)), 0, true);
+				Player.Step();
+				if (aimed is object && aimed == null)
+					return;
+			}
+			Assert.Fail("no " + inFruit + " caught");
+		}
+
 		[Fact]
 		public void SmoothieMachineFiveCaughtFruitsOfTheFlavourMakeTheEmoteAWrongOneTakesALayer()
 		{
@@ -135,24 +156,20 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(1.5f, game.smoothieCup.transform.position.x, 3);
 			Input.SetMouse(new Vector3(1800f, 300f, 0f), 0, false);
 
-			// The machine drops fruits; those that fall into the cup (the engine reports them): two
-			// grapes fill two layers, an orange spills one, then four grapes fill the cup.
+			// The machine drops fruits; the player holds the cup under those it wants and away from
+			// the others (the engine reports what falls into it): two grapes fill two layers, an
+			// orange spills one, then four grapes fill the cup.
 			Transform layers = game.smoothieCup.transform.Find("Smoothie");
-			Func<string, GameObject> falling = name =>
-			{
-				GameObject fruit = null;
-				Assert.True(Player.RunUntil(() => (fruit = GameObject.Find(name + "(Clone)")) != null, 600));
-				return fruit;
-			};
 			foreach (string fruit in new[] { "SM_Grape", "SM_Grape", "SM_Orange" })
-				Meet(game.smoothieCup, falling(fruit));
+				CatchWithTheCup(game, fruit);
 			Assert.True(layers.Find("Smoothie_01").gameObject.activeSelf);
 			Assert.False(layers.Find("Smoothie_02").gameObject.activeSelf);
 			for (int i = 0; i < 3; i++)
-				Meet(game.smoothieCup, falling("SM_Grape"));
+				CatchWithTheCup(game, "SM_Grape");
 			Assert.False(game._gameFinished);
-			Meet(game.smoothieCup, falling("SM_Grape"));
+			CatchWithTheCup(game, "SM_Grape");
 			Assert.True(game._gameFinished);
+			Input.SetMouse(Vector3.zero, 0, false);
 
 			// The reward: grape's persistent emote, kept for the next world visit; then the game
 			// goes back to the world.
@@ -175,40 +192,41 @@ namespace Game.Tests.MiniGames
 			SortingReceptacle incinerator = bin(SortingItemType.Generic_1);
 			int gems = UserInfo.Me.Gems;
 
-			// The item on the belt is picked up with the mouse, carried into a bin (the engine
-			// reports it) and let go.
-			Func<SortingItem> next = () =>
+			// The item on top of the belt's pile is picked up with the mouse, dragged over the bins
+			// and down into the one the player chooses for it (the engine reports it), then let go.
+			Func<Func<SortingItem, SortingReceptacle>, SortingItem> sort = choose =>
 			{
-				SortingItem item = null;
-				Assert.True(Player.RunUntil(() => (item = game.sortingItemParent.GetComponentsInChildren<SortingItem>().FirstOrDefault()) != null, 400));
-				return item;
-			};
-			Action<SortingItem, SortingReceptacle> sort = (item, into) =>
-			{
-				Vector3 at = Screen(game.gameCamera, item.transform.position);
+				SortingItem onBelt = null;
+				Assert.True(Player.RunUntil(() => (onBelt = game.sortingItemParent.GetComponentsInChildren<SortingItem>().FirstOrDefault()) != null, 400));
+				Vector3 at = Screen(game.gameCamera, onBelt.transform.position);
 				Input.SetMouse(at, 0, true);
 				Player.Step();
-				Assert.True(item.pickedUp);
-				Meet(item.gameObject, into.gameObject);
+				SortingItem item = game.sortingItemParent.GetComponentsInChildren<SortingItem>().Single(i => i.pickedUp);
+				SortingReceptacle into = choose(item);
+				// The finger moves on the held items' plane (z -4): above the bin, then into it.
+				foreach (float y in new[] { 0f, into.transform.position.y })
+				{
+					Vector3 to = new Vector3(into.transform.position.x, y, -4f);
+					at = Screen(game.gameCamera, to);
+					Input.SetMouse(at, 0, true);
+					Player.RunUntil(() => !item.gameObject.activeSelf || Vector2.Distance(item.transform.position, to) < 0.3f, 300);
+				}
 				Input.SetMouse(at, 0, false);
 				Player.Step();
 				Assert.False(item.gameObject.activeSelf);
+				return item;
 			};
 			Func<SortingItem, SortingReceptacle> rightBin = item => item.sortingType >= SortingItemType.Generic_1 ? incinerator : bin(item.sortingType);
 			Func<SortingItem, SortingReceptacle> wrongBin = item => item.sortingType == SortingItemType.A ? bin(SortingItemType.B) : bin(SortingItemType.A);
+			Func<SortingItem, bool> good = item => item.sortingType < SortingItemType.Generic_1;
 
 			// The how-to-play screen closes: the belt brings items. Wave 1: one item in a wrong
 			// bin, then five good items sorted right (phantoms go to the incinerator and count
 			// nothing): 5 matches x 1 gem + 2 hearts left x 5 gems.
 			ui.BtnClicked_HowToPlayClose();
-			sort(next(), wrongBin(next()));
-			int matches = 0;
-			while (matches < 5)
-			{
-				SortingItem item = next();
-				matches += item.sortingType < SortingItemType.Generic_1 ? 1 : 0;
-				sort(item, rightBin(item));
-			}
+			sort(wrongBin);
+			for (int matches = 0; matches < 5;)
+				matches += good(sort(rightBin)) ? 1 : 0;
 			Assert.True(Player.RunUntil(() => ui.waveResultsScreen.activeSelf, 400));
 			Assert.Equal("2", ui.heartCountLabel.text);
 			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + 15, 120));
@@ -218,12 +236,7 @@ namespace Game.Tests.MiniGames
 			ui.BtnClicked_NextWave();
 			Assert.True(Player.RunUntil(() => game.spawners[0].enabled, 400));
 			for (int misses = 0; misses < 3;)
-			{
-				SortingItem item = next();
-				bool good = item.sortingType < SortingItemType.Generic_1;
-				sort(item, good ? incinerator : rightBin(item));
-				misses += good ? 1 : 0;
-			}
+				misses += good(sort(item => good(item) ? incinerator : rightBin(item))) ? 1 : 0;
 			Assert.True(Player.RunUntil(() => ui.endGameScreen.activeSelf, 400));
 			Assert.False(game.spawners[0].enabled);
 			Assert.Equal(15f, ui.overallGemsTicker.m_max);
@@ -236,13 +249,26 @@ namespace Game.Tests.MiniGames
 
 		#region TouchPool
 
-		/// <summary>The mouse held on the creature (following it) until it is logged.</summary>
+		/// <summary>
+		/// The mouse held on the creature (following it) until it is logged; as a player does, it
+		/// goes onto the creature once no other swims beside it (another one under the finger could
+		/// be logged first), and waits on open water meanwhile.
+		/// </summary>
 		private static void HoldOn(TouchPoolGame inGame, Creature inCreature)
 		{
-			int frames = 0;
-			while (inCreature != null && frames++ < 1200)
+			bool onIt = false;
+			for (int frames = 0; inCreature != null && frames < 1800; frames++)
 			{
-				Input.SetMouse(Screen(inGame.gameCamera, inCreature.transform.position), 0, true);
+				Vector3[] others = inGame.creatureManager.GetComponentsInChildren<Creature>().Where(c => c != inCreature).Select(c => c.transform.position).ToArray();
+				Func<Vector3, float> room = at => others.Select(c => Vector3.Distance(c, at)).DefaultIfEmpty(99f).Min();
+				onIt = onIt || room(inCreature.transform.position) > 2.5f;
+				Vector3 to = inCreature.transform.position;
+				if (!onIt)
+				{
+					Vector3[] water = Enumerable.Range(0, 77).Select(i => new Vector3(i % 11 - 5f, 0f, i / 11 - 3f)).ToArray();
+					to = water.OrderByDescending(w => Mathf.Min(room(w), Vector3.Distance(w, inCreature.transform.position))).First();
+				}
+				Input.SetMouse(Screen(inGame.gameCamera, to), 0, true);
 				Player.Step();
 			}
 			Assert.True(inCreature == null);
@@ -334,22 +360,26 @@ namespace Game.Tests.MiniGames
 			Collider[] rings = { game.triggerPoints25, game.triggerPoints50, game.triggerPoints100, game.triggerPoints250center, game.triggerPoints250left, game.triggerPoints250right, game.triggerPoints300 };
 			int[] values = { 25, 50, 100, 250, 250, 250, 300 };
 
-			// Each ball: a tap stops the aim, a second one the charge, the ball is off and drops
-			// into a ring (the engine reports it). Ball 1 drops into the lit ring, which raises
-			// the multiplier (to 2) before its points count; the others into the 25 ring (or the
-			// 50 when the 25 is lit). The lit ring moves on after each ball, never staying.
+			// Each ball: a tap stops the aim when it points at the ring, a second one the charge;
+			// the ball rolls, jumps and flies into the ring (the engine reports it). Ball 1 goes
+			// into the lit ring, which raises the multiplier (to 2) before its points count; the
+			// others into the 25 ring (or the 50 when the 25 is lit). The lit ring moves on after
+			// each ball, never staying.
 			int score = 0, multiplier = 1;
 			for (int b = 0; b < game.totalBalls; b++)
 			{
 				int lit = Array.FindIndex(game.ringHiLights, r => r.activeSelf);
+				int ring = b == 0 ? lit : lit == 0 ? 1 : 0;
+				Vector3 target = rings[ring].transform.position - game.launcher.transform.position;
+				float aim = Mathf.Atan2(target.x, target.z) * Mathf.Rad2Deg;
+				Assert.True(Player.RunUntil(() => Mathf.Abs(Mathf.DeltaAngle(game.launcher.transform.localEulerAngles.y, aim)) < 1f, 600));
 				Tap(Vector3.zero);
 				Player.Step();
 				Tap(Vector3.zero);
 				Assert.Equal(SkeeBall_GameBall.EBallState.Launched, ball.ballState);
-				int ring = b == 0 ? lit : lit == 0 ? 1 : 0;
 				multiplier += ring == lit ? 1 : 0;
 				score += values[ring] * multiplier;
-				ball.SendMessage("OnTriggerEnter", rings[ring]);
+				Assert.True(Player.RunUntil(() => ui.lbl_mainHUD_score.text != (score - values[ring] * multiplier).ToString(), 900));
 				Assert.Equal(score.ToString(), ui.lbl_mainHUD_score.text);
 				Assert.Equal(multiplier.ToString(), ui.lbl_mainHUD_multiplyer.text);
 				if (b < game.totalBalls - 1)
