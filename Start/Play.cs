@@ -39,8 +39,6 @@ namespace GameStart
 	///                                   touch begins at the screen point for one frame); touch OBJECT:
 	///                                   a tap at an active object by name, as the main camera sees it
 	///   frames N                        runs N frames (1/60 s of game time each)
-	///   trigger OBJECT OTHER            the engine's physics: two active objects (by name) meet, each
-	///                                   gets OnTriggerEnter with the other's collider
 	///   drag OBJECT ONTO                the engine's event system: a drag from one active object
 	///                                   (by name) dropped on another
 	///   (an object by name: the first active one; NAME#N the N-th, from 0, such as a prefab's clones)
@@ -254,13 +252,6 @@ namespace GameStart
 						Player.Step();
 					}
 					break;
-				case "trigger":
-				{
-					GameObject one = Named(Arg(1)), other = Named(Arg(2));
-					one.SendMessage("OnTriggerEnter", other.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-					other.SendMessage("OnTriggerEnter", one.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-					break;
-				}
 				case "drag":
 				{
 					// The engine's event system: a drag from one active object (it may hand out the
