@@ -50,29 +50,21 @@ namespace GameStart
 		}
 
 		/// <summary>
-		/// The hideout's loyalty chest and gem tree (the den items the hideout's DenManager spawns):
-		/// a model shown before and after it is redeemed, and the tree's gem spawn points.
+		/// A hideout loyalty chest's or gem tree's parts (its den item model is a blank one): the model shown
+		/// before and after it is redeemed, and the tree's gem spawn points.
 		/// </summary>
-		static partial void AddHideoutItemParts(string inKey, GameObject ioModel)
+		internal static void AddHideoutItemParts(GameObject ioModel, bool inGemTree)
 		{
-			DenManager.HideoutInfo hideout = new DenManager.HideoutInfo();
-			foreach (string defId in new[] { hideout.chestDefID, hideout.gemTreeDefID })
+			List<string> parts = new List<string> { "Redeemed", "NotRedeemed" };
+			if (inGemTree)
 			{
-				DenAccessoryDef def = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(defId, true);
-				if (def != null && inKey.Contains("/" + def.bundleID.ToLowerInvariant() + "/"))
-				{
-					List<string> parts = new List<string> { "Redeemed", "NotRedeemed" };
-					if (defId == hideout.gemTreeDefID)
-					{
-						parts.AddRange(new[] { "gem_spawn", "gem_spawn", "gem_spawn" });
-					}
-					for (int i = 0; i < parts.Count; i++)
-					{
-						GameObject part = new GameObject(parts[i]);
-						part.transform.SetParent(ioModel.transform, false);
-						part.transform.localPosition = new Vector3(i - 2f, 2f, 0f);
-					}
-				}
+				parts.AddRange(new[] { "gem_spawn", "gem_spawn", "gem_spawn" });
+			}
+			for (int i = 0; i < parts.Count; i++)
+			{
+				GameObject part = new GameObject(parts[i]);
+				part.transform.SetParent(ioModel.transform, false);
+				part.transform.localPosition = new Vector3(i - 2f, 2f, 0f);
 			}
 		}
 

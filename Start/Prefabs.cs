@@ -50,8 +50,6 @@ namespace GameStart
 		static partial void AddDenShopLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddScreenLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddMiniGameLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
-		/// <summary>A den item model's parts of a hideout item (key: the bundle's asset path, lower case).</summary>
-		static partial void AddHideoutItemParts(string inKey, GameObject ioModel);
 
 		public static UnityEngine.Object Resolve(AssetBundle inBundle, string inAssetName, Type inType)
 		{
@@ -125,9 +123,7 @@ namespace GameStart
 			}
 			if (name == "model")
 			{
-				GameObject denItem = DenItemModel(inAssetName);
-				AddHideoutItemParts(key, denItem);
-				return denItem;
+				return DenItemModel(inAssetName);
 			}
 			if (key.Contains("model") || name == "world")
 			{

@@ -22,6 +22,7 @@ namespace GameStart
 				hideout.chestSpawnPoint.position = new Vector3(-3f, 0f, 3f);
 				hideout.gemTreeSpawnPoint = NewChild<Transform>(inRoot, "HideoutGemTreeSpawnPoint");
 				hideout.gemTreeSpawnPoint.position = new Vector3(3f, 0f, 3f);
+				NewChild<HideoutItemModelParts>(inRoot, "HideoutItemModelParts");
 				foreach (PackAlpha alpha in Enum.GetValues(typeof(PackAlpha)))
 				{
 					if (alpha != PackAlpha.ANY)
@@ -47,6 +48,25 @@ namespace GameStart
 			sound.AddComponent<AudioSource>().playOnAwake = false;
 			viewer.avatarSpawnSound = sound.AddComponent<CoreAudioSource>();
 			viewerObject.SetActive(true);
+		}
+	}
+
+	/// <summary>
+	/// The hideout's part of the engine's prefabs: the chest and gem tree the hideout spawns load a
+	/// den item's blank model (from a bundle that names no item), so each gets its parts once it is
+	/// spawned.
+	/// </summary>
+	public class HideoutItemModelParts : MonoBehaviour
+	{
+		void Update()
+		{
+			foreach (HideoutItem item in FindObjectsOfType<HideoutItem>())
+			{
+				if (item.transform.Find("NotRedeemed") == null)
+				{
+					Prefabs.AddHideoutItemParts(item.gameObject, item is HideoutGemTree);
+				}
+			}
 		}
 	}
 }

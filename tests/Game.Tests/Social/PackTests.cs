@@ -171,6 +171,8 @@ namespace Game.Tests.Social
             // hj: the pack's hideout; the server tells its loyalty chest is ready (#pla)
             RoomManager.instance.LoadHideoutLevel();
             Assert.True(_world.Wait(() => RoomManager.instance.CurrentLevelID == "45959" && !CoreLoadingManager.IsLoading && _packs.packLootAvailable));
+            // The hideout spawns the chest and gem tree, which set themselves up to be touched.
+            Assert.True(_world.Wait(() => Object.FindObjectsOfType<HideoutItem>().Count(i => i.GetComponent<Touchable>() != null) == 2));
             int gems = UserInfo.Me.Gems;
             _packs.RedeemLootChest();
             Assert.True(_world.Wait(() => UserInfo.Me.Gems > gems));
