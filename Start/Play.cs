@@ -468,7 +468,7 @@ namespace GameStart
 			if (inValue is IEnumerable)
 			{
 				List<string> items = ((IEnumerable)inValue).Cast<object>().Select(Show).ToList();
-				return "[" + items.Count + "] " + string.Join(", ", items.Take(30));
+				return "[" + items.Count + "] " + string.Join(", ", items.Take(64));
 			}
 			if (inValue is UILabel)
 			{

@@ -276,7 +276,8 @@ namespace GameStart
 		/// <summary>
 		/// MatchingCube: the camera 10 in front of the cube holder (the 4 x 4 x 4 cube is dealt
 		/// around it), the input on it; the cube prefab (a unit box on the touch layer that the taps
-		/// cast at, its icon, the two outlines) and the explosion; the avatars' places either side.
+		/// cast at, its icon, the two outlines) and the explosion; the avatars' places either side;
+		/// the end popup with its counters.
 		/// </summary>
 		private static void FillMatchingCube(GameObject inRoot, MatchingCubeGameManager inGame)
 		{
@@ -297,6 +298,11 @@ namespace GameStart
 			inGame._avatarPos2 = NewChild(inRoot, "AvatarPos2");
 			inGame._avatarPos2.transform.localPosition = new Vector3(5f, -2f, 0f);
 			FillScene(inGame, inRoot);
+			// the end popup: its labels, the gem and match counts ticking up
+			MatchingCubeEndGamePopUp end = inGame.uiManager.groupEndGamePopup.AddComponent<MatchingCubeEndGamePopUp>();
+			FillScene(end, end.gameObject, 1);
+			end.labelNumGems.gameObject.AddComponent<UI_Tick>();
+			end.labelNumMatches.gameObject.AddComponent<UI_Tick>();
 		}
 
 		#endregion

@@ -175,6 +175,8 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("17", game.uiManager.labelPlayer2Matches.text);
 			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
 			Assert.Equal(new[] { 25 }, GemsSent());
+			// its end popup comes up
+			Assert.True(Player.RunUntil(() => game.uiManager.groupEndGamePopup.activeSelf, 600));
 		}
 
 		#endregion
