@@ -39,10 +39,9 @@ namespace GameStart
 	///                                   touch begins at the screen point for one frame); touch OBJECT:
 	///                                   a tap at an active object by name, as the main camera sees it
 	///   frames N                        runs N frames (1/60 s of game time each)
-	///   trigger OBJECT OTHER            the engine's physics: two active objects (by name) meet, each
-	///                                   gets OnTriggerEnter with the other's collider
 	///   drag OBJECT ONTO                the engine's event system: a drag from one active object
 	///                                   (by name) dropped on another
+	///   (an object by name: the first active one; NAME#N the N-th, from 0, such as a prefab's clones)
 	///   other login                     (--online) the second player, Program.FRIEND_USER, logs in on a
 	///                                   socket client of its own (as another player's game) and joins
 	///                                   the player's room
@@ -112,6 +111,10 @@ namespace GameStart
 					if (info == null)
 					{
 						throw new ArgumentException("no method " + method + " on " + type.Name + " taking " + args.Count + " arguments");
+					}
+					if (!info.IsStatic && target is Type)
+					{
+						throw new ArgumentException("no open " + type.Name);
 					}
 					ParameterInfo[] parameters = info.GetParameters();
 					object[] values = parameters.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
@@ -249,13 +252,6 @@ namespace GameStart
 						Player.Step();
 					}
 					break;
-				case "trigger":
-				{
-					GameObject one = Named(Arg(1)), other = Named(Arg(2));
-					one.SendMessage("OnTriggerEnter", other.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-					other.SendMessage("OnTriggerEnter", one.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-					break;
-				}
 				case "drag":
 				{
 					// The engine's event system: a drag from one active object (it may hand out the
@@ -288,9 +284,13 @@ namespace GameStart
 			}
 		}
 
+		/// <summary>The active object of that name; NAME#N: the N-th of them (from 0, in the order they were made), such as a prefab's clones.</summary>
 		private static GameObject Named(string inName)
 		{
-			GameObject found = GameObject.Find(inName);
+			int hash = inName.LastIndexOf('#');
+			GameObject found = hash > 0
+				? UnityEngine.Object.FindObjectsOfType<GameObject>().Where(go => go.name == inName.Substring(0, hash)).ElementAtOrDefault(int.Parse(inName.Substring(hash + 1)))
+				: GameObject.Find(inName);
 			if (found == null)
 			{
 				throw new ArgumentException("no active object " + inName);

@@ -5,17 +5,21 @@ using MiniGames;
 using MiniGames.UI;
 using MiniGames.ArtStudio;
 using MiniGames.BestGuess;
+using MiniGames.Breakout;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
+using MiniGames.Cookoff;
 using MiniGames.CottonCandy;
 using MiniGames.DogJump;
+using MiniGames.HiddenImage;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// Rounds of the games ArtStudio to DogJump as the program plays them: launched with
+	/// Rounds of the games ArtStudio to DogJump and HiddenImage as the program plays them: launched with
 	/// SharedUtils.LoadMiniGame (a games list tile's call), the level made by the start's scene
 	/// loader, the game fed the input it reads, to its result and back to the world.
 	/// </summary>
@@ -133,6 +137,41 @@ namespace Game.Tests.MiniGames
 		}
 
 		[Fact]
+		public void BreakoutBallFallingPastThePaddleCostsALifeAndClearingTheBlocksWinsScoreOver50Gems()
+		{
+			BreakoutGameManager game = FromStart<BreakoutGameManager>("90105");
+			BreakoutUIManager ui = game.uiManager;
+
+			// The title's play, then level 1 (a red block in the middle, a yellow one at the right
+			// edge); its how-to-play, then 3, 2, 1, go: the ball goes up from the paddle.
+			Player.RunSeconds(1f);
+			ui.BtnClicked_playGame();
+			ui.TitleScreenExit_tweenCompete();
+			UnityEngine.Object.FindObjectOfType<BreakoutUILevelSelectButton>().BtnClicked_LevelSelected();
+			Player.RunSeconds(0.5f);
+			ui.BtnClicked_titleScreenInfoClose();
+			Player.RunSeconds(4.5f);
+
+			// The paddle kept at the right edge: the ball breaks the red block (200) and falls past
+			// it, a life is lost; the next ball goes up from there into the yellow one, the first
+			// block of that life (200): only blocks are gone, the level is won.
+			Input.SetAxis("Horizontal", 1f);
+			Player.RunSeconds(15f);
+			Input.SetAxis("Horizontal", 0f);
+			Assert.Equal(2, game.Lives);
+			Assert.Equal(BreakoutGameManager.EgameState.levelOver, game.gameState);
+			Assert.True(ui.pop_levelResultsWin.activeSelf);
+			Assert.Equal("400", ui.lbl_score.text);
+			Assert.Equal(8, GemsEarned());
+			Assert.Equal(1, game.LevelsUnlocked);
+
+			// The close button, exit: back to the town.
+			ui.BtnClicked_CloseGame();
+			ui.BtnClicked_QuitConfirmationExit();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
+		}
+
+		[Fact]
 		public void CarnivalDartsPaidPlayEndsWhenTheDartsAreGoneAndPaysScoreOver200()
 		{
 			CarnivalDartsGameManager game = FromStart<CarnivalDartsGameManager>("90106");
@@ -234,6 +273,64 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
 
+		/// <summary>The engine's event system: a drag from one object (it may hand out the object dragged) dropped on another.</summary>
+		private static void Drag(GameObject inFrom, GameObject inOnto)
+		{
+			PointerEventData drag = new PointerEventData(EventSystem.current) { pointerDrag = inFrom };
+			ExecuteEvents.Execute(inFrom, drag, ExecuteEvents.beginDragHandler);
+			ExecuteEvents.Execute(drag.pointerDrag, drag, ExecuteEvents.dragHandler);
+			ExecuteEvents.Execute(inOnto, drag, ExecuteEvents.dropHandler);
+			ExecuteEvents.Execute(drag.pointerDrag, drag, ExecuteEvents.endDragHandler);
+		}
+
+		[Fact]
+		public void CookoffOrdersServedEarlyTipTenLateFiveAndThreeQuartersOfTheTipsMakeTwoStars()
+		{
+			CookoffGameManager game = FromStart<CookoffGameManager>("90108");
+			CookoffUIManager ui = game.UIManager;
+
+			// The juice hut, its first stage: its how-to-play, then its goal (two customers, 10
+			// gems each at most); play starts it and the two walk up to the counter.
+			ui.btnClicked_levelSelect_melvillesHut();
+			Player.RunSeconds(0.5f);
+			ui.btnClicked_stageSelect_selectStage(UnityEngine.Object.FindObjectOfType<CookoffUIStageSelectButton>());
+			Player.RunSeconds(0.5f);
+			ui.btnClicked_howToPlay_close();
+			Assert.Equal("20", ui.lbl_yourGoal_gemCount.text);
+			ui.btnClicked_yourGoalPop_play();
+			CookoffCustomer[] customers = null;
+			Assert.True(Player.RunUntil(() => (customers = UnityEngine.Object.FindObjectsOfType<CookoffCustomer>()).Length == 2 && customers.All(c => c.enabled), 120));
+			CookoffCustomer first = customers.Single(c => c.transform.position.x < 0.5f);
+			CookoffCustomer second = customers.Single(c => c != first);
+			GameObject barsA = GameObject.Find("CandyBarAShelf"), barsB = GameObject.Find("CandyBarBShelf");
+
+			// The first wants candy bar A: a B is refused; an A at once tips 10; the second gets
+			// its B after 7 of its 10 s: 5.
+			Drag(barsB, first.gameObject);
+			Player.Run(2);
+			Assert.True(first.enabled);
+			Drag(barsA, first.gameObject);
+			Player.RunSeconds(7f);
+			Drag(barsB, second.gameObject);
+			Player.RunSeconds(2f);
+			CookoffTip[] tips = UnityEngine.Object.FindObjectsOfType<CookoffTip>();
+			Assert.Equal(new[] { 5, 10 }, tips.Select(t => t.TipAmount).OrderBy(t => t).ToArray());
+			foreach (CookoffTip tip in tips)
+				ExecuteEvents.Execute(tip.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+
+			// Both have left: 15 of the 20 possible is 75 %, two stars; the tips are paid as gems.
+			Player.RunSeconds(6f);
+			Assert.Equal(2, game._rankCache["40108"]);
+			Assert.Equal("15", ui.lbl_levelComplete_gemsThisRound.text);
+			Assert.Equal(15, GemsEarned());
+
+			// The results' menu, the close button, yes: back to the town.
+			ui.btnClicked_levelComplete_toMenu();
+			ui.BtnClicked_TryClose();
+			ui.BtnClicked_QuitGameConfirmation_Yes();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
+		}
+
 		/// <summary>A click on the scene (off the UI), then the engine's OnMouseDown on the object clicked.</summary>
 		private static void Click(Component inObject)
 		{
@@ -295,6 +392,66 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(new Vector3(20f, -0.7f, 0f), dog.position);
 
 			QuitToTheWorld();
+		}
+
+		/// <summary>The mouse pressed and let go on a thing of the picture, where the game's camera sees it.</summary>
+		private static void ClickOn(HiddenImageGameManager inGame, Component inThing)
+		{
+			Vector3 point = inGame.gameCamera.WorldToScreenPoint(inThing.transform.position);
+			Input.SetMouse(point, 0, true);
+			Player.Run(2);
+			Input.SetMouse(point, 0, false);
+			// The touch ends, the input handler casts its ray, the game takes the thing hit.
+			Player.Run(3);
+		}
+
+		[Fact]
+		public void HiddenImageRoundPaysFiveAFindTwoWhenHintedAndABonusForEachHintLeft()
+		{
+			HiddenImageGameManager game = FromStart<HiddenImageGameManager>("90115");
+			HiddenImageUIManager ui = game.uiManager;
+
+			// The title's play, the first level's play; its how-to-play closed, the round's goal,
+			// 3, 2, 1, go: two things to find.
+			ui.BtnClicked_playGame();
+			ui.BtnClicked_playLevel();
+			Player.RunSeconds(0.5f);
+			ui.BtnClicked_titleScreenInfoClose();
+			Assert.True(Player.RunUntil(() => game.gameState == HiddenImageGameManager.EgameState.gameRunning, 1200));
+			Assert.Equal("Find 2 things", ui.lbl_roundBeginDescription.text);
+			HiddenImageSelectableObject first = game.levelManager.HiddenHISOs[0], second = game.levelManager.HiddenHISOs[1];
+			Assert.Equal(first.displayName, ui.lbl_objective.text);
+
+			// Another thing of the picture clicked: its name shows as a wrong click, no gems.
+			HiddenImageSelectableObject other = UnityEngine.Object.FindObjectsOfType<HiddenImageSelectableObject>()
+				.First(o => o.GetComponent<MeshCollider>() != null && !game.levelManager.HiddenHISOs.Contains(o));
+			ClickOn(game, other);
+			Assert.True(ui.obj_WrongClick.activeSelf);
+			Assert.Equal(other.displayName, ui.lbl_WrongClick.text);
+			Player.RunSeconds(1.5f);
+
+			// A hint shows the first: found with it, it pays 2 gems; the next is asked for
+			// (Clicks wait a second after the hint button.)
+			game.BtnClicked_ShowHint();
+			Player.RunSeconds(1.2f);
+			ClickOn(game, first);
+			Assert.Equal("2", ui.lbl_gems.text);
+			Assert.True(Player.RunUntil(() => ui.lbl_objective.text == second.displayName, 600));
+
+			// The second found unaided (5 gems): the round is over and pays 2 + 5 plus 5 for each
+			// of the 2 hints left = 17 gems; the next round is the level's second.
+			ClickOn(game, second);
+			Assert.Equal(HiddenImageGameManager.EgameState.roundOver, game.gameState);
+			Assert.True(ui.pop_roundComplete.activeSelf);
+			Assert.Equal(17, GemsEarned());
+			Assert.Equal(1, game.gameMode);
+
+			// The results' menu button, the close button, exit: back to the town.
+			ui.BtnClicked_gotoMenuScreen();
+			Assert.True(Player.RunUntil(() => game.gameState == HiddenImageGameManager.EgameState.levelSelect, 600));
+			ui.BtnClicked_CloseGame();
+			ui.BtnClicked_QuitConfirmationExit();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
 	}
 }
