@@ -96,3 +96,77 @@ namespace Game.Tests.DenShop
         }
     }
 }
+
+namespace Game.Tests.DenShop
+{
+    using Game.Tests.Screens;
+
+    /// <summary>
+    /// The home editor's tabs from the start (offline): a den room bought in the switch tab's den
+    /// store and chosen from its list; a song bought in the music tab's store and played.
+    /// </summary>
+    public class DenTabsTests : IDisposable
+    {
+        public DenTabsTests()
+        {
+            ScreenWorld.Boot();
+            DenShopWorld.CloseTheLoginWindows();
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
+            UI_HUD.instance.BtnClicked_Mode_Customize();
+            // Open, with its furniture list built.
+            Assert.True(DenShopWorld.Wait(() => UI_DenCustomize.instance != null && UI_DenCustomize.instance.IsOpen && UI_DenCustomize.instance.pageSystemInfo.initialized, 600));
+        }
+
+        public void Dispose() { ScreenWorld.Leave(); }
+
+        /// <summary>Buys the store's first item with its popup's buy button, then closes the store.</summary>
+        static void BuyTheFirstItem(Func<bool> inBought)
+        {
+            UI_ShopItem item = null;
+            Assert.True(DenShopWorld.Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen && (item = UnityEngine.Object.FindObjectOfType<UI_ShopItem>()) != null, 600));
+            item.BtnClicked_Item();
+            Assert.True(DenShopWorld.Wait(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
+            UI_Popup_StoreItem.instance.BtnClicked_Buy();
+            Assert.True(DenShopWorld.Wait(inBought));
+            UI_Shop.instance.Close();
+        }
+
+        [Fact]
+        public void BuyADenRoomInTheSwitchTabAndMoveIntoIt()
+        {
+            UI_DenCustomize.instance.BtnClicked_MenuSwitchDen();
+            UI_Window_DenSelection rooms = ScreenWorld.WaitOpen<UI_Window_DenSelection>("UI_Window_DenSelection");
+            Assert.True(DenShopWorld.Wait(() => rooms.pageSystemInfo.initialized, 600));
+            rooms.BtnClicked_VisitDenStore();
+            BuyTheFirstItem(() => UserInfo.Me.User.denRooms.Count == 1);
+
+            UI_Btn_DenSelectItem room = null;
+            Assert.True(DenShopWorld.Wait(() => (room = UnityEngine.Object.FindObjectOfType<UI_Btn_DenSelectItem>()) != null, 600));
+            room.BtnClicked_DenSelectedItem();
+
+            string level = UserInfo.Me.User.denRooms[0].def is DenDef den ? den.levelRef : null;
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelID == level && !CoreLoadingManager.IsLoading, 3000));
+        }
+
+        [Fact]
+        public void BuyASongInTheMusicTabAndPlayIt()
+        {
+            UI_DenCustomize.instance.BtnClicked_MenuDenMusic();
+            UI_Window_DenMusic music = ScreenWorld.WaitOpen<UI_Window_DenMusic>("UI_Window_DenMusic");
+            Assert.True(DenShopWorld.Wait(() => music.pageSystemInfo.initialized, 600));
+            music.BtnClicked_BuyMusic();
+            BuyTheFirstItem(() => UserInfo.Me.User.denAudio.Count == 1);
+
+            UI_DenMusicItem song = null;
+            Assert.True(DenShopWorld.Wait(() => (song = UnityEngine.Object.FindObjectsOfType<UI_DenMusicItem>().FirstOrDefault(i => i.denAudioInfo != null)) != null, 600));
+            DenAudioSwitchMessage switched = null;
+            CoreMessageManager.AddListener<DenAudioSwitchMessage>("Network.dms", m => switched = m);
+            song.OnMusicClicked();
+
+            Assert.True(DenShopWorld.Wait(() => switched != null));
+            Assert.Equal(song.denAudioDef.defID, switched.AudioDefID);
+            Assert.Equal(song.denAudioDef, SingletonManagerBase<DenItemManager>.instance.denAudio);
+        }
+    }
+}

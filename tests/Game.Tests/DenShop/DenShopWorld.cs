@@ -63,6 +63,28 @@ namespace Game.Tests.DenShop
             return adopted.PetInfo;
         }
 
+        /// <summary>
+        /// Closes, as the player does, the windows the login queues in the hub (the journal, the daily
+        /// spin and gifts), each of which closes the windows open before it: until none has come for two seconds.
+        /// </summary>
+        public static void CloseTheLoginWindows()
+        {
+            string[] ids = { "UI_Window_JamaaJournal", "UI_Window_DailySpin", "UI_Window_DailyGifts" };
+            int quiet = 0;
+            for (int frame = 0; frame < 1800 && quiet < 120; frame++)
+            {
+                FENSANOR.NGUI.AJPWWindow open = null;
+                foreach (string id in ids)
+                {
+                    FENSANOR.NGUI.AJPWWindow window = AJPWWindowManager.GetWindow(id);
+                    if (window != null && window.IsOpen) open = window;
+                }
+                quiet = open == null ? quiet + 1 : 0;
+                if (open != null) open.Close();
+                Player.Step();
+            }
+        }
+
         public static bool Wait(Func<bool> inCondition, int inFrames = 120)
         {
             return Player.RunUntil(inCondition, inFrames);

@@ -61,3 +61,46 @@ namespace Game.Tests.DenShop
         }
     }
 }
+
+namespace Game.Tests.DenShop
+{
+    using Game.Tests.Screens;
+
+    /// <summary>
+    /// Pets from the start (offline): the home editor's pets tab opens the pet shop, whose steps (the
+    /// pet, its look, its name) end in the adoption; the pet and its price reach the player.
+    /// </summary>
+    public class PetShopTests : IDisposable
+    {
+        public PetShopTests()
+        {
+            ScreenWorld.Boot();
+            DenShopWorld.CloseTheLoginWindows();
+        }
+
+        public void Dispose() { ScreenWorld.Leave(); }
+
+        [Fact]
+        public void AdoptAPetFromTheDensPetsTab()
+        {
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
+            int gems = UserInfo.Me.Gems;
+            UI_HUD.instance.BtnClicked_Mode_Customize();
+            Assert.True(DenShopWorld.Wait(() => UI_DenCustomize.instance != null && UI_DenCustomize.instance.IsOpen, 600));
+            UI_DenCustomize.instance.BtnClicked_MenuDenPets();
+            ScreenWorld.WaitOpen<UI_Window_DenPets>("UI_Window_DenPets").BtnClicked_BuyPet();
+
+            UI_Window_PetShop shop = ScreenWorld.WaitOpen<UI_Window_PetShop>("UI_Window_PetShop");
+            Assert.True(DenShopWorld.Wait(() => shop.spawnedPetInfo != null, 600));
+            string adopted = shop.spawnedPetInfo.defID;
+            shop.BtnClicked_Next();
+            ScreenWorld.WaitOpen<UI_Window_PetShop_Customize>("UI_Window_PetShop_Customize").BtnClicked_Next();
+            ScreenWorld.WaitOpen<UI_Window_PetShop_CreateName>("UI_Window_PetShop_CreateName").BtnClicked_Purchase();
+
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.Pets.Count == 1, 600));
+            Assert.Equal(adopted, UserInfo.Me.User.Pets[0].defID);
+            Assert.Equal(gems - PetChartData.GetDefWithDefID(adopted).cost, UserInfo.Me.Gems);
+        }
+    }
+}
