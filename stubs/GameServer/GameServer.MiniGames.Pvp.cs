@@ -1,6 +1,6 @@
 // Stand-in for the game's server (PVP part), not the server itself: two players' games. An invite
 // ("mp" game 0 name) goes to the named player online ("mp" game 0 inviter, name status), or ends at
-// once ("mp" game 1) when nobody can take it; a "1" from either side (the inviter's cancel, the
+// once ("mp" game 1) when nobody can take it or the game is not in the minigame chart; a "1" from either side (the inviter's cancel, the
 // invitee's decline) ends it for the other. The invitee's accept ("mp" game 0), or another player
 // joining a hosted game ("mcp" game 0 host), starts the game for both: the game's level as a room
 // ("rj"), a gem serial ("mg") and the start ("ms" game, the inviter's seat 0, both user ids, then
@@ -18,7 +18,7 @@ namespace GameServerStandIn
 {
     public partial class GameServer
     {
-        class PvpGame
+        partial class PvpGame
         {
             public string GameId;
             public Session Inviter, Invitee;
@@ -34,6 +34,9 @@ namespace GameServerStandIn
         }
 
         readonly List<PvpGame> _pvpGames = new List<PvpGame>();
+        // a game group's own rules (one partial file and one hook pair a group: Pvp<Start|Message><Group>)
+        partial void PvpMessageMtoP(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
+        partial void PvpStartMtoP(PvpGame inGame, ref string[] ioStart);
         Dictionary<string, string> _miniGameLevels;
 
         void HandlePvp(Session s, string inCmd, string[] p, ref bool ioHandled)
@@ -53,7 +56,7 @@ namespace GameServerStandIn
             {
                 ioHandled = true;
                 Session other = FindPvpPlayer(p[2]);
-                if (invite != null || other == null || other == s || _pvpGames.Any(g => !g.Started && (g.Inviter == other || g.Invitee == other)))
+                if (invite != null || other == null || other == s || MiniGameLevel(gameId) == null || _pvpGames.Any(g => !g.Started && (g.Inviter == other || g.Invitee == other)))
                 {
                     s.Send(Answer("mp", gameId, "1"));
                     return;
@@ -72,7 +75,7 @@ namespace GameServerStandIn
             {
                 ioHandled = true;
                 Session host = FindPvpPlayer(p[2]);
-                if (invite != null || host == null || host == s || _pvpGames.Any(g => !g.Started && (g.Inviter == host || g.Invitee == host)))
+                if (invite != null || host == null || host == s || MiniGameLevel(gameId) == null || _pvpGames.Any(g => !g.Started && (g.Inviter == host || g.Invitee == host)))
                 {
                     s.Send(Answer("mp", gameId, "1"));
                     return;
@@ -86,7 +89,9 @@ namespace GameServerStandIn
                 ioHandled = true;
                 lock (game)
                 {
-                    if (!(game.GameId == FOUR_GEM_GAME_ID && FourGem(game, s, p)))
+                    bool handled = game.GameId == FOUR_GEM_GAME_ID && FourGem(game, s, p);
+                    PvpMessageMtoP(game, s, p, ref handled);
+                    if (!handled)
                         PvpMessage(game, s, p);
                 }
             }
@@ -224,7 +229,8 @@ namespace GameServerStandIn
             return a != null ? Online(a) : null;
         }
 
-        void StartPvp(PvpGame inGame)
+        /// <summary>The level of a game in the minigame chart, or null for a game that is not there.</summary>
+        string MiniGameLevel(string inGameId)
         {
             if (_miniGameLevels == null)
             {
@@ -234,7 +240,13 @@ namespace GameServerStandIn
                         if (row.ContainsKey("LevelRef")) _miniGameLevels[row["DefID"]] = row["LevelRef"];
             }
             string level;
-            if (!_miniGameLevels.TryGetValue(inGame.GameId, out level) || !_levelIds.Contains(level))
+            return _miniGameLevels.TryGetValue(inGameId, out level) && _levelIds.Contains(level) ? level : null;
+        }
+
+        void StartPvp(PvpGame inGame)
+        {
+            string level = MiniGameLevel(inGame.GameId);
+            if (level == null)
             {
                 _pvpGames.Remove(inGame);
                 inGame.Inviter.Send(Answer("mp", inGame.GameId, "1"));
@@ -247,6 +259,8 @@ namespace GameServerStandIn
             Session[] seats = { inGame.Inviter, inGame.Invitee };
             string[] start = { inGame.GameId, "0", seats[0].SfsId.ToString(), seats[1].SfsId.ToString(),
                 PvpAvatar(seats[0]), seats[0].Account.Name, PvpAvatar(seats[1]), seats[1].Account.Name };
+            PvpStartFtoL(inGame, ref start);
+            PvpStartMtoP(inGame, ref start);
             foreach (Session o in seats)
             {
                 // out of the world room, into the game's
@@ -257,6 +271,9 @@ namespace GameServerStandIn
                 o.Send(Answer("ms", start));
             }
         }
+
+        /// <summary>A game's own start (each part's file), in place of the plain one.</summary>
+        partial void PvpStartFtoL(PvpGame inGame, ref string[] ioStart);
 
         static string PvpAvatar(Session s)
         {

@@ -1,7 +1,11 @@
+using System;
 using MiniGames;
+using MiniGames.MadLibs;
 using MiniGames.Marbles;
 using MiniGames.Match3;
+using MiniGames.MatchingCube;
 using MiniGames.MazeRunner;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.MiniGames.Games3Scene;
@@ -13,8 +17,85 @@ namespace Game.Tests.MiniGames
 	/// game's handlers, the player's input to the game's own input methods, and the rule that
 	/// decides the result is checked with the gems sent.
 	/// </summary>
-	public class Games3RoundTests
+	public class Games3RoundTests : IDisposable
 	{
+		public void Dispose()
+		{
+			Game.Tests.Screens.ScreenWorld.Leave();
+			Input.SetAxis("Horizontal", 0f);
+			Input.SetAxis("Vertical", 0f);
+		}
+
+		/// <summary>Holds the keyboard axes until the condition holds (the avatar walks).</summary>
+		private static void Walk(float inHorizontal, float inVertical, Func<bool> inUntil)
+		{
+			Input.SetAxis("Horizontal", inHorizontal);
+			Input.SetAxis("Vertical", inVertical);
+			Assert.True(Player.RunUntil(inUntil, 600));
+			Input.SetAxis("Horizontal", 0f);
+			Input.SetAxis("Vertical", 0f);
+		}
+
+		#region MadLibs
+
+		/// <summary>The program as the start runs it, offline in the hub, launches the game from the games list's call.</summary>
+		private static T Launched<T>(string inMiniGameID) where T : MiniGameBase
+		{
+			Game.Tests.Screens.ScreenWorld.Boot();
+			// The hub's first popups closed, as the player does.
+			for (int i = 0; i < 5; i++)
+			{
+				Player.RunSeconds(1f);
+				foreach (FENSANOR.NGUI.AJPWWindow window in UnityEngine.Object.FindObjectsOfType<FENSANOR.NGUI.AJPWWindow>())
+				{
+					if (window.IsOpen && !(window is UI_HUD))
+						window.Close();
+				}
+			}
+			SharedUtils.LoadMiniGame(inMiniGameID);
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !CoreLoadingManager.IsLoading, 3000));
+			return (T)MiniGameBase.baseInstance;
+		}
+
+		[Fact]
+		public void MadLibsTheScenesServerCountsTheVoteOfTheQuadrantTheAvatarStandsInPaysItAndTellsTheStory()
+		{
+			MadLibsGameManager game = Launched<MadLibsGameManager>("90121");
+			int gems = UserInfo.Me.Gems;
+			Assert.True(Player.RunUntil(() => Avatar_Local.instance != null, 300));
+			Transform avatar = Avatar_Local.instance.transform;
+
+			// The scene's server offers the first slot's words (an animal), 15 s to vote: the
+			// avatar walks into the back-left quadrant (choice 2), whose word wins and pays 50.
+			Assert.False(game.WaitingForFirstRound);
+			int chosen = -1;
+			game.OnChosenWordProvided += i => chosen = i;
+			Walk(-1f, -1f, () => avatar.position.x < -1f && avatar.position.z < -1f);
+			Assert.Equal(2, game.ChoiceDetector.CurrentChoiceIndex);
+			Assert.True(Player.RunUntil(() => chosen >= 0, 1200));
+			Assert.Equal(2, chosen);
+			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + 50, 300));
+
+			// The second slot (a food): the avatar walks to the front-right quadrant (1); the
+			// story comes with both chosen words.
+			string story = null;
+			game.OnCompletedStoryProvided += (title, text) => story = title + "|" + text;
+			Assert.True(Player.RunUntil(() => game.RoundTimer > 10, 600));
+			chosen = -1;
+			Walk(1f, 1f, () => avatar.position.x > 1f && avatar.position.z > 1f);
+			Assert.True(Player.RunUntil(() => story != null, 1800));
+			Assert.Equal(1, chosen);
+			Assert.StartsWith("The Picnic|A hungry ", story);
+			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + 100, 300));
+
+			// The close button asks first; confirmed, the player is back in the hub.
+			game.GetComponentInChildren<MadLibsUIManager>(true).BtnClicked_TryClose();
+			game.GetComponentInChildren<global::MiniGames.UI.MGUICancelConfirmGroup>(true).BtnClicked_Confirm();
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 3000));
+		}
+
+		#endregion
+
 		#region Marbles
 
 		[Theory]
@@ -35,6 +116,65 @@ namespace Game.Tests.MiniGames
 			Player.Step();
 			Assert.Equal(inResult, game.winCondition);
 			Assert.Equal(new[] { inGems }, GemsSent());
+		}
+
+		#endregion
+
+		#region MatchingCube
+
+		private static MatchingCubeGameManager CubeGame()
+		{
+			MatchingCubeGameManager game = Level<MatchingCubeGameManager>("MG_MatchingCube");
+			game.MiniGameInit();
+			return game;
+		}
+
+		[Fact]
+		public void MatchingCubeSeedGivesTheSame32PairsOnBothSides()
+		{
+			MatchingCubeGameManager game = CubeGame();
+			ServerSays("round", "1234");
+			int[] idsA = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
+			game = CubeGame();
+			ServerSays("round", "1234");
+			int[] idsB = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
+			Assert.Equal(64, idsA.Length);
+			Assert.Equal(idsA, idsB);
+			Assert.All(Enumerable.Range(0, 32), t => Assert.Equal(2, idsA.Count(id => id == t)));
+
+			// A pair is removed once; asking again finds nothing.
+			Assert.Equal(1, game.cubeHolder.removeMatch(7));
+			Player.Step();
+			Assert.Equal(0, game.cubeHolder.removeMatch(7));
+		}
+
+		[Fact]
+		public void MatchingCubeMostPairsWinsWhenAll32AreFound()
+		{
+			MatchingCubeGameManager game = CubeGame();
+			// The server seats us as player 0 and deals the cube from its seed.
+			ServerSays("init", ME.ToString(), "me", "-1", OPPONENT.ToString(), "them", "-1");
+			ServerSays("round", "99");
+
+			// We match pairs 0..14 by tapping both cubes (a tap on another picture first only
+			// moves the selection); the opponent matches the other 17.
+			MatchingCubeCube[] cubes = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true);
+			game.handleCubeSelect(cubes.First(c => c._textureID == 20).gameObject);
+			for (int t = 0; t < 15; t++)
+			{
+				MatchingCubeCube[] pair = cubes.Where(c => c._textureID == t).ToArray();
+				game.handleCubeSelect(pair[0].gameObject);
+				game.handleCubeSelect(pair[1].gameObject);
+			}
+			Assert.Equal("15", game.uiManager.labelPlayer1Matches.text);
+			Assert.Empty(GemsSent());
+			for (int t = 15; t < 32; t++)
+				ServerSays("match", t.ToString());
+
+			// 15 against 17: a loss, paid the loser's amount (chart 34160).
+			Assert.Equal("17", game.uiManager.labelPlayer2Matches.text);
+			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
+			Assert.Equal(new[] { 25 }, GemsSent());
 		}
 
 		#endregion
@@ -92,24 +232,23 @@ namespace Game.Tests.MiniGames
 		#region MazeRunner
 
 		[Fact]
-		public void MazeRunnerTakesTheRoomsAvatarAndItsCloseButtonLeavesOnce()
+		public void MazeRunnerBringsTheAvatarInAndTheBackKeysQuitPopupLeavesForTheHub()
 		{
-			MazeRunnerGame game = NewGame<MazeRunnerGame>("90125");
-			game.MiniGameInit();
-			GameObject avatar = new GameObject("localAvatar");
-			avatar.SetActive(false);
-			Avatar_Local.instance = avatar.AddComponent<Avatar_Local>();
+			MazeRunnerGame game = Launched<MazeRunnerGame>("90125");
+			Assert.True(Player.RunUntil(() => Avatar_Local.instance != null && Avatar_Local.instance.gameObject.activeInHierarchy, 300));
+			Transform avatar = Avatar_Local.instance.transform;
+			Walk(0f, 1f, () => avatar.position.z > 2f);
 
-			// The server starts the game: the player's own avatar in the room plays it.
-			ServerStarts("90125");
-			Player.Run(2);
-			Assert.True(avatar.activeSelf);
-
-			// The close button leaves the game ("ml" once, however often it is pressed).
-			MazeRunnerUI ui = (MazeRunnerUI)GetField(game, "_uiManager");
-			ui.BtnClicked_Close();
-			Assert.True((bool)GetField(game, "_leftGame"));
-			Avatar_Local.instance = null;
+			// The back key asks first: No keeps the game, Yes leaves it.
+			Input.TapKey(KeyCode.Escape);
+			FENSANOR.NGUI.UIPopup popup = Game.Tests.Screens.ScreenWorld.WaitOpen<FENSANOR.NGUI.UIPopup>("UI_Popup_YesNo");
+			Game.Tests.Screens.ScreenWorld.Click(popup, "btn_no");
+			Player.Run(30);
+			Assert.Equal("91125", RoomManager.instance.CurrentLevelID);
+			Input.TapKey(KeyCode.Escape);
+			popup = Game.Tests.Screens.ScreenWorld.WaitOpen<FENSANOR.NGUI.UIPopup>("UI_Popup_YesNo");
+			Game.Tests.Screens.ScreenWorld.Click(popup, "btn_yes");
+			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 3000));
 		}
 
 		#endregion
