@@ -37,6 +37,9 @@ namespace GameServerStandIn
         // a game group's own rules (one partial file and one hook pair a group: Pvp<Start|Message><Group>)
         partial void PvpMessageMtoP(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
         partial void PvpStartMtoP(PvpGame inGame, ref string[] ioStart);
+        partial void PvpStartFtoL(PvpGame inGame, ref string[] ioStart);
+        partial void PvpStartStoZ(PvpGame inGame, ref string[] ioStart);
+        partial void PvpMessageStoZ(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
         Dictionary<string, string> _miniGameLevels;
 
         void HandlePvp(Session s, string inCmd, string[] p, ref bool ioHandled)
@@ -91,6 +94,7 @@ namespace GameServerStandIn
                 {
                     bool handled = game.GameId == FOUR_GEM_GAME_ID && FourGem(game, s, p);
                     PvpMessageMtoP(game, s, p, ref handled);
+                    PvpMessageStoZ(game, s, p, ref handled);
                     if (!handled)
                         PvpMessage(game, s, p);
                 }
@@ -261,6 +265,7 @@ namespace GameServerStandIn
                 PvpAvatar(seats[0]), seats[0].Account.Name, PvpAvatar(seats[1]), seats[1].Account.Name };
             PvpStartFtoL(inGame, ref start);
             PvpStartMtoP(inGame, ref start);
+            PvpStartStoZ(inGame, ref start);
             foreach (Session o in seats)
             {
                 // out of the world room, into the game's
@@ -271,9 +276,6 @@ namespace GameServerStandIn
                 o.Send(Answer("ms", start));
             }
         }
-
-        /// <summary>A game's own start (each part's file), in place of the plain one.</summary>
-        partial void PvpStartFtoL(PvpGame inGame, ref string[] ioStart);
 
         static string PvpAvatar(Session s)
         {
