@@ -116,11 +116,22 @@ namespace GameStart
 				return tile;
 			});
 
-			// The HUD's button skin, which each second-style button copies: its darkening and overlay parts.
+			// The HUD's button skin, which each second-style button copies: its darkening and overlay parts;
+			// its buttons call the HUD's method of their name.
 			ioLayouts.Add("ui_hud", inName => NewWindow<UI_HUD>(inName, hud =>
 			{
 				Scenes.NewChild<UISprite>(hud.skinButtonMaster2, "_darken");
 				Scenes.NewChild<UISprite>(hud.skinButtonMaster2, "_overlay");
+				hud.avatarButton.onClick.Add(new EventDelegate(hud, "BtnClicked_CustomizeAvatar"));
+				hud.emoteButton.onClick.Add(new EventDelegate(hud, "BtnClicked_Emotes"));
+				hud.currencyButton.onClick.Add(new EventDelegate(hud, "BtnClicked_ToggleCurrency"));
+				hud.actionButton.onClick.Add(new EventDelegate(hud, "BtnClicked_Actions"));
+				hud.chatButton.onClick.Add(new EventDelegate(hud, "BtnClicked_Chat"));
+				hud.bubbleChatButton.onClick.Add(new EventDelegate(hud, "BtnClicked_BubbleChat"));
+				hud.bubbleChatButtonClose.onClick.Add(new EventDelegate(hud, "BtnClicked_BubbleChatClose"));
+				hud.buttonMap.onClick.Add(new EventDelegate(hud, "BtnClicked_OpenMap"));
+				hud.buttonDen.onClick.Add(new EventDelegate(hud, "BtnClicked_Den"));
+				hud.buttonBackToOriginLanguage.onClick.Add(new EventDelegate(hud, "BtnClicked_BackToOriginLanguage"));
 			}));
 
 			// The home editor's item list has its search field.

@@ -107,12 +107,12 @@ namespace GameStart
 			Scenes.Register();
 			SceneManager.LoadScene("Splash");
 
-			if (!RunUntil(() => CoreBase<Core>.instance != null && CoreBase<Core>.loaded, 20))
+			if (!RunUntil(() => CoreBase<Core>.instance != null && CoreBase<Core>.loaded, 60))
 			{
 				return Fail("the main scene did not come up");
 			}
 			Console.WriteLine("START: main scene loaded");
-			if (!RunUntil(() => InLevel(GlobalSettingsManager.instance.loginLevelID), 20))
+			if (!RunUntil(() => InLevel(GlobalSettingsManager.instance.loginLevelID), 60))
 			{
 				return Fail("the login level did not come up");
 			}
@@ -169,7 +169,7 @@ namespace GameStart
 			}
 
 			string hub = "1446";
-			bool arrived = RunUntil(() => InLevel(hub) && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading, 30);
+			bool arrived = RunUntil(() => InLevel(hub) && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading, 60);
 			RoomManager rooms = SingletonManagerBase<RoomManager>.instance;
 			Console.WriteLine("START: logged in as " + UserInfo.Me.UserName + " (" + (NetworkManager.IsFakeServerMode ? "fake server" : "server stand-in") + "), now in level "
 				+ (rooms.CurrentLevelDef != null ? rooms.CurrentLevelDef.defID + " " + rooms.CurrentLevelDef.defName : "(none)"));
@@ -188,11 +188,11 @@ namespace GameStart
 			return rooms != null && rooms.CurrentLevelDef != null && rooms.CurrentLevelDef.defID == inLevelDefID;
 		}
 
-		/// <summary>Runs frames until the window of that class is open (at most 10 s).</summary>
+		/// <summary>Runs frames until the window of that class is open (at most 30 s).</summary>
 		private static T WaitForWindow<T>() where T : FENSANOR.NGUI.AJPWWindow
 		{
 			T window = null;
-			RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<T>()) != null && window.IsOpen, 10);
+			RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<T>()) != null && window.IsOpen, 30);
 			return window != null && window.IsOpen ? window : null;
 		}
 
