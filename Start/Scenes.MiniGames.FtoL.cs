@@ -9,6 +9,7 @@ using MiniGames.HorseRace;
 using MiniGames.HorseRacePVP;
 using MiniGames.HotCocoaMachine;
 using MiniGames.JourneysMineSweeper;
+using MiniGames.LongShot;
 using UnityEngine;
 
 namespace GameStart
@@ -29,6 +30,7 @@ namespace GameStart
 			ioScenes.Add("MG_HorseRacePVP", HorseRacePVPScene);
 			ioScenes.Add("MG_HotCocoaMachine", HotCocoaMachineScene);
 			ioScenes.Add("MG_JourneysMineSweeper", JourneysMineSweeperScene);
+			ioScenes.Add("MG_LongShot", LongShotScene);
 		}
 
 		/// <summary>A scene reference the game keeps in a private serialized field (of its class or a base).</summary>
@@ -423,6 +425,155 @@ namespace GameStart
 			countdown.duration = 3f;
 			countdown.enabled = false;
 			countdown.onFinished.Add(new EventDelegate(game.uiManager.OnCountdownEnded));
+		}
+
+		/// <summary>A tween on a LongShot text that calls the game back when it has played.</summary>
+		private static GameObject LongShotText(GameObject inRoot, string inName, EventDelegate.Callback inFinished)
+		{
+			GameObject text = NewChild(inRoot, inName);
+			TweenScale tween = text.AddComponent<TweenScale>();
+			tween.duration = 1f;
+			tween.onFinished.Add(new EventDelegate(inFinished));
+			return text;
+		}
+
+		/// <summary>A LongShot course object: a trigger 1 wide, 2 high (a rock slows, a spring relaunches).</summary>
+		private static LongShotObjectType LongShotCourseObject(string inName, bool inObstacle, Vector2 inSpeedMin, Vector2 inSpeedMod, Vector2 inDecel)
+		{
+			GameObject go = Prefabs.NewPrefab("LongShot" + inName);
+			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+			box.isTrigger = true;
+			box.size = new Vector2(1f, 2f);
+			go.AddComponent<LongShotObject>().isObstacle = inObstacle;
+			return new LongShotObjectType { name = inName, gameObj = go, speedMin = inSpeedMin, speedMod = inSpeedMod, obstacleDecel = inDecel };
+		}
+
+		/// <summary>
+		/// A LongShot ground set (Terrain: the armadillo is grounded on its box, whose top is at
+		/// y 0) of five 4-wide tiles with its rocks or its spring.
+		/// </summary>
+		private static GameObject LongShotGroundSetPrefab(string inName, GroundType inType, bool inObstacle, GameObject inTile)
+		{
+			GameObject go = Prefabs.NewPrefab("Terrain" + inName);
+			BoxCollider2D ground = go.AddComponent<BoxCollider2D>();
+			ground.size = new Vector2(20f, 1f);
+			ground.offset = new Vector2(10f, -0.5f);
+			LongShotGroundSet set = go.AddComponent<LongShotGroundSet>();
+			set.type = inType;
+			set.isObstacle = inObstacle;
+			set.spawnObjName = inObstacle ? "Rock" : "Spring";
+			set.groundTile = inTile;
+			set.objOffsetY = 0.5f;
+			return go;
+		}
+
+		/// <summary>
+		/// LongShot: its tuning (score stages, caps, crash slow-down, the launcher's swing and
+		/// power, 5 tiles a set, 3 sets a level, 1 a bonus stage, 2 rocks or a spring a set, a gem
+		/// pattern over the bonus tiles); the armadillo (tag Player: a circle on a body that is
+		/// kinematic until the launch, its model with the walking and the ball form, eight bounce
+		/// effects); the launcher (its bucket swinging 2 above it, the helper armadillo); the
+		/// course (Terrain: the edge the ground sets make, the four themes' obstacle and booster
+		/// sets); the camera, the sky (plain and bonus), the screen's touch area, the fader and the Ready and Bonus
+		/// texts whose tweens call the game back.
+		/// </summary>
+		private static void LongShotScene(GameObject inRoot, Component inManager)
+		{
+			LongShotGameManager game = (LongShotGameManager)inManager;
+			game.scoreStageOne = 50f;
+			game.scoreStageTwo = 100f;
+			game.scoreStageThree = 200f;
+			game.scoreStageFour = 100f;
+			game.jumpBonusHoldTime = 1f;
+			game.jumpBonusCount = 3;
+			game.playerMaxVelocityX = 30f;
+			game.playerMaxVelocityY = 20f;
+			game.playerMaxRotation = -720f;
+			game.bonusMaxVelocityX = 40f;
+			game.bonusMaxVelocityY = 25f;
+			game.crashDecelerateX = 3f;
+			game.crashDecelerateY = 2f;
+			game.launcherBaseRotateSpeed = 90f;
+			game.launcherMaxRotateSpeed = 180f;
+			game.launcherReelSpeed = 1f;
+			game.launcherLaunchPowerBase = 600f;
+			game.launcherLaunchPowerMax = 400f;
+			game.terrainGroundTileCount = 5;
+			game.levelOneThreshold = game.levelTwoThreshold = game.levelThreeThreshold = 3;
+			game.bonusOneThreshold = game.bonusTwoThreshold = game.bonusThreeThreshold = 1;
+			game.numSpawnObstacles = 2;
+			game.numSpawnBoosters = 1;
+			game.spawnObjects = new[]
+			{
+				LongShotCourseObject("Rock", true, Vector2.zero, Vector2.zero, new Vector2(4f, 0f)),
+				LongShotCourseObject("Spring", false, new Vector2(2f, 6f), new Vector2(1f, 0f), Vector2.zero),
+			};
+			GameObject gems = Prefabs.NewPrefab("LongShotGems");
+			LongShotPickUp gem = NewChild<LongShotPickUp>(gems, "Gem");
+			gem.worth = 1;
+			gem.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+			gem.GemFX = NewChild(gem.gameObject, "GemFX");
+			gem.GemFX.SetActive(false);
+			gem.GemModel = NewChild(gem.gameObject, "GemModel");
+			game.gemPatternObjects = new[] { gems };
+
+			GameObject armadillo = Prefabs.NewPrefab("LongShotArmadillo");
+			armadillo.AddComponent<Animator>();
+			NewChild(armadillo, "Armadillo");
+			NewChild(armadillo, "Armadillo_Ball");
+			game.player = NewChild<LongShotPlayer>(inRoot, "Player");
+			game.player.tag = "Player";
+			game.player.gameObject.AddComponent<CircleCollider2D>().radius = 0.25f;
+			game.player.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+			game.player.armadilloAsset = armadillo;
+			game.player.fxList = new GameObject[8];
+
+			game.launcher = NewChild<LongShotLauncher>(inRoot, "Launcher");
+			game.launcher.bucketAttachPoint = NewChild(game.launcher.gameObject, "Bucket").transform;
+			game.launcher.launchPoint = NewChild(game.launcher.bucketAttachPoint.gameObject, "LaunchPoint").transform;
+			game.launcher.launchPoint.localPosition = new Vector3(0f, 2f, 0f);
+			game.launcher.attachPoint = NewChild(game.launcher.launchPoint.gameObject, "AttachPoint").transform;
+			game.launcher.helper = NewChild<LongShotHelperArmadillo>(game.launcher.gameObject, "Helper");
+			game.launcher.helper.armadilloAsset = armadillo;
+
+			game.terrainSpawner = NewChild<LongShotTerrainSpawner>(inRoot, "Terrain");
+			game.terrainSpawner.gameObject.AddComponent<EdgeCollider2D>();
+			game.terrainSpawner.baseGroundTile = Prefabs.NewPrefab("LongShotGroundTile").transform;
+			game.terrainSpawner.baseGroundTile.localScale = new Vector3(4f, 1f, 1f);
+			game.terrainSpawner.startThemeSet = NewChild(inRoot, "StartThemeSet").transform;
+			game.terrainSpawner.startThemeSet.position = new Vector3(-10f, 0f, 0f);
+			game.terrainSpawner.spawnedGroundSetLoc = new List<Vector2>();
+			game.terrainSpawner.spawnedGroundSets = new List<GameObject>();
+			GroundType[] themes = { GroundType.GRASS, GroundType.SAND, GroundType.VOLCANO, GroundType.ICE };
+			game.terrainSpawner.themeSets = new LongShotThemeSet[themes.Length];
+			for (int i = 0; i < themes.Length; i++)
+			{
+				game.terrainSpawner.themeSets[i] = new LongShotThemeSet
+				{
+					groundSets = new[]
+					{
+						LongShotGroundSetPrefab("Rocks" + themes[i], themes[i], true, game.terrainSpawner.baseGroundTile.gameObject),
+						LongShotGroundSetPrefab("Spring" + themes[i], themes[i], false, game.terrainSpawner.baseGroundTile.gameObject),
+					}
+				};
+			}
+
+			game.gameCamera = NewChild<LongShotCameraFollow>(inRoot, "GameCamera");
+			game.gameCamera.gameObject.AddComponent<Camera>().orthographic = true;
+			game.gameCamera.transform.position = new Vector3(0f, 3f, -10f);
+			game.gameCamera.xOffset = -4f;
+			game.bgParallax = NewChild<LongShotParallax>(inRoot, "Sky");
+			game.bgParallax.sky = new Material(Shader.Find("Unlit/Texture"));
+			game.bgParallax.skyBonus = new Material(Shader.Find("Unlit/Texture"));
+			game.bgParallax.gameObject.AddComponent<MeshRenderer>().material = game.bgParallax.sky;
+			game.touchControls = NewChild(inRoot, "TouchControls");
+			game.touchControls.transform.position = new Vector3(0f, 0f, 5f);
+			game.touchControls.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 0.1f);
+			game.touchControls.AddComponent<LongShotTouchHandler>();
+			game.readyPopUpText = LongShotText(inRoot, "ReadyText", game.ReadyTextFinished);
+			game.bonusPopUpText = LongShotText(inRoot, "BonusText", game.BonusTextFinished);
+			game.uiController = NewChild<LongShotUIController>(inRoot, "UI");
+			game.uiController.tweenFade = NewChild<UISprite>(game.uiController.gameObject, "Fade");
 		}
 
 		/// <summary>A gem of GemBreaker: its body, its grid and wall circles, its seven colours.</summary>

@@ -173,11 +173,12 @@ namespace UnityEngine
         public void WakeUp() => sleeping = false;
         public bool IsSleeping() => sleeping;
 
-        // Each physics step moves the body by its velocity (gravity is not applied: there is no ground to stop on).
+        // Each physics step pulls a dynamic body by the gravity (times its scale) and moves the body by its velocity.
         void FixedUpdate()
         {
             if (!simulated || sleeping || bodyType == RigidbodyType2D.Static) return;
             float dt = Time.fixedDeltaTime;
+            if (bodyType == RigidbodyType2D.Dynamic) vel += Physics2D.gravity * (gravityScale * dt);
             if (drag > 0f) vel *= Mathf.Clamp01(1f - drag * dt);
             if (angularDrag > 0f) angVel *= Mathf.Clamp01(1f - angularDrag * dt);
             Vector2 v = vel;

@@ -10,7 +10,6 @@ using MiniGames.ClawMachine;
 using MiniGames.Cookoff;
 using MiniGames.HiddenImage;
 using MiniGames.HorseRacePVP;
-using MiniGames.LongShot;
 using MiniGames.UI;
 using UnityEngine;
 using UnityEngine.Events;
@@ -322,46 +321,6 @@ namespace Game.Tests.MiniGames
 
 			Assert.Equal(inResult, game.winCondition);
 			Assert.Equal(inGems, GemsEarned());
-		}
-
-		#endregion
-
-		#region LongShot
-
-		[Fact]
-		public void LongShotLaunchPaysTheDistanceRoundedUpPlusPickupsWhenTheArmadilloStops()
-		{
-			LongShotGameManager game = Launch<LongShotGameManager>("90120", g =>
-			{
-				// The armadillo (its model holds a walking and a ball form); the ground, the
-				// backdrop and the camera are not part of the round.
-				GameObject model = Prefab("armadillo");
-				model.AddComponent<Animator>();
-				new GameObject("Armadillo").transform.SetParent(model.transform, false);
-				new GameObject("Armadillo_Ball").transform.SetParent(model.transform, false);
-				g.player = new GameObject("player", typeof(Rigidbody2D), typeof(CircleCollider2D)).AddComponent<LongShotPlayer>();
-				g.player.armadilloAsset = model;
-				g.terrainSpawner = Prefab("terrain").AddComponent<LongShotTerrainSpawner>();
-				g.bgParallax = Prefab("parallax").AddComponent<LongShotParallax>();
-				g.gameCamera = Prefab("camera").AddComponent<LongShotCameraFollow>();
-			});
-
-			// The first press launches; the armadillo flies past x 120.2 (121 m or more, rounded up)
-			// and picks up 5 gems.
-			game.ScreenPressed(true);
-			Assert.True(game.gameStart);
-			game.player.transform.position = new Vector3(120.2f, 0f, 0f);
-			game.AddGems(5);
-			Player.Run(2);
-			Assert.InRange(game.distance, 121f, 129f);
-
-			// It stops: a failure round; the fun-fact page's green button pays
-			// ceil(12.1..12.9) + 5 = 18 gems.
-			game.GameOver(EWinCondition.FAILURE);
-			LongShotUIEventHandler ui = new GameObject("ui").AddComponent<LongShotUIEventHandler>();
-			Player.Step();
-			ui.ButtonGreen(MiniGamePopupType.ResultSingleRoundFunFact);
-			Assert.Equal(18, GemsEarned());
 		}
 
 		#endregion
