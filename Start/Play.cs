@@ -36,12 +36,14 @@ namespace GameStart
 	///                                   player camera, sees it)
 	///   tap X Y                         the mouse pressed at a screen point for two frames, then released
 	///   touch X Y [began|moved|ended]   one finger's touch in that phase; without one, a tap (the
-	///                                   touch begins at the screen point for one frame)
+	///                                   touch begins at the screen point for one frame); touch OBJECT:
+	///                                   a tap at an active object by name, as the main camera sees it
 	///   frames N                        runs N frames (1/60 s of game time each)
 	///   trigger OBJECT OTHER            the engine's physics: two active objects (by name) meet, each
 	///                                   gets OnTriggerEnter with the other's collider
 	///   drag OBJECT ONTO                the engine's event system: a drag from one active object
 	///                                   (by name) dropped on another
+	///   (an object by name: the first active one; NAME#N the N-th, from 0, such as a prefab's clones)
 	///   other login                     (--online) the second player, Program.FRIEND_USER, logs in on a
 	///                                   socket client of its own (as another player's game) and joins
 	///                                   the player's room
@@ -111,6 +113,10 @@ namespace GameStart
 					if (info == null)
 					{
 						throw new ArgumentException("no method " + method + " on " + type.Name + " taking " + args.Count + " arguments");
+					}
+					if (!info.IsStatic && target is Type)
+					{
+						throw new ArgumentException("no open " + type.Name);
 					}
 					ParameterInfo[] parameters = info.GetParameters();
 					object[] values = parameters.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
@@ -223,6 +229,15 @@ namespace GameStart
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
 					break;
+				case "touch" when !float.TryParse(Arg(1), out _):
+				{
+					// at an active object by name, as the main camera sees it: a tap
+					Vector3 at = Camera.main.WorldToScreenPoint(Named(Arg(1)).transform.position);
+					Input.SetTouches(new Touch(0, new Vector2(at.x, at.y), TouchPhase.Began));
+					Player.Step();
+					Input.SetTouches();
+					break;
+				}
 				case "touch":
 					if (inWords.Count > 3)
 					{
@@ -278,9 +293,13 @@ namespace GameStart
 			}
 		}
 
+		/// <summary>The active object of that name; NAME#N: the N-th of them (from 0, in the order they were made), such as a prefab's clones.</summary>
 		private static GameObject Named(string inName)
 		{
-			GameObject found = GameObject.Find(inName);
+			int hash = inName.LastIndexOf('#');
+			GameObject found = hash > 0
+				? UnityEngine.Object.FindObjectsOfType<GameObject>().Where(go => go.name == inName.Substring(0, hash)).ElementAtOrDefault(int.Parse(inName.Substring(hash + 1)))
+				: GameObject.Find(inName);
 			if (found == null)
 			{
 				throw new ArgumentException("no active object " + inName);

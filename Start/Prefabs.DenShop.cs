@@ -34,6 +34,14 @@ namespace GameStart
 			});
 		}
 
+		/// <summary>The pet shop's pet (actor 30212) walks in and out with its clips "petEnter" and "petExit" (blank).</summary>
+		private static void AddShopPetAnimation(GameObject inPet)
+		{
+			Animation animation = inPet.AddComponent<Animation>();
+			animation.AddClip(new AnimationClip(), "petEnter");
+			animation.AddClip(new AnimationClip(), "petExit");
+		}
+
 		/// <summary>
 		/// A "Model" asset (a den item's, a den room's or a currency's model, shown in the den and the
 		/// stores): its Animator, a unit box child named "box_collider" (Interactable.CreateBoxCollider)

@@ -50,6 +50,8 @@ namespace GameStart
 		static partial void AddDenShopLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddScreenLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddMiniGameLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		/// <summary>A den item model's parts of a hideout item (key: the bundle's asset path, lower case).</summary>
+		static partial void AddHideoutItemParts(string inKey, GameObject ioModel);
 
 		public static UnityEngine.Object Resolve(AssetBundle inBundle, string inAssetName, Type inType)
 		{
@@ -114,13 +116,18 @@ namespace GameStart
 				clothing.gameObject.SetActive(true);
 				WindowClassMap.AddBlankParts(clothing.menuAvatarOutfits);
 				clothing.menuAvatarOutfits.maxFreeOutfitsDefId = "45801";
+				// The sort button the outfits menu restores is the one chosen when it opens; the prefab holds none.
+				UnityEngine.Object.DestroyImmediate(clothing.menuAvatarOutfits.lastSorted.gameObject);
+				clothing.menuAvatarOutfits.lastSorted = null;
 				WindowClassMap.AddBlankParts(clothing.menuAvatarSwitch);
 				AddCustomizerParts(customizer);
 				return window;
 			}
 			if (name == "model")
 			{
-				return DenItemModel(inAssetName);
+				GameObject denItem = DenItemModel(inAssetName);
+				AddHideoutItemParts(key, denItem);
+				return denItem;
 			}
 			if (key.Contains("model") || name == "world")
 			{
@@ -158,6 +165,10 @@ namespace GameStart
 				if (name == "pet_network")
 				{
 					pet.stateMachine = prefab.AddComponent<Actor_Pet_StateMachine>();
+				}
+				else if (name == "pet_ui")
+				{
+					AddShopPetAnimation(prefab);
 				}
 				actor = pet;
 			}
