@@ -576,10 +576,11 @@ namespace GameStart
 			game.uiController.tweenFade = NewChild<UISprite>(game.uiController.gameObject, "Fade");
 		}
 
-		/// <summary>A gem of GemBreaker: its body, its grid and wall circles, its seven colours.</summary>
+		/// <summary>A gem of GemBreaker: its body (no gravity until it drops), its grid and wall circles, its seven colours.</summary>
 		private static GemBreakerGem GemBreakerGemParts(GemBreakerGem inGem)
 		{
 			inGem.rb = inGem.gameObject.AddComponent<Rigidbody2D>();
+			inGem.rb.gravityScale = 0f;
 			inGem.gemCollider = NewChild<CircleCollider2D>(inGem.gameObject, "GemCollider");
 			inGem.wallCollider = NewChild<CircleCollider2D>(inGem.gameObject, "WallCollider");
 			inGem.colors = new ColorInfo[7];
