@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MiniGames;
 using GestureRecognizer;
 using MiniGames.PhantomBlast;
 using MiniGames.PhantomPhrenzy;
 using MiniGames.PhantomRunner;
 using MiniGames.PhantomVortexGame;
+using MiniGames.PillBugs;
 using MiniGames.UI;
 using UnityEngine;
 
@@ -25,6 +27,7 @@ namespace GameStart
 			ioScenes.Add("MG_PhantomPhrenzy", (root, manager) => FillPhantomPhrenzy(root, (PhrenzyGame)manager));
 			ioScenes.Add("MG_PhantomRunner", (root, manager) => FillPhantomRunner(root, (PhantomRunGameManager)manager));
 			ioScenes.Add("MG_PhantomVortex", (root, manager) => FillPhantomVortex(root, (PVGameManager)manager));
+			ioScenes.Add("MG_PillBugs", (root, manager) => FillPillBugs(root, (PillBugsGameManager)manager));
 		}
 
 		/// <summary>A game's audio object: its sound sources, each playing through an audio source of its own.</summary>
@@ -363,6 +366,95 @@ namespace GameStart
 			PopupTween(ui.pop_levelResultsFail, 7101, ui, "LevelResultsRetry_tweenComplete");
 			PopupTween(ui.pop_quitConfirmation, 7200, ui, null);
 			PopupTween(ui.pop_quitConfirmation, 7201, ui, "QuitConfirmationStay_tweenCompete");
+		}
+
+		#endregion
+
+		#region PillBugs
+
+		/// <summary>A peg prefab: its collider and the animated model each peg copies.</summary>
+		private static Peg PillBugsPeg(GameObject inRoot, string inName, Peg.EPegType inType, Peg.EPegColor inColor)
+		{
+			Peg peg = Template<Peg>(inRoot, inName, typeof(CircleCollider2D));
+			peg.pegType = inType;
+			peg.pegColor = inColor;
+			peg.model = Template(inRoot, inName + "Model", typeof(Animator));
+			return peg;
+		}
+
+		/// <summary>
+		/// PillBugs: two levels (1-1 and 1-2, a column of four peg cells each; on easy 2 blue pegs
+		/// and 2 multi pegs, 6 bugs) in the level list; the camera 10 m before the board; the
+		/// board grid (rows stacked, one cell a row); the launcher, whose fire point shoots down;
+		/// the bounds (the bottom one a trigger the bugs fall out through); the peg, bug and
+		/// creature prefabs; the UI (its camera takes the taps) with the difficulty, level
+		/// select, HUD and results screens.
+		/// </summary>
+		private static void FillPillBugs(GameObject inRoot, PillBugsGameManager inGame)
+		{
+			inGame.pillBugsData = ScriptableObject.CreateInstance<PillBugsData_Scriptable>();
+			foreach (string level in new[] { "1-1", "1-2" })
+			{
+				inGame.pillBugsData.gamedata.Add(new PillBugsData.GameData
+				{
+					level = level, pegs = 5, easy = 6, medium = 5, hard = 4, boardOffset = 2f,
+					gameboardInfo = Enumerable.Range(0, 4).Select(r => new PillBugsData.GameboardInfo { value = new[] { (int)PillBugsData.EBoardData.PEG }, order = new int[1] }).ToArray(),
+				});
+			}
+			inGame.pillBugCamera = GameCamera(inRoot, new Vector3(0f, 0f, -10f), Vector3.zero);
+			inGame.gameGrid = NewChild<UIGrid>(inRoot, "Board").transform;
+			inGame.gameGrid.GetComponent<UIGrid>().arrangement = UIGrid.Arrangement.Vertical;
+			for (int i = 0; i < 4; i++)
+			{
+				NewChild(NewChild<UIGrid>(inGame.gameGrid.gameObject, "Row" + i).gameObject, "Cell");
+			}
+			inGame.shooter = NewChild(inRoot, "Shooter");
+			inGame.shooterFirePoint = NewChild(inGame.shooter, "FirePoint").transform;
+			inGame.shooterFirePoint.localRotation = Quaternion.Euler(90f, 0f, 0f);
+			inGame.launcher = NewChild<PillBugs_Launcher>(inGame.shooter, "Launcher");
+			inGame.launcher.animComp = inGame.launcher.gameObject.AddComponent<Animation>();
+			foreach (string bound in new[] { "boundT", "boundB", "boundL", "boundR" })
+			{
+				BoxCollider2D box = NewChild<BoxCollider2D>(inRoot, bound);
+				box.size = new Vector2(40f, 1f);
+				box.isTrigger = bound == "boundB";
+				SetField(inGame, bound, box.gameObject);
+			}
+
+			inGame.pegBlue = PillBugsPeg(inRoot, "PegBlue", Peg.EPegType.PEG, Peg.EPegColor.BLUE);
+			inGame.pegPurple = PillBugsPeg(inRoot, "PegPurple", Peg.EPegType.PEG, Peg.EPegColor.PURPLE);
+			inGame.pegMulti = PillBugsPeg(inRoot, "PegMulti", Peg.EPegType.MULTI, Peg.EPegColor.NOTAPPLICABLE);
+			inGame.pegFree = PillBugsPeg(inRoot, "PegFree", Peg.EPegType.FREE, Peg.EPegColor.NOTAPPLICABLE);
+			inGame.pegRapid = PillBugsPeg(inRoot, "PegRapid", Peg.EPegType.RAPID, Peg.EPegColor.NOTAPPLICABLE);
+			inGame.pillBugPrefab = Template<Rigidbody2D>(inRoot, "PillBug", typeof(CircleCollider2D));
+			inGame.pillBugPrefab.gameObject.AddComponent<PillBug>().model = Template(inRoot, "PillBugModel");
+			inGame.prefabAntSpawner = Template<PillBugsAntSpawner>(inRoot, "Ants");
+			inGame.prefabAntSpawner.prefabAnt = Template<PillBugsAnt>(inRoot, "Ant");
+			inGame.prefabAntSpawner.prefabAnt.model = Template(inRoot, "AntModel", typeof(Animator));
+
+			GameObject ui = NewChild(inRoot, "UI");
+			ui.AddComponent<Camera>();
+			ui.AddComponent<UICamera>();
+			inGame.UI_DifficultySelect = NewChild<UI_PillBugs_DifficultySelect>(ui, "DifficultySelect");
+			inGame.UI_DifficultySelect.gameObject.SetActive(false);
+			inGame.UI_DifficultySelect.pillBugAnimations = new[] { "StandUp" };
+			inGame.UI_DifficultySelect.pillBugAnimation = NewChild<Animation>(inGame.UI_DifficultySelect.gameObject, "PillBug");
+			AnimationClip standUp = new AnimationClip { legacy = true };
+			standUp.SetCurve("", typeof(Transform), "localPosition.y", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+			inGame.UI_DifficultySelect.pillBugAnimation.AddClip(standUp, "StandUp");
+			inGame.UI_LevelSelect = GameUI<UI_PillBugs_LevelSelect>(ui, "LevelSelect");
+			inGame.UI_LevelSelect.gameObject.SetActive(false);
+			inGame.UI_LevelSelect.levels = new UI_PillBugs_Level[2];
+			for (int i = 0; i < 2; i++)
+			{
+				UI_PillBugs_Level level = inGame.UI_LevelSelect.levels[i] = NewChild<UI_PillBugs_Level>(inGame.UI_LevelSelect.gameObject, "Level" + i);
+				WindowClassMap.AddBlankParts(level);
+				level.levelOrder = level.levelIndex = i;
+			}
+			inGame.UI_HUD = NewChild<UI_PillBugs_HUD>(ui, "HUD");
+			inGame.UI_HUD.gameObject.SetActive(false);
+			inGame.UI_Results = NewChild<UI_PillBugs_Results>(ui, "Results");
+			inGame.UI_Results.gameObject.SetActive(false);
 		}
 
 		#endregion

@@ -232,26 +232,27 @@ namespace Game.Tests.MiniGames
 		}
 
 		/// <summary>
-		/// The player holds the torch just behind the next phantom, on its far side from a lit
-		/// shaft: the phantom flees from the torch into the shaft.
+		/// The player holds the torch just behind the next phantom, on its far side from the
+		/// nearest lit shaft: the phantom flees from the torch into a shaft.
 		/// </summary>
 		private static void CatchOnePhantom(PVGameManager inGame)
 		{
 			PhantomMover phantom = null;
 			Assert.True(Player.RunUntil(() => (phantom = Object.FindObjectsOfType<PhantomMover>().FirstOrDefault(p => p.gameObject.activeInHierarchy)) != null, 300), "" + Player.LastException);
-			PhantomKiller shaft = inGame.lights.First(l => l != null && l.state == PhantomKiller.EState.on);
-			Vector3 lit = shaft.transform.parent.position;
+			int caught = inGame.gameTotalPhantoms;
 			Assert.True(Player.RunUntil(() =>
 			{
-				if (shaft.state == PhantomKiller.EState.off)
+				if (inGame.gameTotalPhantoms > caught)
 				{
 					return true;
 				}
+				Vector3 lit = inGame.lights.Where(l => l != null && l.state == PhantomKiller.EState.on)
+					.Select(l => l.transform.parent.position).OrderBy(l => Vector3.Distance(l, phantom.transform.position)).First();
 				Vector3 away = phantom.transform.position - lit;
 				away.y = 0f;
 				Input.SetMouse(inGame.gameCamera.WorldToScreenPoint(phantom.transform.position + away.normalized * 1.2f));
 				return false;
-			}, 3000));
+			}, 3000), "caught " + inGame.gameTotalPhantoms + ", success " + inGame.success);
 		}
 
 		[Fact]
