@@ -18,7 +18,7 @@ namespace GameServerStandIn
 {
     public partial class GameServer
     {
-        class PvpGame
+        partial class PvpGame
         {
             public string GameId;
             public Session Inviter, Invitee;
@@ -34,6 +34,12 @@ namespace GameServerStandIn
         }
 
         readonly List<PvpGame> _pvpGames = new List<PvpGame>();
+        // a game group's own rules (one partial file and one hook pair a group: Pvp<Start|Message><Group>)
+        partial void PvpMessageMtoP(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
+        partial void PvpStartMtoP(PvpGame inGame, ref string[] ioStart);
+        partial void PvpStartFtoL(PvpGame inGame, ref string[] ioStart);
+        partial void PvpStartStoZ(PvpGame inGame, ref string[] ioStart);
+        partial void PvpMessageStoZ(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
         Dictionary<string, string> _miniGameLevels;
 
         void HandlePvp(Session s, string inCmd, string[] p, ref bool ioHandled)
@@ -86,7 +92,10 @@ namespace GameServerStandIn
                 ioHandled = true;
                 lock (game)
                 {
-                    if (!(game.GameId == FOUR_GEM_GAME_ID && FourGem(game, s, p)))
+                    bool handled = game.GameId == FOUR_GEM_GAME_ID && FourGem(game, s, p);
+                    PvpMessageMtoP(game, s, p, ref handled);
+                    PvpMessageStoZ(game, s, p, ref handled);
+                    if (!handled)
                         PvpMessage(game, s, p);
                 }
             }
@@ -254,6 +263,9 @@ namespace GameServerStandIn
             Session[] seats = { inGame.Inviter, inGame.Invitee };
             string[] start = { inGame.GameId, "0", seats[0].SfsId.ToString(), seats[1].SfsId.ToString(),
                 PvpAvatar(seats[0]), seats[0].Account.Name, PvpAvatar(seats[1]), seats[1].Account.Name };
+            PvpStartFtoL(inGame, ref start);
+            PvpStartMtoP(inGame, ref start);
+            PvpStartStoZ(inGame, ref start);
             foreach (Session o in seats)
             {
                 // out of the world room, into the game's
