@@ -70,7 +70,11 @@ namespace GameStart
 		{
 			TutorialManager tutorial = inRoot.AddComponent<TutorialManager>();
 			WindowClassMap.AddBlankParts(tutorial);
-			WindowClassMap.AddBlankParts(inRoot.AddComponent<TutorialAudio>());
+			TutorialAudio audio = inRoot.AddComponent<TutorialAudio>();
+			WindowClassMap.AddBlankParts(audio);
+			// No voice lines (no audio art): without their sources each line the guide says shows for 4 s.
+			audio.tutorialAudioSource = null;
+			audio.repeatAudioSource = null;
 			tutorial.peckSpawnPoint.localPosition = new Vector3(0f, 0f, -3f);
 			tutorial.bridgePath.gameObject.SetActive(false);
 			tutorial.jamaaPath.gameObject.SetActive(false);
