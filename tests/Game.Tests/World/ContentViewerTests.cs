@@ -148,7 +148,7 @@ namespace Game.Tests.World
         }
 
         [Fact]
-        public void TwoPhotosTakenWithTheCameraAreSavedAndListedInTheAlbum()
+        public void TwoPhotosTakenWithTheCameraAreSavedListedInTheAlbumAndDeletedThere()
         {
             // The shutter's capture runs once the camera has drawn its frame (OnPostRender).
             GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_JamCam"));
@@ -166,6 +166,14 @@ namespace Game.Tests.World
             camera.BtnClicked_GotoAlbum();
             Assert.NotNull(ScreenWorld.WaitOpen<UI_Window_PhotoAlbum>("UI_Window_PhotoAlbum"));
             Assert.Equal(2, UI_Window_PhotoAlbum.activePhotos);
+
+            // Delete mode, select all, delete: the album and the camera's saved slots are empty.
+            UI_Window_PhotoAlbum album = AJPWWindowManager.GetWindow("UI_Window_PhotoAlbum") as UI_Window_PhotoAlbum;
+            album.BtnClicked_DeletePhotos();
+            album.BtnClicked_SelectAll();
+            album.BtnClicked_DeletePhotos();
+            Assert.True(Player.RunUntil(() => UI_Window_PhotoAlbum.activePhotos == 0, 120));
+            Assert.DoesNotContain(true, UI_Window_JamCam.picturesSaved);
         }
 
         /// <summary>The prize wheel popup's prefab: the wheel's body, its clicker on a hinge, and the sector templates.</summary>
