@@ -660,9 +660,13 @@ namespace GameStart
 			inGame.input = root.AddComponent<TreasureHuntsInputHandler>();
 			inGame._gameBoard = NewChild(root, "Board");
 			BoxCollider board = NewChild<BoxCollider>(inGame._gameBoard, "BoardInput");
-			board.center = new Vector3(2f, 0f, -1.5f);
+			// Just under the ground (the game flattens a tap's point onto it), clear of the UI camera at the origin.
+			board.center = new Vector3(2f, -0.55f, -1.5f);
 			board.size = new Vector3(5f, 0.1f, 4f);
-			board.gameObject.AddComponent<Touchable>().UsesTouchLayerID = "34330";
+			Touchable touchable = board.gameObject.AddComponent<Touchable>();
+			touchable.UsesTouchLayerID = "34330";
+			// The touch manager casts the board's taps from the hunt's camera.
+			touchable.customCamera = inGame.gameCamera;
 			inGame.inputCollider = board.gameObject.AddComponent<TreasureHuntsCollider>();
 			GameObject fog = Template(root, "Fog");
 			NewChild(fog, "Lock_Box").AddComponent<Animator>();

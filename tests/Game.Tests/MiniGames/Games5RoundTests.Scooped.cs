@@ -117,6 +117,24 @@ namespace Game.Tests.MiniGames
 			Assert.True(RivalGot("sc_done"));
 			Assert.True(Wait(() => _server.GetAccount("scooper").Gems == gems + 15));
 			Assert.True((game.player1.playerIndex == 0 ? game.player1 : game.player2).winnerFX.activeSelf);
+
+			// A rematch: the scooper asks from the results, the rival gets the rematch's seed and
+			// asks too; the scooper's cones come from the same seed and the round starts again.
+			Assert.True(Wait(() => game.uiManager.results.activeSelf));
+			game.uiManager.BtnClicked_CloseResults();
+			MiniGamePopupUIManager.Instance.popupAlertChoiceRematch.BtnClicked_Green();
+			Assert.True(RivalGot("mr"));
+			string seed = _rivalGot.Last(d => d[2] == "mr")[3];
+			_rivalGot.Clear();
+			_rival.SendXtMessage("mm", new[] { "90150", "mr" }, -1);
+			Assert.True(RivalGot("start"));
+			Assert.True(Wait(() => (bool)typeof(ScoopedGameManager).GetField("_gameStarted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game)));
+			Assert.Equal(seed, typeof(ScoopedGameManager).GetField("_storedRandomSeed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game).ToString());
+
+			// The scooper leaves: back in the world.
+			game.uiManager.BtnClicked_TryClose();
+			game.uiManager.BtnClicked_QuitConfirmationYes();
+			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
 		}
 	}
 }

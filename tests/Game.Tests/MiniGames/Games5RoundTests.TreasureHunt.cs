@@ -36,13 +36,12 @@ namespace Game.Tests.MiniGames
 
 			// Each tap on the board's fog uses a key: the three chests (cells row*5+column) and two
 			// empty cells; a tap with no key left does nothing.
-			Touchable board = game.inputCollider.GetComponent<Touchable>();
 			int[] chests = { int.Parse(start[7]), int.Parse(start[9]), int.Parse(start[11]) };
 			int[] empties = Enumerable.Range(0, 20).Where(c => !chests.Contains(c)).Take(3).ToArray();
 			foreach (int cell in chests.Concat(empties))
 			{
-				board.startTouchPos = Screen(game.gameCamera, new Vector3(cell % 5, 0f, -(cell / 5)));
-				game.inputCollider.TouchRelease(board);
+				Tap(Screen(game.gameCamera, new Vector3(cell % 5, 0f, -(cell / 5))));
+				Player.Run(2);
 			}
 			Assert.Equal("0", ui.labelKeys.text);
 
