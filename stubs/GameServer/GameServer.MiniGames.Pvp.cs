@@ -101,9 +101,17 @@ namespace GameServerStandIn
             }
             else if (inCmd == "ml" && game != null)
             {
-                _pvpGames.Remove(game);
-                game.Opponent(s).Send(Answer("ml", s.Account.Name));
+                LeavePvpGame(s);
             }
+        }
+
+        /// <summary>A player leaves the game (quits, or joins another room): the opponent is told ("ml").</summary>
+        void LeavePvpGame(Session s)
+        {
+            PvpGame game = _pvpGames.FirstOrDefault(g => g.Started && (g.Inviter == s || g.Invitee == s));
+            if (game == null) return;
+            _pvpGames.Remove(game);
+            game.Opponent(s).Send(Answer("ml", s.Account.Name));
         }
 
         /// <summary>

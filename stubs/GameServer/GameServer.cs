@@ -589,6 +589,7 @@ namespace GameServerStandIn
                     if (shard < 0) shard = 0;
                     int roomId = Math.Abs((level + "#" + shard).GetHashCode() % 100000) + 1;
                     string avatarInvId = a != null && a.Avatars.Count > 0 ? a.Avatars[0].InvId.ToString() : "0";
+                    if (a != null) LeavePvpGame(s);
                     s.Send(Answer("rj", "1", level + "#" + shard, defId, roomId.ToString(), level, "-1", avatarInvId));
                     EnterRoom(s, level + "#" + shard, roomId);
                     return;
