@@ -23,6 +23,22 @@ namespace GameStart
 				prefab.SetActive(false);
 				return prefab;
 			};
+			// The pet shop's look step: its colour wheels (body, second body, eye colours) set the shop's pet
+			// (UIColorWheel.customizer).
+			ioLayouts.Add("ui_window_petshop_customize", inName => NewWindow<UI_Window_PetShop_Customize>(inName, look =>
+			{
+				SetUpColorWheel(look.colorWheel_Color1, UIColorWheel.EColorWheelType.BODY_PRIMARY);
+				SetUpColorWheel(look.colorWheel_Color2, UIColorWheel.EColorWheelType.BODY_SECONDARY);
+				SetUpColorWheel(look.colorWheel_Eyes, UIColorWheel.EColorWheelType.EYES);
+				foreach (UIColorWheel wheel in new[] { look.colorWheel_Color1, look.colorWheel_Color2, look.colorWheel_Eyes })
+				{
+					wheel.customizer = look;
+					// One ring of colour buttons (widgets), a tap picks one.
+					wheel.RingMenu.Rings = new List<UIRingMenu.Ring> { new UIRingMenu.Ring { maxItems = 24, radius = 120f } };
+					wheel.ButtonTemplate.gameObject.AddComponent<UIWidget>();
+				}
+				look.petEyeWheel.customizer = look;
+			}));
 			ioLayouts.Add("ui_btn_enterstore", name =>
 			{
 				GameObject prefab = NewPrefab(name);

@@ -6,7 +6,7 @@ using FENSANOR.NGUI;
 using DG.Tweening;
 
 
-public class UI_AvatarCustomizer : AJPWWindow
+public class UI_AvatarCustomizer : AJPWWindow, IWheelCustomizer
 {
 
    public static UI_AvatarCustomizer instance = null;
@@ -40,6 +40,7 @@ public class UI_AvatarCustomizer : AJPWWindow
    };
 
    public AvatarInfo avatarInfo { get {return UI_AvatarViewer.instance.avatarInfo; } }
+   ActorInfo IWheelCustomizer.avatarInfo { get { return avatarInfo; } }
 
    public UIGrid gridTR;
    public GameObject groupLoading;

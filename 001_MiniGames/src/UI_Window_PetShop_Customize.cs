@@ -7,7 +7,7 @@ using FENSANOR.NGUI;
 /// Colour and eye customization for the pet being bought in the pet shop. It edits the shop's
 /// spawned PetInfo directly.
 /// </summary>
-public class UI_Window_PetShop_Customize : AJPWWindow
+public class UI_Window_PetShop_Customize : AJPWWindow, IWheelCustomizer
 {
     public static UI_Window_PetShop_Customize instance = null;
 
@@ -31,6 +31,10 @@ public class UI_Window_PetShop_Customize : AJPWWindow
             return null;
         }
     }
+    // The colour wheels of its layout read and set the shop's pet.
+    ActorInfo IWheelCustomizer.avatarInfo { get { return petInfo; } }
+    void IWheelCustomizer.SetPatternColor(ColorDef inColor) { petInfo.colorPatternDefID = inColor.defID; petInfo.ApplyChangesToRegisteredActors(); }
+    void IWheelCustomizer.SetPattern(string inID) { petInfo.patternDefID = inID; petInfo.ApplyChangesToRegisteredActors(); }
     Vector3 selectedTabOffset = new Vector3(0, 20, 0);
 
     PurchasableDef _petPurchasableDef;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.DenShop
@@ -95,11 +96,22 @@ namespace Game.Tests.DenShop
             Assert.True(DenShopWorld.Wait(() => shop.spawnedPetInfo != null, 600));
             string adopted = shop.spawnedPetInfo.defID;
             shop.BtnClicked_Next();
-            ScreenWorld.WaitOpen<UI_Window_PetShop_Customize>("UI_Window_PetShop_Customize").BtnClicked_Next();
+            // The look step: the body wheel opened, a tap on its second colour colours the shop's pet.
+            UI_Window_PetShop_Customize look = ScreenWorld.WaitOpen<UI_Window_PetShop_Customize>("UI_Window_PetShop_Customize");
+            Transform colours = look.colorWheel_Color1.RingMenu.ItemGroup;
+            Assert.True(DenShopWorld.Wait(() => colours.childCount > 1, 600));
+            string before = shop.spawnedPetInfo.colorBody1DefID;
+            UICamera.Click(look.colorWheel_Color1.RingMenu.OpenButton.gameObject);
+            Assert.True(DenShopWorld.Wait(() => colours.gameObject.activeInHierarchy));
+            UICamera.Click(colours.GetChild(1).gameObject);
+            string colour = shop.spawnedPetInfo.colorBody1DefID;
+            Assert.NotEqual(before, colour);
+            look.BtnClicked_Next();
             ScreenWorld.WaitOpen<UI_Window_PetShop_CreateName>("UI_Window_PetShop_CreateName").BtnClicked_Purchase();
 
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.Pets.Count == 1, 600));
             Assert.Equal(adopted, UserInfo.Me.User.Pets[0].defID);
+            Assert.Equal(colour, UserInfo.Me.User.Pets[0].colorBody1DefID);
             Assert.Equal(gems - PetChartData.GetDefWithDefID(adopted).cost, UserInfo.Me.Gems);
         }
     }

@@ -14,7 +14,9 @@ namespace FENSANOR.NGUI
 	[AddComponentMenu("FENSANOR/NGUI/Color Wheel (NGUI)")]
 	public class UIColorWheel : ManagedBehaviour
 	{
-		private UI_AvatarCustomizer Customizer { get { return UI_AvatarCustomizer.instance; } }
+		/// <summary>The window whose look the wheel sets: the one its layout gives, else the open avatar customiser.</summary>
+		public MonoBehaviour customizer;
+		private IWheelCustomizer Customizer { get { return customizer as IWheelCustomizer ?? UI_AvatarCustomizer.instance; } }
 		public enum EColorWheelType
 		{
 			BODY_PRIMARY	= 1,
@@ -515,4 +517,16 @@ namespace FENSANOR.NGUI
 
 	[System.Serializable]
 	public class ColorEvent : UnityEvent<Color> { }
+
+	/// <summary>What a colour, eye or pattern wheel reads and sets: the avatar customiser, or the pet shop's look step.</summary>
+	public interface IWheelCustomizer
+	{
+		ActorInfo avatarInfo { get; }
+		void SetBodyColor1(ColorDef inColor);
+		void SetBodyColor2(ColorDef inColor);
+		void SetEyeColor(ColorDef inColor);
+		void SetPatternColor(ColorDef inColor);
+		void SetEyes(string inID);
+		void SetPattern(string inID);
+	}
 }

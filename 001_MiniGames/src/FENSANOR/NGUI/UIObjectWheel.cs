@@ -7,7 +7,9 @@ namespace FENSANOR.NGUI
 	[RequireComponent( typeof( UIRingMenu ) )]
 	public class UIObjectWheel : ManagedBehaviour
 	{
-		protected UI_AvatarCustomizer Customizer { get { return UI_AvatarCustomizer.instance; } }
+		/// <summary>The window whose look the wheel sets: the one its layout gives, else the open avatar customiser.</summary>
+		public MonoBehaviour customizer;
+		protected IWheelCustomizer Customizer { get { return customizer as IWheelCustomizer ?? UI_AvatarCustomizer.instance; } }
 		public UIRingMenu RingMenu;
 
 		public UI_Btn_RingMenu ButtonTemplate;
