@@ -89,6 +89,12 @@ namespace Game.Tests.DenShop
             Assert.True(bought.Success);
             Assert.True(RunUntil(() => UserInfo.Me.Gems == 80));
             int invId = bought.InventoryID;
+            // Logged in again, the bought chair is in the player's list.
+            RealServerManager.instance.Disconnect();
+            Assert.True(RunUntil(() => !NetworkManager.IsConnected));
+            UserInfo.Clear();
+            LogIn("denowner");
+            Assert.True(RunUntil(() => UserInfo.Me.GetDenAccessoryByInvId(invId) != null));
 
             DenStateMessage state = null;
             CoreMessageManager.AddListener<DenStateMessage>("Network.ds", m => state = m);
@@ -104,7 +110,7 @@ namespace Game.Tests.DenShop
             DenXtHandler.RecycleDenAccessory(invId);
             Assert.True(RunUntil(() => recycled != null));
             Assert.Equal(85, account.Gems);
-            Assert.Empty(UserInfo.Me.denAccessories);
+            Assert.Null(UserInfo.Me.GetDenAccessoryByInvId(invId));
         }
     }
 }
