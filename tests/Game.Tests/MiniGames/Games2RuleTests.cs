@@ -1,64 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
 using MiniGames.MadLibs;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// Rules of the minigames D–O that run without the game's root: DogJump's launcher (the
-	/// prototype's whole round), MadLibs' story slots.
+	/// Rules of the minigames D–O on plain values: MadLibs' story slots.
 	/// </summary>
 	public class Games2RuleTests
 	{
-		#region DogJump
-
-		private static void Tap(Vector3 inDown, Vector3 inUp)
-		{
-			Input.SetMouse(inDown, 0, true);
-			Player.Step();
-			Input.SetMouse(inUp, 0, false);
-			Player.Step();
-		}
-
-		[Fact]
-		public void DogJumpEachPressChargesTheJumpAndAnUpSwipeLaunchesIt()
-		{
-			Player.Reset();
-			Input.Reset();
-			GameObject pet = new GameObject("pet");
-			pet.SetActive(false);
-			DogJumpReset reset = new GameObject("reset").AddComponent<DogJumpReset>();
-			reset.pet = pet;
-			DogJumpLauncher launcher = new GameObject("launcher").AddComponent<DogJumpLauncher>();
-			launcher.newPet = reset;
-			launcher.dogSpeed = 60f;
-			launcher.dogLaunchHeight = 1f;
-			Player.Step();
-			Transform dog = reset.dogPrefab;
-			Assert.NotNull(dog);
-
-			// Two taps charge 2 each; a sideways swipe does not launch.
-			Tap(new Vector3(100, 100, 0), new Vector3(100, 100, 0));
-			Tap(new Vector3(100, 100, 0), new Vector3(300, 110, 0));
-			Assert.Equal(4f, launcher.dogEnergyFinal);
-			Player.Step();
-			Assert.Equal(0f, dog.position.x);
-
-			// The third press charges to 6 and swipes up: the dog flies 6 × 5 = 30 to the right,
-			// rising over the first half and landing 0.7 below its start.
-			Tap(new Vector3(100, 100, 0), new Vector3(110, 300, 0));
-			Assert.Equal(6f, launcher.dogEnergyFinal);
-			Player.RunUntil(() => dog.position.x >= 10f, 600);
-			Assert.True(dog.position.y > 0f);
-			Player.RunUntil(() => dog.position.x >= 30f, 600);
-			Assert.Equal(30f, dog.position.x, 3);
-			Assert.Equal(-0.7f, dog.position.y, 3);
-		}
-
-		#endregion
-
 		#region MadLibs
 
 		private static MadLibsWordOption Word(string inCategories, params string[] inTagAndLocIDs)

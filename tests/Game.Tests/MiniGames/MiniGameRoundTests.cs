@@ -19,11 +19,29 @@ namespace Game.Tests.MiniGames
 	{
 		private DenShopWorld _world;
 		private int _startGems;
+		private bool _booted;
 
 		public void Dispose()
 		{
 			if (_world != null)
 				_world.Dispose();
+			if (_booted)
+				Screens.ScreenWorld.Leave();
+		}
+
+		/// <summary>
+		/// The program as the start runs it, in the town; the game launched from there
+		/// (SharedUtils.LoadMiniGame), its level made by the start's scene loader (Start/Scenes.cs).
+		/// </summary>
+		internal T FromStart<T>(string inMiniGameID) where T : MiniGameBase
+		{
+			_booted = true;
+			Screens.ScreenWorld.Boot();
+			_startGems = UserInfo.Me.Gems;
+			SharedUtils.LoadMiniGame(inMiniGameID);
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading, 600));
+			Player.Run(2);
+			return (T)MiniGameBase.baseInstance;
 		}
 
 		/// <summary>
@@ -181,24 +199,7 @@ namespace Game.Tests.MiniGames
 	{
 		private CottonCandy_GM NewCottonCandy()
 		{
-			return NewGame<CottonCandy_GM>("90109", g =>
-			{
-				foreach (FieldInfo f in typeof(CottonCandy_GM).GetFields(BindingFlags.Instance | BindingFlags.Public))
-				{
-					if (f.FieldType == typeof(GameObject) && f.GetValue(g) as GameObject == null)
-						f.SetValue(g, new GameObject(f.Name));
-				}
-				g.mainCam = new GameObject("cam").AddComponent<Camera>();
-				g.mainCam.gameObject.AddComponent<Animator>();
-				g.cone.AddComponent<Animator>();
-				g.coneCollider = g.cone.AddComponent<BoxCollider>();
-				g.machineMat = new Material(Shader.Find("Unlit/Texture"));
-				g.machineCenterMat = new Material(Shader.Find("Unlit/Texture"));
-				g.sugarBoxes = new[] { new GameObject("box", typeof(BoxCollider)) };
-				g.cones = new GameObject[0];
-				g.flossModels = new GameObject[0];
-				g.boxColliders = new BoxCollider[0];
-			});
+			return FromStart<CottonCandy_GM>("90109");
 		}
 
 		[Fact]
