@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using Game.Tests.Network;
 using GameServerStandIn;
 using GameStart;
 using MiniGames;
+using MiniGames.MatchingCube;
 using MiniGames.PVPCheckers;
-using SmartFoxClientAPI;
 using UnityEngine;
 using Xunit;
 
@@ -21,8 +20,7 @@ namespace Game.Tests.MiniGames
 	public class Games3PvpTests : IDisposable
 	{
 		readonly GameServer _server = ServerStandIn.StartClean();
-		SmartFoxClient _bob;
-		readonly List<string[]> _bobGot = new List<string[]>();
+		SecondClient _bob;
 
 		public void Dispose()
 		{
@@ -53,22 +51,7 @@ namespace Game.Tests.MiniGames
 			GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
 			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
 
-			string body;
-			using (HttpClient http = new HttpClient())
-			{
-				FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "screen_name", "Bob" }, { "password", "secret" } });
-				body = http.PostAsync(_server.WebApiUrl + "login", form).Result.Content.ReadAsStringAsync().Result;
-			}
-			_bob = new SmartFoxClient();
-			bool loggedIn = false;
-			_bob.OnConnection += (ok, error) => _bob.Login("game", "Bob", (string)LitJson.JsonMapper.ToObject(body)["game_auth_token"], 0);
-			_bob.OnExtensionResponse += (data, type) =>
-			{
-				if (type == SmartFoxClient.XtMsgType.Json) loggedIn = true;
-				else _bobGot.Add((string[])data);
-			};
-			_bob.Connect(_server.Host, _server.Port);
-			Assert.True(Wait(() => loggedIn));
+			_bob = new SecondClient(_server, "Bob", "secret");
 
 			Bob("mp", inGameId, "0", "Alice");
 			UI_Popup_GameInvite invite = null;
@@ -80,12 +63,12 @@ namespace Game.Tests.MiniGames
 
 		private void Bob(string inCmd, params string[] inParams)
 		{
-			_bob.SendXtMessage(inCmd, inParams, -1);
+			_bob.Send(inCmd, inParams);
 		}
 
 		private bool BobGets(string inCmd, Func<string[], bool> inCheck)
 		{
-			return Wait(() => _bobGot.Exists(d => d[0] == inCmd && inCheck(d)));
+			return Wait(() => _bob.Got.Exists(d => d[0] == inCmd && inCheck(d)));
 		}
 
 		#region PVPCheckers
@@ -145,6 +128,48 @@ namespace Game.Tests.MiniGames
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 5 + 50));
 			game.uiManager.btnClicked_closeResultsPopup();
 			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
+		}
+
+		#endregion
+
+		#region MatchingCube
+
+		[Fact]
+		public void MatchingCubeBothAreDealtOneCubeAndMostPairsWinsWhenAll32AreFound()
+		{
+			MatchingCubeGameManager game = InvitedByBob<MatchingCubeGameManager>("90124");
+			int gems = _server.GetAccount("Alice").Gems;
+
+			// Alice closes the how-to-play, Bob is ready: the server deals both the cube from one
+			// seed, 32 pairs.
+			Assert.True(Wait(() => game.uiManager.groupHowToPlayPopup.activeSelf));
+			game.uiManager.BtnClicked_CloseInstructions();
+			Bob("mm", "90124", "ready", "-1");
+			Assert.True(BobGets("mm", d => d[2] == "round"));
+			MatchingCubeCube[] cubes = null;
+			Assert.True(Wait(() => (cubes = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true)).Length == 64));
+			Assert.All(Enumerable.Range(0, 32), t => Assert.Equal(2, cubes.Count(c => c._textureID == t)));
+
+			// Alice matches pairs 0..14 by tapping both cubes (a tap on another picture first only
+			// moves the selection): Bob is told each match. Bob matches the other 17.
+			game.handleCubeSelect(cubes.First(c => c._textureID == 20).gameObject);
+			for (int t = 0; t < 15; t++)
+			{
+				MatchingCubeCube[] pair = cubes.Where(c => c._textureID == t).ToArray();
+				game.handleCubeSelect(pair[0].gameObject);
+				game.handleCubeSelect(pair[1].gameObject);
+			}
+			Assert.Equal("15", game.uiManager.labelPlayer1Matches.text);
+			Assert.True(BobGets("mm", d => d[2] == "match" && d[3] == "14"));
+			Assert.Equal(gems, _server.GetAccount("Alice").Gems);
+			for (int t = 15; t < 32; t++)
+				Bob("mm", "90124", "match", t.ToString());
+
+			// 15 against 17: a loss, paid the loser's amount (chart 34160); its end popup comes up.
+			Assert.True(Wait(() => game.winCondition == EWinCondition.FAILURE));
+			Assert.Equal("17", game.uiManager.labelPlayer2Matches.text);
+			Assert.True(Wait(() => game.uiManager.groupEndGamePopup.activeSelf));
+			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 25));
 		}
 
 		#endregion

@@ -132,11 +132,12 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void MatchingCubeSeedGivesTheSame32PairsOnBothSides()
 		{
+			// The cube dealt from one seed (the server's "round" seed, CubeHolder.Init) on two sides.
 			MatchingCubeGameManager game = CubeGame();
-			ServerSays("round", "1234");
+			game.cubeHolder.Init(1234);
 			int[] idsA = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
 			game = CubeGame();
-			ServerSays("round", "1234");
+			game.cubeHolder.Init(1234);
 			int[] idsB = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
 			Assert.Equal(64, idsA.Length);
 			Assert.Equal(idsA, idsB);
@@ -146,37 +147,6 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(1, game.cubeHolder.removeMatch(7));
 			Player.Step();
 			Assert.Equal(0, game.cubeHolder.removeMatch(7));
-		}
-
-		[Fact]
-		public void MatchingCubeMostPairsWinsWhenAll32AreFound()
-		{
-			MatchingCubeGameManager game = CubeGame();
-			// The server seats us as player 0 and deals the cube from its seed.
-			ServerSays("init", ME.ToString(), "me", "-1", OPPONENT.ToString(), "them", "-1");
-			ServerSays("round", "99");
-
-			// We match pairs 0..14 by tapping both cubes (a tap on another picture first only
-			// moves the selection); the opponent matches the other 17.
-			MatchingCubeCube[] cubes = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true);
-			game.handleCubeSelect(cubes.First(c => c._textureID == 20).gameObject);
-			for (int t = 0; t < 15; t++)
-			{
-				MatchingCubeCube[] pair = cubes.Where(c => c._textureID == t).ToArray();
-				game.handleCubeSelect(pair[0].gameObject);
-				game.handleCubeSelect(pair[1].gameObject);
-			}
-			Assert.Equal("15", game.uiManager.labelPlayer1Matches.text);
-			Assert.Empty(GemsSent());
-			for (int t = 15; t < 32; t++)
-				ServerSays("match", t.ToString());
-
-			// 15 against 17: a loss, paid the loser's amount (chart 34160).
-			Assert.Equal("17", game.uiManager.labelPlayer2Matches.text);
-			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
-			Assert.Equal(new[] { 25 }, GemsSent());
-			// its end popup comes up
-			Assert.True(Player.RunUntil(() => game.uiManager.groupEndGamePopup.activeSelf, 600));
 		}
 
 		#endregion

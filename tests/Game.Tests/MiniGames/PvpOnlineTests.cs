@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using Game.Tests.Network;
 using GameServerStandIn;
 using GameStart;
-using SmartFoxClientAPI;
 using MiniGames;
 using MiniGames.FourGem;
 using MiniGames.PVPHotAirBalloon;
@@ -23,8 +21,7 @@ namespace Game.Tests.MiniGames
 	public class PvpOnlineTests : IDisposable
 	{
 		readonly GameServer _server = ServerStandIn.StartClean();
-		SmartFoxClient _bob;
-		readonly List<string[]> _bobGot = new List<string[]>();
+		SecondClient _bob;
 
 		public void Dispose()
 		{
@@ -55,32 +52,17 @@ namespace Game.Tests.MiniGames
 			GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
 			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
 
-			string body;
-			using (HttpClient http = new HttpClient())
-			{
-				FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "screen_name", "Bob" }, { "password", "secret" } });
-				body = http.PostAsync(_server.WebApiUrl + "login", form).Result.Content.ReadAsStringAsync().Result;
-			}
-			_bob = new SmartFoxClient();
-			bool loggedIn = false;
-			_bob.OnConnection += (ok, error) => _bob.Login("game", "Bob", (string)LitJson.JsonMapper.ToObject(body)["game_auth_token"], 0);
-			_bob.OnExtensionResponse += (data, type) =>
-			{
-				if (type == SmartFoxClient.XtMsgType.Json) loggedIn = true;
-				else _bobGot.Add((string[])data);
-			};
-			_bob.Connect(_server.Host, _server.Port);
-			Assert.True(Wait(() => loggedIn));
+			_bob = new SecondClient(_server, "Bob", "secret");
 		}
 
 		private void Bob(string inCmd, params string[] inParams)
 		{
-			_bob.SendXtMessage(inCmd, inParams, -1);
+			_bob.Send(inCmd, inParams);
 		}
 
 		private bool BobGets(string inCmd, Func<string[], bool> inCheck)
 		{
-			return Wait(() => _bobGot.Exists(d => d[0] == inCmd && inCheck(d)));
+			return Wait(() => _bob.Got.Exists(d => d[0] == inCmd && inCheck(d)));
 		}
 
 		[Fact]
@@ -145,7 +127,7 @@ namespace Game.Tests.MiniGames
 			string[] bob = { "0", "0", "1", "1" };
 			for (int turn = 0; turn < 4; turn++)
 			{
-				_bobGot.Clear();
+				_bob.Got.Clear();
 				Bob("mm", "90113", "mark", bob[turn]);
 				Assert.True(BobGets("mm", d => d[2] == "mark" && d[4] == bob[turn]));
 				Bob("mm", "90113", "markdone");
