@@ -268,6 +268,9 @@ namespace Game.Tests.MiniGames
 					Vector3[] water = Enumerable.Range(0, 77).Select(i => new Vector3(i % 11 - 5f, 0f, i / 11 - 3f)).ToArray();
 					to = water.OrderByDescending(w => Mathf.Min(room(w), Vector3.Distance(w, inCreature.transform.position))).First();
 				}
+				// Another creature the touch crossed may be logged first: its fact pauses the game until closed.
+				if (inGame.uiManager.pop_FunFact.activeSelf)
+					inGame.uiManager.BtnClicked_CloseFunFact();
 				Input.SetMouse(Screen(inGame.gameCamera, to), 0, true);
 				Player.Step();
 			}

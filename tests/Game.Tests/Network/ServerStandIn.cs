@@ -33,6 +33,8 @@ namespace Game.Tests.Network
         public static GameServer StartTheProgram(bool inLogIn, Action<GameServer> inBefore = null)
         {
             Player.Reset();
+            // A start is a new process: no splash error is left over from the last test's dropped connection.
+            SplashManager.initError = SplashError.NONE;
             CoreMessageManager.ClearListeners();
             PlayerPrefs.DeleteAll();
             CoreLocalSaveManager.instance.DeleteAll();
