@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using GameServerStandIn;
 using MiniGames;
 using MiniGames.HorseRace;
 using MiniGames.HorseRacePVP;
-using SmartFoxClientAPI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -59,8 +57,7 @@ namespace Game.Tests.MiniGames
 
 		#region HorseRacePVP
 
-		private SmartFoxClient _bob;
-		private readonly List<string[]> _bobGot = new List<string[]>();
+		private SecondClient _bob;
 
 		private bool Wait(Func<bool> inCondition, int inMillis = 8000)
 		{
@@ -69,7 +66,7 @@ namespace Game.Tests.MiniGames
 
 		private void Bob(string inCmd, params string[] inParams)
 		{
-			_bob.SendXtMessage(inCmd, inParams, -1);
+			_bob.Send(inCmd, inParams);
 		}
 
 		/// <summary>
@@ -79,22 +76,7 @@ namespace Game.Tests.MiniGames
 		private HorseRacePVPGameManager BobInvitesTheRider()
 		{
 			_server.CreateAccount("Bob", "secret").Avatars.Add(new Avatar { InvId = 1, DefId = "1", Name = "Bob" });
-			string body;
-			using (HttpClient http = new HttpClient())
-			{
-				FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "screen_name", "Bob" }, { "password", "secret" } });
-				body = http.PostAsync(_server.WebApiUrl + "login", form).Result.Content.ReadAsStringAsync().Result;
-			}
-			_bob = new SmartFoxClient();
-			bool loggedIn = false;
-			_bob.OnConnection += (ok, error) => _bob.Login("game", "Bob", (string)LitJson.JsonMapper.ToObject(body)["game_auth_token"], 0);
-			_bob.OnExtensionResponse += (data, type) =>
-			{
-				if (type == SmartFoxClient.XtMsgType.Json) loggedIn = true;
-				else _bobGot.Add((string[])data);
-			};
-			_bob.Connect(_server.Host, _server.Port);
-			Assert.True(Wait(() => loggedIn));
+			_bob = new SecondClient(_server, "Bob", "secret");
 
 			Bob("mp", "90117", "0", "rider");
 			UI_Popup_GameInvite invite = null;
@@ -128,7 +110,7 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 			Assert.InRange(game.TotalGemsEarned, 250, 400);
 			Assert.Equal(gems + game.TotalGemsEarned, _server.GetAccount("rider").Gems);
-			Assert.True(_bobGot.Exists(d => d[2] == "position"));
+			Assert.True(_bob.Got.Exists(d => d[2] == "position"));
 
 			// The results close to the rematch question; no rematch: back to the world.
 			game.uiManager.BtnClicked_CloseResults();
