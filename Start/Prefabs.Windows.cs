@@ -143,7 +143,8 @@ namespace GameStart
 
 		/// <summary>
 		/// The customiser's colour wheels: each a ring of colour buttons from its colour list (body,
-		/// second body, eyes, pattern colours); the clothing list's search field.
+		/// second body, eyes, pattern colours); the clothing list's search field; the eyes and patterns tabs
+		/// and the close button are buttons (close calls BtnClicked_Close).
 		/// </summary>
 		internal static void AddCustomizerParts(UI_AvatarCustomizer inCustomizer)
 		{
@@ -152,6 +153,9 @@ namespace GameStart
 			SetUpColorWheel(inCustomizer.m_colorWheel_Eyes, UIColorWheel.EColorWheelType.EYES);
 			SetUpColorWheel(inCustomizer.m_colorWheel_Patterns, UIColorWheel.EColorWheelType.PATTERNS);
 			ClickThroughCollider(inCustomizer.windowClothing._refHolderForSearch.buttonClear);
+			inCustomizer.m_eyesTab.AddComponent<UIButton>();
+			inCustomizer.m_patternsTab.AddComponent<UIButton>();
+			inCustomizer.customizeCloseBtn.AddComponent<UIButton>().onClick.Add(new EventDelegate(inCustomizer, "BtnClicked_Close"));
 		}
 
 		private static void SetUpColorWheel(UIColorWheel inWheel, UIColorWheel.EColorWheelType inType)
