@@ -85,6 +85,17 @@ namespace Game.Tests.DenShop
             }
         }
 
+        /// <summary>The hub's furniture store through its entrance button, its first item, the item popup's Buy: the chair reaches the inventory.</summary>
+        public static void BuyTheChairAtTheHubsFurnitureStore()
+        {
+            GameObject.Find("Store_Furniture/EnterStore").GetComponentInChildren<UI_Btn_EnterStore>().BtnClicked();
+            Assert.True(Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen && UnityEngine.Object.FindObjectOfType<UI_ShopItem>() != null, 600));
+            UnityEngine.Object.FindObjectOfType<UI_ShopItem>().BtnClicked_Item();
+            Assert.True(Wait(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
+            UI_Popup_StoreItem.instance.BtnClicked_Buy();
+            Assert.True(Wait(() => UserInfo.Me.User.denAccessories.Count == 1));
+        }
+
         public static bool Wait(Func<bool> inCondition, int inFrames = 120)
         {
             return Player.RunUntil(inCondition, inFrames);

@@ -80,12 +80,7 @@ namespace Game.Tests.DenShop
         [Fact]
         public void BuyAChairPlaceDragAndTurnItAndItIsThereOnTheNextVisit()
         {
-            GameObject.Find("Store_Furniture/EnterStore").GetComponentInChildren<UI_Btn_EnterStore>().BtnClicked();
-            Assert.True(DenShopWorld.Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen && UnityEngine.Object.FindObjectOfType<UI_ShopItem>() != null, 600));
-            UnityEngine.Object.FindObjectOfType<UI_ShopItem>().BtnClicked_Item();
-            Assert.True(DenShopWorld.Wait(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
-            UI_Popup_StoreItem.instance.BtnClicked_Buy();
-            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.denAccessories.Count == 1));
+            DenShopWorld.BuyTheChairAtTheHubsFurnitureStore();
 
             UI_HUD.instance.BtnClicked_Den();
             Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading && Avatar_Local.instance != null && Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld, 3000));
