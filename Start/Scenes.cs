@@ -243,6 +243,10 @@ namespace GameStart
 			AddMiniGameScenesMtoP(scenes);
 			AddMiniGameScenesPhantomToTrivia(scenes);
 			AddMiniGameScenesStoZ(scenes);
+			AddMiniGameScenesBowling(scenes);
+			AddMiniGameScenesMarblesStack(scenes);
+			AddMiniGameScenesMatch3Pushy(scenes);
+			AddMiniGameScenesPopNTrivia(scenes);
 			AddWorldScenes(scenes);
 			AddDenShopScenes(scenes);
 			AddSocialScenes(scenes);
@@ -256,6 +260,10 @@ namespace GameStart
 		static partial void AddMiniGameScenesPhantomToTrivia(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddMiniGameScenesMtoP(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddMiniGameScenesStoZ(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddMiniGameScenesBowling(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddMiniGameScenesMarblesStack(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddMiniGameScenesMatch3Pushy(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddMiniGameScenesPopNTrivia(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddWorldScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddDenShopScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddSocialScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);

@@ -40,6 +40,12 @@ namespace GameServerStandIn
         partial void PvpStartFtoL(PvpGame inGame, ref string[] ioStart);
         partial void PvpStartStoZ(PvpGame inGame, ref string[] ioStart);
         partial void PvpMessageStoZ(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
+        partial void PvpStartBowling(PvpGame inGame, ref string[] ioStart);
+        partial void PvpMessageBowling(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
+        partial void PvpStartMarblesStack(PvpGame inGame, ref string[] ioStart);
+        partial void PvpMessageMarblesStack(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
+        partial void PvpStartMatch3Pushy(PvpGame inGame, ref string[] ioStart);
+        partial void PvpMessageMatch3Pushy(PvpGame inGame, Session s, string[] p, ref bool ioHandled);
         Dictionary<string, string> _miniGameLevels;
 
         void HandlePvp(Session s, string inCmd, string[] p, ref bool ioHandled)
@@ -95,6 +101,9 @@ namespace GameServerStandIn
                     bool handled = game.GameId == FOUR_GEM_GAME_ID && FourGem(game, s, p);
                     PvpMessageMtoP(game, s, p, ref handled);
                     PvpMessageStoZ(game, s, p, ref handled);
+                    PvpMessageBowling(game, s, p, ref handled);
+                    PvpMessageMarblesStack(game, s, p, ref handled);
+                    PvpMessageMatch3Pushy(game, s, p, ref handled);
                     if (!handled)
                         PvpMessage(game, s, p);
                 }
@@ -274,6 +283,9 @@ namespace GameServerStandIn
             PvpStartFtoL(inGame, ref start);
             PvpStartMtoP(inGame, ref start);
             PvpStartStoZ(inGame, ref start);
+            PvpStartBowling(inGame, ref start);
+            PvpStartMarblesStack(inGame, ref start);
+            PvpStartMatch3Pushy(inGame, ref start);
             foreach (Session o in seats)
             {
                 // out of the world room, into the game's
