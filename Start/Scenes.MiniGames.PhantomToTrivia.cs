@@ -54,8 +54,8 @@ namespace GameStart
 
 		/// <summary>
 		/// PhantomBlast: the game's settings (gems a pickup, the star payouts and multipliers); two
-		/// levels, each a straight run from its start to a finish trigger 20 m ahead with a gem on
-		/// the way; the player (the ball: its body and collider, tagged Player; its graphics), the
+		/// levels, each a straight run on its ground from its start to a finish trigger 20 m ahead with
+		/// a gem on the way; the player (the ball: its body and collider, tagged Player; its graphics), the
 		/// follow camera behind it that the touch steering is turned by, the touch controller; the
 		/// UI with its start screen and a level button a level (its click loads the level).
 		/// </summary>
@@ -69,6 +69,9 @@ namespace GameStart
 				GameObject level = Template(inRoot, "Level" + (i + 1));
 				PhantomBlastLevel blast = level.AddComponent<PhantomBlastLevel>();
 				blast.startPosition = NewChild(level, "Start").transform;
+				BoxCollider ground = NewChild<BoxCollider>(level, "Ground");
+				ground.center = new Vector3(0f, -1f, 10f);
+				ground.size = new Vector3(20f, 1f, 40f);
 				BoxCollider finish = Trigger(level, "Finish", new Vector3(0f, 0f, 20f));
 				finish.size = new Vector3(20f, 10f, 1f);
 				finish.tag = "Finish";
@@ -416,7 +419,7 @@ namespace GameStart
 			foreach (string bound in new[] { "boundT", "boundB", "boundL", "boundR" })
 			{
 				BoxCollider2D box = NewChild<BoxCollider2D>(inRoot, bound);
-				box.size = new Vector2(40f, 1f);
+				box.size = bound == "boundL" || bound == "boundR" ? new Vector2(1f, 40f) : new Vector2(40f, 1f);
 				box.isTrigger = bound == "boundB";
 				SetField(inGame, bound, box.gameObject);
 			}

@@ -331,7 +331,7 @@ namespace GameStart
 
 		/// <summary>
 		/// The lane: the launcher (its aim and charge meshes), the ball and the rack's feed balls,
-		/// the jump trigger, the ring triggers (25 to 300, the 300 in the moving top cup), the board
+		/// the jump trigger, the alley's floor, the ring triggers (25 to 300, the 300 in the moving top cup), the board
 		/// behind them with the 10, the lit-ring highlights and the lights, the follow-camera
 		/// places, and the UI with its popups.
 		/// </summary>
@@ -355,6 +355,10 @@ namespace GameStart
 			inGame.gameBoardCollider = board;
 			inGame.triggerPoints10 = Trigger(root, "Points10", board.transform.localPosition);
 			((BoxCollider)inGame.triggerPoints10).size = new Vector3(40f, 40f, 2f);
+			// The alley's floor from the jump to the board: a ball that falls short of the rings rolls on into them.
+			BoxCollider floor = NewChild<BoxCollider>(root, "Floor");
+			floor.center = new Vector3(0f, -1f, 8f);
+			floor.size = new Vector3(40f, 1f, 8f);
 			// The jump at the lane's end, across its width.
 			inGame.triggerGravityEnable = Trigger(root, "Jump", new Vector3(0f, 0f, 4f));
 			((BoxCollider)inGame.triggerGravityEnable).size = new Vector3(8f, 2f, 1f);

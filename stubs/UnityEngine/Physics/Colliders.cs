@@ -1,6 +1,7 @@
 // Stand-in for the game engine's 3D colliders, rigidbodies, joints and character controller (not the engine): they hold their settings;
-// bounds come from the transform and the collider's shape; there is no collision response. A joint other than a spring holds its
-// anchor and the connected body's together each physics step (the leading body carries the other; it turns freely).
+// bounds come from the transform and the collider's shape; collision response is in Contacts.cs. A dynamic body with useGravity falls by
+// Physics.gravity. A joint other than a spring holds its anchor and the connected body's together each physics step (the leading body
+// carries the other; it turns freely).
 using System;
 using System.Collections.Generic;
 
@@ -132,7 +133,8 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        float WorldRadius => radius * MaxScale(transform);
+        internal float WorldRadius => radius * MaxScale(transform);
+        internal Vector3 WorldCenter => transform.TransformPoint(center);
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * (WorldRadius * 2f));
         internal override bool Intersect(Ray ray, float extra, out float distance, out Vector3 normal)
         {
@@ -300,11 +302,19 @@ namespace UnityEngine
         public void WakeUp() => sleeping = false;
         public bool IsSleeping() => sleeping;
 
-        // Each physics step moves the body by its velocity (gravity is not applied: there is no ground to stop on).
+        // The part of a move (shift 0) or turn (shift 3) that the constraints leave free.
+        internal Vector3 Free(Vector3 d, int shift)
+        {
+            for (int i = 0; i < 3; i++) if (((int)constraints & (2 << (i + shift))) != 0) d[i] = 0f;
+            return d;
+        }
+
+        // Each physics step pulls the body by the gravity (with useGravity) and moves and turns it by its velocities.
         void FixedUpdate()
         {
             if (isKinematic || sleeping) return;
             float dt = Time.fixedDeltaTime;
+            if (useGravity) vel += Physics.gravity * dt;
             if (drag > 0f) vel *= Mathf.Clamp01(1f - drag * dt);
             if (angularDrag > 0f) angVel *= Mathf.Clamp01(1f - angularDrag * dt);
             if (angVel.magnitude > maxAngularVelocity) angVel = angVel.normalized * maxAngularVelocity;

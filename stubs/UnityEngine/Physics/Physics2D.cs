@@ -1,5 +1,5 @@
 // Stand-in for the game engine's 2D physics (not the engine): 2D colliders and bodies hold their settings; queries are answered from
-// the enabled colliders' bounds in the XY plane (circles exactly), honouring layer masks, nearest hit first; no collision response.
+// the enabled colliders' bounds in the XY plane (circles exactly), honouring layer masks, nearest hit first; collision response is in Contacts.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -98,8 +98,8 @@ namespace UnityEngine
     public class CircleCollider2D : Collider2D
     {
         public float radius { get; set; } = 0.5f;
-        float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
-        Vector2 WorldCenter { get { Vector3 c = transform.TransformPoint(offset); return new Vector2(c.x, c.y); } }
+        internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
+        internal Vector2 WorldCenter { get { Vector3 c = transform.TransformPoint(offset); return new Vector2(c.x, c.y); } }
         public override Bounds bounds { get { Vector3 c = transform.TransformPoint(offset); float r = WorldRadius; return new Bounds(c, new Vector3(r * 2f, r * 2f, 0f)); } }
         internal override bool Contains(Vector2 p) => (p - WorldCenter).magnitude <= WorldRadius;
         internal override bool Overlaps(Vector2 c, float r) => (c - WorldCenter).magnitude <= WorldRadius + r;
@@ -166,6 +166,8 @@ namespace UnityEngine
             float m = Mathf.Max(mass, 1e-7f);
             angularVelocity = angVel + (mode == ForceMode2D.Impulse ? torque / m : torque * (Time.fixedDeltaTime / m)) * Mathf.Rad2Deg;
         }
+        // The part of a move that the constraints leave free.
+        internal Vector2 Free(Vector2 d) => new Vector2((constraints & RigidbodyConstraints2D.FreezePositionX) != 0 ? 0f : d.x, (constraints & RigidbodyConstraints2D.FreezePositionY) != 0 ? 0f : d.y);
         public void MovePosition(Vector2 position) => this.position = position;
         public void MoveRotation(float angle) => rotation = angle;
         public void MoveRotation(Quaternion rot) => rotation = rot.eulerAngles.z;
