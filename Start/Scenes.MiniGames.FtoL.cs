@@ -579,6 +579,14 @@ namespace GameStart
 		/// <summary>A gem of GemBreaker: its body (no gravity until it drops), its grid and wall circles, its seven colours.</summary>
 		private static GemBreakerGem GemBreakerGemParts(GemBreakerGem inGem)
 		{
+			// In place of the blank body and circles on children of their own, which would not move with the gem.
+			foreach (Component blank in new Component[] { inGem.rb, inGem.gemCollider, inGem.wallCollider })
+			{
+				if (blank != null)
+				{
+					UnityEngine.Object.DestroyImmediate(blank.gameObject);
+				}
+			}
 			inGem.rb = inGem.gameObject.AddComponent<Rigidbody2D>();
 			inGem.rb.gravityScale = 0f;
 			inGem.gemCollider = NewChild<CircleCollider2D>(inGem.gameObject, "GemCollider");
@@ -587,20 +595,26 @@ namespace GameStart
 			return inGem;
 		}
 
-		/// <summary>A wall of the GemBreaker board (layer DenCollision, which a gem in flight bounces off).</summary>
-		private static BoxCollider2D GemBreakerWall(GameObject inGrid, string inName, Vector2 inSize)
+		/// <summary>
+		/// A wall of the GemBreaker board (layer DenCollision, its bouncy material, which a gem in
+		/// flight bounces off), its inner face on the line the grid places it on.
+		/// </summary>
+		private static BoxCollider2D GemBreakerWall(GameObject inGrid, string inName, Vector2 inSize, Vector2 inOffset)
 		{
 			BoxCollider2D wall = NewChild<BoxCollider2D>(inGrid, inName);
 			wall.gameObject.layer = LayerMask.NameToLayer("DenCollision");
 			wall.size = inSize;
+			wall.offset = inOffset;
+			wall.sharedMaterial = new PhysicsMaterial2D("Bouncy") { bounciness = 1f };
 			return wall;
 		}
 
 		/// <summary>
 		/// GemBreaker: its settings (no prize levels, no score bursts, a launch speed); the camera
 		/// (orthographic, 7 half-height, centred at 4, -2, under a holder it shakes); the level
-		/// select's scroll view; the board's grid of 3 playable rows of 8 columns (cells made from
-		/// the cell prefab, its circle on layer WorldCollision), its walls and ceiling; the launcher
+		/// select's scroll view; the board's grid (the kinematic body its gems' springs hold to) of 3
+		/// playable rows of 8 columns (cells made from the cell prefab, its trigger circle in the
+		/// middle of the cell on layer WorldCollision), its walls and ceiling; the launcher
 		/// below it (its click sound), its gem prefab and the two previews; two levels (a phantom hanging from two
 		/// blue gems with a blue gem below it; two blues, a bomb and a phantom on the top row), whose
 		/// labels are B blue, R red, P phantom, X bomb, - empty.
@@ -615,14 +629,18 @@ namespace GameStart
 			game.uiManager.levelSelectScrollView = levelSelect.AddComponent<UIScrollView>();
 			GemBreakerGridCell cell = ScenePrefab<GemBreakerGridCell>("GemBreakerCell");
 			cell.gameObject.layer = LayerMask.NameToLayer("WorldCollision");
-			cell.gameObject.AddComponent<CircleCollider2D>().radius = 0.5f;
+			CircleCollider2D cellCircle = cell.gameObject.AddComponent<CircleCollider2D>();
+			cellCircle.radius = 0.5f;
+			cellCircle.offset = new Vector2(0.5f, 0.5f);
+			cellCircle.isTrigger = true;
 			game.board = NewChild<GemBreakerBoard>(inRoot, "Board");
 			game.board.grid = NewChild<GemBreakerGrid>(game.board.gameObject, "Grid");
+			game.board.grid.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
 			game.board.grid.playableRows = 3;
 			game.board.grid.gridCellPrefab = cell;
-			game.board.grid.leftWall = GemBreakerWall(game.board.grid.gameObject, "LeftWall", new Vector2(0.2f, 40f));
-			game.board.grid.rightWall = GemBreakerWall(game.board.grid.gameObject, "RightWall", new Vector2(0.2f, 40f));
-			game.board.grid.ceiling = GemBreakerWall(game.board.grid.gameObject, "Ceiling", new Vector2(8f, 0.2f));
+			game.board.grid.leftWall = GemBreakerWall(game.board.grid.gameObject, "LeftWall", new Vector2(0.2f, 40f), new Vector2(-0.1f, 0f));
+			game.board.grid.rightWall = GemBreakerWall(game.board.grid.gameObject, "RightWall", new Vector2(0.2f, 40f), new Vector2(0.1f, 0f));
+			game.board.grid.ceiling = GemBreakerWall(game.board.grid.gameObject, "Ceiling", new Vector2(8f, 0.2f), new Vector2(0f, 0.1f));
 			game.gameCamera = NewChild<Camera>(NewChild(inRoot, "CameraShake"), "GameCamera");
 			game.gameCamera.orthographic = true;
 			game.gameCamera.orthographicSize = 7f;

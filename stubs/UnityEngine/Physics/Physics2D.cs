@@ -1,5 +1,6 @@
 // Stand-in for the game engine's 2D physics (not the engine): 2D colliders and bodies hold their settings; queries are answered from
-// the enabled colliders' bounds in the XY plane (circles exactly), honouring layer masks, nearest hit first; collision response is in Contacts.cs.
+// the enabled colliders' bounds in the XY plane (circles exactly), honouring layer masks, nearest hit first; collision response is in Contacts.cs;
+// a spring joint pulls its body towards its connected anchor.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -207,6 +208,20 @@ namespace UnityEngine
         public float distance { get; set; } = 1f;
         public float dampingRatio { get; set; }
         public float frequency { get; set; } = 1f;
+
+        // Each physics step a damped spring of the joint's frequency and damping ratio pulls this object's dynamic body so that its
+        // anchor lies `distance` from the connected anchor (on the connected body, else in the world).
+        void FixedUpdate()
+        {
+            Rigidbody2D own = GetComponent<Rigidbody2D>();
+            if (own == null || own.bodyType != RigidbodyType2D.Dynamic || !own.simulated) return;
+            Vector2 target = connectedBody != null ? (Vector2)connectedBody.transform.TransformPoint(connectedAnchor) : connectedAnchor;
+            Vector2 d = (Vector2)transform.TransformPoint(anchor) - target;
+            float length = d.magnitude, w = 2f * Mathf.PI * frequency;
+            if (length < 1e-6f) return;
+            Vector2 dir = d / length, v = own.velocity - (connectedBody != null ? connectedBody.velocity : Vector2.zero);
+            own.velocity += -dir * ((length - distance) * w * w + Vector2.Dot(v, dir) * 2f * dampingRatio * w) * Time.fixedDeltaTime;
+        }
     }
 
     public static class Physics2D

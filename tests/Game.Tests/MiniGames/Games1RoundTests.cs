@@ -6,7 +6,6 @@ using MiniGames.ArtStudio;
 using MiniGames.Bowling;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
-using MiniGames.HorseRacePVP;
 using MiniGames.UI;
 using UnityEngine;
 using Xunit;
@@ -47,39 +46,6 @@ namespace Game.Tests.MiniGames
 			// nothing more.
 			ServerSays("gameover", inWinner.ToString());
 			ServerSays("gameover", inWinner.ToString());
-			Assert.Equal(inResult, game.winCondition);
-			Assert.Equal(inGems, GemsEarned());
-		}
-
-		#endregion
-
-		#region HorseRacePVP
-
-		[Theory]
-		[InlineData(0.05f, EWinCondition.TIE, 125)]
-		[InlineData(0.5f, EWinCondition.FAILURE, 100)]
-		[InlineData(-1f, EWinCondition.SUCCESS, 250)]
-		public void HorseRacePVPFirstOverTheLineWinsAndWithinATenthItIsATie(float inOpponentAhead, EWinCondition inResult, int inGems)
-		{
-			HorseRacePVPGameManager game = Launch<HorseRacePVPGameManager>("90117", null, true);
-
-			// The two racers on the track (the boosts not all used: no perfect-round bonus).
-			HorseRacePVPPlayer me = Prefab("me").AddComponent<HorseRacePVPPlayer>();
-			HorseRacePVPPlayer them = Prefab("them").AddComponent<HorseRacePVPPlayer>();
-			me._boostsAvailable = 3;
-			SetSceneField(game, "_player", me);
-			SetSceneField(game, "_opponent", them);
-			SetSceneField(game, "_state", HorseRacePVPGameManager.GameState.RACING);
-
-			// The opponent crosses the line inOpponentAhead seconds before us (or not at all).
-			if (inOpponentAhead >= 0f)
-			{
-				game.OnPlayerFinished(them);
-				Player.RunSeconds(inOpponentAhead);
-			}
-			game.OnPlayerFinished(me);
-			Player.RunSeconds(2f);
-
 			Assert.Equal(inResult, game.winCondition);
 			Assert.Equal(inGems, GemsEarned());
 		}

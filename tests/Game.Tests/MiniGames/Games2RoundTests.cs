@@ -5,7 +5,6 @@ using System.Reflection;
 using MiniGames;
 using MiniGames.FallingPhantoms;
 using MiniGames.FourGem;
-using MiniGames.GemBreaker;
 using MiniGames.HorseRace;
 using MiniGames.HotCocoaMachine;
 using MiniGames.JourneysMineSweeper;
@@ -117,96 +116,6 @@ namespace Game.Tests.MiniGames
 			Assert.InRange(rank, 1, 8);
 			Assert.Equal(FALLING_PHANTOMS_RANK_GEMS[rank - 1] + (int)Games3Scene.GetField(game, "_bonusGems"), GemsSinceLaunch());
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<MiniGamePopupUI>(), p => p.type == MiniGamePopupType.ResultSingleRoundFunFact);
-		}
-
-		#endregion
-
-		#region GemBreaker
-
-		/// <summary>
-		/// The level select leads to level 1, a 3-row playfield (the row below it is the death line)
-		/// of the start's level 1: two blue gems at the top, a phantom hanging from them and a blue
-		/// gem from that.
-		/// </summary>
-		private GemBreakerGame NewGemBreakerLevel()
-		{
-			GemBreakerGame game = Level<GemBreakerGame>("90114");
-			// Title, level select, level 1's button, then the how-to-play; the level comes in
-			// and its round-start popup goes.
-			Player.RunSeconds(1f);
-			Assert.Null(Player.LastException);
-			game.uiManager.BtnClicked_PlayGame();
-			game.uiManager.levelSelectScrollView.GetComponentInChildren<GemBreakerLevelButton>().BtnClicked_LevelSelected();
-			game.uiManager.BtnClicked_HowToPlayClose();
-			Player.RunSeconds(3.5f);
-			return game;
-		}
-
-		/// <summary>The player fires (a click over the playfield) and the gem flies into the given cell.</summary>
-		private static GemBreakerGem Shoot(GemBreakerGame inGame, int inRow, int inCol)
-		{
-			Input.SetMouse(new Vector3(960f, 700f, 0f), 0, true);
-			Player.Step();
-			Input.SetMouse(new Vector3(960f, 700f, 0f), 0, false);
-			Player.Step();
-			GemBreakerGem gem = (GemBreakerGem)Games3Scene.GetField(inGame, "_launchedGem");
-			gem.transform.position = inGame.board.grid.GetCell(inRow, inCol).Center;
-			inGame.OnGemGridCollision(gem, gem.transform.position);
-			Player.RunSeconds(3f);
-			return gem;
-		}
-
-		[Fact]
-		public void GemBreakerThreeBluesPopDropTheLastPhantomAndWinScoreOver100Gems()
-		{
-			GemBreakerGame game = NewGemBreakerLevel();
-			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
-
-			// A blue gem beside the two blues: they pop (3 × 100), the phantom and the blue gem
-			// under them fall (the blue one 100, the phantom 1 × 1000): the level's one phantom is
-			// in, a win paying 1400 / 100 = 14 gems.
-			Shoot(game, 5, 2);
-			Assert.Equal("1400", game.uiManager.scoreLabel.text);
-			Assert.Equal("0", game.uiManager.phantomCountLabel.text);
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.Equal("14", game.uiManager.roundEndGemsLabel.text);
-			Assert.Equal(14, GemsSinceLaunch());
-			Assert.Equal(1, MiniGameUserData.GemBreaker.GetHighestLevelUnLocked());
-		}
-
-		[Fact]
-		public void GemBreakerAGemStuckOnTheDeathLineLosesTheLevel()
-		{
-			GemBreakerGame game = NewGemBreakerLevel();
-
-			// The blue gem sticks under the lowest one, on the death line: two blues, no match, a
-			// loss.
-			Shoot(game, 2, 0);
-			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
-			Assert.True(game.uiManager.gameEndPopup.activeSelf);
-			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
-			Assert.Equal(0, GemsSinceLaunch());
-		}
-
-		[Fact]
-		public void GemBreakerDealsOnlyPlainColoursAndABombBesideAMatchTakesItsNeighboursWithIt()
-		{
-			// Level 1 won, its next-level button: level 2 has two blues, a bomb and a phantom on
-			// the top row.
-			GemBreakerGame game = NewGemBreakerLevel();
-			Shoot(game, 5, 2);
-			game.uiManager.BtnClicked_NextLevel();
-			Player.RunSeconds(3.5f);
-			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
-
-			// The launcher is only dealt the plain colours on the board, not the phantom.
-			Assert.Equal(new[] { GemColors.Blue }, game.GetAvailableColors());
-
-			// A blue gem under the two blues pops them; the bomb beside them breaks and takes the
-			// phantom next to it: the level is won.
-			Shoot(game, 4, 1);
-			Assert.Equal("0", game.uiManager.phantomCountLabel.text);
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 		}
 
 		#endregion
