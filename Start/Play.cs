@@ -37,7 +37,7 @@ namespace GameStart
 	///   tap X Y                         the mouse pressed at a screen point for two frames, then released
 	///   touch X Y [began|moved|ended]   one finger's touch in that phase; without one, a tap (the
 	///                                   touch begins at the screen point for one frame); touch OBJECT:
-	///                                   a tap at an active object by name, as the main camera sees it
+	///                                   a tap at an active object by name, as the main camera (else the player camera) sees it
 	///   frames N                        runs N frames (1/60 s of game time each)
 	///   drag OBJECT ONTO                the engine's event system: a drag from one active object
 	///                                   (by name) dropped on another
@@ -229,8 +229,8 @@ namespace GameStart
 					break;
 				case "touch" when !float.TryParse(Arg(1), out _):
 				{
-					// at an active object by name, as the main camera sees it: a tap
-					Vector3 at = Camera.main.WorldToScreenPoint(Named(Arg(1)).transform.position);
+					// at an active object by name, as the main camera (else the player camera) sees it: a tap
+					Vector3 at = (Camera.main ?? PlayerCamera.instance.CachedCamera).WorldToScreenPoint(Named(Arg(1)).transform.position);
 					Input.SetTouches(new Touch(0, new Vector2(at.x, at.y), TouchPhase.Began));
 					Player.Step();
 					Input.SetTouches();

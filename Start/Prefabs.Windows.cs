@@ -152,9 +152,15 @@ namespace GameStart
 			SetUpColorWheel(inCustomizer.m_colorWheel_Color2, UIColorWheel.EColorWheelType.BODY_SECONDARY);
 			SetUpColorWheel(inCustomizer.m_colorWheel_Eyes, UIColorWheel.EColorWheelType.EYES);
 			SetUpColorWheel(inCustomizer.m_colorWheel_Patterns, UIColorWheel.EColorWheelType.PATTERNS);
+			// Each wheel stands in its tab's group (the tutorial finds the eyes' and patterns' ring menus there).
+			inCustomizer.m_colorWheel_Eyes.transform.SetParent(inCustomizer.m_eyesGroup.transform, false);
+			inCustomizer.m_colorWheel_Patterns.transform.SetParent(inCustomizer.m_patternsGroup.transform, false);
 			ClickThroughCollider(inCustomizer.windowClothing._refHolderForSearch.buttonClear);
 			inCustomizer.m_eyesTab.AddComponent<UIButton>();
 			inCustomizer.m_patternsTab.AddComponent<UIButton>();
+			// The tabs' skin (UI_Btn_Master_02), which the tutorial clicks when it opens them.
+			inCustomizer.m_eyesTab.AddComponent<UI_Btn_Master_02>();
+			inCustomizer.m_patternsTab.AddComponent<UI_Btn_Master_02>();
 			inCustomizer.customizeCloseBtn.AddComponent<UIButton>().onClick.Add(new EventDelegate(inCustomizer, "BtnClicked_Close"));
 		}
 

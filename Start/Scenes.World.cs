@@ -89,10 +89,15 @@ namespace GameStart
 			tutorial.jamaaGate.AddComponent<BoxCollider>().isTrigger = true;
 			tutorial.jamaaGate.AddComponent<LevelGate>().toLevelID = "1446";
 
-			// The chest opens when touched once it has appeared.
+			// The chest, beside the guide's meeting spot, opens when touched once it has appeared (a world object, not under the UI camera).
 			TutorialChest chest = tutorial.chest;
+			chest.transform.localPosition = new Vector3(2f, 0f, -2f);
+			chest.gameObject.layer = GetLayer.InteractableCollision();
 			chest.gameObject.AddComponent<BoxCollider>();
-			chest.gameObject.AddComponent<Touchable>().enabled = false;
+			Touchable chestTouch = chest.gameObject.AddComponent<Touchable>();
+			chestTouch.UsesTouchLayerID = "34330";
+			chestTouch.isSelectable = false;
+			chestTouch.enabled = false;
 			foreach (string clip in new[] { "Open", "OpenIdle" })
 			{
 				chest.chestAnimation.AddClip(new AnimationClip { name = clip }, clip);

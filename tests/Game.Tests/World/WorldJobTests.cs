@@ -43,6 +43,8 @@ namespace Game.Tests.World
 
         public void Dispose()
         {
+            Input.SetAxis("Horizontal", 0f);
+            Input.SetAxis("Vertical", 0f);
             AssetBundle.assetResolver = null;
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
             _server.Dispose();
@@ -208,31 +210,85 @@ namespace Game.Tests.World
             Assert.Contains("Login", _scenes);
         }
 
+        /// <summary>
+        /// A new player from the login menu (start new: an avatar, its name, a guest account) lands
+        /// in the tutorial and plays it: close to the guide, the avatar button, the customiser's
+        /// steps, an emote, the chest touched (its gems), the gem count, then walks out through the
+        /// opened gate to the hub, which completes the tutorial.
+        /// </summary>
         [Fact]
         public void ANewPlayerIsSentToTheTutorialAndLeavingItCompletesIt()
         {
-            Account newbie = NewAccount("newbie");
-            newbie.PendingFlags = 4;
-            NetworkManager.Login("newbie", "secret");
-            Assert.True(Network.ServerStandIn.RunUntil(() => _loginStatus == LoginStatus.Success && UserInfo.Me.AvatarList.Count > 0));
+            UI_Window_Account_Login login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login);
+            login.BtnClicked_FirstPlay_StartNew();
+            UI_Window_AvatarCreate create = null;
+            Assert.True(Network.ServerStandIn.RunUntil(() => (create = AJPWWindowManager.GetWindow<UI_Window_AvatarCreate>(UIWindowId.AvatarCreate)) != null && create.IsOpen && UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().Length > 1));
+            Player.Run(60);
+            UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>()[1].BtnClicked_AvatarButton();
+            Player.Run(30);
+            create.BtnClicked_CreateAccount_Next();
+            UI_Window_CreateAName name = null;
+            Assert.True(Network.ServerStandIn.RunUntil(() => (name = AJPWWindowManager.GetWindow<UI_Window_CreateAName>(UIWindowId.CreateName)) != null && name.IsOpen));
+            Player.Run(60);
+            name.BtnClicked_OK();
+            Assert.True(Network.ServerStandIn.RunUntil(() => RoomManager.instance.CurrentLevelID == "18713" && TutorialManager.instance != null && Avatar_Local.instance != null && !CoreLoadingManager.IsLoading, 20000));
+            Account newbie = _server.GetAccount(UserInfo.Me.UserName);
             Assert.False(UserInfo.Me.HasCompletedTutorial);
+            TutorialUIManager tutorialUI = TutorialManager.instance.uiManager;
 
-            // What the login window asks for a player who has not finished the tutorial.
-            RoomXtHandler.RequestRoomJoinTutorial();
-            Assert.True(Network.ServerStandIn.RunUntil(() => TutorialManager.instance != null && Avatar_Local.instance != null && !CoreLoadingManager.IsLoading));
-            Assert.Equal("18713", RoomManager.instance.CurrentLevelID);
-            Assert.Empty(Sent("utc"));
+            // The guide comes over the bridge; then the avatar button opens the customiser, whose Next steps and close button lead on.
+            Assert.True(Network.ServerStandIn.RunUntil(() => UI_HUD.instance.avatarButton.isEnabled, 60000));
+            UICamera.Click(UI_HUD.instance.avatarButton.gameObject);
+            Assert.True(Network.ServerStandIn.RunUntil(() => UI_AvatarCustomizer.instance != null && tutorialUI.nextBtn.gameObject.activeInHierarchy, 20000));
+            for (int i = 0; i < 4; i++)
+            {
+                Player.RunSeconds(2f);
+                UICamera.Click(tutorialUI.nextBtn.gameObject);
+            }
+            Player.RunSeconds(2f);
+            UICamera.Click(UI_AvatarCustomizer.instance.customizeCloseBtn);
 
-            // The tutorial level's guide and its helpers come up; walking out through its gate to the hub ends the tutorial.
-            Assert.True(Network.ServerStandIn.RunUntil(() => TutorialManager.avatarPeck != null));
+            // An emote, then the chest that appears is touched: its gems come in a gift popup.
+            Assert.True(Network.ServerStandIn.RunUntil(() => UI_HUD.instance.emoteButton.isEnabled, 60000));
+            UICamera.Click(UI_HUD.instance.emoteButton.gameObject);
+            UI_Btn_Emoticon emote = null;
+            Assert.True(Network.ServerStandIn.RunUntil(() => (emote = UnityEngine.Object.FindObjectOfType<UI_Btn_Emoticon>()) != null));
+            emote.Emote();
+            Touchable chest = TutorialManager.instance.chest.GetComponent<Touchable>();
+            Assert.True(Network.ServerStandIn.RunUntil(() => chest.enabled, 60000));
+            Vector3 screen = PlayerCamera.instance.CachedCamera.WorldToScreenPoint(chest.transform.position);
+            Input.SetTouches(new Touch(0, screen, TouchPhase.Began));
+            Player.Run(1);
+            Input.SetTouches(new Touch(0, screen, TouchPhase.Ended));
+            Player.Run(1);
+            Input.SetTouches();
+            UI_Popup_Gift gift = null;
+            Assert.True(Network.ServerStandIn.RunUntil(() => (gift = AJPWWindowManager.GetWindow("UI_Popup_Gift") as UI_Popup_Gift) != null && gift.IsOpen, 20000));
+            Player.RunSeconds(1f);
+            gift.BtnClicked_OK();
+
+            // The gem count: once the guide's focus circle marks the gems, the currency button; then the gate opens and the player walks out through it to the hub.
+            GameObject focus = tutorialUI.focusCircle;
+            Assert.True(Network.ServerStandIn.RunUntil(() => focus.activeSelf && focus.transform.parent == UI_HUD.instance.currencyButton.transform, 30000));
+            UICamera.Click(UI_HUD.instance.currencyButton.gameObject);
             GameObject gate = TutorialManager.instance.jamaaGate;
-            gate.SetActive(true);
-            Player.Run(2);
-            gate.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
-            Assert.True(Network.ServerStandIn.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && newbie.UserVars.ContainsKey("27872")));
+            Assert.True(Network.ServerStandIn.RunUntil(() => gate.activeSelf, 30000));
+            Assert.Empty(Sent("utc"));
+            Transform avatar = Avatar_Local.instance.transform;
+            Walk("Horizontal", 1f, () => avatar.position.x >= gate.transform.position.x);
+            Walk("Vertical", 1f, () => RoomManager.instance.CurrentLevelID == "1446");
+            Assert.True(Network.ServerStandIn.RunUntil(() => !CoreLoadingManager.IsLoading && newbie.UserVars.ContainsKey("27872")));
             Assert.Single(Sent("utc"));
             Assert.Equal(2, newbie.PendingFlags & 2);
             Assert.Equal(1, newbie.UserVars["27872"]);
+        }
+
+        /// <summary>Holds the keyboard axis (the game's own movement) until the condition holds.</summary>
+        static void Walk(string inAxis, float inValue, Func<bool> inUntil)
+        {
+            Input.SetAxis(inAxis, inValue);
+            Assert.True(Player.RunUntil(inUntil, 3000));
+            Input.SetAxis(inAxis, 0f);
         }
     }
 }
