@@ -162,8 +162,9 @@ public partial class FakeServerManager
 	/// left column with the cells around him open, the exit in the right column; "move" opens a
 	/// fogged cell beside an open one (an empty cell with no phantom beside it opens its
 	/// neighbours too) or walks to an open cell; a treasure walked onto is grabbed and its gems
-	/// paid; a phantom ends the walk; "jf" at the exit is answered without a prize (the journey
-	/// names none).
+	/// paid; a phantom ends the walk; "jf" at the exit names the journey's prize (PrizeRef) and the
+	/// chest drawn from it by its percentages ("jf" 1, result 1, prize, chest index, chest type,
+	/// its gems); "jp" (the prize picked) pays that chest's gems.
 	/// </summary>
 	private const string JOURNEY_GAME_ID = "90119";
 	private const int JOURNEY_OPEN_RADIUS = 1;
@@ -175,6 +176,8 @@ public partial class FakeServerManager
 	private bool[,] _journeyOpen;
 	private int _journeyX, _journeyY;
 	private bool _journeyOver = true;
+	private TreasureHuntDef _journey;
+	private PrizeChestDef _journeyPrize;
 
 	private void HandleJourney(string inGameCmd, string[] inParams)
 	{
@@ -197,10 +200,47 @@ public partial class FakeServerManager
 				if (_journeyCells != null && _journeyCells[_journeyY, _journeyX] == JOURNEY_EXIT)
 				{
 					_journeyOver = true;
-					Reply("mm", FROM_SERVER, "jf", "0");
+					JourneyFinish();
+				}
+				break;
+			case "jp":
+				if (_journeyPrize != null)
+				{
+					AddTreasureHuntGems(_journeyPrize.gems);
+					_journeyPrize = null;
 				}
 				break;
 		}
+	}
+
+	/// <summary>The exit reached: the journey's prize and a chest of it, drawn by the prize's percentages (one a chest, in order; none given: all alike).</summary>
+	private void JourneyFinish()
+	{
+		PrizeDef prize = ChartDataObject<PrizeDef, PrizeChartData>.GetDefWithDefID(_journey.prizeRef, true);
+		if (prize == null || prize.prizeChestRefArray.Count == 0)
+		{
+			Reply("mm", FROM_SERVER, "jf", "0");
+			return;
+		}
+		string[] percentages = (prize.prizeChestPercentage ?? string.Empty).Split(',');
+		int index = Random.Range(0, prize.prizeChestRefArray.Count);
+		int draw = Random.Range(0, 100), sum = 0, share;
+		for (int i = 0; i < prize.prizeChestRefArray.Count && i < percentages.Length && int.TryParse(percentages[i], out share); i++)
+		{
+			sum += share;
+			if (draw < sum)
+			{
+				index = i;
+				break;
+			}
+		}
+		_journeyPrize = ChartDataObject<PrizeChestDef, PrizeChestChartData>.GetDefWithDefID(prize.prizeChestRefArray[index], true);
+		if (_journeyPrize == null)
+		{
+			Reply("mm", FROM_SERVER, "jf", "0");
+			return;
+		}
+		Reply("mm", FROM_SERVER, "jf", "1", "1", prize.defID, index.ToString(), ((int)_journeyPrize.chestType).ToString(), _journeyPrize.gems.ToString());
 	}
 
 	/// <summary>"start" journey def id, open radius, the player's cell, the exit's cell.</summary>
@@ -247,6 +287,8 @@ public partial class FakeServerManager
 			}
 		}
 		_journeyOver = false;
+		_journey = journey;
+		_journeyPrize = null;
 		Reply("mm", FROM_SERVER, "start", journey.defID, JOURNEY_OPEN_RADIUS.ToString(), _journeyX.ToString(), _journeyY.ToString(), (columns - 1).ToString(), exitY.ToString());
 	}
 

@@ -8,8 +8,8 @@
 // And the journey (game 90119, JourneysMineSweeper): a board a player, from the first journey of
 // TreasureHuntChartData and its difficulty (rows, columns, phantoms, treasure chance); "move" opens
 // fogged cells (an empty cell with no phantom beside it opens its neighbours) or walks, a treasure
-// walked onto is grabbed ("treasure") and paid, a phantom ends the walk, "jf" at the exit has no
-// prize (the journey names none).
+// walked onto is grabbed ("treasure") and paid, a phantom ends the walk, "jf" at the exit names the
+// journey's prize (PrizeRef) and a chest of it drawn by its percentages, "jp" (picked) pays its gems.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -224,6 +224,7 @@ namespace GameServerStandIn
             public bool[,] Open;
             public int X, Y;
             public bool Over;
+            public Dictionary<string, string> Def, Prize;
         }
 
         readonly Dictionary<Session, Journey> _journeys = new Dictionary<Session, Journey>();
@@ -247,10 +248,36 @@ namespace GameServerStandIn
                     if (j != null && j.Cells[j.Y, j.X] == JOURNEY_EXIT)
                     {
                         j.Over = true;
-                        s.Send(Answer("mm", "jf", "0"));
+                        JourneyFinish(s, j);
+                    }
+                    break;
+                case "jp":
+                    if (j != null && j.Prize != null)
+                    {
+                        s.Account.Gems += int.Parse(j.Prize["Gems"]);
+                        j.Prize = null;
+                        s.Send(Answer("cu", "0", s.Account.Gems.ToString()));
                     }
                     break;
             }
+        }
+
+        /// <summary>"jf" at the exit: 1, result 1, the journey's prize, a chest of it drawn by the prize's percentages (one a chest, in order; none given: all alike), its type and gems; "jf" 0 without a prize.</summary>
+        void JourneyFinish(Session s, Journey j)
+        {
+            var prize = Row("PrizeChartData", P(j.Def, "PrizeRef"));
+            string[] chests = prize == null ? new string[0] : P(prize, "PrizeChestRefArray").Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+            if (chests.Length == 0) { s.Send(Answer("mm", "jf", "0")); return; }
+            string[] percentages = P(prize, "PrizeChestPercentage").Split(',');
+            int index = _random.Next(chests.Length), draw = _random.Next(100), sum = 0, share;
+            for (int i = 0; i < chests.Length && i < percentages.Length && int.TryParse(percentages[i], out share); i++)
+            {
+                sum += share;
+                if (draw < sum) { index = i; break; }
+            }
+            j.Prize = Row("PrizeChestChartData", chests[index].Trim());
+            if (j.Prize == null) { s.Send(Answer("mm", "jf", "0")); return; }
+            s.Send(Answer("mm", "jf", "1", "1", prize["DefID"], index.ToString(), j.Prize["ChestType"], j.Prize["Gems"]));
         }
 
         /// <summary>"start" journey def id, open radius, the player's cell, the exit's cell.</summary>
@@ -260,7 +287,7 @@ namespace GameServerStandIn
             if (journey == null) return;
             var difficulty = Row("TreasureHuntDifficultyChartData", journey["JourneyDifficultyRef"]);
             int rows = int.Parse(difficulty["GridSizeRow"]), columns = int.Parse(difficulty["GridSizeColumn"]);
-            var j = new Journey { Cells = new int[rows, columns], Open = new bool[rows, columns], X = 0, Y = _random.Next(rows) };
+            var j = new Journey { Cells = new int[rows, columns], Open = new bool[rows, columns], X = 0, Y = _random.Next(rows), Def = journey };
             int exitY = _random.Next(rows);
             var free = new List<int>();
             for (int y = 0; y < rows; y++)

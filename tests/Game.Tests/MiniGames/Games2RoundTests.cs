@@ -304,8 +304,10 @@ namespace Game.Tests.MiniGames
 			GameObject phantom = game._gameBoard.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(o => o.name == "Phantom");
 			Assert.True(phantom != null || (int)Games3Scene.GetField(game, "_gameState") == 3);
 
-			// Each treasure walked onto was paid as the counter shows; the close button leaves.
-			Assert.Equal(int.Parse(game.uiManager.labelGems.text), GemsSinceLaunch());
+			// Each treasure walked onto was paid as the counter shows, and at the exit the journey's prize
+			// (PrizeChartData 5401: one chest, so picked at once without the wheel); the close button leaves.
+			int prize = (int)Games3Scene.GetField(game, "_gameState") == 3 ? PrizeChestChartData.GetDefWithDefID("45703").gems : 0;
+			Assert.Equal(int.Parse(game.uiManager.labelGems.text) + prize, GemsSinceLaunch());
 			game.uiManager.BtnClicked_Closed();
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446" && !LevelManager.IsLoading, 300));
 		}
