@@ -50,6 +50,17 @@ namespace GameStart
 			});
 		}
 
+		/// <summary>The customiser's pet mode part: the pet's name, a button that renames the pet (shown in pet mode).</summary>
+		internal static void AddCustomizerPetParts(UI_AvatarCustomizer inCustomizer)
+		{
+			UI_AvatarName petName = Scenes.NewChild<UI_AvatarName>(inCustomizer.gameObject, "PetName");
+			petName.type = UI_AvatarName.Type.PET;
+			WindowClassMap.AddBlankParts(petName);
+			petName.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(petName, "BtnClicked_ChangeAvatarName"));
+			petName.gameObject.SetActive(false);
+			inCustomizer.groupModePet = new[] { petName.gameObject };
+		}
+
 		/// <summary>The pet shop's pet (actor 30212) walks in and out with its clips "petEnter" and "petExit" (blank).</summary>
 		private static void AddShopPetAnimation(GameObject inPet)
 		{

@@ -119,6 +119,7 @@ namespace GameStart
 				clothing.menuAvatarOutfits.lastSorted = null;
 				WindowClassMap.AddBlankParts(clothing.menuAvatarSwitch);
 				AddCustomizerParts(customizer);
+				AddCustomizerPetParts(customizer);
 				return window;
 			}
 			if (name == "model")
@@ -158,9 +159,14 @@ namespace GameStart
 			else if (name.StartsWith("pet_"))
 			{
 				Actor_Pet pet = prefab.AddComponent<Actor_Pet>();
-				if (name == "pet_network")
+				if (name == "pet_network" || name == "pet_local")
 				{
 					pet.stateMachine = prefab.AddComponent<Actor_Pet_StateMachine>();
+				}
+				if (name == "pet_local")
+				{
+					// The player's own pet follows its owner.
+					pet.stateMachine._aiMode = Actor_Pet_StateMachine.PetAIMode.FollowOwnerOrWander;
 				}
 				else if (name == "pet_ui")
 				{
@@ -173,6 +179,8 @@ namespace GameStart
 				actor = prefab.AddComponent<AvatarBase>();
 			}
 			actor.usesActorUI = true;
+			// The world's avatars bring their current pets.
+			actor.usesPets = name == "avatar_local" || name == "avatar_network";
 			prefab.AddComponent<ActorMesh>();
 			prefab.AddComponent<Actor_Mover_World>();
 			return prefab;

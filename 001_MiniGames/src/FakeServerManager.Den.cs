@@ -137,6 +137,44 @@ public partial class FakeServerManager
 		}
 		Reply(pets.ToArray());
 		Reply(petClothing.ToArray());
+		if (Save.Keys.Contains("currentPet") && FindPet((string)Save["currentPet"]) != null)
+		{
+			Reply("ps", FROM_SERVER, "1", "1", (string)Save["currentPet"]);
+		}
+	}
+
+	/// <summary>
+	/// The pets of an "az" from inIndex (count, then per pet its inv id, the pet clothing put on and
+	/// taken off, "0" or its 4 look fields): keeps each pet's look and the pet clothing it wears; a
+	/// new pet inv id becomes the current pet ("0": none) and is answered as a switch (ps).
+	/// </summary>
+	private void CustomizePets(string[] inParams, int inIndex, string inNewPetInvId)
+	{
+		int count;
+		int.TryParse(Param(inParams, inIndex++), out count);
+		for (int n = 0; n < count; n++)
+		{
+			string invId = Param(inParams, inIndex++);
+			inIndex = WearClothing(inParams, inIndex, invId, true, "petClothing");
+			inIndex = WearClothing(inParams, inIndex, invId, false, "petClothing");
+			if (Param(inParams, inIndex) == "0")
+			{
+				inIndex++;
+				continue;
+			}
+			JsonData pet = FindPet(invId);
+			if (pet != null)
+			{
+				pet["look"] = string.Join(",", Param(inParams, inIndex), Param(inParams, inIndex + 1), Param(inParams, inIndex + 2), Param(inParams, inIndex + 3));
+			}
+			inIndex += 4;
+		}
+		Store();
+		string current = Save.Keys.Contains("currentPet") ? (string)Save["currentPet"] : "0";
+		if (inNewPetInvId != current && (inNewPetInvId == "0" || FindPet(inNewPetInvId) != null))
+		{
+			HandlePetSwitch(new string[] { inNewPetInvId });
+		}
 	}
 
 	/// <summary>

@@ -136,6 +136,7 @@ public partial class FakeServerManager
 			}
 		}
 		Store();
+		CustomizePets(inParams, i, Param(inParams, 1));
 		if (avatars.Count > 0 && avatars[0]["invId"].ToString() != newAvatarInvId)
 		{
 			HandleAvatarSwitch(new string[] { newAvatarInvId });
@@ -147,7 +148,7 @@ public partial class FakeServerManager
 	/// ("wornBy": the wearing avatars' inv ids joined with '|', as the inventory list "ii" sends
 	/// them). Returns the index after the list.
 	/// </summary>
-	private int WearClothing(string[] inParams, int inIndex, string inAvatarInvId, bool inWear)
+	private int WearClothing(string[] inParams, int inIndex, string inAvatarInvId, bool inWear, string inKind = "clothing")
 	{
 		int count;
 		int.TryParse(Param(inParams, inIndex++), out count);
@@ -157,7 +158,7 @@ public partial class FakeServerManager
 			string invId = Param(inParams, inIndex++);
 			for (int k = 0; k < items.Count; k++)
 			{
-				if (items[k]["invId"].ToString() == invId && (string)items[k]["kind"] == "clothing")
+				if (items[k]["invId"].ToString() == invId && (string)items[k]["kind"] == inKind)
 				{
 					List<string> wornBy = new List<string>(
 						(items[k].Keys.Contains("wornBy") ? (string)items[k]["wornBy"] : string.Empty).Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));

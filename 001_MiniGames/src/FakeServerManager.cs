@@ -856,11 +856,13 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	private void HandlePetSwitch(string[] inParams)
 	{
 		string invId = Param(inParams, 0);
-		if (FindPet(invId) == null)
+		if (invId != "0" && FindPet(invId) == null)
 		{
 			Reply("ps", FROM_SERVER, "0");
 			return;
 		}
+		Save["currentPet"] = invId;
+		Store();
 		Reply("ps", FROM_SERVER, "1", "1", invId);
 	}
 

@@ -130,6 +130,7 @@ namespace GameServerStandIn
                 if (av != null) _looks[av] = p.Skip(i).Take(7).ToArray();
                 i += 7;
             }
+            CustomizePets(s, p, i);
             Avatar current = a.Avatars.FirstOrDefault(x => x.InvId.ToString() == P(p, 0));
             if (current != null && current != a.Avatars[0]) SwitchAvatar(s, a, current);
             if (a.Avatars.Count > 0)

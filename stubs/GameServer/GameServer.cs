@@ -461,7 +461,7 @@ namespace GameServerStandIn
             var av = a.Avatars.FirstOrDefault() ?? new Avatar { InvId = 0, DefId = "-1", Name = a.Name };
             return new[] { "X", "ac", inSession.RoomId.ToString(), inSession.SfsId.ToString(), a.Name, a.IsGuest ? "0" : "2", "0",
                 inSession.X, inSession.Y, inSession.Z, inSession.Rot, "-1",
-                av.DefId, av.InvId.ToString(), av.Name }.Concat(Look(av)).Concat(new[] { "0" }).ToArray();
+                av.DefId, av.InvId.ToString(), av.Name }.Concat(Look(av)).Concat(PetBlock(a)).ToArray();
         }
 
         /// <summary>The others in the room see the player leave ("ar").</summary>

@@ -35,7 +35,7 @@ namespace GameDataCore
 			{
 				words.Reverse();
 			}
-			return string.Join(" ", words.ToArray());
+			return string.Join(string.Empty, words.ToArray());
 		}
 
 		/// <summary>
@@ -72,7 +72,7 @@ namespace GameDataCore
 			{
 				return inFirst;
 			}
-			return inFirst + " " + inSecond;
+			return inFirst + inSecond;
 		}
 	}
 }
