@@ -23,36 +23,8 @@ namespace Game.Tests.MiniGames
 	/// SharedUtils.LoadMiniGame (a games list tile's call), the level made by the start's scene
 	/// loader, the game fed the input it reads, to its result and back to the world.
 	/// </summary>
-	public class Games1StartTests : IDisposable
+	public class Games1StartTests : MiniGameTestBase
 	{
-		private int _startGems;
-
-		public void Dispose()
-		{
-			ScreenWorld.Leave();
-		}
-
-		/// <summary>
-		/// The program as the start runs it, in the town; the game launched from there, its level
-		/// made by the start's scene loader (Start/Scenes.cs).
-		/// </summary>
-		private T FromStart<T>(string inMiniGameID) where T : MiniGameBase
-		{
-			ScreenWorld.Boot();
-			_startGems = UserInfo.Me.Gems;
-			SharedUtils.LoadMiniGame(inMiniGameID);
-			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading, 600));
-			Player.Run(2);
-			return (T)MiniGameBase.baseInstance;
-		}
-
-		/// <summary>The gems the server has added to the account since the game was launched.</summary>
-		private int GemsEarned()
-		{
-			Player.Run(6);
-			return UserInfo.Me.Gems - _startGems;
-		}
-
 		/// <summary>The mouse pressed at one point and let go at another, a few frames apart.</summary>
 		private static void Swipe(Vector2 inFrom, Vector2 inTo)
 		{

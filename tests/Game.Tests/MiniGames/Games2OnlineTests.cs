@@ -16,23 +16,10 @@ namespace Game.Tests.MiniGames
 	/// The server-run games D–L played online: the program logged in to the server stand-in, the
 	/// game launched the way the program launches it.
 	/// </summary>
-	public class Games2OnlineTests : IDisposable
+	public class Games2OnlineTests : PvpTestBase
 	{
-		private readonly GameServer _server;
-
-		public Games2OnlineTests()
+		public Games2OnlineTests() : base("rider")
 		{
-			_server = Screens.ScreenWorld.BootOnline("rider");
-		}
-
-		public void Dispose()
-		{
-			if (_bob != null)
-				_bob.Disconnect();
-			Screens.ScreenWorld.Leave();
-			if (RealServerManager.instance != null)
-				RealServerManager.instance.Disconnect();
-			_server.Dispose();
 		}
 
 		[Fact]
@@ -57,33 +44,14 @@ namespace Game.Tests.MiniGames
 
 		#region HorseRacePVP
 
-		private SecondClient _bob;
-
-		private bool Wait(Func<bool> inCondition, int inMillis = 8000)
-		{
-			return RunUntil(() => { _bob.ProcessEventQueue(); return inCondition(); }, inMillis);
-		}
-
-		private void Bob(string inCmd, params string[] inParams)
-		{
-			_bob.Send(inCmd, inParams);
-		}
-
 		/// <summary>
 		/// Bob, a second player on a socket client of his own, invites the rider to HorseRacePVP;
 		/// the rider accepts from the invite popup and the program loads the game's level.
 		/// </summary>
 		private HorseRacePVPGameManager BobInvitesTheRider()
 		{
-			_server.CreateAccount("Bob", "secret").Avatars.Add(new Avatar { InvId = 1, DefId = "1", Name = "Bob" });
-			_bob = new SecondClient(_server, "Bob", "secret");
-
-			Bob("mp", "90117", "0", "rider");
-			UI_Popup_GameInvite invite = null;
-			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
-			invite.BtnClicked_Accept();
-			HorseRacePVPGameManager game = null;
-			Assert.True(Wait(() => (game = MiniGameBase.baseInstance as HorseRacePVPGameManager) != null && !CoreLoadingManager.IsLoading && game.Player != null, 30000));
+			HorseRacePVPGameManager game = InvitedByBob<HorseRacePVPGameManager>("90117", 30000);
+			Assert.True(Wait(() => game.Player != null, 30000));
 			return game;
 		}
 

@@ -18,7 +18,7 @@ namespace Game.Tests.MiniGames
 
 		private FingerDodgeGameManager NewFingerDodge()
 		{
-			FingerDodgeGameManager game = Level<FingerDodgeGameManager>("90112");
+			FingerDodgeGameManager game = FromStart<FingerDodgeGameManager>("90112");
 			Assert.True(Player.RunUntil(() => game.touchControls.activeSelf, 600));
 			Player.Run(5);
 			return game;
@@ -48,7 +48,7 @@ namespace Game.Tests.MiniGames
 			MiniGamePopupUI popup = null;
 			Assert.True(Player.RunUntil(() => (popup = System.Array.Find(Object.FindObjectsOfType<MiniGamePopupUI>(), p => p.type == MiniGamePopupType.ResultSingleRoundFunFact)) != null, 600));
 			popup.BtnClicked_Green();
-			Assert.Equal(Mathf.FloorToInt(metres * 0.1f) + pickups, GemsSinceLaunch());
+			Assert.Equal(Mathf.FloorToInt(metres * 0.1f) + pickups, GemsEarned());
 		}
 
 		[Fact]

@@ -14,7 +14,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void LongShotTheLaunchTapFliesTheArmadilloUntilItStopsAndPaysTheDistanceRoundedUpPlusPickups()
 		{
-			LongShotGameManager game = Level<LongShotGameManager>("90120");
+			LongShotGameManager game = FromStart<LongShotGameManager>("90120");
 
 			// A tap before the armadillo sits in the swinging launcher does nothing: the touch
 			// area is off until then.
@@ -37,7 +37,7 @@ namespace Game.Tests.MiniGames
 			MiniGamePopupUI fact = null;
 			Assert.True(Player.RunUntil(() => (fact = UnityEngine.Object.FindObjectsOfType<MiniGamePopupUI>().FirstOrDefault(p => p.type == MiniGamePopupType.ResultSingleRoundFunFact)) != null, 600));
 			fact.BtnClicked_Green();
-			Assert.Equal((int)Math.Ceiling(game.distance * MiniGameBalanceChartData.GetDefWithDefID("20353", true).Float) + game.gemCount, GemsSinceLaunch());
+			Assert.Equal((int)Math.Ceiling(game.distance * MiniGameBalanceChartData.GetDefWithDefID("20353", true).Float) + game.gemCount, GemsEarned());
 			Assert.Equal((int)game.distance, MiniGameUserData.LongShot.GetHighScore());
 
 			// The results' red button: back to the world.

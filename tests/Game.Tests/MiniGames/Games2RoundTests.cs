@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using MiniGames;
 using MiniGames.FallingPhantoms;
-using MiniGames.FourGem;
 using MiniGames.GemBreaker;
 using MiniGames.HorseRace;
 using MiniGames.HotCocoaMachine;
@@ -21,66 +20,17 @@ namespace Game.Tests.MiniGames
 	/// scene holds that the round touches, the game's own handlers or the server's "mm"
 	/// messages, and the rule that decides the result.
 	/// </summary>
-	public partial class Games2RoundTests : MiniGameTestBase, IDisposable
+	public partial class Games2RoundTests : MiniGameTestBase
 	{
-		public new void Dispose()
-		{
-			AssetBundle.assetResolver = null;
-			Screens.ScreenWorld.Leave();
-			base.Dispose();
-		}
-
-		/// <summary>
-		/// The start's managers that put an actor in the game, once they have their actor prefabs.
-		/// </summary>
-		internal static void ActorManagers()
-		{
-			AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
-			GameObject managers = new GameObject("actorManagers");
-			managers.AddComponent<BundleManager>();
-			managers.AddComponent<ObjectCacheManager>();
-			managers.AddComponent<CacheManager>();
-			AvatarManager avatars = managers.AddComponent<AvatarManager>();
-			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
-			Assert.True(Player.RunUntil(() => !(bool)Games3Scene.GetField(avatars, "_downloadingActorPrefabs"), 120));
-			// The town's windows asked for their bundles before there was a bundle manager.
-			Player.LastException = null;
-		}
-
-		/// <summary>The game launched as the program launches it, its scene filled the way the scene wires it.</summary>
-		private T Launch<T>(string inMiniGameID, Action<T> inSceneObjects) where T : MiniGameBase
-		{
-			return NewGame<T>(inMiniGameID, g =>
-			{
-				inSceneObjects(g);
-				Games3Scene.Fill(g, new Dictionary<Type, object> { { typeof(T), g } }, 4);
-			}, false, true, ActorManagers);
-		}
-
-		private int _gemsAtLaunch;
-
-		/// <summary>
-		/// The program as the start runs it (offline, in the hub), then the game launched as the
-		/// program launches it (SharedUtils.LoadMiniGame), its level made by the start's scene loader
-		/// (Start/Scenes.cs).
-		/// </summary>
+		/// <summary>The GemBreaker tests' names for FromStart and GemsEarned.</summary>
 		private T Level<T>(string inMiniGameID) where T : MiniGameBase
 		{
-			Screens.ScreenWorld.Boot();
-			// The boot made scene Main itself (the start loads it from the splash, which marks it loaded).
-			typeof(LevelManager).GetProperty("mainSceneLoaded").SetValue(null, true);
-			_gemsAtLaunch = UserInfo.Me.Gems;
-			SharedUtils.LoadMiniGame(inMiniGameID);
-			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading && !CoreLoadingManager.IsLoading, 3000));
-			Player.Run(2);
-			return (T)MiniGameBase.baseInstance;
+			return FromStart<T>(inMiniGameID);
 		}
 
-		/// <summary>The gems the server has added to the account since the game was launched.</summary>
 		private int GemsSinceLaunch()
 		{
-			Player.Run(6);
-			return UserInfo.Me.Gems - _gemsAtLaunch;
+			return GemsEarned();
 		}
 
 		/// <summary>The player taps the scene object of that name under inParent (the UI camera's click).</summary>
@@ -97,7 +47,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void FallingPhantomsRanksThePlayerByTheOrderOfTheHitsAndPaysTheRankTablePlusTheBonusBags()
 		{
-			FallingPhantomsGameManager game = Level<FallingPhantomsGameManager>("90111");
+			FallingPhantomsGameManager game = FromStart<FallingPhantomsGameManager>("90111");
 
 			// The eight avatars are built, the countdown runs, then the phantoms fall; the player
 			// runs to the right.
@@ -115,7 +65,7 @@ namespace Game.Tests.MiniGames
 			Assert.Null(Player.LastException);
 			int rank = (int)Games3Scene.GetField(game, "_playerRank");
 			Assert.InRange(rank, 1, 8);
-			Assert.Equal(FALLING_PHANTOMS_RANK_GEMS[rank - 1] + (int)Games3Scene.GetField(game, "_bonusGems"), GemsSinceLaunch());
+			Assert.Equal(FALLING_PHANTOMS_RANK_GEMS[rank - 1] + (int)Games3Scene.GetField(game, "_bonusGems"), GemsEarned());
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<MiniGamePopupUI>(), p => p.type == MiniGamePopupType.ResultSingleRoundFunFact);
 		}
 
@@ -219,7 +169,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void HorseRaceServerPlacesTheRidersInTheOrderTheyCrossTheLineAndPaysThePlace()
 		{
-			HorseRaceGameManager game = Level<HorseRaceGameManager>("90116");
+			HorseRaceGameManager game = FromStart<HorseRaceGameManager>("90116");
 
 			// The server seats the player in lane 0 with AI riders in the others; once the player
 			// is ready and the intro has run, the countdown and the start.
@@ -255,7 +205,7 @@ namespace Game.Tests.MiniGames
 						Assert.True(a._finishPlace < b._finishPlace);
 				}
 			}
-			Assert.Equal(HORSE_RACE_PLACE_GEMS[game._myPlayer._finishPlace - 1], GemsSinceLaunch());
+			Assert.Equal(HORSE_RACE_PLACE_GEMS[game._myPlayer._finishPlace - 1], GemsEarned());
 
 			// The next race follows the results.
 			Assert.True(Player.RunUntil(() => game._gameState == HorseRaceGameManager.GameState.RACE_INTRO, 60 * 12));
@@ -268,7 +218,7 @@ namespace Game.Tests.MiniGames
 		/// <summary>The journey from the start, its board dealt by the offline server.</summary>
 		private JourneysMineSweeperGameManager NewJourney()
 		{
-			JourneysMineSweeperGameManager game = Level<JourneysMineSweeperGameManager>("90119");
+			JourneysMineSweeperGameManager game = FromStart<JourneysMineSweeperGameManager>("90119");
 			Assert.True(Player.RunUntil(() => game.CanTouchTap(), 120));
 			return game;
 		}
@@ -305,7 +255,7 @@ namespace Game.Tests.MiniGames
 			Assert.True(phantom != null || (int)Games3Scene.GetField(game, "_gameState") == 3);
 
 			// Each treasure walked onto was paid as the counter shows; the close button leaves.
-			Assert.Equal(int.Parse(game.uiManager.labelGems.text), GemsSinceLaunch());
+			Assert.Equal(int.Parse(game.uiManager.labelGems.text), GemsEarned());
 			game.uiManager.BtnClicked_Closed();
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446" && !LevelManager.IsLoading, 300));
 		}
@@ -340,39 +290,12 @@ namespace Game.Tests.MiniGames
 
 		#endregion
 
-		#region FourGem
-
-		[Fact]
-		public void FourGemOpponentLeavingEarlyIsAWinPaidTheConsolationOnce()
-		{
-			FourGemGameManager game = NewGame<FourGemGameManager>("90113", g =>
-			{
-				g.uiManager = new GameObject("ui").AddComponent<FourGemUIManager>();
-				g.uiManager.closeButton = new GameObject("close").AddComponent<UIButton>();
-				g._endGameEffect = new GameObject("fireworks");
-				g._bugLandEffect = new GameObject("land");
-			}, true);
-
-			// The opponent leaves within the first 15 s: a win, paid as the consolation (chart
-			// 34155), not the full win (34163).
-			OpponentLeaves();
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.True(game._endGameEffect.activeSelf);
-			Assert.Equal(50, GemsEarned());
-
-			// A second leave message does not pay again.
-			OpponentLeaves();
-			Assert.Equal(50, GemsEarned());
-		}
-
-		#endregion
-
 		#region HotCocoaMachine
 
 		[Fact]
 		public void HotCocoaMachineLaunchedFromTheTownSavesTheFiveChoicesAsTheKeepsakeEmoteAndGoesBack()
 		{
-			HCMGameManager game = Level<HCMGameManager>("90118");
+			HCMGameManager game = FromStart<HCMGameManager>("90118");
 			Assert.Equal("91118", RoomManager.instance.CurrentLevelDef.defID);
 			Player.RunSeconds(1f);
 
@@ -400,7 +323,7 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("3578", UserInfo.Me.PendingPersistentEmoteDefId);
 			int expected = SharedUtils.GetIntFromPersistentEmoteIndices(new[] { 3, 1, 1, 5, 0 });
 			Assert.Equal(expected.ToString(), UserInfo.Me.PendingPersistentEmoteData);
-			Assert.Equal(0, GemsSinceLaunch());
+			Assert.Equal(0, GemsEarned());
 
 			// The game then leaves for the level the player came from.
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446", 300));

@@ -17,60 +17,8 @@ namespace Game.Tests.MiniGames
 	/// invite (Bob is a bare client of the server stand-in), the game's level comes from the start's
 	/// scene loader, and the moves go between the two through the server stand-in.
 	/// </summary>
-	public class Games3PvpTests : IDisposable
+	public class Games3PvpTests : PvpTestBase
 	{
-		readonly GameServer _server = ServerStandIn.StartClean();
-		SecondClient _bob;
-
-		public void Dispose()
-		{
-			if (_bob != null) _bob.Disconnect();
-			if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
-			_server.Dispose();
-			AssetBundle.assetResolver = null;
-		}
-
-		private bool Wait(Func<bool> inCondition, int inMillis = 8000)
-		{
-			return ServerStandIn.RunUntil(() => { if (_bob != null) _bob.ProcessEventQueue(); return inCondition(); }, inMillis);
-		}
-
-		/// <summary>Alice in the hub, Bob on his own socket; Bob invites her to the game and she accepts on its popup.</summary>
-		private T InvitedByBob<T>(string inGameId) where T : MiniGameBase
-		{
-			foreach (string name in new[] { "Alice", "Bob" })
-				_server.CreateAccount(name, "secret").Avatars.Add(new Avatar { InvId = 1, DefId = "1", Name = name });
-			AssetBundle.assetResolver = Prefabs.Resolve;
-			Scenes.Register();
-			Scenes.CreateMain();
-			UI_Window_Account_Login login = null;
-			Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000));
-			login.Close();
-			NetworkManager.Login("Alice", "secret");
-			Assert.True(Wait(() => UserInfo.Me.AvatarList.Count > 0));
-			GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
-
-			_bob = new SecondClient(_server, "Bob", "secret");
-
-			Bob("mp", inGameId, "0", "Alice");
-			UI_Popup_GameInvite invite = null;
-			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
-			invite.BtnClicked_Accept();
-			Assert.True(Wait(() => MiniGameBase.baseInstance is T && !CoreLoadingManager.IsLoading));
-			return (T)MiniGameBase.baseInstance;
-		}
-
-		private void Bob(string inCmd, params string[] inParams)
-		{
-			_bob.Send(inCmd, inParams);
-		}
-
-		private bool BobGets(string inCmd, Func<string[], bool> inCheck)
-		{
-			return Wait(() => _bob.Got.Exists(d => d[0] == inCmd && inCheck(d)));
-		}
-
 		#region PVPCheckers
 
 		/// <summary>Alice's finger on a board square, where the game's camera sees it.</summary>
@@ -128,6 +76,24 @@ namespace Game.Tests.MiniGames
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 5 + 50));
 			game.uiManager.btnClicked_closeResultsPopup();
 			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
+		}
+
+		[Theory]
+		[InlineData("1", EWinCondition.SUCCESS)]
+		[InlineData("0", EWinCondition.FAILURE)]
+		[InlineData("-1", EWinCondition.TIE)]
+		public void PVPCheckersGameOverNamesTheWinnersSeatAndAQuickGamePaysTheMinimum(string inWinner, EWinCondition inResult)
+		{
+			// Bob invited: he sits in seat 0, Alice in seat 1. His game over comes to her as it is.
+			CheckerManager game = InvitedByBob<CheckerManager>("90127");
+			int gems = _server.GetAccount(_me).Gems;
+			Assert.True(Wait(() => game.gameBoard.movesAvailable != null));
+			Bob("mm", "90127", "gameover", inWinner);
+			Assert.True(Wait(() => game.gameState == CheckerManager.CheckersGameState.GameEnded));
+			Assert.Equal(inResult, game.winCondition);
+			// A game over in seconds pays the minimum, 50; a loss halves it, floored to a
+			// multiple of 50 but never below the minimum.
+			Assert.True(Wait(() => _server.GetAccount(_me).Gems == gems + 50));
 		}
 
 		#endregion

@@ -59,12 +59,9 @@ namespace Game.Tests.MiniGames
 		[InlineData("90156", "MiniGames.WhackAPhantom.WhackAPhantom_GameManager")]
 		public void TheGamesLevelRootHoldsTheGame(string inMiniGameID, string inGameClass)
 		{
-			LoggedInInTown();
-			SceneManager.SceneLoader = GameStart.Scenes.Load;
-			SharedUtils.LoadMiniGame(inMiniGameID);
-			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance != null && MiniGameBase.baseInstance.miniGameID == inMiniGameID, 300));
-			Assert.Equal(inGameClass, MiniGameBase.baseInstance.GetType().FullName);
-			Assert.Equal(ELevelType.MINIGAME, RoomManager.instance.CurrentLevelDef.levelType);
+			MiniGameBase game = FromStart<MiniGameBase>(inMiniGameID);
+			Assert.Equal(inMiniGameID, game.miniGameID);
+			Assert.Equal(inGameClass, game.GetType().FullName);
 		}
 	}
 }

@@ -56,34 +56,47 @@ namespace Game.Tests.MiniGames
 			}
 		}
 
-		/// <summary>Overflow's level from the start (its scene: Scenes.MiniGames.cs).</summary>
-		private static OverflowGameManager NewOverflow()
+		/// <summary>Overflow launched from the start (its scene: Scenes.MiniGames.cs).</summary>
+		private OverflowGameManager NewOverflow()
 		{
-			return Level<OverflowGameManager>("MG_Overflow");
+			return FromStart<OverflowGameManager>("90126");
 		}
 
 		[Fact]
 		public void OverflowTurnedPipesLeadTheWaterIntoAGoalAndEachTileOnTheWayPaysGems()
 		{
 			OverflowGameManager game = NewOverflow();
-			game.MiniGameInit();
 
 			// Easy is picked: the level is laid out with its pipes turned at random.
 			game.uiManager.BtnClicked_DifficultyEasy();
 			Assert.True(Player.RunUntil(() => game.eventCamera.enabled, 600));
 			Assert.Equal(5, game.GetCurrentLevelSolutionLength());
 
-			// The player turns the pipes until they lead into a goal, then opens the valve.
+			// The player turns the pipes until they lead into a goal.
 			LayPipes(game.grid);
 			List<OverflowTile> path = game.grid.CreateWaterPath();
 			Assert.True(game.grid.IsGoalTile(path[path.Count - 1]));
-			Assert.Empty(GemsSent());
+
+			// A pipe on the way turned a quarter the wrong way blocks the water before the goal;
+			// three more turns lay it back.
+			OverflowTile turned = path.Last(t => t.type != OverflowTile.TileType.Cross && !game.grid.IsGoalTile(t));
+			for (int i = 0; i < 4; i++)
+			{
+				turned.gameObject.SendMessage("OnClick");
+				Player.RunSeconds(0.6f);
+				if (i == 0)
+					Assert.DoesNotContain(game.grid.CreateWaterPath(), t => game.grid.IsGoalTile(t));
+			}
+			Assert.Equal(path, game.grid.CreateWaterPath());
+
+			// The valve is opened.
+			Assert.Equal(0, GemsEarned());
 			game.StartWater();
 			Assert.False(game.eventCamera.enabled);
 			Player.RunSeconds(8f);
 
 			// Every pipe the water ran through (not the goal) pays 3 gems; the level is won.
-			Assert.Equal(new[] { (path.Count - 1) * 3 }, GemsSent());
+			Assert.Equal((path.Count - 1) * 3, GemsEarned());
 			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 			Assert.Equal((path.Count - 1) * 3, MiniGameUserData.Overflow.GetGemCount());
 		}
@@ -92,7 +105,6 @@ namespace Game.Tests.MiniGames
 		public void OverflowMasterReleasesTheWaterWhenItsTimerRunsOutAndMultipliesTheTileGems()
 		{
 			OverflowGameManager game = NewOverflow();
-			game.MiniGameInit();
 			game.uiManager.BtnClicked_DifficultyMaster();
 			Assert.True(Player.RunUntil(() => game.eventCamera.enabled, 600));
 			Assert.Equal(OverflowGameManager.Difficulty.Master, game.GetCurrentLevelDifficulty());
@@ -111,7 +123,7 @@ namespace Game.Tests.MiniGames
 			Assert.True(game.waterTrail.gameObject.activeSelf);
 			Player.RunSeconds(10f);
 			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.Equal(new[] { (path.Count - 1) * 3 }, GemsSent());
+			Assert.Equal((path.Count - 1) * 3, GemsEarned());
 		}
 	}
 }

@@ -25,11 +25,8 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void PhantomPhrenzyClearingTheLastLevelWinsAndPaysItsComboScoreAsGems()
 		{
-			Input.Reset();
-			PhrenzyGame game = Level<PhrenzyGame>("MG_PhantomPhrenzy");
-			ActorManagers();
-			Player.Run(2);
-			game.MiniGameInit();
+			PhrenzyGame game = FromStart<PhrenzyGame>("90133");
+			int gems = UserInfo.Me.Gems;
 
 			// Medium: the story book opens on chapter 0 and is closed, then the level starts.
 			Assert.True(Player.RunUntil(() => game.uiManager.titleScreen.activeSelf, 60));
@@ -47,11 +44,12 @@ namespace Game.Tests.MiniGames
 			Player.RunSeconds(0.2f);
 			Assert.Equal(1, enemy.Health);
 			Assert.Empty(GemsSent());
+			Assert.Equal(0, UserInfo.Me.Gems - gems);
 			Stroke(new Vector2(200f, 300f), new Vector2(280f, 300f), new Vector2(360f, 300f), new Vector2(440f, 300f));
 
 			// 2500 points at 100 a gem.
-			Assert.True(Player.RunUntil(() => GemsSent().Length > 0, 300));
-			Assert.Equal(new[] { 25 }, GemsSent());
+			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems != gems, 300));
+			Assert.Equal(25, GemsEarned());
 			Assert.True(game.DifficultyHardUnlocked);
 		}
 	}

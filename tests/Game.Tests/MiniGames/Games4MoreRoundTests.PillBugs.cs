@@ -12,9 +12,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void PillBugsClearingTheBluePegsWinsAndPaysScorePlusBugsLeftTimesTheChartFactor()
 		{
-			Input.Reset();
-			PillBugsGameManager game = Level<PillBugsGameManager>("MG_PillBugs");
-			game.MiniGameInit();
+			PillBugsGameManager game = FromStart<PillBugsGameManager>("90136");
 
 			// Easy; the locked level 1-2 doesn't start, level 1-1 does: its instructions are
 			// closed, then ready, go.
@@ -35,12 +33,12 @@ namespace Game.Tests.MiniGames
 			Input.SetMouse(new Vector3(300f, 200f, 0f), 0, false);
 			Assert.True(Player.RunUntil(() => game.winCondition == EWinCondition.SUCCESS, 600), "" + Player.LastException);
 			Assert.True(game.score >= 300);
-			Assert.Empty(GemsSent());
+			Assert.Equal(0, GemsEarned());
 
 			// The fun fact's green button shows the results, which pay
 			// (bugs left × 100 + score) × 0.01 gems; the next level is unlocked.
 			Object.FindObjectOfType<UI_PillbugsPopupActions>().ButtonGreen(MiniGamePopupType.ResultSingleRoundFunFact);
-			Assert.Equal(new[] { Mathf.RoundToInt((game.pillBugs * 100 + game.score) * 0.01f) }, GemsSent());
+			Assert.Equal(Mathf.RoundToInt((game.pillBugs * 100 + game.score) * 0.01f), GemsEarned());
 			Assert.True(MiniGameUserData.PillBugs.IsLevelUnLocked(0));
 		}
 	}

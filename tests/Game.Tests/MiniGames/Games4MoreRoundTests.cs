@@ -11,48 +11,21 @@ namespace Game.Tests.MiniGames
 	/// <summary>
 	/// Rounds of PhantomRunner, PhantomPhrenzy, Overflow and PillBugs through the games' own code:
 	/// the player's input goes to the game's own handlers, and the rule that decides the result is
-	/// checked with the gems sent. The games that put an actor on the board get it from the start's
-	/// actor prefabs.
+	/// checked with the gems paid. Each game is launched from the start (FromStart).
 	/// </summary>
-	public partial class Games4MoreRoundTests : IDisposable
+	public partial class Games4MoreRoundTests : MiniGameTestBase
 	{
-		public Games4MoreRoundTests()
+		public override void Dispose()
 		{
-			AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
-		}
-
-		public void Dispose()
-		{
-			AssetBundle.assetResolver = null;
 			UICamera.currentCamera = null;
-		}
-
-		/// <summary>
-		/// The start's managers that put an actor on the board (they load the actor prefabs first),
-		/// and the signed-in player's avatar.
-		/// </summary>
-		private static void ActorManagers()
-		{
-			AvatarInfo wolf = AvatarInfo.CreateDefault("1");
-			wolf.userInfo = UserInfo.Me.User;
-			UserInfo.Me.User.AddAvatar(wolf);
-			UserInfo.Me.User.CurrentAvInfo = wolf;
-			GameObject managers = new GameObject("actorManagers");
-			managers.AddComponent<GlobalSettingsManager>();
-			managers.AddComponent<BundleManager>();
-			managers.AddComponent<ObjectCacheManager>();
-			managers.AddComponent<AvatarManager>();
-			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
+			Input.Reset();
+			base.Dispose();
 		}
 
 		[Fact]
 		public void PhantomRunnerDistanceIsTheScoreAndTheUnpaidGemsArePaidWhenThePhantomCatchesUp()
 		{
-			Input.Reset();
-			PhantomRunGameManager game = Level<PhantomRunGameManager>("MG_PhantomRunner");
-			ActorManagers();
-			Player.Run(2);
-			game.MiniGameInit();
+			PhantomRunGameManager game = FromStart<PhantomRunGameManager>("90134");
 			Assert.True(Player.RunUntil(() => game.uiManager.startScreen.activeSelf, 600));
 			Assert.NotNull(GetField(game, "_playerObj"));
 
@@ -69,7 +42,7 @@ namespace Game.Tests.MiniGames
 			Assert.True(wall.wallBroken);
 			Assert.True(Player.RunUntil(() => game.player.transform.position.x > wall.transform.position.x + 2f, 600));
 			Assert.Equal(3, game.player.health);
-			Assert.Empty(GemsSent());
+			Assert.Equal(0, GemsEarned());
 
 			// The next three walls hurt the runner: the phantom catches up.
 			Assert.True(Player.RunUntil(() => game.FactUIOpen, 3000));
@@ -77,7 +50,7 @@ namespace Game.Tests.MiniGames
 
 			// The gems held (under a batch of 250) are paid, and the distance run is the high score.
 			Assert.True(game.EarnedGems >= 3);
-			Assert.Equal(new[] { game.EarnedGems }, GemsSent());
+			Assert.Equal(game.EarnedGems, GemsEarned());
 			Assert.Equal((int)game.GetPlayerDistance(), MiniGameUserData.PhantomRunner.GetHighScore());
 		}
 	}

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using MiniGames;
-using MiniGames.Painting;
-using MiniGames.PhantomBlast;
-using MiniGames.PhantomVortexGame;
 using MiniGames.PopN;
 using MiniGames.Pushy;
-using MiniGames.PVPCheckers;
 using MiniGames.PVPHotAirBalloon;
 using MiniGames.PVPStack;
 using MiniGames.PvpTrivia;
@@ -165,142 +161,6 @@ namespace Game.Tests.MiniGames
 
 		#endregion
 
-		#region PhantomBlast
-
-		/// <summary>A level from the level select: it loads, the how-to-play closes, the start button starts it.</summary>
-		private static void PlayBlastLevel(PhantomBlastGameManager inGame, int inLevel)
-		{
-			inGame.uiManager.BtnClicked_Menu();
-			EventDelegate.Execute(inGame.uiManager.pagedLevelSelectScreen.levelButtons[inLevel].GetComponent<UIButton>().onClick);
-			Player.RunSeconds(2.5f);
-			inGame.uiManager.BtnClicked_Continue();
-			Player.Step();
-			inGame.uiManager.BtnClicked_StartLevel();
-			// The finger drags up from where it touched: the ball rolls ahead over the gem to the finish.
-			Input.SetMouse(new Vector3(400f, 300f, 0f), 0, true);
-			Player.Step();
-			Input.SetMouse(new Vector3(400f, 400f, 0f), 0, true);
-			Assert.True(Player.RunUntil(() => inGame.uiManager.successPopup.gameObject.activeSelf, 600));
-			Input.SetMouse(new Vector3(400f, 400f, 0f), 0, false);
-			Player.Step();
-			inGame.uiManager.successPopup.gameObject.SetActive(false);
-		}
-
-		[Fact]
-		public void PhantomBlastPaysGemsTimesTheStarMultiplierPlusTheNewStarsBonus()
-		{
-			Input.Reset();
-			PhantomBlastGameManager game = Level<PhantomBlastGameManager>("MG_PhantomBlast");
-			game.MiniGameInit();
-			Player.Run(5);
-			Assert.True(game.uiManager.startScreenContainer.activeSelf);
-			game.uiManager.BtnClicked_StartGame();
-
-			// Level 1, finished well under its three-star time (20 s) with its gem: the gem counts
-			// three times, and all three stars are new (5 + 10 + 20).
-			PlayBlastLevel(game, 0);
-			Assert.Equal(new[] { 1 * 3 + 35 }, GemsSent());
-
-			// The same level again: no star is new, so only the gem counts.
-			PlayBlastLevel(game, 0);
-			Assert.Equal(new[] { 38, 3 }, GemsSent());
-		}
-
-		[Fact]
-		public void PhantomBlastStarsComeFromTheLevelTimes()
-		{
-			Player.Reset();
-			PhantomBlastLevelManager levels = new GameObject("levels").AddComponent<PhantomBlastLevelManager>();
-			// Level 2: two stars under 60 s, three under 30 s; any finishing time earns one.
-			Assert.Equal(3, levels.CaclulateStarsEarned(1, 29999));
-			Assert.Equal(2, levels.CaclulateStarsEarned(1, 30000));
-			Assert.Equal(2, levels.CaclulateStarsEarned(1, 59999));
-			Assert.Equal(1, levels.CaclulateStarsEarned(1, 60000));
-			Assert.Equal(0, levels.CaclulateStarsEarned(1, 0));
-		}
-
-		#endregion
-
-		#region PhantomVortex
-
-		private static PVGameManager NewVortex()
-		{
-			Input.Reset();
-			PVGameManager game = Level<PVGameManager>("MG_PhantomVortex");
-			game.MiniGameInit();
-			return game;
-		}
-
-		/// <summary>
-		/// The player holds the torch just behind the next phantom, on its far side from the
-		/// nearest lit shaft: the phantom flees from the torch into a shaft.
-		/// </summary>
-		private static void CatchOnePhantom(PVGameManager inGame)
-		{
-			PhantomMover phantom = null;
-			Assert.True(Player.RunUntil(() => (phantom = Object.FindObjectsOfType<PhantomMover>().FirstOrDefault(p => p.gameObject.activeInHierarchy)) != null, 300), "" + Player.LastException);
-			int caught = inGame.gameTotalPhantoms;
-			Assert.True(Player.RunUntil(() =>
-			{
-				if (inGame.gameTotalPhantoms > caught)
-				{
-					return true;
-				}
-				Vector3 lit = inGame.lights.Where(l => l != null && l.state == PhantomKiller.EState.on)
-					.Select(l => l.transform.parent.position).OrderBy(l => Vector3.Distance(l, phantom.transform.position)).First();
-				Vector3 away = phantom.transform.position - lit;
-				away.y = 0f;
-				Input.SetMouse(inGame.gameCamera.WorldToScreenPoint(phantom.transform.position + away.normalized * 1.2f));
-				return false;
-			}, 3000), "caught " + inGame.gameTotalPhantoms + ", success " + inGame.success);
-		}
-
-		[Fact]
-		public void PhantomVortexPaysPerCatchWhenTheLevelsPhantomsAreCaught()
-		{
-			PVGameManager game = NewVortex();
-			game.uiManager.BtnClicked_titleScreenPlay();
-			game.uiManager.BtnClicked_infoScreenClose();
-
-			// Level 1: one phantom; catching it ends the level, 3 gems a catch.
-			CatchOnePhantom(game);
-			Player.RunSeconds(1.5f);
-			Assert.True(game.success);
-			Assert.Equal(new[] { 3 }, GemsSent());
-
-			// Level 2: two phantoms; the level goes on after the first catch.
-			game.uiManager.BtnClicked_levelCompleteNext();
-			Assert.Equal(2, game.level);
-			CatchOnePhantom(game);
-			Player.RunSeconds(1.5f);
-			Assert.Equal(new[] { 3 }, GemsSent());
-			CatchOnePhantom(game);
-			Player.RunSeconds(1.5f);
-			Assert.Equal(new[] { 3, 6 }, GemsSent());
-			Assert.Equal(3, game.gameTotalPhantoms);
-		}
-
-		[Fact]
-		public void PhantomVortexPastSixPhantomsGetsFasterAndSpawnsSoonerDownToTheMinimum()
-		{
-			PVGameManager game = NewVortex();
-			game.PlayGame();
-			for (int i = 0; i < 5; i++)
-			{
-				game.NextLevel();
-			}
-			Assert.Equal(6, game.level);
-			Assert.Equal(2f, game.currentPhantomSpeed);
-			for (int i = 0; i < 8; i++)
-			{
-				game.NextLevel();
-			}
-			Assert.Equal(2f + 8 * 0.2f, game.currentPhantomSpeed, 3);
-			Assert.Equal(0.75f, (float)GetField(game, "_currentDelayTime"), 3);
-		}
-
-		#endregion
-
 		#region PVPWoodChop
 
 		[Theory]
@@ -343,74 +203,6 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(inResult, game.winCondition);
 			Assert.Single(GemsSent());
 			Assert.InRange(GemsSent()[0], inGems, inGems + 50);
-		}
-
-		#endregion
-
-		#region Painting
-
-		private static void Stroke(float inX)
-		{
-			Input.SetMouse(new Vector3(inX, 100f, 0f), 0, true);
-			Player.Step();
-			Input.SetMouse(new Vector3(inX + 40f, 140f, 0f), 0, true);
-			Player.Step();
-			Input.SetMouse(new Vector3(inX + 40f, 140f, 0f), 0, false);
-			Player.Step();
-		}
-
-		private static void Key(KeyCode inKey)
-		{
-			Input.TapKey(inKey);
-			Player.Step();
-		}
-
-		private static int[] Visible(PaintingCanvas inCanvas)
-		{
-			var queue = (LinkedList<PaintAction>)GetField(inCanvas, "_paintQueue");
-			return queue.Select(a => (int)a.points[0].x).ToArray();
-		}
-
-		[Fact]
-		public void PaintingUndoesAndRedoesStrokesWithinItsBuffer()
-		{
-			Player.Reset();
-			Input.Reset();
-			PaintingCanvas canvas = new GameObject("canvas").AddComponent<PaintingCanvas>();
-			canvas.paintActionBufferSize = 3;
-			canvas.minMoveDistance = 5f;
-			canvas.checkInputOverNGUI = false;
-			Fill(canvas, new Dictionary<System.Type, object>(), 1);
-			Player.Step();
-
-			// Two strokes, Z takes the last back, X brings it again.
-			Stroke(10f);
-			Stroke(20f);
-			Assert.Equal(new[] { 10, 20 }, Visible(canvas));
-			Assert.True(((List<PaintAction>)GetField(canvas, "_paintActions"))[1].points.Count > 2);
-			Key(KeyCode.Z);
-			Assert.Equal(new[] { 10 }, Visible(canvas));
-			Key(KeyCode.X);
-			Assert.Equal(new[] { 10, 20 }, Visible(canvas));
-
-			// A new stroke after an undo drops what could be redone.
-			Key(KeyCode.Z);
-			Stroke(30f);
-			Key(KeyCode.X);
-			Assert.Equal(new[] { 10, 30 }, Visible(canvas));
-
-			// The buffer holds three strokes: the oldest goes to the permanent layer and can no
-			// longer be undone.
-			Stroke(40f);
-			Stroke(50f);
-			Assert.Equal(new[] { 30, 40, 50 }, Visible(canvas));
-			Key(KeyCode.Z);
-			Key(KeyCode.Z);
-			Key(KeyCode.Z);
-			Key(KeyCode.Z);
-			Assert.Empty(Visible(canvas));
-			Key(KeyCode.X);
-			Assert.Equal(new[] { 30 }, Visible(canvas));
 		}
 
 		#endregion
@@ -506,28 +298,6 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(new[] { 250 }, GemsSent());
 			PostPVPManager.PostPVPResult result = (PostPVPManager.PostPVPResult)GetField(PostPVPManager.instance, "_postPVPResult");
 			Assert.Equal(PostPVPManager.PostPVPResult.PVPResult.WON_BY_QUIT, result.result);
-		}
-
-		#endregion
-
-		#region PVPCheckers
-
-		[Theory]
-		[InlineData("0", EWinCondition.SUCCESS)]
-		[InlineData("1", EWinCondition.FAILURE)]
-		[InlineData("-1", EWinCondition.TIE)]
-		public void PVPCheckersServersGameOverPaysAtLeastTheMinimumInFifties(string inWinner, EWinCondition inResult)
-		{
-			CheckerManager game = Level<CheckerManager>("MG_PVPCheckers");
-			game.MiniGameInit();
-			// We invited (seat 0); the opponent is seat 1.
-			ServerStarts("90127", "room", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
-			ServerSays("gameover", inWinner);
-			Assert.Equal(inResult, game.winCondition);
-			Assert.Equal(CheckerManager.CheckersGameState.GameEnded, game.gameState);
-			// A game over in seconds pays the minimum, 50; a loss halves it, floored to a
-			// multiple of 50 but never below the minimum.
-			Assert.Equal(new[] { 50 }, GemsSent());
 		}
 
 		#endregion

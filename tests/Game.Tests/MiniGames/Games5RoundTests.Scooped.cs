@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
-using GameServerStandIn;
 using MiniGames;
 using MiniGames.Scooped;
-using SmartFoxClientAPI;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.Network.ServerStandIn;
 
 namespace Game.Tests.MiniGames
 {
@@ -17,55 +13,15 @@ namespace Game.Tests.MiniGames
 	/// Scooped, the PVP ice-cream race, on the server stand-in: the program logged in as the
 	/// scooper, a rival on a socket client of its own who invites the scooper.
 	/// </summary>
-	public class Games5ScoopedTests : IDisposable
+	public class Games5ScoopedTests : PvpTestBase
 	{
-		private readonly GameServer _server = Screens.ScreenWorld.BootOnline("scooper");
-		private SmartFoxClient _rival;
-		private readonly List<string[]> _rivalGot = new List<string[]>();
-
-		public void Dispose()
+		public Games5ScoopedTests() : base("scooper")
 		{
-			Input.Reset();
-			Screens.ScreenWorld.Leave();
-			if (_rival != null)
-				_rival.Disconnect();
-			if (RealServerManager.instance != null)
-				RealServerManager.instance.Disconnect();
-			_server.Dispose();
-		}
-
-		private bool Wait(Func<bool> inCondition, int inMillis = 15000)
-		{
-			return RunUntil(() => { _rival.ProcessEventQueue(); return inCondition(); }, inMillis);
-		}
-
-		private void RivalLogsIn()
-		{
-			Account account = _server.CreateAccount("rival", "secret");
-			account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = "1", Name = "rival" });
-			string body;
-			using (HttpClient http = new HttpClient())
-			{
-				FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "screen_name", "rival" }, { "password", "secret" } });
-				body = http.PostAsync(_server.WebApiUrl + "login", form).Result.Content.ReadAsStringAsync().Result;
-			}
-			bool loggedIn = false;
-			_rival = new SmartFoxClient();
-			_rival.OnConnection += (ok, error) => _rival.Login("game", "rival", (string)LitJson.JsonMapper.ToObject(body)["game_auth_token"], 0);
-			_rival.OnExtensionResponse += (data, type) =>
-			{
-				if (type == SmartFoxClient.XtMsgType.Json)
-					loggedIn = true;
-				else
-					_rivalGot.Add((string[])data);
-			};
-			_rival.Connect(_server.Host, _server.Port);
-			Assert.True(Wait(() => loggedIn));
 		}
 
 		private bool RivalGot(string inCmd, params string[] inData)
 		{
-			return Wait(() => _rivalGot.Any(d => d[0] == "mm" && d[2] == inCmd && inData.All(d.Contains)));
+			return BobGets("mm", d => d[2] == inCmd && inData.All(d.Contains));
 		}
 
 		[Fact]
@@ -73,21 +29,17 @@ namespace Game.Tests.MiniGames
 		{
 			// The rival invites the scooper, who accepts: the server starts the game for both with
 			// the seed the five cones are built from; the how-to-play shows.
-			RivalLogsIn();
+			BobLogsIn("rival");
 			int gems = _server.GetAccount("scooper").Gems;
-			_rival.SendXtMessage("mp", new[] { "90150", "0", "scooper" }, -1);
-			UI_Popup_GameInvite invite = null;
-			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
-			invite.BtnClicked_Accept();
-			ScoopedGameManager game = null;
+			ScoopedGameManager game = InvitedByBob<ScoopedGameManager>("90150");
 			FieldInfo conesField = typeof(ScoopedGameManager).GetField("_cones", BindingFlags.Instance | BindingFlags.NonPublic);
-			Assert.True(Wait(() => (game = MiniGameBase.baseInstance as ScoopedGameManager) != null && conesField.GetValue(game) != null && game.uiManager.howToPlay.activeSelf));
+			Assert.True(Wait(() => conesField.GetValue(game) != null && game.uiManager.howToPlay.activeSelf));
 			var cones = (List<ScoopedSelectionType>[])conesField.GetValue(game);
 			Assert.Equal(new[] { 1, 2, 4, 5, 7 }, cones.Select(c => c.Count).ToArray());
 
 			// Both close the how-to-play: the server starts the round.
 			game.uiManager.BtnClicked_CloseHowToPlay();
-			_rival.SendXtMessage("mm", new[] { "90150", "ready" }, -1);
+			Bob("mm", "90150", "ready");
 			Assert.True(RivalGot("start"));
 			Player.RunSeconds(2f);
 
@@ -124,9 +76,9 @@ namespace Game.Tests.MiniGames
 			game.uiManager.BtnClicked_CloseResults();
 			MiniGamePopupUIManager.Instance.popupAlertChoiceRematch.BtnClicked_Green();
 			Assert.True(RivalGot("mr"));
-			string seed = _rivalGot.Last(d => d[2] == "mr")[3];
-			_rivalGot.Clear();
-			_rival.SendXtMessage("mm", new[] { "90150", "mr" }, -1);
+			string seed = _bob.Got.Last(d => d[2] == "mr")[3];
+			_bob.Got.Clear();
+			Bob("mm", "90150", "mr");
 			Assert.True(RivalGot("start"));
 			Assert.True(Wait(() => (bool)typeof(ScoopedGameManager).GetField("_gameStarted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game)));
 			Assert.Equal(seed, typeof(ScoopedGameManager).GetField("_storedRandomSeed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game).ToString());

@@ -20,27 +20,17 @@ namespace Game.Tests.MiniGames
 	/// start's scene loader, Start/Scenes.MiniGames.StoZ.cs), the player's input and the engine's
 	/// physics fed, the result read from the game, the server's gems and the world it goes back to.
 	/// </summary>
-	public partial class Games5RoundTests : IDisposable
+	public partial class Games5RoundTests : MiniGameTestBase
 	{
 		public Games5RoundTests()
 		{
-			ScreenWorld.Boot();
+			Boot();
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			Input.Reset();
-			ScreenWorld.Leave();
-		}
-
-		private static T Launch<T>(string inMiniGameID) where T : MiniGameBase
-		{
-			SharedUtils.LoadMiniGame(inMiniGameID);
-			// The game is started (MiniGameInit) once its level is up and its objects awake.
-			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading, 600));
-			Player.Run(10);
-			Assert.Equal(ELevelType.MINIGAME, SingletonManagerBase<RoomManager>.instance.CurrentLevelDef.levelType);
-			return (T)MiniGameBase.baseInstance;
+			base.Dispose();
 		}
 
 		private static bool BackInTheHub()
@@ -66,7 +56,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void WhackAPhantomScoresRisingHitsGoldMultipliesRedResetsAndPaysTickets()
 		{
-			WhackAPhantom_GameManager game = Launch<WhackAPhantom_GameManager>("90156");
+			WhackAPhantom_GameManager game = FromStart<WhackAPhantom_GameManager>("90156", inSettleFrames: 10);
 			WhackAPhantom_UIManager ui = game.uiManager;
 			Assert.True(ui.pop_playAgain.activeSelf);
 
@@ -142,7 +132,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void SmoothieMachineFiveCaughtFruitsOfTheFlavourMakeTheEmoteAWrongOneTakesALayer()
 		{
-			SMGameManager game = Launch<SMGameManager>("90152");
+			SMGameManager game = FromStart<SMGameManager>("90152", inSettleFrames: 10);
 
 			// The flavour popup comes up; the player picks grape.
 			Assert.True(Player.RunUntil(() => game.uiManager.popup_pickAFlavor.activeSelf, 120));
@@ -185,7 +175,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void SortingPaysMatchesAndHeartsLeftPerWaveAndThreeMissesEndIt()
 		{
-			SortingGameManager game = Launch<SortingGameManager>("90153");
+			SortingGameManager game = FromStart<SortingGameManager>("90153", inSettleFrames: 10);
 			SortingUIManager ui = game.uiManager;
 			SortingReceptacle[] bins = game.GetComponentsInChildren<SortingReceptacle>();
 			Func<SortingItemType, SortingReceptacle> bin = type => bins.First(b => b.receivingType == type);
@@ -280,7 +270,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void TouchPoolLoggedCreatureSpillsGemsTouchedGemsArePaidInBatchesOf100()
 		{
-			TouchPoolGame game = Launch<TouchPoolGame>("90154");
+			TouchPoolGame game = FromStart<TouchPoolGame>("90154", inSettleFrames: 10);
 			game.uiManager.BtnClicked_CloseHowToPlay();
 			int gems = UserInfo.Me.Gems;
 
@@ -335,7 +325,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void TouchPoolGoldenRaySpillsThirtyGems()
 		{
-			TouchPoolGame game = Launch<TouchPoolGame>("90154");
+			TouchPoolGame game = FromStart<TouchPoolGame>("90154", inSettleFrames: 10);
 			game.uiManager.BtnClicked_CloseHowToPlay();
 			Creature golden = UnityEngine.Object.Instantiate(game.creatureManager.goldenRay, game.GetSpawnLocation(), Quaternion.identity, game.creatureManager.transform);
 			Player.Run(2);
@@ -351,7 +341,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void SkeeBallScoresRingTimesMultiplierTheLitRingRaisesItAndTicketsArePaid()
 		{
-			SkeeBall_GameManager game = Launch<SkeeBall_GameManager>("90151");
+			SkeeBall_GameManager game = FromStart<SkeeBall_GameManager>("90151", inSettleFrames: 10);
 			SkeeBall_UIManager ui = game.uiManager;
 			int gems = UserInfo.Me.Gems;
 			ui.btnClicked_playAgain_yes();

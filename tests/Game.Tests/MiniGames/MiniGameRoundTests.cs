@@ -21,7 +21,7 @@ namespace Game.Tests.MiniGames
 		private int _startGems;
 		private bool _booted;
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			if (_world != null)
 				_world.Dispose();
@@ -29,18 +29,40 @@ namespace Game.Tests.MiniGames
 				Screens.ScreenWorld.Leave();
 		}
 
-		/// <summary>
-		/// The program as the start runs it, in the town; the game launched from there
-		/// (SharedUtils.LoadMiniGame), its level made by the start's scene loader (Start/Scenes.cs).
-		/// </summary>
-		internal T FromStart<T>(string inMiniGameID) where T : MiniGameBase
+		/// <summary>The program as the start runs it (offline, in the hub), once a test.</summary>
+		internal void Boot()
 		{
+			if (_booted)
+				return;
 			_booted = true;
 			Screens.ScreenWorld.Boot();
+			// The boot made scene Main itself (the start loads it from the splash, which marks it loaded).
+			typeof(LevelManager).GetProperty("mainSceneLoaded").SetValue(null, true);
+		}
+
+		/// <summary>
+		/// The program as the start runs it, in the hub; the game launched from there
+		/// (SharedUtils.LoadMiniGame, a games list tile's call), its level made by the start's scene
+		/// loader (Start/Scenes.cs). inClosePopups: the hub's first popups closed first, as the player
+		/// does; inSettleFrames: the frames run once the game has started.
+		/// </summary>
+		internal T FromStart<T>(string inMiniGameID, bool inClosePopups = false, int inSettleFrames = 2) where T : MiniGameBase
+		{
+			Boot();
+			for (int i = 0; inClosePopups && i < 5; i++)
+			{
+				Player.RunSeconds(1f);
+				foreach (FENSANOR.NGUI.AJPWWindow window in UnityEngine.Object.FindObjectsOfType<FENSANOR.NGUI.AJPWWindow>())
+				{
+					if (window.IsOpen && !(window is UI_HUD))
+						window.Close();
+				}
+			}
 			_startGems = UserInfo.Me.Gems;
 			SharedUtils.LoadMiniGame(inMiniGameID);
-			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading, 600));
-			Player.Run(2);
+			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading && !CoreLoadingManager.IsLoading, 3000));
+			Player.Run(inSettleFrames);
+			Assert.Equal(ELevelType.MINIGAME, RoomManager.instance.CurrentLevelDef.levelType);
 			return (T)MiniGameBase.baseInstance;
 		}
 
@@ -118,12 +140,6 @@ namespace Game.Tests.MiniGames
 			CoreMessageManager.SendMessageOld("Network.mm", "message", data);
 		}
 
-		/// <summary>The opponent leaves, as Xt/MinigameHandler passes "ml" on.</summary>
-		internal static void OpponentLeaves()
-		{
-			CoreMessageManager.SendMessageOld("Network.ml", "message", new[] { "ml", "-1", "opponent" });
-		}
-
 		/// <summary>The gems the server has added to the account since the game began.</summary>
 		internal int GemsEarned()
 		{
@@ -150,37 +166,14 @@ namespace Game.Tests.MiniGames
 	}
 
 	/// <summary>
-	/// The lobby and the PVP invites, as the server's messages come in through the router.
+	/// A PVP invite the offline server declines, as the server's answer comes in through the router.
 	/// </summary>
-	public class LobbyAndPvpTests : MiniGameTestBase
+	public class PvpInviteTests : MiniGameTestBase
 	{
-		[Fact]
-		public void LobbyKeepsTheServersMembersAndCountsDownUntilAnAbort()
-		{
-			LoggedInInTown();
-			new GameObject("LobbyManager").AddComponent<LobbyManager>();
-			Player.Run(2);
-
-			NetworkManager.instance.OnStrMessageReceived(new[] { "lj", "-1", "1", "7", "90113", "me" });
-			NetworkManager.instance.OnStrMessageReceived(new[] { "lu", "-1", "1", "other" });
-			Player.Run(2);
-			Assert.Equal(7, LobbyManager.MyLobbyInfo.id);
-			Assert.Equal(new[] { "me", "other" }, LobbyManager.MyLobbyInfo.players);
-
-			NetworkManager.instance.OnStrMessageReceived(new[] { "lcd", "-1", "3" });
-			Player.RunSeconds(1f);
-			Assert.InRange(LobbyManager.Countdown, 1.8f, 2.1f);
-			NetworkManager.instance.OnStrMessageReceived(new[] { "lu", "-1", "0", "other" });
-			NetworkManager.instance.OnStrMessageReceived(new[] { "la", "-1" });
-			Player.Run(2);
-			Assert.Equal(0f, LobbyManager.Countdown);
-			Assert.Equal(new[] { "me" }, LobbyManager.MyLobbyInfo.players);
-		}
-
 		[Fact]
 		public void AnInviteNobodyCanTakeEndsAndAllowsTheNext()
 		{
-			LoggedInInTown();
+			Boot();
 			string ended = null;
 			CoreMessageManager.AddListener("Nework.mpic", m => ended = m.GetParam<string>("message"));
 

@@ -15,60 +15,15 @@ namespace Game.Tests.MiniGames
 {
 	/// <summary>
 	/// Minigames on the server stand-in: PVP games between two players, Alice (the program) and Bob
-	/// (a bare client), and Alice's keepsakes, rewards and paid plays. The game's level comes from the start (Scenes.CreateLevel: the game, its popups and
+	/// (a bare client), and Alice's keepsakes, rewards and paid plays. The game's level comes from the start (Start/Scenes.cs: the game, its popups and
 	/// its scene objects).
 	/// </summary>
-	public class PvpOnlineTests : IDisposable
+	public class PvpOnlineTests : PvpTestBase
 	{
-		readonly GameServer _server = ServerStandIn.StartClean();
-		SecondClient _bob;
-
-		public void Dispose()
-		{
-			if (_bob != null) _bob.Disconnect();
-			if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
-			_server.Dispose();
-			AssetBundle.assetResolver = null;
-		}
-
-		private bool Wait(Func<bool> inCondition)
-		{
-			return ServerStandIn.RunUntil(() => { if (_bob != null) _bob.ProcessEventQueue(); return inCondition(); });
-		}
-
-		/// <summary>The program as the start runs it, logged in as Alice and in the hub; Bob on his own socket.</summary>
-		private void InTheHubWithBob()
-		{
-			foreach (string name in new[] { "Alice", "Bob" })
-				_server.CreateAccount(name, "secret").Avatars.Add(new Avatar { InvId = 1, DefId = "1", Name = name });
-			AssetBundle.assetResolver = Prefabs.Resolve;
-			Scenes.Register();
-			Scenes.CreateMain();
-			UI_Window_Account_Login login = null;
-			Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000));
-			login.Close();
-			NetworkManager.Login("Alice", "secret");
-			Assert.True(Wait(() => UserInfo.Me.AvatarList.Count > 0));
-			GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
-
-			_bob = new SecondClient(_server, "Bob", "secret");
-		}
-
-		private void Bob(string inCmd, params string[] inParams)
-		{
-			_bob.Send(inCmd, inParams);
-		}
-
-		private bool BobGets(string inCmd, Func<string[], bool> inCheck)
-		{
-			return Wait(() => _bob.Got.Exists(d => d[0] == inCmd && inCheck(d)));
-		}
-
 		[Fact]
 		public void AnAcceptedInviteStartsTheGameForBothAndTheOpponentLeavingIsAWinPaid()
 		{
-			InTheHubWithBob();
+			BobLogsIn();
 			int gems = _server.GetAccount("Alice").Gems;
 
 			// Bob invites Alice to a balloon match: the invite comes up; she accepts.
@@ -106,17 +61,12 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void AFourGemRoundOfTwoPlayersIsWonByTheFirstLineOfFourAndPaysTheWinner()
 		{
-			InTheHubWithBob();
+			BobLogsIn();
 			int gems = _server.GetAccount("Alice").Gems;
 
 			// Bob invites Alice to FourGem; she accepts. The server's start sets up her game (it
 			// asks for the players); both are ready once the instructions close: Bob (seat 0) plays.
-			Bob("mp", "90113", "0", "Alice");
-			UI_Popup_GameInvite invite = null;
-			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
-			invite.BtnClicked_Accept();
-			Assert.True(Wait(() => MiniGameBase.baseInstance is FourGemGameManager && !CoreLoadingManager.IsLoading));
-			FourGemGameManager game = (FourGemGameManager)MiniGameBase.baseInstance;
+			FourGemGameManager game = InvitedByBob<FourGemGameManager>("90113");
 			Bob("mm", "90113", "init");
 			Assert.True(BobGets("mm", d => d[2] == "init" && d.Contains("Alice") && d.Contains("Bob")));
 			Bob("mm", "90113", "ready");
@@ -163,9 +113,25 @@ namespace Game.Tests.MiniGames
 		}
 
 		[Fact]
+		public void FourGemOpponentLeavingEarlyIsAWinPaidTheConsolationOnce()
+		{
+			BobLogsIn();
+			int gems = _server.GetAccount("Alice").Gems;
+			FourGemGameManager game = InvitedByBob<FourGemGameManager>("90113");
+
+			// Bob leaves within the first 15 s: a win, paid as the consolation (chart 34155), not
+			// the full win (34163); the fireworks go off. Nothing more is paid after.
+			Bob("ml");
+			Assert.True(Wait(() => game.winCondition == EWinCondition.SUCCESS && _server.GetAccount("Alice").Gems == gems + 50));
+			Assert.True(game._endGameEffect.activeSelf);
+			Wait(() => false, 2000);
+			Assert.Equal(gems + 50, _server.GetAccount("Alice").Gems);
+		}
+
+		[Fact]
 		public void AKeepsakeMadeInAGameIsWornBackInTheWorld()
 		{
-			InTheHubWithBob();
+			BobLogsIn();
 
 			// The hot cocoa machine keeps the player's cup as a persistent emote; leaving the game,
 			// the avatar back in the hub wears it.
@@ -180,7 +146,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void TheClawMachineShortOfGemsShowsItsNotEnoughGemsPopup()
 		{
-			InTheHubWithBob();
+			BobLogsIn();
 			_server.GetAccount("Alice").Gems = 10;
 
 			// A play costs 25 gems: the server refuses it and the machine says so.
@@ -195,7 +161,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void AnotherPlayerJoiningTheHostedGameStartsItForBoth()
 		{
-			InTheHubWithBob();
+			BobLogsIn();
 
 			// Alice hosts a balloon match; Bob taps her bubble and joins it ("mcp"): no invite to
 			// take, the game starts for both with the host in seat 0.
@@ -209,7 +175,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void BackFromALostGameThePostPvpPopupsRematchInvitesTheOpponentAgain()
 		{
-			InTheHubWithBob();
+			BobLogsIn();
 			UserInfo.Create("Bob", UserNameStatus.Moderated, 99);
 			PostPVPManager.instance.SetPostPVPResult("90128", "Bob", PostPVPManager.PostPVPResult.PVPResult.LOST);
 

@@ -46,6 +46,12 @@ namespace Game.Tests.MiniGames
 			_client.SendXtMessage(inCmd, inParams, -1);
 		}
 
+		/// <summary>Says something in his room, as the client's room chat sends it.</summary>
+		internal void Say(string inText)
+		{
+			_client.SendPublicMessage(inText, -1);
+		}
+
 		internal void Disconnect()
 		{
 			_client.Disconnect();

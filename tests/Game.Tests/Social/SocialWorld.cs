@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using GameServerStandIn;
 using GameStart;
 using FENSANOR.NGUI;
-using LitJson;
-using SmartFoxClientAPI;
 using UnityEngine;
 using Xunit;
 
@@ -25,8 +22,9 @@ namespace Game.Tests.Social
         public readonly GameServer Server;
         public readonly BuddyManager Buddies;
         public readonly JagManager Jags;
-        SmartFoxClient _bob;
-        public readonly List<string[]> BobGot = new List<string[]>();
+        Game.Tests.MiniGames.SecondClient _bob;
+        /// <summary>The server's messages to Bob since he logged in.</summary>
+        public List<string[]> BobGot { get { return _bob.Got; } }
 
         public SocialWorld()
         {
@@ -87,23 +85,7 @@ namespace Game.Tests.Social
         /// <summary>Bob logs in (web login for his token, then the game zone).</summary>
         public void BobLogsIn()
         {
-            string body;
-            using (var http = new HttpClient())
-            {
-                var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "screen_name", "Bob" }, { "password", "secret" } });
-                body = http.PostAsync(Server.WebApiUrl + "login", form).Result.Content.ReadAsStringAsync().Result;
-            }
-            string token = (string)JsonMapper.ToObject(body)["game_auth_token"];
-            _bob = new SmartFoxClient();
-            bool loggedIn = false;
-            _bob.OnConnection += (ok, error) => _bob.Login("game", "Bob", token, 0);
-            _bob.OnExtensionResponse += (data, type) =>
-            {
-                if (type == SmartFoxClient.XtMsgType.Json) loggedIn = true;
-                else BobGot.Add((string[])data);
-            };
-            _bob.Connect(Server.Host, Server.Port);
-            Assert.True(Wait(() => loggedIn));
+            _bob = new Game.Tests.MiniGames.SecondClient(Server, "Bob", "secret");
         }
 
         public void BobLogsOut()
@@ -115,13 +97,13 @@ namespace Game.Tests.Social
         /// <summary>Bob says something in his room (text or phrase def id, ChatType), as the client's chat does.</summary>
         public void BobSays(string inText, ChatType inType)
         {
-            _bob.SendPublicMessage(inText + "%" + (int)inType, -1);
+            _bob.Say(inText + "%" + (int)inType);
         }
 
         /// <summary>Bob sends a request (command, parameters).</summary>
         public void Bob(string inCmd, params string[] inParams)
         {
-            _bob.SendXtMessage(inCmd, inParams, -1);
+            _bob.Send(inCmd, inParams);
         }
 
         /// <summary>True once Bob got a reply of that command (and the test's extra check on it).</summary>
