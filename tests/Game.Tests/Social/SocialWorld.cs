@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using GameServerStandIn;
-using GameStart;
 using FENSANOR.NGUI;
 using UnityEngine;
 using Xunit;
@@ -28,20 +26,8 @@ namespace Game.Tests.Social
 
         public SocialWorld()
         {
-            Server = Network.ServerStandIn.StartClean();
-            foreach (string name in new[] { "Alice", "Bob" })
-                Server.CreateAccount(name, "secret").Avatars.Add(new GameServerStandIn.Avatar { InvId = 1, DefId = "1", Name = name });
-            AssetBundle.assetResolver = Prefabs.Resolve;
-            Scenes.Register();
-            Scenes.CreateMain();
-            UI_Window_Account_Login login = null;
-            Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000));
-            login.BtnClicked_FirstPlay_LogIn();
-            login.UserName = "Alice";
-            login.Password = "secret";
-            Player.Run(2);
-            login.BtnClicked_LogIn();
-            Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 20000));
+            Server = Screens.ScreenWorld.BootOnline("Alice");
+            Server.CreateAccount("Bob", "secret").Avatars.Add(new GameServerStandIn.Avatar { InvId = 1, DefId = "1", Name = "Bob" });
             // The day's first login opens the news, the daily spin and the daily gift calendar, one after
             // the other: the player closes each, the calendar last.
             UI_Window_DailyGifts calendar = null;
@@ -65,21 +51,13 @@ namespace Game.Tests.Social
             if (_bob != null) _bob.Disconnect();
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
             Server.Dispose();
-            AssetBundle.assetResolver = null;
+            Screens.ScreenWorld.Leave();
         }
 
         /// <summary>Runs frames (pausing for the real sockets) until the condition holds.</summary>
         public bool Wait(Func<bool> inCondition, int inMillis = 8000)
         {
-            var end = DateTime.UtcNow.AddMilliseconds(inMillis);
-            while (DateTime.UtcNow < end)
-            {
-                if (_bob != null) _bob.ProcessEventQueue();
-                if (inCondition()) return true;
-                Player.Step();
-                Thread.Sleep(3);
-            }
-            return inCondition();
+            return Network.ServerStandIn.RunUntil(() => { if (_bob != null) _bob.ProcessEventQueue(); return inCondition(); }, inMillis);
         }
 
         /// <summary>Bob logs in (web login for his token, then the game zone).</summary>
