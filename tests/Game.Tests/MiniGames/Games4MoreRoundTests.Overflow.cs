@@ -77,9 +77,9 @@ namespace Game.Tests.MiniGames
 			List<OverflowTile> path = game.grid.CreateWaterPath();
 			Assert.True(game.grid.IsGoalTile(path[path.Count - 1]));
 
-			// A pipe on the way turned a quarter the wrong way blocks the water before the goal;
-			// three more turns lay it back.
-			OverflowTile turned = path.Last(t => t.type != OverflowTile.TileType.Cross && !game.grid.IsGoalTile(t));
+			// A pipe on the way (a straight one where there is one) turned a quarter the wrong way
+			// blocks the water before the goal; three more turns lay it back.
+			OverflowTile turned = path.LastOrDefault(t => t.type == OverflowTile.TileType.Straight && t != game.grid.StartTile) ?? path.Last(t => t.type == OverflowTile.TileType.Turn && t != game.grid.StartTile);
 			for (int i = 0; i < 4; i++)
 			{
 				turned.gameObject.SendMessage("OnClick");
