@@ -1,4 +1,4 @@
-// Stand-in for the game engine's player loop (not the engine): frames (each enabled camera's scripts hear OnPostRender once it is drawn), fixed steps (with contact messages, Physics/Contacts.cs), Time, message dispatch, Invoke, destruction.
+// Stand-in for the game engine's player loop (not the engine): frames (each enabled camera's scripts hear OnPostRender once it is drawn; a left press, OnMouseDown on the collider under it), fixed steps (with contact messages, Physics/Contacts.cs), Time, message dispatch, Invoke, destruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,6 +38,9 @@ namespace UnityEngine
                     Lifecycle.FlushDestroys();
                 }
                 Lifecycle.RunStarts();
+                // A left press sends OnMouseDown to the collider under the pointer, as the main camera sees it.
+                if (Input.GetMouseButtonDown(0) && Camera.main != null && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit))
+                    hit.collider.gameObject.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
                 Lifecycle.Broadcast(Lifecycle.M.Update);
                 Invoker.Run();
                 Coroutines.Run(Coroutines.Phase.Normal);

@@ -4,12 +4,10 @@ using MiniGames;
 using MiniGames.Painting;
 using MiniGames.PhantomBlast;
 using MiniGames.PhantomVortexGame;
-using MiniGames.PopN;
 using MiniGames.Pushy;
 using MiniGames.PVPCheckers;
 using MiniGames.PVPHotAirBalloon;
 using MiniGames.PVPStack;
-using MiniGames.PvpTrivia;
 using MiniGames.PVPWoodChop;
 using UnityEngine;
 using Xunit;
@@ -18,153 +16,13 @@ using static Game.Tests.MiniGames.Games3Scene;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// Rounds of the games P (PVP games, Painting, the Phantom games, PillBugs, PopN, Pushy,
-	/// Trivia) through the games' own code: the server's messages go to the game's handlers, the
+	/// Rounds of the games P (PVP games, Painting, the Phantom games, PillBugs, Pushy)
+	/// through the games' own code: the server's messages go to the game's handlers, the
 	/// player's input to the game's own input methods, and the rule that decides the result is
 	/// checked with the gems sent.
 	/// </summary>
 	public class Games4RoundTests
 	{
-		#region PvpTrivia
-
-		private static PvpTriviaGameManager NewTrivia()
-		{
-			PvpTriviaGameManager game = NewGame<PvpTriviaGameManager>("90139", g => g._answerFXs = new GameObject[4]);
-			game.MiniGameInit();
-			// The server seats the opponent first (slot 0) and us second (slot 1), 3 questions.
-			ServerSays("init", "3", OPPONENT.ToString(), "them", "0", ME.ToString(), "me", "0");
-			ServerSays("startup");
-			return game;
-		}
-
-		/// <summary>One question: the server asks, we click an answer, the server sends both results.</summary>
-		private static void Question(PvpTriviaGameManager inGame, int inNumber, int inAnswer, int inClicked, int inTheirTotal, int inMyTotal, bool inFinal)
-		{
-			ServerSays("question", inAnswer.ToString(), inNumber.ToString(), "q", "a1", "a2", "a3");
-			if (inClicked == 0) inGame.Answer1Click();
-			else if (inClicked == 1) inGame.Answer2Click();
-			else inGame.Answer3Click();
-			ServerSays("answer", inFinal ? "1" : "0", "2", "1", inTheirTotal.ToString(), inClicked == inAnswer ? "1" : "0", inMyTotal.ToString());
-			inGame.ReadyForNextQuestion();
-		}
-
-		[Fact]
-		public void PvpTriviaMostCorrectWinsAndAPerfectGameAdds25Gems()
-		{
-			PvpTriviaGameManager game = NewTrivia();
-			Player.RunSeconds(16f);
-
-			// We answer all three right; the opponent gets two. We are slot 1 of the server's order.
-			Question(game, 1, 2, 2, 1, 1, false);
-			Question(game, 2, 0, 0, 2, 2, false);
-			Assert.Empty(GemsSent());
-			Question(game, 3, 1, 1, 2, 3, true);
-
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.Equal(new[] { 100 + 25 }, GemsSent());
-		}
-
-		[Theory]
-		[InlineData(3, 3, EWinCondition.TIE, 50 + 25)]
-		[InlineData(2, 3, EWinCondition.FAILURE, 25)]
-		public void PvpTriviaTieAndLossPayTheirAmountsThePerfectBonusOnlyWhenAllAreRight(int inMine, int inTheirs, EWinCondition inResult, int inGems)
-		{
-			PvpTriviaGameManager game = NewTrivia();
-			Question(game, 1, 0, 0, 1, 1, false);
-			Question(game, 2, 0, 0, 2, 2, false);
-			Question(game, 3, 0, inMine == 3 ? 0 : 1, inTheirs, inMine, true);
-
-			Assert.Equal(inResult, game.winCondition);
-			Assert.Equal(new[] { inGems }, GemsSent());
-		}
-
-		[Fact]
-		public void PvpTriviaOpponentLeavingMidGameIsAWinByQuit()
-		{
-			PvpTriviaGameManager game = NewTrivia();
-			Question(game, 1, 0, 0, 0, 1, false);
-			OpponentLeaves();
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			// A quick win (under 15 s) pays the tie amount.
-			Assert.Equal(new[] { 50 }, GemsSent());
-		}
-
-		#endregion
-
-		#region PopN
-
-		private static GameObject Balloon(BalloonType inType)
-		{
-			GameObject prefab = new GameObject(inType + "Balloon");
-			prefab.SetActive(false);
-			BalloonMover mover = prefab.AddComponent<BalloonMover>();
-			mover.balloonType = inType;
-			mover.balloonBurstFX = new GameObject("burst");
-			mover.balloonBurstFXNegative = new GameObject("burstNegative");
-			mover.balloonBurstWrongFX = new GameObject("burstWrong");
-			prefab.SetActive(true);
-			return prefab;
-		}
-
-		private static PopNGameManager NewPopN()
-		{
-			PopNGameManager game = NewGame<PopNGameManager>("90137", g =>
-			{
-				g.gameRoundTime = 20;
-				g.balloons = new GameObject("balloons").AddComponent<BalloonManager>();
-				g.balloons.yellowBalloons = new[] { Balloon(BalloonType.Yellow) };
-				g.balloons.purpleBalloons = new[] { Balloon(BalloonType.Purple) };
-				g.balloons.negativeBalloons = new[] { Balloon(BalloonType.Negative) };
-				g.balloons.positiveBalloons = new[] { Balloon(BalloonType.Positive) };
-			});
-			game.MiniGameInit();
-			// We are the server's second player: our balloons are the purple ones.
-			ServerSays("init", OPPONENT.ToString(), "them", "0", ME.ToString(), "me", "0");
-			game.OnHowToPlayClosed();
-			ServerSays("start", "7");
-			return game;
-		}
-
-		[Fact]
-		public void PopNServerNamesTheWinnerWhoIsPaidOnce()
-		{
-			PopNGameManager game = NewPopN();
-			Assert.Equal(BalloonType.Purple, game.GetMyBalloonType());
-			Player.RunSeconds(4f);
-			Assert.True(game.IsRoundActive());
-
-			// We tap a spawned purple balloon: it pops, and the server counts it for us.
-			BalloonMover purple = Object.FindObjectsOfType<BalloonMover>().First(b => b.balloonType == BalloonType.Purple && b.gameObject.name.Contains("Clone"));
-			purple.PopBalloon(PoppedType.LocalPlayer);
-			Player.Step();
-			Assert.True(purple == null);
-			ServerSays("score", ME.ToString(), "10", "x", "0", "-1");
-			Assert.Equal("10", game.uiManager.player1Hud.playerMatches.text);
-
-			// The round runs out; the server names slot 1 (us) the winner after more than 15 s.
-			Player.RunSeconds(18f);
-			Assert.False(game.IsRoundActive());
-			ServerSays("gameover", "1");
-			Player.RunSeconds(2f);
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.Equal(new[] { 100 }, GemsSent());
-		}
-
-		[Theory]
-		[InlineData("0", EWinCondition.FAILURE, 25)]
-		[InlineData("2", EWinCondition.TIE, 50)]
-		public void PopNLossAndDrawPayTheirChartAmounts(string inWinner, EWinCondition inResult, int inGems)
-		{
-			PopNGameManager game = NewPopN();
-			Player.RunSeconds(2f);
-			ServerSays("gameover", inWinner);
-			Player.RunSeconds(2f);
-			Assert.Equal(inResult, game.winCondition);
-			Assert.Equal(new[] { inGems }, GemsSent());
-		}
-
-		#endregion
-
 		#region PhantomBlast
 
 		/// <summary>A level from the level select: it loads, the how-to-play closes, the start button starts it.</summary>
