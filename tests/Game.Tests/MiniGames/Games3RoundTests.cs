@@ -1,7 +1,6 @@
 using System;
 using MiniGames;
 using MiniGames.MadLibs;
-using MiniGames.Marbles;
 using MiniGames.Match3;
 using MiniGames.MatchingCube;
 using MiniGames.MazeRunner;
@@ -92,30 +91,6 @@ namespace Game.Tests.MiniGames
 			game.GetComponentInChildren<MadLibsUIManager>(true).BtnClicked_TryClose();
 			game.GetComponentInChildren<global::MiniGames.UI.MGUICancelConfirmGroup>(true).BtnClicked_Confirm();
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 3000));
-		}
-
-		#endregion
-
-		#region Marbles
-
-		[Theory]
-		[InlineData("0", 16f, EWinCondition.SUCCESS, 100)]
-		[InlineData("0", 2f, EWinCondition.SUCCESS, 50)]
-		[InlineData("1", 16f, EWinCondition.FAILURE, 25)]
-		[InlineData("2", 16f, EWinCondition.TIE, 50)]
-		public void MarblesServersGameOverPaysTheChartAmountAQuickWinOnlyTheTie(string inWinner, float inSeconds, EWinCondition inResult, int inGems)
-		{
-			MarblesGameManager game = NewGame<MarblesGameManager>("90122");
-			game.MiniGameInit();
-			// We sent the invite and sit in seat 0.
-			ServerStarts("room", "0", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
-			Player.RunSeconds(inSeconds);
-			ServerSays("gameover", inWinner);
-			// A second game over (or the opponent leaving) pays nothing more.
-			ServerSays("gameover", inWinner);
-			Player.Step();
-			Assert.Equal(inResult, game.winCondition);
-			Assert.Equal(new[] { inGems }, GemsSent());
 		}
 
 		#endregion

@@ -147,7 +147,7 @@ namespace MiniGames.Marbles
             float projectedScaledMagnitude = scalar * (maxForceMagnitude - minForceMagnitude) + minForceMagnitude;
             Vector2 projectedPower = swipePower.normalized * projectedScaledMagnitude;
 
-            // Velocity is set as given, with no world-to-engine scaling.
+            // A world velocity, scaled to engine units like every float vector.
             shooterMarble.rBody.SetVelocity(projectedPower.x, projectedPower.y);
             MarblesAudio.PlayMarbleShot();
             if (OnMarbleFlicked != null)

@@ -108,8 +108,7 @@ namespace MiniGames.Marbles.DPhysics
 
         public PhysicsObjectView CreateGameObjectView(UnityEngine.Vector3 position, float width, float height, ColliderEnum colliderType, int mass = DefaultMass, float restitution = DefaultRestitution, float friction = DefaultFriction)
         {
-            // Width and height are passed on as given, with no scaling, unlike the circle
-            // overloads.
+            // Position, width and height are world units, scaled by the float vector.
             PhysicsObject go = new PhysicsObject(new Rectangle(new CALRELIAVector2Int(position.x, position.z), new CALRELIAVector2Int(width, height)), mass, restitution, friction);
             AddGameObject(go);
 

@@ -49,7 +49,7 @@ namespace MiniGames.Marbles.DPhysics
 
         public void SetPosition(float x, float y)
         {
-            // Coordinates are taken as engine units and not scaled by GameWorldScale.
+            // World coordinates, scaled to engine units by GameWorldScale.
             _pObject.gameObject.Center = new CALRELIAVector2Int(x, y);
         }
 

@@ -42,15 +42,15 @@ namespace MiniGames.Marbles.DPhysics
 			{
 				double restitution = Math.Min(a.RestitutionGWN, b.RestitutionGWN) / 100.0;
 				double j = -(1.0 + restitution) * along / invSum;
-				a.Velocity = new CALRELIAVector2Int((float)(a.Velocity.X - j * invA * nx), (float)(a.Velocity.Y - j * invA * ny));
-				b.Velocity = new CALRELIAVector2Int((float)(b.Velocity.X + j * invB * nx), (float)(b.Velocity.Y + j * invB * ny));
+				a.Velocity = CALRELIAVector2Int.Round(a.Velocity.X - j * invA * nx, a.Velocity.Y - j * invA * ny);
+				b.Velocity = CALRELIAVector2Int.Round(b.Velocity.X + j * invB * nx, b.Velocity.Y + j * invB * ny);
 			}
 
 			double correction = Math.Max(contact.Penetration - CorrectionSlop, 0) / invSum * CorrectionPercent;
 			if (correction > 0.0)
 			{
-				a.Center = new CALRELIAVector2Int((float)(a.Center.X - correction * invA * nx), (float)(a.Center.Y - correction * invA * ny));
-				b.Center = new CALRELIAVector2Int((float)(b.Center.X + correction * invB * nx), (float)(b.Center.Y + correction * invB * ny));
+				a.Center = CALRELIAVector2Int.Round(a.Center.X - correction * invA * nx, a.Center.Y - correction * invA * ny);
+				b.Center = CALRELIAVector2Int.Round(b.Center.X + correction * invB * nx, b.Center.Y + correction * invB * ny);
 			}
 		}
 	}

@@ -24,12 +24,18 @@ namespace MiniGames.Marbles.DPhysics.Numeric
 		}
 
 		/// <summary>
-		/// Rounds the components to whole numbers (no scaling).
+		/// A point or velocity of the scene (world units, x and z on the ground) in engine units:
+		/// scaled by PhysicsEngine.GameWorldScale and rounded, the way ToRealWorld goes back.
 		/// </summary>
 		public CALRELIAVector2Int(float inX, float inY)
 		{
-			X = (int)Math.Round(inX, MidpointRounding.AwayFromZero);
-			Y = (int)Math.Round(inY, MidpointRounding.AwayFromZero);
+			this = Round((double)inX * PhysicsEngine.GameWorldScale, (double)inY * PhysicsEngine.GameWorldScale);
+		}
+
+		/// <summary>Engine units from the engine's own sums, rounded to whole numbers.</summary>
+		public static CALRELIAVector2Int Round(double inX, double inY)
+		{
+			return new CALRELIAVector2Int((int)Math.Round(inX, MidpointRounding.AwayFromZero), (int)Math.Round(inY, MidpointRounding.AwayFromZero));
 		}
 
 		/// <summary>
