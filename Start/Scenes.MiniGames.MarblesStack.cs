@@ -44,7 +44,7 @@ namespace GameStart
 
 			inGame.GameCamera = NewChild<MarblesCamera>(inRoot, "CameraRig");
 			inGame.GameCamera.cameraAnchor = NewChild(inGame.GameCamera.gameObject, "Anchor").transform;
-			GameCamera(inRoot, new Vector3(0f, 45f, 0f), new Vector3(90f, 0f, 0f)).transform.SetParent(inGame.GameCamera.cameraAnchor, true);
+			GameCamera(inRoot, new Vector3(0f, 60f, 0f), new Vector3(90f, 0f, 0f)).transform.SetParent(inGame.GameCamera.cameraAnchor, true);
 
 			inGame.Placer = NewChild<MarblePlacer>(inRoot, "Placer");
 			inGame.Placer.gameManager = inGame;

@@ -332,6 +332,12 @@ public class RoomManager : LevelManager
 
 		yield return LoadScene(inLevelDef.UnityLevelName);
 		yield return LoadScene(inLevelDef.AdditiveUnityLevelName);
+		if (inLevelDef.levelType == ELevelType.MINIGAME)
+		{
+			// A game's level is the active scene while it is up: what the game instantiates
+			// belongs to it and goes with it.
+			SceneManager.SetActiveScene(SceneManager.GetSceneByName(inLevelDef.UnityLevelName));
+		}
 
 		CoreMessageManager.SendMessage("LevelLoaded");
 		MessageDispatcher.SendMessage("LevelLoaded");

@@ -1,6 +1,7 @@
 using System.Linq;
 using MiniGames;
 using MiniGames.Marbles;
+using MiniGames.PVPStack;
 using UnityEngine;
 using Xunit;
 
@@ -62,6 +63,53 @@ namespace Game.Tests.MiniGames
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 25));
 			Assert.True(Wait(() => game.uiManager.results.activeSelf));
 			game.uiManager.BtnClicked_CloseResults();
+			MiniGamePopupUIManager.Instance.popupAlertChoiceRematch.BtnClicked_Red();
+			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
+			// the marbles the game spawned went with its level
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<Marble>(true));
+		}
+
+		[Fact]
+		public void PVPStackTheTallerTidierStackWinsTheCategoriesAndPaysCombosCategoriesAndTheWin()
+		{
+			PVPStackGame game = InvitedByBob<PVPStackGame>("90129", true);
+			PVPStackUI ui = UnityEngine.Object.FindObjectOfType<PVPStackUI>();
+			int gems = _server.GetAccount("Alice").Gems;
+
+			// Bob, beside her in the hub, invited her. Alice closes the how-to-play, Bob is ready: both are dealt the layers from one seed;
+			// the round runs after the ready-go countdown.
+			Assert.True(Wait(() => ui.howToPlayScreen.IsOpen));
+			ui.howToPlayScreen.Close();
+			Bob("mm", "90129", "ready");
+			Assert.True(BobGets("mm", d => d[2] == "start"));
+			Assert.True(Wait(() => game.GameplayTimer > 0));
+
+			// Alice taps as each sliding layer is over the one below (within 0.04 of the centre):
+			// three great stacks in a row (5, 5, then 10 gems); Bob is told each.
+			Stacker mine = game.player1.stacker;
+			for (int layer = 1; layer <= 3; layer++)
+			{
+				Assert.True(Wait(() => mine.GetComponentsInChildren<CakeLayer>().Length == layer && Mathf.Abs(mine.GetComponentsInChildren<CakeLayer>().Last().transform.localPosition.x) < 0.04f, 15000));
+				Input.SetMouse(new Vector3(10f, 10f, 0f), 0, true);
+				Player.Step();
+				Input.SetMouse(new Vector3(10f, 10f, 0f), 0, false);
+				Assert.True(Wait(() => mine.StackHeight == layer));
+			}
+			Assert.True(BobGets("mm", d => d[2] == "stacked" && d[3] == "3"));
+			Assert.Equal("20", ui.gemsLabel.text);
+
+			// Bob stacks two layers half a unit off: his tower on her screen takes them as his
+			// layers pass there, no combo.
+			Bob("mm", "90129", "stacked", "1", "0.5");
+			Bob("mm", "90129", "stacked", "2", "0.5");
+			Assert.True(Wait(() => game.player2.stacker.StackHeight == 2, 20000));
+
+			// At the end of the 60 s the stacks are judged: hers is taller, tidier and holds more
+			// gems, so she wins: combos 20, three categories of 50, the win 150.
+			Assert.True(Wait(() => game.winCondition == EWinCondition.SUCCESS, 90000));
+			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 320));
+			Assert.True(Wait(() => ui.judgementScreen_OKbuttonGroup.activeSelf));
+			ui.ButtonClick_JudgementScreen_OK();
 			MiniGamePopupUIManager.Instance.popupAlertChoiceRematch.BtnClicked_Red();
 			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
 		}

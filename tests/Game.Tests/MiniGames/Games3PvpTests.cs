@@ -35,8 +35,11 @@ namespace Game.Tests.MiniGames
 			return ServerStandIn.RunUntil(() => { if (_bob != null) _bob.ProcessEventQueue(); return inCondition(); }, inMillis);
 		}
 
-		/// <summary>Alice in the hub, Bob on his own socket; Bob invites her to the game and she accepts on its popup.</summary>
-		private T InvitedByBob<T>(string inGameId) where T : MiniGameBase
+		/// <summary>
+		/// Alice in the hub, Bob on his own socket (inBobNearby: in her room, so she knows him);
+		/// Bob invites her to the game and she accepts on its popup.
+		/// </summary>
+		private T InvitedByBob<T>(string inGameId, bool inBobNearby = false) where T : MiniGameBase
 		{
 			foreach (string name in new[] { "Alice", "Bob" })
 				_server.CreateAccount(name, "secret").Avatars.Add(new Avatar { InvId = 1, DefId = "1", Name = name });
@@ -52,6 +55,11 @@ namespace Game.Tests.MiniGames
 			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
 
 			_bob = new SecondClient(_server, "Bob", "secret");
+			if (inBobNearby)
+			{
+				Bob("rj", RoomManager.instance.CurrentRoomName);
+				Assert.True(Wait(() => UserInfo.GetByUserName("Bob") != null));
+			}
 
 			Bob("mp", inGameId, "0", "Alice");
 			UI_Popup_GameInvite invite = null;

@@ -8,7 +8,6 @@ using MiniGames.PopN;
 using MiniGames.Pushy;
 using MiniGames.PVPCheckers;
 using MiniGames.PVPHotAirBalloon;
-using MiniGames.PVPStack;
 using MiniGames.PvpTrivia;
 using MiniGames.PVPWoodChop;
 using UnityEngine;
@@ -528,39 +527,6 @@ namespace Game.Tests.MiniGames
 			// A game over in seconds pays the minimum, 50; a loss halves it, floored to a
 			// multiple of 50 but never below the minimum.
 			Assert.Equal(new[] { 50 }, GemsSent());
-		}
-
-		#endregion
-
-		#region PVPStack
-
-		[Fact]
-		public void PVPStackJudgesHeightAccuracyAndGemsAndPaysTheCategoriesPlusTheWin()
-		{
-			PVPStackGame game = NewGame<PVPStackGame>("90129", g => SetField(g, "_miniGameData", new PVPStackData
-			{
-				gemComboLevels = new[] { 1, 3 },
-				gemComboLevelAmounts = new[] { 5, 10 },
-				stackBonusHeights = new int[0],
-				stackBonusGemAmounts = new int[0]
-			}));
-			game.MiniGameInit();
-			ServerStarts("90129", "room", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
-
-			// Our stacker reports a streak of three combos (5, 5, then 10 from the third), then a
-			// miss; the opponent's one combo pays 5.
-			game.OnPlayerComboScoreChange(1);
-			game.OnPlayerComboScoreChange(1);
-			game.OnPlayerComboScoreChange(1);
-			game.OnPlayerComboScoreChange(-1);
-			game.OnOpponentComboScoreChange(1);
-
-			// The round ends with two equal (empty) stacks: height and accuracy are ties (both get
-			// the category gems), the gem count is ours; one point to none wins.
-			game.OnGameFinished();
-			Player.RunSeconds(15f);
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.Equal(new[] { 20 + 3 * 50 + 150 }, GemsSent());
 		}
 
 		#endregion
