@@ -40,6 +40,7 @@ namespace GameStart
 			AddDenShopLayouts(layouts);
 			AddScreenLayouts(layouts);
 			AddMiniGameLayouts(layouts);
+			AddMiniGameLayoutsMatch3Pushy(layouts);
 			return layouts;
 		}
 
@@ -50,6 +51,7 @@ namespace GameStart
 		static partial void AddDenShopLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddScreenLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddMiniGameLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddMiniGameLayoutsMatch3Pushy(Dictionary<string, Func<string, GameObject>> ioLayouts);
 
 		public static UnityEngine.Object Resolve(AssetBundle inBundle, string inAssetName, Type inType)
 		{

@@ -1,5 +1,6 @@
 // Stand-in for the game engine's Animator and controllers (not the engine): parameters and the last played state per layer are
-// remembered and the state's time advances in game time; a controller's trigger may lead to a state (SetTriggerState), there is no other state machine and nothing is drawn.
+// remembered and the state's time advances in game time, sending the events of the state's clip as it passes them; a controller's trigger (or the
+// trigger of the controller an override wraps) may lead to a state (SetTriggerState), there is no other state machine and nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -134,7 +135,10 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             Set(name, AnimatorControllerParameterType.Trigger, 1f);
-            if (runtimeAnimatorController != null && runtimeAnimatorController.triggerStates.TryGetValue(name, out var state)) Enter(state, 0, 0f, 0f);
+            string state = null;
+            for (var c = runtimeAnimatorController; c != null && state == null; c = (c as AnimatorOverrideController)?.runtimeAnimatorController)
+                c.triggerStates.TryGetValue(name, out state);
+            if (state != null) Enter(state, 0, 0f, 0f);
         }
         public void SetTrigger(int id) => SetTrigger(NameOf(id));
         public void ResetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 0f);
@@ -232,9 +236,14 @@ namespace UnityEngine
             {
                 LayerState l = layers[i];
                 float step = deltaTime * speed;
+                float before = l.time;
                 l.time += step;
                 if (l.fade > 0f) l.fade = Mathf.Max(0f, l.fade - Mathf.Abs(step));
                 layers[i] = l;
+                var clip = ClipOf(l.state);
+                if (clip != null)
+                    foreach (var e in clip.events)
+                        if (e.time > before && e.time <= l.time) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
             }
         }
         void Update() { if (runtimeAnimatorController != null || layers[0].state != "") Update(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime); }

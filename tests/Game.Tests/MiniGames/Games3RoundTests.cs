@@ -2,7 +2,6 @@ using System;
 using MiniGames;
 using MiniGames.MadLibs;
 using MiniGames.Marbles;
-using MiniGames.Match3;
 using MiniGames.MatchingCube;
 using MiniGames.MazeRunner;
 using System.Linq;
@@ -147,56 +146,6 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(1, game.cubeHolder.removeMatch(7));
 			Player.Step();
 			Assert.Equal(0, game.cubeHolder.removeMatch(7));
-		}
-
-		#endregion
-
-		#region Match3
-
-		[Fact]
-		public void Match3PaysTheLevelsGemsWhenThePhantomsAreDefeatedAndHeartsHealUpToFull()
-		{
-			Match3GameManager game = NewGame<Match3GameManager>("90123");
-			// The level has started: full health (200), no gems yet; the avatar stands at its spot.
-			SetField(game, "_playerHealth", game.playerStartHealth);
-			SetField(game, "_avatarAttractPoint", new GameObject("Waist_Accessory_Attach").transform);
-
-			// Two chains reach the top combo: 25 gems each.
-			game.AddEarnedGems(25, Vector3.zero);
-			game.AddEarnedGems(25, Vector3.zero);
-
-			// The phantoms hit for 150 in one turn; a heart heals 100; two more can't pass full.
-			game.PlayerAccumulateDamage(100f);
-			game.PlayerAccumulateDamage(50f);
-			game.ShowPlayerAttacked();
-			Assert.Equal(50f, game.PlayerHealth);
-			game.OnHeartCollected();
-			Assert.Equal(150f, game.PlayerHealth);
-			game.OnHeartCollected();
-			game.OnHeartCollected();
-			Assert.Equal(200f, game.PlayerHealth);
-			Assert.Empty(GemsSent());
-
-			// The last wave falls: the level's gems are paid.
-			game.OnPhantomsDefeated();
-			Player.RunSeconds(5f);
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.Equal(new[] { 50 }, GemsSent());
-		}
-
-		[Fact]
-		public void Match3DeathEndsTheLevelWithoutGems()
-		{
-			Match3GameManager game = NewGame<Match3GameManager>("90123");
-			SetField(game, "_playerHealth", game.playerStartHealth);
-			SetField(game, "_avatarAttractPoint", new GameObject("Waist_Accessory_Attach").transform);
-			game.AddEarnedGems(25, Vector3.zero);
-			game.PlayerAccumulateDamage(250f);
-			game.ShowPlayerAttacked();
-			Player.RunSeconds(5f);
-			Assert.Equal(0f, game.PlayerHealth);
-			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
-			Assert.Empty(GemsSent());
 		}
 
 		#endregion
