@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MiniGames.Match3;
+using MiniGames.Pushy;
 using UnityEngine;
 
 namespace GameStart
@@ -14,6 +15,7 @@ namespace GameStart
 		static partial void AddMiniGameScenesMatch3Pushy(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
 			ioScenes.Add("MG_Match3", (root, manager) => FillMatch3(root, (Match3GameManager)manager));
+			ioScenes.Add("MG_Pushy", (root, manager) => FillPushy(root, (PushyGameManager)manager));
 		}
 
 		#region Match3
@@ -99,6 +101,76 @@ namespace GameStart
 		private static LevelInfo Match3Level(params PhantomInfo[] inPhantoms)
 		{
 			return new LevelInfo { boardLayoutIndex = 0, waves = new[] { new WaveInfo { phantoms = inPhantoms } } };
+		}
+
+		#endregion
+
+		#region Pushy
+
+		/// <summary>
+		/// Pushy: the camera above the pool deck (x from the fall edge at -4.25..-6.25 on the left to
+		/// 9..12.75 on the right, z from -6 to 6), looking down; the two platforms the avatars start on
+		/// (player 1 at z 3, player 2 at z -3); the mover prefab (its body a capsule the prizes meet);
+		/// the floaters' spawn points off the right edge (four small lanes, two large), the floater
+		/// prefab (its four looks, one colour set each, its prize bag; a trigger sphere on a kinematic
+		/// body) and no stored patterns (each side makes its own); the results' counters and their
+		/// close tween (7101) that leads to the rematch question; the game's sounds.
+		/// </summary>
+		private static void FillPushy(GameObject inRoot, PushyGameManager inGame)
+		{
+			inGame.gameCamera = GameCamera(inRoot, new Vector3(3f, 25f, 0f), new Vector3(90f, 0f, 0f));
+			inGame.player1 = new PushyGameManager.Player { platformTransform = NewChild(inRoot, "Platform1").transform };
+			inGame.player1.platformTransform.position = new Vector3(4f, 0f, 3f);
+			inGame.player2 = new PushyGameManager.Player { platformTransform = NewChild(inRoot, "Platform2").transform };
+			inGame.player2.platformTransform.position = new Vector3(4f, 0f, -3f);
+			PushyInputHandler mover = Template<PushyInputHandler>(inRoot, "Mover");
+			mover.gameObject.AddComponent<CapsuleCollider>();
+			mover.localHighlight = NewChild(mover.gameObject, "Highlight").transform;
+			mover.splashFX = NewChild(mover.gameObject, "Splash");
+			mover.moveSpeed = 4f;
+			mover.turnSpeed = 360f;
+			inGame.inputHandler = mover;
+
+			PushyObstacleManager obstacles = NewChild<PushyObstacleManager>(inRoot, "Obstacles");
+			inGame.obstacleManager = obstacles;
+			obstacles.gameData = ScriptableObject.CreateInstance<PushyData_Scriptable>();
+			Transform[] small = new Transform[4], large = new Transform[2];
+			for (int i = 0; i < small.Length; i++)
+			{
+				small[i] = NewChild(inRoot, "SmallLane" + i).transform;
+				small[i].position = new Vector3(14f, 0f, -4.5f + 3f * i);
+			}
+			for (int i = 0; i < large.Length; i++)
+			{
+				large[i] = NewChild(inRoot, "LargeLane" + i).transform;
+				large[i].position = new Vector3(15f, 0f, -3f + 6f * i);
+			}
+			SetField(obstacles, "_spawnPoints_Small", small);
+			SetField(obstacles, "_spawnPoints_Large", large);
+			SetField(obstacles, "_xMinPrize", 8f);
+			SetField(obstacles, "_xMaxPrize", 6f);
+			PushyObstacle floater = Template<PushyObstacle>(inRoot, "Floater");
+			floater.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+			floater.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			PushyObstacle.AccessoryColors[] colors = { new PushyObstacle.AccessoryColors { redColor = Color.red, greenColor = Color.green, blueColor = Color.blue } };
+			floater.snorkleObstacle = NewChild<Animator>(floater.gameObject, "Snorkle");
+			floater.beachBallObstacle = NewChild<Animator>(floater.gameObject, "BeachBall");
+			floater.tubeObstacle = NewChild<Animator>(floater.gameObject, "Tube");
+			floater.heavyObstacle = NewChild<Animator>(floater.gameObject, "Heavy");
+			floater.snorkleColors = floater.beachBallColors = floater.tubeColors = floater.heavyShortsColors = colors;
+			floater.prize = NewChild(floater.gameObject, "Prize");
+			floater.prizeFX = NewChild(floater.gameObject, "PrizeFX");
+			obstacles.obstacle = floater;
+
+			PushyUIManager ui = NewChild<PushyUIManager>(inRoot, "UI");
+			inGame.uiManager = ui;
+			FillScene(inGame, inRoot);
+			foreach (UILabel label in new[] { ui.lbl_resultsPop_score, ui.lbl_resultsPop_bonusGems, ui.lbl_resultsPop_gemsEarned })
+			{
+				label.gameObject.AddComponent<UI_Tick>();
+			}
+			BreakoutTween(ui.pop_levelResultsWin, 7101, ui.resultsPopupClose_tweenComplete);
+			GameAudio<PushyAudio>(inRoot);
 		}
 
 		#endregion

@@ -17,7 +17,7 @@ namespace Game.Tests.MiniGames
 	/// invite (Bob is a bare client of the server stand-in), the game's level comes from the start's
 	/// scene loader, and the moves go between the two through the server stand-in.
 	/// </summary>
-	public class Games3PvpTests : IDisposable
+	public partial class Games3PvpTests : IDisposable
 	{
 		readonly GameServer _server = ServerStandIn.StartClean();
 		SecondClient _bob;

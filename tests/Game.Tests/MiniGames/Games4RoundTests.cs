@@ -5,7 +5,6 @@ using MiniGames.Painting;
 using MiniGames.PhantomBlast;
 using MiniGames.PhantomVortexGame;
 using MiniGames.PopN;
-using MiniGames.Pushy;
 using MiniGames.PVPCheckers;
 using MiniGames.PVPHotAirBalloon;
 using MiniGames.PVPStack;
@@ -18,7 +17,7 @@ using static Game.Tests.MiniGames.Games3Scene;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// Rounds of the games P (PVP games, Painting, the Phantom games, PillBugs, PopN, Pushy,
+	/// Rounds of the games P (PVP games, Painting, the Phantom games, PillBugs, PopN,
 	/// Trivia) through the games' own code: the server's messages go to the game's handlers, the
 	/// player's input to the game's own input methods, and the rule that decides the result is
 	/// checked with the gems sent.
@@ -561,53 +560,6 @@ namespace Game.Tests.MiniGames
 			Player.RunSeconds(15f);
 			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 			Assert.Equal(new[] { 20 + 3 * 50 + 150 }, GemsSent());
-		}
-
-		#endregion
-
-		#region Pushy
-
-		[Fact]
-		public void PushyOpponentFallingIsAWinPaidMoreTheLessTimeWasLeft()
-		{
-			PushyGameManager game = NewGame<PushyGameManager>("90138", g =>
-			{
-				g.localPlayer = new GameObject("myMover").AddComponent<PushyInputHandler>();
-				g.otherPlayer = new GameObject("theirMover").AddComponent<PushyInputHandler>();
-				g.inputHandler = Prefab<PushyInputHandler>("mover");
-				Fill(new GameObject("audio").AddComponent<PushyAudio>(), new Dictionary<System.Type, object>(), 2);
-				g.obstacleManager = new GameObject("obstacles").AddComponent<PushyObstacleManager>();
-				g.obstacleManager.obstacleUsage = PushyObstacleManager.EObstacleUsage.LOCAL_RANDOM;
-				g.obstacleManager.gameData = ScriptableObject.CreateInstance<PushyData_Scriptable>();
-			});
-			game.MiniGameInit();
-			ServerStarts("90138", "room", ME.ToString(), OPPONENT.ToString(), "0", "me", "0", "them");
-			// Each mover carries its loaded avatar, as the game sets them up once the avatars are in.
-			game.localPlayer.Init(PushyInputHandler.EMoverType.LOCAL, new GameObject("myAvatar").AddComponent<ActorMesh>().transform);
-			game.otherPlayer.Init(PushyInputHandler.EMoverType.NETWORKED, new GameObject("theirAvatar").AddComponent<ActorMesh>().transform);
-			game.localPlayer.reset(game.player1.platformTransform.position);
-			game.otherPlayer.reset(game.player2.platformTransform.position);
-			game.uiManager.btnClicked_closeHowToPlay();
-
-			// Countdown, then the server's go at its clock 1000 ms.
-			ServerSays("start");
-			Player.RunSeconds(5.5f);
-			ServerSays("goFinished", "1000", "0");
-			Assert.Equal(PushyGameManager.EgameState.gameRunning, game.gameState);
-
-			// At 19000 ms (12 s left) the opponent is at the edge.
-			ServerSays("move", "-20", "0", "19000");
-			Player.Step();
-			Assert.Equal("12", game.uiManager.lbl_timerUI.text);
-			// The opponent's mover, pushed past the edge, reports the fall.
-			ServerSays("opponentfell");
-			Assert.True(game.otherPlayer.opponentFell);
-			game.SomeoneFell(false);
-			Player.RunSeconds(3f);
-
-			// Time gems run from 100 (nobody left) down to 25 (all 30 s left): 12 s left pays 70.
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.Equal(new[] { 70 }, GemsSent());
 		}
 
 		#endregion
