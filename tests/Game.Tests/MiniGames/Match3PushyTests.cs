@@ -8,9 +8,9 @@ using Xunit;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// Match3 and Pushy from the start: each launched as the program launches it, its level made by
+	/// Match3 from the start: launched from the hub as the games list launches it, its level made by
 	/// the start's scene loader (Start/Scenes.MiniGames.Match3Pushy.cs), played with the player's
-	/// input to its result.
+	/// swipes to its result. (Pushy, a PVP game, plays by invite in Games3PvpTests.Pushy.cs.)
 	/// </summary>
 	public class Match3PushyTests : MiniGameTestBase
 	{
