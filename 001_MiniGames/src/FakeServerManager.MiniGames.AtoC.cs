@@ -5,8 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The offline server's answers for the games A–C: the claw machine's pay and prize ("cp", "cw"),
 /// the best dressed contest ("ms", then "go", "re", "ve") and the true-or-false quiz BestGuess
-/// ("ms", then "init", "te"). Offline the player is alone: the contest's other seats are the
-/// server's AI players, whose votes the player's game sends.
+/// ("ms", then "init", "te") and Bowling ("init", "ready", "pins"). Offline the player is alone: the
+/// contest's other seats are the server's AI players, whose votes the player's game sends, and the
+/// player bowls alone.
 /// </summary>
 public partial class FakeServerManager
 {
@@ -36,6 +37,11 @@ public partial class FakeServerManager
 		else if (inCmd == "mm" && Param(inParams, 0) == BEST_GUESS_GAME_ID)
 		{
 			HandleBestGuess(Param(inParams, 1), Param(inParams, 2));
+			ioHandled = true;
+		}
+		else if (inCmd == "mm" && Param(inParams, 0) == BOWLING_GAME_ID)
+		{
+			HandleBowling(Param(inParams, 1), inParams);
 			ioHandled = true;
 		}
 		else if (inCmd == "mm" && (Param(inParams, 1) == "cp" || Param(inParams, 1) == "cw"))
@@ -310,6 +316,121 @@ public partial class FakeServerManager
 		if (inRound == _bestGuessRound)
 		{
 			AskBestGuess(inQuestions);
+		}
+	}
+
+	#endregion
+	#region Bowling
+
+	/// <summary>
+	/// Bowling (BowlingGameManager), bowled alone: the player is seat 0 and seat 1 stays empty.
+	/// Three frames: the first two of one or two balls (a strike's bonus, the next two balls, and a
+	/// spare's, the next one, in the frame's third slot), the last of two, three after a strike or a
+	/// spare.
+	/// </summary>
+	private const string BOWLING_GAME_ID = "90104";
+	private const int BOWLING_FRAMES = 3;
+	private const int BOWLING_PINS = 10;
+
+	/// <summary>The nine slots (-1 for one not bowled), the ball to bowl, the bonuses still open (slot, balls).</summary>
+	private int[] _bowlingSlots;
+	private int _bowlingFrame;
+	private int _bowlingBall;
+	private readonly List<int[]> _bowlingBonuses = new List<int[]>();
+
+	/// <summary>
+	/// "init": the players (user id, name, avatar for seat 0, then the empty seat 1); "ready" and a
+	/// rematch ask ("mr", answered "mr"): the first "ball" (seat, frame, ball); "pins" (this ball's
+	/// pins first): "score" (seat, frame, ball, the nine slots), then the next "ball", or after the
+	/// last frame "gameover" and the winner's seat, the player's.
+	/// </summary>
+	private void HandleBowling(string inGameCmd, string[] inParams)
+	{
+		switch (inGameCmd)
+		{
+			case "init":
+			{
+				JsonData avatars = Avatars;
+				Reply("mm", FROM_SERVER, "init", "1", (string)Save["userName"], avatars.Count > 0 ? avatars[0]["invId"].ToString() : "-1", "-1", string.Empty, "-1");
+				break;
+			}
+			case "mr":
+			case "ready":
+				_bowlingSlots = new int[BOWLING_FRAMES * 3];
+				for (int i = 0; i < _bowlingSlots.Length; i++)
+				{
+					_bowlingSlots[i] = -1;
+				}
+				_bowlingFrame = _bowlingBall = 0;
+				_bowlingBonuses.Clear();
+				if (inGameCmd == "mr")
+				{
+					Reply("mm", FROM_SERVER, "mr");
+				}
+				Reply("mm", FROM_SERVER, "ball", "0", "0", "0");
+				break;
+			case "pins":
+			{
+				int pins;
+				if (_bowlingSlots == null || _bowlingFrame >= BOWLING_FRAMES || !int.TryParse(Param(inParams, 2), out pins))
+				{
+					return;
+				}
+				int frame = _bowlingFrame, ball = _bowlingBall;
+				BowlBall(pins);
+				List<string> score = new List<string> { "mm", FROM_SERVER, "score", "0", frame.ToString(), ball.ToString() };
+				foreach (int slot in _bowlingSlots)
+				{
+					score.Add(slot.ToString());
+				}
+				Reply(score.ToArray());
+				if (_bowlingFrame >= BOWLING_FRAMES)
+				{
+					Reply("mm", FROM_SERVER, "gameover", "0");
+				}
+				else
+				{
+					Reply("mm", FROM_SERVER, "ball", "0", _bowlingFrame.ToString(), _bowlingBall.ToString());
+				}
+				break;
+			}
+		}
+	}
+
+	/// <summary>Scores a ball and moves on to the next one (the frame past the last once all are bowled).</summary>
+	private void BowlBall(int inPins)
+	{
+		foreach (int[] bonus in _bowlingBonuses)
+		{
+			_bowlingSlots[bonus[0]] += inPins;
+			bonus[1]--;
+		}
+		_bowlingBonuses.RemoveAll(b => b[1] <= 0);
+		int first = _bowlingFrame * 3;
+		_bowlingSlots[first + _bowlingBall] = inPins;
+		bool strike = _bowlingBall == 0 && inPins == BOWLING_PINS;
+		if (_bowlingFrame < BOWLING_FRAMES - 1)
+		{
+			if (!strike && _bowlingBall == 0)
+			{
+				_bowlingBall = 1;
+				return;
+			}
+			_bowlingSlots[first + 2] = 0;
+			if (strike || _bowlingSlots[first] + inPins == BOWLING_PINS)
+			{
+				_bowlingBonuses.Add(new[] { first + 2, strike ? 2 : 1 });
+			}
+			_bowlingFrame++;
+			_bowlingBall = 0;
+		}
+		else if (_bowlingBall == 2 || (_bowlingBall == 1 && _bowlingSlots[first] + inPins < BOWLING_PINS))
+		{
+			_bowlingFrame = BOWLING_FRAMES;
+		}
+		else
+		{
+			_bowlingBall++;
 		}
 	}
 

@@ -3,7 +3,7 @@
 // contest ("ms" seats the player, "go" fills the other seats with AI players and starts a round,
 // "re" starts the vote, "ve" counts the votes into the results) and the true-or-false quiz
 // BestGuess ("ms" seats the player, "init" starts, "te" is answered "ta" and the next question
-// follows). State lives in memory per session.
+// follows), and Bowling launched alone (its lane in .Pvp.Bowling.cs). State lives in memory per session.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -60,6 +60,12 @@ namespace GameServerStandIn
             {
                 ioHandled = true;
                 BestDressed(s, p);
+            }
+            else if (inCmd == "mm" && P(p, 0) == BOWLING_GAME_ID && !_pvpGames.Any(g => g.Started && (g.Inviter == s || g.Invitee == s)))
+            {
+                // launched alone from the games list (a PVP game's bowling is in .Pvp.Bowling.cs)
+                ioHandled = true;
+                BowlingAlone(s, p);
             }
             else if (inCmd == "mm" && (P(p, 1) == "cp" || P(p, 1) == "cw"))
             {

@@ -1,5 +1,5 @@
 // Stand-in for the game engine's Animator and controllers (not the engine): parameters and the last played state per layer are
-// remembered and the state's time advances in game time; a controller's trigger may lead to a state (SetTriggerState), there is no other state machine and nothing is drawn.
+// remembered and the state's time advances in game time, sending the events of the state's clip as it passes them; a controller's trigger may lead to a state (SetTriggerState), there is no other state machine and nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -235,6 +235,11 @@ namespace UnityEngine
                 l.time += step;
                 if (l.fade > 0f) l.fade = Mathf.Max(0f, l.fade - Mathf.Abs(step));
                 layers[i] = l;
+                // The events of the state's clip that its time passed in this step go to the object's scripts.
+                var c = ClipOf(l.state);
+                if (c != null)
+                    foreach (var e in c.events)
+                        if (e.time > l.time - step && e.time <= l.time) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
             }
         }
         void Update() { if (runtimeAnimatorController != null || layers[0].state != "") Update(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime); }
