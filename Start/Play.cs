@@ -30,7 +30,8 @@ namespace GameStart
 	///   click CLASS CHILD               clicks the child object of that name (UICamera.Click)
 	///   labels CLASS                    prints the texts of the labels under the object
 	///   wait SECONDS                    runs frames
-	///   until window|gone|level X [S]   runs frames until window X is open, gone, or level X is up
+	///   until window|gone|level|active X [S]   runs frames until window X is open, gone, level X is
+	///                                   up, or an object named X is active
 	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input (mouse OBJECT [down|up]:
 	///                                   at an active object by name, as the main camera, else the
 	///                                   player camera, sees it)
@@ -187,6 +188,10 @@ namespace GameStart
 					if (what == "level")
 					{
 						condition = () => SingletonManagerBase<RoomManager>.instance != null && SingletonManagerBase<RoomManager>.instance.CurrentLevelID == name && !CoreLoadingManager.IsLoading && !LevelManager.IsLoading;
+					}
+					else if (what == "active")
+					{
+						condition = () => GameObject.Find(name) != null;
 					}
 					else
 					{
