@@ -1,7 +1,7 @@
 // Stand-in for the game engine's 3D colliders, rigidbodies, joints and character controller (not the engine): they hold their settings;
 // bounds come from the transform and the collider's shape; collision response is in Contacts.cs. A dynamic body with useGravity falls by
-// Physics.gravity. A joint other than a spring holds its anchor and the connected body's together each physics step (the leading body
-// carries the other; it turns freely).
+// Physics.gravity; one at rest falls asleep (IsSleeping) until a velocity, force or move wakes it. A joint other than a spring holds its
+// anchor and the connected body's together each physics step (the leading body carries the other; it turns freely).
 using System;
 using System.Collections.Generic;
 
@@ -257,7 +257,9 @@ namespace UnityEngine
             get => (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation;
             set => constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation;
         }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Vector3 position { get => transform.position; set { transform.position = value; sleeping = false; } }
+        public float sleepThreshold { get; set; } = 0.005f;
+        int restingSteps;
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
         Vector3 DeltaV(Vector3 force, ForceMode mode)
@@ -312,6 +314,10 @@ namespace UnityEngine
         // Each physics step pulls the body by the gravity (with useGravity) and moves and turns it by its velocities.
         void FixedUpdate()
         {
+            // A body whose energy (per unit of mass) stays under the sleep threshold for a few steps falls asleep; a new
+            // velocity, a force or a move wakes it.
+            if (!sleeping && (vel.sqrMagnitude + angVel.sqrMagnitude) * 0.5f < sleepThreshold) { if (++restingSteps >= 5) Sleep(); }
+            else restingSteps = 0;
             if (isKinematic || sleeping) return;
             float dt = Time.fixedDeltaTime;
             if (useGravity) vel += Physics.gravity * dt;

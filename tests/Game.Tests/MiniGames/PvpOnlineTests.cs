@@ -18,7 +18,7 @@ namespace Game.Tests.MiniGames
 	/// (a bare client), and Alice's keepsakes, rewards and paid plays. The game's level comes from the start (Scenes.CreateLevel: the game, its popups and
 	/// its scene objects).
 	/// </summary>
-	public class PvpOnlineTests : IDisposable
+	public partial class PvpOnlineTests : IDisposable
 	{
 		readonly GameServer _server = ServerStandIn.StartClean();
 		SecondClient _bob;

@@ -1,0 +1,80 @@
+using System.Linq;
+using Game.Tests.Network;
+using MiniGames;
+using MiniGames.Bowling;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.MiniGames
+{
+	public partial class PvpOnlineTests
+	{
+		/// <summary>Alice's turn: a tap stops her aiming ball, a swipe from the bottom throws it.</summary>
+		private void AliceBowls(BowlingGameManager inGame, Vector2 inSwipeTo)
+		{
+			Vector2 middle = new Vector2(960f, 540f), from = new Vector2(960f, 300f);
+			Input.SetMouse(middle, 0, true);
+			Player.Run(2);
+			Input.SetMouse(middle, 0, false);
+			Player.Run(2);
+			Input.SetMouse(from, 0, true);
+			Player.Run(3);
+			Input.SetMouse(inSwipeTo);
+			Player.Run(3);
+			Input.SetMouse(inSwipeTo, 0, false);
+			Player.Run(2);
+		}
+
+		[Fact]
+		public void ABowlingMatchOfTwoPlayersTakesTurnsReplaysTheOpponentsBallsAndPaysTheLoser()
+		{
+			InTheHubWithBob();
+			int gems = _server.GetAccount("Alice").Gems;
+
+			// Bob invites Alice to bowl; she accepts; both are ready: Bob (seat 0) bowls first.
+			Bob("mp", "90104", "0", "Alice");
+			UI_Popup_GameInvite invite = null;
+			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
+			invite.BtnClicked_Accept();
+			Assert.True(Wait(() => MiniGameBase.baseInstance is BowlingGameManager && !CoreLoadingManager.IsLoading));
+			BowlingGameManager game = (BowlingGameManager)MiniGameBase.baseInstance;
+			Bob("mm", "90104", "init");
+			Bob("mm", "90104", "ready");
+
+			// Bob's game: 9 pins and none in each frame (27), each of Alice's balls replayed (his
+			// "pins" when done). Alice: straight down the lane once, then into the gutter.
+			string[] knocked = { "1", "1", "1", "1", "1", "1", "1", "1", "1", "0" };
+			int seen = 0, aliceBalls = 0;
+			bool replayed = false;
+			while (!game.GameHasEnded && ServerStandIn.RunUntil(() =>
+			{
+				_bob.ProcessEventQueue();
+				return game.GameHasEnded || game.PlayerTurnState() == 1 || _bob.Got.Count > seen;
+			}, 30000))
+			{
+				for (; seen < _bob.Got.Count; seen++)
+				{
+					string[] d = _bob.Got[seen];
+					if (d[0] == "mm" && d[2] == "ball" && d[3] == "0")
+						Bob("mm", new[] { "90104", "pins", d[5] == "0" ? "9" : "0", "1", "-0.3", "4.5" }.Concat(knocked).ToArray());
+					else if (d[0] == "mm" && d[2] == "pins")
+					{
+						Bob("mm", new[] { "90104", "pins", "0", "0", "0", "0" }.Concat(Enumerable.Repeat("0", 10)).ToArray());
+						replayed = true;
+					}
+				}
+				if (game.PlayerTurnState() == 1)
+					AliceBowls(game, aliceBalls++ == 0 ? new Vector2(960f, 600f) : new Vector2(1700f, 400f));
+			}
+
+			// Bob's balls came in on Alice's board (his row: 9 and 0 a frame, 27); hers went to Bob
+			// (her row: the first ball's pins, then gutter balls).
+			Assert.True(replayed);
+			Assert.Equal("27", game.uiManager.lbl_player2_round3_totalScore_active.text);
+			Assert.InRange(int.Parse(game.uiManager.lbl_player1_round3_totalScore_active.text), 1, 10);
+			Assert.Equal("0", game.uiManager.lbl_player1_round3_2_active.text);
+			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
+			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 15));
+		}
+	}
+}
