@@ -21,66 +21,17 @@ namespace Game.Tests.MiniGames
 	/// scene holds that the round touches, the game's own handlers or the server's "mm"
 	/// messages, and the rule that decides the result.
 	/// </summary>
-	public partial class Games2RoundTests : MiniGameTestBase, IDisposable
+	public partial class Games2RoundTests : MiniGameTestBase
 	{
-		public new void Dispose()
-		{
-			AssetBundle.assetResolver = null;
-			Screens.ScreenWorld.Leave();
-			base.Dispose();
-		}
-
-		/// <summary>
-		/// The start's managers that put an actor in the game, once they have their actor prefabs.
-		/// </summary>
-		internal static void ActorManagers()
-		{
-			AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
-			GameObject managers = new GameObject("actorManagers");
-			managers.AddComponent<BundleManager>();
-			managers.AddComponent<ObjectCacheManager>();
-			managers.AddComponent<CacheManager>();
-			AvatarManager avatars = managers.AddComponent<AvatarManager>();
-			new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
-			Assert.True(Player.RunUntil(() => !(bool)Games3Scene.GetField(avatars, "_downloadingActorPrefabs"), 120));
-			// The town's windows asked for their bundles before there was a bundle manager.
-			Player.LastException = null;
-		}
-
-		/// <summary>The game launched as the program launches it, its scene filled the way the scene wires it.</summary>
-		private T Launch<T>(string inMiniGameID, Action<T> inSceneObjects) where T : MiniGameBase
-		{
-			return NewGame<T>(inMiniGameID, g =>
-			{
-				inSceneObjects(g);
-				Games3Scene.Fill(g, new Dictionary<Type, object> { { typeof(T), g } }, 4);
-			}, false, true, ActorManagers);
-		}
-
-		private int _gemsAtLaunch;
-
-		/// <summary>
-		/// The program as the start runs it (offline, in the hub), then the game launched as the
-		/// program launches it (SharedUtils.LoadMiniGame), its level made by the start's scene loader
-		/// (Start/Scenes.cs).
-		/// </summary>
+		/// <summary>The GemBreaker tests' names for FromStart and GemsEarned.</summary>
 		private T Level<T>(string inMiniGameID) where T : MiniGameBase
 		{
-			Screens.ScreenWorld.Boot();
-			// The boot made scene Main itself (the start loads it from the splash, which marks it loaded).
-			typeof(LevelManager).GetProperty("mainSceneLoaded").SetValue(null, true);
-			_gemsAtLaunch = UserInfo.Me.Gems;
-			SharedUtils.LoadMiniGame(inMiniGameID);
-			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading && !CoreLoadingManager.IsLoading, 3000));
-			Player.Run(2);
-			return (T)MiniGameBase.baseInstance;
+			return FromStart<T>(inMiniGameID);
 		}
 
-		/// <summary>The gems the server has added to the account since the game was launched.</summary>
 		private int GemsSinceLaunch()
 		{
-			Player.Run(6);
-			return UserInfo.Me.Gems - _gemsAtLaunch;
+			return GemsEarned();
 		}
 
 		/// <summary>The player taps the scene object of that name under inParent (the UI camera's click).</summary>
@@ -97,7 +48,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void FallingPhantomsRanksThePlayerByTheOrderOfTheHitsAndPaysTheRankTablePlusTheBonusBags()
 		{
-			FallingPhantomsGameManager game = Level<FallingPhantomsGameManager>("90111");
+			FallingPhantomsGameManager game = FromStart<FallingPhantomsGameManager>("90111");
 
 			// The eight avatars are built, the countdown runs, then the phantoms fall; the player
 			// runs to the right.
@@ -115,98 +66,8 @@ namespace Game.Tests.MiniGames
 			Assert.Null(Player.LastException);
 			int rank = (int)Games3Scene.GetField(game, "_playerRank");
 			Assert.InRange(rank, 1, 8);
-			Assert.Equal(FALLING_PHANTOMS_RANK_GEMS[rank - 1] + (int)Games3Scene.GetField(game, "_bonusGems"), GemsSinceLaunch());
+			Assert.Equal(FALLING_PHANTOMS_RANK_GEMS[rank - 1] + (int)Games3Scene.GetField(game, "_bonusGems"), GemsEarned());
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<MiniGamePopupUI>(), p => p.type == MiniGamePopupType.ResultSingleRoundFunFact);
-		}
-
-		#endregion
-
-		#region GemBreaker
-
-		/// <summary>
-		/// The level select leads to level 1, a 3-row playfield (the row below it is the death line)
-		/// of the start's level 1: two blue gems at the top, a phantom hanging from them and a blue
-		/// gem from that.
-		/// </summary>
-		private GemBreakerGame NewGemBreakerLevel()
-		{
-			GemBreakerGame game = Level<GemBreakerGame>("90114");
-			// Title, level select, level 1's button, then the how-to-play; the level comes in
-			// and its round-start popup goes.
-			Player.RunSeconds(1f);
-			Assert.Null(Player.LastException);
-			game.uiManager.BtnClicked_PlayGame();
-			game.uiManager.levelSelectScrollView.GetComponentInChildren<GemBreakerLevelButton>().BtnClicked_LevelSelected();
-			game.uiManager.BtnClicked_HowToPlayClose();
-			Player.RunSeconds(3.5f);
-			return game;
-		}
-
-		/// <summary>The player fires (a click over the playfield) and the gem flies into the given cell.</summary>
-		private static GemBreakerGem Shoot(GemBreakerGame inGame, int inRow, int inCol)
-		{
-			Input.SetMouse(new Vector3(960f, 700f, 0f), 0, true);
-			Player.Step();
-			Input.SetMouse(new Vector3(960f, 700f, 0f), 0, false);
-			Player.Step();
-			GemBreakerGem gem = (GemBreakerGem)Games3Scene.GetField(inGame, "_launchedGem");
-			gem.transform.position = inGame.board.grid.GetCell(inRow, inCol).Center;
-			inGame.OnGemGridCollision(gem, gem.transform.position);
-			Player.RunSeconds(3f);
-			return gem;
-		}
-
-		[Fact]
-		public void GemBreakerThreeBluesPopDropTheLastPhantomAndWinScoreOver100Gems()
-		{
-			GemBreakerGame game = NewGemBreakerLevel();
-			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
-
-			// A blue gem beside the two blues: they pop (3 × 100), the phantom and the blue gem
-			// under them fall (the blue one 100, the phantom 1 × 1000): the level's one phantom is
-			// in, a win paying 1400 / 100 = 14 gems.
-			Shoot(game, 5, 2);
-			Assert.Equal("1400", game.uiManager.scoreLabel.text);
-			Assert.Equal("0", game.uiManager.phantomCountLabel.text);
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.Equal("14", game.uiManager.roundEndGemsLabel.text);
-			Assert.Equal(14, GemsSinceLaunch());
-			Assert.Equal(1, MiniGameUserData.GemBreaker.GetHighestLevelUnLocked());
-		}
-
-		[Fact]
-		public void GemBreakerAGemStuckOnTheDeathLineLosesTheLevel()
-		{
-			GemBreakerGame game = NewGemBreakerLevel();
-
-			// The blue gem sticks under the lowest one, on the death line: two blues, no match, a
-			// loss.
-			Shoot(game, 2, 0);
-			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
-			Assert.True(game.uiManager.gameEndPopup.activeSelf);
-			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
-			Assert.Equal(0, GemsSinceLaunch());
-		}
-
-		[Fact]
-		public void GemBreakerDealsOnlyPlainColoursAndABombBesideAMatchTakesItsNeighboursWithIt()
-		{
-			// Level 1 won, its next-level button: level 2 has two blues, a bomb and a phantom on
-			// the top row.
-			GemBreakerGame game = NewGemBreakerLevel();
-			Shoot(game, 5, 2);
-			game.uiManager.BtnClicked_NextLevel();
-			Player.RunSeconds(3.5f);
-			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
-
-			// The launcher is only dealt the plain colours on the board, not the phantom.
-			Assert.Equal(new[] { GemColors.Blue }, game.GetAvailableColors());
-
-			// A blue gem under the two blues pops them; the bomb beside them breaks and takes the
-			// phantom next to it: the level is won.
-			Shoot(game, 4, 1);
-			Assert.Equal("0", game.uiManager.phantomCountLabel.text);
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 		}
 
 		#endregion
@@ -219,7 +80,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void HorseRaceServerPlacesTheRidersInTheOrderTheyCrossTheLineAndPaysThePlace()
 		{
-			HorseRaceGameManager game = Level<HorseRaceGameManager>("90116");
+			HorseRaceGameManager game = FromStart<HorseRaceGameManager>("90116");
 
 			// The server seats the player in lane 0 with AI riders in the others; once the player
 			// is ready and the intro has run, the countdown and the start.
@@ -255,7 +116,7 @@ namespace Game.Tests.MiniGames
 						Assert.True(a._finishPlace < b._finishPlace);
 				}
 			}
-			Assert.Equal(HORSE_RACE_PLACE_GEMS[game._myPlayer._finishPlace - 1], GemsSinceLaunch());
+			Assert.Equal(HORSE_RACE_PLACE_GEMS[game._myPlayer._finishPlace - 1], GemsEarned());
 
 			// The next race follows the results.
 			Assert.True(Player.RunUntil(() => game._gameState == HorseRaceGameManager.GameState.RACE_INTRO, 60 * 12));
@@ -268,7 +129,7 @@ namespace Game.Tests.MiniGames
 		/// <summary>The journey from the start, its board dealt by the offline server.</summary>
 		private JourneysMineSweeperGameManager NewJourney()
 		{
-			JourneysMineSweeperGameManager game = Level<JourneysMineSweeperGameManager>("90119");
+			JourneysMineSweeperGameManager game = FromStart<JourneysMineSweeperGameManager>("90119");
 			Assert.True(Player.RunUntil(() => game.CanTouchTap(), 120));
 			return game;
 		}
@@ -304,8 +165,10 @@ namespace Game.Tests.MiniGames
 			GameObject phantom = game._gameBoard.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(o => o.name == "Phantom");
 			Assert.True(phantom != null || (int)Games3Scene.GetField(game, "_gameState") == 3);
 
-			// Each treasure walked onto was paid as the counter shows; the close button leaves.
-			Assert.Equal(int.Parse(game.uiManager.labelGems.text), GemsSinceLaunch());
+			// Each treasure walked onto was paid as the counter shows, and at the exit the journey's prize
+			// (PrizeChartData 5401: one chest, so picked at once without the wheel); the close button leaves.
+			int prize = (int)Games3Scene.GetField(game, "_gameState") == 3 ? PrizeChestChartData.GetDefWithDefID("45703").gems : 0;
+			Assert.Equal(int.Parse(game.uiManager.labelGems.text) + prize, GemsEarned());
 			game.uiManager.BtnClicked_Closed();
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446" && !LevelManager.IsLoading, 300));
 		}
@@ -340,39 +203,12 @@ namespace Game.Tests.MiniGames
 
 		#endregion
 
-		#region FourGem
-
-		[Fact]
-		public void FourGemOpponentLeavingEarlyIsAWinPaidTheConsolationOnce()
-		{
-			FourGemGameManager game = NewGame<FourGemGameManager>("90113", g =>
-			{
-				g.uiManager = new GameObject("ui").AddComponent<FourGemUIManager>();
-				g.uiManager.closeButton = new GameObject("close").AddComponent<UIButton>();
-				g._endGameEffect = new GameObject("fireworks");
-				g._bugLandEffect = new GameObject("land");
-			}, true);
-
-			// The opponent leaves within the first 15 s: a win, paid as the consolation (chart
-			// 34155), not the full win (34163).
-			OpponentLeaves();
-			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
-			Assert.True(game._endGameEffect.activeSelf);
-			Assert.Equal(50, GemsEarned());
-
-			// A second leave message does not pay again.
-			OpponentLeaves();
-			Assert.Equal(50, GemsEarned());
-		}
-
-		#endregion
-
 		#region HotCocoaMachine
 
 		[Fact]
 		public void HotCocoaMachineLaunchedFromTheTownSavesTheFiveChoicesAsTheKeepsakeEmoteAndGoesBack()
 		{
-			HCMGameManager game = Level<HCMGameManager>("90118");
+			HCMGameManager game = FromStart<HCMGameManager>("90118");
 			Assert.Equal("91118", RoomManager.instance.CurrentLevelDef.defID);
 			Player.RunSeconds(1f);
 
@@ -400,7 +236,7 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("3578", UserInfo.Me.PendingPersistentEmoteDefId);
 			int expected = SharedUtils.GetIntFromPersistentEmoteIndices(new[] { 3, 1, 1, 5, 0 });
 			Assert.Equal(expected.ToString(), UserInfo.Me.PendingPersistentEmoteData);
-			Assert.Equal(0, GemsSinceLaunch());
+			Assert.Equal(0, GemsEarned());
 
 			// The game then leaves for the level the player came from.
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446", 300));

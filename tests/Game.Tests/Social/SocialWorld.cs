@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
 using System.Reflection;
-using System.Threading;
 using GameServerStandIn;
-using GameStart;
 using FENSANOR.NGUI;
-using LitJson;
-using SmartFoxClientAPI;
 using UnityEngine;
 using Xunit;
 
@@ -25,25 +20,14 @@ namespace Game.Tests.Social
         public readonly GameServer Server;
         public readonly BuddyManager Buddies;
         public readonly JagManager Jags;
-        SmartFoxClient _bob;
-        public readonly List<string[]> BobGot = new List<string[]>();
+        Game.Tests.MiniGames.SecondClient _bob;
+        /// <summary>The server's messages to Bob since he logged in.</summary>
+        public List<string[]> BobGot { get { return _bob.Got; } }
 
         public SocialWorld()
         {
-            Server = Network.ServerStandIn.StartClean();
-            foreach (string name in new[] { "Alice", "Bob" })
-                Server.CreateAccount(name, "secret").Avatars.Add(new GameServerStandIn.Avatar { InvId = 1, DefId = "1", Name = name });
-            AssetBundle.assetResolver = Prefabs.Resolve;
-            Scenes.Register();
-            Scenes.CreateMain();
-            UI_Window_Account_Login login = null;
-            Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000));
-            login.BtnClicked_FirstPlay_LogIn();
-            login.UserName = "Alice";
-            login.Password = "secret";
-            Player.Run(2);
-            login.BtnClicked_LogIn();
-            Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 20000));
+            Server = Screens.ScreenWorld.BootOnline("Alice");
+            Server.CreateAccount("Bob", "secret").Avatars.Add(new GameServerStandIn.Avatar { InvId = 1, DefId = "1", Name = "Bob" });
             // The day's first login opens the news, the daily spin and the daily gift calendar, one after
             // the other: the player closes each, the calendar last.
             UI_Window_DailyGifts calendar = null;
@@ -67,43 +51,19 @@ namespace Game.Tests.Social
             if (_bob != null) _bob.Disconnect();
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
             Server.Dispose();
-            AssetBundle.assetResolver = null;
+            Screens.ScreenWorld.Leave();
         }
 
         /// <summary>Runs frames (pausing for the real sockets) until the condition holds.</summary>
         public bool Wait(Func<bool> inCondition, int inMillis = 8000)
         {
-            var end = DateTime.UtcNow.AddMilliseconds(inMillis);
-            while (DateTime.UtcNow < end)
-            {
-                if (_bob != null) _bob.ProcessEventQueue();
-                if (inCondition()) return true;
-                Player.Step();
-                Thread.Sleep(3);
-            }
-            return inCondition();
+            return Network.ServerStandIn.RunUntil(() => { if (_bob != null) _bob.ProcessEventQueue(); return inCondition(); }, inMillis);
         }
 
         /// <summary>Bob logs in (web login for his token, then the game zone).</summary>
         public void BobLogsIn()
         {
-            string body;
-            using (var http = new HttpClient())
-            {
-                var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "screen_name", "Bob" }, { "password", "secret" } });
-                body = http.PostAsync(Server.WebApiUrl + "login", form).Result.Content.ReadAsStringAsync().Result;
-            }
-            string token = (string)JsonMapper.ToObject(body)["game_auth_token"];
-            _bob = new SmartFoxClient();
-            bool loggedIn = false;
-            _bob.OnConnection += (ok, error) => _bob.Login("game", "Bob", token, 0);
-            _bob.OnExtensionResponse += (data, type) =>
-            {
-                if (type == SmartFoxClient.XtMsgType.Json) loggedIn = true;
-                else BobGot.Add((string[])data);
-            };
-            _bob.Connect(Server.Host, Server.Port);
-            Assert.True(Wait(() => loggedIn));
+            _bob = new Game.Tests.MiniGames.SecondClient(Server, "Bob", "secret");
         }
 
         public void BobLogsOut()
@@ -115,13 +75,13 @@ namespace Game.Tests.Social
         /// <summary>Bob says something in his room (text or phrase def id, ChatType), as the client's chat does.</summary>
         public void BobSays(string inText, ChatType inType)
         {
-            _bob.SendPublicMessage(inText + "%" + (int)inType, -1);
+            _bob.Say(inText + "%" + (int)inType);
         }
 
         /// <summary>Bob sends a request (command, parameters).</summary>
         public void Bob(string inCmd, params string[] inParams)
         {
-            _bob.SendXtMessage(inCmd, inParams, -1);
+            _bob.Send(inCmd, inParams);
         }
 
         /// <summary>True once Bob got a reply of that command (and the test's extra check on it).</summary>
