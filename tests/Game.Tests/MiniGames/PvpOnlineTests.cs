@@ -18,7 +18,7 @@ namespace Game.Tests.MiniGames
 	/// (a bare client), and Alice's keepsakes, rewards and paid plays. The game's level comes from the start (Start/Scenes.cs: the game, its popups and
 	/// its scene objects).
 	/// </summary>
-	public partial class PvpOnlineTests : PvpTestBase
+	public class PvpOnlineTests : PvpTestBase
 	{
 		[Fact]
 		public void AnAcceptedInviteStartsTheGameForBothAndTheOpponentLeavingIsAWinPaid()

@@ -1,5 +1,4 @@
 using System.Linq;
-using Game.Tests.Network;
 using MiniGames;
 using MiniGames.Bowling;
 using UnityEngine;
@@ -7,10 +6,11 @@ using Xunit;
 
 namespace Game.Tests.MiniGames
 {
-	public partial class PvpOnlineTests
+	/// <summary>Bowling (90104) by invite: Alice (the program, from the start, online) against Bob (a bare client).</summary>
+	public class BowlingPvpTests : PvpTestBase
 	{
 		/// <summary>Alice's turn: a tap stops her aiming ball, a swipe from the bottom throws it.</summary>
-		private void AliceBowls(BowlingGameManager inGame, Vector2 inSwipeTo)
+		private static void AliceBowls(BowlingGameManager inGame, Vector2 inSwipeTo)
 		{
 			Vector2 middle = new Vector2(960f, 540f), from = new Vector2(960f, 300f);
 			Input.SetMouse(middle, 0, true);
@@ -28,16 +28,9 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void ABowlingMatchOfTwoPlayersTakesTurnsReplaysTheOpponentsBallsAndPaysTheLoser()
 		{
-			BobLogsIn();
-			int gems = _server.GetAccount("Alice").Gems;
-
 			// Bob invites Alice to bowl; she accepts; both are ready: Bob (seat 0) bowls first.
-			Bob("mp", "90104", "0", "Alice");
-			UI_Popup_GameInvite invite = null;
-			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
-			invite.BtnClicked_Accept();
-			Assert.True(Wait(() => MiniGameBase.baseInstance is BowlingGameManager && !CoreLoadingManager.IsLoading));
-			BowlingGameManager game = (BowlingGameManager)MiniGameBase.baseInstance;
+			BowlingGameManager game = InvitedByBob<BowlingGameManager>("90104");
+			int gems = _server.GetAccount("Alice").Gems;
 			Bob("mm", "90104", "init");
 			Bob("mm", "90104", "ready");
 
@@ -46,11 +39,7 @@ namespace Game.Tests.MiniGames
 			string[] knocked = { "1", "1", "1", "1", "1", "1", "1", "1", "1", "0" };
 			int seen = 0, aliceBalls = 0;
 			bool replayed = false;
-			while (!game.GameHasEnded && ServerStandIn.RunUntil(() =>
-			{
-				_bob.ProcessEventQueue();
-				return game.GameHasEnded || game.PlayerTurnState() == 1 || _bob.Got.Count > seen;
-			}, 30000))
+			while (!game.GameHasEnded && Wait(() => game.GameHasEnded || game.PlayerTurnState() == 1 || _bob.Got.Count > seen, 30000))
 			{
 				for (; seen < _bob.Got.Count; seen++)
 				{
