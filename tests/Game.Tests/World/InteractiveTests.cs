@@ -12,16 +12,14 @@ namespace Game.Tests.World
     public partial class WorldJobTests
     {
         /// <summary>
-        /// A finger down and up at a screen point: the touch manager reads the engine's touches once
-        /// the UI's fall-through press (a press that hits no widget) tells it the world is touched.
+        /// A finger down and up at a screen point (the engine's touches): the touch manager reads them
+        /// once the UI's fall-through press (a press that hits no widget) tells it the world is touched.
         /// </summary>
-        static void Tap(Vector3 inScreenPos)
+        internal static void Tap(Vector3 inScreenPos)
         {
-            TouchManager.instance.ExternalOnPress(null, true);
             Input.SetTouches(new Touch(0, inScreenPos, TouchPhase.Began));
             Player.Run(1);
             Input.SetTouches(new Touch(0, inScreenPos, TouchPhase.Ended));
-            TouchManager.instance.ExternalOnPress(null, false);
             Player.Run(1);
             Input.SetTouches();
             Player.Run(1);
@@ -31,10 +29,10 @@ namespace Game.Tests.World
         public void TouchingALampSwitchesItsLightOnAndOff()
         {
             EnterTheHub();
-            // The start's keyboard manager, which the touch manager asks while the avatar walks.
-            new GameObject("KeyboardManager").AddComponent<KeyboardManager>();
             Camera camera = PlayerCamera.instance.CachedCamera;
+            // The test's own lamp (no level holds one), a world object that the UI camera passes by.
             GameObject lamp = new GameObject("Lamp");
+            lamp.layer = GetLayer.InteractableCollision();
             lamp.transform.position = camera.transform.position + camera.transform.forward * 6f;
             lamp.AddComponent<BoxCollider>().size = Vector3.one;
             GameObject light = new GameObject("Light");
@@ -63,15 +61,16 @@ namespace Game.Tests.World
             show.duration = 0.2f;
             show.tweenGroup = 18;
             show.enabled = false;
-            GameObject volume = new GameObject("ShopVolume");
-            volume.AddComponent<BoxCollider>().isTrigger = true;
+            GameObject volume = Volume("ShopVolume", new Vector3(4f, 0f, 0f), new Vector3(4f, 2f, 4f));
             volume.AddComponent<InteractiveShop>().buttonObject = button;
-            Collider avatar = Avatar_Local.instance.GetComponent<Collider>();
+            Player.Run(2);
+            Transform avatar = Avatar_Local.instance.transform;
 
-            volume.SendMessage("OnTriggerEnter", avatar);
+            // The avatar walks in and stops inside, then walks on out of the far side.
+            Walk("Horizontal", 1f, () => avatar.position.x >= volume.transform.position.x - 1f);
             Player.RunSeconds(0.5f);
             Assert.Equal(Vector3.one, button.transform.localScale);
-            volume.SendMessage("OnTriggerExit", avatar);
+            Walk("Horizontal", 1f, () => avatar.position.x >= volume.transform.position.x + 4f);
             Player.RunSeconds(0.5f);
             Assert.Equal(Vector3.zero, button.transform.localScale);
         }
@@ -87,8 +86,7 @@ namespace Game.Tests.World
             rewards.LoadCSV("DefID,Name,TriggerUserVarRef,TriggerType,TriggerValue\n990201,DanceParty,990301,3,4\n");
             rewards.SetInstance();
 
-            GameObject zone = new GameObject("DanceFloor");
-            zone.AddComponent<BoxCollider>().isTrigger = true;
+            GameObject zone = Volume("DanceFloor", new Vector3(4f, 0f, 0f), new Vector3(4f, 2f, 4f));
             GameObject fireworks = new GameObject("Fireworks");
             fireworks.SetActive(false);
             InteractiveSocialTrigger trigger = zone.AddComponent<InteractiveSocialTrigger>();
@@ -102,7 +100,7 @@ namespace Game.Tests.World
             reward.rewardDefID = "990201";
             Player.Run(2);
 
-            zone.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
+            Walk("Horizontal", 1f, () => Avatar_Local.instance.transform.position.x >= zone.transform.position.x - 1f);
             Player.Run(5);
             Assert.False(fireworks.activeSelf);
             Avatar_Local.instance.Action(AvatarActionChartData.GetDefWithDefID("990101"));

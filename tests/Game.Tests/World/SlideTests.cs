@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests.World
 {
     /// <summary>
-    /// A slide in the hub of WorldJobTests, through the server stand-in: the avatar walks into the
+    /// A slide in the hub of WorldJobTests (the test's own: no level holds one), through the server stand-in: the avatar walks into the
     /// slide's trigger, the slide's "au" node goes out, and the avatar rides the slide's animated
     /// attach point to its end and walks on.
     /// </summary>
@@ -22,14 +22,12 @@ namespace Game.Tests.World
             GameObject ride = new GameObject("SlideRide");
             new GameObject("attach").transform.SetParent(ride.transform, false);
             ride.AddComponent<Animation>().clip = clip;
-            GameObject slideObject = new GameObject("Slide_A");
-            slideObject.AddComponent<BoxCollider>().isTrigger = true;
+            GameObject slideObject = Volume("Slide_A", new Vector3(2f, 0f, 0f), Vector3.one);
             InteractiveSlide slide = slideObject.AddComponent<InteractiveSlide>();
             slide.animations.Add(new InteractiveSlideAnimation { animationObject = ride, kickOff = new InteractiveSlideEffect() });
             Player.Run(2);
 
-            slideObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
-            Assert.True(Network.ServerStandIn.RunUntil(() => Sent("au").Exists(r => r[2] == "4")));
+            Walk("Horizontal", 1f, () => Sent("au").Exists(r => r[2] == "4"));
             Assert.Equal(new[] { "20", "0", "20", "0", "Slide_A" }, Sent("au").Find(r => r[2] == "4")[7..]);
             Assert.True(RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.Slide, 120));
             Assert.True(RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld, 300));

@@ -185,13 +185,12 @@ namespace Game.Tests.World
         public void ATeleporterPadSendsItsNodeAndPutsTheAvatarAtItsTarget()
         {
             EnterTheHubOnline();
-            GameObject pad = new GameObject("Teleporter_A");
+            GameObject pad = Volume("Teleporter_A", new Vector3(2f, 0f, 0f), Vector3.one);
             InteractiveTeleporter teleporter = pad.AddComponent<InteractiveTeleporter>();
             teleporter.targetPosition = new GameObject("Target").transform;
             teleporter.targetPosition.position = new Vector3(20f, 0f, 20f);
             Player.Run(2);
-            pad.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
-            Assert.True(Network.ServerStandIn.RunUntil(() => Sent("au").Exists(r => r[2] == "6")));
+            Walk("Horizontal", 1f, () => Sent("au").Exists(r => r[2] == "6"));
             string[] node = Sent("au").Find(r => r[2] == "6");
             Assert.Equal(new[] { "20", "0", "20", "0", "Teleporter_A" }, node[7..]);
             Assert.True(RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld && Vector3.Distance(Avatar_Local.instance.transform.position, new Vector3(20f, 0f, 20f)) < 0.1f, 300));
@@ -201,11 +200,10 @@ namespace Game.Tests.World
         public void WalkingIntoALevelGateTravelsToItsLevel()
         {
             EnterTheHub();
-            GameObject gateObject = new GameObject("Gate");
-            LevelGate gate = gateObject.AddComponent<LevelGate>();
+            LevelGate gate = Volume("Gate", new Vector3(2f, 0f, 0f), Vector3.one).AddComponent<LevelGate>();
             gate.toLevelID = "1470";
             Player.Run(2);
-            gateObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
+            Walk("Horizontal", 1f, () => RoomManager.instance.CurrentLevelID == "1470");
             Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "1470" && !CoreLoadingManager.IsLoading));
             Assert.Contains("Login", _scenes);
         }
@@ -256,12 +254,7 @@ namespace Game.Tests.World
             emote.Emote();
             Touchable chest = TutorialManager.instance.chest.GetComponent<Touchable>();
             Assert.True(Network.ServerStandIn.RunUntil(() => chest.enabled, 60000));
-            Vector3 screen = PlayerCamera.instance.CachedCamera.WorldToScreenPoint(chest.transform.position);
-            Input.SetTouches(new Touch(0, screen, TouchPhase.Began));
-            Player.Run(1);
-            Input.SetTouches(new Touch(0, screen, TouchPhase.Ended));
-            Player.Run(1);
-            Input.SetTouches();
+            Tap(PlayerCamera.instance.CachedCamera.WorldToScreenPoint(chest.transform.position));
             UI_Popup_Gift gift = null;
             Assert.True(Network.ServerStandIn.RunUntil(() => (gift = AJPWWindowManager.GetWindow("UI_Popup_Gift") as UI_Popup_Gift) != null && gift.IsOpen, 20000));
             Player.RunSeconds(1f);
@@ -283,12 +276,24 @@ namespace Game.Tests.World
             Assert.Equal(1, newbie.UserVars["27872"]);
         }
 
-        /// <summary>Holds the keyboard axis (the game's own movement) until the condition holds.</summary>
-        static void Walk(string inAxis, float inValue, Func<bool> inUntil)
+        /// <summary>Holds the keyboard axis (the game's own movement; x right, z up on screen) until the condition holds.</summary>
+        internal static void Walk(string inAxis, float inValue, Func<bool> inUntil)
         {
             Input.SetAxis(inAxis, inValue);
-            Assert.True(Player.RunUntil(inUntil, 3000));
+            bool reached = Network.ServerStandIn.RunUntil(inUntil, 15000);
             Input.SetAxis(inAxis, 0f);
+            Assert.True(reached);
+        }
+
+        /// <summary>A trigger volume of the test's own (no level holds one) beside the avatar, inOffset away.</summary>
+        static GameObject Volume(string inName, Vector3 inOffset, Vector3 inSize)
+        {
+            GameObject volume = new GameObject(inName);
+            volume.transform.position = Avatar_Local.instance.transform.position + inOffset;
+            BoxCollider box = volume.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = inSize;
+            return volume;
         }
     }
 }

@@ -52,8 +52,10 @@ namespace Game.Tests.World
         {
             ScreenWorld.Boot();
             // A secret area's gate for tigers in front of the wolf, with its solid obstacle and its button.
+            // (The test's own gate: no level holds one.)
             GameObject gateObject = new GameObject("SecretGate");
-            gateObject.transform.position = Avatar_Local.instance.transform.position + new Vector3(0f, 0f, 2f);
+            gateObject.transform.position = Avatar_Local.instance.transform.position + new Vector3(2f, 0f, 0f);
+            gateObject.AddComponent<BoxCollider>().isTrigger = true;
             LevelGate gate = gateObject.AddComponent<LevelGate>();
             gate.type = LevelGateType.SecretAreaObstacle;
             gate.toLevelID = Beach;
@@ -65,7 +67,7 @@ namespace Game.Tests.World
             Assert.True(gate.obstacleCollider.enabled);
 
             // Walking in does not let the wolf through; its button shows next to the gate.
-            gateObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
+            WorldJobTests.Walk("Horizontal", 1f, () => Avatar_Local.instance.transform.position.x >= gateObject.transform.position.x + 1f);
             Player.Run(30);
             Assert.Equal("1446", SingletonManagerBase<RoomManager>.instance.CurrentLevelID);
             Assert.True(secretButton.IsInDistance);
@@ -82,11 +84,14 @@ namespace Game.Tests.World
         public void AMapGateOpensTheWorldMapWithItsPlaces()
         {
             ScreenWorld.Boot();
-            LevelGate gate = new GameObject("MapGate").AddComponent<LevelGate>();
+            // (The test's own gate: no level holds one.)
+            GameObject gateObject = new GameObject("MapGate");
+            gateObject.transform.position = Avatar_Local.instance.transform.position + new Vector3(2f, 0f, 0f);
+            gateObject.AddComponent<BoxCollider>().isTrigger = true;
+            LevelGate gate = gateObject.AddComponent<LevelGate>();
             gate.type = LevelGateType.OpenMap;
             Player.Run(2);
-            gate.gameObject.SendMessage("OnTriggerEnter", Avatar_Local.instance.GetComponent<Collider>());
-            Assert.True(Player.RunUntil(() => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen, 600));
+            WorldJobTests.Walk("Horizontal", 1f, () => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen);
             Player.Run(2);
             Assert.Equal(2, UI_Window_Map3D.instance.buttons.allButtons.Count);
         }
