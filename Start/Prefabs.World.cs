@@ -88,11 +88,16 @@ namespace GameStart
 			return root;
 		}
 
-		/// <summary>The journey book's item fact popup: its two photo slides, each with its image downloader.</summary>
+		/// <summary>
+		/// The journey book's item fact popup: its two photo slides, each with its image downloader. It
+		/// opens once loaded (the popup queue loads a window that is no popup class, and opens only one
+		/// already loaded).
+		/// </summary>
 		private static GameObject NewJourneyBookFact(string inName)
 		{
 			GameObject root = NewPrefab(inName);
 			UI_Window_JourneybookFact window = root.AddComponent<UI_Window_JourneybookFact>();
+			window.OpenOnStart = true;
 			WindowClassMap.AddBlankParts(window);
 			foreach (UI_Btn_FactPhoto slide in new[] { window.photoBtnA, window.photoBtnB })
 			{

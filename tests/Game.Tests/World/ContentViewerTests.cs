@@ -143,7 +143,7 @@ namespace Game.Tests.World
             camera.BtnClicked_TakePic();
             Assert.True(UserInfo.Me.GetUserVarBit("24607", 1));
             UI_Window_JourneybookFact fact = null;
-            Assert.True(Player.RunUntil(() => (fact = AJPWWindowManager.GetWindow("UI_Window_JourneybookFact") as UI_Window_JourneybookFact) != null && fact.title.text == "Red crab", 120));
+            Assert.True(Player.RunUntil(() => (fact = AJPWWindowManager.GetWindow("UI_Window_JourneybookFact") as UI_Window_JourneybookFact) != null && fact.IsOpen && fact.title.text == "Red crab", 120));
             Assert.Equal("It walks sideways.", fact.content.text);
         }
 
