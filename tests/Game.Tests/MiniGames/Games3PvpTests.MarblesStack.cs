@@ -44,6 +44,7 @@ namespace Game.Tests.MiniGames
 			AliceDrags(edge, new Vector3(0f, 0f, 24f));
 			AliceDrags(edge, new Vector3(0f, 0f, 26f));
 			Assert.True(BobGets("mm", d => d[2] == "shoot" && d[3] == "0,2200" && d[4].StartsWith("0,-")));
+			Assert.True(BobGets("mm", d => d[2] == "endTurn"));
 			Assert.True(Wait(() => game.CurState == MarblesGameManager.MarbleGameState.WaitForOpponentsShot));
 			string[] endTurn = _bob.Got.Last(d => d[2] == "endTurn");
 			Assert.Equal(new[] { "0", "1" }, endTurn.Skip(3).Take(2));

@@ -381,11 +381,10 @@ namespace MiniGames.PVPStack
 		{
 			if (!_dropPenalty)
 			{
-				if (_queuedStackPositions.Count > 0)
+				// Queued moves wait for a moving layer (none while a new one is in its spawn delay).
+				if (_queuedStackPositions.Count > 0 && _currentCakeLayer != null)
 				{
 					QueuedStack queuedStack = _queuedStackPositions.Peek();
-					// Queued moves need a moving layer; while a new layer is still in its spawn
-					// delay _currentCakeLayer is null, and this read needs it set.
 					float currentX = _currentCakeLayer.transform.localPosition.x;
 
 					// no need to match Z axis - they don't stack in diagonal directions
