@@ -1,5 +1,6 @@
 // Stand-in for the game engine's 3D colliders, rigidbodies, joints and character controller (not the engine): they hold their settings;
-// bounds come from the transform and the collider's shape; there is no collision response. A joint other than a spring holds its
+// bounds come from the transform and the collider's shape; collision response is in Contacts.cs. A dynamic body with useGravity falls by
+// Physics.gravity; one at rest falls asleep (IsSleeping) until a velocity, force or move wakes it. A joint other than a spring holds its
 // anchor and the connected body's together each physics step (the leading body carries the other; it turns freely).
 using System;
 using System.Collections.Generic;
@@ -132,7 +133,8 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        float WorldRadius => radius * MaxScale(transform);
+        internal float WorldRadius => radius * MaxScale(transform);
+        internal Vector3 WorldCenter => transform.TransformPoint(center);
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * (WorldRadius * 2f));
         internal override bool Intersect(Ray ray, float extra, out float distance, out Vector3 normal)
         {
@@ -255,7 +257,9 @@ namespace UnityEngine
             get => (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation;
             set => constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation;
         }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Vector3 position { get => transform.position; set { transform.position = value; sleeping = false; } }
+        public float sleepThreshold { get; set; } = 0.005f;
+        int restingSteps;
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
         Vector3 DeltaV(Vector3 force, ForceMode mode)
@@ -300,11 +304,23 @@ namespace UnityEngine
         public void WakeUp() => sleeping = false;
         public bool IsSleeping() => sleeping;
 
-        // Each physics step moves the body by its velocity (gravity is not applied: there is no ground to stop on).
+        // The part of a move (shift 0) or turn (shift 3) that the constraints leave free.
+        internal Vector3 Free(Vector3 d, int shift)
+        {
+            for (int i = 0; i < 3; i++) if (((int)constraints & (2 << (i + shift))) != 0) d[i] = 0f;
+            return d;
+        }
+
+        // Each physics step pulls the body by the gravity (with useGravity) and moves and turns it by its velocities.
         void FixedUpdate()
         {
+            // A body whose energy (per unit of mass) stays under the sleep threshold for a few steps falls asleep; a new
+            // velocity, a force or a move wakes it.
+            if (!sleeping && (vel.sqrMagnitude + angVel.sqrMagnitude) * 0.5f < sleepThreshold) { if (++restingSteps >= 5) Sleep(); }
+            else restingSteps = 0;
             if (isKinematic || sleeping) return;
             float dt = Time.fixedDeltaTime;
+            if (useGravity) vel += Physics.gravity * dt;
             if (drag > 0f) vel *= Mathf.Clamp01(1f - drag * dt);
             if (angularDrag > 0f) angVel *= Mathf.Clamp01(1f - angularDrag * dt);
             if (angVel.magnitude > maxAngularVelocity) angVel = angVel.normalized * maxAngularVelocity;

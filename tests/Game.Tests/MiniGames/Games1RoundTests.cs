@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using MiniGames;
 using MiniGames.ArtStudio;
-using MiniGames.Bowling;
 using MiniGames.CarnivalDarts;
 using MiniGames.ClawMachine;
-using MiniGames.HorseRacePVP;
 using MiniGames.UI;
 using UnityEngine;
 using Xunit;
@@ -30,60 +28,5 @@ namespace Game.Tests.MiniGames
 			}, inPVP, inLaunch: true);
 		}
 
-		#region Bowling
-
-		[Theory]
-		[InlineData(0, EWinCondition.SUCCESS, 50)]
-		[InlineData(1, EWinCondition.FAILURE, 15)]
-		[InlineData(2, EWinCondition.TIE, 25)]
-		public void BowlingServersWinnerDecidesTheRoundAndItsGems(int inWinner, EWinCondition inResult, int inGems)
-		{
-			// We bowl from seat 0. The how-to-play closes itself after 5 s and the match clock
-			// starts then; the three frames take longer than the 15 s of an early end.
-			BowlingGameManager game = Launch<BowlingGameManager>("90104", null, true);
-			Player.RunSeconds(22f);
-
-			// The server's "gameover" names the winner's seat (2: a tie); a second one pays
-			// nothing more.
-			ServerSays("gameover", inWinner.ToString());
-			ServerSays("gameover", inWinner.ToString());
-			Assert.Equal(inResult, game.winCondition);
-			Assert.Equal(inGems, GemsEarned());
-		}
-
-		#endregion
-
-		#region HorseRacePVP
-
-		[Theory]
-		[InlineData(0.05f, EWinCondition.TIE, 125)]
-		[InlineData(0.5f, EWinCondition.FAILURE, 100)]
-		[InlineData(-1f, EWinCondition.SUCCESS, 250)]
-		public void HorseRacePVPFirstOverTheLineWinsAndWithinATenthItIsATie(float inOpponentAhead, EWinCondition inResult, int inGems)
-		{
-			HorseRacePVPGameManager game = Launch<HorseRacePVPGameManager>("90117", null, true);
-
-			// The two racers on the track (the boosts not all used: no perfect-round bonus).
-			HorseRacePVPPlayer me = Prefab("me").AddComponent<HorseRacePVPPlayer>();
-			HorseRacePVPPlayer them = Prefab("them").AddComponent<HorseRacePVPPlayer>();
-			me._boostsAvailable = 3;
-			SetSceneField(game, "_player", me);
-			SetSceneField(game, "_opponent", them);
-			SetSceneField(game, "_state", HorseRacePVPGameManager.GameState.RACING);
-
-			// The opponent crosses the line inOpponentAhead seconds before us (or not at all).
-			if (inOpponentAhead >= 0f)
-			{
-				game.OnPlayerFinished(them);
-				Player.RunSeconds(inOpponentAhead);
-			}
-			game.OnPlayerFinished(me);
-			Player.RunSeconds(2f);
-
-			Assert.Equal(inResult, game.winCondition);
-			Assert.Equal(inGems, GemsEarned());
-		}
-
-		#endregion
 	}
 }

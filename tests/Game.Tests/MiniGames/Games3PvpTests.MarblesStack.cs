@@ -73,7 +73,10 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void PVPStackTheTallerTidierStackWinsTheCategoriesAndPaysCombosCategoriesAndTheWin()
 		{
-			PVPStackGame game = InvitedByBob<PVPStackGame>("90129", true);
+			BobLogsIn();
+			Bob("rj", RoomManager.instance.CurrentRoomName);
+			Assert.True(Wait(() => UserInfo.GetByUserName("Bob") != null));
+			PVPStackGame game = InvitedByBob<PVPStackGame>("90129");
 			PVPStackUI ui = UnityEngine.Object.FindObjectOfType<PVPStackUI>();
 			int gems = _server.GetAccount("Alice").Gems;
 
