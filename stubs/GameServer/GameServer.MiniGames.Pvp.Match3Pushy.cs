@@ -2,7 +2,8 @@
 // PVP relay (GameServer.MiniGames.Pvp.cs). Both "ready" start the round as for any game ("start"); the
 // inviter's "ready" names the floaters' pattern. Once both have counted down ("startGame") both get
 // "goFinished" with the server's clock (milliseconds) and the pattern; a player's "move" x z goes to the
-// opponent with the clock's time added; a player's "fell" reaches the opponent as "opponentfell".
+// opponent with the clock's time added; the round's first "fell" reaches the opponent as "opponentfell" (the
+// first fall decides the round: a later one is not passed on).
 // (Match3 is played alone and asks nothing of the server.)
 using System;
 
@@ -14,8 +15,9 @@ namespace GameServerStandIn
 
         partial class PvpGame
         {
-            // Pushy: the floaters' pattern the inviter named
+            // Pushy: the floaters' pattern the inviter named; whether someone fell this round
             public string PushyPattern = "0";
+            public bool PushyFell;
         }
 
         static long PushyClock() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
@@ -35,6 +37,7 @@ namespace GameServerStandIn
                     {
                         inGame.Ready.Clear();
                         string start = PushyClock().ToString();
+                        inGame.PushyFell = false;
                         foreach (Session o in inGame.Seats) o.Send(Answer("mm", "goFinished", start, inGame.PushyPattern));
                     }
                     break;
@@ -44,7 +47,8 @@ namespace GameServerStandIn
                     break;
                 case "fell":
                     ioHandled = true;
-                    inGame.Opponent(s).Send(Answer("mm", "opponentfell"));
+                    if (!inGame.PushyFell) inGame.Opponent(s).Send(Answer("mm", "opponentfell"));
+                    inGame.PushyFell = true;
                     break;
             }
         }

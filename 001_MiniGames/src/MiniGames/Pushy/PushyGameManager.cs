@@ -402,6 +402,8 @@ namespace MiniGames.Pushy
 
         public void SomeoneFell(bool inLocal)
         {
+            // The round's first fall ends it; a later one (both off the deck) does not end it again.
+            if (gameState != EgameState.gameRunning) return;
             PushyAudio.PlayPhntmCheer();
 
             PushyAudio.StopPhntmSmallRunLP();
