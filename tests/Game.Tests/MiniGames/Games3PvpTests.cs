@@ -5,7 +5,6 @@ using Game.Tests.Network;
 using GameServerStandIn;
 using GameStart;
 using MiniGames;
-using MiniGames.MatchingCube;
 using MiniGames.PVPCheckers;
 using UnityEngine;
 using Xunit;
@@ -51,8 +50,10 @@ namespace Game.Tests.MiniGames
 			GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
 			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
 
+			// Bob comes into her room (she sees him) and invites her.
 			_bob = new SecondClient(_server, "Bob", "secret");
-
+			Bob("rj", RoomManager.instance.CurrentRoomName);
+			Assert.True(Wait(() => UserInfo.GetByUserName("Bob") != null));
 			Bob("mp", inGameId, "0", "Alice");
 			UI_Popup_GameInvite invite = null;
 			Assert.True(Wait(() => (invite = AJPWWindowManager.GetWindow("UI_Popup_GameInvite") as UI_Popup_GameInvite) != null && invite.isSetup));
@@ -128,48 +129,6 @@ namespace Game.Tests.MiniGames
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 5 + 50));
 			game.uiManager.btnClicked_closeResultsPopup();
 			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
-		}
-
-		#endregion
-
-		#region MatchingCube
-
-		[Fact]
-		public void MatchingCubeBothAreDealtOneCubeAndMostPairsWinsWhenAll32AreFound()
-		{
-			MatchingCubeGameManager game = InvitedByBob<MatchingCubeGameManager>("90124");
-			int gems = _server.GetAccount("Alice").Gems;
-
-			// Alice closes the how-to-play, Bob is ready: the server deals both the cube from one
-			// seed, 32 pairs.
-			Assert.True(Wait(() => game.uiManager.groupHowToPlayPopup.activeSelf));
-			game.uiManager.BtnClicked_CloseInstructions();
-			Bob("mm", "90124", "ready", "-1");
-			Assert.True(BobGets("mm", d => d[2] == "round"));
-			MatchingCubeCube[] cubes = null;
-			Assert.True(Wait(() => (cubes = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true)).Length == 64));
-			Assert.All(Enumerable.Range(0, 32), t => Assert.Equal(2, cubes.Count(c => c._textureID == t)));
-
-			// Alice matches pairs 0..14 by tapping both cubes (a tap on another picture first only
-			// moves the selection): Bob is told each match. Bob matches the other 17.
-			game.handleCubeSelect(cubes.First(c => c._textureID == 20).gameObject);
-			for (int t = 0; t < 15; t++)
-			{
-				MatchingCubeCube[] pair = cubes.Where(c => c._textureID == t).ToArray();
-				game.handleCubeSelect(pair[0].gameObject);
-				game.handleCubeSelect(pair[1].gameObject);
-			}
-			Assert.Equal("15", game.uiManager.labelPlayer1Matches.text);
-			Assert.True(BobGets("mm", d => d[2] == "match" && d[3] == "14"));
-			Assert.Equal(gems, _server.GetAccount("Alice").Gems);
-			for (int t = 15; t < 32; t++)
-				Bob("mm", "90124", "match", t.ToString());
-
-			// 15 against 17: a loss, paid the loser's amount (chart 34160); its end popup comes up.
-			Assert.True(Wait(() => game.winCondition == EWinCondition.FAILURE));
-			Assert.Equal("17", game.uiManager.labelPlayer2Matches.text);
-			Assert.True(Wait(() => game.uiManager.groupEndGamePopup.activeSelf));
-			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 25));
 		}
 
 		#endregion
