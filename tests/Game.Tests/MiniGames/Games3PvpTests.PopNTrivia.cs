@@ -13,13 +13,15 @@ namespace Game.Tests.MiniGames
 	/// </summary>
 	public partial class Games3PvpTests
 	{
-		/// <summary>A press of Alice's on a rising balloon of that colour that the game's camera sees; it pops.</summary>
+		/// <summary>A press of Alice's on a rising balloon of that colour that the game's camera sees (nothing in front); it pops.</summary>
 		private void AliceTapsA(PopNGameManager inGame, BalloonType inType)
 		{
 			BalloonMover balloon = null;
 			Vector3 at = Vector3.zero;
+			RaycastHit hit;
 			Assert.True(Wait(() => (balloon = Object.FindObjectsOfType<BalloonMover>().FirstOrDefault(b => b.balloonType == inType && b.name.EndsWith("(Clone)")
-				&& (at = inGame.gameCamera.WorldToScreenPoint(b.transform.position)).y > 0f && at.y < Screen.height)) != null));
+				&& (at = inGame.gameCamera.WorldToScreenPoint(b.transform.position)).y > 0f && at.y < Screen.height
+				&& Physics.Raycast(inGame.gameCamera.ScreenPointToRay(at), out hit) && hit.transform == b.transform)) != null));
 			Input.SetMouse(new Vector3(at.x, at.y, 0f), 0, true);
 			Player.Step();
 			Input.SetMouse(new Vector3(at.x, at.y, 0f), 0, false);
