@@ -83,6 +83,10 @@ namespace Game.Tests.MiniGames
 		[InlineData(1, true)]
 		public void PVPWoodChopMoreChopsIn15SecondsWinAndAnOpponentWhoLeavesLosesEvenAhead(int inMine, bool inBobLeaves)
 		{
+			// Bob comes into her room first (the game names its opponent from the room's players).
+			BobLogsIn();
+			Bob("rj", RoomManager.instance.CurrentRoomName);
+			Assert.True(Wait(() => UserInfo.GetByUserName("Bob") != null));
 			PVPWoodChopGameManager game = InvitedByBob<PVPWoodChopGameManager>("90130");
 			int gems = _server.GetAccount("Alice").Gems;
 

@@ -81,26 +81,6 @@ namespace Game.Tests.MiniGames
 			return GameStart.Scenes.ScenePrefab<T>(inName);
 		}
 
-		/// <summary>A server "mm" message for the running game, as Xt/MinigameHandler passes it on.</summary>
-		internal static void ServerSays(params string[] inCmdAndData)
-		{
-			string[] data = new[] { "mm", "-1" }.Concat(inCmdAndData).ToArray();
-			CoreMessageManager.SendMessageOld("Network.mm", "message", data);
-		}
-
-		/// <summary>The server's "ms": the match starts with these parameters.</summary>
-		internal static void ServerStarts(params string[] inData)
-		{
-			string[] data = new[] { "ms", "-1" }.Concat(inData).ToArray();
-			CoreMessageManager.SendMessageOld("Network.ms", "message", data);
-		}
-
-		/// <summary>The opponent leaves, as Xt/MinigameHandler passes "ml" on.</summary>
-		internal static void OpponentLeaves()
-		{
-			CoreMessageManager.SendMessageOld("Network.ml", "message", new[] { "ml", "-1", "them" });
-		}
-
 		/// <summary>The gems the game gave, queued for the server's "mg" (no gem serial offline yet).</summary>
 		internal static int[] GemsSent()
 		{
