@@ -36,6 +36,11 @@ public partial class FakeServerManager
 				HandleAssignPets(inParams);
 				ioHandled = true;
 				break;
+			case "dhj":
+				// a showcase den, by its owner's name: joined as the owner's den (offline only the player's own)
+				HandleDenJoin(new string[] { "den" + Param(inParams, 0) });
+				ioHandled = true;
+				break;
 			case "dh":
 				HandleEpicDens();
 				ioHandled = true;

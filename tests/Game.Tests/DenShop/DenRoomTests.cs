@@ -92,7 +92,7 @@ namespace Game.Tests.DenShop
             DenXtHandler.RequestEpicDenList();
 
             Assert.True(DenShopWorld.Wait(() => list != null));
-            Assert.Equal(new[] { "Amber", "Birch" }, list.UserNames);
+            Assert.Equal(new[] { "friend", "Amber", "Birch" }, list.UserNames);
         }
     }
 }
