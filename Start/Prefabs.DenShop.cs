@@ -50,7 +50,7 @@ namespace GameStart
 			});
 		}
 
-		/// <summary>The customiser's pet mode part: the pet's name, a button that renames the pet (shown in pet mode).</summary>
+		/// <summary>The customiser's pet mode parts: the pet's name, a button that renames the pet (shown in pet mode), and the pet clothing store.</summary>
 		internal static void AddCustomizerPetParts(UI_AvatarCustomizer inCustomizer)
 		{
 			UI_AvatarName petName = Scenes.NewChild<UI_AvatarName>(inCustomizer.gameObject, "PetName");
@@ -59,6 +59,11 @@ namespace GameStart
 			petName.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(petName, "BtnClicked_ChangeAvatarName"));
 			petName.gameObject.SetActive(false);
 			inCustomizer.groupModePet = new[] { petName.gameObject };
+			// Its clothing menu's shopping button opens the pet clothing store (no avatar mannequin).
+			StoreManager2D store = inCustomizer.windowClothing.storePetAccessories;
+			store.storeChartDefID = "9970";
+			UnityEngine.Object.DestroyImmediate(store.mannequinAttachPoint);
+			store.mannequinAttachPoint = null;
 		}
 
 		/// <summary>The pet shop's pet (actor 30212) walks in and out with its clips "petEnter" and "petExit" (blank).</summary>

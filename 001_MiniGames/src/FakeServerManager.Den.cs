@@ -60,10 +60,10 @@ public partial class FakeServerManager
 	}
 
 	/// <summary>The four colour ids of a clothing item's colour set (its first when none was chosen), "-1" where it has none.</summary>
-	private static string[] ClothingColors(string inDefID, string inColorIndex)
+	private static string[] ClothingColors(string inDefID, string inColorIndex, bool inPet = false)
 	{
 		string[] colors = { "-1", "-1", "-1", "-1" };
-		AvatarAccessoryDef def = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(inDefID, true);
+		AvatarAccessoryDef def = inPet ? ChartDataObject<AvatarAccessoryDef, PetAccessoryChartData>.GetDefWithDefID(inDefID, true) : ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(inDefID, true);
 		int index;
 		if (!int.TryParse(inColorIndex, out index) || index < 0)
 		{
@@ -120,7 +120,9 @@ public partial class FakeServerManager
 					break;
 				case "petClothing":
 					// def, inv id, four colours, the pets wearing it
-					petClothing.AddRange(new[] { defId, invId, "-1", "-1", "-1", "-1", items[k].Keys.Contains("wornBy") ? (string)items[k]["wornBy"] : string.Empty });
+					petClothing.AddRange(new[] { defId, invId });
+					petClothing.AddRange(ClothingColors(defId, items[k].Keys.Contains("color") ? (string)items[k]["color"] : null, true));
+					petClothing.Add(items[k].Keys.Contains("wornBy") ? (string)items[k]["wornBy"] : string.Empty);
 					break;
 			}
 		}

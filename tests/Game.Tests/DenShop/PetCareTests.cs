@@ -21,8 +21,8 @@ namespace Game.Tests.DenShop
 
         public void Dispose() { ScreenWorld.Leave(); }
 
-        [Fact]
-        public void PutInTheDenSwitchRenameAndRecycleAnAdoptedPet()
+        /// <summary>Adopts a pet from the den's pets tab through the pet shop's steps; the pets tab stays open.</summary>
+        static UI_Window_DenPets AdoptAPetInTheDen()
         {
             UI_HUD.instance.BtnClicked_Den();
             Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
@@ -39,6 +39,13 @@ namespace Game.Tests.DenShop
             Assert.True(DenShopWorld.Wait(() => naming.nameGenerator.nameSelector02.localizedID != "-1", 600));
             naming.BtnClicked_Purchase();
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.Pets.Count == 1, 600));
+            return pets;
+        }
+
+        [Fact]
+        public void PutInTheDenSwitchRenameAndRecycleAnAdoptedPet()
+        {
+            UI_Window_DenPets pets = AdoptAPetInTheDen();
             PetInfo pet = UserInfo.Me.User.Pets[0];
             int gems = UserInfo.Me.Gems;
 
@@ -113,6 +120,46 @@ namespace Game.Tests.DenShop
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.Pets.Count == 0, 600));
             Assert.Equal(gems + PetChartData.GetDefWithDefID(pet.defID).RecycleValue, UserInfo.Me.Gems);
             Assert.Null(UserInfo.Me.User.CurrentPetInfo);
+        }
+
+        [Fact]
+        public void DressThePetInTheCustomisersPetClothingStore()
+        {
+            AdoptAPetInTheDen().Close();
+            UI_DenCustomize.instance.BtnClicked_Mode_CustomizeClose();
+            PetInfo pet = UserInfo.Me.User.Pets[0];
+            AvatarAccessoryDef bow = PetAccessoryChartData.GetDefWithDefID("9301");
+            int gems = UserInfo.Me.Gems;
+
+            // The customiser's pet mode, the pet's tile, its clothing menu's shopping button: the pet clothing store.
+            UI_HUD.instance.BtnClicked_SwitchAvatar();
+            UI_AvatarCustomizer customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
+            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null && customizer.windowClothing.menuAvatarSwitch.IsOpen
+                && UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().Any(b => b.actorInfo is AvatarInfo), 600));
+            customizer.BtnClicked_Mode_Pet();
+            UI_Btn_AvatarSelect petTile = null;
+            Assert.True(DenShopWorld.Wait(() => (petTile = UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().FirstOrDefault(b => b.actorInfo is PetInfo)) != null, 600));
+            petTile.BtnClicked_AvatarButton();
+            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedPetMesh != null, 600));
+            customizer.windowClothing.BtnCLicked_Clothing();
+            customizer.windowClothing.SetMenu();
+            customizer.windowClothing.BtnClicked_GoShopping();
+            UI_ShopItem item = null;
+            Assert.True(DenShopWorld.Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen && (item = UnityEngine.Object.FindObjectOfType<UI_ShopItem>()) != null, 600));
+            item.BtnClicked_Item();
+            Assert.True(DenShopWorld.Wait(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
+            UI_Popup_StoreItem.instance.BtnClicked_Buy();
+
+            // Bought and put on the pet; once the customiser closes (az) the pet that follows wears it.
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.petClothing.Count == 1, 600));
+            Assert.Equal(gems - bow.GetCost(), UserInfo.Me.Gems);
+            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedPetAvatar.petInfo.EquippedAccessories.Any(c => c.def == bow), 600));
+            UI_Popup_StoreItem.instance.Close();
+            UI_Shop.instance.Close();
+            customizer.BtnClicked_Close();
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.CurrentPetInfo == pet && Avatar_Local.instance.ActivePet != null, 600));
+            Assert.Contains(pet.EquippedAccessories, c => c.def == bow);
+            Assert.Contains(Avatar_Local.instance.ActivePet.info.EquippedAccessories, c => c.def == bow);
         }
     }
 }
