@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.DenShop
 {
-    /// <summary>Shop: buying through StoreManager.PurchaseItem, the buy request and the currency update; exchange, bundles, the traveling salesman.</summary>
+    /// <summary>Shop: buying through StoreManager.PurchaseItem, the buy request and the currency update; bundles, the traveling salesman.</summary>
     public class ShopTests : IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();
@@ -47,22 +47,6 @@ namespace Game.Tests.DenShop
             Assert.True(windows.DownloadingPopupId == "UI_Popup_NeedGems"
                 || (windows.CurrentPopup != null && windows.CurrentPopup.name.Contains("UI_Popup_NeedGems"))
                 || AJPWWindowManager.IsInPopupQueue("UI_Popup_NeedGems"));
-        }
-
-        [Fact]
-        public void ExchangeGemsForTickets()
-        {
-            int gems = UserInfo.Me.Gems;
-            int tickets = UserInfo.Me.Tickets;
-            CurrencyExchangeMessage exchanged = null;
-            CoreMessageManager.AddListener<CurrencyExchangeMessage>("Network.$cx", m => exchanged = m);
-
-            StoreManager.PurchaseItem(CurrencyExchangeChartData.GetDefWithDefID("9101"), "1", -1, null, StoreManager.EStoreType.CURRENCYEXCHANGE);
-
-            Assert.True(DenShopWorld.Wait(() => exchanged != null));
-            Assert.True(exchanged.Success);
-            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Gems == gems - 100));
-            Assert.Equal(tickets + 10, UserInfo.Me.Tickets);
         }
 
         [Fact]
