@@ -1,5 +1,6 @@
 // Stand-in for the game engine's 2D physics (not the engine): 2D colliders and bodies hold their settings; queries are answered from
-// the enabled colliders' bounds in the XY plane (circles exactly), honouring layer masks, nearest hit first; no collision response.
+// the enabled colliders' bounds in the XY plane (circles exactly), honouring layer masks, nearest hit first; collision response is in Contacts.cs;
+// a spring joint pulls its body towards its connected anchor.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -98,8 +99,8 @@ namespace UnityEngine
     public class CircleCollider2D : Collider2D
     {
         public float radius { get; set; } = 0.5f;
-        float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
-        Vector2 WorldCenter { get { Vector3 c = transform.TransformPoint(offset); return new Vector2(c.x, c.y); } }
+        internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
+        internal Vector2 WorldCenter { get { Vector3 c = transform.TransformPoint(offset); return new Vector2(c.x, c.y); } }
         public override Bounds bounds { get { Vector3 c = transform.TransformPoint(offset); float r = WorldRadius; return new Bounds(c, new Vector3(r * 2f, r * 2f, 0f)); } }
         internal override bool Contains(Vector2 p) => (p - WorldCenter).magnitude <= WorldRadius;
         internal override bool Overlaps(Vector2 c, float r) => (c - WorldCenter).magnitude <= WorldRadius + r;
@@ -166,6 +167,8 @@ namespace UnityEngine
             float m = Mathf.Max(mass, 1e-7f);
             angularVelocity = angVel + (mode == ForceMode2D.Impulse ? torque / m : torque * (Time.fixedDeltaTime / m)) * Mathf.Rad2Deg;
         }
+        // The part of a move that the constraints leave free.
+        internal Vector2 Free(Vector2 d) => new Vector2((constraints & RigidbodyConstraints2D.FreezePositionX) != 0 ? 0f : d.x, (constraints & RigidbodyConstraints2D.FreezePositionY) != 0 ? 0f : d.y);
         public void MovePosition(Vector2 position) => this.position = position;
         public void MoveRotation(float angle) => rotation = angle;
         public void MoveRotation(Quaternion rot) => rotation = rot.eulerAngles.z;
@@ -205,6 +208,20 @@ namespace UnityEngine
         public float distance { get; set; } = 1f;
         public float dampingRatio { get; set; }
         public float frequency { get; set; } = 1f;
+
+        // Each physics step a damped spring of the joint's frequency and damping ratio pulls this object's dynamic body so that its
+        // anchor lies `distance` from the connected anchor (on the connected body, else in the world).
+        void FixedUpdate()
+        {
+            Rigidbody2D own = GetComponent<Rigidbody2D>();
+            if (own == null || own.bodyType != RigidbodyType2D.Dynamic || !own.simulated) return;
+            Vector2 target = connectedBody != null ? (Vector2)connectedBody.transform.TransformPoint(connectedAnchor) : connectedAnchor;
+            Vector2 d = (Vector2)transform.TransformPoint(anchor) - target;
+            float length = d.magnitude, w = 2f * Mathf.PI * frequency;
+            if (length < 1e-6f) return;
+            Vector2 dir = d / length, v = own.velocity - (connectedBody != null ? connectedBody.velocity : Vector2.zero);
+            own.velocity += -dir * ((length - distance) * w * w + Vector2.Dot(v, dir) * 2f * dampingRatio * w) * Time.fixedDeltaTime;
+        }
     }
 
     public static class Physics2D
