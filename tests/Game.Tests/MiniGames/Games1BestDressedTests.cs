@@ -14,18 +14,13 @@ namespace Game.Tests.MiniGames
 	/// server's AI players, dresses up, votes, and is paid by the rank of the votes the server
 	/// counted.
 	/// </summary>
-	public class Games1BestDressedTests : IDisposable
+	public class Games1BestDressedTests : MiniGameTestBase
 	{
-		public void Dispose()
-		{
-			ScreenWorld.Leave();
-		}
-
 		[Fact]
 		public void BestDressedServerCountsTheVotesAndThePlayerIsPaidByTheRankOfTheirVotes()
 		{
 			// The program as the start runs it (its windows and the avatar viewer), in the hub.
-			ScreenWorld.Boot();
+			Boot();
 			// A hat bought in the shop: the contest dresses its AI players from the player's clothing.
 			// (the shop popup puts a bought item in the inventory).
 			int hat = -1;
@@ -37,9 +32,7 @@ namespace Game.Tests.MiniGames
 			int gems = UserInfo.Me.Gems;
 
 			// The games list's launch: the join, then the contest's level from the start's scenes.
-			SharedUtils.LoadMiniGame("90102");
-			BestDressedGameManager game = null;
-			Assert.True(Player.RunUntil(() => (game = MiniGameBase.baseInstance as BestDressedGameManager) != null && game.IsManagedStarted, 600));
+			BestDressedGameManager game = FromStart<BestDressedGameManager>("90102");
 
 			string[] results = null;
 			CoreMessageManager.AddListener("Network.mm", m =>

@@ -11,9 +11,10 @@ using Xunit;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// The running program for a minigame round: logged in offline to the program's fake server
-	/// with an avatar on, the server's join ("mj", which also hands out the gem serial), then the
-	/// game's level root holding the game and the objects of its scene that the round touches.
+	/// The running program for a minigame round: the program as the start runs it, offline in the
+	/// hub, and the game launched from there (FromStart), with the gems the server paid since.
+	/// NewGame and its helpers (a root the test fills itself, replies the test pushes) are left for
+	/// the old tests of Bowling and HorseRacePVP until those go through FromStart too.
 	/// </summary>
 	public abstract class MiniGameTestBase : IDisposable
 	{
