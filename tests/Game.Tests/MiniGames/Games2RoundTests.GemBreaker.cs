@@ -15,7 +15,7 @@ namespace Game.Tests.MiniGames
 		/// </summary>
 		private GemBreakerGame NewGemBreakerLevel()
 		{
-			GemBreakerGame game = Level<GemBreakerGame>("90114");
+			GemBreakerGame game = FromStart<GemBreakerGame>("90114");
 			// Title, level select, level 1's button, then the how-to-play; the level comes in
 			// and its round-start popup goes.
 			Player.RunSeconds(1f);
@@ -71,7 +71,7 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("0", game.uiManager.phantomCountLabel.text);
 			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 			Assert.Equal("14", game.uiManager.roundEndGemsLabel.text);
-			Assert.Equal(14, GemsSinceLaunch());
+			Assert.Equal(14, GemsEarned());
 			Assert.Equal(1, MiniGameUserData.GemBreaker.GetHighestLevelUnLocked());
 
 			// The results' quit: back to the world.
@@ -91,7 +91,7 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(EWinCondition.FAILURE, game.winCondition);
 			Assert.True(game.uiManager.gameEndPopup.activeSelf);
 			Assert.Equal("1", game.uiManager.phantomCountLabel.text);
-			Assert.Equal(0, GemsSinceLaunch());
+			Assert.Equal(0, GemsEarned());
 		}
 
 		[Fact]

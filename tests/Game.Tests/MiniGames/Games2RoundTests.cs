@@ -17,23 +17,11 @@ using Xunit;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// Rounds of the minigames D–O played through the games' own code: the objects the game's
-	/// scene holds that the round touches, the game's own handlers or the server's "mm"
-	/// messages, and the rule that decides the result.
+	/// Rounds of the minigames D–O as the program plays them: launched from the start (FromStart),
+	/// the player's input, the rule that decides the result and the gems the server paid.
 	/// </summary>
 	public partial class Games2RoundTests : MiniGameTestBase
 	{
-		/// <summary>The GemBreaker tests' names for FromStart and GemsEarned.</summary>
-		private T Level<T>(string inMiniGameID) where T : MiniGameBase
-		{
-			return FromStart<T>(inMiniGameID);
-		}
-
-		private int GemsSinceLaunch()
-		{
-			return GemsEarned();
-		}
-
 		/// <summary>The player taps the scene object of that name under inParent (the UI camera's click).</summary>
 		private static void Tap(Component inParent, string inName)
 		{

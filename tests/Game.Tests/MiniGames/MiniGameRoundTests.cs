@@ -14,7 +14,7 @@ namespace Game.Tests.MiniGames
 	/// The running program for a minigame round: the program as the start runs it, offline in the
 	/// hub, and the game launched from there (FromStart), with the gems the server paid since.
 	/// NewGame and its helpers (a root the test fills itself, replies the test pushes) are left for
-	/// the old tests of Bowling and HorseRacePVP until those go through FromStart too.
+	/// the old test of Bowling until those go through FromStart too.
 	/// </summary>
 	public abstract class MiniGameTestBase : IDisposable
 	{
@@ -146,23 +146,6 @@ namespace Game.Tests.MiniGames
 		{
 			Player.Run(6);
 			return UserInfo.Me.Gems - _startGems;
-		}
-
-		/// <summary>A scene reference the game keeps in a private serialized field.</summary>
-		internal static void SetSceneField(object inTarget, string inField, object inValue)
-		{
-			FieldInfo f = null;
-			for (Type t = inTarget.GetType(); f == null && t != null; t = t.BaseType)
-				f = t.GetField(inField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			Assert.NotNull(f);
-			f.SetValue(inTarget, inValue);
-		}
-
-		internal static GameObject Prefab(string inName)
-		{
-			GameObject go = new GameObject(inName);
-			go.SetActive(false);
-			return go;
 		}
 	}
 
