@@ -11,10 +11,9 @@ using Xunit;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// What a minigame's scene holds for a round of the games M–P: the managers the game waits
-	/// for, the signed-in player, and the game's root with its scene references filled the way
-	/// the scene wires them (one object of each of the game's own components, a blank object for
-	/// every other reference). Scenes are not part of the program, so a test builds this much.
+	/// The old way of the P games' PVP tests (WoodChop, HotAirBalloon) and MatchingCube's seed test:
+	/// their level made by the start's scene loader without the start, and the server's messages
+	/// pushed by the test. GetField reads a game's private state.
 	/// </summary>
 	internal static class Games3Scene
 	{
@@ -26,24 +25,6 @@ namespace Game.Tests.MiniGames
 		{
 			SignedIn();
 			T game = GameStart.Scenes.CreateLevel(inSceneName).GetComponent<T>();
-			Player.RunUntil(() => game.IsManagedStarted, 20);
-			Assert.True(game.IsManagedStarted);
-			return game;
-		}
-
-		internal static T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects = null) where T : MiniGameBase
-		{
-			SignedIn();
-			GameObject root = new GameObject(typeof(T).Name);
-			root.SetActive(false);
-			T game = root.AddComponent<T>();
-			game.miniGameID = inMiniGameID;
-			if (inSceneObjects != null)
-			{
-				inSceneObjects(game);
-			}
-			Fill(game, new Dictionary<Type, object> { { typeof(T), game } }, 3);
-			root.SetActive(true);
 			Player.RunUntil(() => game.IsManagedStarted, 20);
 			Assert.True(game.IsManagedStarted);
 			return game;
@@ -75,12 +56,6 @@ namespace Game.Tests.MiniGames
 			GameStart.Scenes.FillScene((Component)inTarget, ((Component)inTarget).gameObject, inDepth);
 		}
 
-		/// <summary>A prefab the game instantiates (the start's ScenePrefab).</summary>
-		internal static T Prefab<T>(string inName) where T : Component
-		{
-			return GameStart.Scenes.ScenePrefab<T>(inName);
-		}
-
 		/// <summary>A server "mm" message for the running game, as Xt/MinigameHandler passes it on.</summary>
 		internal static void ServerSays(params string[] inCmdAndData)
 		{
@@ -105,17 +80,6 @@ namespace Game.Tests.MiniGames
 		internal static int[] GemsSent()
 		{
 			return MinigameXtHandler.gemQueue.Select(g => g.amount).ToArray();
-		}
-
-		internal static void SetField(object inTarget, string inField, object inValue)
-		{
-			FieldInfo f = null;
-			for (Type t = inTarget.GetType(); f == null && t != null; t = t.BaseType)
-			{
-				f = t.GetField(inField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			}
-			Assert.NotNull(f);
-			f.SetValue(inTarget, inValue);
 		}
 
 		internal static object GetField(object inTarget, string inField)
