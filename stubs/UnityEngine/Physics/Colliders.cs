@@ -298,7 +298,7 @@ namespace UnityEngine
             float scale = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
             AddForce((dist > 1e-6f ? d / dist : Vector3.up) * (explosionForce * scale), mode);
         }
-        public void MovePosition(Vector3 position) => transform.position = position;
+        public void MovePosition(Vector3 position) { transform.position = position; sleeping = false; }
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
         public void Sleep() { sleeping = true; vel = Vector3.zero; angVel = Vector3.zero; }
         public void WakeUp() => sleeping = false;

@@ -47,15 +47,6 @@ namespace Game.Tests.MiniGames
 			UserInfo.Create("them", UserNameStatus.Unknown, OPPONENT);
 		}
 
-		/// <summary>
-		/// Fills the null scene references of a component with the start's scene filler (the objects
-		/// go under it); inShared is not used any more.
-		/// </summary>
-		internal static void Fill(object inTarget, Dictionary<Type, object> inShared, int inDepth)
-		{
-			GameStart.Scenes.FillScene((Component)inTarget, ((Component)inTarget).gameObject, inDepth);
-		}
-
 		/// <summary>A server "mm" message for the running game, as Xt/MinigameHandler passes it on.</summary>
 		internal static void ServerSays(params string[] inCmdAndData)
 		{

@@ -68,55 +68,6 @@ namespace Game.Tests.MiniGames
 		}
 
 		/// <summary>
-		/// With inLaunch the game comes the way the program launches it (SharedUtils.LoadMiniGame:
-		/// the join, the game's level, then MiniGameInit); else its root is made once the join is in.
-		/// inBeforeLaunch runs once logged in, before the game comes (the start's managers it needs).
-		/// </summary>
-		internal T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects = null, bool inPVP = false, bool inLaunch = false, Action inBeforeLaunch = null) where T : MiniGameBase
-		{
-			LoggedInInTown();
-			if (inBeforeLaunch != null)
-				inBeforeLaunch();
-			if (inPVP)
-				new GameObject("PostPVPManager").AddComponent<PostPVPManager>();
-
-			T game = null;
-			Action<string> scene = inScene =>
-			{
-				GameObject root = new GameObject(inScene);
-				root.SetActive(false);
-				root.AddComponent<LevelBase>();
-				game = root.AddComponent<T>();
-				game.miniGameID = inMiniGameID;
-				if (inSceneObjects != null)
-					inSceneObjects(game);
-				root.SetActive(true);
-			};
-			// The game's level holds the game.
-			string gameScene = RoomManager.FindLevelDef(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID(inMiniGameID).levelRef).UnityLevelName;
-			SceneManager.SceneLoader = inScene =>
-			{
-				if (inScene == gameScene)
-					scene(inScene);
-				else
-					new GameObject(inScene).AddComponent<LevelBase>();
-			};
-			if (inLaunch)
-			{
-				SharedUtils.LoadMiniGame(inMiniGameID);
-			}
-			else
-			{
-				MinigameXtHandler.Join(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID(inMiniGameID));
-				Assert.True(Player.RunUntil(() => MinigameXtHandler.serialGems >= 0, 30));
-				scene(typeof(T).Name);
-			}
-			Assert.True(Player.RunUntil(() => game != null && game.IsManagedStarted, 300));
-			Player.Run(2);
-			return game;
-		}
-
-		/// <summary>
 		/// Logged in offline with an avatar on, in the town (a level whose root is a plain level).
 		/// </summary>
 		internal void LoggedInInTown()
@@ -132,13 +83,6 @@ namespace Game.Tests.MiniGames
 			GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef != null && !LevelManager.IsLoading, 300));
 			_startGems = UserInfo.Me.Gems;
-		}
-
-		/// <summary>A server "mm" message for the running game, as Xt/MinigameHandler passes it on.</summary>
-		internal static void ServerSays(params string[] inCmdAndData)
-		{
-			string[] data = new[] { "mm", "-1" }.Concat(inCmdAndData).ToArray();
-			CoreMessageManager.SendMessageOld("Network.mm", "message", data);
 		}
 
 		/// <summary>The gems the server has added to the account since the game began.</summary>
