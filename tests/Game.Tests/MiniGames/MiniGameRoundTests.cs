@@ -11,9 +11,10 @@ using Xunit;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
-	/// The running program for a minigame round: logged in offline to the program's fake server
-	/// with an avatar on, the server's join ("mj", which also hands out the gem serial), then the
-	/// game's level root holding the game and the objects of its scene that the round touches.
+	/// The running program for a minigame round: the program as the start runs it, offline in the
+	/// hub, and the game launched from there (FromStart), with the gems the server paid since.
+	/// NewGame and its helpers (a root the test fills itself, replies the test pushes) are left for
+	/// the old test of Bowling until those go through FromStart too.
 	/// </summary>
 	public abstract class MiniGameTestBase : IDisposable
 	{
@@ -67,55 +68,6 @@ namespace Game.Tests.MiniGames
 		}
 
 		/// <summary>
-		/// With inLaunch the game comes the way the program launches it (SharedUtils.LoadMiniGame:
-		/// the join, the game's level, then MiniGameInit); else its root is made once the join is in.
-		/// inBeforeLaunch runs once logged in, before the game comes (the start's managers it needs).
-		/// </summary>
-		internal T NewGame<T>(string inMiniGameID, Action<T> inSceneObjects = null, bool inPVP = false, bool inLaunch = false, Action inBeforeLaunch = null) where T : MiniGameBase
-		{
-			LoggedInInTown();
-			if (inBeforeLaunch != null)
-				inBeforeLaunch();
-			if (inPVP)
-				new GameObject("PostPVPManager").AddComponent<PostPVPManager>();
-
-			T game = null;
-			Action<string> scene = inScene =>
-			{
-				GameObject root = new GameObject(inScene);
-				root.SetActive(false);
-				root.AddComponent<LevelBase>();
-				game = root.AddComponent<T>();
-				game.miniGameID = inMiniGameID;
-				if (inSceneObjects != null)
-					inSceneObjects(game);
-				root.SetActive(true);
-			};
-			// The game's level holds the game.
-			string gameScene = RoomManager.FindLevelDef(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID(inMiniGameID).levelRef).UnityLevelName;
-			SceneManager.SceneLoader = inScene =>
-			{
-				if (inScene == gameScene)
-					scene(inScene);
-				else
-					new GameObject(inScene).AddComponent<LevelBase>();
-			};
-			if (inLaunch)
-			{
-				SharedUtils.LoadMiniGame(inMiniGameID);
-			}
-			else
-			{
-				MinigameXtHandler.Join(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID(inMiniGameID));
-				Assert.True(Player.RunUntil(() => MinigameXtHandler.serialGems >= 0, 30));
-				scene(typeof(T).Name);
-			}
-			Assert.True(Player.RunUntil(() => game != null && game.IsManagedStarted, 300));
-			Player.Run(2);
-			return game;
-		}
-
-		/// <summary>
 		/// Logged in offline with an avatar on, in the town (a level whose root is a plain level).
 		/// </summary>
 		internal void LoggedInInTown()
@@ -133,35 +85,11 @@ namespace Game.Tests.MiniGames
 			_startGems = UserInfo.Me.Gems;
 		}
 
-		/// <summary>A server "mm" message for the running game, as Xt/MinigameHandler passes it on.</summary>
-		internal static void ServerSays(params string[] inCmdAndData)
-		{
-			string[] data = new[] { "mm", "-1" }.Concat(inCmdAndData).ToArray();
-			CoreMessageManager.SendMessageOld("Network.mm", "message", data);
-		}
-
 		/// <summary>The gems the server has added to the account since the game began.</summary>
 		internal int GemsEarned()
 		{
 			Player.Run(6);
 			return UserInfo.Me.Gems - _startGems;
-		}
-
-		/// <summary>A scene reference the game keeps in a private serialized field.</summary>
-		internal static void SetSceneField(object inTarget, string inField, object inValue)
-		{
-			FieldInfo f = null;
-			for (Type t = inTarget.GetType(); f == null && t != null; t = t.BaseType)
-				f = t.GetField(inField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			Assert.NotNull(f);
-			f.SetValue(inTarget, inValue);
-		}
-
-		internal static GameObject Prefab(string inName)
-		{
-			GameObject go = new GameObject(inName);
-			go.SetActive(false);
-			return go;
 		}
 	}
 
