@@ -64,7 +64,7 @@ namespace UnityEngine
         }
         public static void RunSeconds(float seconds) => Run(Mathf.CeilToInt(seconds / FrameTime));
 
-        // Destroys every object and clears time, scenes, coroutines and invokes so that a test starts clean.
+        // Destroys every object and clears time, scenes, coroutines and invokes, and sets the gravity back to its default, so that a test starts clean.
         public static void Reset()
         {
             foreach (var t in Transform.roots.ToArray()) Lifecycle.DestroyNow(t.gameObjectRef);
@@ -76,6 +76,7 @@ namespace UnityEngine
             Resources.Clear();
             LastException = null; ExceptionCount = 0;
             Application.isQuitting = false;
+            Physics.gravity = new Vector3(0f, -9.81f, 0f); Physics2D.gravity = new Vector2(0f, -9.81f);
         }
 
         internal static void QueueDestroy(Object o) => Lifecycle.destroyQueue.Add(o);
