@@ -9,22 +9,6 @@ namespace Game.Tests.MiniGames
 	/// <summary>Bowling (90104) by invite: Alice (the program, from the start, online) against Bob (a bare client).</summary>
 	public class BowlingPvpTests : PvpTestBase
 	{
-		/// <summary>Alice's turn: a tap stops her aiming ball, a swipe from the bottom throws it.</summary>
-		private static void AliceBowls(BowlingGameManager inGame, Vector2 inSwipeTo)
-		{
-			Vector2 middle = new Vector2(960f, 540f), from = new Vector2(960f, 300f);
-			Input.SetMouse(middle, 0, true);
-			Player.Run(2);
-			Input.SetMouse(middle, 0, false);
-			Player.Run(2);
-			Input.SetMouse(from, 0, true);
-			Player.Run(3);
-			Input.SetMouse(inSwipeTo);
-			Player.Run(3);
-			Input.SetMouse(inSwipeTo, 0, false);
-			Player.Run(2);
-		}
-
 		[Fact]
 		public void ABowlingMatchOfTwoPlayersTakesTurnsReplaysTheOpponentsBallsAndPaysTheLoser()
 		{
@@ -53,7 +37,7 @@ namespace Game.Tests.MiniGames
 					}
 				}
 				if (game.PlayerTurnState() == 1)
-					AliceBowls(game, aliceBalls++ == 0 ? new Vector2(960f, 600f) : new Vector2(1700f, 400f));
+					BowlingTests.Bowl(game, aliceBalls++ == 0 ? new Vector2(960f, 600f) : new Vector2(1700f, 400f));
 			}
 
 			// Bob's balls came in on Alice's board (his row: 9 and 0 a frame, 27); hers went to Bob

@@ -19,7 +19,7 @@ namespace Game.Tests.MiniGames
 		/// Our turn: a tap stops the aiming ball, then a swipe (up the screen is down the lane)
 		/// throws it; runs until the ball is away.
 		/// </summary>
-		private static void Bowl(BowlingGameManager inGame, Vector2 inSwipeTo)
+		internal static void Bowl(BowlingGameManager inGame, Vector2 inSwipeTo)
 		{
 			Assert.True(Player.RunUntil(() => inGame.PlayerTurnState() == 1, 1800));
 			Input.SetMouse(LaneMiddle, 0, true);
