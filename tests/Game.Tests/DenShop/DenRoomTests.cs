@@ -29,24 +29,6 @@ namespace Game.Tests.DenShop
         }
 
         [Fact]
-        public void ChangeToABoughtDenRoom()
-        {
-            string loadedScene = null;
-            SceneManager.SceneLoader = name => { loadedScene = name; GameStart.Scenes.Load(name); };
-            DenDef room = DenChartData.GetDefWithDefID("9810");
-            int invId = Buy<DenRoomBuyMessage>(room, "drb");
-            DenSwitchMessage switched = null;
-            CoreMessageManager.AddListener<DenSwitchMessage>("Network.OnDenChanged", m => switched = m);
-
-            DenXtHandler.RequestChangeDen(invId);
-
-            Assert.True(DenShopWorld.Wait(() => switched != null));
-            Assert.Equal(invId, switched.InventoryID);
-            Assert.True(DenShopWorld.Wait(() => loadedScene != null && !RoomManager.instance.IsLoadingLevel, 600));
-            Assert.Equal(room.levelRef, RoomManager.instance.CurrentLevelDef.defID);
-        }
-
-        [Fact]
         public void PutABoughtHotspotItemOnASpotThenRecycleItWithTheDenThings()
         {
             int lamp = Buy<DenHotspotItemBuyMessage>(DenAccessoryChartData.GetDefWithDefID("9504"), "dob");

@@ -1,66 +1,58 @@
 using System;
+using Game.Tests.Screens;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.DenShop
 {
     /// <summary>
-    /// The running program for the den/shop jobs: the managers the start makes, logged in offline
-    /// to the program's fake server (a fresh local account with FakeServerManager.STARTING_GEMS
-    /// gems).
+    /// The running program for the den/shop jobs: booted as the start boots it (ScreenWorld.Boot),
+    /// logged in offline through the login menu to the program's fake server and in the hub.
     /// </summary>
     public class DenShopWorld : IDisposable
     {
-        public DenShopWorld()
+        public DenShopWorld() { ScreenWorld.Boot(); }
+
+        public void Dispose() { ScreenWorld.Leave(); }
+
+        /// <summary>Adopts a pet from the den's pets tab through the pet shop's steps; the pets tab stays open.</summary>
+        public static UI_Window_DenPets AdoptAPetInTheDen()
         {
-            Player.Reset();
-            CoreMessageManager.ClearListeners();
-            PlayerPrefs.DeleteAll();
-            UserInfo.Clear();
-
-            var go = new GameObject("managers");
-            go.AddComponent<GlobalSettingsManager>();
-            go.AddComponent<NetworkManager>();
-            go.AddComponent<RealServerManager>();
-            go.AddComponent<FakeServerManager>();
-            go.AddComponent<RoomManager>();
-            go.AddComponent<AJPWWindowManager>();
-            go.AddComponent<StoreManager>();
-            Player.Run(3);
-
-            bool loggedIn = false;
-            CoreMessageManager.AddListener("OnLogin", m => loggedIn = m.GetParam<LoginStatus>("status") == LoginStatus.Success);
-            NetworkManager.LoginToFakeServer();
-            Assert.True(Player.RunUntil(() => loggedIn, 300));
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
+            UI_HUD.instance.BtnClicked_Mode_Customize();
+            Assert.True(Wait(() => UI_DenCustomize.instance != null && UI_DenCustomize.instance.IsOpen && UI_DenCustomize.instance.pageSystemInfo.initialized, 600));
+            UI_DenCustomize.instance.BtnClicked_MenuDenPets();
+            UI_Window_DenPets pets = ScreenWorld.WaitOpen<UI_Window_DenPets>("UI_Window_DenPets");
+            pets.BtnClicked_BuyPet();
+            UI_Window_PetShop shop = ScreenWorld.WaitOpen<UI_Window_PetShop>("UI_Window_PetShop");
+            Assert.True(Wait(() => shop.spawnedPetInfo != null, 600));
+            shop.BtnClicked_Next();
+            ScreenWorld.WaitOpen<UI_Window_PetShop_Customize>("UI_Window_PetShop_Customize").BtnClicked_Next();
+            UI_Window_PetShop_CreateName naming = ScreenWorld.WaitOpen<UI_Window_PetShop_CreateName>("UI_Window_PetShop_CreateName");
+            Assert.True(Wait(() => naming.nameGenerator.nameSelector02.localizedID != "-1", 600));
+            naming.BtnClicked_Purchase();
+            Assert.True(Wait(() => UserInfo.Me.User.Pets.Count == 1, 600));
+            return pets;
         }
 
-        public void Dispose()
-        {
-            NetworkManager.Disconnect(DisconnectReason.Manual);
-            PlayerPrefs.DeleteAll();
-        }
-
-        /// <summary>Runs frames until the condition holds (the fake server answers on the next frame).</summary>
         /// <summary>
-        /// Adopts a pet (pb) and places it in the den as the den pets window does: a den item holding
-        /// the pet, put in while the den is being customised. Returns the adopted pet.
+        /// Adopts a pet in my den (the pets tab, the pet shop) and puts it in the den from its tile in the
+        /// pets tab, then leaves the home editor (dda). Returns the adopted pet.
         /// </summary>
         public static PetInfo AdoptAPetAndPlaceItInTheDen()
         {
-            PetBuyMessage adopted = null;
-            CoreMessageManager.AddListener<PetBuyMessage>("Network.pb", m => adopted = m);
-            AvatarDef bunny = PetChartData.GetDefWithDefID("9201");
-            PetInfo look = PetInfo.CreateDefault(bunny);
-            look.colorBody1DefID = look.colorBody2DefID = look.colorEyeDefID = look.eyeDefID = "21";
-            StoreManager.PurchaseItem(bunny, "1", -1, null, StoreManager.EStoreType.PET, look, "11", "12");
-            Assert.True(Wait(() => adopted != null && adopted.Success));
-
-            DenItem petItem = new GameObject("pet").AddComponent<DenItem>();
-            petItem.SetInfo(adopted.PetInfo);
-            SingletonManagerBase<DenManager>.instance.CustomizeDen(true);
-            SingletonManagerBase<DenItemManager>.instance.ModifyDenState(null, petItem, true, false);
-            SingletonManagerBase<DenManager>.instance.CustomizeDen(false);
-            return adopted.PetInfo;
+            UI_Window_DenPets pets = AdoptAPetInTheDen();
+            PetInfo pet = UserInfo.Me.User.Pets[0];
+            UI_DenPet tile = null;
+            ScreenWorld.WaitOpen<UI_Window_DenPets>("UI_Window_DenPets");
+            Assert.True(Wait(() => (tile = UnityEngine.Object.FindObjectOfType<UI_DenPet>()) != null, 600));
+            tile.BtnClicked_Pet();
+            Player.Run(30);
+            pets.Close();
+            UI_DenCustomize.instance.BtnClicked_Mode_CustomizeClose();
+            Assert.True(Wait(() => SingletonManagerBase<DenItemManager>.instance.AssignedPetInvIds.Contains(pet.invId), 600));
+            return pet;
         }
 
         /// <summary>
@@ -82,6 +74,8 @@ namespace Game.Tests.DenShop
                 quiet = open == null ? quiet + 1 : 0;
                 if (open != null) open.Close();
                 Player.Step();
+                // Online the server's pushes come in real time.
+                if (!NetworkManager.IsFakeServerMode) System.Threading.Thread.Sleep(3);
             }
         }
 
@@ -96,25 +90,40 @@ namespace Game.Tests.DenShop
             Assert.True(Wait(() => UserInfo.Me.User.denAccessories.Count == 1));
         }
 
+        /// <summary>My den (the HUD's button), the home editor, the bought chair from its furniture list: the chair being placed.</summary>
+        public static DenItem ChooseTheChairInTheHomeEditor()
+        {
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading && Avatar_Local.instance != null && Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld, 3000));
+            UI_HUD.instance.BtnClicked_Mode_Customize();
+            UI_DenItem listed = null;
+            Assert.True(Wait(() => (listed = UnityEngine.Object.FindObjectOfType<UI_DenItem>()) != null, 600));
+            listed.BtnClicked_Select();
+            DenItem chair = null;
+            Assert.True(Wait(() => (chair = DenItemManager.denItem) != null && chair.touchable != null, 600));
+            return chair;
+        }
+
+        /// <summary>Runs frames until the condition holds: offline the fake server answers on the next frame, online (the server stand-in) in real time.</summary>
         public static bool Wait(Func<bool> inCondition, int inFrames = 120)
         {
-            return Player.RunUntil(inCondition, inFrames);
+            return NetworkManager.IsFakeServerMode ? Player.RunUntil(inCondition, inFrames) : Network.ServerStandIn.RunUntil(inCondition, Math.Max(8000, inFrames * 20));
         }
 
         /// <summary>
-        /// Logs out and in again: the fake server's login brings back what it holds (a buy made
-        /// outside the store popup reaches the inventory so).
+        /// Logs out from the settings (Yes) and in again with the login menu's Skip (offline; online its
+        /// Play, the saved account's token): the server's login brings back what it holds.
         /// </summary>
         public static void Relogin()
         {
-            NetworkManager.Disconnect(DisconnectReason.Manual);
-            Player.RunSeconds(1);
-            UserInfo.Clear();
-            bool loggedIn = false;
-            CoreMessageManager.AddListener("OnLogin", m => loggedIn = true);
-            NetworkManager.LoginToFakeServer();
-            Assert.True(Wait(() => loggedIn, 300));
-            Player.Run(10);
+            bool offline = NetworkManager.IsFakeServerMode;
+            UI_HUD.instance.BtnClicked_Settings();
+            ScreenWorld.WaitOpen<UI_Settings>("UI_Window_Settings").BtnClicked_LogOut();
+            ScreenWorld.Click(ScreenWorld.WaitOpen<FENSANOR.NGUI.UIPopup>("UI_Popup_YesNo"), "btn_yes");
+            UI_Window_Account_Login login = null;
+            Assert.True(Wait(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen && RoomManager.instance.CurrentLevelID == "1470", 3000));
+            if (offline) login.BtnClicked_Skip(); else login.BtnClicked_PlayNow();
+            Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 3000));
         }
     }
 }

@@ -1,68 +1,33 @@
 using System;
-using System.Linq;
 using Game.Tests.Screens;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.DenShop
 {
-    /// <summary>Den: a pet placed through customize mode (dda); lock and music.</summary>
+    /// <summary>Den lock from the settings (offline): the lock window's Lock; the server then says the den is locked.</summary>
     public class DenTests : IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();
 
-        public DenTests()
-        {
-            var go = new GameObject("den");
-            go.AddComponent<DenEventManager>();
-            go.AddComponent<TouchManager>();
-            go.AddComponent<DenManager>().hideoutInfo = new DenManager.HideoutInfo();
-            DenItemManager items = go.AddComponent<DenItemManager>();
-            items.defaultFlooring = "9502";
-            items.defaultWallpaper = "9503";
-            Player.Run(3);
-        }
-
         public void Dispose() { _world.Dispose(); }
 
         [Fact]
-        public void PutAPetInTheDen()
+        public void LockTheDenFromTheSettingsThenAskWhetherItIsLocked()
         {
-            PetInfo pet = DenShopWorld.AdoptAPetAndPlaceItInTheDen();
+            DenShopWorld.CloseTheLoginWindows();
+            UI_HUD.instance.BtnClicked_Settings();
+            ScreenWorld.WaitOpen<UI_Settings>("UI_Window_Settings").BtnClicked_ToggleDenLockOn();
+            ScreenWorld.WaitOpen<UI_Window_LockDen>("UI_Window_LockDen").BtnClickedLockDen();
+            Assert.True(UserInfo.Me.IsMyDenPrivate);
 
-            Assert.True(DenShopWorld.Wait(() => SingletonManagerBase<DenItemManager>.instance.AssignedPetInvIds.Contains(pet.invId)));
-        }
-
-        [Fact]
-        public void LockTheDenThenAskWhetherItIsLocked()
-        {
+            // What a buddy card asks.
             DenLockGetMessage lockState = null;
             CoreMessageManager.AddListener<DenLockGetMessage>("Network.dpg", m => lockState = m);
-
-            DenXtHandler.RequestDenLockSet(true, false);
             DenXtHandler.RequestDenLockGet(UserInfo.Me.UserName);
-
             Assert.True(DenShopWorld.Wait(() => lockState != null));
             Assert.True(lockState.IsLocked);
             Assert.Equal(UserInfo.Me.UserName, lockState.UserName);
-        }
-
-        [Fact]
-        public void BuyMusicAndPlayItInTheDen()
-        {
-            DenAudioBuyMessage bought = null;
-            CoreMessageManager.AddListener<DenAudioBuyMessage>("Network.dmb", m => bought = m);
-            StoreManager.PurchaseItem(DenAudioChartData.GetDefWithDefID("9601"), "1", -1);
-            Assert.True(DenShopWorld.Wait(() => bought != null));
-            Assert.True(bought.Success);
-            Assert.Contains(UserInfo.Me.denAudio, i => i.invId == bought.InventoryID);
-
-            DenAudioSwitchMessage switched = null;
-            CoreMessageManager.AddListener<DenAudioSwitchMessage>("Network.dms", m => switched = m);
-            DenXtHandler.SetDenAudio(bought.InventoryID);
-            Assert.True(DenShopWorld.Wait(() => switched != null));
-            Assert.Equal("9601", switched.AudioDefID);
         }
     }
 
@@ -82,14 +47,7 @@ namespace Game.Tests.DenShop
         {
             DenShopWorld.BuyTheChairAtTheHubsFurnitureStore();
 
-            UI_HUD.instance.BtnClicked_Den();
-            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading && Avatar_Local.instance != null && Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld, 3000));
-            UI_HUD.instance.BtnClicked_Mode_Customize();
-            UI_DenItem listed = null;
-            Assert.True(DenShopWorld.Wait(() => (listed = UnityEngine.Object.FindObjectOfType<UI_DenItem>()) != null, 600));
-            listed.BtnClicked_Select();
-            DenItem chair = null;
-            Assert.True(DenShopWorld.Wait(() => (chair = DenItemManager.denItem) != null && chair.touchable != null, 600));
+            DenItem chair = DenShopWorld.ChooseTheChairInTheHomeEditor();
 
             // Held a moment, then moved: the chair follows the finger over the floor.
             Camera camera = PlayerCamera.instance.CachedCamera;
@@ -114,8 +72,8 @@ namespace Game.Tests.DenShop
             UI_DenCustomize.instance.BtnClicked_Mode_CustomizeClose();
             Assert.True(DenShopWorld.Wait(() => kept != null));
 
-            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 3000));
+            // Left (logged out and in again) and back in the den.
+            DenShopWorld.Relogin();
             UI_HUD.instance.BtnClicked_Den();
             Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading && (chair = UnityEngine.Object.FindObjectOfType<DenItem>()) != null, 3000));
             Assert.Equal(placed.x, chair.transform.position.x, 1);
@@ -124,29 +82,5 @@ namespace Game.Tests.DenShop
         }
     }
 
-    /// <summary>Den: going to my den from the world (dj, then the room join reply loads the den level with its den objects).</summary>
-    public class DenJoinTests : IDisposable
-    {
-        readonly DenShopWorld _world = new DenShopWorld();
 
-        public void Dispose() { _world.Dispose(); }
-
-        [Fact]
-        public void GoToMyDen()
-        {
-            string loadedScene = null;
-            SceneManager.SceneLoader = name => { loadedScene = name; GameStart.Scenes.Load(name); };
-
-            RoomManager.instance.LoadDenLevel(UserInfo.Me.UserName);
-
-            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !RoomManager.instance.IsLoadingLevel, 600));
-            Assert.Equal(ChartDataObject<DenDef, DenChartData>.instance.defList[0].levelRef, RoomManager.instance.CurrentLevelDef.defID);
-            Assert.Equal(RoomManager.instance.CurrentLevelDef.UnityLevelName, loadedScene);
-            Assert.True(DenManager.MyDen);
-            // The den level's own objects, as the start makes them.
-            Assert.NotNull(SingletonManagerBase<DenItemManager>.instance);
-            Assert.Equal("9502", SingletonManagerBase<DenItemManager>.instance.defaultFlooring);
-            Assert.NotNull(SingletonManagerBase<HotSpotManager>.instance);
-        }
-    }
 }

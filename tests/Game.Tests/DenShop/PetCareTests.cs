@@ -21,43 +21,12 @@ namespace Game.Tests.DenShop
 
         public void Dispose() { ScreenWorld.Leave(); }
 
-        /// <summary>Adopts a pet from the den's pets tab through the pet shop's steps; the pets tab stays open.</summary>
-        static UI_Window_DenPets AdoptAPetInTheDen()
-        {
-            UI_HUD.instance.BtnClicked_Den();
-            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
-            UI_HUD.instance.BtnClicked_Mode_Customize();
-            Assert.True(DenShopWorld.Wait(() => UI_DenCustomize.instance != null && UI_DenCustomize.instance.IsOpen && UI_DenCustomize.instance.pageSystemInfo.initialized, 600));
-            UI_DenCustomize.instance.BtnClicked_MenuDenPets();
-            UI_Window_DenPets pets = ScreenWorld.WaitOpen<UI_Window_DenPets>("UI_Window_DenPets");
-            pets.BtnClicked_BuyPet();
-            UI_Window_PetShop shop = ScreenWorld.WaitOpen<UI_Window_PetShop>("UI_Window_PetShop");
-            Assert.True(DenShopWorld.Wait(() => shop.spawnedPetInfo != null, 600));
-            shop.BtnClicked_Next();
-            ScreenWorld.WaitOpen<UI_Window_PetShop_Customize>("UI_Window_PetShop_Customize").BtnClicked_Next();
-            UI_Window_PetShop_CreateName naming = ScreenWorld.WaitOpen<UI_Window_PetShop_CreateName>("UI_Window_PetShop_CreateName");
-            Assert.True(DenShopWorld.Wait(() => naming.nameGenerator.nameSelector02.localizedID != "-1", 600));
-            naming.BtnClicked_Purchase();
-            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.Pets.Count == 1, 600));
-            return pets;
-        }
-
         [Fact]
         public void PutInTheDenSwitchRenameAndRecycleAnAdoptedPet()
         {
-            UI_Window_DenPets pets = AdoptAPetInTheDen();
-            PetInfo pet = UserInfo.Me.User.Pets[0];
-            int gems = UserInfo.Me.Gems;
-
             // In the den: the pet's tile in the pets tab, then leaving the home editor (dda).
-            UI_DenPet tile = null;
-            ScreenWorld.WaitOpen<UI_Window_DenPets>("UI_Window_DenPets");
-            Assert.True(DenShopWorld.Wait(() => (tile = UnityEngine.Object.FindObjectOfType<UI_DenPet>()) != null, 600));
-            tile.BtnClicked_Pet();
-            Player.Run(30);
-            pets.Close();
-            UI_DenCustomize.instance.BtnClicked_Mode_CustomizeClose();
-            Assert.True(DenShopWorld.Wait(() => SingletonManagerBase<DenItemManager>.instance.AssignedPetInvIds.Contains(pet.invId), 600));
+            PetInfo pet = DenShopWorld.AdoptAPetAndPlaceItInTheDen();
+            int gems = UserInfo.Me.Gems;
 
             // Switch: the customiser's pet mode, the pet's tile, close (az): the pet follows the avatar.
             UI_HUD.instance.BtnClicked_SwitchAvatar();
@@ -125,7 +94,7 @@ namespace Game.Tests.DenShop
         [Fact]
         public void DressThePetInTheCustomisersPetClothingStore()
         {
-            AdoptAPetInTheDen().Close();
+            DenShopWorld.AdoptAPetInTheDen().Close();
             UI_DenCustomize.instance.BtnClicked_Mode_CustomizeClose();
             PetInfo pet = UserInfo.Me.User.Pets[0];
             AvatarAccessoryDef bow = PetAccessoryChartData.GetDefWithDefID("9301");

@@ -73,42 +73,26 @@ namespace Game.Tests.Outside
 		[Fact]
 		public void DenPetSitsThenWandersWhenTheDenIsCustomized()
 		{
-			AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
 			using (new DenShopWorld())
 			{
-				try
-				{
-					GameObject managers = new GameObject("actorManagers");
-					managers.AddComponent<BundleManager>();
-					managers.AddComponent<AvatarManager>();
-					managers.AddComponent<TouchManager>();
-					new GameObject("UI_Actor_Canvas").AddComponent<UI_Actor_Canvas>();
-					SceneManager.SceneLoader = GameStart.Scenes.Load;
-					RoomManager.instance.LoadDenLevel(UserInfo.Me.UserName);
-					Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !RoomManager.instance.IsLoadingLevel, 600));
+				DenShopWorld.CloseTheLoginWindows();
+				DenShopWorld.AdoptAPetAndPlaceItInTheDen();
+				Actor_Pet pet = null;
+				// The den item's pet (not the one that follows the avatar).
+				Assert.True(DenShopWorld.Wait(() => (pet = Object.FindObjectsOfType<Actor_Pet>().FirstOrDefault(p => p.GetComponentInParent<DenItem>() != null)) != null, 300));
+				// Started, the pet sits (Sit_Idle): frames go by and nothing drives its mover.
+				Player.Run(5);
+				pet.Mover.navMaxSpeed = 1f;
+				pet.Mover.NavType = ActorMoverNavType.SmoothFollowTarget;
+				Player.Run(5);
+				Assert.Equal(1f, pet.Mover.navMaxSpeed);
 
-					DenShopWorld.AdoptAPetAndPlaceItInTheDen();
-					DenManager den = SingletonManagerBase<DenManager>.instance;
-					Actor_Pet pet = null;
-					Assert.True(DenShopWorld.Wait(() => (pet = Object.FindObjectOfType<Actor_Pet>()) != null, 300));
-					// Started, the pet sits (Sit_Idle): frames go by and nothing drives its mover.
-					Player.Run(5);
-					pet.Mover.navMaxSpeed = 1f;
-					pet.Mover.NavType = ActorMoverNavType.SmoothFollowTarget;
-					Player.Run(5);
-					Assert.Equal(1f, pet.Mover.navMaxSpeed);
-
-					// Customizing the den stops its play: the pet moves on to following or wandering,
-					// whose Enter readies its mover for path finding.
-					den.CustomizeDen(true);
-					Player.Run(2);
-					Assert.Equal(9f, pet.Mover.navMaxSpeed);
-					Assert.Equal(ActorMoverNavType.StandardPathFind, pet.Mover.NavType);
-				}
-				finally
-				{
-					AssetBundle.assetResolver = null;
-				}
+				// Customizing the den (the HUD's button) stops its play: the pet moves on to following or
+				// wandering, whose Enter readies its mover for path finding.
+				UI_HUD.instance.BtnClicked_Mode_Customize();
+				Assert.True(DenShopWorld.Wait(() => UI_DenCustomize.instance != null && UI_DenCustomize.instance.IsOpen, 600));
+				Assert.Equal(9f, pet.Mover.navMaxSpeed);
+				Assert.Equal(ActorMoverNavType.StandardPathFind, pet.Mover.NavType);
 			}
 		}
 	}
