@@ -163,11 +163,9 @@ namespace GameStart
 				Actor_Pet pet = prefab.AddComponent<Actor_Pet>();
 				if (name == "pet_network" || name == "pet_local")
 				{
+					// The player's own pet and another player's follow their owner; a den item's pet
+					// (Pet_Network, no owner) wanders about its item.
 					pet.stateMachine = prefab.AddComponent<Actor_Pet_StateMachine>();
-				}
-				if (name == "pet_local")
-				{
-					// The player's own pet follows its owner.
 					pet.stateMachine._aiMode = Actor_Pet_StateMachine.PetAIMode.FollowOwnerOrWander;
 				}
 				else if (name == "pet_ui")

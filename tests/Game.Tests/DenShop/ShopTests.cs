@@ -14,19 +14,21 @@ namespace Game.Tests.DenShop
         public void Dispose() { _world.Dispose(); }
 
         [Fact]
-        public void BuyClothingWithGemsThenTheBalanceDrops()
+        public void BuyClothingAtTheHubsClothingStoreThenTheBalanceDrops()
         {
-            // The shipped hat: 10 gems.
-            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID("24201");
             int gems = UserInfo.Me.Gems;
-            ClothingBuyMessage bought = null;
-            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => bought = m);
+            // The hub's clothing store (StoreChartData 18101) through its entrance: it shows its name.
+            GameObject.Find("Store_Clothing/EnterClothingStore").GetComponentInChildren<UI_Btn_EnterStore>().BtnClicked();
+            UI_ShopItem item = null;
+            Assert.True(DenShopWorld.Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen && (item = UnityEngine.Object.FindObjectOfType<UI_ShopItem>()) != null, 600));
+            Assert.Equal("Clothing Store", UI_Shop.instance.labelStoreName.text);
+            item.BtnClicked_Item();
+            Assert.True(DenShopWorld.Wait(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
+            UI_Popup_StoreItem.instance.BtnClicked_Buy();
 
-            StoreManager.PurchaseItem(hat, "1", 0);
-
-            Assert.True(DenShopWorld.Wait(() => bought != null));
-            Assert.True(bought.Success);
-            Assert.Equal(gems - 10, bought.CurrencyBalance);
+            // The shipped hat, the store's first item: 10 gems.
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.avatarAccessories.Count == 1));
+            Assert.Equal("24201", UserInfo.Me.avatarAccessories[0].def.defID);
             Assert.Equal(gems - 10, UserInfo.Me.Gems);
         }
 

@@ -68,10 +68,11 @@ namespace Game.Tests.Outside
 
 		/// <summary>
 		/// A pet placed in my den (its den item creates the pet actor from its prefab and starts its
-		/// state machine) sits; when the den is customized the program moves it on to wandering.
+		/// state machine) has no owner to follow, so it wanders about its item; when the den is
+		/// customized the program stops its play and starts it wandering again.
 		/// </summary>
 		[Fact]
-		public void DenPetSitsThenWandersWhenTheDenIsCustomized()
+		public void DenPetWandersAndStartsAgainWhenTheDenIsCustomized()
 		{
 			using (new DenShopWorld())
 			{
@@ -80,8 +81,10 @@ namespace Game.Tests.Outside
 				Actor_Pet pet = null;
 				// The den item's pet (not the one that follows the avatar).
 				Assert.True(DenShopWorld.Wait(() => (pet = Object.FindObjectsOfType<Actor_Pet>().FirstOrDefault(p => p.GetComponentInParent<DenItem>() != null)) != null, 300));
-				// Started, the pet sits (Sit_Idle): frames go by and nothing drives its mover.
-				Player.Run(5);
+				// Started with no owner, it wanders: its mover finds paths.
+				Assert.True(DenShopWorld.Wait(() => pet.Mover.NavType == ActorMoverNavType.StandardPathFind && pet.Mover.navMaxSpeed == 9f));
+				Assert.Null(pet.OwnerActor);
+				// Frames go by and nothing else sets its mover.
 				pet.Mover.navMaxSpeed = 1f;
 				pet.Mover.NavType = ActorMoverNavType.SmoothFollowTarget;
 				Player.Run(5);
