@@ -38,6 +38,7 @@ namespace GameStart
 			AddWorldLayouts(layouts);
 			AddSocialLayouts(layouts);
 			AddDenShopLayouts(layouts);
+			AddDenShopBundleLayouts(layouts);
 			AddScreenLayouts(layouts);
 			AddMiniGameLayouts(layouts);
 			AddMiniGameLayoutsMatch3Pushy(layouts);
@@ -49,6 +50,7 @@ namespace GameStart
 		static partial void AddWorldLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddSocialLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddDenShopLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddDenShopBundleLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddScreenLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddMiniGameLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddMiniGameLayoutsMatch3Pushy(Dictionary<string, Func<string, GameObject>> ioLayouts);

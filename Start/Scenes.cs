@@ -249,6 +249,7 @@ namespace GameStart
 			AddMiniGameScenesPopNTrivia(scenes);
 			AddWorldScenes(scenes);
 			AddDenShopScenes(scenes);
+			AddDenShopBundleScenes(scenes);
 			AddSocialScenes(scenes);
 			AddScreenScenes(scenes);
 			return scenes;
@@ -266,6 +267,7 @@ namespace GameStart
 		static partial void AddMiniGameScenesPopNTrivia(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddWorldScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddDenShopScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
+		static partial void AddDenShopBundleScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddSocialScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
 		static partial void AddScreenScenes(Dictionary<string, Action<GameObject, Component>> ioScenes);
 

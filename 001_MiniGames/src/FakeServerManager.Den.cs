@@ -81,9 +81,10 @@ public partial class FakeServerManager
 
 	/// <summary>
 	/// After the login: the account's clothing (ii), den items (dil), den music (dml), den rooms
-	/// (drl), hotspot items (dol), pet clothing (ipi) and pets (pl) from the save, as the server sends them.
+	/// (drl), hotspot items (dol), pet clothing (ipi) and pets (pl) from the save, as the server sends them;
+	/// without the pets' part when inWithPets is false (after a bundle buy).
 	/// </summary>
-	private void PushInventory()
+	private void PushInventory(bool inWithPets = true)
 	{
 		System.Collections.Generic.List<string> clothing = new System.Collections.Generic.List<string> { "ii", FROM_SERVER, "0" };
 		System.Collections.Generic.List<string> denItems = new System.Collections.Generic.List<string> { "dil", FROM_SERVER, "0" };
@@ -137,6 +138,10 @@ public partial class FakeServerManager
 		Reply(music.ToArray());
 		Reply(rooms.ToArray());
 		Reply(hotspotItems.ToArray());
+		if (!inWithPets)
+		{
+			return;
+		}
 		System.Collections.Generic.List<string> pets = new System.Collections.Generic.List<string> { "pl", FROM_SERVER, (string)Save["userName"], List("pets").Count.ToString() };
 		for (int k = 0; k < List("pets").Count; k++)
 		{

@@ -920,6 +920,10 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			Balance(def.resultCurrencyType).ToString(), ((int)def.resultCurrencyType).ToString());
 	}
 
+	/// <summary>
+	/// "$bb" bundle def id: pays the bundle's cost, gives its gems and items (clothing, den
+	/// items, den music, den rooms), sends the holdings again, then the new balance.
+	/// </summary>
 	private void HandleBundleBuy(string[] inParams)
 	{
 		BundlePackDef def = ChartDataObject<BundlePackDef, BundlePackChartData>.GetDefWithDefID(Param(inParams, 0), true);
@@ -928,7 +932,23 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			Reply("$bb", FROM_SERVER, "0");
 			return;
 		}
+		Save["gems"] = (int)Save["gems"] + Math.Max(0, def.gems);
+		string[] kinds = { "clothing", "denItem", "denAudio", "denRoom" };
+		List<string>[] contents = { def.avatarAccessories, def.denAccessories, def.denAudio, def.dens };
+		for (int k = 0; k < kinds.Length; k++)
+		{
+			foreach (string defId in contents[k])
+			{
+				JsonData item = new JsonData();
+				item["invId"] = NextInvId();
+				item["kind"] = kinds[k];
+				item["defId"] = defId;
+				item["color"] = "0";
+				List("items").Add(item);
+			}
+		}
 		Store();
+		PushInventory(false);
 		Reply("$bb", FROM_SERVER, "1", Balance(def.CurrencyType).ToString(), ((int)def.CurrencyType).ToString());
 	}
 

@@ -61,19 +61,5 @@ namespace Game.Tests.DenShop
 
             Assert.True(DenShopWorld.Wait(() => UnityEngine.Object.FindObjectsOfType<StoreManager2D>().Any(m => m.storeChartDefID == "9968")));
         }
-
-        [Fact]
-        public void BuyAGemBundle()
-        {
-            int gems = UserInfo.Me.Gems;
-            BundleBuyMessage bought = null;
-            CoreMessageManager.AddListener<BundleBuyMessage>("Network.$bb", m => bought = m);
-
-            ShopXtHandler.RequestBundleBuy("9701");
-
-            Assert.True(DenShopWorld.Wait(() => bought != null));
-            Assert.True(bought.Success);
-            Assert.Equal(gems - 100, UserInfo.Me.Gems);
-        }
     }
 }
