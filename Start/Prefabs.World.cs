@@ -5,8 +5,8 @@ using UnityEngine;
 namespace GameStart
 {
 	/// <summary>
-	/// The world's window layouts: the 3D world map (a place for each top-level level of the level
-	/// chart), the journey book (a page for each region of its chart, holding that region's items)
+	/// The world's window layouts: the 3D world map (a land, and a place for each top-level level of
+	/// the level chart), the journey book (a page for each region of its chart, holding that region's items)
 	/// and its item fact popup (two photo slides), the photo album (its page lays out its photos in a grid).
 	/// </summary>
 	public static partial class Prefabs
@@ -27,8 +27,8 @@ namespace GameStart
 		}
 
 		/// <summary>
-		/// The world map: its view of all lands, and a place (held to travel there) for each top-level
-		/// level; its place button shows its building icon in an icon group.
+		/// The world map: its view of all lands, its land (pressed to zoom in), and a place of that land
+		/// (held to travel there) for each top-level level; its place button shows its building icon in an icon group.
 		/// </summary>
 		private static GameObject NewWorldMap(string inName)
 		{
@@ -36,6 +36,11 @@ namespace GameStart
 			GameObject map = NewPrefab(inName);
 			map.SetActive(false);
 			Transform view = Scenes.NewChild<Transform>(map, "View");
+			// Its land, named after the lobby level: pressed, the map zooms to it and its places take presses.
+			UI_Btn_Map3D_Location land = Scenes.NewChild<UI_Btn_Map3D_Location>(view.gameObject, "Jamaa");
+			land.type = UI_Window_Map3D.EButtonType.LAND;
+			land.land = UI_Window_Map3D.ELands.JAMAA;
+			land.levelID = "1446";
 			foreach (LevelDef level in ChartDataObject<LevelDef, LevelChartData>.instance.defList)
 			{
 				if (level.isTopLevel)
@@ -47,12 +52,21 @@ namespace GameStart
 			}
 			UI_Window_Map3D window = map.AddComponent<UI_Window_Map3D>();
 			WindowClassMap.AddBlankParts(window);
+			// Its land buttons are the ones it spawns for its lands, none blank.
+			foreach (System.Reflection.FieldInfo landButton in typeof(UI_Window_Map3D.LandButtons).GetFields())
+			{
+				UnityEngine.Object.DestroyImmediate(((Component)landButton.GetValue(window.landButtons)).gameObject);
+			}
+			window.landButtons = new UI_Window_Map3D.LandButtons();
 			UI_Btn_Map3D button = NewPrefab("UI_Btn_Map3D").AddComponent<UI_Btn_Map3D>();
 			button.transIcon = Scenes.NewChild<UIWidget>(button.gameObject, "Icon").transform;
 			button.textureBuildingType = Scenes.NewChild<UITexture>(button.transIcon.gameObject, "Texture");
 			WindowClassMap.AddBlankParts(button);
 			window.buildings.buttonPrefab = button;
-			window.locations.Start = window.locations.All = window.locations.Jamaa = view;
+			window.locations.Start = window.locations.All = view;
+			// The camera's viewpoint on its land, nearer than the view of all lands.
+			window.locations.Jamaa = Scenes.NewChild<Transform>(map, "JamaaView");
+			window.locations.Jamaa.localPosition = new Vector3(0f, -10f, 10f);
 			return map;
 		}
 

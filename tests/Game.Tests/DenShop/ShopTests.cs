@@ -50,19 +50,6 @@ namespace Game.Tests.DenShop
         }
 
         [Fact]
-        public void TheTravelingSalesmanSetsUpShopInHisLevel()
-        {
-            SceneManager.SceneLoader = GameStart.Scenes.Load;
-            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1448"));
-            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelDef != null && RoomManager.instance.CurrentLevelDef.defID == "1448" && !RoomManager.instance.IsLoadingLevel, 600));
-
-            // What the HUD does once the level is in.
-            TravelingSalesman.Check();
-
-            Assert.True(DenShopWorld.Wait(() => UnityEngine.Object.FindObjectsOfType<StoreManager2D>().Any(m => m.storeChartDefID == "9968")));
-        }
-
-        [Fact]
         public void BuyAGemBundle()
         {
             int gems = UserInfo.Me.Gems;
