@@ -36,11 +36,12 @@ namespace GameStart
 			GameObject map = NewPrefab(inName);
 			map.SetActive(false);
 			Transform view = Scenes.NewChild<Transform>(map, "View");
-			// Its land, named after the lobby level: pressed, the map zooms to it and its places take presses.
+			// Its land (a mesh), named after the lobby level: pressed, the map zooms to it and its places take presses.
 			UI_Btn_Map3D_Location land = Scenes.NewChild<UI_Btn_Map3D_Location>(view.gameObject, "Jamaa");
 			land.type = UI_Window_Map3D.EButtonType.LAND;
 			land.land = UI_Window_Map3D.ELands.JAMAA;
 			land.levelID = "1446";
+			land.gameObject.AddComponent<MeshRenderer>();
 			foreach (LevelDef level in ChartDataObject<LevelDef, LevelChartData>.instance.defList)
 			{
 				if (level.isTopLevel)
@@ -48,6 +49,8 @@ namespace GameStart
 					UI_Btn_Map3D_Location place = Scenes.NewChild<UI_Btn_Map3D_Location>(view.gameObject, "Place" + level.defID);
 					place.land = UI_Window_Map3D.ELands.JAMAA;
 					place.levelID = level.defID;
+					// Its building's mesh, tinted while held (blank art).
+					place.gameObject.AddComponent<MeshRenderer>();
 				}
 			}
 			UI_Window_Map3D window = map.AddComponent<UI_Window_Map3D>();

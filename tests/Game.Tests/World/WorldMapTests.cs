@@ -62,7 +62,12 @@ namespace Game.Tests.World
             Assert.True(place.newCollider.enabled);
             Assert.Equal(UI_Window_Map3D.instance.locations.Jamaa.position, UI_Window_Map3D.instance.tweenCam.position);
 
-            // Pressing and holding the place for its 1.75 s travels to its level.
+            // Let go before its 1.75 s, the place stays; pressed and held for them, it travels to its level.
+            place.ToggleGoIndicatorOn();
+            Player.RunSeconds(1f);
+            place.ToggleGoIndicatorOff();
+            Player.RunSeconds(1f);
+            Assert.True(UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen);
             place.ToggleGoIndicatorOn();
             Player.RunSeconds(1f);
             Assert.True(UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen);
