@@ -82,12 +82,18 @@ namespace Game.Tests.DenShop
         /// <summary>The hub's furniture store through its entrance button, its first item, the item popup's Buy: the chair reaches the inventory.</summary>
         public static void BuyTheChairAtTheHubsFurnitureStore()
         {
-            GameObject.Find("Store_Furniture/EnterStore").GetComponentInChildren<UI_Btn_EnterStore>().BtnClicked();
+            BuyTheFirstItemAt("Store_Furniture/EnterStore", () => UserInfo.Me.User.denAccessories.Count == 1);
+        }
+
+        /// <summary>A hub store through its entrance (the object's path), its first item, the item popup's Buy, until bought.</summary>
+        public static void BuyTheFirstItemAt(string inEntrance, Func<bool> inBought)
+        {
+            GameObject.Find(inEntrance).GetComponentInChildren<UI_Btn_EnterStore>().BtnClicked();
             Assert.True(Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen && UnityEngine.Object.FindObjectOfType<UI_ShopItem>() != null, 600));
             UnityEngine.Object.FindObjectOfType<UI_ShopItem>().BtnClicked_Item();
             Assert.True(Wait(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
             UI_Popup_StoreItem.instance.BtnClicked_Buy();
-            Assert.True(Wait(() => UserInfo.Me.User.denAccessories.Count == 1));
+            Assert.True(Wait(inBought));
         }
 
         /// <summary>My den (the HUD's button), the home editor, the bought chair from its furniture list: the chair being placed.</summary>

@@ -1,4 +1,5 @@
 using System;
+using Game.Tests.Screens;
 using UnityEngine;
 using Xunit;
 
@@ -14,22 +15,27 @@ namespace Game.Tests.DenShop
         [Fact]
         public void RecycleClothingGivesItsValueBackAndEmptiesTheSlot()
         {
-            // The shipped hat: recycled for 2 gems.
-            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID("24201");
-            ClothingBuyMessage bought = null;
-            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => bought = m);
-            StoreManager.PurchaseItem(hat, "1", 0);
-            Assert.True(DenShopWorld.Wait(() => bought != null && bought.Success));
-            DenShopWorld.Relogin();
-            Assert.Contains(UserInfo.Me.avatarAccessories, i => i.invId == bought.InventoryID);
+            // The hat, the hub's clothing store's first item: recycled for 2 gems.
+            DenShopWorld.CloseTheLoginWindows();
+            DenShopWorld.BuyTheFirstItemAt("Store_Clothing/EnterClothingStore", () => UserInfo.Me.avatarAccessories.Count == 1);
+            UI_Popup_StoreItem.instance.Close();
+            UI_Shop.instance.Close();
             int gems = UserInfo.Me.Gems;
 
-            ClothingRecycleMessage recycled = null;
-            CoreMessageManager.AddListener<ClothingRecycleMessage>("Network.ir", m => recycled = m);
-            ClothingXtHandler.RecycleItem(bought.InventoryID);
+            // The customiser's clothing menu, its recycle button (a batch), the hat, recycle, confirm.
+            UI_HUD.instance.BtnClicked_CustomizeAvatar();
+            UI_AvatarCustomizer customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
+            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null, 600));
+            customizer.windowClothing.BtnCLicked_Clothing();
+            customizer.windowClothing.SetMenu();
+            customizer.windowClothing.BtnClicked_RecycleItem();
+            UI_Btn_RecycleItem listed = null;
+            Assert.True(DenShopWorld.Wait(() => UI_Window_RecycleItem.instance != null && (listed = UnityEngine.Object.FindObjectOfType<UI_Btn_RecycleItem>()) != null, 600));
+            listed.BtnClicked_Recycle();
+            UI_Window_RecycleItem.instance.BtnClicked_RecycleBatch();
+            UI_Window_RecycleItem.instance.BtnClicked_BatchRecycle_Confirm();
 
-            Assert.True(DenShopWorld.Wait(() => recycled != null));
-            Assert.DoesNotContain(UserInfo.Me.avatarAccessories, i => i.invId == bought.InventoryID);
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.avatarAccessories.Count == 0, 600));
             Assert.Equal(gems + 2, UserInfo.Me.Gems);
         }
 
