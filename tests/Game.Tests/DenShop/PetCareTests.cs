@@ -9,7 +9,8 @@ namespace Game.Tests.DenShop
     /// <summary>
     /// A pet after its adoption, from the start (offline): put in the den from the pets tab, chosen in
     /// the customiser's pet mode (it follows the avatar), renamed from its name there (the same name is
-    /// refused), and recycled from the pets tab's recycle window.
+    /// refused), and recycled from the pets tab's recycle window; dressed from the pet clothing store and
+    /// the clothing recycled from the pet clothing menu.
     /// </summary>
     public class PetCareTests : IDisposable
     {
@@ -129,6 +130,23 @@ namespace Game.Tests.DenShop
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.CurrentPetInfo == pet && Avatar_Local.instance.ActivePet != null, 600));
             Assert.Contains(pet.EquippedAccessories, c => c.def == bow);
             Assert.Contains(Avatar_Local.instance.ActivePet.info.EquippedAccessories, c => c.def == bow);
+
+            // Recycled from the pet clothing menu's recycle button (a batch): the bow's gems come back.
+            gems = UserInfo.Me.Gems;
+            UI_HUD.instance.BtnClicked_SwitchAvatar();
+            customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
+            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null && customizer.windowClothing.menuAvatarSwitch.IsOpen, 600));
+            customizer.BtnClicked_Mode_Pet();
+            customizer.windowClothing.BtnCLicked_Clothing();
+            customizer.windowClothing.SetMenu();
+            customizer.windowClothing.BtnClicked_RecycleItem();
+            UI_Btn_RecycleItem listed = null;
+            Assert.True(DenShopWorld.Wait(() => UI_Window_RecycleItem.instance != null && (listed = UnityEngine.Object.FindObjectOfType<UI_Btn_RecycleItem>()) != null, 600));
+            listed.BtnClicked_Recycle();
+            UI_Window_RecycleItem.instance.BtnClicked_RecycleBatch();
+            UI_Window_RecycleItem.instance.BtnClicked_BatchRecycle_Confirm();
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.petClothing.Count == 0, 600));
+            Assert.Equal(gems + bow.RecycleValue, UserInfo.Me.Gems);
         }
     }
 }
