@@ -35,7 +35,7 @@ namespace GameStart
 	///   key KEYCODE | mouse X Y [down|up] | axis NAME VALUE     feeds the input (mouse OBJECT [down|up]:
 	///                                   at an active object by name, as the main camera, else the
 	///                                   player camera, sees it)
-	///   tap X Y                         the mouse pressed at a screen point for two frames, then released
+	///   tap X Y|OBJECT                  the mouse pressed at a screen point (or an active object) for two frames, then released
 	///   touch X Y [began|moved|ended]   one finger's touch in that phase; without one, a tap (the
 	///                                   touch begins at the screen point for one frame); touch OBJECT:
 	///                                   a tap at an active object by name, as the main camera (else the player camera) sees it
@@ -223,12 +223,16 @@ namespace GameStart
 					break;
 				}
 				case "tap":
-					// The mouse pressed at a screen point for two frames, then released: a quick tap.
-					Input.SetMouse(new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f), 0, true);
+				{
+					// The mouse pressed at a screen point (or where the camera sees an active object) for two frames, then released: a quick tap.
+					Vector3 at = float.TryParse(Arg(1), out _) ? new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f) : (Camera.main ?? PlayerCamera.instance.CachedCamera).WorldToScreenPoint(Named(Arg(1)).transform.position);
+					at.z = 0f;
+					Input.SetMouse(at, 0, true);
 					Player.Step();
 					Player.Step();
-					Input.SetMouse(new Vector3(float.Parse(Arg(1)), float.Parse(Arg(2)), 0f), 0, false);
+					Input.SetMouse(at, 0, false);
 					break;
+				}
 				case "axis":
 					Input.SetAxis(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
 					break;

@@ -24,6 +24,7 @@ namespace GameStart
 			ioLayouts.Add("ui_window_journeybook", NewJourneyBook);
 			ioLayouts.Add("ui_window_journeybookfact", NewJourneyBookFact);
 			ioLayouts.Add("ui_window_photoalbum", NewPhotoAlbum);
+			ioLayouts.Add("ui_window_actions", NewActions);
 		}
 
 		/// <summary>

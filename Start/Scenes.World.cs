@@ -7,7 +7,8 @@ namespace GameStart
 	/// <summary>
 	/// The world's levels: the new player's tutorial (18713) with its guide, helpers, paths, chest
 	/// and exit gate; the e-book level (91190) with its book and cameras; the hub's facts sign, movie
-	/// screen, clothing store and book spot; the beach's journey-book item.
+	/// screen, clothing store and book spot; the beach's journey-book item; the world levels' ground
+	/// and the hub's interactives (Scenes.World.Interactives.cs).
 	/// </summary>
 	public static partial class Scenes
 	{
@@ -58,6 +59,7 @@ namespace GameStart
 					new JourneybookItemManager.JourneybookItemGroup { items = new List<JourneybookItem> { crab }, minDelay = 1f, maxDelay = 1f } };
 			};
 			ioScenes.Add("EBook_Wolf", (root, manager) => CreateEBook(root, "90191", "24401", "24402"));
+			AddWorldInteractives(ioScenes);
 		}
 
 		/// <summary>

@@ -1,144 +1,233 @@
-using FENSANOR.NGUI;
+using System;
+using System.Collections.Generic;
+using Game.Tests.Screens;
+using GameServerStandIn;
 using UnityEngine;
 using Xunit;
+using static GameStart.Scenes;
 
 namespace Game.Tests.World
 {
     /// <summary>
-    /// World interactives in the hub of WorldJobTests: a lamp switched by a touch through the
-    /// touch manager, a shop's trigger volume, a social zone where dancing starts an effect and
-    /// rewards the dancer, and a spawner that fills its volume on a timer.
+    /// The hub's interactives from the start (ScreenWorld.Boot, or BootOnline where the server hears
+    /// the move): the player taps the ground to walk there (or taps the thing itself), as on a phone.
     /// </summary>
-    public partial class WorldJobTests
+    public class InteractiveTests : IDisposable
     {
-        /// <summary>
-        /// A finger down and up at a screen point (the engine's touches): the touch manager reads them
-        /// once the UI's fall-through press (a press that hits no widget) tells it the world is touched.
-        /// </summary>
+        GameServer _server;
+
+        public void Dispose()
+        {
+            ScreenWorld.Leave();
+            if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
+            _server?.Dispose();
+        }
+
+        /// <summary>A quick press and release of the finger (the mouse's left button) at a screen point.</summary>
         internal static void Tap(Vector3 inScreenPos)
         {
-            Input.SetTouches(new Touch(0, inScreenPos, TouchPhase.Began));
-            Player.Run(1);
-            Input.SetTouches(new Touch(0, inScreenPos, TouchPhase.Ended));
-            Player.Run(1);
-            Input.SetTouches();
-            Player.Run(1);
+            inScreenPos.z = 0f;
+            Input.SetMouse(inScreenPos, 0, true);
+            Player.Run(2);
+            Input.SetMouse(inScreenPos, 0, false);
+            Player.Run(2);
+        }
+
+        /// <summary>A tap where the player's camera sees this world point.</summary>
+        internal static void TapAt(Vector3 inWorldPos)
+        {
+            Tap(PlayerCamera.instance.CachedCamera.WorldToScreenPoint(inWorldPos));
+        }
+
+        static Transform Avatar => Avatar_Local.instance.transform;
+
+        /// <summary>Offline in the hub (ScreenWorld.Boot).</summary>
+        static void Boot()
+        {
+            ScreenWorld.Boot();
+            Ready();
+        }
+
+        void BootOnline()
+        {
+            _server = ScreenWorld.BootOnline("walker");
+            Ready();
+        }
+
+        /// <summary>
+        /// The first login's windows open over the hub one after the other (each stops a walk): the
+        /// news journal, then the daily gifts. The player closes them.
+        /// </summary>
+        static void Ready()
+        {
+            foreach (string id in new[] { "UI_Window_JamaaJournal", "UI_Window_DailyGifts" })
+            {
+                FENSANOR.NGUI.AJPWWindow window = ScreenWorld.WaitOpen<FENSANOR.NGUI.AJPWWindow>(id);
+                window.Close();
+                Assert.True(Player.RunUntil(() => window == null || !window.IsOpen, 600));
+            }
+            Assert.True(Avatar_Local.instance.Mesh.finishedBuilding);
+        }
+
+        static bool Near(Vector3 inPosition, float inDistance = 0.1f)
+        {
+            Vector3 at = Avatar.position;
+            return new Vector2(at.x - inPosition.x, at.z - inPosition.z).magnitude < inDistance;
+        }
+
+        List<string[]> Sent(string inCmd)
+        {
+            return _server.Received.FindAll(r => r[1] == inCmd);
+        }
+
+        [Fact]
+        public void ATapOnTheGroundWalksThereAndATapOnTheSkyDoesNothing()
+        {
+            Boot();
+            Tap(new Vector3(960f, 1070f, 0f));
+            Player.Run(120);
+            Assert.Equal(Vector3.zero, Avatar.position);
+
+            Vector3 spot = new Vector3(-3f, 0f, 3f);
+            TapAt(spot);
+            Assert.True(Player.RunUntil(() => Near(spot), 1200), "at " + Avatar.position);
         }
 
         [Fact]
         public void TouchingALampSwitchesItsLightOnAndOff()
         {
-            EnterTheHub();
-            Camera camera = PlayerCamera.instance.CachedCamera;
-            // The test's own lamp (no level holds one), a world object that the UI camera passes by.
-            GameObject lamp = new GameObject("Lamp");
-            lamp.layer = GetLayer.InteractableCollision();
-            lamp.transform.position = camera.transform.position + camera.transform.forward * 6f;
-            lamp.AddComponent<BoxCollider>().size = Vector3.one;
-            GameObject light = new GameObject("Light");
-            light.transform.SetParent(lamp.transform, false);
-            light.SetActive(false);
-            lamp.AddComponent<InteractiveToggleLight>().lightObject = light;
-            lamp.AddComponent<Touchable>().UsesTouchLayerID = "34330";
-            Player.Run(2);
-
-            Vector3 screen = camera.WorldToScreenPoint(lamp.transform.position);
-            Tap(screen);
+            Boot();
+            GameObject light = GameObject.Find("Lamp").GetComponent<InteractiveToggleLight>().lightObject;
+            Assert.False(light.activeSelf);
+            TapAt(HubLamp);
             Assert.True(light.activeSelf);
-            Tap(screen);
+            TapAt(HubLamp);
             Assert.False(light.activeSelf);
         }
 
         [Fact]
-        public void AShopsTriggerShowsItsButtonWhileTheAvatarIsInside()
+        public void AShopsTriggerShowsItsSignWhileThePlayerIsInside()
         {
-            EnterTheHub();
-            GameObject button = new GameObject("EnterStore");
-            button.transform.localScale = Vector3.zero;
-            TweenScale show = button.AddComponent<TweenScale>();
-            show.from = Vector3.zero;
-            show.to = Vector3.one;
-            show.duration = 0.2f;
-            show.tweenGroup = 18;
-            show.enabled = false;
-            GameObject volume = Volume("ShopVolume", new Vector3(4f, 0f, 0f), new Vector3(4f, 2f, 4f));
-            volume.AddComponent<InteractiveShop>().buttonObject = button;
-            Player.Run(2);
-            Transform avatar = Avatar_Local.instance.transform;
+            Boot();
+            Transform sign = GameObject.Find("ShopSign").transform;
+            TapAt(HubShop);
+            Assert.True(Player.RunUntil(() => Near(HubShop), 1200), "at " + Avatar.position);
+            Player.RunSeconds(0.5f);
+            Assert.Equal(Vector3.one, sign.localScale);
 
-            // The avatar walks in and stops inside, then walks on out of the far side.
-            Walk("Horizontal", 1f, () => avatar.position.x >= volume.transform.position.x - 1f);
+            // Out of its far side again.
+            Vector3 outside = HubShop + new Vector3(0f, 0f, -4f);
+            TapAt(outside);
+            Assert.True(Player.RunUntil(() => Near(outside), 1200), "at " + Avatar.position);
             Player.RunSeconds(0.5f);
-            Assert.Equal(Vector3.one, button.transform.localScale);
-            Walk("Horizontal", 1f, () => avatar.position.x >= volume.transform.position.x + 4f);
-            Player.RunSeconds(0.5f);
-            Assert.Equal(Vector3.zero, button.transform.localScale);
+            Assert.Equal(Vector3.zero, sign.localScale);
         }
 
         [Fact]
-        public void DancingInASocialZoneStartsItsEffectAndRewardsTheDancer()
+        public void DancingOnTheDanceFloorStartsItsEffectAndRewardsTheDancer()
         {
-            EnterTheHub();
-            AvatarActionChartData actions = ScriptableObject.CreateInstance<AvatarActionChartData>();
-            actions.LoadCSV("DefID,Name,AnimationName,ServerName\n990101,Dance,Dance,dance\n");
-            actions.SetInstance();
-            RewardChartData rewards = ScriptableObject.CreateInstance<RewardChartData>();
-            rewards.LoadCSV("DefID,Name,TriggerUserVarRef,TriggerType,TriggerValue\n990201,DanceParty,990301,3,4\n");
-            rewards.SetInstance();
-
-            GameObject zone = Volume("DanceFloor", new Vector3(4f, 0f, 0f), new Vector3(4f, 2f, 4f));
-            GameObject fireworks = new GameObject("Fireworks");
-            fireworks.SetActive(false);
-            InteractiveSocialTrigger trigger = zone.AddComponent<InteractiveSocialTrigger>();
-            trigger.socialActions = new[] { new InteractiveSocialTrigger.Socials { socialID = "990101" } };
-            trigger.startObjects.Add(fireworks.AddComponent<InteractiveSocialObject>());
-            InteractiveSocialCollider floor = zone.AddComponent<InteractiveSocialCollider>();
-            floor._socialTriggers.Add(trigger);
-            SocialTriggerReward reward = zone.AddComponent<SocialTriggerReward>();
-            reward.socialCollider = floor;
-            reward.socialTrigger = trigger;
-            reward.rewardDefID = "990201";
-            Player.Run(2);
-
-            Walk("Horizontal", 1f, () => Avatar_Local.instance.transform.position.x >= zone.transform.position.x - 1f);
-            Player.Run(5);
+            Boot();
+            GameObject fireworks = GameObject.Find("DanceFloor").transform.Find("Fireworks").gameObject;
+            TapAt(HubDanceFloor);
+            Assert.True(Player.RunUntil(() => Near(HubDanceFloor), 1200), "at " + Avatar.position);
+            Player.Run(30);
             Assert.False(fireworks.activeSelf);
-            Avatar_Local.instance.Action(AvatarActionChartData.GetDefWithDefID("990101"));
-            Assert.True(RunUntil(() => fireworks.activeSelf, 60));
-            Assert.Equal(4, UserInfo.Me.GetUserVar("990301"));
+            Assert.Equal(0, UserInfo.Me.GetUserVar("24702"));
+
+            // The HUD's actions menu, its dance button.
+            UI_HUD.instance.BtnClicked_Actions();
+            ScreenWorld.Click(ScreenWorld.WaitOpen<UI_Window_Actions>("UI_Window_Actions"), "Dance");
+            Assert.True(Player.RunUntil(() => fireworks.activeSelf, 120));
+            Assert.Equal(1, UserInfo.Me.GetUserVar("24702"));
         }
 
         [Fact]
-        public void ASpawnerFillsItsVolumeOnItsTimerAndReplacesTheOldest()
+        public void TheBallPitFillsOnItsTimerAndReplacesTheOldest()
         {
-            EnterTheHub();
-            Interactive ball = new GameObject("Ball").AddComponent<Interactive>();
-            GameObject volume = new GameObject("BallPit");
-            volume.transform.position = new Vector3(10f, 0f, 10f);
-            volume.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
-            InteractiveSpawner spawner = volume.AddComponent<InteractiveSpawner>();
-            spawner.prefab = ball;
-            spawner.maxSpawns = 4;
-            spawner.spawnSize = 2;
-            spawner.spawnTime = 1f;
-            spawner.spawnAllOnInit = false;
-            Player.Run(2);
-            Transform spawned = GameObject.Find("InteractiveParent").transform;
-            Assert.Equal(0, spawned.childCount);
+            Boot();
+            Transform balls = null;
+            Assert.True(Player.RunUntil(() => (balls = GameObject.Find("InteractiveParent")?.transform) != null && balls.childCount == 4, 600));
+            Func<string[]> names = () => Array.ConvertAll(balls.GetComponentsInChildren<Interactive>(), i => i.name);
+            string[] before = names();
 
-            // Each tick removes the oldest once more than a batch is out, then adds a batch up to the most.
-            Player.RunSeconds(1.25f);
-            Assert.Equal(2, spawned.childCount);
-            Player.RunSeconds(1f);
-            Assert.Equal(4, spawned.childCount);
-            Player.RunSeconds(1f);
-            Assert.Equal(new[] { "Interactive 1", "Interactive 2", "Interactive 3", "Interactive 4" },
-                System.Array.ConvertAll(spawned.GetComponentsInChildren<Interactive>(), i => i.name));
-            Bounds box = new Bounds(volume.transform.position, new Vector3(4f, 1f, 4f));
-            foreach (Transform t in spawned)
+            // Each tick removes the oldest once more than a batch is out, then adds up to the most.
+            string[] after = null;
+            Assert.True(Player.RunUntil(() => (after = names())[0] != before[0], 120));
+            Assert.Equal(4, after.Length);
+            Assert.Equal(before[1..], after[..3]);
+            Assert.DoesNotContain(after[3], before);
+            Bounds pit = new Bounds(HubBallPit, new Vector3(4f, 1f, 4f));
+            foreach (Transform ball in balls)
             {
-                Assert.True(box.Contains(t.position), t.name + " at " + t.position);
+                Assert.True(pit.Contains(ball.position), ball.name + " at " + ball.position);
             }
+        }
+
+        [Fact]
+        public void ATrampolineBouncesThePlayerWhoWalksOntoIt()
+        {
+            Boot();
+            ActorMesh mesh = Avatar_Local.instance.Mesh;
+            Assert.Equal(0f, mesh.baseTransform.localPosition.y);
+            TapAt(HubTrampoline);
+            Assert.True(Player.RunUntil(() => mesh.baseTransform.localPosition.y > 1f, 1200));
+        }
+
+        [Fact]
+        public void ASlideSendsItsNodeAndThePlayerRidesItToTheEnd()
+        {
+            BootOnline();
+            TapAt(HubSlide);
+            Assert.True(Network.ServerStandIn.RunUntil(() => Sent("au").Exists(r => r[2] == "4"), 15000));
+            Assert.Equal(new[] { "-18", "0", "30", "0", "Slide_A" }, Sent("au").Find(r => r[2] == "4")[7..]);
+            Assert.True(Network.ServerStandIn.RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.Slide));
+            Assert.True(Network.ServerStandIn.RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld));
+            Assert.NotEqual("attach", Avatar.parent?.name);
+            Assert.True(Near(HubSlideEnd, 3f), "landed at " + Avatar.position);
+            // The finished ride lets the player ride again.
+            Avatar_Local.instance.BeginSlide("Slide_A");
+            Assert.Equal(ActorMoverState.SlideTransition, Avatar_Local.instance.Mover.State);
+        }
+
+        [Fact]
+        public void ATeleporterPadSendsItsNodeAndPutsThePlayerAtItsTarget()
+        {
+            BootOnline();
+            TapAt(HubTeleporter);
+            Assert.True(Network.ServerStandIn.RunUntil(() => Sent("au").Exists(r => r[2] == "6"), 15000));
+            Assert.Equal(new[] { "16", "0", "34", "0", "Teleporter_A" }, Sent("au").Find(r => r[2] == "6")[7..]);
+            Assert.True(Network.ServerStandIn.RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld && Near(HubTeleporterTarget)));
+        }
+
+        [Fact]
+        public void WalkingIntoTheBeachGateTravelsToTheBeach()
+        {
+            Boot();
+            TapAt(HubBeachGate);
+            Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1448" && !CoreLoadingManager.IsLoading && Avatar_Local.instance != null, 3000));
+            Assert.NotNull(GameObject.Find("Beach"));
+        }
+
+        [Fact]
+        public void ASecretAreaStopsAnAvatarItDoesNotAllowAndShowsTheAvatarsThatMayPass()
+        {
+            Boot();
+            LevelGate gate = GameObject.Find("SecretGate_Carnival").GetComponent<LevelGate>();
+            UI_InteractiveButtonSecretArea button = gate.GetComponentInChildren<UI_InteractiveButtonSecretArea>();
+            Assert.True(gate.obstacleCollider.enabled);
+
+            // The wolf walks into it and stays in the hub; the gate's button shows.
+            TapAt(HubSecretGate);
+            Assert.True(Player.RunUntil(() => Near(HubSecretGate), 1200), "at " + Avatar.position);
+            Player.Run(30);
+            Assert.Equal("1446", RoomManager.instance.CurrentLevelID);
+            Assert.True(button.IsInDistance);
+
+            // Its button shows the avatars that may pass.
+            UICamera.Click(button.button);
+            UI_Popup_RequiredAvatar popup = ScreenWorld.WaitOpen<UI_Popup_RequiredAvatar>("UI_Popup_RequiredAvatar");
+            Assert.Equal(1, popup.gridAnimals.transform.childCount);
+            Assert.Equal("1446", RoomManager.instance.CurrentLevelID);
         }
     }
 }

@@ -13,18 +13,18 @@ namespace Game.Tests.World
     /// <summary>
     /// The world jobs through the program's own managers, offline (the fake server answers) or
     /// through the server stand-in: enter the hub level with the chosen avatar, buy, switch and
-    /// rename avatars, save a customised look, moves and teleporter pads sent as "au" nodes, travel
-    /// through a level gate, the new player's tutorial.
+    /// rename avatars, save a customised look, moves sent as "au" nodes, the new player's tutorial.
     /// The program starts as the start runs it (its scenes and bundle hook, GameStart.Scenes and
     /// GameStart.Prefabs); a level's spawn point is its root.
     /// </summary>
     public partial class WorldJobTests : IDisposable
     {
         readonly List<string> _scenes = new List<string>();
-        readonly GameServer _server;
+        GameServer _server;
         LoginStatus? _loginStatus;
 
-        public WorldJobTests()
+        /// <summary>The program as the start runs it, at its login menu, with the server stand-in.</summary>
+        void StartAtLogin()
         {
             _server = Network.ServerStandIn.StartClean();
 
@@ -47,7 +47,7 @@ namespace Game.Tests.World
             Input.SetAxis("Vertical", 0f);
             AssetBundle.assetResolver = null;
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
-            _server.Dispose();
+            _server?.Dispose();
         }
 
         bool RunUntil(Func<bool> inCondition, int inFrames = 600)
@@ -58,6 +58,7 @@ namespace Game.Tests.World
 
         void EnterTheHub()
         {
+            StartAtLogin();
             NetworkManager.LoginToFakeServer();
             Network.ServerStandIn.RunUntil(() => _loginStatus == LoginStatus.Success, 3000);
             Assert.Equal(LoginStatus.Success, _loginStatus);
@@ -67,15 +68,10 @@ namespace Game.Tests.World
             Assert.True(Avatar_Local.instance != null);
         }
 
-        /// <summary>Through the server stand-in: log in, join the hub's room and load it.</summary>
+        /// <summary>The program as the start runs it with --online (ScreenWorld.BootOnline), in the hub.</summary>
         void EnterTheHubOnline(string inName = "walker")
         {
-            if (_server.GetAccount(inName) == null) NewAccount(inName);
-            NetworkManager.Login(inName, "secret");
-            Assert.True(Network.ServerStandIn.RunUntil(() => _loginStatus == LoginStatus.Success));
-            Assert.True(Network.ServerStandIn.RunUntil(() => UserInfo.Me.AvatarList.Count > 0));
-            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-            Assert.True(Network.ServerStandIn.RunUntil(() => Avatar_Local.instance != null && !CoreLoadingManager.IsLoading));
+            _server = Screens.ScreenWorld.BootOnline(inName);
         }
 
         /// <summary>An account with one wolf avatar on the server stand-in.</summary>
@@ -127,9 +123,9 @@ namespace Game.Tests.World
         [Fact]
         public void AnAvatarBoughtOnlineIsRefusedWhenShortThenPaidAndNamedFromItsParts()
         {
-            Account buyer = NewAccount("buyer");
-            buyer.Gems = 10;
             EnterTheHubOnline("buyer");
+            Account buyer = _server.GetAccount("buyer");
+            buyer.Gems = 10;
             AvatarBuyMessage bought = null;
             CoreMessageManager.AddListener<AvatarBuyMessage>("Network.aa", m => bought = m);
             // A tiger costs 50 gems.
@@ -181,33 +177,6 @@ namespace Game.Tests.World
             Assert.Equal(new[] { "walker", "au", "1", "5", "0", "6", "90" }, Sent("au")[1]);
         }
 
-        [Fact]
-        public void ATeleporterPadSendsItsNodeAndPutsTheAvatarAtItsTarget()
-        {
-            EnterTheHubOnline();
-            GameObject pad = Volume("Teleporter_A", new Vector3(2f, 0f, 0f), Vector3.one);
-            InteractiveTeleporter teleporter = pad.AddComponent<InteractiveTeleporter>();
-            teleporter.targetPosition = new GameObject("Target").transform;
-            teleporter.targetPosition.position = new Vector3(20f, 0f, 20f);
-            Player.Run(2);
-            Walk("Horizontal", 1f, () => Sent("au").Exists(r => r[2] == "6"));
-            string[] node = Sent("au").Find(r => r[2] == "6");
-            Assert.Equal(new[] { "20", "0", "20", "0", "Teleporter_A" }, node[7..]);
-            Assert.True(RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld && Vector3.Distance(Avatar_Local.instance.transform.position, new Vector3(20f, 0f, 20f)) < 0.1f, 300));
-        }
-
-        [Fact]
-        public void WalkingIntoALevelGateTravelsToItsLevel()
-        {
-            EnterTheHub();
-            LevelGate gate = Volume("Gate", new Vector3(2f, 0f, 0f), Vector3.one).AddComponent<LevelGate>();
-            gate.toLevelID = "1470";
-            Player.Run(2);
-            Walk("Horizontal", 1f, () => RoomManager.instance.CurrentLevelID == "1470");
-            Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "1470" && !CoreLoadingManager.IsLoading));
-            Assert.Contains("Login", _scenes);
-        }
-
         /// <summary>
         /// A new player from the login menu (start new: an avatar, its name, a guest account) lands
         /// in the tutorial and plays it: close to the guide, the avatar button, the customiser's
@@ -217,6 +186,7 @@ namespace Game.Tests.World
         [Fact]
         public void ANewPlayerIsSentToTheTutorialAndLeavingItCompletesIt()
         {
+            StartAtLogin();
             UI_Window_Account_Login login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login);
             login.BtnClicked_FirstPlay_StartNew();
             UI_Window_AvatarCreate create = null;
@@ -254,7 +224,7 @@ namespace Game.Tests.World
             emote.Emote();
             Touchable chest = TutorialManager.instance.chest.GetComponent<Touchable>();
             Assert.True(Network.ServerStandIn.RunUntil(() => chest.enabled, 60000));
-            Tap(PlayerCamera.instance.CachedCamera.WorldToScreenPoint(chest.transform.position));
+            InteractiveTests.TapAt(chest.transform.position);
             UI_Popup_Gift gift = null;
             Assert.True(Network.ServerStandIn.RunUntil(() => (gift = AJPWWindowManager.GetWindow("UI_Popup_Gift") as UI_Popup_Gift) != null && gift.IsOpen, 20000));
             Player.RunSeconds(1f);
@@ -283,17 +253,6 @@ namespace Game.Tests.World
             bool reached = Network.ServerStandIn.RunUntil(inUntil, 15000);
             Input.SetAxis(inAxis, 0f);
             Assert.True(reached);
-        }
-
-        /// <summary>A trigger volume of the test's own (no level holds one) beside the avatar, inOffset away.</summary>
-        static GameObject Volume(string inName, Vector3 inOffset, Vector3 inSize)
-        {
-            GameObject volume = new GameObject(inName);
-            volume.transform.position = Avatar_Local.instance.transform.position + inOffset;
-            BoxCollider box = volume.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.size = inSize;
-            return volume;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Game.Tests.World
 {
     /// <summary>
     /// Travel from the start's hub (ScreenWorld.Boot): the HUD's 3D world map (the program's layout:
-    /// a place for each top-level level), a secret area's gate, a gate that opens the map.
+    /// a place for each top-level level), a gate that opens the map.
     /// </summary>
     public class WorldMapTests : IDisposable
     {
@@ -45,39 +45,6 @@ namespace Game.Tests.World
             Assert.Null(UI_Window_Map3D.instance);
             Assert.True(PlayerCamera.instance.CachedCamera.enabled);
             Assert.True(Camera3D.instance.cachedCamera.enabled);
-        }
-
-        [Fact]
-        public void ASecretAreaStopsAnAvatarItDoesNotAllowAndShowsTheAvatarsThatMayPass()
-        {
-            ScreenWorld.Boot();
-            // A secret area's gate for tigers in front of the wolf, with its solid obstacle and its button.
-            // (The test's own gate: no level holds one.)
-            GameObject gateObject = new GameObject("SecretGate");
-            gateObject.transform.position = Avatar_Local.instance.transform.position + new Vector3(2f, 0f, 0f);
-            gateObject.AddComponent<BoxCollider>().isTrigger = true;
-            LevelGate gate = gateObject.AddComponent<LevelGate>();
-            gate.type = LevelGateType.SecretAreaObstacle;
-            gate.toLevelID = Beach;
-            gate.secretAvatarIds = new List<string> { "3" };
-            gate.obstacleCollider = ScreenWorld.Child(gateObject, "Obstacle").AddComponent<BoxCollider>();
-            UI_InteractiveButtonSecretArea secretButton = ScreenWorld.Child(gateObject, "Button").AddComponent<UI_InteractiveButtonSecretArea>();
-            WindowClassMap.AddBlankParts(secretButton);
-            Player.Run(3);
-            Assert.True(gate.obstacleCollider.enabled);
-
-            // Walking in does not let the wolf through; its button shows next to the gate.
-            WorldJobTests.Walk("Horizontal", 1f, () => Avatar_Local.instance.transform.position.x >= gateObject.transform.position.x + 1f);
-            Player.Run(30);
-            Assert.Equal("1446", SingletonManagerBase<RoomManager>.instance.CurrentLevelID);
-            Assert.True(secretButton.IsInDistance);
-
-            // Its button shows the avatars that may pass.
-            secretButton.BtnClicked();
-            UI_Popup_RequiredAvatar popup = ScreenWorld.WaitOpen<UI_Popup_RequiredAvatar>("UI_Popup_RequiredAvatar");
-            Assert.NotNull(popup);
-            Assert.Equal(1, popup.gridAnimals.transform.childCount);
-            Assert.Equal("1446", SingletonManagerBase<RoomManager>.instance.CurrentLevelID);
         }
 
         [Fact]
