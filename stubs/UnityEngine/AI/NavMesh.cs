@@ -1,4 +1,5 @@
-// Stand-in for the game engine's navigation API (not the engine): there is no baked mesh; every point is on it, paths are straight
+// Stand-in for the game engine's navigation API (not the engine): there is no baked mesh; every point is on it (a sampled point
+// drops onto the solid collider below it), paths are straight
 // lines and agents walk straight toward their destination at their speed each frame.
 using System;
 
@@ -32,7 +33,11 @@ namespace UnityEngine.AI
         public static int GetAreaFromName(string areaName) => Array.IndexOf(areaNames, areaName);
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, hit = true };
+            // The walkable surface is what lies below: a point above a solid collider (within maxDistance) drops onto it.
+            Vector3 onSurface = sourcePosition;
+            if (Physics.Raycast(sourcePosition, Vector3.down, out RaycastHit below, maxDistance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+                onSurface = below.point;
+            hit = new NavMeshHit { position = onSurface, normal = Vector3.up, distance = sourcePosition.y - onSurface.y, hit = true };
             return true;
         }
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)

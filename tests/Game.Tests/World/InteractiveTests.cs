@@ -183,7 +183,8 @@ namespace Game.Tests.World
             Assert.True(Network.ServerStandIn.RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.Slide));
             Assert.True(Network.ServerStandIn.RunUntil(() => Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld));
             Assert.NotEqual("attach", Avatar.parent?.name);
-            Assert.True(Near(HubSlideEnd, 3f), "landed at " + Avatar.position);
+            // It lands beside the slide's end, on the ground.
+            Assert.True(Near(HubSlideEnd, 3f) && Avatar.position.y < 0.2f, "landed at " + Avatar.position);
             // The finished ride lets the player ride again.
             Avatar_Local.instance.BeginSlide("Slide_A");
             Assert.Equal(ActorMoverState.SlideTransition, Avatar_Local.instance.Mover.State);
