@@ -251,6 +251,7 @@ namespace GameStart
 			AddDenShopScenes(scenes);
 			AddSocialScenes(scenes);
 			AddScreenScenes(scenes);
+			AddWorldMapScenes(scenes);
 			return scenes;
 		}
 

@@ -8,7 +8,7 @@ namespace Game.Tests.World
 {
     /// <summary>
     /// Travel from the start's hub (ScreenWorld.Boot): the HUD's 3D world map (the program's layout:
-    /// a land, and a place of it for each top-level level), a secret area's gate, a gate that opens the map.
+    /// a place for each top-level level), a secret area's gate, a gate that opens the map.
     /// </summary>
     public class WorldMapTests : IDisposable
     {
@@ -108,19 +108,16 @@ namespace Game.Tests.World
         }
 
         [Fact]
-        public void AMapGateOpensTheWorldMapWithItsPlaces()
+        public void TheBeachsMapGateOpensTheWorldMapWithItsPlaces()
         {
             ScreenWorld.Boot();
-            // (The test's own gate: no level holds one.)
-            GameObject gateObject = new GameObject("MapGate");
-            gateObject.transform.position = Avatar_Local.instance.transform.position + new Vector3(2f, 0f, 0f);
-            gateObject.AddComponent<BoxCollider>().isTrigger = true;
-            LevelGate gate = gateObject.AddComponent<LevelGate>();
-            gate.type = LevelGateType.OpenMap;
+            TravelByMap(Beach);
+            // The beach's gate south of its spawn point.
             Player.Run(2);
-            WorldJobTests.Walk("Horizontal", 1f, () => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen);
+            WorldJobTests.Walk("Vertical", -1f, () => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen);
             Player.Run(2);
             Assert.Equal(3, UI_Window_Map3D.instance.buttons.allButtons.Count);
+            Assert.Equal(Beach, SingletonManagerBase<RoomManager>.instance.CurrentLevelID);
         }
     }
 }
