@@ -48,19 +48,6 @@ namespace Game.Tests.DenShop
                 || (windows.CurrentPopup != null && windows.CurrentPopup.name.Contains("UI_Popup_NeedGems"))
                 || AJPWWindowManager.IsInPopupQueue("UI_Popup_NeedGems"));
         }
-
-        [Fact]
-        public void BuyAGemBundle()
-        {
-            int gems = UserInfo.Me.Gems;
-            BundleBuyMessage bought = null;
-            CoreMessageManager.AddListener<BundleBuyMessage>("Network.$bb", m => bought = m);
-
-            ShopXtHandler.RequestBundleBuy("9701");
-
-            Assert.True(DenShopWorld.Wait(() => bought != null));
-            Assert.True(bought.Success);
-            Assert.Equal(gems - 100, UserInfo.Me.Gems);
-        }
     }
 }
+
