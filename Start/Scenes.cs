@@ -252,6 +252,7 @@ namespace GameStart
 			AddDenShopBundleScenes(scenes);
 			AddSocialScenes(scenes);
 			AddScreenScenes(scenes);
+			AddWorldMapScenes(scenes);
 			return scenes;
 		}
 

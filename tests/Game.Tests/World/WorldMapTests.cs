@@ -75,19 +75,16 @@ namespace Game.Tests.World
         }
 
         [Fact]
-        public void AMapGateOpensTheWorldMapWithItsPlaces()
+        public void TheBeachsMapGateOpensTheWorldMapWithItsPlaces()
         {
             ScreenWorld.Boot();
-            // (The test's own gate: no level holds one.)
-            GameObject gateObject = new GameObject("MapGate");
-            gateObject.transform.position = Avatar_Local.instance.transform.position + new Vector3(2f, 0f, 0f);
-            gateObject.AddComponent<BoxCollider>().isTrigger = true;
-            LevelGate gate = gateObject.AddComponent<LevelGate>();
-            gate.type = LevelGateType.OpenMap;
+            TravelByMap(Beach);
+            // The beach's gate south of its spawn point.
             Player.Run(2);
-            WorldJobTests.Walk("Horizontal", 1f, () => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen);
+            WorldJobTests.Walk("Vertical", -1f, () => UI_Window_Map3D.instance != null && UI_Window_Map3D.instance.IsOpen);
             Player.Run(2);
             Assert.Equal(3, UI_Window_Map3D.instance.buttons.allButtons.Count);
+            Assert.Equal(Beach, SingletonManagerBase<RoomManager>.instance.CurrentLevelID);
         }
     }
 }
