@@ -41,6 +41,7 @@ namespace GameStart
 			AddScreenLayouts(layouts);
 			AddMiniGameLayouts(layouts);
 			AddMiniGameLayoutsMatch3Pushy(layouts);
+			AddWheelLayouts(layouts);
 			return layouts;
 		}
 
@@ -52,6 +53,7 @@ namespace GameStart
 		static partial void AddScreenLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddMiniGameLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddMiniGameLayoutsMatch3Pushy(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddWheelLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 
 		public static UnityEngine.Object Resolve(AssetBundle inBundle, string inAssetName, Type inType)
 		{

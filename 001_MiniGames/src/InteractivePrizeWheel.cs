@@ -185,6 +185,7 @@ public class InteractivePrizeWheel : MonoBehaviour
 		wheel.transform.localEulerAngles = new Vector3 (0, 0, klinkerEpsilon);
 		initWheelZRot = wheel.transform.localRotation.z;
 
+		chestToWin = ChartDataObject<PrizeChestDef, PrizeChestChartData>.GetDefWithDefID(prizeDef.prizeChestRefArray[inPrizeInfo.chestIndex]);
 
 
 		foreach (KeyValuePair<Prize, float> entry in prizes)
@@ -368,6 +369,8 @@ public class InteractivePrizeWheel : MonoBehaviour
 	IEnumerator HandleSpinComplete(float duration = 1)
 	{
 		yield return new WaitForSeconds(duration);
+		// The wheel has shown the chest the server drew: the journey's "jp" (prize picked) pays it.
+		MinigameXtHandler.SendMessage(MiniGames.MiniGameBase.baseInstance.miniGameID, new string[] { "jp" });
 	}
 
 	private void Win() 

@@ -154,9 +154,17 @@ namespace Game.Tests.MiniGames
 			Assert.True(phantom != null || (int)Games3Scene.GetField(game, "_gameState") == 3);
 
 			// Each treasure walked onto was paid as the counter shows, and at the exit the journey's prize
-			// (PrizeChartData 5401: one chest, so picked at once without the wheel); the close button leaves.
-			int prize = (int)Games3Scene.GetField(game, "_gameState") == 3 ? PrizeChestChartData.GetDefWithDefID("45703").gems : 0;
-			Assert.Equal(int.Parse(game.uiManager.labelGems.text) + prize, GemsEarned());
+			// (PrizeChartData 5401: two chests, so the prize wheel, spun, pays one); the close button leaves.
+			int[] prizes = { 0 };
+			if ((int)Games3Scene.GetField(game, "_gameState") == 3)
+			{
+				prizes = PrizeChartData.GetDefWithDefID("5401").prizeChestRefArray.Select(c => PrizeChestChartData.GetDefWithDefID(c).gems).ToArray();
+				UI_Window_SpinWheel wheel = Screens.ScreenWorld.WaitOpen<UI_Window_SpinWheel>(UIWindowId.SpinWheel);
+				UICamera.Click(wheel.spinButton.gameObject);
+				Assert.True(Player.RunUntil(() => !wheel.prizeWheel.enabled, 600));
+				Player.RunSeconds(2f);
+			}
+			Assert.Contains(GemsEarned() - int.Parse(game.uiManager.labelGems.text), prizes);
 			game.uiManager.BtnClicked_Closed();
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446" && !LevelManager.IsLoading, 300));
 		}

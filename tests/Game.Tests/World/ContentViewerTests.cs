@@ -5,6 +5,7 @@ using FENSANOR.NGUI;
 using Game.Tests.Screens;
 using GameServerStandIn;
 using MiniGames;
+using MiniGames.JourneysMineSweeper;
 using UnityEngine;
 using Xunit;
 
@@ -15,7 +16,7 @@ namespace Game.Tests.World
     /// a book spot's button and the e-book shelf, the journey book (its tutorial and region pages, and
     /// an item found by photographing it), a facts button's window paging through its fact, a movie
     /// screen that the HUD gives a button playing its movie (the program's e-book level, hub sign and
-    /// screen, window layouts and chart rows), and the prize wheel that a mine-sweeper's exit opens.
+    /// screen, window layouts and chart rows).
     /// </summary>
     public class ContentViewerTests : IDisposable
     {
@@ -27,18 +28,6 @@ namespace Game.Tests.World
         public void Dispose()
         {
             ScreenWorld.Leave();
-        }
-
-        /// <summary>Chart rows a test's level would hold, added to the shipped chart.</summary>
-        static void AddRows<TDef, TChart>(string inCSV) where TDef : BaseDef, new() where TChart : ChartDataObject<TDef, TChart>
-        {
-            TChart rows = ScriptableObject.CreateInstance<TChart>();
-            rows.LoadCSV(inCSV);
-            foreach (TDef def in rows.defList)
-            {
-                ChartDataObject<TDef, TChart>.instance.defList.Add(def);
-                ChartDataObject<TDef, TChart>.instance.defIDDict[def.defID] = def;
-            }
         }
 
         [Fact]
@@ -176,59 +165,6 @@ namespace Game.Tests.World
             Assert.DoesNotContain(true, UI_Window_JamCam.picturesSaved);
         }
 
-        /// <summary>The prize wheel popup's prefab: the wheel's body, its clicker on a hinge, and the sector templates.</summary>
-        static GameObject SpinWheelPrefab()
-        {
-            GameObject root = new GameObject("UI_Window_SpinWheel");
-            root.SetActive(false);
-            UI_Window_SpinWheel window = root.AddComponent<UI_Window_SpinWheel>();
-            InteractivePrizeWheel wheel = ScreenWorld.Child(root, "PrizeWheel").AddComponent<InteractivePrizeWheel>();
-            wheel.wheel = ScreenWorld.Child(wheel.gameObject, "Wheel").AddComponent<Rigidbody>();
-            GameObject klinker = ScreenWorld.Child(wheel.gameObject, "Klinker");
-            klinker.AddComponent<Rigidbody>();
-            wheel.klinker = klinker.AddComponent<HingeJoint>();
-            wheel.prefabDivider = ScreenWorld.Child(root, "Divider");
-            wheel.prefabIcon = ScreenWorld.Child(root, "Sector");
-            foreach (string part in new[] { "ImagePosition", "Icon", "locator" })
-            {
-                ScreenWorld.Child(wheel.prefabIcon, part);
-            }
-            window.prizeWheel = wheel;
-            WindowClassMap.AddBlankParts(window);
-            root.SetActive(true);
-            return root;
-        }
-
-        [Fact]
-        public void ThePrizeWheelBuildsASectorForEachChestAndItsSpinStopsOnItsOwn()
-        {
-            AddRows<PrizeDef, PrizeChartData>("DefID,Name,PrizeChestRefArray\n990701,Wheel,\"45703,45704,45703,45704\"\n");
-            var resolver = AssetBundle.assetResolver;
-            AssetBundle.assetResolver = (bundle, name, type) => name == "UI_Window_SpinWheel" ? SpinWheelPrefab() : resolver(bundle, name, type);
-            // The mine-sweeper's exit: its server's "jf" names a prize of four chests, so the game opens the wheel.
-            GameObject root = new GameObject("MG_JourneysMineSweeper");
-            root.SetActive(false);
-            var game = root.AddComponent<global::MiniGames.JourneysMineSweeper.JourneysMineSweeperGameManager>();
-            game.input = root.AddComponent<global::MiniGames.JourneysMineSweeper.JourneysMineSweeperInputHandler>();
-            game.uiManager = root.AddComponent<global::MiniGames.JourneysMineSweeper.JourneysMineSweeper_UI_Manager>();
-            game.uiManager.labelGems = ScreenWorld.Child(root, "Gems").AddComponent<UILabel>();
-            root.SetActive(true);
-            Player.Run(2);
-            CoreMessageManager.SendMessageOld("Network.mm", "message", new[] { "mm", "-1", "jf", "1", "0", "990701", "0", "0", "" });
-            UI_Window_SpinWheel window = ScreenWorld.WaitOpen<UI_Window_SpinWheel>(UIWindowId.SpinWheel);
-            AssetBundle.assetResolver = resolver;
-            InteractivePrizeWheel wheel = window.prizeWheel;
-            Assert.Equal(4, wheel.wheel.GetComponentsInChildren<Transform>(true).Count(t => t.name.StartsWith("Divider")));
-            Assert.Equal(4, wheel.wheel.GetComponentsInChildren<Transform>(true).Count(t => t.name.StartsWith("Icon") && t.parent.name.StartsWith("Sector")));
-
-            window.BtnClicked_SpinPrizeWheel();
-            Assert.False(window.spinButton.isEnabled);
-            Player.RunSeconds(1f);
-            Assert.True(wheel.enabled);
-            Assert.True(Player.RunUntil(() => !wheel.enabled, 300));
-            Assert.True(wheel.wheel.freezeRotation);
-        }
-
         [Fact]
         public void AFactsButtonOpensItsFactAndTheArrowsPageThroughIt()
         {
@@ -273,25 +209,7 @@ namespace Game.Tests.World
     /// </summary>
     public class FeatureTutorialTests : IDisposable
     {
-        readonly GameServer _server;
-
-        public FeatureTutorialTests()
-        {
-            _server = Network.ServerStandIn.StartClean();
-            Account account = _server.CreateAccount("visitor", "secret");
-            account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = "1", Name = "visitor" });
-            AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
-            GameStart.Scenes.Register();
-            GameStart.Scenes.CreateMain();
-            UI_Window_Account_Login login = null;
-            Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000));
-            login.BtnClicked_FirstPlay_LogIn();
-            login.UserName = "visitor";
-            login.Password = "secret";
-            Player.Run(2);
-            login.BtnClicked_LogIn();
-            Assert.True(Network.ServerStandIn.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 15000));
-        }
+        readonly GameServer _server = ScreenWorld.BootOnline("visitor");
 
         public void Dispose()
         {
@@ -312,6 +230,81 @@ namespace Game.Tests.World
             Account visitor = _server.GetAccount("visitor");
             Assert.True(Network.ServerStandIn.RunUntil(() => visitor.UserVars.ContainsKey("20515") && (visitor.UserVars["20515"] & 1 << 13) != 0));
             Assert.True(UserInfo.Me.GetUserVarBit("20515", 13));
+        }
+    }
+
+    /// <summary>
+    /// The prize wheel that the journey's exit opens (its prize, PrizeChartData 5401, holds two
+    /// chests): launched from the hub and played on the screen until a walk reaches the exit.
+    /// </summary>
+    public class PrizeWheelTests : MiniGames.MiniGameTestBase
+    {
+        /// <summary>The mouse moved onto the journey's cell x, row y where its camera shows it, and a click there.</summary>
+        static void TapCell(JourneysMineSweeperGameManager inGame, int inX, int inY)
+        {
+            Vector3 at = inGame.gameCamera.WorldToScreenPoint(inGame._gameBoard.transform.TransformPoint(new Vector3(inX, 0f, -inY)));
+            at.z = 0f;
+            Input.SetMouse(at);
+            Player.Run(1);
+            Input.SetMouse(at, 0, true);
+            Player.Run(2);
+            Input.SetMouse(at, 0, false);
+        }
+
+        /// <summary>The board's objects of that name at cell x, row y (or anywhere, for a negative x).</summary>
+        static bool OnBoard(JourneysMineSweeperGameManager inGame, string inName, int inX = -1, int inY = 0)
+        {
+            return inGame._gameBoard.GetComponentsInChildren<Transform>().Any(t => t.name == inName
+                && (inX < 0 || Vector3.Distance(t.localPosition, new Vector3(inX, 0f, -inY)) < 0.01f));
+        }
+
+        [Fact]
+        public void TheJourneysExitOpensTheWheelWhoseSpinStopsOnTheChestTheServerDrewAndPaysIt()
+        {
+            // The player walks the exit's row from the open start area; a phantom on the way ends the
+            // walk, and the player closes the game and plays again.
+            JourneysMineSweeperGameManager game = null;
+            UI_Window_SpinWheel window = null;
+            for (int attempt = 0; window == null; attempt++)
+            {
+                Assert.True(attempt < 15, "no walk reached the exit");
+                game = FromStart<JourneysMineSweeperGameManager>("90119");
+                Assert.True(Player.RunUntil(() => game.CanTouchTap(), 120));
+                int row = -Mathf.RoundToInt(game._objExit.transform.localPosition.z);
+                for (int x = 2; x < 4 && game.CanTouchTap(); x++)
+                {
+                    TapCell(game, x, row);
+                    Assert.True(Player.RunUntil(() => (game.CanTouchTap() && OnBoard(game, "JourneyAvatar(Clone)", x, row)) || OnBoard(game, "Phantom"), 600));
+                }
+                if (game.CanTouchTap())
+                {
+                    TapCell(game, 4, row);
+                    window = ScreenWorld.WaitOpen<UI_Window_SpinWheel>(UIWindowId.SpinWheel);
+                }
+                if (window == null)
+                {
+                    Assert.True(OnBoard(game, "Phantom"));
+                    game.uiManager.BtnClicked_Closed();
+                    Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !LevelManager.IsLoading && !CoreLoadingManager.IsLoading, 600));
+                }
+            }
+
+            // A sector a chest of the prize; the spin button spins the wheel until it stops.
+            InteractivePrizeWheel wheel = window.prizeWheel;
+            Transform[] images = wheel.wheel.GetComponentsInChildren<Transform>().Where(t => t.name == "ImagePosition").ToArray();
+            Assert.Equal(2, images.Length);
+            UICamera.Click(window.spinButton.gameObject);
+            Assert.False(window.spinButton.isEnabled);
+            Assert.True(Player.RunUntil(() => !wheel.enabled, 600));
+            Assert.True(wheel.wheel.freezeRotation);
+
+            // The sector whose prize faces up is the chest the server drew: a second later it is
+            // picked and paid beside the treasures walked onto.
+            Transform up = images.OrderByDescending(t => t.position.y - wheel.wheel.transform.position.y).First();
+            string icon = up.parent.GetComponentsInChildren<Transform>().First(t => t.name.StartsWith("Icon")).name;
+            PrizeChestDef chest = PrizeChestChartData.GetDefWithDefID(PrizeChartData.GetDefWithDefID("5401").prizeChestRefArray[int.Parse(icon.Substring(4))]);
+            Player.RunSeconds(2f);
+            Assert.Equal(int.Parse(game.uiManager.labelGems.text) + chest.gems, GemsEarned());
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Game.Tests.Network;
 using GameServerStandIn;
 using Game.Tests.Screens;
@@ -64,17 +65,7 @@ namespace Game.Tests.World
     /// </summary>
     public class OnlineOutfitTests : IDisposable
     {
-        readonly GameServer _server = ServerStandIn.StartClean();
-
-        public OnlineOutfitTests()
-        {
-            Account account = _server.CreateAccount("dresser", "secret");
-            account.Avatars.Add(new Avatar { InvId = account.NextInvId++, DefId = "1", Name = "dresser" });
-            AssetBundle.assetResolver = GameStart.Prefabs.Resolve;
-            GameStart.Scenes.Register();
-            GameStart.Scenes.CreateMain();
-            Assert.True(Player.RunUntil(() => AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login) is UI_Window_Account_Login login && login.IsOpen, 3000));
-        }
+        readonly GameServer _server = ScreenWorld.BootOnline("dresser");
 
         public void Dispose()
         {
@@ -94,8 +85,6 @@ namespace Game.Tests.World
         [Fact]
         public void ClothingBoughtWornAndSavedInAnOutfitComesBackAtTheNextLogin()
         {
-            LogIn();
-
             AvatarAccessoryDef def = AvatarAccessoryChartData.GetDefWithDefID(OutfitTests.Hat);
             int hat = -1;
             CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => hat = m.InventoryID);
@@ -177,9 +166,12 @@ namespace Game.Tests.World
         public void TryingAShopItemOnShowsItOnACopyOfTheAvatarOnly()
         {
             AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID(OutfitTests.Hat);
-            StoreAccessory slot = new GameObject("slot").AddComponent<StoreAccessory>();
-            slot.External_SetupAccessory("1", hat, true);
-            slot.TouchTap(null);
+            // The hub's clothing store: its entrance, then its hat's tile.
+            GameObject.Find("Store_Clothing/EnterClothingStore").GetComponentInChildren<UI_Btn_EnterStore>().BtnClicked();
+            UI_ShopItem tile = null;
+            Assert.True(Player.RunUntil(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen
+                && (tile = UnityEngine.Object.FindObjectsOfType<UI_ShopItem>().FirstOrDefault(i => i.purchasableDef == hat)) != null, 600));
+            tile.BtnClicked_Item();
             Assert.True(Player.RunUntil(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
 
             UI_Popup_StoreItem.instance.BtnClicked_TryOn();
