@@ -27,7 +27,7 @@ namespace Game.Tests.DenShop
         static UI_Window_IAP_Details OpenBundle(string inName)
         {
             GameObject sign = GameObject.Find("FeaturedBundle");
-            WorldJobTests.Tap(PlayerCamera.instance.CachedCamera.WorldToScreenPoint(sign.transform.position));
+            InteractiveTests.TapAt(sign.transform.position);
             ScreenWorld.WaitOpen<UI_Window_Bundles>("UI_Window_Bundles");
             UI_Btn_Bundle[] buttons = null;
             Assert.True(DenShopWorld.Wait(() => (buttons = UnityEngine.Object.FindObjectsOfType<UI_Btn_Bundle>()).Length == 2));
