@@ -7,7 +7,7 @@ namespace GameStart
 	/// <summary>
 	/// The minigame framework's window layouts: the minigame rewards window, whose reward group
 	/// template (one a game's reward group of AchievementGroupChartData) shows four reward levels,
-	/// each with its prize button and its redeemed mark.
+	/// each with its prize button (it calls the group's BtnClicked_PrizeN) and its redeemed mark.
 	/// </summary>
 	public static partial class Prefabs
 	{
@@ -25,7 +25,9 @@ namespace GameStart
 				{
 					GameObject level = Scenes.NewChild<Transform>(group.gameObject, "RewardLevel" + i).gameObject;
 					group.rewardLevels.Add(level);
-					group.prizeButtons.Add(Scenes.NewChild<UIButton>(level, "BtnPrize" + i));
+					UIButton prize = Scenes.NewChild<UIButton>(level, "BtnPrize" + i);
+					prize.onClick.Add(new EventDelegate(group, "BtnClicked_Prize" + i));
+					group.prizeButtons.Add(prize);
 					group.redeemedIcons.Add(Scenes.NewChild<Transform>(level, "Redeemed" + i).gameObject);
 				}
 				WindowClassMap.AddBlankParts(group, 1);

@@ -38,7 +38,6 @@ namespace GameStart
 		/// </summary>
 		private static void FillMadLibs(GameObject inRoot, MadLibsGameManager inGame)
 		{
-			FillScene(inGame, inRoot);
 			for (int i = 0; i < 4; i++)
 			{
 				MadLibsWordSign sign = NewChild<MadLibsWordSign>(inRoot, "Sign" + i);
@@ -51,6 +50,8 @@ namespace GameStart
 				SetField(sign, "_wordLabel", NewChild<UILabel>(sign.gameObject, "Word"));
 				SetField(sign, "_geyser", geyser);
 			}
+			// The signs first, so they start listening before the round's server sends the first words.
+			FillScene(inGame, inRoot);
 		}
 
 		#endregion

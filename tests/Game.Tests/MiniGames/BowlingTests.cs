@@ -77,7 +77,7 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void OfflineServerAddsAStrikesNextTwoBallsAndASparesNextOneAndGivesTheLastFrameAThirdBallAfterASpare()
 		{
-			LoggedInInTown();
+			Boot();
 			List<string[]> said = new List<string[]>();
 			CoreMessageManager.AddListener("Network.mm", m => said.Add(m.GetParam<string[]>("message").Skip(2).ToArray()));
 

@@ -8,7 +8,6 @@ using MiniGames.HorseRacePVP;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using static Game.Tests.Network.ServerStandIn;
 
 namespace Game.Tests.MiniGames
 {
@@ -28,17 +27,15 @@ namespace Game.Tests.MiniGames
 			// The rider, logged in from the start, starts the race: the stand-in seats the rider in
 			// lane 0, the AI riders in the others.
 			int gems = _server.GetAccount("rider").Gems;
-			SharedUtils.LoadMiniGame("90116");
-			HorseRaceGameManager game = null;
-			Assert.True(RunUntil(() => (game = MiniGameBase.baseInstance as HorseRaceGameManager) != null, 30000));
-			Assert.True(RunUntil(() => game != null && game._gameState == HorseRaceGameManager.GameState.RACING, 30000));
+			HorseRaceGameManager game = FromStart<HorseRaceGameManager>("90116");
+			Assert.True(Wait(() => game._gameState == HorseRaceGameManager.GameState.RACING, 30000));
 
 			// The race is run to the line; the stand-in places the riders and the rider is paid
 			// the place's gems.
-			Assert.True(RunUntil(() => game._gameState == HorseRaceGameManager.GameState.RACE_RESULTS, 60000));
+			Assert.True(Wait(() => game._gameState == HorseRaceGameManager.GameState.RACE_RESULTS, 60000));
 			Assert.InRange(game._myPlayer._finishPlace, 1, 6);
 			int place = game._myPlayer._finishPlace;
-			Assert.True(RunUntil(() => _server.GetAccount("rider").Gems != gems));
+			Assert.True(Wait(() => _server.GetAccount("rider").Gems != gems));
 			Assert.Equal(Games2RoundTests.HORSE_RACE_PLACE_GEMS[place - 1], _server.GetAccount("rider").Gems - gems);
 		}
 

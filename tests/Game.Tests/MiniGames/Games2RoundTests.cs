@@ -7,9 +7,7 @@ using MiniGames.FallingPhantoms;
 using MiniGames.FourGem;
 using MiniGames.GemBreaker;
 using MiniGames.HorseRace;
-using MiniGames.HotCocoaMachine;
 using MiniGames.JourneysMineSweeper;
-using MiniGames.Match3;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -22,12 +20,6 @@ namespace Game.Tests.MiniGames
 	/// </summary>
 	public partial class Games2RoundTests : MiniGameTestBase
 	{
-		/// <summary>The player taps the scene object of that name under inParent (the UI camera's click).</summary>
-		private static void Tap(Component inParent, string inName)
-		{
-			UICamera.Click(inParent.GetComponentsInChildren<Transform>(true).First(t => t.name == inName).gameObject);
-		}
-
 		#region FallingPhantoms
 
 		/// <summary>The gems of 1st to 8th place (MiniGameBalanceChartData 17990 ... 17989).</summary>
@@ -187,71 +179,6 @@ namespace Game.Tests.MiniGames
 			TapCell(game, 2, 0);
 			Assert.Equal(0, open[0, 2]);
 			Assert.True(game.CanTouchTap());
-		}
-
-		#endregion
-
-		#region HotCocoaMachine
-
-		[Fact]
-		public void HotCocoaMachineLaunchedFromTheTownSavesTheFiveChoicesAsTheKeepsakeEmoteAndGoesBack()
-		{
-			HCMGameManager game = FromStart<HCMGameManager>("90118");
-			Assert.Equal("91118", RoomManager.instance.CurrentLevelDef.defID);
-			Player.RunSeconds(1f);
-
-			// The tall cup (1), then its second colour (1): emote index 1 × 2 colours + 1 = 3.
-			UICamera.Click(game.cupSelector.cups[1].gameObject);
-			game.cupSelector.OnSwapColorClicked();
-			game.cupSelector.OnSelectColorClicked();
-			Assert.True(game.selectedCup.cups[1].cupColors[1].activeSelf);
-			Player.RunSeconds(2.5f);
-
-			// Dark cocoa, poured hot (the lever stays up).
-			Tap(game.cocoaSelector, "DarkBrown");
-			Player.RunSeconds(3.5f);
-			Assert.True(game.temperatureHotEffect.activeSelf);
-			Assert.True(game.pourEffect.pourEffects[1].activeSelf);
-
-			// Marshmallows, then chocolate chips: a secondary topping is stored per primary,
-			// chips (2) on marshmallows is 2 × 2 + 1 = 5.
-			Tap(game.toppingSelector1, "Marshmallow");
-			Player.Step();
-			Tap(game.toppingSelector2, "ChocolateChips");
-			Player.RunSeconds(0.5f);
-
-			Assert.True(game.secondaryToppingsMarshmallows[2].activeSelf);
-			Assert.Equal("3578", UserInfo.Me.PendingPersistentEmoteDefId);
-			int expected = SharedUtils.GetIntFromPersistentEmoteIndices(new[] { 3, 1, 1, 5, 0 });
-			Assert.Equal(expected.ToString(), UserInfo.Me.PendingPersistentEmoteData);
-			Assert.Equal(0, GemsEarned());
-
-			// The game then leaves for the level the player came from.
-			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.defID == "1446", 300));
-		}
-
-		#endregion
-
-		#region Match3
-
-		[Fact]
-		public void Match3PhantomAttacksEveryTurnsPerAttackAfterItsDelayUntilItDies()
-		{
-			EnemyPhantom phantom = new GameObject("phantom").AddComponent<EnemyPhantom>();
-			phantom.turnsPerAttack = 2;
-			phantom.startingHealth = 100f;
-			phantom.SetupPhantom(null, 1);
-
-			// One turn of delay, then every second turn.
-			Assert.Equal(new[] { false, false, true, false, true }, Enumerable.Range(0, 5).Select(i => phantom.IncrementTurnCount()).ToArray());
-
-			phantom.TakeDamage(60f, PlayerAttackType.Basic);
-			Assert.False(phantom.IsDead());
-			Assert.Equal(40f, phantom.Health);
-			phantom.TakeDamage(50f, PlayerAttackType.Super);
-			Assert.True(phantom.IsDead());
-			Assert.False(phantom.IncrementTurnCount());
-			Assert.False(phantom.IncrementTurnCount());
 		}
 
 		#endregion

@@ -30,7 +30,7 @@ namespace Game.Tests.MiniGames
 		}
 
 		[Fact]
-		public void MatchingCubeTapsOnTwoCubesOfAPictureMatchThemAndMostPairsWinWhenAll32AreFound()
+		public void MatchingCubeDealsBothTheSame32PairsFromTheSeedTapsOnTwoCubesOfAPictureMatchThemAndMostPairsWin()
 		{
 			MatchingCubeGameManager game = InvitedByBob<MatchingCubeGameManager>("90124");
 			int gems = _server.GetAccount("Alice").Gems;
@@ -40,7 +40,10 @@ namespace Game.Tests.MiniGames
 			game.uiManager.BtnClicked_CloseInstructions();
 			Bob("mm", "90124", "ready", "-1");
 			Assert.True(BobGets("mm", d => d[2] == "round"));
+			int seed = int.Parse(_bob.Got.Last(d => d[0] == "mm" && d[2] == "round")[3]);
 			Assert.True(Wait(() => game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Length == 64 && game.input.enabled));
+			int[] dealt = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
+			Assert.All(Enumerable.Range(0, 32), t => Assert.Equal(2, dealt.Count(id => id == t)));
 
 			// Alice taps the two cubes of a picture she sees (a tap on another first only moves the
 			// selection) for two pairs; Bob matches a picture in front when she sees no pair.
@@ -76,6 +79,12 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("30", game.uiManager.labelPlayer2Matches.text);
 			Assert.True(Wait(() => game.uiManager.groupEndGamePopup.activeSelf));
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 25));
+
+			// Bob's side deals its cube from the seed he was sent (the game's "round": CubeHolder.Init):
+			// the same 32 pairs in the same places.
+			Assert.Empty(game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true));
+			game.cubeHolder.Init(seed);
+			Assert.Equal(dealt, game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray());
 		}
 
 		[Theory]

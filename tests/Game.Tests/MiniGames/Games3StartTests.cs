@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using MiniGames;
 using MiniGames.MadLibs;
 using MiniGames.MazeRunner;
@@ -33,6 +34,13 @@ namespace Game.Tests.MiniGames
 
 		#region MadLibs
 
+		/// <summary>The word that the sign of that choice shows.</summary>
+		private static string SignText(int inChoice)
+		{
+			MadLibsWordSign sign = UnityEngine.Object.FindObjectsOfType<MadLibsWordSign>().Single(s => (int)Games3Scene.GetField(s, "_wordOptionIndex") == inChoice);
+			return ((UILabel)Games3Scene.GetField(sign, "_wordLabel")).text;
+		}
+
 		[Fact]
 		public void MadLibsTheScenesServerCountsTheVoteOfTheQuadrantTheAvatarStandsInPaysItAndTellsTheStory()
 		{
@@ -48,20 +56,24 @@ namespace Game.Tests.MiniGames
 			game.OnChosenWordProvided += i => chosen = i;
 			Walk(-1f, -1f, () => avatar.position.x < -1f && avatar.position.z < -1f);
 			Assert.Equal(2, game.ChoiceDetector.CurrentChoiceIndex);
+			string animal = SignText(2);
 			Assert.True(Player.RunUntil(() => chosen >= 0, 1200));
 			Assert.Equal(2, chosen);
 			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + 50, 300));
 
 			// The second slot (a food): the avatar walks to the front-right quadrant (1); the
-			// story comes with both chosen words.
+			// story comes with both chosen words, the animal's vote filling both of its slots
+			// (the story's first and third slots share an ID).
 			string story = null;
 			game.OnCompletedStoryProvided += (title, text) => story = title + "|" + text;
 			Assert.True(Player.RunUntil(() => game.RoundTimer > 10, 600));
 			chosen = -1;
 			Walk(1f, 1f, () => avatar.position.x > 1f && avatar.position.z > 1f);
-			Assert.True(Player.RunUntil(() => story != null, 1800));
+			string food = SignText(1);
+			Assert.True(Player.RunUntil(() => chosen >= 0, 1200));
 			Assert.Equal(1, chosen);
-			Assert.StartsWith("The Picnic|A hungry ", story);
+			Assert.True(Player.RunUntil(() => story != null, 1800));
+			Assert.Equal("The Picnic|A hungry [000000]" + animal + "[-] packed a [000000]" + food + "[-] for the picnic. The [000000]" + animal + "[-] ate it all.", story);
 			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + 100, 300));
 
 			// The close button asks first; confirmed, the player is back in the hub.

@@ -1,37 +1,31 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using Game.Tests.DenShop;
 using MiniGames;
 using MiniGames.CottonCandy;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests.MiniGames
 {
 	/// <summary>
 	/// The running program for a minigame round: the program as the start runs it, offline in the
-	/// hub, and the game launched from there (FromStart), with the gems the server paid since.
-	/// NewGame and its helpers (a root the test fills itself, replies the test pushes) are left for
-	/// the old test of Bowling until those go through FromStart too.
+	/// hub (PvpTestBase: online), and the game launched from there (FromStart), with the gems the
+	/// server paid since.
 	/// </summary>
 	public abstract class MiniGameTestBase : IDisposable
 	{
-		private DenShopWorld _world;
 		private int _startGems;
 		private bool _booted;
 
 		public virtual void Dispose()
 		{
-			if (_world != null)
-				_world.Dispose();
 			if (_booted)
 				Screens.ScreenWorld.Leave();
 		}
 
 		/// <summary>The program as the start runs it (offline, in the hub), once a test.</summary>
-		internal void Boot()
+		internal virtual void Boot()
 		{
 			if (_booted)
 				return;
@@ -39,6 +33,12 @@ namespace Game.Tests.MiniGames
 			Screens.ScreenWorld.Boot();
 			// The boot made scene Main itself (the start loads it from the splash, which marks it loaded).
 			typeof(LevelManager).GetProperty("mainSceneLoaded").SetValue(null, true);
+		}
+
+		/// <summary>Runs frames until the condition holds (about a minute of game time at most).</summary>
+		internal virtual bool RunUntil(Func<bool> inCondition)
+		{
+			return Player.RunUntil(inCondition, 3000);
 		}
 
 		/// <summary>
@@ -61,28 +61,10 @@ namespace Game.Tests.MiniGames
 			}
 			_startGems = UserInfo.Me.Gems;
 			SharedUtils.LoadMiniGame(inMiniGameID);
-			Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading && !CoreLoadingManager.IsLoading, 3000));
+			Assert.True(RunUntil(() => MiniGameBase.baseInstance is T && MiniGameBase.baseInstance.IsManagedStarted && !LevelManager.IsLoading && !CoreLoadingManager.IsLoading));
 			Player.Run(inSettleFrames);
 			Assert.Equal(ELevelType.MINIGAME, RoomManager.instance.CurrentLevelDef.levelType);
 			return (T)MiniGameBase.baseInstance;
-		}
-
-		/// <summary>
-		/// Logged in offline with an avatar on, in the town (a level whose root is a plain level).
-		/// </summary>
-		internal void LoggedInInTown()
-		{
-			_world = new DenShopWorld();
-			AvatarBuyMessage bought = null;
-			CoreMessageManager.AddListener<AvatarBuyMessage>("Network.aa", m => bought = m);
-			AvatarXtHandler.RequestAvatarAdd("2", "-1", "-1", "-1");
-			Assert.True(DenShopWorld.Wait(() => bought != null));
-			UserInfo.Me.User.CurrentAvInfo = UserInfo.Me.AvatarList[0];
-			MinigameXtHandler.Init();
-			SceneManager.SceneLoader = inScene => new GameObject(inScene).AddComponent<LevelBase>();
-			GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
-			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef != null && !LevelManager.IsLoading, 300));
-			_startGems = UserInfo.Me.Gems;
 		}
 
 		/// <summary>The gems the server has added to the account since the game began.</summary>

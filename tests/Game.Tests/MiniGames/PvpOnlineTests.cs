@@ -6,6 +6,7 @@ using GameServerStandIn;
 using GameStart;
 using MiniGames;
 using MiniGames.FourGem;
+using MiniGames.HotCocoaMachine;
 using MiniGames.PVPHotAirBalloon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -108,7 +109,7 @@ namespace Game.Tests.MiniGames
 			UI_MiniGameRewardGroup fourGem = null;
 			Assert.True(Wait(() => (fourGem = UnityEngine.Object.FindObjectsOfType<UI_MiniGameRewardGroup>().FirstOrDefault(g => g.RewardGroupDef != null && g.RewardGroupDef.defID == "46120")) != null));
 			Assert.Equal(1, fourGem.RewardsAvailable);
-			fourGem.BtnClicked_Prize1();
+			UICamera.Click(fourGem.prizeButtons[0].gameObject);
 			Assert.True(Wait(() => _server.GetAccount("Alice") != null && !UserInfo.Me.achievements["46101"].CanCollect));
 		}
 
@@ -128,17 +129,46 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(gems + 50, _server.GetAccount("Alice").Gems);
 		}
 
-		[Fact]
-		public void AKeepsakeMadeInAGameIsWornBackInTheWorld()
+		/// <summary>The player taps the scene object of that name under inParent (the UI camera's click).</summary>
+		private static void Tap(Component inParent, string inName)
 		{
-			BobLogsIn();
+			UICamera.Click(inParent.GetComponentsInChildren<Transform>(true).First(t => t.name == inName).gameObject);
+		}
 
-			// The hot cocoa machine keeps the player's cup as a persistent emote; leaving the game,
-			// the avatar back in the hub wears it.
-			SharedUtils.LoadMiniGame("90118");
-			Assert.True(Wait(() => MiniGameBase.baseInstance != null && MiniGameBase.baseInstance.IsManagedStarted && !CoreLoadingManager.IsLoading));
-			MiniGameBase.baseInstance.SetPersistentEmote("3578", "5");
-			MiniGameBase.baseInstance.ExitGame();
+		[Fact]
+		public void HotCocoaMachineLaunchedFromTheHubKeepsTheFiveChoicesAsTheEmoteWornBackInTheWorld()
+		{
+			HCMGameManager game = FromStart<HCMGameManager>("90118");
+			Assert.Equal("91118", RoomManager.instance.CurrentLevelDef.defID);
+			Player.RunSeconds(1f);
+
+			// The tall cup (1), then its second colour (1): emote index 1 × 2 colours + 1 = 3.
+			UICamera.Click(game.cupSelector.cups[1].gameObject);
+			game.cupSelector.OnSwapColorClicked();
+			game.cupSelector.OnSelectColorClicked();
+			Assert.True(game.selectedCup.cups[1].cupColors[1].activeSelf);
+			Player.RunSeconds(2.5f);
+
+			// Dark cocoa, poured hot (the lever stays up).
+			Tap(game.cocoaSelector, "DarkBrown");
+			Player.RunSeconds(3.5f);
+			Assert.True(game.temperatureHotEffect.activeSelf);
+			Assert.True(game.pourEffect.pourEffects[1].activeSelf);
+
+			// Marshmallows, then chocolate chips: a secondary topping is stored per primary,
+			// chips (2) on marshmallows is 2 × 2 + 1 = 5.
+			Tap(game.toppingSelector1, "Marshmallow");
+			Player.Step();
+			Tap(game.toppingSelector2, "ChocolateChips");
+			Player.RunSeconds(0.5f);
+
+			Assert.True(game.secondaryToppingsMarshmallows[2].activeSelf);
+			Assert.Equal("3578", UserInfo.Me.PendingPersistentEmoteDefId);
+			int expected = SharedUtils.GetIntFromPersistentEmoteIndices(new[] { 3, 1, 1, 5, 0 });
+			Assert.Equal(expected.ToString(), UserInfo.Me.PendingPersistentEmoteData);
+			Assert.Equal(0, GemsEarned());
+
+			// The game then leaves for the level the player came from, where the avatar wears it.
 			Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && Avatar_Local.instance != null && Avatar_Local.instance.info.persistentEmote != null));
 			Assert.Equal("3578", Avatar_Local.instance.info.persistentEmote.defID);
 		}
@@ -146,13 +176,10 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void TheClawMachineShortOfGemsShowsItsNotEnoughGemsPopup()
 		{
-			BobLogsIn();
 			_server.GetAccount("Alice").Gems = 10;
 
 			// A play costs 25 gems: the server refuses it and the machine says so.
-			SharedUtils.LoadMiniGame("27649");
-			Assert.True(Wait(() => MiniGameBase.baseInstance is global::MiniGames.ClawMachine.Claw3DGameManager && !CoreLoadingManager.IsLoading));
-			global::MiniGames.ClawMachine.Claw3DGameManager claw = (global::MiniGames.ClawMachine.Claw3DGameManager)MiniGameBase.baseInstance;
+			global::MiniGames.ClawMachine.Claw3DGameManager claw = FromStart<global::MiniGames.ClawMachine.Claw3DGameManager>("27649");
 			claw.MenuYes();
 			Assert.True(Wait(() => claw.notEnoughGemsPopUp.activeSelf));
 			Assert.Equal(10, _server.GetAccount("Alice").Gems);

@@ -9,9 +9,9 @@ namespace Game.Tests.MiniGames
 	/// <summary>
 	/// Two players on the server stand-in: the program as the start runs it --online, logged in
 	/// through the login menu and in the hub, and Bob, a second player on a bare socket client
-	/// (SecondClient) once BobLogsIn.
+	/// (SecondClient) once BobLogsIn. FromStart launches a game from the hub as offline.
 	/// </summary>
-	public abstract class PvpTestBase : IDisposable
+	public abstract class PvpTestBase : MiniGameTestBase
 	{
 		protected readonly string _me;
 		protected readonly GameServer _server;
@@ -23,13 +23,23 @@ namespace Game.Tests.MiniGames
 			_server = Screens.ScreenWorld.BootOnline(inMe);
 		}
 
-		public virtual void Dispose()
+		public override void Dispose()
 		{
 			Input.Reset();
 			Screens.ScreenWorld.Leave();
 			if (_bob != null) _bob.Disconnect();
 			if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
 			_server.Dispose();
+		}
+
+		/// <summary>Booted online by the constructor.</summary>
+		internal override void Boot()
+		{
+		}
+
+		internal override bool RunUntil(Func<bool> inCondition)
+		{
+			return Wait(inCondition, 30000);
 		}
 
 		/// <summary>Runs frames (and Bob's socket) until the condition holds.</summary>
