@@ -114,10 +114,13 @@ namespace Game.Tests.MiniGames
 			return game;
 		}
 
-		/// <summary>A tap on the board's cell x, row y (the ground point the game's collider passes on).</summary>
+		/// <summary>A tap on the board's cell x, row y, where the game's camera sees it (the board's touchable passes it on).</summary>
 		private static void TapCell(JourneysMineSweeperGameManager inGame, int inX, int inY)
 		{
-			inGame.HandleTouchTap(new Vector3(inX, 0f, -inY));
+			Vector3 at = inGame.gameCamera.WorldToScreenPoint(new Vector3(inX, 0f, -inY));
+			Input.SetMouse(new Vector2(at.x, at.y), 0, true);
+			Player.Step();
+			Input.SetMouse(new Vector2(at.x, at.y), 0, false);
 			Player.Run(3);
 		}
 

@@ -50,7 +50,7 @@ namespace Game.Tests.MiniGames
 			{
 				for (int i = 0; i < pipe.Value; i++)
 				{
-					pipe.Key.gameObject.SendMessage("OnClick");
+					UICamera.Click(pipe.Key.gameObject);
 					Player.RunSeconds(0.6f);
 				}
 			}
@@ -82,7 +82,7 @@ namespace Game.Tests.MiniGames
 			OverflowTile turned = path.LastOrDefault(t => t.type == OverflowTile.TileType.Straight && t != game.grid.StartTile) ?? path.Last(t => t.type == OverflowTile.TileType.Turn && t != game.grid.StartTile);
 			for (int i = 0; i < 4; i++)
 			{
-				turned.gameObject.SendMessage("OnClick");
+				UICamera.Click(turned.gameObject);
 				Player.RunSeconds(0.6f);
 				if (i == 0)
 					Assert.DoesNotContain(game.grid.CreateWaterPath(), t => game.grid.IsGoalTile(t));
