@@ -501,7 +501,7 @@ namespace GameStart
 				inGame.poolManager.objectsToPool[i] = new GameObjectPoolManager.ObjectPool { prefab = items[i], poolSize = 10 };
 			}
 			SortingItemSpawner spawner = NewChild<SortingItemSpawner>(root, "Spawner");
-			spawner.transform.position = new Vector3(-6f, 2f, 0f);
+			spawner.transform.position = new Vector3(-3f, 2f, 0f);
 			spawner.enabled = false;
 			spawner.anim = spawner.gameObject.AddComponent<Animation>();
 			spawner.blinkyLight = new Material((Shader)null);
@@ -510,6 +510,10 @@ namespace GameStart
 			inGame.spawners = new[] { spawner };
 			ConveyorBelt belt = NewChild<ConveyorBelt>(root, "Belt");
 			belt.transform.position = new Vector3(0f, 1.5f, 0f);
+			// Its surface, level with the spawner's foot, holds the items that come out (they pile there).
+			BoxCollider surface = belt.gameObject.AddComponent<BoxCollider>();
+			surface.center = new Vector3(0f, -0.25f, 0f);
+			surface.size = new Vector3(14f, 0.5f, 2f);
 			inGame.conveyors = new[] { belt };
 			// Each bin's opening reaches from the belts to the camera, where a held item is carried.
 			for (int i = 0; i < types.Length; i++)

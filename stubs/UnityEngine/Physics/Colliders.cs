@@ -1,7 +1,7 @@
 // Stand-in for the game engine's 3D colliders, rigidbodies, joints and character controller (not the engine): they hold their settings;
 // bounds come from the transform and the collider's shape; collision response is in Contacts.cs. A dynamic body with useGravity falls by
 // Physics.gravity; one at rest falls asleep (IsSleeping) until a velocity, force or move wakes it. A joint other than a spring holds its
-// anchor and the connected body's together each physics step (the leading body carries the other; it turns freely).
+// anchor and the connected body's together each physics step (the leading body carries the other, and they move on at one velocity; it turns freely).
 using System;
 using System.Collections.Generic;
 
@@ -350,6 +350,8 @@ namespace UnityEngine
         public Vector3 axis { get; set; } = Vector3.right;
 
         // The body that leads (kinematic, else the faster) carries the other: the connected body to this joint's anchor, or this object's body to the connected anchor.
+        // Their velocities then become one, as a held pair moves on together (shared by their masses; a kinematic body, or none, keeps its own), so a carried
+        // body's gravity does not build up a speed of its own.
         void FixedUpdate()
         {
             Rigidbody other = connectedBody, own = GetComponent<Rigidbody>();
@@ -357,6 +359,10 @@ namespace UnityEngine
             Vector3 gap = transform.TransformPoint(anchor) - other.transform.TransformPoint(connectedAnchor);
             if (!other.isKinematic && (own == null || own.isKinematic || own.velocity.sqrMagnitude >= other.velocity.sqrMagnitude)) other.transform.position += gap;
             else if (own != null && !own.isKinematic) own.transform.position -= gap;
+            Vector3 v = own == null ? Vector3.zero : own.isKinematic ? own.velocity : other.isKinematic ? other.velocity
+                : (own.velocity * own.mass + other.velocity * other.mass) / Mathf.Max(own.mass + other.mass, 1e-7f);
+            if (own != null && !own.isKinematic && own.velocity != v) own.velocity = v;
+            if (!other.isKinematic && other.velocity != v) other.velocity = v;
         }
     }
 
