@@ -97,6 +97,19 @@ namespace Game.Tests.DenShop
         }
 
         /// <summary>My den (the HUD's button), the home editor, the bought chair from its furniture list: the chair being placed.</summary>
+        /// <summary>The customiser's clothing menu (of the mode it shows), its recycle button (a batch), the first item listed, recycle, confirm.</summary>
+        public static void RecycleTheFirstClothingListed(UI_AvatarCustomizer inCustomizer)
+        {
+            inCustomizer.windowClothing.BtnCLicked_Clothing();
+            inCustomizer.windowClothing.SetMenu();
+            inCustomizer.windowClothing.BtnClicked_RecycleItem();
+            UI_Btn_RecycleItem listed = null;
+            Assert.True(Wait(() => UI_Window_RecycleItem.instance != null && (listed = UnityEngine.Object.FindObjectOfType<UI_Btn_RecycleItem>()) != null, 600));
+            listed.BtnClicked_Recycle();
+            UI_Window_RecycleItem.instance.BtnClicked_RecycleBatch();
+            UI_Window_RecycleItem.instance.BtnClicked_BatchRecycle_Confirm();
+        }
+
         public static DenItem ChooseTheChairInTheHomeEditor()
         {
             UI_HUD.instance.BtnClicked_Den();

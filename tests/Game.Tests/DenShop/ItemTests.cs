@@ -22,18 +22,11 @@ namespace Game.Tests.DenShop
             UI_Shop.instance.Close();
             int gems = UserInfo.Me.Gems;
 
-            // The customiser's clothing menu, its recycle button (a batch), the hat, recycle, confirm.
+            // The customiser's clothing menu: the hat recycled.
             UI_HUD.instance.BtnClicked_CustomizeAvatar();
             UI_AvatarCustomizer customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
             Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null, 600));
-            customizer.windowClothing.BtnCLicked_Clothing();
-            customizer.windowClothing.SetMenu();
-            customizer.windowClothing.BtnClicked_RecycleItem();
-            UI_Btn_RecycleItem listed = null;
-            Assert.True(DenShopWorld.Wait(() => UI_Window_RecycleItem.instance != null && (listed = UnityEngine.Object.FindObjectOfType<UI_Btn_RecycleItem>()) != null, 600));
-            listed.BtnClicked_Recycle();
-            UI_Window_RecycleItem.instance.BtnClicked_RecycleBatch();
-            UI_Window_RecycleItem.instance.BtnClicked_BatchRecycle_Confirm();
+            DenShopWorld.RecycleTheFirstClothingListed(customizer);
 
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.avatarAccessories.Count == 0, 600));
             Assert.Equal(gems + 2, UserInfo.Me.Gems);

@@ -137,14 +137,7 @@ namespace Game.Tests.DenShop
             customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
             Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null && customizer.windowClothing.menuAvatarSwitch.IsOpen, 600));
             customizer.BtnClicked_Mode_Pet();
-            customizer.windowClothing.BtnCLicked_Clothing();
-            customizer.windowClothing.SetMenu();
-            customizer.windowClothing.BtnClicked_RecycleItem();
-            UI_Btn_RecycleItem listed = null;
-            Assert.True(DenShopWorld.Wait(() => UI_Window_RecycleItem.instance != null && (listed = UnityEngine.Object.FindObjectOfType<UI_Btn_RecycleItem>()) != null, 600));
-            listed.BtnClicked_Recycle();
-            UI_Window_RecycleItem.instance.BtnClicked_RecycleBatch();
-            UI_Window_RecycleItem.instance.BtnClicked_BatchRecycle_Confirm();
+            DenShopWorld.RecycleTheFirstClothingListed(customizer);
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.petClothing.Count == 0, 600));
             Assert.Equal(gems + bow.RecycleValue, UserInfo.Me.Gems);
         }
