@@ -16,11 +16,8 @@ namespace GameStart
 
 		static partial void AddDenShopBundleScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
-			Action<GameObject, Component> hub;
-			ioScenes.TryGetValue("TownCenter", out hub);
-			ioScenes["TownCenter"] = (root, manager) =>
+			AddToLevel(ioScenes, "TownCenter", root =>
 			{
-				hub?.Invoke(root, manager);
 				// The sign (blank art): its mesh shows the first bundle's icon, its collider takes the touch.
 				GameObject sign = NewChild(root, "FeaturedBundle");
 				sign.transform.position = new Vector3(2f, 1f, 6f);
@@ -34,7 +31,7 @@ namespace GameStart
 				Touchable touch = sign.AddComponent<Touchable>();
 				touch.UsesTouchLayerID = "34330";
 				touch.isSelectable = false;
-			};
+			});
 		}
 	}
 }

@@ -16,14 +16,8 @@ namespace GameStart
 
 		static partial void AddDenShopScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
-			Action<GameObject, Component> hub;
-			ioScenes.TryGetValue("TownCenter", out hub);
-			ioScenes["TownCenter"] = (root, manager) =>
+			AddToLevel(ioScenes, "TownCenter", root =>
 			{
-				if (hub != null)
-				{
-					hub(root, manager);
-				}
 				// A store entrance: its button comes up under the store manager and opens the store.
 				GameObject store = NewChild(root, "Store_Furniture");
 				store.transform.position = new Vector3(4f, 0f, 6f);
@@ -31,7 +25,7 @@ namespace GameStart
 				storeManager.storeChartDefID = HUB_STORE;
 				storeManager.storeSkin = UI_Shop.EStoreSkin.GEM;
 				NewChild<UI_EnterStoreButton>(store, "EnterStore");
-			};
+			});
 		}
 
 		static partial void AddMainDenShop(GameObject inUIRoot)

@@ -32,24 +32,16 @@ namespace GameStart
 		{
 			foreach (string level in new[] { "TownCenter", "Beach", "Carnival", "Tutorial", "Party_Beach", "Party_Snow" })
 			{
-				Action<GameObject, Component> before;
-				ioScenes.TryGetValue(level, out before);
-				ioScenes[level] = (root, manager) =>
+				AddToLevel(ioScenes, level, root =>
 				{
-					before?.Invoke(root, manager);
 					// The ground, top at the spawn point's height.
 					GameObject ground = NewChild(root, "collision_ground");
 					ground.layer = GetLayer.TouchCollision();
 					ground.transform.localPosition = new Vector3(0f, -0.5f, 0f);
 					ground.AddComponent<BoxCollider>().size = new Vector3(120f, 1f, 120f);
-				};
+				});
 			}
-			Action<GameObject, Component> hub = ioScenes["TownCenter"];
-			ioScenes["TownCenter"] = (root, manager) =>
-			{
-				hub(root, manager);
-				CreateHubInteractives(root);
-			};
+			AddToLevel(ioScenes, "TownCenter", CreateHubInteractives);
 		}
 
 		private static GameObject Trigger(GameObject inRoot, string inName, Vector3 inPosition, Vector3 inSize)

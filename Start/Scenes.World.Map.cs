@@ -14,19 +14,8 @@ namespace GameStart
 
 		private static void AddWorldMapScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
-			Action<GameObject, Component> before;
-			ioScenes.TryGetValue("Beach", out before);
-			ioScenes["Beach"] = (root, manager) =>
-			{
-				before?.Invoke(root, manager);
-				GameObject gate = NewChild(root, "Gate_Map");
-				gate.layer = GetLayer.PlayerInteract();
-				gate.transform.localPosition = BeachMapGate;
-				BoxCollider box = gate.AddComponent<BoxCollider>();
-				box.isTrigger = true;
-				box.size = new Vector3(3f, 2f, 1f);
-				gate.AddComponent<LevelGate>().type = LevelGateType.OpenMap;
-			};
+			AddToLevel(ioScenes, "Beach", root =>
+				Trigger(root, "Gate_Map", BeachMapGate, new Vector3(3f, 2f, 1f)).AddComponent<LevelGate>().type = LevelGateType.OpenMap);
 		}
 	}
 }

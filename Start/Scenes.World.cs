@@ -22,11 +22,8 @@ namespace GameStart
 		{
 			ioScenes.Add("Tutorial", (root, manager) => CreateTutorial(root));
 			// The hub's facts sign (FactsChartData 24501), movie screen (MovieChartData 24502), clothing store and book spot beside the spawn point.
-			Action<GameObject, Component> hub;
-			ioScenes.TryGetValue("TownCenter", out hub);
-			ioScenes["TownCenter"] = (root, manager) =>
+			AddToLevel(ioScenes, "TownCenter", root =>
 			{
-				hub?.Invoke(root, manager);
 				GameObject facts = NewChild(root, "FactsButton");
 				facts.transform.localPosition = new Vector3(2f, 0f, 2f);
 				NewChild(facts, "Panel");
@@ -41,14 +38,11 @@ namespace GameStart
 				NewChild<UI_EnterStoreButton>(store, "EnterClothingStore");
 				// A book spot: near it the e-book button comes up, which opens the e-book shelf.
 				NewChild(root, "BookSpot").AddComponent<EBookSplash>().transform.localPosition = new Vector3(0f, 0f, 4f);
-			};
+			});
 			// The beach's journey-book item: a crab (JourneyBookItemChartData 24605) beside the spawn point,
 			// shown for 30 s after a 1 s wait, again and again; the camera window photographs it.
-			Action<GameObject, Component> beach;
-			ioScenes.TryGetValue("Beach", out beach);
-			ioScenes["Beach"] = (root, manager) =>
+			AddToLevel(ioScenes, "Beach", root =>
 			{
-				beach?.Invoke(root, manager);
 				JourneybookItem crab = NewChild<JourneybookItem>(root, "Crab");
 				crab.itemID = "24605";
 				crab.transform.localPosition = new Vector3(0f, 0.5f, 0f);
@@ -57,7 +51,7 @@ namespace GameStart
 				crab.itemAnim.clip.SetLength(30f);
 				NewChild<JourneybookItemManager>(root, "JourneybookItems").JourneybookItemGroups = new List<JourneybookItemManager.JourneybookItemGroup> {
 					new JourneybookItemManager.JourneybookItemGroup { items = new List<JourneybookItem> { crab }, minDelay = 1f, maxDelay = 1f } };
-			};
+			});
 			ioScenes.Add("EBook_Wolf", (root, manager) => CreateEBook(root, "90191", "24401", "24402"));
 			AddWorldInteractives(ioScenes);
 		}

@@ -234,6 +234,18 @@ namespace GameStart
 		/// </summary>
 		public static readonly Dictionary<string, Action<GameObject, Component>> LevelScenes = NewLevelScenes();
 
+		/// <summary>Adds what a part places in a level, after what the level already gets.</summary>
+		private static void AddToLevel(Dictionary<string, Action<GameObject, Component>> ioScenes, string inLevel, Action<GameObject> inFill)
+		{
+			Action<GameObject, Component> before;
+			ioScenes.TryGetValue(inLevel, out before);
+			ioScenes[inLevel] = (root, manager) =>
+			{
+				before?.Invoke(root, manager);
+				inFill(root);
+			};
+		}
+
 		private static Dictionary<string, Action<GameObject, Component>> NewLevelScenes()
 		{
 			Dictionary<string, Action<GameObject, Component>> scenes = new Dictionary<string, Action<GameObject, Component>>();
