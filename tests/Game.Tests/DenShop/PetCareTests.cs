@@ -22,6 +22,21 @@ namespace Game.Tests.DenShop
 
         public void Dispose() { ScreenWorld.Leave(); }
 
+        /// <summary>The HUD's switch button: the animals menu up with the avatars' tiles, the customiser's pet mode, the pet's tile.</summary>
+        static UI_AvatarCustomizer SwitchToThePet()
+        {
+            UI_HUD.instance.BtnClicked_SwitchAvatar();
+            UI_AvatarCustomizer customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
+            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null && customizer.windowClothing.menuAvatarSwitch.IsOpen
+                && UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().Any(b => b.actorInfo is AvatarInfo), 600));
+            customizer.BtnClicked_Mode_Pet();
+            Assert.Equal(UI_AvatarCustomizer.Mode.Pet, customizer.CurrentMode);
+            UI_Btn_AvatarSelect petTile = null;
+            Assert.True(DenShopWorld.Wait(() => (petTile = UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().FirstOrDefault(b => b.actorInfo is PetInfo)) != null, 600));
+            petTile.BtnClicked_AvatarButton();
+            return customizer;
+        }
+
         [Fact]
         public void PutInTheDenSwitchRenameAndRecycleAnAdoptedPet()
         {
@@ -30,16 +45,7 @@ namespace Game.Tests.DenShop
             int gems = UserInfo.Me.Gems;
 
             // Switch: the customiser's pet mode, the pet's tile, close (az): the pet follows the avatar.
-            UI_HUD.instance.BtnClicked_SwitchAvatar();
-            UI_AvatarCustomizer customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
-            // The animals menu is up with the avatars' tiles.
-            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null && customizer.windowClothing.menuAvatarSwitch.IsOpen
-                && UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().Any(b => b.actorInfo is AvatarInfo), 600));
-            customizer.BtnClicked_Mode_Pet();
-            Assert.Equal(UI_AvatarCustomizer.Mode.Pet, customizer.CurrentMode);
-            UI_Btn_AvatarSelect petTile = null;
-            Assert.True(DenShopWorld.Wait(() => (petTile = UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().FirstOrDefault(b => b.actorInfo is PetInfo)) != null, 600));
-            petTile.BtnClicked_AvatarButton();
+            UI_AvatarCustomizer customizer = SwitchToThePet();
             Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedPetAvatar != null, 600));
 
             // Rename from the pet's name: the same name is refused, another one is kept.
@@ -102,14 +108,7 @@ namespace Game.Tests.DenShop
             int gems = UserInfo.Me.Gems;
 
             // The customiser's pet mode, the pet's tile, its clothing menu's shopping button: the pet clothing store.
-            UI_HUD.instance.BtnClicked_SwitchAvatar();
-            UI_AvatarCustomizer customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
-            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null && customizer.windowClothing.menuAvatarSwitch.IsOpen
-                && UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().Any(b => b.actorInfo is AvatarInfo), 600));
-            customizer.BtnClicked_Mode_Pet();
-            UI_Btn_AvatarSelect petTile = null;
-            Assert.True(DenShopWorld.Wait(() => (petTile = UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().FirstOrDefault(b => b.actorInfo is PetInfo)) != null, 600));
-            petTile.BtnClicked_AvatarButton();
+            UI_AvatarCustomizer customizer = SwitchToThePet();
             Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedPetMesh != null, 600));
             customizer.windowClothing.BtnCLicked_Clothing();
             customizer.windowClothing.SetMenu();
