@@ -113,7 +113,7 @@ public class GameUIManager : SingletonManagerBase<GameUIManager>
         if (UserInfo.Me.IsGuest)
         {
             _createAccountfocus = UI_Window_Upsell.ECreateAccountFocus.JOURNAL;
-            AJPWWindowManager.LoadBundledWindow("UI_Window_Upsell", OnUpsellWindowDownloaded);
+            GCR.instance.StartCoroutine(AJPWWindowManager.LoadBundledWindow("UI_Window_Upsell", OnUpsellWindowDownloaded));
         }
         else // Otherwise for non-guest users, check if a membership related popup should pop
         {
@@ -220,6 +220,8 @@ public class GameUIManager : SingletonManagerBase<GameUIManager>
         {
             ShowBirthdayGiftPopupIfAvailable();
         }
+        // Check if we should ask for a rating
+        ShowRatePlayWildPopup();
         // Check if we should update the user
         CheckNotifyIfNewVersion();
         // Check if there are any IAP promos to show
