@@ -7,7 +7,7 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject gameObjectRef;
-        internal bool awoken, started, enabledCalled, pendingStart;
+        internal bool awoken, started, enabledCalled, pendingStart, destroyCalled;
 
         public GameObject gameObject => gameObjectRef;
         public Transform transform => gameObjectRef?.transformRef;

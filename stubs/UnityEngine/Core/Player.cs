@@ -296,8 +296,10 @@ namespace UnityEngine
                 var gos = new List<GameObject>();
                 Subtree(go, gos, false);
                 // children are destroyed before their parent (the transform, a parent's first
-                // component, takes its children with it)
+                // component, takes its children with it); every part hears OnDestroy while the
+                // whole object is still there, and only then are they gone
                 gos.Reverse();
+                foreach (var g in gos) foreach (var c in g.components.ToArray()) CallOnDestroy(c);
                 foreach (var g in gos)
                 {
                     foreach (var c in g.components.ToArray()) Dispose(c);
@@ -326,10 +328,16 @@ namespace UnityEngine
                 obj.destroyed = true;
             }
         }
+        static void CallOnDestroy(Component c)
+        {
+            if (c.destroyed || c.destroyCalled) return;
+            c.destroyCalled = true;
+            if (c.awoken) Call(c, M.OnDestroy);
+        }
         static void Dispose(Component c)
         {
             if (c.destroyed) return;
-            if (c.awoken) Call(c, M.OnDestroy);
+            CallOnDestroy(c);
             c.destroyed = true;
             deadLive++;
             if (c is MonoBehaviour mb) { Coroutines.StopAll(mb); Invoker.Cancel(mb, null); }
