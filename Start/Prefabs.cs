@@ -43,6 +43,7 @@ namespace GameStart
 			AddMiniGameLayouts(layouts);
 			AddMiniGameLayoutsMatch3Pushy(layouts);
 			AddWheelLayouts(layouts);
+			AddDenShopPortalLayouts(layouts);
 			return layouts;
 		}
 
@@ -56,9 +57,14 @@ namespace GameStart
 		static partial void AddMiniGameLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddMiniGameLayoutsMatch3Pushy(Dictionary<string, Func<string, GameObject>> ioLayouts);
 		static partial void AddWheelLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
+		static partial void AddDenShopPortalLayouts(Dictionary<string, Func<string, GameObject>> ioLayouts);
 
 		public static UnityEngine.Object Resolve(AssetBundle inBundle, string inAssetName, Type inType)
 		{
+			if (inType == typeof(DenAccessoryDataObject))
+			{
+				return DenItemData(inAssetName);
+			}
 			if (!typeof(GameObject).IsAssignableFrom(inType))
 			{
 				return null;
