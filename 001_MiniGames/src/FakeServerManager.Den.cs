@@ -374,7 +374,8 @@ public partial class FakeServerManager
 	}
 
 	/// <summary>
-	/// After a den join: the den as its owner left it, the placed items (ds) and the pets put in the den (dda).
+	/// After a den join: the den as its owner left it, the placed items (ds), the pets put in the den (dda)
+	/// and the hotspot items on their spots (dos).
 	/// </summary>
 	private void PushDen()
 	{
@@ -400,6 +401,17 @@ public partial class FakeServerManager
 		}
 		pets[2] = ((pets.Count - 3) / 19).ToString();
 		Reply(pets.ToArray());
+		System.Collections.Generic.List<string> spots = new System.Collections.Generic.List<string> { "dos", FROM_SERVER, "0" };
+		foreach (string location in Save.Keys.Contains("hotspots") ? Save["hotspots"].Keys : new string[0])
+		{
+			JsonData item = FindItem((string)Save["hotspots"][location]);
+			if (item != null && (string)item["kind"] == "hotspot")
+			{
+				spots.AddRange(new[] { location, item["invId"].ToString(), (string)item["defId"], "-1", "-1", "-1", "-1" });
+			}
+		}
+		spots[2] = ((spots.Count - 3) / 7).ToString();
+		Reply(spots.ToArray());
 	}
 
 	/// <summary>A pet in the den: inv id, in use, its record, x, y, z, packed rotation.</summary>
