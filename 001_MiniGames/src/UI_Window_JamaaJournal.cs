@@ -152,6 +152,7 @@ public class UI_Window_JamaaJournal : FENSANOR.NGUI.AJPWWindow
 			url = urlDef.dev;
 			break;
 		}
+		url = ServerSettings.Local(url);
 
 		url = url + _jamaaJournalDef.folderName.ToLower() + "/";
 
