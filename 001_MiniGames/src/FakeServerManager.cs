@@ -594,7 +594,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		{
 			if (BaseDef.isValidDefID(inParams[i]))
 			{
-				names.Add(LocalizationChartData.GetString(inParams[i]));
+				names.Add(inParams[i]);
 			}
 		}
 		AvatarInfo look = AvatarInfo.CreateDefault(def);
@@ -603,7 +603,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		Save["nextInvId"] = invId + 1;
 		av["invId"] = invId;
 		av["defId"] = def.defID;
-		av["name"] = names.Count > 0 ? string.Join(" ", names.ToArray()) : def.defName;
+		av["name"] = names.Count > 0 ? string.Join("|", names.ToArray()) : def.defName;
 		av["c1"] = look.colorBody1DefID ?? "-1";
 		av["c2"] = look.colorBody2DefID ?? "-1";
 		av["cp"] = look.colorPatternDefID ?? "-1";
@@ -1004,7 +1004,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	}
 
 	/// <summary>
-	/// "arn" avatar inventory id, three name ids: the avatar's new name (the name ids' texts).
+	/// "arn" avatar inventory id, three name ids: the avatar's new name (the name ids, "a|b|c").
 	/// </summary>
 	private void HandleAvatarRename(string[] inParams)
 	{
@@ -1020,10 +1020,10 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			{
 				if (BaseDef.isValidDefID(Param(inParams, n)))
 				{
-					names.Add(LocalizationChartData.GetString(Param(inParams, n)));
+					names.Add(Param(inParams, n));
 				}
 			}
-			avatars[i]["name"] = names.Count > 0 ? string.Join(" ", names.ToArray()) : (string)avatars[i]["name"];
+			avatars[i]["name"] = names.Count > 0 ? string.Join("|", names.ToArray()) : (string)avatars[i]["name"];
 			Store();
 			Reply("arn", FROM_SERVER, "1", Param(inParams, 0), (string)avatars[i]["name"]);
 			return;

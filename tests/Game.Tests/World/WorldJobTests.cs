@@ -115,8 +115,8 @@ namespace Game.Tests.World
             Assert.True(RunUntil(() => UserInfo.Me.CurrentAvInfo != null && UserInfo.Me.CurrentAvInfo.invId == bought.AvatarInfo.invId));
             Assert.True(RunUntil(() => Avatar_Local.instance != null && ((AvatarInfo)Avatar_Local.instance.info).invId == bought.AvatarInfo.invId));
 
-            AvatarXtHandler.RequestAvatarRename(bought.AvatarInfo.invId, "31", "32", "-1");
-            string renamed = LocalizationChartData.GetString("31") + " " + LocalizationChartData.GetString("32");
+            AvatarXtHandler.RequestAvatarRename(bought.AvatarInfo.invId, "39102", "39104", "39106");
+            string renamed = LocalizationChartData.GetString("39102") + " " + LocalizationChartData.GetString("39104") + LocalizationChartData.GetString("39106");
             Assert.True(RunUntil(() => bought.AvatarInfo.LocalizedName == renamed));
         }
 
