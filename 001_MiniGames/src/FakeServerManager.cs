@@ -137,6 +137,11 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		// Offline there are no buddies and nobody is blocked.
 		Reply("bul", FROM_SERVER, "0", "0");
 		Reply("bll", FROM_SERVER, "0");
+		// The gifts still waiting (FakeServerManager.Social.cs).
+		if (List("gifts").Count > 0)
+		{
+			Reply(GiftList("gl", List("gifts")));
+		}
 		PushInventory();
 		// The in-app products on offer (every row of the chart).
 		List<string> products = new List<string> { "yil", FROM_SERVER };
@@ -253,9 +258,6 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 				break;
 			case "gs":
 				HandleDailySpin();
-				break;
-			case "gd":
-				Reply("gd", FROM_SERVER, "0");
 				break;
 			case "el":
 				Reply("el", FROM_SERVER, "0");

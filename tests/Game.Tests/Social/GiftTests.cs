@@ -80,21 +80,41 @@ namespace Game.Tests.Social
         }
     }
 
-    /// <summary>The daily gift asked of the fake server ("gd"), which has none to give.</summary>
+    /// <summary>
+    /// The fake server's daily gift ("gd"): today's gift opened in the calendar is pushed as a gift, its
+    /// popup's redeem puts it in the inventory, and after a relogin the calendar shows it collected.
+    /// </summary>
     public class DailyGiftTests : System.IDisposable
     {
         readonly DenShopWorld _world = new DenShopWorld();
 
         public void Dispose() { _world.Dispose(); }
 
-        [Fact]
-        public void TheFakeServerHasNoDailyGift()
+        static UI_Btn_DailyGift TodaysGiftInTheCalendar(UI_Btn_DailyGift.State inState)
         {
-            DailyGiftMessage daily = null;
-            CoreMessageManager.AddListener<DailyGiftMessage>("Network.gd", m => daily = m);
-            GiftXtHandler.RedeemDailyGift();
-            Assert.True(DenShopWorld.Wait(() => daily != null));
-            Assert.False(daily.Success);
+            UI_HUD.instance.BtnClicked_DailyGifts();
+            UI_Btn_DailyGift gift = null;
+            Assert.True(DenShopWorld.Wait(() => (gift = UnityEngine.Object.FindObjectOfType<UI_Btn_DailyGift>()) != null && gift.state == inState, 600));
+            return gift;
+        }
+
+        [Fact]
+        public void TodaysGiftIsOpenedFromTheCalendarRedeemedAndCollectedOnce()
+        {
+            DailyGiftDef today = DailyGiftChartData.GetDailyGiftForToday();
+            TodaysGiftInTheCalendar(UI_Btn_DailyGift.State.UNCOLLECTED).BtnCLicked();
+            UI_Popup_Gift popup = null;
+            Assert.True(DenShopWorld.Wait(() => (popup = AJPWWindowManager.GetWindow<UI_Popup_Gift>("UI_Popup_Gift")) != null && popup.IsOpen, 600));
+            Assert.True(UserInfo.Me.HasRedeemedDailyGift(today));
+            GiftInfo given = Assert.Single(UserInfo.Me.gifts.Values);
+            Assert.Equal(GiftFromType.DailyGift, given.fromType);
+            popup.OnRedeemButton();
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.gifts.Count == 0));
+            Assert.Equal(today.denAccessoryDefId, Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
+
+            DenShopWorld.Relogin();
+            Assert.Equal(today.denAccessoryDefId, Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
+            TodaysGiftInTheCalendar(UI_Btn_DailyGift.State.COLLECTED);
         }
     }
 }
