@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using MiniGames;
 using MiniGames.CottonCandy;
 using UnityEngine;
@@ -31,8 +30,6 @@ namespace Game.Tests.MiniGames
 				return;
 			_booted = true;
 			Screens.ScreenWorld.Boot();
-			// The boot made scene Main itself (the start loads it from the splash, which marks it loaded).
-			typeof(LevelManager).GetProperty("mainSceneLoaded").SetValue(null, true);
 		}
 
 		/// <summary>Runs frames until the condition holds (about a minute of game time at most).</summary>

@@ -102,14 +102,17 @@ namespace Game.Tests.Network
             GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1446"));
             Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
             int joined = 0;
-            CoreMessageManager.AddListener<RoomJoinSuccessMessage>("Network.rj.success", m => joined++);
+            CoreMessageManager.AddListener<RoomJoinSuccessMessage>("Network.rj.success", m => joined += m.LevelDef.defID == "1446" ? 1 : 0);
 
-            CoreLoadingManager.QueueMessages = true;
+            // The beach is joined and loads behind the load screen; the hub's join answered meanwhile waits for it.
+            GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1448"));
+            Assert.True(RunUntil(() => CoreLoadingManager.QueueMessages, 2000));
             RoomXtHandler.RequestJoinRoom("TownCenter#0");
-            Player.Run(5);
+            Player.Run(2);
+            Assert.True(CoreLoadingManager.QueueMessages);
             Assert.Equal(0, joined);
 
-            CoreLoadingManager.QueueMessages = false;
+            Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "1448" && !CoreLoadingManager.QueueMessages, 2000));
             Player.Run(2);
             Assert.Equal(1, joined);
         }

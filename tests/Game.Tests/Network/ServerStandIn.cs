@@ -52,6 +52,25 @@ namespace Game.Tests.Network
             AssetBundle.assetResolver = null;
         }
 
+        /// <summary>
+        /// The login menu's first play, start new: of the starting avatars (ListChartData 18724) the second
+        /// is picked, then the name window's name is taken (OK). Returns the picked avatar's def id.
+        /// </summary>
+        public static string StartNew()
+        {
+            AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login).BtnClicked_FirstPlay_StartNew();
+            UI_Window_AvatarCreate create = Screens.ScreenWorld.WaitOpen<UI_Window_AvatarCreate>("UI_Window_AvatarCreate");
+            UI_Btn_AvatarSelect[] avatars = null;
+            Assert.True(RunUntil(() => (avatars = create.GetComponentsInChildren<UI_Btn_AvatarSelect>()).Length == ListChartData.GetDefWithDefID("18724").refs.Count && avatars[1].spawnedAvatar != null));
+            avatars[1].BtnClicked_AvatarButton();
+            Assert.True(RunUntil(() => !string.IsNullOrEmpty(create.labelAvatarName.text)));
+            create.BtnClicked_CreateAccount_Next();
+            UI_Window_CreateAName names = Screens.ScreenWorld.WaitOpen<UI_Window_CreateAName>("UI_Window_CreateAName");
+            Assert.True(RunUntil(() => names.nameGenerator.nameSelector03.localizedID != "-1"));
+            names.BtnClicked_OK();
+            return avatars[1].avatarDef.defID;
+        }
+
         /// <summary>The popup with this id once it is open (real time, for the replies).</summary>
         public static FENSANOR.NGUI.UIPopup WaitPopup(string inId, int inMillis = 8000)
         {

@@ -173,18 +173,7 @@ namespace Game.Tests.Network
         public void ANewPlayerMakesAGuestWithAStartingAvatarThenRegistersItFromSettings()
         {
             _server = StartTheProgram(false);
-            // First play, start new: the starting avatars (ListChartData 18724), the second picked.
-            AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login).BtnClicked_FirstPlay_StartNew();
-            UI_Window_AvatarCreate create = ScreenWorld.WaitOpen<UI_Window_AvatarCreate>("UI_Window_AvatarCreate");
-            UI_Btn_AvatarSelect[] avatars = null;
-            Assert.True(RunUntil(() => (avatars = create.GetComponentsInChildren<UI_Btn_AvatarSelect>()).Length == ListChartData.GetDefWithDefID("18724").refs.Count && avatars[1].spawnedAvatar != null));
-            string picked = avatars[1].avatarDef.defID;
-            avatars[1].BtnClicked_AvatarButton();
-            Assert.True(RunUntil(() => !string.IsNullOrEmpty(create.labelAvatarName.text)));
-            create.BtnClicked_CreateAccount_Next();
-            UI_Window_CreateAName names = ScreenWorld.WaitOpen<UI_Window_CreateAName>("UI_Window_CreateAName");
-            Assert.True(RunUntil(() => names.nameGenerator.nameSelector03.localizedID != "-1"));
-            names.BtnClicked_OK();
+            string picked = StartNew();
             Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "18713" && !CoreLoadingManager.IsLoading, 15000));
             Assert.True(UserInfo.Me.IsGuest);
             Account guest = _server.GetAccount(UserInfo.Me.UserName);

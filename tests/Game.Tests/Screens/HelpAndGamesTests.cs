@@ -11,35 +11,28 @@ using MiniGameBase = MiniGames.MiniGameBase;
 namespace Game.Tests.Screens
 {
 	/// <summary>
-	/// Help articles and tickets through the help-desk stand-in, the feedback form, and the game
-	/// lists launching a minigame, through the program's own windows.
+	/// The web content with the start's own stand-ins (--online: the web API and the help desk, the
+	/// settings pointed at both): help articles and tickets, the feedback form, the news journal's
+	/// pages; and what a new player is offered once the tutorial is over.
 	/// </summary>
-	public class HelpAndGamesTests : IDisposable
+	public class HelpDeskTests : IDisposable
 	{
-		readonly HelpDesk _helpDesk = new HelpDesk();
-		readonly string _webApiUrl = ServerSettings.webAPIURL;
-
-		public HelpAndGamesTests()
-		{
-			_helpDesk.Start();
-			_helpDesk.AddArticle("Forgot password", "Ask a parent to reset it from the parent site.");
-			// The contact and feedback forms first ask whether the web API answers; the local help desk does.
-			ServerSettings.webAPIURL = _helpDesk.Url;
-			ServerSettings.helpDeskURL = _helpDesk.Url;
-			ScreenWorld.Boot();
-		}
-
 		public void Dispose()
 		{
-			ScreenWorld.Leave();
-			_helpDesk.Dispose();
-			ServerSettings.webAPIURL = _webApiUrl;
-			ServerSettings.helpDeskURL = ServerSettings.HELP_DESK_DEFAULT_URL;
+			StopTheProgram();
+		}
+
+		static HelpDesk LoggedIn()
+		{
+			StartTheProgram(true);
+			return GameStart.Program.HelpDesk;
 		}
 
 		[Fact]
 		public void HelpSearchFindsArticlesAndTheContactFormSendsATicket()
 		{
+			HelpDesk helpDesk = LoggedIn();
+			helpDesk.AddArticle("Forgot password", "Ask a parent to reset it from the parent site.");
 			UI_Window_Help help = ScreenWorld.Open<UI_Window_Help>("UI_Window_Help");
 			help.inputSearch.Text = "password";
 			help.OnSearchChanged();
@@ -52,7 +45,7 @@ namespace Game.Tests.Screens
 			contact.inputEmail.Text = "parent@example.com";
 			contact.BtnClicked_Send();
 			// Without a parent e-mail on the account the first send asks for one; the second sends.
-			Func<bool> sent = () => _helpDesk.Posts.Exists(p => p.Path.Contains("requests") && p.Body.Contains("I cannot log in"));
+			Func<bool> sent = () => helpDesk.Posts.Exists(p => p.Path.Contains("requests") && p.Body.Contains("I cannot log in"));
 			if (!RunUntil(sent, 1500))
 			{
 				contact.BtnClicked_Send();
@@ -63,11 +56,84 @@ namespace Game.Tests.Screens
 		[Fact]
 		public void FeedbackFormPostsTheMessage()
 		{
+			HelpDesk helpDesk = LoggedIn();
 			UI_Window_Feedback.Open(UI_Window_Feedback.FeedbackType.MessageBoard);
 			UI_Window_Feedback feedback = ScreenWorld.WaitOpen<UI_Window_Feedback>("UI_Window_Feedback");
 			feedback.Message = "The new map is great";
 			feedback.BtnClicked_Send();
-			Assert.True(RunUntil(() => _helpDesk.Posts.Exists(p => p.Path == "/feedback" && p.Body.Contains("map"))));
+			Assert.True(RunUntil(() => helpDesk.Posts.Exists(p => p.Path == "/feedback" && p.Body.Contains("map"))));
+		}
+
+		[Fact]
+		public void TheNewsJournalAtTheFirstLoginLoadsItsPagesFromTheHelpDeskATabAPage()
+		{
+			HelpDesk helpDesk = LoggedIn();
+			UI_Window_JamaaJournal journal = null;
+			Assert.True(RunUntil(() => (journal = AJPWWindowManager.GetWindow<UI_Window_JamaaJournal>("UI_Window_JamaaJournal")) != null && journal.IsOpen));
+			UI_Btn_JamaaJournalTab[] tabs = journal.gridTabs.GetComponentsInChildren<UI_Btn_JamaaJournalTab>();
+			Assert.Equal(JamaaJournalChartData.instance.defList[0].pageList.Count, tabs.Length);
+			Assert.True(RunUntil(() => journal.textureNewspaper.mainTexture != null && !journal.isLoading));
+			Assert.StartsWith(helpDesk.Url + "journal/", journal.selectedTab.pageURL);
+
+			UI_Btn_JamaaJournalTab second = tabs.Single(t => t != journal.selectedTab);
+			second.BtnClicked();
+			Assert.True(RunUntil(() => journal.selectedTab == second && journal.textureNewspaper.mainTexture != null && !journal.isLoading));
+			Assert.EndsWith("pg_2.jpg", second.pageURL);
+		}
+
+		/// <summary>
+		/// A new player (start new: a starting avatar, its name) lands in the tutorial and skips it with
+		/// its skip button; in the hub the what-next popup offers its options, and the games option opens
+		/// the games window.
+		/// </summary>
+		[Fact]
+		public void AfterTheTutorialWhatNextIsOfferedAndItsGamesOptionOpensTheGamesWindow()
+		{
+			StartTheProgram(false);
+			StartNew();
+			UIButton skip = null;
+			Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "18713" && TutorialManager.instance != null && Avatar_Local.instance != null
+				&& !CoreLoadingManager.IsLoading && (skip = TutorialManager.instance.uiManager.skipBtn).gameObject.activeInHierarchy, 20000));
+			Player.Run(2);
+			UICamera.Click(skip.gameObject);
+			ScreenWorld.Click(WaitPopup("UI_Popup_YesNo"), "btn_yes");
+
+			UI_Popup_WhatNext whatNext = null;
+			Assert.True(RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && (whatNext = AJPWWindowManager.GetWindow<UI_Popup_WhatNext>("UI_Popup_WhatNext")) != null && whatNext.IsOpen, 20000));
+			UI_Btn_WhatNext[] buttons = whatNext.grid.GetComponentsInChildren<UI_Btn_WhatNext>();
+			Assert.Equal(whatNext.options.Length, buttons.Length);
+			UI_Btn_WhatNext games = buttons.First(b => b.label.text == LocalizationChartData.GetString("27874"));
+			UICamera.Click(games.gameObject);
+			Assert.True(RunUntil(() => AJPWWindowManager.GetWindow<UI_Window_Games>("UI_Window_Games") != null && AJPWWindowManager.GetWindow<UI_Window_Games>("UI_Window_Games").IsOpen));
+			Assert.False(whatNext.IsOpen);
+		}
+	}
+
+	/// <summary>
+	/// The game lists launching a minigame, and the contact form offline (no help desk or web API
+	/// runs then), through the program's own windows.
+	/// </summary>
+	public class HelpAndGamesTests : IDisposable
+	{
+		public HelpAndGamesTests()
+		{
+			ScreenWorld.Boot();
+		}
+
+		public void Dispose()
+		{
+			ScreenWorld.Leave();
+		}
+
+		[Fact]
+		public void OfflineTheContactFormSaysItCannotReachTheServer()
+		{
+			UI_Window_ZendeskHelp_Contact.Open("tester", "Forgot password", true);
+			UI_Window_ZendeskHelp_Contact contact = ScreenWorld.WaitOpen<UI_Window_ZendeskHelp_Contact>("UI_Window_ZendeskHelp_Contact");
+			contact.inputMessage.Text = "I cannot log in any more.";
+			contact.BtnClicked_Send();
+			FENSANOR.NGUI.UIPopup sorry = WaitPopup("UI_Popup_OK");
+			Assert.Equal(LocalizationChartData.GetString("18154"), sorry.Message);
 		}
 
 		[Fact]

@@ -218,24 +218,5 @@ namespace Game.Tests.Screens
 			}
 			Assert.True(smoke.windowSmokeLogin.IsOpen);
 		}
-
-		[Fact]
-		public void TheNewsJournalShowsItsPagesAsTabsThenWhatNextAfterTheTutorialAndItsGamesOptionOpensTheGamesWindow()
-		{
-			// The version the tutorial's end sets, before the first world's popups: the news
-			// journal (JamaaJournalChartData, a tab a page) comes first, the what-next popup once it closes.
-			UserVarXtHandler.SetUserVar("27872", 1, true);
-			UI_Window_JamaaJournal journal = ScreenWorld.WaitOpen<UI_Window_JamaaJournal>("UI_Window_JamaaJournal");
-			Assert.Equal(JamaaJournalChartData.instance.defList[0].pageList.Count, journal.gridTabs.GetComponentsInChildren<UI_Btn_JamaaJournalTab>().Length);
-			Assert.Equal(journal.gridTabs.GetComponentsInChildren<UI_Btn_JamaaJournalTab>()[0], journal.selectedTab);
-			journal.Close();
-			UI_Popup_WhatNext whatNext = ScreenWorld.WaitOpen<UI_Popup_WhatNext>("UI_Popup_WhatNext");
-			UI_Btn_WhatNext[] buttons = whatNext.grid.GetComponentsInChildren<UI_Btn_WhatNext>();
-			Assert.Equal(whatNext.options.Length, buttons.Length);
-			UI_Btn_WhatNext games = buttons.First(b => b.label.text == LocalizationChartData.GetString("27874"));
-			UICamera.Click(games.gameObject);
-			Assert.NotNull(ScreenWorld.WaitOpen<UI_Window_Games>("UI_Window_Games"));
-			Assert.False(whatNext != null && whatNext.IsOpen);
-		}
 	}
 }

@@ -28,10 +28,10 @@ namespace Game.Tests.Screens
 			// The start's actor prefabs answer the bundles, so the local avatar comes up in the hub.
 			AssetBundle.assetResolver = Prefabs.Resolve;
 
-			// The start's scenes: Main (the UI root and Core), then the login level with its menu;
-			// its offline button logs in to the fake server and goes to the hub.
+			// The start's scenes: Splash, whose checks load Main (the UI root and Core), then the login
+			// level with its menu; its offline button logs in to the fake server and goes to the hub.
 			Scenes.Register();
-			Scenes.CreateMain();
+			LoadMainFromTheSplash();
 			UI_Window_Account_Login login = null;
 			Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000);
 			login.BtnClicked_Skip();
@@ -49,7 +49,7 @@ namespace Game.Tests.Screens
 			account.Avatars.Add(new GameServerStandIn.Avatar { InvId = account.NextInvId++, DefId = "1", Name = inUser });
 			AssetBundle.assetResolver = Prefabs.Resolve;
 			Scenes.Register();
-			Scenes.CreateMain();
+			LoadMainFromTheSplash();
 			UI_Window_Account_Login login = null;
 			Xunit.Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen, 3000));
 			login.BtnClicked_FirstPlay_LogIn();
@@ -59,6 +59,14 @@ namespace Game.Tests.Screens
 			login.BtnClicked_LogIn();
 			Xunit.Assert.True(Network.ServerStandIn.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UI_HUD.instance != null, 15000));
 			return server;
+		}
+
+		/// <summary>As the start: scene Splash, whose checks pass and load Main (LevelManager marks it loaded).</summary>
+		static void LoadMainFromTheSplash()
+		{
+			// A start is a new process: no splash error is left over from the last test.
+			SplashManager.initError = SplashError.NONE;
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Splash");
 		}
 
 		/// <summary>Undoes what Boot set outside the program's own objects.</summary>
