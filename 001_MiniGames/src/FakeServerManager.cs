@@ -137,6 +137,11 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		// Offline there are no buddies and nobody is blocked.
 		Reply("bul", FROM_SERVER, "0", "0");
 		Reply("bll", FROM_SERVER, "0");
+		// The gifts still waiting (FakeServerManager.Social.cs).
+		if (List("gifts").Count > 0)
+		{
+			Reply(GiftList("gl", List("gifts")));
+		}
 		PushInventory();
 		// The in-app products on offer (every row of the chart).
 		List<string> products = new List<string> { "yil", FROM_SERVER };
@@ -253,9 +258,6 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 				break;
 			case "gs":
 				HandleDailySpin();
-				break;
-			case "gd":
-				Reply("gd", FROM_SERVER, "0");
 				break;
 			case "el":
 				Reply("el", FROM_SERVER, "0");
@@ -594,7 +596,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		{
 			if (BaseDef.isValidDefID(inParams[i]))
 			{
-				names.Add(LocalizationChartData.GetString(inParams[i]));
+				names.Add(inParams[i]);
 			}
 		}
 		AvatarInfo look = AvatarInfo.CreateDefault(def);
@@ -603,7 +605,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		Save["nextInvId"] = invId + 1;
 		av["invId"] = invId;
 		av["defId"] = def.defID;
-		av["name"] = names.Count > 0 ? string.Join(" ", names.ToArray()) : def.defName;
+		av["name"] = names.Count > 0 ? string.Join("|", names.ToArray()) : def.defName;
 		av["c1"] = look.colorBody1DefID ?? "-1";
 		av["c2"] = look.colorBody2DefID ?? "-1";
 		av["cp"] = look.colorPatternDefID ?? "-1";
@@ -1004,7 +1006,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	}
 
 	/// <summary>
-	/// "arn" avatar inventory id, three name ids: the avatar's new name (the name ids' texts).
+	/// "arn" avatar inventory id, three name ids: the avatar's new name (the name ids, "a|b|c").
 	/// </summary>
 	private void HandleAvatarRename(string[] inParams)
 	{
@@ -1020,10 +1022,10 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			{
 				if (BaseDef.isValidDefID(Param(inParams, n)))
 				{
-					names.Add(LocalizationChartData.GetString(Param(inParams, n)));
+					names.Add(Param(inParams, n));
 				}
 			}
-			avatars[i]["name"] = names.Count > 0 ? string.Join(" ", names.ToArray()) : (string)avatars[i]["name"];
+			avatars[i]["name"] = names.Count > 0 ? string.Join("|", names.ToArray()) : (string)avatars[i]["name"];
 			Store();
 			Reply("arn", FROM_SERVER, "1", Param(inParams, 0), (string)avatars[i]["name"]);
 			return;
