@@ -54,6 +54,7 @@ namespace GameStart
 			});
 			ioScenes.Add("EBook_Wolf", (root, manager) => CreateEBook(root, "90191", "24401", "24402"));
 			AddWorldInteractives(ioScenes);
+			AddWorldAR(ioScenes);
 		}
 
 		/// <summary>

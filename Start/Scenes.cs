@@ -224,7 +224,9 @@ namespace GameStart
 			{ "MG_TreasureHunt", new KeyValuePair<string, string>("MiniGames.TreasureHunt.TreasureHuntsGameManager", "20979") },
 			{ "MG_WhackAPhantom", new KeyValuePair<string, string>("MiniGames.WhackAPhantom.WhackAPhantom_GameManager", "90156") },
 			// An e-book is launched like a minigame; its level holds the plain minigame base.
-			{ "EBook_Wolf", new KeyValuePair<string, string>("MiniGames.MiniGameBase", "90190") }
+			{ "EBook_Wolf", new KeyValuePair<string, string>("MiniGames.MiniGameBase", "90190") },
+			// The AR viewer too (the HUD's AR button, Scenes.World.AR.cs).
+			{ "AR", new KeyValuePair<string, string>("MiniGames.MiniGameBase", "45163") }
 		};
 
 		/// <summary>

@@ -84,8 +84,16 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type, bool includeInactive) => Find(type, includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T), false).Cast<T>().ToArray();
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Find(typeof(T), includeInactive).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Find(type, false).ToArray();
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => Find(type, includeInactive).ToArray();
+        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
+        // The array's element type is the type asked for, so a caller may cast it to that type's array.
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
+        {
+            Object[] found = Find(type, includeInactive).ToArray();
+            if (!typeof(Object).IsAssignableFrom(type)) return found;
+            Object[] typed = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
+        }
 
         internal static IEnumerable<Object> Find(Type type, bool includeInactive)
         {

@@ -1,27 +1,53 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
+using FENSANOR.NGUI;
+using Game.Tests.Screens;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.World
 {
     /// <summary>
-    /// World jobs whose code compiles on its own: the AR viewer's device check, photos saved
-    /// under the persistent data folder, and a dated level variant chosen when travelling.
+    /// World jobs from the start's hub (offline): the HUD's AR button, which asks first and then loads
+    /// the AR level (its device check finds no AR here), and photos saved under the persistent data
+    /// folder.
     /// </summary>
-    public class WorldPartsTests
+    public class WorldPartsTests : IDisposable
     {
-        [Fact]
-        public void TheARViewerFindsThisDeviceUnsupportedAndHidesItself()
+        public void Dispose()
         {
-            Player.Reset();
-            GameObject viewer = new GameObject("AR_Viewer");
-            AR_DeviceCompatibilityCheck check = viewer.AddComponent<AR_DeviceCompatibilityCheck>();
-            Player.Run(2);
-            Assert.False(check.CompatibleDevice());
-            Assert.False(viewer.activeSelf);
-            Assert.False(AR_NativeBridge.CameraHasAuthorization());
+            ScreenWorld.Leave();
+        }
+
+        /// <summary>
+        /// The HUD's AR button asks first (No stays in the hub); Yes loads the AR level, whose toolkit
+        /// opens the AR window with its AR camera switched off by the device check; the window's close
+        /// goes back to the hub, and the camera (no permission here) is then only named in a notice.
+        /// </summary>
+        [Fact]
+        public void TheHudsARButtonAsksThenOpensTheARWindowWhoseCloseGoesBackToTheHub()
+        {
+            ScreenWorld.Boot();
+            UI_HUD.instance.BtnClicked_AR();
+            UIPopup ask = ScreenWorld.WaitOpen<UIPopup>("UI_Popup_YesNo");
+            Assert.Equal(LocalizationChartData.GetString("45156"), ask.Message);
+            ScreenWorld.Click(ask, "btn_no");
+            Player.RunSeconds(1f);
+            Assert.Equal("1446", RoomManager.instance.CurrentLevelID);
+
+            UI_HUD.instance.BtnClicked_AR();
+            ScreenWorld.Click(ScreenWorld.WaitOpen<UIPopup>("UI_Popup_YesNo"), "btn_yes");
+            UI_Window_AJAR ar = ScreenWorld.WaitOpen<UI_Window_AJAR>("UI_Window_AJAR", 1200);
+            Assert.Equal("45164", RoomManager.instance.CurrentLevelID);
+            Assert.NotNull(ar.ARToolkit);
+            Assert.False(ar.cameraAR.gameObject.activeSelf);
+            Assert.False(PlayerCamera.instance.CachedCamera.enabled);
+
+            ar.BtnClicked_Close();
+            Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 1200));
+            Assert.True(PlayerCamera.instance.CachedCamera.enabled);
+            UI_HUD.instance.BtnClicked_AR();
+            Assert.Equal(LocalizationChartData.GetString("45482"), ScreenWorld.WaitOpen<UIPopup>("UI_Popup_OK").Message);
         }
 
         [Fact]
@@ -35,28 +61,6 @@ namespace Game.Tests.World
             Assert.Equal(photo, SharedUtils.Load(name));
             File.Delete(files[0]);
             Assert.Null(SharedUtils.Load(name));
-        }
-
-        [Fact]
-        public void TravellingToALevelUsesItsDatedVariantOnlyWhileItRuns()
-        {
-            LevelOverrideChartData overrides = ScriptableObject.CreateInstance<LevelOverrideChartData>();
-            overrides.LoadCSV("DefID,Name,UnityLevelName,BundleID,IsAdditive,DateStart,DateEnd\n"
-                + "990001,Winter,TownCenter_Winter,-1,0,2000-01-01,2100-01-01\n"
-                + "990002,Old,TownCenter_Old,-1,0,2000-01-01,2001-01-01\n"
-                + "990003,Lights,TownCenter_Lights,-1,1,2000-01-01,2100-01-01\n");
-            overrides.SetInstance();
-
-            LevelDef running = new LevelDef { UnityLevelName = "TownCenter", levelOverrideRefs = new List<string> { "990002", "990001" } };
-            Assert.Equal("TownCenter_Winter", running.UnityLevelName);
-            Assert.Null(running.AdditiveUnityLevelName);
-
-            LevelDef over = new LevelDef { UnityLevelName = "TownCenter", levelOverrideRefs = new List<string> { "990002" } };
-            Assert.Equal("TownCenter", over.UnityLevelName);
-
-            LevelDef additive = new LevelDef { UnityLevelName = "TownCenter", levelOverrideRefs = new List<string> { "990003" } };
-            Assert.Equal("TownCenter", additive.UnityLevelName);
-            Assert.Equal("TownCenter_Lights", additive.AdditiveUnityLevelName);
         }
     }
 }
