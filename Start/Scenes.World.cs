@@ -123,7 +123,9 @@ namespace GameStart
 		/// An e-book level: its 3D and UI cameras, its sounds, and the book: pages that turn with a
 		/// swipe (each with its front and back), the cover's title and table of contents, a quiz page
 		/// (one question of LocalizationChartData inQuizText: question|right answer|others), the
-		/// match, sticker and badge pages, and its fact popup; the found bits in user var 24410.
+		/// match page (nine pairs of cards), the sticker page (three spots to find) and the badge page
+		/// (three badges), each paying its gems once complete, and its fact popup; the found bits in
+		/// user var 24410.
 		/// </summary>
 		private static void CreateEBook(GameObject inRoot, string inEBookDefID, string inTitleText, string inQuizText)
 		{
@@ -189,9 +191,51 @@ namespace GameStart
 			NewChild(quiz.prizeGameObject, "Closed");
 			NewChild(quiz.prizeGameObject, "Open").SetActive(false);
 
-			WindowClassMap.AddBlankParts(NewChild<EBookMatchGame>(book.pageInfos[2].front.gameObject, "MatchGame"));
-			WindowClassMap.AddBlankParts(NewChild<EBookStickerGame>(book.pageInfos[3].front.gameObject, "StickerGame"));
-			WindowClassMap.AddBlankParts(NewChild<EBookBadgeGame>(book.pageInfos[4].front.gameObject, "BadgeGame"));
+			// The match game: two grids of nine cards (nine faces, each on two cards), just in front of the
+			// page (nearer the camera than the book's swipe area) around the book's middle.
+			GameObject matchPage = book.pageInfos[2].front.gameObject;
+			EBookMatchGame match = NewChild<EBookMatchGame>(matchPage, "MatchGame");
+			match.matchCardBackground = Prefabs.NewPrefab("MatchCardBack");
+			match.matchCards = new GameObject[9];
+			for (int i = 0; i < match.matchCards.Length; i++)
+			{
+				match.matchCards[i] = Prefabs.NewPrefab("MatchCard" + i);
+			}
+			match.matchGrids = new UIGrid[2];
+			for (int i = 0; i < match.matchGrids.Length; i++)
+			{
+				UIGrid grid = NewChild<UIGrid>(matchPage, "MatchGrid" + i);
+				grid.transform.localPosition = new Vector3(-450f + 600f * i, -400f, -1f);
+				grid.maxPerLine = 3;
+				grid.cellWidth = 100f;
+				grid.cellHeight = 110f;
+				match.matchGrids[i] = grid;
+			}
+			WindowClassMap.AddBlankParts(match);
+
+			// The sticker game: three spots to find (each shows its sticker once found) and the badge game: three badges to tap;
+			// the middle is left to the swipe that turns the page.
+			GameObject stickerPage = book.pageInfos[3].front.gameObject;
+			EBookStickerGame stickers = NewChild<EBookStickerGame>(stickerPage, "StickerGame");
+			WindowClassMap.AddBlankParts(stickers);
+			GameObject badgePage = book.pageInfos[4].front.gameObject;
+			EBookBadgeGame badges = NewChild<EBookBadgeGame>(badgePage, "BadgeGame");
+			WindowClassMap.AddBlankParts(badges);
+			badges.badges = new EBookBadgeGame.Badge[3];
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject spot = NewChild(stickerPage, "StickerSpot" + i);
+				spot.transform.localPosition = new Vector3(-300f + 300f * i, -400f, -1f);
+				spot.transform.localScale = new Vector3(100f, 100f, 1f);
+				stickers.stickerButtons.Add(spot);
+				GameObject sticker = NewChild(stickerPage, "Sticker" + i);
+				sticker.transform.localPosition = new Vector3(-300f + 300f * i, -650f, -1f);
+				sticker.transform.localScale = new Vector3(100f, 100f, 1f);
+				stickers.stickers.Add(sticker);
+				GameObject badge = NewChild(badgePage, "Badge" + i);
+				badge.transform.localPosition = new Vector3(-300f + 300f * i, -262f, -1f);
+				badges.badges[i] = new EBookBadgeGame.Badge { badgeRef = badge, objectRef = NewChild(badge, "Art") };
+			}
 		}
 	}
 }

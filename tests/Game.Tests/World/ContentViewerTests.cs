@@ -13,7 +13,7 @@ namespace Game.Tests.World
 {
     /// <summary>
     /// The content viewers from the start's hub (offline): an e-book launched like a minigame from
-    /// a book spot's button and the e-book shelf, the journey book (its tutorial and region pages, and
+    /// a book spot's button and the e-book shelf (its match page's pairs pay its gems), the journey book (its tutorial and region pages, and
     /// an item found by photographing it), a facts button's window paging through its fact, a movie
     /// screen that the HUD gives a button playing its movie (the program's e-book level, hub sign and
     /// screen, window layouts and chart rows).
@@ -30,8 +30,8 @@ namespace Game.Tests.World
             ScreenWorld.Leave();
         }
 
-        [Fact]
-        public void AnEBookFromTheShelfIsLaunchedLikeAMiniGameAndLeftBackToTheHub()
+        /// <summary>The hub's book spot, its e-book button, the shelf's book (90191): the e-book's level (91190) up.</summary>
+        internal static void OpenTheEBookFromTheShelf()
         {
             // The hub's book spot, near the avatar's spawn point, shows the floating e-book button; it opens the shelf.
             EBookSplash spot = UnityEngine.Object.FindObjectOfType<EBookSplash>();
@@ -48,7 +48,12 @@ namespace Game.Tests.World
             Assert.True(Player.RunUntil(() => MiniGameBase.baseInstance != null && MiniGameBase.baseInstance.miniGameID == "90190" && !CoreLoadingManager.IsLoading, 600));
             Assert.Equal("91190", RoomManager.instance.CurrentLevelID);
             Assert.Equal(ELevelType.MINIGAME, RoomManager.instance.CurrentLevelDef.levelType);
+        }
 
+        [Fact]
+        public void AnEBookFromTheShelfIsLaunchedLikeAMiniGameAndLeftBackToTheHub()
+        {
+            OpenTheEBookFromTheShelf();
             // The level holds the book, its pages and its quiz; the book's close button goes back.
             Assert.True(Player.RunUntil(() => EBookGAF.instance != null && EBookQuizGame.instance != null && EBookCamera3D.instance != null, 60));
             Assert.Equal(6, EBookGAF.instance.pages.Length);
@@ -65,6 +70,59 @@ namespace Game.Tests.World
             }
             EBookCamera3D.instance.BtnClicked_Close();
             Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 600));
+        }
+
+        /// <summary>
+        /// The e-book's match page: a wrong pair turns back, the nine pairs matched, the gift popup's
+        /// gems (50) reach the account.
+        /// </summary>
+        [Fact]
+        public void MatchingTheEBooksPairsPaysItsGems()
+        {
+            OpenTheEBookFromTheShelf();
+            int gems = UserInfo.Me.Gems;
+            MatchTheEBooksPairs(true);
+            Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + 50, 120));
+        }
+
+        /// <summary>
+        /// On the e-book's match page (the third, two swipes on): with inMistakeFirst two cards of
+        /// different faces turn back; each face's two cards tapped stay matched; once all nine pairs
+        /// are, the gift popup with the page's gems (MiniGameBalanceChartData 25815) is taken (OK).
+        /// </summary>
+        internal static void MatchTheEBooksPairs(bool inMistakeFirst)
+        {
+            Player.RunSeconds(1f);
+            Swipe(-300f);
+            Swipe(-300f);
+            EBookMatch[] cards = null;
+            Assert.True(Player.RunUntil(() => (cards = UnityEngine.Object.FindObjectsOfType<EBookMatch>()).Length == 18, 120));
+            List<IGrouping<int, EBookMatch>> pairs = cards.GroupBy(c => c.idx).ToList();
+            Assert.Equal(9, pairs.Count);
+            Assert.All(pairs, p => Assert.Equal(2, p.Count()));
+            if (inMistakeFirst)
+            {
+                TapCard(pairs[0].First());
+                TapCard(pairs[1].First());
+                Assert.True(Player.RunUntil(() => EBookMatchGame.instance.cardsFlipped == 0 && EBookMatchGame.instance.CanFlipMatchCard(), 120));
+                Assert.DoesNotContain(cards, c => c.isMatched);
+            }
+            foreach (IGrouping<int, EBookMatch> pair in pairs)
+            {
+                TapCard(pair.First());
+                TapCard(pair.Last());
+                Assert.True(Player.RunUntil(() => pair.All(c => c.isMatched), 120));
+            }
+            UI_Popup_Gift gift = null;
+            Assert.True(DenShop.DenShopWorld.Wait(() => (gift = AJPWWindowManager.GetWindow("UI_Popup_Gift") as UI_Popup_Gift) != null && gift.IsOpen, 600));
+            gift.BtnClicked_OK();
+        }
+
+        /// <summary>A tap where the e-book's camera sees the card, then its flip's time.</summary>
+        static void TapCard(EBookMatch inCard)
+        {
+            InteractiveTests.Tap(EBookCamera3D.instance.cachedCamera.WorldToScreenPoint(inCard.transform.position));
+            Player.RunSeconds(0.6f);
         }
 
         /// <summary>The e-book's pages that lie turned (at 180 degrees).</summary>
