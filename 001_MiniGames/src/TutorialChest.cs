@@ -55,8 +55,10 @@ public class TutorialChest : MonoBehaviour
 		yield return new WaitForSeconds(chestAnimation.GetClip("Open").length);
 		chestAnimation.Play("OpenIdle");
 		yield return new WaitForSeconds(1.5f);
-		// Gem count comes from chart data under a fixed def ID.
+		// Gem count comes from chart data under a fixed def ID: the chest's bundle, which the server
+		// gives (a free bundle: its gems reach the account); the popup shows them.
 		int gemAmount = ChartDataObject<BundlePackDef, BundlePackChartData>.GetDefWithDefID("17717",true).gems;
+		ShopXtHandler.RequestBundleBuy("17717");
 		UI_Popup_Gift.GiveGems(gemAmount, GiftFromType.Minigame);
 
 		UI_Popup_Gift window = null;
