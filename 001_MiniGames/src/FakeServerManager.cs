@@ -571,7 +571,8 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 
 	/// <summary>
 	/// "ab" three name ids, avatar def id: buys that avatar with the account's currency (the chart's
-	/// price), names it from the name ids and gives it the def's default look.
+	/// price, in gems once more for each copy owned), names it from the name ids and gives it the
+	/// def's default look.
 	/// </summary>
 	private void HandleAvatarBuy(string[] inParams)
 	{
@@ -584,6 +585,11 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		string key = CurrencyKey(def.CurrencyType);
 		int balance = (int)Save[key];
 		int cost = def.GetCost();
+		// In gems once more for each copy owned, as the avatar store shows the price.
+		for (int i = 0; def.CurrencyType == CurrencyType.Gems && i < Save["avatars"].Count; i++)
+		{
+			cost += (string)Save["avatars"][i]["defId"] == def.defID ? def.GetCost() : 0;
+		}
 		if (balance < cost)
 		{
 			Reply("ab", FROM_SERVER, "0");

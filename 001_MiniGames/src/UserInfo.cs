@@ -487,7 +487,13 @@ public class UserInfo
 		{
 			return false;
 		}
-		return GetCurrency(inDef.CurrencyType) >= inDef.GetCost();
+		int cost = inDef.GetCost();
+		// An avatar in gems costs its price once more for each copy owned, as the avatar store shows it.
+		if (inDef is AvatarDef && inDef.CurrencyType == CurrencyType.Gems)
+		{
+			cost *= 1 + GetNumAvatarsWithDefID(inDef.defID);
+		}
+		return GetCurrency(inDef.CurrencyType) >= cost;
 	}
 
 	/// <summary>

@@ -640,9 +640,12 @@ namespace GameServerStandIn
                 }
                 case "ab":
                 {
-                    // three name ids, avatar def id: paid at the chart's price, refused when short
+                    // three name ids, avatar def id: paid at the price the avatar store shows (the chart's, in gems
+                    // once more for each copy owned), refused when short
                     var price = Row(KindCharts["avatar"], P(p, 3));
-                    if (a == null || p.Length < 4 || !Pay(a, price)) { s.Send(Answer("ab", "0")); return; }
+                    int currency = Currency(price), cost = Int(price, "Cost") * (currency == 0 && a != null ? 1 + a.Avatars.Count(x => x.DefId == P(p, 3)) : 1);
+                    if (a == null || p.Length < 4 || price == null || Balance(a, currency) < cost) { s.Send(Answer("ab", "0")); return; }
+                    SetBalance(a, currency, Balance(a, currency) - cost);
                     var av = new Avatar { InvId = a.NextInvId++, DefId = p[3], Name = p[0] + "|" + p[1] + "|" + p[2] };
                     a.Avatars.Add(av);
                     s.Send(Answer("ab", "1", av.InvId.ToString(), av.DefId, av.Name));

@@ -85,12 +85,14 @@ namespace Game.Tests.DenShop
             BuyTheFirstItemAt("Store_Furniture/EnterStore", () => UserInfo.Me.User.denAccessories.Count == 1);
         }
 
-        /// <summary>A hub store through its entrance (the object's path), its first item, the item popup's Buy, until bought.</summary>
-        public static void BuyTheFirstItemAt(string inEntrance, Func<bool> inBought)
+        /// <summary>A hub store through its entrance (the object's path), its first item (or inItem's tile), the item popup's Buy, until bought.</summary>
+        public static void BuyTheFirstItemAt(string inEntrance, Func<bool> inBought, PurchasableDef inItem = null)
         {
             GameObject.Find(inEntrance).GetComponentInChildren<UI_Btn_EnterStore>().BtnClicked();
-            Assert.True(Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen && UnityEngine.Object.FindObjectOfType<UI_ShopItem>() != null, 600));
-            UnityEngine.Object.FindObjectOfType<UI_ShopItem>().BtnClicked_Item();
+            UI_ShopItem tile = null;
+            Assert.True(Wait(() => UI_Shop.instance != null && UI_Shop.instance.IsOpen
+                && (tile = Array.Find(UnityEngine.Object.FindObjectsOfType<UI_ShopItem>(), i => inItem == null || i.purchasableDef == inItem)) != null, 600));
+            tile.BtnClicked_Item();
             Assert.True(Wait(() => UI_Popup_StoreItem.instance != null && UI_Popup_StoreItem.instance.IsOpen, 600));
             UI_Popup_StoreItem.instance.BtnClicked_Buy();
             Assert.True(Wait(inBought));

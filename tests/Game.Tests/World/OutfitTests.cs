@@ -12,8 +12,8 @@ namespace Game.Tests.World
 {
     /// <summary>
     /// Clothing worn and outfits saved (the shipped hat 24201 and scarf 24202), from the start's hub
-    /// through the program's own calls to the offline server:
-    /// what the shop's "wear it" sends (iu), what the outfits window's add and delete buttons send
+    /// through the program's own calls to the offline server: bought at the hub's clothing store,
+    /// which wears what it sold (iu), what the outfits window's add and delete buttons send
     /// (ioa, ior), and both coming back at the next login.
     /// </summary>
     public class OutfitTests : IDisposable
@@ -28,18 +28,9 @@ namespace Game.Tests.World
         public void WornClothingAndASavedOutfitComeBackAtTheNextLogin()
         {
             Assert.True(Player.RunUntil(() => UserInfo.Me.AvatarList.Count > 0, 120));
-            int hat = -1, scarf = -1;
-            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => { if (hat < 0) hat = m.InventoryID; else scarf = m.InventoryID; });
-            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID(Hat), "1", 0);
-            Assert.True(Player.RunUntil(() => hat > 0, 120));
-            StoreManager.PurchaseItem(AvatarAccessoryChartData.GetDefWithDefID(Scarf), "1", 0);
-            Assert.True(Player.RunUntil(() => scarf > 0, 120));
-            UserInfo.Me.AddItemToInventory(AvatarAccessoryChartData.GetDefWithDefID(Hat), 0, hat);
-            UserInfo.Me.AddItemToInventory(AvatarAccessoryChartData.GetDefWithDefID(Scarf), 0, scarf);
-
-            // Wearing both (the shop popup's request after a buy), then the hat off again.
+            // Both bought at the hub's clothing store and worn (the store's request after a buy), then the hat off again.
             AvatarInfo avatar = UserInfo.Me.AvatarList[0];
-            ClothingXtHandler.RequestUseItems(new List<int> { hat, scarf }, new List<int>());
+            int hat = BuyAndWearAtTheClothingStore(Hat), scarf = BuyAndWearAtTheClothingStore(Scarf);
             Assert.True(Player.RunUntil(() => avatar.IsEquipped(hat) && avatar.IsEquipped(scarf), 120));
             // The outfits window's add button saves what the avatar wears; a second outfit is deleted.
             UserInfo.Me.AddOutfit(new[] { hat, scarf }, true);
@@ -57,10 +48,24 @@ namespace Game.Tests.World
             Assert.Equal(1, UserInfo.Me.OutfitCount);
             Assert.Equal(new[] { hat, scarf }, UserInfo.Me.GetOutfit(0));
         }
+
+        /// <summary>The hub's clothing store, the item's tile and its popup's Buy: bought and, as the store does after a buy, worn; the store closed. Its inventory id.</summary>
+        internal static int BuyAndWearAtTheClothingStore(string inItem)
+        {
+            AvatarAccessoryDef def = AvatarAccessoryChartData.GetDefWithDefID(inItem);
+            ClothingInfo bought = null;
+            DenShop.DenShopWorld.BuyTheFirstItemAt("Store_Clothing/EnterClothingStore",
+                () => (bought = UserInfo.Me.avatarAccessories.Find(i => i.def == def)) != null && UserInfo.Me.CurrentAvInfo.IsEquipped(bought.invId), def);
+            // The item popup and the store closed (their close buttons).
+            UI_Popup_StoreItem.instance.Close();
+            UI_Shop.instance.Close();
+            Assert.True(DenShop.DenShopWorld.Wait(() => UI_Shop.instance == null || !UI_Shop.instance.IsOpenOrOpening, 600));
+            return bought.invId;
+        }
     }
 
     /// <summary>
-    /// The same through the server stand-in: a hat bought in its shop (ib), worn (iu), saved in an
+    /// The same through the server stand-in: a hat bought at the hub's clothing store (ib), worn (iu), saved in an
     /// outfit (ioa), and both sent back after the avatar data of the next login (ii, iol).
     /// </summary>
     public class OnlineOutfitTests : IDisposable
@@ -85,15 +90,8 @@ namespace Game.Tests.World
         [Fact]
         public void ClothingBoughtWornAndSavedInAnOutfitComesBackAtTheNextLogin()
         {
-            AvatarAccessoryDef def = AvatarAccessoryChartData.GetDefWithDefID(OutfitTests.Hat);
-            int hat = -1;
-            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => hat = m.InventoryID);
-            StoreManager.PurchaseItem(def, "1", 0);
-            Assert.True(ServerStandIn.RunUntil(() => hat > 0));
-            UserInfo.Me.AddItemToInventory(def, 0, hat);
-            AvatarInfo avatar = UserInfo.Me.AvatarList[0];
-            ClothingXtHandler.RequestUseItems(new List<int> { hat }, new List<int>());
-            Assert.True(ServerStandIn.RunUntil(() => avatar.IsEquipped(hat)));
+            int hat = OutfitTests.BuyAndWearAtTheClothingStore(OutfitTests.Hat);
+            Assert.True(ServerStandIn.RunUntil(() => _server.Received.Exists(r => r[1] == "ib") && _server.Received.Exists(r => r[1] == "iu")));
             UserInfo.Me.AddOutfit(new[] { hat }, true);
             Assert.True(ServerStandIn.RunUntil(() => _server.Received.Exists(r => r[1] == "ioa")));
 
@@ -139,14 +137,7 @@ namespace Game.Tests.World
         [Fact]
         public void TheOutfitsMenuSavesWhatTheAvatarWears()
         {
-            AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID(OutfitTests.Hat);
-            int bought = -1;
-            CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => bought = m.InventoryID);
-            StoreManager.PurchaseItem(hat, "1", 0);
-            Assert.True(Player.RunUntil(() => bought > 0, 60));
-            UserInfo.Me.AddItemToInventory(hat, 0, bought);
-            ClothingXtHandler.RequestUseItems(new List<int> { bought }, new List<int>());
-            Assert.True(Player.RunUntil(() => UserInfo.Me.CurrentAvInfo.IsEquipped(bought), 60));
+            int bought = OutfitTests.BuyAndWearAtTheClothingStore(OutfitTests.Hat);
 
             UI_HUD.instance.BtnClicked_CustomizeAvatar();
             Assert.True(Player.RunUntil(() => UI_AvatarCustomizer.instance != null && UI_AvatarCustomizer.instance.IsOpen

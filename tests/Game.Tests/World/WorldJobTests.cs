@@ -120,27 +120,68 @@ namespace Game.Tests.World
             Assert.True(RunUntil(() => bought.AvatarInfo.LocalizedName == renamed));
         }
 
+        /// <summary>
+        /// The avatar store online (the HUD's switch button, the animals menu's add): a tiger, shown at
+        /// 50, is bought with a player's 100 and named from its parts; a second one, shown at 100, is
+        /// refused with the 50 left (the need-gems popup asks 50 more, nothing is sent); with the
+        /// e-book's match gems (50) it is bought for 100.
+        /// </summary>
         [Fact]
-        public void AnAvatarBoughtOnlineIsRefusedWhenShortThenPaidAndNamedFromItsParts()
+        public void TheAvatarStoreChargesAnAvatarOnceMoreForEachCopyOwned()
         {
             EnterTheHubOnline("buyer");
             Account buyer = _server.GetAccount("buyer");
-            buyer.Gems = 10;
+            DenShop.DenShopWorld.CloseTheLoginWindows();
             AvatarBuyMessage bought = null;
             CoreMessageManager.AddListener<AvatarBuyMessage>("Network.aa", m => bought = m);
-            // A tiger costs 50 gems.
-            AvatarXtHandler.RequestAvatarAdd("3", "39101", "39103", "39105");
-            Assert.True(Network.ServerStandIn.RunUntil(() => bought != null));
-            Assert.False(bought.Success);
-            Assert.Single(buyer.Avatars);
+            NameTheChosenAvatar(ChooseTheTigerInTheAvatarStore("50"));
+            Assert.True(Network.ServerStandIn.RunUntil(() => bought != null && UserInfo.Me.Gems == 50));
+            Assert.Equal(50, buyer.Gems);
+            Assert.Contains(buyer.Avatars, x => x.DefId == "3");
 
-            buyer.Gems = 60;
+            ChooseTheTigerInTheAvatarStore("100").BtnClicked_CreateAvatar();
+            UIPopup needGems = Screens.ScreenWorld.WaitOpen<UIPopup>("UI_Popup_NeedGems");
+            Assert.Equal(string.Format(LocalizationChartData.GetString("17393"), LocalizationChartData.GetString("24103"), 50, "Gems"), needGems.Message);
+            needGems.Close();
+            Assert.Single(Sent("ab"));
+
+            AJPWWindowManager.CloseWindow("UI_Window_AvatarCreate");
+            ContentViewerTests.OpenTheEBookFromTheShelf();
+            ContentViewerTests.MatchTheEBooksPairs(false);
+            Assert.True(Network.ServerStandIn.RunUntil(() => UserInfo.Me.Gems == 100));
+            EBookCamera3D.instance.BtnClicked_Close();
+            Assert.True(Network.ServerStandIn.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && Avatar_Local.instance != null));
             bought = null;
-            AvatarXtHandler.RequestAvatarAdd("3", "39101", "39103", "39105");
-            Assert.True(Network.ServerStandIn.RunUntil(() => bought != null && UserInfo.Me.Gems == 10));
+            NameTheChosenAvatar(ChooseTheTigerInTheAvatarStore("100"));
+            Assert.True(Network.ServerStandIn.RunUntil(() => bought != null && UserInfo.Me.Gems == 0));
             Assert.True(bought.Success);
-            Assert.Equal(10, buyer.Gems);
-            Assert.Equal("Brave Foxpaw", bought.AvatarInfo.LocalizedName);
+            Assert.Equal(0, buyer.Gems);
+            Assert.Equal(3, buyer.Avatars.Count);
+        }
+
+        /// <summary>The HUD's switch button, the animals menu's add: the avatar store with its tiger chosen, showing inPrice.</summary>
+        static UI_Window_AvatarCreate ChooseTheTigerInTheAvatarStore(string inPrice)
+        {
+            UI_HUD.instance.BtnClicked_SwitchAvatar();
+            UI_AvatarCustomizer customizer = Screens.ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
+            Assert.True(DenShop.DenShopWorld.Wait(() => customizer.windowClothing.menuAvatarSwitch.IsOpen, 600));
+            customizer.windowClothing.menuAvatarSwitch.BtnClicked_AddAvatar();
+            UI_Window_AvatarCreate store = Screens.ScreenWorld.WaitOpen<UI_Window_AvatarCreate>("UI_Window_AvatarCreate");
+            UI_Btn_AvatarSelect tiger = null;
+            Assert.True(DenShop.DenShopWorld.Wait(() => (tiger = Array.Find(UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>(), b => b.actorInfo != null && b.actorInfo.defID == "3")) != null, 600));
+            Player.Run(30);
+            tiger.BtnClicked_AvatarButton();
+            Assert.True(DenShop.DenShopWorld.Wait(() => store.bundleItemPrice.text == inPrice, 120));
+            return store;
+        }
+
+        /// <summary>The store's buy: the name window's OK names the avatar and asks the server for it.</summary>
+        static void NameTheChosenAvatar(UI_Window_AvatarCreate inStore)
+        {
+            inStore.BtnClicked_CreateAvatar();
+            UI_Window_CreateAName name = Screens.ScreenWorld.WaitOpen<UI_Window_CreateAName>("UI_Window_CreateAName");
+            Player.Run(60);
+            name.BtnClicked_OK();
         }
 
         [Fact]
@@ -180,7 +221,7 @@ namespace Game.Tests.World
         /// <summary>
         /// A new player from the login menu (start new: an avatar, its name, a guest account) lands
         /// in the tutorial and plays it: close to the guide, the avatar button, the customiser's
-        /// steps, an emote, the chest touched (its gems), the gem count, then walks out through the
+        /// steps, an emote, the chest touched (its gems reach the account), the gem count, then walks out through the
         /// opened gate to the hub, which completes the tutorial.
         /// </summary>
         [Fact]
@@ -229,6 +270,8 @@ namespace Game.Tests.World
             Assert.True(Network.ServerStandIn.RunUntil(() => (gift = AJPWWindowManager.GetWindow("UI_Popup_Gift") as UI_Popup_Gift) != null && gift.IsOpen, 20000));
             Player.RunSeconds(1f);
             gift.BtnClicked_OK();
+            // The chest's bundle (BundlePackChartData 17717) reached the account: a new player's 100 and its 50.
+            Assert.True(Network.ServerStandIn.RunUntil(() => newbie.Gems == 150 && UserInfo.Me.Gems == 150));
 
             // The gem count: once the guide's focus circle marks the gems, the currency button; then the gate opens and the player walks out through it to the hub.
             GameObject focus = tutorialUI.focusCircle;
