@@ -42,6 +42,7 @@ public class UICamera : MonoBehaviour
     static GameObject mHover;
     static GameObject mSelected;
     static readonly Dictionary<int, MouseOrTouch> mTouches = new Dictionary<int, MouseOrTouch>();
+    static Vector3 mLastMouse;
 
     public float mouseDragThreshold = 4f;
     public float mouseClickThreshold = 10f;
@@ -330,7 +331,10 @@ public class UICamera : MonoBehaviour
             bool down = Input.GetMouseButtonDown(0);
             bool up = Input.GetMouseButtonUp(0);
             bool held = Input.GetMouseButton(0);
-            if (down || up || held || mTouches.ContainsKey(-1))
+            // The pointer moved with no button down: what it hovers over follows it.
+            bool moved = Input.mousePosition != mLastMouse;
+            mLastMouse = Input.mousePosition;
+            if (down || up || held || moved || mTouches.ContainsKey(-1))
             {
                 Vector3 mp = Input.mousePosition;
                 ProcessPointer(-1, new Vector2(mp.x, mp.y), down, up, held);

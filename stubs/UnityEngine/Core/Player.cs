@@ -1,4 +1,4 @@
-// Stand-in for the game engine's player loop (not the engine): frames (each enabled camera's scripts hear OnPostRender once it is drawn; a left press, OnMouseDown on the collider under it), fixed steps (with contact messages, Physics/Contacts.cs), Time, message dispatch, Invoke, destruction.
+// Stand-in for the game engine's player loop (not the engine): frames (each enabled camera's scripts hear OnPostRender once it is drawn; a left press, OnMouseDown on the collider under it; the pointer passing over colliders, OnMouseEnter/Over/Exit), fixed steps (with contact messages, Physics/Contacts.cs), Time, message dispatch, Invoke, destruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,9 +38,7 @@ namespace UnityEngine
                     Lifecycle.FlushDestroys();
                 }
                 Lifecycle.RunStarts();
-                // A left press sends OnMouseDown to the collider under the pointer, as the main camera sees it.
-                if (Input.GetMouseButtonDown(0) && Camera.main != null && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit))
-                    hit.collider.gameObject.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+                MouseEvents();
                 Lifecycle.Broadcast(Lifecycle.M.Update);
                 Invoker.Run();
                 Coroutines.Run(Coroutines.Phase.Normal);
@@ -55,6 +53,26 @@ namespace UnityEngine
                 Lifecycle.FlushDestroys();
             }
             finally { InFrame = false; }
+        }
+        static GameObject hovered;
+        // The collider under the pointer, as the main camera sees it: a left press sends it OnMouseDown; while a script that hears the
+        // pointer pass over colliders is about, the collider the pointer comes onto hears OnMouseEnter, then OnMouseOver every frame it
+        // stays under it, and the one it leaves OnMouseExit.
+        static void MouseEvents()
+        {
+            bool down = Input.GetMouseButtonDown(0), hover = Lifecycle.HearsPointer();
+            if (!down && !hover && hovered == null) return;
+            Camera cam = Camera.main;
+            GameObject under = cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit) ? hit.collider.gameObject : null;
+            if (down && under != null) under.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            if (!hover) under = null;
+            if (under != hovered)
+            {
+                if (hovered != null) hovered.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+                hovered = under;
+                if (under != null) under.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+            }
+            if (under != null) under.SendMessage("OnMouseOver", SendMessageOptions.DontRequireReceiver);
         }
         public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
         public static bool RunUntil(Func<bool> cond, int maxFrames)
@@ -74,7 +92,7 @@ namespace UnityEngine
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             Resources.Clear();
-            LastException = null; ExceptionCount = 0;
+            LastException = null; ExceptionCount = 0; hovered = null;
             Application.isQuitting = false;
             Physics.gravity = new Vector3(0f, -9.81f, 0f); Physics2D.gravity = new Vector2(0f, -9.81f);
         }
@@ -165,9 +183,20 @@ namespace UnityEngine
 
         static bool IsOn(Component c) => !(c is Behaviour b) || b.enabledFlag;
 
+        // Scripts that hear the pointer pass over colliders.
+        static readonly List<Component> pointerListeners = new List<Component>();
+        static bool HearsPointerMessages(Type t) => Messages.FindMethod(t, "OnMouseEnter", 0, true) != null || Messages.FindMethod(t, "OnMouseOver", 0, true) != null || Messages.FindMethod(t, "OnMouseExit", 0, true) != null;
+        internal static bool HearsPointer()
+        {
+            if (pointerListeners.Count == 0) return false;
+            pointerListeners.RemoveAll(c => c.destroyed);
+            return pointerListeners.Count > 0;
+        }
+
         internal static void Added(Component c)
         {
             if (HasAny(Table(c.GetType()))) live.Add(c);
+            if (c is MonoBehaviour && HearsPointerMessages(c.GetType())) pointerListeners.Add(c);
             Contacts.Added(c);
             if (!c.gameObjectRef.activeInHierarchy) return;
             Awake(c);
@@ -340,7 +369,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             foreach (var a in assets.ToArray()) a.destroyed = true;
-            assets.Clear(); live.Clear(); Contacts.Clear(); deadLive = 0; pendingStart.Clear(); destroyQueue.Clear(); delayed.Clear();
+            assets.Clear(); live.Clear(); pointerListeners.Clear(); Contacts.Clear(); deadLive = 0; pendingStart.Clear(); destroyQueue.Clear(); delayed.Clear();
         }
     }
 
