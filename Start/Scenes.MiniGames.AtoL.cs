@@ -11,6 +11,7 @@ using MiniGames.Cookoff;
 using MiniGames.CottonCandy;
 using MiniGames.DogJump;
 using MiniGames.HiddenImage;
+using MiniGames.UI;
 using UnityEngine;
 
 namespace GameStart
@@ -506,9 +507,12 @@ namespace GameStart
 
 		/// <summary>
 		/// CarnivalDarts: the bow (its bounds and speed, where a loaded dart sits), the dart prefab
-		/// (its trail, its trigger), the balloon prefab (three colours with their pop effects, a
-		/// letter a letter of PHANTOM, the ammo sign, its swaying tween, its trigger), one row of
-		/// three balloon spawners ahead of the bow, the pool both come from; the carnival results.
+		/// (its trail, a thin trigger with a kinematic body, as it flies by its own motion), the
+		/// balloon prefab (three colours with their pop effects, a letter a letter of PHANTOM, the
+		/// ammo sign, its swaying tween, its trigger), one row of four balloon spawners 6 ahead of
+		/// the bow, where the dart flies (the bow's -z, at the dart's height), drifting across it and
+		/// each getting a new balloon as it comes round again, the pool both come from; the HUD,
+		/// how-to-play and short-of-gems screens and the carnival results.
 		/// </summary>
 		private static void CarnivalDartsScene(GameObject inRoot, Component inManager)
 		{
@@ -516,7 +520,10 @@ namespace GameStart
 			GameObject range = NewChild(inRoot, "Range");
 			range.transform.position = new Vector3(0f, 0f, -100f);
 			CarnivalDartsProjectile dart = ScenePrefab<CarnivalDartsProjectile>("Dart");
-			dart.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			BoxCollider tip = dart.gameObject.AddComponent<BoxCollider>();
+			tip.isTrigger = true;
+			tip.size = new Vector3(0.2f, 0.2f, 1f);
+			dart.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 			CarnivalDartsWeapon bow = NewChild<CarnivalDartsWeapon>(range, "Bow");
 			SetField(bow, "_xBounds", new Vector2(-4f, 4f));
 			SetField(bow, "_speedFalloff", AnimationCurve.Linear(0f, 1f, 1f, 1f));
@@ -551,18 +558,26 @@ namespace GameStart
 			// Ready before the game's start spawns from it (the game starts first under the root).
 			pool.InitializePools();
 			SetField(game, "_objectPool", pool);
-			CarnivalDartsTargetGroup row = NewChild<CarnivalDartsTargetGroup>(range, "Balloons");
+			CarnivalDartsLinearTargetGroup row = NewChild<CarnivalDartsLinearTargetGroup>(range, "Balloons");
+			row.transform.localPosition = new Vector3(0f, 0f, -6f);
+			SetField(row, "_numSpawners", 4);
+			SetField(row, "_spacing", 3f);
 			List<CarnivalDartsTargetSpawner> spawners = new List<CarnivalDartsTargetSpawner>();
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < 4; i++)
 			{
 				CarnivalDartsTargetSpawner spawner = NewChild<CarnivalDartsTargetSpawner>(row.gameObject, "Spawner" + i);
-				spawner.transform.localPosition = new Vector3(2f * (i - 1), 1f, 10f);
+				spawner.transform.localPosition = new Vector3(3f * i - 4.5f, 0f, 0f);
 				SetField(spawner, "_targetPrefab", balloon);
 				spawners.Add(spawner);
 			}
 			SetField(row, "_spawners", spawners);
 			SetField(game, "_targetGroups", new List<CarnivalDartsTargetGroup> { row });
 			CarnivalDartsUIManager ui = NewChild<CarnivalDartsUIManager>(inRoot, "UI");
+			// Each screen its own group (the scene filler would hand them all the results).
+			foreach (string group in new[] { "HUD", "HowToPlay", "notEnoughGems" })
+			{
+				SetField(ui, "_group_" + group, NewChild<MGUIGroup>(ui.gameObject, group));
+			}
 			SetField(ui, "_group_results", CarnivalResults(ui.gameObject));
 			SetField(game, "_uiManager", ui);
 		}

@@ -143,6 +143,35 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
 
+		/// <summary>The play paid (5 gems) and the how-to-play that opens then closed: the round starts.</summary>
+		private static CarnivalDartsWeapon StartDarts(CarnivalDartsGameManager inGame)
+		{
+			MGUICancelConfirmGroup confirm = UnityEngine.Object.FindObjectOfType<MGUICancelConfirmGroup>();
+			Assert.True(confirm.IsOpen);
+			confirm.BtnClicked_Confirm();
+			Player.Run(6);
+			MGUIGroup howToPlay = (MGUIGroup)Games3Scene.GetField(Games3Scene.GetField(inGame, "_uiManager"), "_group_HowToPlay");
+			Assert.True(howToPlay.IsOpen);
+			howToPlay.Close();
+			return (CarnivalDartsWeapon)Games3Scene.GetField(inGame, "_weapon");
+		}
+
+		/// <summary>
+		/// Space pressed once the bow holds a dart and, to hit, a balloon (one of inWhich) drifts
+		/// 0.8 to 1.3 on the +x side of the bow's line: the balloons drift 1 a second to -x, and the
+		/// dart, flying 5 a second, crosses their row 6 ahead in about a second. To miss, once no
+		/// balloon will cross its line then.
+		/// </summary>
+		private static void FireDart(CarnivalDartsWeapon inWeapon, bool inHit, Func<CarnivalDartsBalloonTarget, bool> inWhich = null)
+		{
+			Func<CarnivalDartsBalloonTarget, float> ahead = b => b.transform.position.x - inWeapon.transform.position.x;
+			Func<Func<CarnivalDartsBalloonTarget, bool>, bool> any = which => UnityEngine.Object.FindObjectsOfType<CarnivalDartsBalloonTarget>().Any(b => b.IsHittable() && which(b));
+			Assert.True(Player.RunUntil(() => (bool)Games3Scene.GetField(inWeapon, "_isLoaded")
+				&& (inHit ? any(b => (inWhich == null || inWhich(b)) && ahead(b) >= 0.8f && ahead(b) <= 1.3f) : !any(b => ahead(b) > -0.2f && ahead(b) < 2.3f)), 1800));
+			Input.TapKey(KeyCode.Space);
+			Player.Run(2);
+		}
+
 		[Fact]
 		public void CarnivalDartsPaidPlayEndsWhenTheDartsAreGoneAndPaysScoreOver200()
 		{
@@ -151,31 +180,22 @@ namespace Game.Tests.MiniGames
 
 			// The play costs 5 gems; once paid, the how-to-play screen opens and its close starts
 			// the round.
-			MGUICancelConfirmGroup confirm = UnityEngine.Object.FindObjectOfType<MGUICancelConfirmGroup>();
-			Assert.True(confirm.IsOpen);
-			confirm.BtnClicked_Confirm();
-			Player.Run(6);
+			CarnivalDartsWeapon weapon = StartDarts(game);
 			Assert.Equal(gems - 5, UserInfo.Me.Gems);
-			MGUIGroup howToPlay = (MGUIGroup)Games3Scene.GetField(Games3Scene.GetField(game, "_uiManager"), "_group_HowToPlay");
-			Assert.True(howToPlay.IsOpen);
-			howToPlay.Close();
-			Player.RunSeconds(1.5f);
 
-			// Two darts fired (space) hit two balloons (the engine's trigger): 100 points each;
-			// the other eight fly past.
-			CarnivalDartsWeapon weapon = (CarnivalDartsWeapon)Games3Scene.GetField(game, "_weapon");
+			// Space pressed before the first dart is loaded: nothing flies. Then two darts fired
+			// (space) as a balloon drifts into their way pop it (the dart's body meets the
+			// balloon's trigger): 100 points each; the other eight are fired where no balloon will
+			// be and fly past.
+			Input.TapKey(KeyCode.Space);
+			Player.Run(2);
+			Assert.Equal(10, weapon.CurrentAmmo);
 			for (int dart = 0; dart < 10; dart++)
 			{
-				Input.TapKey(KeyCode.Space);
-				Player.RunSeconds(0.2f);
-				if (dart < 2)
-				{
-					GameObject fired = GameObject.Find("/Dart"), balloon = GameObject.Find("Spawner" + dart + "/Balloon");
-					fired.SendMessage("OnTriggerEnter", balloon.GetComponent<Collider>());
-				}
-				Player.RunSeconds(1.1f);
+				FireDart(weapon, dart < 2);
+				Player.RunSeconds(1.5f);
+				Assert.Equal(100 * Math.Min(dart + 1, 2), game.Score);
 			}
-			Assert.Equal(200, game.Score);
 			Assert.Equal(0, weapon.CurrentAmmo);
 
 			// The last dart gone, the round ends: 200 / 200 = 1 gem, and the results show it.
@@ -188,29 +208,25 @@ namespace Game.Tests.MiniGames
 		public void CarnivalDartsLetterMissedComesBackButACollectedOneIsNotOfferedAgain()
 		{
 			CarnivalDartsGameManager game = FromStart<CarnivalDartsGameManager>("90106");
+			CarnivalDartsWeapon weapon = StartDarts(game);
+			Func<char, bool> shown = letter => GameObject.Find("Letter" + letter) != null;
+			Func<string> available = () => new string(((System.Collections.Generic.List<char>)Games3Scene.GetField(game, "_availableLetters")).ToArray());
 
-			// Letters are handed out in order; a balloon that floats away gives its letter back
-			// (to the end of the list).
-			Assert.Equal('P', game.GetAvailableLetter());
-			game.ReportLetterSpawned('P');
+			// Letters come on balloons in order, the first after 10 to 20 s of play: P. Left to
+			// drift past the row's end, its balloon gives the letter back, to the end of the list.
+			Assert.True(Player.RunUntil(() => shown('P'), 3000));
 			Assert.Equal('H', game.GetAvailableLetter());
-			game.ReportLetterDespawned('P');
-			game.ReportLetterSpawned('H');
-			game.ReportLetterSpawned('A');
-			game.ReportLetterSpawned('N');
-			game.ReportLetterSpawned('T');
-			game.ReportLetterSpawned('O');
-			game.ReportLetterSpawned('M');
-			Assert.Equal('P', game.GetAvailableLetter());
+			Assert.True(Player.RunUntil(() => !shown('P'), 1200));
+			Assert.EndsWith("P", available());
 
-			// A popped letter is worth 1000 more for each one collected before it, and its
+			// The next, H, popped: worth 1000 (the first collected; the next is worth 2000), and its
 			// balloon leaving afterwards does not give it back.
-			Assert.Equal(1000, game.GetLetterPointValue());
-			game.ReportLetterCollected('H');
-			game.ReportLetterDespawned('H');
+			Assert.True(Player.RunUntil(() => shown('H'), 3000));
+			FireDart(weapon, true, b => b.transform.Find("LetterH").gameObject.activeSelf);
+			Player.RunSeconds(2.5f);
+			Assert.Equal(1000, game.Score);
 			Assert.Equal(2000, game.GetLetterPointValue());
-			game.ReportLetterSpawned('P');
-			Assert.Equal('0', game.GetAvailableLetter());
+			Assert.Equal("ANTOMP", available());
 		}
 
 		[Fact]
