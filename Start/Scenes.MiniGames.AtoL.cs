@@ -734,17 +734,19 @@ namespace GameStart
 		}
 
 		/// <summary>
-		/// CottonCandy: the cone stand (a selector a cone type, which the player clicks), the cone
-		/// on its holder (a capsule trigger tagged Player, the six cone models), the eight sugar
-		/// boxes, the machine (its centre's spin ends in FlossSwitcher.ChangeFloss; its collider
-		/// tilts the cone down into the floss, ConeTilt), the spun floss: four pieces, each with a
-		/// top, middle and bottom layer, and the three sugar blobs that grow on the cone.
+		/// CottonCandy, as its camera (the main camera, 10 in front of the machine) sees it: the
+		/// cone stand below (a selector a cone type in a row, which the player clicks), the eight
+		/// sugar boxes in a row above, the machine between them: its collider in front (a pointer
+		/// over it tilts the cone down into the floss, ConeTilt), behind it the cone (a capsule
+		/// trigger tagged Player with a kinematic body, on only while tilted down, the six cone
+		/// models) and the spun floss around the cone's tip: four pieces, each with a top, middle
+		/// and bottom layer, so each dip takes a layer of each; the three sugar blobs that grow on
+		/// the cone. A sugar spins the machine's centre, whose "Machine_Spin" clip ends in
+		/// FlossSwitcher.ChangeFloss.
 		/// </summary>
 		private static void CottonCandyScene(GameObject inRoot, Component inManager)
 		{
 			CottonCandy_GM game = (CottonCandy_GM)inManager;
-			game.mainCam = NewChild<Camera>(inRoot, "MainCamera");
-			game.mainCam.gameObject.AddComponent<Animator>();
 			foreach (string material in new[] { "machineMat", "machineCenterMat", "flossMaterial", "sugarMaterial" })
 			{
 				typeof(CottonCandy_GM).GetField(material).SetValue(game, new Material(Shader.Find("Unlit/Texture")));
@@ -753,18 +755,26 @@ namespace GameStart
 			// take its colliders for UI under the pointer.
 			GameObject machine = NewChild(inRoot, "Machine");
 			machine.transform.position = new Vector3(0f, 0f, -100f);
+			game.mainCam = NewChild<Camera>(machine, "MainCamera");
+			game.mainCam.tag = "MainCamera";
+			game.mainCam.transform.localPosition = new Vector3(0f, 0f, -10f);
+			game.mainCam.gameObject.AddComponent<Animator>();
 			game.coneStand = NewChild(machine, "ConeStand");
+			game.coneStand.transform.localPosition = new Vector3(0f, -3.5f, 0f);
 			game.coneStand.AddComponent<Animator>();
 			game.cone = NewChild(machine, "Cone");
+			game.cone.transform.localPosition = new Vector3(0f, 0f, 1f);
 			Animator coneAnimator = game.cone.AddComponent<Animator>();
 			game.cone.tag = "Player";
 			game.coneCollider = game.cone.AddComponent<CapsuleCollider>();
 			((CapsuleCollider)game.coneCollider).isTrigger = true;
+			game.cone.AddComponent<Rigidbody>().isKinematic = true;
 			game.cones = new GameObject[6];
 			List<BoxCollider> coneBoxes = new List<BoxCollider>();
 			foreach (ConeType type in Enum.GetValues(typeof(ConeType)))
 			{
 				Cones selector = NewChild<Cones>(game.coneStand, type.ToString());
+				selector.transform.localPosition = new Vector3(1.5f * (int)type - 3.75f, 0f, 0f);
 				coneBoxes.Add(selector.gameObject.AddComponent<BoxCollider>());
 				selector.myConeType = type;
 				selector.cc = game;
@@ -772,10 +782,12 @@ namespace GameStart
 				game.cones[(int)type].SetActive(false);
 			}
 			GameObject boxes = NewChild(machine, "SugarBoxes");
+			boxes.transform.localPosition = new Vector3(0f, 3.5f, 0f);
 			List<GameObject> sugarBoxes = new List<GameObject>();
 			foreach (SugarColor color in Enum.GetValues(typeof(SugarColor)))
 			{
 				SugarBoxes box = NewChild<SugarBoxes>(boxes, color.ToString());
+				box.transform.localPosition = new Vector3(1.5f * (int)color - 5.25f, 0f, 0f);
 				box.gameObject.AddComponent<BoxCollider>();
 				box.mySugarColor = color;
 				box.cc = game;
@@ -784,18 +796,32 @@ namespace GameStart
 			game.sugarBoxes = sugarBoxes.ToArray();
 			game.boxColliders = coneBoxes.ToArray();
 			game.machineCenter = NewChild(machine, "MachineCenter");
-			game.machineCenter.AddComponent<Animator>();
+			Animator spin = game.machineCenter.AddComponent<Animator>();
+			AnimationClip spinClip = new AnimationClip { name = "Machine_Spin" };
+			spinClip.SetLength(1.5f);
+			spinClip.AddEvent(new AnimationEvent { functionName = "ChangeFloss", time = 1.5f });
+			spin.runtimeAnimatorController = new RuntimeAnimatorController();
+			spin.runtimeAnimatorController.SetClips(spinClip);
+			spin.runtimeAnimatorController.SetTriggerState("Machine_Spin", "Machine_Spin");
 			game.machineCenter.AddComponent<FlossSwitcher>().cc = game;
+			// The floss spinning in the machine shows from a sugar until the spin ends.
+			game.animatedFloss = NewChild(game.machineCenter, "AnimatedFloss");
+			game.animatedFloss.SetActive(false);
+			game.flossCollision = NewChild(machine, "FlossCollision");
+			game.flossCollision.SetActive(false);
 			game.machineCollider = NewChild(machine, "MachineCollider");
-			game.machineCollider.AddComponent<BoxCollider>();
+			game.machineCollider.transform.localPosition = new Vector3(0f, 0f, -1f);
+			game.machineCollider.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 1f);
 			ConeTilt tilt = game.machineCollider.AddComponent<ConeTilt>();
 			tilt.cone = coneAnimator;
 			tilt.coneCollider = game.coneCollider;
 			game.floss = NewChild(machine, "Floss");
+			game.floss.transform.localPosition = new Vector3(0f, 0f, 1f);
 			List<GameObject> models = new List<GameObject>();
 			for (int i = 0; i < 4; i++)
 			{
 				Floss piece = NewChild<Floss>(game.floss, "Piece" + i);
+				piece.transform.localPosition = new Vector3(i % 2 == 0 ? -0.6f : 0.6f, i < 2 ? 0.5f : -0.5f, 0f);
 				piece.gameObject.AddComponent<BoxCollider>().isTrigger = true;
 				piece.cc = game;
 				piece.topFloss = NewChild(piece.gameObject, "Top");

@@ -319,14 +319,48 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
 
-		/// <summary>A click on the scene (off the UI), then the engine's OnMouseDown on the object clicked.</summary>
-		private static void Click(Component inObject)
+		/// <summary>The pointer moved onto a thing of the scene, as the main camera sees it, then pressed and let go there.</summary>
+		private static void Click(Component inThing)
 		{
-			Input.SetMouse(new Vector2(400f, 300f), 0, true);
+			Vector3 at = Camera.main.WorldToScreenPoint(inThing.transform.position);
+			at.z = 0f;
+			Input.SetMouse(at);
 			Player.Step();
-			Input.SetMouse(new Vector2(400f, 300f), 0, false);
+			Input.SetMouse(at, 0, true);
 			Player.Step();
-			inObject.SendMessage("OnMouseDown");
+			Input.SetMouse(at, 0, false);
+			Player.Step();
+		}
+
+		/// <summary>Where the main camera sees CottonCandy's machine.</summary>
+		private static Vector3 Machine(CottonCandy_GM inGame)
+		{
+			Vector3 at = Camera.main.WorldToScreenPoint(inGame.machineCollider.transform.position);
+			at.z = 0f;
+			return at;
+		}
+
+		/// <summary>
+		/// A cotton candy made with the mouse: the cone clicked on its stand, then for each sugar its
+		/// box clicked (the machine spins the floss up) and, once the floss is spun, the pointer moved
+		/// onto the machine and off it three times: each time the cone tilts down through the four
+		/// pieces of floss and takes a layer of each.
+		/// </summary>
+		internal static void MakeCottonCandy(CottonCandy_GM inGame, ConeType inCone, params SugarColor[] inSugars)
+		{
+			Click(UnityEngine.Object.FindObjectsOfType<Cones>().Single(c => c.myConeType == inCone));
+			foreach (SugarColor color in inSugars)
+			{
+				Click(UnityEngine.Object.FindObjectsOfType<SugarBoxes>().Single(b => b.mySugarColor == color));
+				Assert.True(Player.RunUntil(() => inGame.floss.activeSelf, 300));
+				for (int dip = 0; dip < 3; dip++)
+				{
+					Input.SetMouse(Machine(inGame));
+					Player.Run(3);
+					Input.SetMouse(new Vector3(100f, 100f, 0f));
+					Player.Run(3);
+				}
+			}
 		}
 
 		[Fact]
@@ -335,26 +369,15 @@ namespace Game.Tests.MiniGames
 			CottonCandy_GM game = FromStart<CottonCandy_GM>("90109");
 			Player.RunSeconds(1.5f);
 
-			// The heart cone (style 3), then three sugars, blue, yellow and red: each is spun (the
-			// machine's animation event) and the tilted cone passes three times through each of
-			// the four pieces of floss.
-			Click(UnityEngine.Object.FindObjectsOfType<Cones>().Single(c => c.myConeType == ConeType.Heart));
+			// The pointer on the machine before a sugar is in: the machine is off, the cone stays up.
+			Input.SetMouse(Machine(game));
+			Player.Run(3);
+			Assert.False(game.coneCollider.enabled);
+
+			// The heart cone (style 3), then three sugars, blue, yellow and red, each spun and
+			// dipped into.
+			MakeCottonCandy(game, ConeType.Heart, SugarColor.Blue, SugarColor.Yellow, SugarColor.Red);
 			Assert.Equal(3, game.coneStyle);
-			foreach (SugarColor color in new[] { SugarColor.Blue, SugarColor.Yellow, SugarColor.Red })
-			{
-				Click(UnityEngine.Object.FindObjectsOfType<SugarBoxes>().Single(b => b.mySugarColor == color));
-				game.machineCenter.SendMessage("ChangeFloss");
-				game.machineCollider.SendMessage("OnMouseEnter");
-				foreach (Floss piece in game.floss.GetComponentsInChildren<Floss>())
-				{
-					for (int pass = 0; pass < 3; pass++)
-					{
-						piece.SendMessage("OnTriggerEnter", game.coneCollider);
-						piece.SendMessage("OnTriggerExit", game.coneCollider);
-					}
-				}
-				Player.Step();
-			}
 
 			// Blue, yellow, red makes style 1; the candy (cone 3, style 1, the three sugars) is
 			// kept as the cotton candy emote, and the game goes back to the town.

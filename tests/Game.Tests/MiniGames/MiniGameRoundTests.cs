@@ -142,10 +142,8 @@ namespace Game.Tests.MiniGames
 		public void CottonCandyStyleComesFromTheThreeSugars(int inF1, int inF2, int inF3, int inStyle)
 		{
 			CottonCandy_GM game = NewCottonCandy();
-			game.sugarFlavor1 = inF1;
-			game.sugarFlavor2 = inF2;
-			game.sugarFlavor3 = inF3;
-			game.SugarType();
+			Player.RunSeconds(1.5f);
+			Games1StartTests.MakeCottonCandy(game, ConeType.Plain, (SugarColor)inF1, (SugarColor)inF2, (SugarColor)inF3);
 			Assert.Equal(inStyle, game.sugarStyle);
 		}
 	}
