@@ -269,17 +269,27 @@ namespace GameStart
 		}
 
 		/// <summary>
-		/// BestGuess: the true side of the floor (a trigger the player's avatar walks into, its
-		/// checks and its crosses), the right and wrong answer effects, the quiz UI with its popups
-		/// hidden until shown; the game's sounds play from their own sources.
+		/// BestGuess: the floor, ground on layer TouchCollision (a tap on it walks the avatar
+		/// there, as in the world levels) with two sides: the false side round the spawn point
+		/// (the level's root), the true side east of it (a trigger on layer PlayerInteract that the
+		/// player's avatar walks into, its checks and its crosses); the right and wrong answer
+		/// effects, the quiz UI with its popups hidden until shown; the game's sounds play from
+		/// their own sources.
 		/// </summary>
 		private static void BestGuessScene(GameObject inRoot, Component inManager)
 		{
 			BestGuessGameManager game = (BestGuessGameManager)inManager;
 			GameObject floor = NewChild(inRoot, "Floor");
-			floor.transform.position = new Vector3(0f, 0f, -100f);
+			GameObject ground = NewChild(floor, "collision_ground");
+			ground.layer = GetLayer.TouchCollision();
+			ground.transform.localPosition = new Vector3(0f, -0.5f, 0f);
+			ground.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 12f);
 			TrueTrigger side = game._triggerVolume = NewChild<TrueTrigger>(floor, "TrueSide");
-			side.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			side.gameObject.layer = GetLayer.PlayerInteract();
+			side.transform.localPosition = new Vector3(5f, 1f, 0f);
+			BoxCollider volume = side.gameObject.AddComponent<BoxCollider>();
+			volume.isTrigger = true;
+			volume.size = new Vector3(8f, 2f, 12f);
 			side._game = game;
 			side.trueObjects = new[] { NewChild(side.gameObject, "Checks"), NewChild(side.gameObject, "TruePawprint") };
 			side.falseObjects = new[] { NewChild(side.gameObject, "Crosses"), NewChild(side.gameObject, "FalsePawprint") };

@@ -84,19 +84,27 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void BestGuessEachRightAnswerPaysTheStreakTimesTenAndAWrongOneEndsTheStreak()
 		{
-			BestGuessGameManager game = FromStart<BestGuessGameManager>("90103");
+			BestGuessGameManager game = FromStart<BestGuessGameManager>("90103", inClosePopups: true);
+			Vector3 trueSide = game._triggerVolume.transform.position, falseSide = LevelBase.instance.defaultSpawnPoint.position;
+			trueSide.y = falseSide.y;
 
-			// The how-to-play closed, the server starts the quiz with a statement; the player
-			// stands on its side (the true side's trigger: no avatar walks in a minigame level)
-			// until the 10 s are up: right twice (10, then 20 gems), then wrong (the streak ends).
+			// The hub's first popups closed, the game launched; the how-to-play closed, the server
+			// starts the quiz with a statement; the player reads it, taps the floor on its side and
+			// walks there (into the true side's volume, or out of it onto the false side round the
+			// spawn point) until the 10 s are up: right twice (10, then 20 gems), then wrong (the
+			// streak ends).
 			game.uiManager.BtnClicked_CloseHowToPlay();
 			int[] paid = { 10, 30, 30 };
 			for (int question = 0; question < 3; question++)
 			{
-				Assert.True(Player.RunUntil(() => (string)Games3Scene.GetField(game, "_question") != null && game.uiManager.lbl_question.text.Length > 0, 600));
-				bool isTrue = ((string)Games3Scene.GetField(game, "_answer")).Length == 0;
-				game._triggerVolume.toggleObjects(question < 2 ? isTrue : !isTrue);
-				Player.RunSeconds(10.5f);
+				Assert.True(Player.RunUntil(() => Games3Scene.GetField(game, "_gameState").ToString() == "GameState_ShowQuestion" && game.uiManager.lbl_question.text.Length > 0, 600));
+				bool isTrue = ((string)Games3Scene.GetField(game, "_answer")).Length == 0, walkTrue = question < 2 ? isTrue : !isTrue;
+				Player.RunSeconds(1f);
+				World.InteractiveTests.TapAt(walkTrue ? trueSide : falseSide);
+				Player.RunSeconds(3f);
+				Assert.Equal(walkTrue, game._playerAnsweredTrue);
+				Assert.True(Player.RunUntil(() => Games3Scene.GetField(game, "_gameState").ToString() == "GameState_ShowAnswer", 600));
+				Player.Run(2);
 				Assert.Equal(paid[question], game._earnedGems);
 				Assert.Equal(question < 2 ? (isTrue ? game._trueFX : game._falseFX).activeSelf : false, game._trueFX.activeSelf || game._falseFX.activeSelf);
 			}
