@@ -11,6 +11,7 @@ using MiniGames.Cookoff;
 using MiniGames.CottonCandy;
 using MiniGames.DogJump;
 using MiniGames.HiddenImage;
+using MiniGames.UI;
 using UnityEngine;
 
 namespace GameStart
@@ -268,17 +269,27 @@ namespace GameStart
 		}
 
 		/// <summary>
-		/// BestGuess: the true side of the floor (a trigger the player's avatar walks into, its
-		/// checks and its crosses), the right and wrong answer effects, the quiz UI with its popups
-		/// hidden until shown; the game's sounds play from their own sources.
+		/// BestGuess: the floor, ground on layer TouchCollision (a tap on it walks the avatar
+		/// there, as in the world levels) with two sides: the false side round the spawn point
+		/// (the level's root), the true side east of it (a trigger on layer PlayerInteract that the
+		/// player's avatar walks into, its checks and its crosses); the right and wrong answer
+		/// effects, the quiz UI with its popups hidden until shown; the game's sounds play from
+		/// their own sources.
 		/// </summary>
 		private static void BestGuessScene(GameObject inRoot, Component inManager)
 		{
 			BestGuessGameManager game = (BestGuessGameManager)inManager;
 			GameObject floor = NewChild(inRoot, "Floor");
-			floor.transform.position = new Vector3(0f, 0f, -100f);
+			GameObject ground = NewChild(floor, "collision_ground");
+			ground.layer = GetLayer.TouchCollision();
+			ground.transform.localPosition = new Vector3(0f, -0.5f, 0f);
+			ground.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 12f);
 			TrueTrigger side = game._triggerVolume = NewChild<TrueTrigger>(floor, "TrueSide");
-			side.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			side.gameObject.layer = GetLayer.PlayerInteract();
+			side.transform.localPosition = new Vector3(5f, 1f, 0f);
+			BoxCollider volume = side.gameObject.AddComponent<BoxCollider>();
+			volume.isTrigger = true;
+			volume.size = new Vector3(8f, 2f, 12f);
 			side._game = game;
 			side.trueObjects = new[] { NewChild(side.gameObject, "Checks"), NewChild(side.gameObject, "TruePawprint") };
 			side.falseObjects = new[] { NewChild(side.gameObject, "Crosses"), NewChild(side.gameObject, "FalsePawprint") };
@@ -506,9 +517,12 @@ namespace GameStart
 
 		/// <summary>
 		/// CarnivalDarts: the bow (its bounds and speed, where a loaded dart sits), the dart prefab
-		/// (its trail, its trigger), the balloon prefab (three colours with their pop effects, a
-		/// letter a letter of PHANTOM, the ammo sign, its swaying tween, its trigger), one row of
-		/// three balloon spawners ahead of the bow, the pool both come from; the carnival results.
+		/// (its trail, a thin trigger with a kinematic body, as it flies by its own motion), the
+		/// balloon prefab (three colours with their pop effects, a letter a letter of PHANTOM, the
+		/// ammo sign, its swaying tween, its trigger), one row of four balloon spawners 6 ahead of
+		/// the bow, where the dart flies (the bow's -z, at the dart's height), drifting across it and
+		/// each getting a new balloon as it comes round again, the pool both come from; the HUD,
+		/// how-to-play and short-of-gems screens and the carnival results.
 		/// </summary>
 		private static void CarnivalDartsScene(GameObject inRoot, Component inManager)
 		{
@@ -516,7 +530,10 @@ namespace GameStart
 			GameObject range = NewChild(inRoot, "Range");
 			range.transform.position = new Vector3(0f, 0f, -100f);
 			CarnivalDartsProjectile dart = ScenePrefab<CarnivalDartsProjectile>("Dart");
-			dart.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			BoxCollider tip = dart.gameObject.AddComponent<BoxCollider>();
+			tip.isTrigger = true;
+			tip.size = new Vector3(0.2f, 0.2f, 1f);
+			dart.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 			CarnivalDartsWeapon bow = NewChild<CarnivalDartsWeapon>(range, "Bow");
 			SetField(bow, "_xBounds", new Vector2(-4f, 4f));
 			SetField(bow, "_speedFalloff", AnimationCurve.Linear(0f, 1f, 1f, 1f));
@@ -551,18 +568,26 @@ namespace GameStart
 			// Ready before the game's start spawns from it (the game starts first under the root).
 			pool.InitializePools();
 			SetField(game, "_objectPool", pool);
-			CarnivalDartsTargetGroup row = NewChild<CarnivalDartsTargetGroup>(range, "Balloons");
+			CarnivalDartsLinearTargetGroup row = NewChild<CarnivalDartsLinearTargetGroup>(range, "Balloons");
+			row.transform.localPosition = new Vector3(0f, 0f, -6f);
+			SetField(row, "_numSpawners", 4);
+			SetField(row, "_spacing", 3f);
 			List<CarnivalDartsTargetSpawner> spawners = new List<CarnivalDartsTargetSpawner>();
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < 4; i++)
 			{
 				CarnivalDartsTargetSpawner spawner = NewChild<CarnivalDartsTargetSpawner>(row.gameObject, "Spawner" + i);
-				spawner.transform.localPosition = new Vector3(2f * (i - 1), 1f, 10f);
+				spawner.transform.localPosition = new Vector3(3f * i - 4.5f, 0f, 0f);
 				SetField(spawner, "_targetPrefab", balloon);
 				spawners.Add(spawner);
 			}
 			SetField(row, "_spawners", spawners);
 			SetField(game, "_targetGroups", new List<CarnivalDartsTargetGroup> { row });
 			CarnivalDartsUIManager ui = NewChild<CarnivalDartsUIManager>(inRoot, "UI");
+			// Each screen its own group (the scene filler would hand them all the results).
+			foreach (string group in new[] { "HUD", "HowToPlay", "notEnoughGems" })
+			{
+				SetField(ui, "_group_" + group, NewChild<MGUIGroup>(ui.gameObject, group));
+			}
 			SetField(ui, "_group_results", CarnivalResults(ui.gameObject));
 			SetField(game, "_uiManager", ui);
 		}
@@ -719,17 +744,19 @@ namespace GameStart
 		}
 
 		/// <summary>
-		/// CottonCandy: the cone stand (a selector a cone type, which the player clicks), the cone
-		/// on its holder (a capsule trigger tagged Player, the six cone models), the eight sugar
-		/// boxes, the machine (its centre's spin ends in FlossSwitcher.ChangeFloss; its collider
-		/// tilts the cone down into the floss, ConeTilt), the spun floss: four pieces, each with a
-		/// top, middle and bottom layer, and the three sugar blobs that grow on the cone.
+		/// CottonCandy, as its camera (the main camera, 10 in front of the machine) sees it: the
+		/// cone stand below (a selector a cone type in a row, which the player clicks), the eight
+		/// sugar boxes in a row above, the machine between them: its collider in front (a pointer
+		/// over it tilts the cone down into the floss, ConeTilt), behind it the cone (a capsule
+		/// trigger tagged Player with a kinematic body, on only while tilted down, the six cone
+		/// models) and the spun floss around the cone's tip: four pieces, each with a top, middle
+		/// and bottom layer, so each dip takes a layer of each; the three sugar blobs that grow on
+		/// the cone. A sugar spins the machine's centre, whose "Machine_Spin" clip ends in
+		/// FlossSwitcher.ChangeFloss.
 		/// </summary>
 		private static void CottonCandyScene(GameObject inRoot, Component inManager)
 		{
 			CottonCandy_GM game = (CottonCandy_GM)inManager;
-			game.mainCam = NewChild<Camera>(inRoot, "MainCamera");
-			game.mainCam.gameObject.AddComponent<Animator>();
 			foreach (string material in new[] { "machineMat", "machineCenterMat", "flossMaterial", "sugarMaterial" })
 			{
 				typeof(CottonCandy_GM).GetField(material).SetValue(game, new Material(Shader.Find("Unlit/Texture")));
@@ -738,18 +765,26 @@ namespace GameStart
 			// take its colliders for UI under the pointer.
 			GameObject machine = NewChild(inRoot, "Machine");
 			machine.transform.position = new Vector3(0f, 0f, -100f);
+			game.mainCam = NewChild<Camera>(machine, "MainCamera");
+			game.mainCam.tag = "MainCamera";
+			game.mainCam.transform.localPosition = new Vector3(0f, 0f, -10f);
+			game.mainCam.gameObject.AddComponent<Animator>();
 			game.coneStand = NewChild(machine, "ConeStand");
+			game.coneStand.transform.localPosition = new Vector3(0f, -3.5f, 0f);
 			game.coneStand.AddComponent<Animator>();
 			game.cone = NewChild(machine, "Cone");
+			game.cone.transform.localPosition = new Vector3(0f, 0f, 1f);
 			Animator coneAnimator = game.cone.AddComponent<Animator>();
 			game.cone.tag = "Player";
 			game.coneCollider = game.cone.AddComponent<CapsuleCollider>();
 			((CapsuleCollider)game.coneCollider).isTrigger = true;
+			game.cone.AddComponent<Rigidbody>().isKinematic = true;
 			game.cones = new GameObject[6];
 			List<BoxCollider> coneBoxes = new List<BoxCollider>();
 			foreach (ConeType type in Enum.GetValues(typeof(ConeType)))
 			{
 				Cones selector = NewChild<Cones>(game.coneStand, type.ToString());
+				selector.transform.localPosition = new Vector3(1.5f * (int)type - 3.75f, 0f, 0f);
 				coneBoxes.Add(selector.gameObject.AddComponent<BoxCollider>());
 				selector.myConeType = type;
 				selector.cc = game;
@@ -757,10 +792,12 @@ namespace GameStart
 				game.cones[(int)type].SetActive(false);
 			}
 			GameObject boxes = NewChild(machine, "SugarBoxes");
+			boxes.transform.localPosition = new Vector3(0f, 3.5f, 0f);
 			List<GameObject> sugarBoxes = new List<GameObject>();
 			foreach (SugarColor color in Enum.GetValues(typeof(SugarColor)))
 			{
 				SugarBoxes box = NewChild<SugarBoxes>(boxes, color.ToString());
+				box.transform.localPosition = new Vector3(1.5f * (int)color - 5.25f, 0f, 0f);
 				box.gameObject.AddComponent<BoxCollider>();
 				box.mySugarColor = color;
 				box.cc = game;
@@ -769,18 +806,32 @@ namespace GameStart
 			game.sugarBoxes = sugarBoxes.ToArray();
 			game.boxColliders = coneBoxes.ToArray();
 			game.machineCenter = NewChild(machine, "MachineCenter");
-			game.machineCenter.AddComponent<Animator>();
+			Animator spin = game.machineCenter.AddComponent<Animator>();
+			AnimationClip spinClip = new AnimationClip { name = "Machine_Spin" };
+			spinClip.SetLength(1.5f);
+			spinClip.AddEvent(new AnimationEvent { functionName = "ChangeFloss", time = 1.5f });
+			spin.runtimeAnimatorController = new RuntimeAnimatorController();
+			spin.runtimeAnimatorController.SetClips(spinClip);
+			spin.runtimeAnimatorController.SetTriggerState("Machine_Spin", "Machine_Spin");
 			game.machineCenter.AddComponent<FlossSwitcher>().cc = game;
+			// The floss spinning in the machine shows from a sugar until the spin ends.
+			game.animatedFloss = NewChild(game.machineCenter, "AnimatedFloss");
+			game.animatedFloss.SetActive(false);
+			game.flossCollision = NewChild(machine, "FlossCollision");
+			game.flossCollision.SetActive(false);
 			game.machineCollider = NewChild(machine, "MachineCollider");
-			game.machineCollider.AddComponent<BoxCollider>();
+			game.machineCollider.transform.localPosition = new Vector3(0f, 0f, -1f);
+			game.machineCollider.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 1f);
 			ConeTilt tilt = game.machineCollider.AddComponent<ConeTilt>();
 			tilt.cone = coneAnimator;
 			tilt.coneCollider = game.coneCollider;
 			game.floss = NewChild(machine, "Floss");
+			game.floss.transform.localPosition = new Vector3(0f, 0f, 1f);
 			List<GameObject> models = new List<GameObject>();
 			for (int i = 0; i < 4; i++)
 			{
 				Floss piece = NewChild<Floss>(game.floss, "Piece" + i);
+				piece.transform.localPosition = new Vector3(i % 2 == 0 ? -0.6f : 0.6f, i < 2 ? 0.5f : -0.5f, 0f);
 				piece.gameObject.AddComponent<BoxCollider>().isTrigger = true;
 				piece.cc = game;
 				piece.topFloss = NewChild(piece.gameObject, "Top");

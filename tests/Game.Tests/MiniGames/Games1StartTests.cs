@@ -84,19 +84,27 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void BestGuessEachRightAnswerPaysTheStreakTimesTenAndAWrongOneEndsTheStreak()
 		{
-			BestGuessGameManager game = FromStart<BestGuessGameManager>("90103");
+			BestGuessGameManager game = FromStart<BestGuessGameManager>("90103", inClosePopups: true);
+			Vector3 trueSide = game._triggerVolume.transform.position, falseSide = LevelBase.instance.defaultSpawnPoint.position;
+			trueSide.y = falseSide.y;
 
-			// The how-to-play closed, the server starts the quiz with a statement; the player
-			// stands on its side (the true side's trigger: no avatar walks in a minigame level)
-			// until the 10 s are up: right twice (10, then 20 gems), then wrong (the streak ends).
+			// The hub's first popups closed, the game launched; the how-to-play closed, the server
+			// starts the quiz with a statement; the player reads it, taps the floor on its side and
+			// walks there (into the true side's volume, or out of it onto the false side round the
+			// spawn point) until the 10 s are up: right twice (10, then 20 gems), then wrong (the
+			// streak ends).
 			game.uiManager.BtnClicked_CloseHowToPlay();
 			int[] paid = { 10, 30, 30 };
 			for (int question = 0; question < 3; question++)
 			{
-				Assert.True(Player.RunUntil(() => (string)Games3Scene.GetField(game, "_question") != null && game.uiManager.lbl_question.text.Length > 0, 600));
-				bool isTrue = ((string)Games3Scene.GetField(game, "_answer")).Length == 0;
-				game._triggerVolume.toggleObjects(question < 2 ? isTrue : !isTrue);
-				Player.RunSeconds(10.5f);
+				Assert.True(Player.RunUntil(() => Games3Scene.GetField(game, "_gameState").ToString() == "GameState_ShowQuestion" && game.uiManager.lbl_question.text.Length > 0, 600));
+				bool isTrue = ((string)Games3Scene.GetField(game, "_answer")).Length == 0, walkTrue = question < 2 ? isTrue : !isTrue;
+				Player.RunSeconds(1f);
+				World.InteractiveTests.TapAt(walkTrue ? trueSide : falseSide);
+				Player.RunSeconds(3f);
+				Assert.Equal(walkTrue, game._playerAnsweredTrue);
+				Assert.True(Player.RunUntil(() => Games3Scene.GetField(game, "_gameState").ToString() == "GameState_ShowAnswer", 600));
+				Player.Run(2);
 				Assert.Equal(paid[question], game._earnedGems);
 				Assert.Equal(question < 2 ? (isTrue ? game._trueFX : game._falseFX).activeSelf : false, game._trueFX.activeSelf || game._falseFX.activeSelf);
 			}
@@ -143,6 +151,35 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
 
+		/// <summary>The play paid (5 gems) and the how-to-play that opens then closed: the round starts.</summary>
+		private static CarnivalDartsWeapon StartDarts(CarnivalDartsGameManager inGame)
+		{
+			MGUICancelConfirmGroup confirm = UnityEngine.Object.FindObjectOfType<MGUICancelConfirmGroup>();
+			Assert.True(confirm.IsOpen);
+			confirm.BtnClicked_Confirm();
+			Player.Run(6);
+			MGUIGroup howToPlay = (MGUIGroup)Games3Scene.GetField(Games3Scene.GetField(inGame, "_uiManager"), "_group_HowToPlay");
+			Assert.True(howToPlay.IsOpen);
+			howToPlay.Close();
+			return (CarnivalDartsWeapon)Games3Scene.GetField(inGame, "_weapon");
+		}
+
+		/// <summary>
+		/// Space pressed once the bow holds a dart and, to hit, a balloon (one of inWhich) drifts
+		/// 0.8 to 1.3 on the +x side of the bow's line: the balloons drift 1 a second to -x, and the
+		/// dart, flying 5 a second, crosses their row 6 ahead in about a second. To miss, once no
+		/// balloon will cross its line then.
+		/// </summary>
+		private static void FireDart(CarnivalDartsWeapon inWeapon, bool inHit, Func<CarnivalDartsBalloonTarget, bool> inWhich = null)
+		{
+			Func<CarnivalDartsBalloonTarget, float> ahead = b => b.transform.position.x - inWeapon.transform.position.x;
+			Func<Func<CarnivalDartsBalloonTarget, bool>, bool> any = which => UnityEngine.Object.FindObjectsOfType<CarnivalDartsBalloonTarget>().Any(b => b.IsHittable() && which(b));
+			Assert.True(Player.RunUntil(() => (bool)Games3Scene.GetField(inWeapon, "_isLoaded")
+				&& (inHit ? any(b => (inWhich == null || inWhich(b)) && ahead(b) >= 0.8f && ahead(b) <= 1.3f) : !any(b => ahead(b) > -0.2f && ahead(b) < 2.3f)), 1800));
+			Input.TapKey(KeyCode.Space);
+			Player.Run(2);
+		}
+
 		[Fact]
 		public void CarnivalDartsPaidPlayEndsWhenTheDartsAreGoneAndPaysScoreOver200()
 		{
@@ -151,31 +188,22 @@ namespace Game.Tests.MiniGames
 
 			// The play costs 5 gems; once paid, the how-to-play screen opens and its close starts
 			// the round.
-			MGUICancelConfirmGroup confirm = UnityEngine.Object.FindObjectOfType<MGUICancelConfirmGroup>();
-			Assert.True(confirm.IsOpen);
-			confirm.BtnClicked_Confirm();
-			Player.Run(6);
+			CarnivalDartsWeapon weapon = StartDarts(game);
 			Assert.Equal(gems - 5, UserInfo.Me.Gems);
-			MGUIGroup howToPlay = (MGUIGroup)Games3Scene.GetField(Games3Scene.GetField(game, "_uiManager"), "_group_HowToPlay");
-			Assert.True(howToPlay.IsOpen);
-			howToPlay.Close();
-			Player.RunSeconds(1.5f);
 
-			// Two darts fired (space) hit two balloons (the engine's trigger): 100 points each;
-			// the other eight fly past.
-			CarnivalDartsWeapon weapon = (CarnivalDartsWeapon)Games3Scene.GetField(game, "_weapon");
+			// Space pressed before the first dart is loaded: nothing flies. Then two darts fired
+			// (space) as a balloon drifts into their way pop it (the dart's body meets the
+			// balloon's trigger): 100 points each; the other eight are fired where no balloon will
+			// be and fly past.
+			Input.TapKey(KeyCode.Space);
+			Player.Run(2);
+			Assert.Equal(10, weapon.CurrentAmmo);
 			for (int dart = 0; dart < 10; dart++)
 			{
-				Input.TapKey(KeyCode.Space);
-				Player.RunSeconds(0.2f);
-				if (dart < 2)
-				{
-					GameObject fired = GameObject.Find("/Dart"), balloon = GameObject.Find("Spawner" + dart + "/Balloon");
-					fired.SendMessage("OnTriggerEnter", balloon.GetComponent<Collider>());
-				}
-				Player.RunSeconds(1.1f);
+				FireDart(weapon, dart < 2);
+				Player.RunSeconds(1.5f);
+				Assert.Equal(100 * Math.Min(dart + 1, 2), game.Score);
 			}
-			Assert.Equal(200, game.Score);
 			Assert.Equal(0, weapon.CurrentAmmo);
 
 			// The last dart gone, the round ends: 200 / 200 = 1 gem, and the results show it.
@@ -188,29 +216,25 @@ namespace Game.Tests.MiniGames
 		public void CarnivalDartsLetterMissedComesBackButACollectedOneIsNotOfferedAgain()
 		{
 			CarnivalDartsGameManager game = FromStart<CarnivalDartsGameManager>("90106");
+			CarnivalDartsWeapon weapon = StartDarts(game);
+			Func<char, bool> shown = letter => GameObject.Find("Letter" + letter) != null;
+			Func<string> available = () => new string(((System.Collections.Generic.List<char>)Games3Scene.GetField(game, "_availableLetters")).ToArray());
 
-			// Letters are handed out in order; a balloon that floats away gives its letter back
-			// (to the end of the list).
-			Assert.Equal('P', game.GetAvailableLetter());
-			game.ReportLetterSpawned('P');
+			// Letters come on balloons in order, the first after 10 to 20 s of play: P. Left to
+			// drift past the row's end, its balloon gives the letter back, to the end of the list.
+			Assert.True(Player.RunUntil(() => shown('P'), 3000));
 			Assert.Equal('H', game.GetAvailableLetter());
-			game.ReportLetterDespawned('P');
-			game.ReportLetterSpawned('H');
-			game.ReportLetterSpawned('A');
-			game.ReportLetterSpawned('N');
-			game.ReportLetterSpawned('T');
-			game.ReportLetterSpawned('O');
-			game.ReportLetterSpawned('M');
-			Assert.Equal('P', game.GetAvailableLetter());
+			Assert.True(Player.RunUntil(() => !shown('P'), 1200));
+			Assert.EndsWith("P", available());
 
-			// A popped letter is worth 1000 more for each one collected before it, and its
+			// The next, H, popped: worth 1000 (the first collected; the next is worth 2000), and its
 			// balloon leaving afterwards does not give it back.
-			Assert.Equal(1000, game.GetLetterPointValue());
-			game.ReportLetterCollected('H');
-			game.ReportLetterDespawned('H');
+			Assert.True(Player.RunUntil(() => shown('H'), 3000));
+			FireDart(weapon, true, b => b.transform.Find("LetterH").gameObject.activeSelf);
+			Player.RunSeconds(2.5f);
+			Assert.Equal(1000, game.Score);
 			Assert.Equal(2000, game.GetLetterPointValue());
-			game.ReportLetterSpawned('P');
-			Assert.Equal('0', game.GetAvailableLetter());
+			Assert.Equal("ANTOMP", available());
 		}
 
 		[Fact]
@@ -303,14 +327,48 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
 
-		/// <summary>A click on the scene (off the UI), then the engine's OnMouseDown on the object clicked.</summary>
-		private static void Click(Component inObject)
+		/// <summary>The pointer moved onto a thing of the scene, as the main camera sees it, then pressed and let go there.</summary>
+		private static void Click(Component inThing)
 		{
-			Input.SetMouse(new Vector2(400f, 300f), 0, true);
+			Vector3 at = Camera.main.WorldToScreenPoint(inThing.transform.position);
+			at.z = 0f;
+			Input.SetMouse(at);
 			Player.Step();
-			Input.SetMouse(new Vector2(400f, 300f), 0, false);
+			Input.SetMouse(at, 0, true);
 			Player.Step();
-			inObject.SendMessage("OnMouseDown");
+			Input.SetMouse(at, 0, false);
+			Player.Step();
+		}
+
+		/// <summary>Where the main camera sees CottonCandy's machine.</summary>
+		private static Vector3 Machine(CottonCandy_GM inGame)
+		{
+			Vector3 at = Camera.main.WorldToScreenPoint(inGame.machineCollider.transform.position);
+			at.z = 0f;
+			return at;
+		}
+
+		/// <summary>
+		/// A cotton candy made with the mouse: the cone clicked on its stand, then for each sugar its
+		/// box clicked (the machine spins the floss up) and, once the floss is spun, the pointer moved
+		/// onto the machine and off it three times: each time the cone tilts down through the four
+		/// pieces of floss and takes a layer of each.
+		/// </summary>
+		internal static void MakeCottonCandy(CottonCandy_GM inGame, ConeType inCone, params SugarColor[] inSugars)
+		{
+			Click(UnityEngine.Object.FindObjectsOfType<Cones>().Single(c => c.myConeType == inCone));
+			foreach (SugarColor color in inSugars)
+			{
+				Click(UnityEngine.Object.FindObjectsOfType<SugarBoxes>().Single(b => b.mySugarColor == color));
+				Assert.True(Player.RunUntil(() => inGame.floss.activeSelf, 300));
+				for (int dip = 0; dip < 3; dip++)
+				{
+					Input.SetMouse(Machine(inGame));
+					Player.Run(3);
+					Input.SetMouse(new Vector3(100f, 100f, 0f));
+					Player.Run(3);
+				}
+			}
 		}
 
 		[Fact]
@@ -319,26 +377,15 @@ namespace Game.Tests.MiniGames
 			CottonCandy_GM game = FromStart<CottonCandy_GM>("90109");
 			Player.RunSeconds(1.5f);
 
-			// The heart cone (style 3), then three sugars, blue, yellow and red: each is spun (the
-			// machine's animation event) and the tilted cone passes three times through each of
-			// the four pieces of floss.
-			Click(UnityEngine.Object.FindObjectsOfType<Cones>().Single(c => c.myConeType == ConeType.Heart));
+			// The pointer on the machine before a sugar is in: the machine is off, the cone stays up.
+			Input.SetMouse(Machine(game));
+			Player.Run(3);
+			Assert.False(game.coneCollider.enabled);
+
+			// The heart cone (style 3), then three sugars, blue, yellow and red, each spun and
+			// dipped into.
+			MakeCottonCandy(game, ConeType.Heart, SugarColor.Blue, SugarColor.Yellow, SugarColor.Red);
 			Assert.Equal(3, game.coneStyle);
-			foreach (SugarColor color in new[] { SugarColor.Blue, SugarColor.Yellow, SugarColor.Red })
-			{
-				Click(UnityEngine.Object.FindObjectsOfType<SugarBoxes>().Single(b => b.mySugarColor == color));
-				game.machineCenter.SendMessage("ChangeFloss");
-				game.machineCollider.SendMessage("OnMouseEnter");
-				foreach (Floss piece in game.floss.GetComponentsInChildren<Floss>())
-				{
-					for (int pass = 0; pass < 3; pass++)
-					{
-						piece.SendMessage("OnTriggerEnter", game.coneCollider);
-						piece.SendMessage("OnTriggerExit", game.coneCollider);
-					}
-				}
-				Player.Step();
-			}
 
 			// Blue, yellow, red makes style 1; the candy (cone 3, style 1, the three sugars) is
 			// kept as the cotton candy emote, and the game goes back to the town.
