@@ -21,6 +21,9 @@ namespace GameStart
 			{
 				GameObject prefab = denCustomize(name);
 				prefab.SetActive(false);
+				// Its furniture list stands in the group the window hides while no den is loaded (between two rooms).
+				UI_DenCustomize den = prefab.GetComponent<UI_DenCustomize>();
+				den.pageSystemInfo.pageSystemParent.SetParent(den.m_groupAll.transform, false);
 				return prefab;
 			};
 			// The pet shop's look step: its colour wheels (body, second body, eye colours) set the shop's pet

@@ -84,8 +84,9 @@ namespace Game.Tests.DenShop
     using Game.Tests.Screens;
 
     /// <summary>
-    /// The home editor's tabs from the start (offline): a den room bought in the switch tab's den
-    /// store and chosen from its list; a song bought in the music tab's store and played.
+    /// The home editor's tabs from the start (offline), with a chair bought at the hub's furniture store
+    /// (its tile in the furniture list): a den room bought in the switch tab's den store and chosen from
+    /// its list; a song bought in the music tab's store and played.
     /// </summary>
     public class DenTabsTests : IDisposable
     {
@@ -93,6 +94,9 @@ namespace Game.Tests.DenShop
         {
             ScreenWorld.Boot();
             DenShopWorld.CloseTheLoginWindows();
+            DenShopWorld.BuyTheChairAtTheHubsFurnitureStore();
+            UI_Popup_StoreItem.instance.Close();
+            UI_Shop.instance.Close();
             UI_HUD.instance.BtnClicked_Den();
             Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
             UI_HUD.instance.BtnClicked_Mode_Customize();
@@ -129,6 +133,9 @@ namespace Game.Tests.DenShop
 
             string level = UserInfo.Me.User.denRooms[0].def is DenDef den ? den.levelRef : null;
             Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelID == level && !CoreLoadingManager.IsLoading, 3000));
+            // The chair's tile waited, hidden, while no den stood between the two rooms.
+            Assert.DoesNotContain(ScreenWorld.Logs, l => l.Contains("Exception"));
+            Assert.True(UnityEngine.Object.FindObjectOfType<UI_DenItem>().gameObject.activeInHierarchy);
         }
 
         [Fact]
