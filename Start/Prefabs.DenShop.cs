@@ -53,7 +53,7 @@ namespace GameStart
 			});
 		}
 
-		/// <summary>The customiser's pet mode parts: the pet's name, a button that renames the pet (shown in pet mode), and the pet clothing store.</summary>
+		/// <summary>The customiser's pet mode parts: the pet's name, a button that renames the pet (shown in pet mode), the pet clothing store and the animals menu's pet store.</summary>
 		internal static void AddCustomizerPetParts(UI_AvatarCustomizer inCustomizer)
 		{
 			UI_AvatarName petName = Scenes.NewChild<UI_AvatarName>(inCustomizer.gameObject, "PetName");
@@ -67,6 +67,19 @@ namespace GameStart
 			store.storeChartDefID = "9970";
 			UnityEngine.Object.DestroyImmediate(store.mannequinAttachPoint);
 			store.mannequinAttachPoint = null;
+			// Its animals menu's add-pet button opens the pet store (the pet shop's steps), held on the menu itself.
+			StoreManager2D petStore = inCustomizer.windowClothing.menuAvatarSwitch.gameObject.AddComponent<StoreManager2D>();
+			petStore.storeChartDefID = "29434";
+			petStore.storeSkin = UI_Shop.EStoreSkin.SAPPHIRE;
+		}
+
+		/// <summary>
+		/// A den song's clip (Scenes.DenSongs; its audio is missing): a minute of silence, so that it plays on as
+		/// music does; null for other clips (the bundle's blank placeholder).
+		/// </summary>
+		private static AudioClip MusicClip(AssetBundle inBundle, string inAssetName)
+		{
+			return Scenes.DenSongs.ContainsValue(inAssetName) ? AudioClip.Create(inAssetName, 60 * 44100, 1, 44100, false) : null;
 		}
 
 		/// <summary>The pet shop's pet (actor 30212) walks in and out with its clips "petEnter" and "petExit" (blank).</summary>

@@ -59,6 +59,10 @@ namespace GameStart
 
 		public static UnityEngine.Object Resolve(AssetBundle inBundle, string inAssetName, Type inType)
 		{
+			if (inType == typeof(AudioClip))
+			{
+				return MusicClip(inBundle, inAssetName);
+			}
 			if (!typeof(GameObject).IsAssignableFrom(inType))
 			{
 				return null;

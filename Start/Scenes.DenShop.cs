@@ -6,8 +6,8 @@ namespace GameStart
 {
 	/// <summary>
 	/// The den and shop part of the scenes: a den level's floor and walls (the den collision items are
-	/// placed on), its hotspot spots and the hotspot camera's mount; the hub's furniture store entrance;
-	/// in Main, the UI's fall-through object that passes touches on the world to the touch manager.
+	/// placed on), its hotspot spots and the hotspot camera's mount, its scene music; the hub's furniture store entrance;
+	/// in Main, the UI's fall-through object that passes touches on the world to the touch manager, and the den songs' music.
 	/// </summary>
 	public static partial class Scenes
 	{
@@ -36,8 +36,8 @@ namespace GameStart
 		/// <summary>
 		/// A den's room: a 30 x 30 floor before the spawn point and walls at its back and left (den
 		/// collision, seen by the physics from their bounds, with the renderers the wallpaper and
-		/// flooring go on), the highlight box of the item being placed, the hotspot camera's mount, and one hotspot zone holding a spot per
-		/// HotSpotLocationChartData row of the level's den.
+		/// flooring go on), the highlight box of the item being placed, the hotspot camera's mount, one hotspot zone holding a spot per
+		/// HotSpotLocationChartData row of the level's den, and a den's scene music.
 		/// </summary>
 		private static void AddDenRoom(GameObject inRoot, LevelDef inLevel)
 		{
@@ -81,6 +81,33 @@ namespace GameStart
 				location.spawnLocation = NewChild(place, "SpawnLocation").transform;
 				place.SetActive(true);
 			}
+
+			// A den's scene music: its own tune (the default den song) until a chosen song takes over.
+			if (inLevel.levelType == ELevelType.DEN) MusicSource(NewChild(NewChild<CoreSceneMusic>(inRoot, "SceneMusic").gameObject, "Music Source"), DenSongs["30209"]);
+		}
+
+		/// <summary>The den songs' music (DenAudioChartData rows by their bundle ids): their clips, blank, under Audio/Music.</summary>
+		internal static readonly Dictionary<string, string> DenSongs = new Dictionary<string, string> { { "9601", "Song" }, { "30209", "DenMusicDefault" } };
+
+		/// <summary>The audio manager's den music mapping: a music source a den song, which a chosen song plays through the den's scene music.</summary>
+		internal static DenMusicMapping DenMusic()
+		{
+			DenMusicMapping mapping = ScriptableObject.CreateInstance<DenMusicMapping>();
+			List<DenMusicMapEntry> entries = new List<DenMusicMapEntry>();
+			foreach (KeyValuePair<string, string> song in DenSongs)
+			{
+				entries.Add(new DenMusicMapEntry { name = song.Value, denAudioDefID = song.Key, musicFile = MusicSource(Prefabs.NewPrefab(song.Value), song.Value) });
+			}
+			typeof(DenMusicMapping).GetField("denMusicMaps", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(mapping, entries.ToArray());
+			return mapping;
+		}
+
+		private static CoreAudioSource MusicSource(GameObject inObject, string inBundleID)
+		{
+			inObject.AddComponent<AudioSource>().playOnAwake = false;
+			CoreAudioSource source = inObject.AddComponent<CoreAudioSource>();
+			source.bundledAssetsAudioClipPath = "Audio/Music/" + inBundleID + "/";
+			return source;
 		}
 
 		private static GameObject DenSurface(GameObject inRoot, string inName, Vector3 inCenter, Vector3 inSize)

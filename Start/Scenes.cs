@@ -164,6 +164,7 @@ namespace GameStart
 			main.buddyManager = NewChild(core, "BuddyManager").AddComponent<BuddyManager>();
 			// The avatar selection sounds (the account-creation avatars): none, their audio is missing.
 			main.audioManager.avatarSelectSoundMapping = ScriptableObject.CreateInstance<AvatarSelectSoundMapping>();
+			main.audioManager.denMusicMapping = DenMusic();
 			return main;
 		}
 

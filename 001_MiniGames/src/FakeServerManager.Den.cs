@@ -2,7 +2,7 @@ using LitJson;
 
 /// <summary>
 /// The offline server's den answers: the inventory after the login (ii/dil/dml), placing den items (ds), the den's music (dms), changing room
-/// (dc), hotspot items (dob/dos), den pets (dda), showcase dens (dh), recycling rooms, music,
+/// (dc), hotspot items (dob/dos), den pets (dda), showcase dens (dh/dhj), recycling rooms, music,
 /// hotspot items and avatars (drr/dmr/dor/ak). The player is alone in the den, so each answer goes
 /// back to the player only.
 /// </summary>
@@ -37,8 +37,16 @@ public partial class FakeServerManager
 				ioHandled = true;
 				break;
 			case "dhj":
-				// a showcase den, by its owner's name: joined as the owner's den (offline only the player's own)
-				HandleDenJoin(new string[] { "den" + Param(inParams, 0) });
+				// a showcase den, by its owner's name: joined as the owner's den (offline only the player's own), or as
+				// the showcase's own den for another owner the chart names
+				if (!string.Equals(Param(inParams, 0), (string)Save["userName"], System.StringComparison.OrdinalIgnoreCase) && ShowcaseNames().Contains(Param(inParams, 0)))
+				{
+					HandleShowcaseJoin(Param(inParams, 0));
+				}
+				else
+				{
+					HandleDenJoin(new string[] { "den" + Param(inParams, 0) });
+				}
 				ioHandled = true;
 				break;
 			case "dh":
@@ -282,14 +290,48 @@ public partial class FakeServerManager
 	/// </summary>
 	private void HandleEpicDens()
 	{
+		System.Collections.Generic.List<string> names = ShowcaseNames();
+		System.Collections.Generic.List<string> reply = new System.Collections.Generic.List<string> { "dh", FROM_SERVER, names.Count.ToString() };
+		reply.AddRange(names);
+		Reply(reply.ToArray());
+	}
+
+	private static System.Collections.Generic.List<string> ShowcaseNames()
+	{
 		System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
 		foreach (EpicDenDef def in ChartDataObject<EpicDenDef, EpicDenChartData>.instance.defList)
 		{
 			names.AddRange(def.playerNamesEN);
 		}
-		System.Collections.Generic.List<string> reply = new System.Collections.Generic.List<string> { "dh", FROM_SERVER, names.Count.ToString() };
-		reply.AddRange(names);
-		Reply(reply.ToArray());
+		return names;
+	}
+
+	/// <summary>
+	/// dhj of another owner's showcase den: the first den room's level with the chart's first plain den item
+	/// placed at three spots (ds) and no pets (dda).
+	/// </summary>
+	private void HandleShowcaseJoin(string inOwner)
+	{
+		System.Collections.Generic.List<DenDef> dens = ChartDataObject<DenDef, DenChartData>.instance.defList;
+		LevelDef level = dens.Count > 0 ? ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(dens[0].levelRef, true) : null;
+		if (level == null)
+		{
+			Reply("rj", FROM_SERVER, "0", "BSJ");
+			return;
+		}
+		JsonData avatars = Avatars;
+		Reply("rj", FROM_SERVER, "1", "den" + inOwner, level.defID, (OFFLINE_ROOM_ID + 1).ToString(), inOwner, "-1",
+			avatars.Count > 0 ? avatars[0]["invId"].ToString() : "0");
+		DenAccessoryDef item = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.instance.defList.Find(d => d.itemType == DenAccessoryDef.EItemType.GENERIC && !d.hotSpotItem);
+		System.Collections.Generic.List<string> state = new System.Collections.Generic.List<string> { "ds", FROM_SERVER, "0" };
+		string[][] spots = { new[] { "-400", "0", "600" }, new[] { "0", "0", "1000" }, new[] { "400", "0", "600" } };
+		for (int k = 0; item != null && k < spots.Length; k++)
+		{
+			state.AddRange(new[] { (k + 1).ToString(), "1", item.defID, spots[k][0], spots[k][1], spots[k][2], "0", "-1", "-1", "-1", "-1", "0", string.Empty });
+		}
+		state[2] = ((state.Count - 3) / 13).ToString();
+		Reply(state.ToArray());
+		Reply("dda", FROM_SERVER, "0");
 	}
 
 	/// <summary>

@@ -8,7 +8,7 @@ namespace Game.Tests.DenShop
 {
     /// <summary>
     /// Den jobs outside customize mode: change room (dc), hotspot items (dob/dos), recycling den
-    /// rooms, music and hotspot items (drr/dmr/dor), showcase dens (dh).
+    /// rooms, music and hotspot items (drr/dmr/dor), a showcase den visited from the map (dh/dhj).
     /// </summary>
     public class DenRoomTests : IDisposable
     {
@@ -66,15 +66,10 @@ namespace Game.Tests.DenShop
         }
 
         [Fact]
-        public void ShowcaseDensListTheChartsOwners()
+        public void VisitAShowcaseDenFromTheMap()
         {
-            EpicDenListMessage list = null;
-            CoreMessageManager.AddListener<EpicDenListMessage>("Network.dh", m => list = m);
-
-            DenXtHandler.RequestEpicDenList();
-
-            Assert.True(DenShopWorld.Wait(() => list != null));
-            Assert.Equal(new[] { "friend", "Amber", "Birch" }, list.UserNames);
+            DenShopWorld.CloseTheLoginWindows();
+            DenShopWorld.VisitAShowcaseDen("Amber");
         }
     }
 }
@@ -86,7 +81,8 @@ namespace Game.Tests.DenShop
     /// <summary>
     /// The home editor's tabs from the start (offline), with a chair bought at the hub's furniture store
     /// (its tile in the furniture list): a den room bought in the switch tab's den store and chosen from
-    /// its list; a song bought in the music tab's store and played.
+    /// its list; a song bought in the music tab's store and played through the den's scene music, then
+    /// stopped by the default tune.
     /// </summary>
     public class DenTabsTests : IDisposable
     {
@@ -156,6 +152,18 @@ namespace Game.Tests.DenShop
             Assert.True(DenShopWorld.Wait(() => switched != null));
             Assert.Equal(song.denAudioDef.defID, switched.AudioDefID);
             Assert.Equal(song.denAudioDef, SingletonManagerBase<DenItemManager>.instance.denAudio);
+            // The den's scene music plays the song's clip in place of the den's own tune.
+            Assert.True(DenShopWorld.Wait(() => PlayingClips().SequenceEqual(new[] { "Song" }), 600));
+
+            // The default den tune (always listed) stops the song.
+            UnityEngine.Object.FindObjectsOfType<UI_DenMusicItem>().Single(i => i.denAudioDef.defID == "30209").OnMusicClicked();
+            Assert.True(DenShopWorld.Wait(() => PlayingClips().SequenceEqual(new[] { "DenMusicDefault" }), 600));
+        }
+
+        /// <summary>The clips the den's scene music is playing.</summary>
+        static string[] PlayingClips()
+        {
+            return UnityEngine.Object.FindObjectOfType<CoreSceneMusic>().GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
         }
     }
 }

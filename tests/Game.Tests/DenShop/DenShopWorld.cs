@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Game.Tests.Screens;
 using UnityEngine;
 using Xunit;
@@ -25,15 +26,65 @@ namespace Game.Tests.DenShop
             UI_DenCustomize.instance.BtnClicked_MenuDenPets();
             UI_Window_DenPets pets = ScreenWorld.WaitOpen<UI_Window_DenPets>("UI_Window_DenPets");
             pets.BtnClicked_BuyPet();
+            AdoptInThePetShop();
+            return pets;
+        }
+
+        /// <summary>
+        /// The opened pet shop's steps: the pet, its look, its name (the name barrels' random pick, or the
+        /// first pick whose name inName accepts), adopted.
+        /// </summary>
+        public static void AdoptInThePetShop(Func<string, bool> inName = null)
+        {
+            int had = UserInfo.Me.User.Pets.Count;
             UI_Window_PetShop shop = ScreenWorld.WaitOpen<UI_Window_PetShop>("UI_Window_PetShop");
             Assert.True(Wait(() => shop.spawnedPetInfo != null, 600));
             shop.BtnClicked_Next();
             ScreenWorld.WaitOpen<UI_Window_PetShop_Customize>("UI_Window_PetShop_Customize").BtnClicked_Next();
             UI_Window_PetShop_CreateName naming = ScreenWorld.WaitOpen<UI_Window_PetShop_CreateName>("UI_Window_PetShop_CreateName");
             Assert.True(Wait(() => naming.nameGenerator.nameSelector02.localizedID != "-1", 600));
+            if (inName != null) PickAName(naming, inName);
             naming.BtnClicked_Purchase();
-            Assert.True(Wait(() => UserInfo.Me.User.Pets.Count == 1, 600));
-            return pets;
+            Assert.True(Wait(() => UserInfo.Me.User.Pets.Count == had + 1, 600));
+        }
+
+        /// <summary>Selects in the name window's two barrels the first two labels whose joined name inName accepts.</summary>
+        public static void PickAName(UI_Window_PetShop_CreateName inNames, Func<string, bool> inName)
+        {
+            UI_SelectNameLabel[] firsts = inNames.nameGenerator.nameSelector01.grid.GetComponentsInChildren<UI_SelectNameLabel>();
+            UI_SelectNameLabel[] seconds = inNames.nameGenerator.nameSelector02.grid.GetComponentsInChildren<UI_SelectNameLabel>();
+            foreach (UI_SelectNameLabel first in firsts)
+            {
+                foreach (UI_SelectNameLabel second in seconds)
+                {
+                    if (!inName(first.name + second.name)) continue;
+                    first.Select();
+                    second.Select();
+                    Assert.Equal(first.name + second.name, inNames.generatedName);
+                    return;
+                }
+            }
+            Assert.Fail("no such name in the barrels");
+        }
+
+        /// <summary>The HUD's switch button, the customiser's pet mode (the player has a pet).</summary>
+        public static UI_AvatarCustomizer OpenTheCustomisersPetMode()
+        {
+            UI_HUD.instance.BtnClicked_SwitchAvatar();
+            UI_AvatarCustomizer customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
+            Assert.True(Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null && customizer.windowClothing.menuAvatarSwitch.IsOpen
+                && UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().Any(b => b.actorInfo is AvatarInfo), 600));
+            customizer.BtnClicked_Mode_Pet();
+            Assert.Equal(UI_AvatarCustomizer.Mode.Pet, customizer.CurrentMode);
+            return customizer;
+        }
+
+        /// <summary>The pet's tile in the customiser's animals menu, once listed.</summary>
+        public static UI_Btn_AvatarSelect PetTile(PetInfo inPet)
+        {
+            UI_Btn_AvatarSelect tile = null;
+            Assert.True(Wait(() => (tile = UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().FirstOrDefault(b => b.actorInfo is PetInfo && ((PetInfo)b.actorInfo).invId == inPet.invId)) != null, 600));
+            return tile;
         }
 
         /// <summary>
@@ -121,6 +172,25 @@ namespace Game.Tests.DenShop
             DenItem chair = null;
             Assert.True(Wait(() => (chair = DenItemManager.denItem) != null && chair.touchable != null, 600));
             return chair;
+        }
+
+        /// <summary>
+        /// The map's showcase dens button: the popup lists the chart's owners (friend, Amber, Birch); the
+        /// owner's row takes the player into that den, where a showcase's three chairs stand.
+        /// </summary>
+        public static void VisitAShowcaseDen(string inOwner)
+        {
+            UI_HUD.instance.BtnClicked_OpenMap();
+            ScreenWorld.WaitOpen<UI_Window_Map3D>("UI_Window_Map3D").BtnClicked_EpicDen();
+            UI_Popup_EpicDens showcases = ScreenWorld.WaitOpen<UI_Popup_EpicDens>("UI_Popup_EpicDens");
+            UI_Btn_EpicDenSelection[] rows = null;
+            Assert.True(Wait(() => (rows = showcases.grid.GetComponentsInChildren<UI_Btn_EpicDenSelection>()).Length == 3, 600));
+            Assert.Equal(new[] { "friend", "Amber", "Birch" }, rows.Select(r => r.uiLabel.text));
+            rows.Single(r => r.uiLabel.text == inOwner).BtnClicked();
+            Assert.True(Wait(() => RoomManager.instance.CurrentDenUserName == inOwner && RoomManager.instance.CurrentLevelID == "9800" && !CoreLoadingManager.IsLoading, 3000));
+            Assert.False(RoomManager.instance.IsUsersDen);
+            Assert.True(Wait(() => UnityEngine.Object.FindObjectsOfType<DenItem>().Length == 3, 600));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<DenItem>(), i => i.transform.position == new Vector3(0f, 0f, 10f) && i.denAccessoryInfo.def.defID == "9501");
         }
 
         /// <summary>Runs frames until the condition holds: offline the fake server answers on the next frame, online (the server stand-in) in real time.</summary>

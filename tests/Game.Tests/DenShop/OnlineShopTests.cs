@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Game.Tests.Screens;
 using GameServerStandIn;
 using UnityEngine;
@@ -10,7 +11,8 @@ namespace Game.Tests.DenShop
     /// The den jobs online, from the start (ScreenWorld.BootOnline: the server stand-in, logged in
     /// through the login menu): a chair bought at the hub's furniture store with the account's gems at
     /// the chart's price, placed in my den, there again after logging out and in (the stand-in's
-    /// ds after the den join), then recycled from the recycle window for its value.
+    /// ds after the den join), then recycled from the recycle window for its value; a pet renamed
+    /// after a new login, to another pet's name; a showcase den whose owner has no account visited.
     /// </summary>
     public class OnlineShopTests : IDisposable
     {
@@ -53,6 +55,46 @@ namespace Game.Tests.DenShop
             UI_Window_RecycleItem.instance.BtnClicked_BatchRecycle_Confirm();
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.denAccessories.Count == 0));
             Assert.True(DenShopWorld.Wait(() => account.Gems == 85));
+        }
+
+        [Fact]
+        public void VisitAShowcaseDenWhoseOwnerHasNoAccount()
+        {
+            DenShopWorld.CloseTheLoginWindows();
+            DenShopWorld.VisitAShowcaseDen("Birch");
+        }
+
+        [Fact]
+        public void RenameAPetAfterALoginToAnotherPetsName()
+        {
+            DenShopWorld.CloseTheLoginWindows();
+            // Two pets: one adopted in the den, another from the customiser's pets menu, named otherwise.
+            DenShopWorld.AdoptAPetInTheDen().Close();
+            UI_DenCustomize.instance.BtnClicked_Mode_CustomizeClose();
+            string first = UserInfo.Me.User.Pets[0].LocalizedName;
+            UI_AvatarCustomizer customizer = DenShopWorld.OpenTheCustomisersPetMode();
+            customizer.windowClothing.menuAvatarSwitch.BtnClicked_AddPet();
+            DenShopWorld.AdoptInThePetShop(n => n != first);
+            customizer.BtnClicked_Close();
+            Assert.True(DenShopWorld.Wait(() => AJPWWindowManager.GetWindow("UI_Window_AvatarCustomize") == null, 600));
+
+            // After a new login (another user id on the server), the second pet's name button, the first pet's name.
+            DenShopWorld.Relogin();
+            customizer = DenShopWorld.OpenTheCustomisersPetMode();
+            PetInfo second = UserInfo.Me.User.Pets.Single(p => p.LocalizedName != first);
+            DenShopWorld.PetTile(second).BtnClicked_AvatarButton();
+            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedPetAvatar != null && UI_AvatarViewer.instance.spawnedPetAvatar.petInfo.invId == second.invId, 600));
+            customizer.GetComponentsInChildren<UI_AvatarName>().Single(n => n.type == UI_AvatarName.Type.PET).BtnClicked_ChangeAvatarName();
+            UI_Window_PetShop_CreateName names = ScreenWorld.WaitOpen<UI_Window_PetShop_CreateName>("UI_Window_PetShop_CreateName");
+            Assert.True(DenShopWorld.Wait(() => names.generatedName == second.LocalizedName, 600));
+            DenShopWorld.PickAName(names, n => n == first);
+            names.BtnClicked_Purchase();
+            Assert.True(DenShopWorld.Wait(() => second.LocalizedName == first, 600));
+
+            customizer.BtnClicked_Close();
+            Assert.True(DenShopWorld.Wait(() => AJPWWindowManager.GetWindow("UI_Window_AvatarCustomize") == null, 600));
+            DenShopWorld.Relogin();
+            Assert.All(UserInfo.Me.User.Pets, p => Assert.Equal(first, p.LocalizedName));
         }
     }
 }

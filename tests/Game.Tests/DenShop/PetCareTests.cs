@@ -25,15 +25,8 @@ namespace Game.Tests.DenShop
         /// <summary>The HUD's switch button: the animals menu up with the avatars' tiles, the customiser's pet mode, the pet's tile.</summary>
         static UI_AvatarCustomizer SwitchToThePet()
         {
-            UI_HUD.instance.BtnClicked_SwitchAvatar();
-            UI_AvatarCustomizer customizer = ScreenWorld.WaitOpen<UI_AvatarCustomizer>("UI_Window_AvatarCustomize");
-            Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedAvatar != null && customizer.windowClothing.menuAvatarSwitch.IsOpen
-                && UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().Any(b => b.actorInfo is AvatarInfo), 600));
-            customizer.BtnClicked_Mode_Pet();
-            Assert.Equal(UI_AvatarCustomizer.Mode.Pet, customizer.CurrentMode);
-            UI_Btn_AvatarSelect petTile = null;
-            Assert.True(DenShopWorld.Wait(() => (petTile = UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().FirstOrDefault(b => b.actorInfo is PetInfo)) != null, 600));
-            petTile.BtnClicked_AvatarButton();
+            UI_AvatarCustomizer customizer = DenShopWorld.OpenTheCustomisersPetMode();
+            DenShopWorld.PetTile(UserInfo.Me.User.Pets[0]).BtnClicked_AvatarButton();
             return customizer;
         }
 

@@ -8,7 +8,8 @@ namespace Game.Tests.DenShop
 
     /// <summary>
     /// Pets from the start (offline): the home editor's pets tab opens the pet shop, whose steps (the
-    /// pet, its look, its name) end in the adoption; the pet and its price reach the player.
+    /// pet, its look, its name) end in the adoption; the pet and its price reach the player. The
+    /// customiser's pets menu opens the same shop for another pet.
     /// </summary>
     public class PetShopTests : IDisposable
     {
@@ -52,6 +53,19 @@ namespace Game.Tests.DenShop
             Assert.Equal(adopted, UserInfo.Me.User.Pets[0].defID);
             Assert.Equal(colour, UserInfo.Me.User.Pets[0].colorBody1DefID);
             Assert.Equal(gems - PetChartData.GetDefWithDefID(adopted).cost, UserInfo.Me.Gems);
+        }
+
+        [Fact]
+        public void AdoptASecondPetFromTheCustomisersAnimalsMenu()
+        {
+            DenShopWorld.AdoptAPetInTheDen().Close();
+            UI_DenCustomize.instance.BtnClicked_Mode_CustomizeClose();
+            UI_AvatarCustomizer customizer = DenShopWorld.OpenTheCustomisersPetMode();
+
+            // The pets menu's add-pet button opens the pet store's shop; the adopted pet gets its tile there.
+            customizer.windowClothing.menuAvatarSwitch.BtnClicked_AddPet();
+            DenShopWorld.AdoptInThePetShop();
+            DenShopWorld.PetTile(UserInfo.Me.User.Pets[1]);
         }
     }
 }
