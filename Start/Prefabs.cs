@@ -65,6 +65,10 @@ namespace GameStart
 			{
 				return DenItemData(inAssetName);
 			}
+			if (inType == typeof(AudioClip))
+			{
+				return MusicClip(inBundle, inAssetName);
+			}
 			if (!typeof(GameObject).IsAssignableFrom(inType))
 			{
 				return null;
