@@ -23,11 +23,19 @@ namespace GameStart
 				hideout.gemTreeSpawnPoint = NewChild<Transform>(inRoot, "HideoutGemTreeSpawnPoint");
 				hideout.gemTreeSpawnPoint.position = new Vector3(3f, 0f, 3f);
 				NewChild<HideoutItemModelParts>(inRoot, "HideoutItemModelParts");
+				// The statues stand in a row behind them, world objects touched on the World touch layer.
 				foreach (PackAlpha alpha in Enum.GetValues(typeof(PackAlpha)))
 				{
 					if (alpha != PackAlpha.ANY)
 					{
-						NewChild<Touchable_PackAllegiance>(inRoot, "Allegiance" + alpha).packAllegiance = alpha;
+						Touchable_PackAllegiance statue = NewChild<Touchable_PackAllegiance>(inRoot, "Allegiance" + alpha);
+						statue.packAllegiance = alpha;
+						statue.transform.position = new Vector3(2f * (int)alpha - 5f, 1f, 8f);
+						statue.gameObject.layer = GetLayer.InteractableCollision();
+						statue.gameObject.AddComponent<BoxCollider>();
+						Touchable touch = statue.gameObject.AddComponent<Touchable>();
+						touch.UsesTouchLayerID = "34330";
+						touch.isSelectable = false;
 					}
 				}
 			});
