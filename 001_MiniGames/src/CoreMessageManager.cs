@@ -6,7 +6,8 @@ using UnityEngine;
 /// Static message bus keyed by message type. A listener added with a tag listens under the key
 /// "type_tag"; an empty tag means untagged. SendTaggedMessage reaches the untagged listeners first,
 /// then the ones whose tag is the message's GetTag(). Listener changes made during a dispatch are
-/// queued and applied at the start of the next send, as MessageDispatcher does.
+/// queued and applied at the start of the next send, as MessageDispatcher does, or before the next
+/// change made outside a dispatch, so that they keep their order.
 /// </summary>
 public class CoreMessageManager : CoreManagerBase<CoreMessageManager>
 {
@@ -90,6 +91,9 @@ public class CoreMessageManager : CoreManagerBase<CoreMessageManager>
 		}
 		else
 		{
+			// The changes queued during a dispatch go first, so a handler added then and removed
+			// now (a popup opened by a message and closed by a press) is gone, not added after.
+			HandleListenerQueues();
 			Apply(listener);
 		}
 	}
