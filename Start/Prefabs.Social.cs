@@ -8,7 +8,7 @@ namespace GameStart
 	/// <summary>
 	/// The social part's window layouts: the bubble chat window with its category colours (one
 	/// plain pair, black on white, that every category wraps to), the game invite, naming a pack and its
-	/// crest, and the daily gift calendar.
+	/// crest, the pack search, a pack's info and the buddies to invite to a pack, and the daily gift calendar.
 	/// </summary>
 	public static partial class Prefabs
 	{
@@ -34,6 +34,15 @@ namespace GameStart
 				}
 			}));
 			ioLayouts.Add("ui_window_pack_crestcreator", inName => NewWindow<UI_Window_Pack_CrestCreator>(inName, CrestCreatorParts));
+			// A pack found: its allegiance icon is a helper that opens the allegiance's story.
+			ioLayouts.Add("ui_window_packsearch", inName => NewWindow<UI_Window_PackSearch>(inName, search =>
+			{
+				search.packAvailablePrefab.textureAllegianceIcon.gameObject.AddComponent<UI_Btn_PackUXHelper>().type = UI_Btn_PackUXHelper.Type.Allegiance;
+			}));
+			// A pack's members are laid out in a table.
+			ioLayouts.Add("ui_window_packinfo", inName => NewWindow<UI_Window_PackInfo>(inName, info => info.packMembersScroll.gameObject.AddComponent<UITable>()));
+			// A buddy to invite is a button (a buddy already in a pack a disabled one).
+			ioLayouts.Add("ui_window_packinvitebuddies", inName => NewWindow<UI_Window_PackInviteBuddies>(inName, invite => invite.btnPackInviteBuddyPrefab.gameObject.AddComponent<UIButton>()));
 			ioLayouts.Add("ui_window_dailygifts", inName =>
 			{
 				// The daily gift calendar: a gift button turns its model (the spin script on the
