@@ -203,8 +203,6 @@ public class UI_Window_Report : AJPWWindow
     {
         if (selectedReason != null)
         {
-            // Reporting reads userInfo, so a window opened for a pack with no user set would fail
-            // here.
             if (_reportedPlayers.Contains(userInfo.GetUserName(false)))
             {
                 AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("2524"), string.Empty, null, null);
@@ -248,7 +246,10 @@ public class UI_Window_Report : AJPWWindow
     private void SetPackInfo(PackInfo inPackInfo)
     {
         packInfo = inPackInfo;
+        userInfo = null;
         SetLabels();
+        // The labels name the pack; the report ("fr" names a player) and the block go to its owner.
+        userInfo = UserInfo.Create(inPackInfo.ownerUsername, inPackInfo.ownerUsernameStatus);
     }
 
     public void BtnClicked_SelectReason()
