@@ -52,8 +52,6 @@ public class GameUIManager : SingletonManagerBase<GameUIManager>
     {
         CoreMessageManager.AddListener("FirstLevelInit", OnFirstLevelInit, string.Empty);
         CoreMessageManager.AddListener("FirstWorldInit", OnFirstWorldInit, string.Empty);
-        // The event name is matched exactly as it is spelled here.
-        CoreMessageManager.AddListener<GiftListMessage>("Nework.gp", OnGiftPush, string.Empty);
         CoreMessageManager.AddListener<PackPointUpdateMessage>("Network.#pp", OnPackPointUpdate, string.Empty);
  
 
@@ -208,6 +206,9 @@ public class GameUIManager : SingletonManagerBase<GameUIManager>
             // Open the gift popup
             QueueWindow("UI_Popup_Gift");
         }
+        // Gifts pushed from here on are shown as they come; one pushed before is among the gifts
+        // above, so it is shown (and taken) once. The event name is matched exactly as it is spelled here.
+        CoreMessageManager.AddListener<GiftListMessage>("Nework.gp", OnGiftPush, string.Empty);
 
         // Check if we should show new page, if so then show new page
         ShowWhatNextWindowIfNeverSeen();

@@ -179,14 +179,14 @@ public class UI_Inbox : AJPWWindow
 
 		StartCoroutine(LoadIcons());
 		
-		JagXtHandler.RequestJagList();
-		
 		// Fills at once only if a list request was already made; otherwise the list-updated
 		// message triggers the fill.
 		if (JagXtHandler.HasRequestedJagList)
 		{
 			FillInbox();
 		}
+		
+		JagXtHandler.RequestJagList();
 		
 		//Add Message Listeners
 		CoreMessageManager.AddListener<JagListUpdatedMessage>("OnJagListUpdated", OnJagListUpdated);
