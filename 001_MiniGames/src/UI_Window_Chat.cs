@@ -160,6 +160,8 @@ public class UI_Window_Chat : AJPWWindow
         // Suggestion buttons are removed before validation so none remain after the message is
         // sent or rejected.
         ClearChatHelperButtonsList();
+        // A banned word clears the input, so the line is kept for the report.
+        string said = chatInput.value;
         // Passing true marks this as a submit check; the same call with false runs on every
         // keystroke.
         ChatAdjustResult result = ChatManager.instance.AdjustText(chatInput, coloredLabel, true, CommunicationMethod.Chat);
@@ -189,7 +191,7 @@ public class UI_Window_Chat : AJPWWindow
         else
         {
             //close out and notify us of bad bad string
-            FacilitatorXtHandler.SaidSuperNaughtyWord(chatInput.value);
+            FacilitatorXtHandler.SaidSuperNaughtyWord(said);
             Close();
         }
     }
@@ -222,11 +224,12 @@ public class UI_Window_Chat : AJPWWindow
 
         //we play our audio here
         CoreAudioManager.PlayUISound(textTypeSound);
+        string said = chatInput.value;
         ChatAdjustResult result = ChatManager.instance.AdjustText(chatInput, coloredLabel, false, CommunicationMethod.Chat);
         // Severe words are caught while typing too, reported, and the chat closed before submit.
         if (result == ChatAdjustResult.SuperNaughty)
         {
-            FacilitatorXtHandler.SaidSuperNaughtyWord(chatInput.value);
+            FacilitatorXtHandler.SaidSuperNaughtyWord(said);
             Close();
             return;
         }

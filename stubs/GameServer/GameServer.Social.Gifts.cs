@@ -5,7 +5,7 @@
 // DailyGiftChartData.csv, once per its user var bit. Trade moves items between two accounts once
 // the owner and then the asker said yes ("tra" each). Packs:
 // the name and crest checks, create, search and join, kept in memory (the rest: GameServer.Social.Packs.cs).
-// The moderators' tools push an announcement, a discipline and a chat warning.
+// The moderators' tools push an announcement, a discipline and a chat warning, and set what an account may say.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -392,6 +392,16 @@ namespace GameServerStandIn
                 Account a = GetAccount(inName);
                 Session s = a != null ? Online(a) : null;
                 if (s != null) s.Send(Answer("fd", inType, inOn ? "1" : "0", inExpiresInSeconds.ToString(), inReason.ToString(), "0"));
+            }
+        }
+
+        /// <summary>The moderators' tool: what the account may say (AccountChatType: 0 nothing, 1 bubbles, 2 typed), from its next login.</summary>
+        public void SetChatType(string inName, int inChatType)
+        {
+            lock (_lock)
+            {
+                Account a = GetAccount(inName);
+                if (a != null) a.ChatType = inChatType;
             }
         }
 
