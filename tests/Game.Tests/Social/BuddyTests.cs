@@ -72,17 +72,26 @@ namespace Game.Tests.Social
             Assert.True(_world.Wait(() => !accepted.IsOpen));
         }
 
-        [Fact]
-        public void BobsRequestIsAcceptedWithTheConfirmPopupsButton()
+        /// <summary>Bob asks Alice to be her buddy; her confirm popup's button of that name answers.</summary>
+        void BobAsksAndAliceAnswers(string inButton)
         {
-            _world.BobLogsIn();
             _world.Bob("ba", "Alice");
             UI_ConfirmBuddy confirm = null;
             Assert.True(_world.Wait(() => (confirm = AJPWWindowManager.GetWindow<UI_ConfirmBuddy>("UI_Popup_ConfirmBuddy")) != null && confirm.IsOpen));
             Assert.Equal("Bob wants to be your buddy!", confirm.Message);
-            UICamera.Click(System.Array.Find(confirm.GetComponentsInChildren<UnityEngine.Transform>(true), t => t.name == "btn_accept").gameObject);
+            UICamera.Click(System.Array.Find(confirm.GetComponentsInChildren<UnityEngine.Transform>(true), t => t.name == inButton).gameObject);
+            Assert.True(_world.Wait(() => !confirm.IsOpen));
+        }
+
+        [Fact]
+        public void BobsSecondRequestIsAcceptedWithTheConfirmPopupsButtonAndHisCardOpens()
+        {
+            _world.BobLogsIn();
+            BobAsksAndAliceAnswers("btn_deny");
+            Assert.True(_world.ServerGot("bac", r => r[2] == "Bob" && r[3] == "0"));
+            BobAsksAndAliceAnswers("btn_accept");
             Assert.True(_world.BobGets("bac", d => d[2] == "Alice"));
-            Assert.True(_world.Wait(() => _world.Buddies.IsBuddy("Bob") && !confirm.IsOpen));
+            Assert.True(_world.Wait(() => _world.Buddies.IsBuddy("Bob")));
 
             // The buddy list's Online tab lists him while he is online, and not once he has left.
             UI_HUD.instance.BtnClicked_OpenBuddyList();
@@ -91,7 +100,13 @@ namespace Game.Tests.Social
             list.BtnClicked_OnlineBuddies();
             System.Func<int> onlineRows = () => list.gridOnlineBuddies.GetComponentsInChildren<UI_BuddyRow>().Length;
             Assert.True(_world.Wait(() => list.groupOnlineBuddies.activeInHierarchy && onlineRows() == 1));
-            Assert.Equal("Bob", list.gridOnlineBuddies.GetComponentInChildren<UI_BuddyRow>().buddyInfo.UserInfo.UserName);
+            UI_BuddyRow row = list.gridOnlineBuddies.GetComponentInChildren<UI_BuddyRow>();
+            Assert.Equal("Bob", row.buddyInfo.UserInfo.UserName);
+
+            // His row opens his card (whose avatar the server sends, "ag"); the popups' requests are done.
+            row.OnClick();
+            Assert.True(_world.Wait(() => UI_BuddyCard.instance != null && UI_BuddyCard.instance.IsOpen && UI_BuddyViewer.instance.spawnedBuddyCardAvatar != null));
+            Assert.Empty(_world.Exceptions);
             _world.BobLogsOut();
             Assert.True(_world.Wait(() => onlineRows() == 0));
         }

@@ -9,8 +9,7 @@ namespace Game.Tests.Social
 {
     /// <summary>
     /// Chat offline: typed text through the program's local word filter (ChatManager over the
-    /// shipped Chat chart and the super-naughty words of the Global chart), and the player's own
-    /// typed line in the start's chat history.
+    /// shipped Chat chart and the super-naughty words of the Global chart).
     /// </summary>
     public class ChatTests
     {
@@ -37,34 +36,12 @@ namespace Game.Tests.Social
                 Screens.ScreenWorld.Leave();
             }
         }
-
-        [Fact]
-        public void OwnTypedChatFromTheRoomLandsInTheChatHistoryAndItsRepostList()
-        {
-            Screens.ScreenWorld.Boot();
-            try
-            {
-                // The player types: the line is sent and the avatar's own bubble shows.
-                Avatar_Local.instance.Chat("hello friend", ChatType.Safe);
-                Assert.Null(Player.LastException);
-                Assert.NotEqual(UI_Actor.BubbleState.Off, Avatar_Local.instance.ActorUI.CurrentBubbleState);
-                // The room's "uc" with the player's own typed line: the start's chat history adds its row.
-                XtRouter.OnStringMessage(new[] { "uc", "-1", UserInfo.Me.User.sfsUserId.ToString(), "hello friend", ((int)ChatType.Safe).ToString() });
-                UI_Item_ChatHistory row = Assert.Single(UI_ChatHistory.instance.historyLog);
-                Assert.Equal("hello friend", row.labelMessage.text);
-                Assert.True(row.IsMe);
-                Assert.Equal("hello friend", UI_ChatHistory.instance.repostChatList[0].message);
-            }
-            finally
-            {
-                Screens.ScreenWorld.Leave();
-            }
-        }
     }
     /// <summary>
-    /// Chat on the server stand-in with Bob in the room: typed chat, the bubble chat window's
-    /// phrases and the emotes window's emotes reach the room; a player who blocked Bob no longer
-    /// hears him.
+    /// Chat on the server stand-in with Bob in the room: typed chat, also from the chat window of an
+    /// account a moderator let type (its lines, Bob's, in the chat history; a word it does not know; a
+    /// banned word reported), the bubble chat window's phrases and the emotes window's emotes reach
+    /// the room; a player who blocked Bob no longer hears him.
     /// </summary>
     public class RoomChatTests : System.IDisposable
     {
@@ -90,6 +67,53 @@ namespace Game.Tests.Social
             ChatXtHandler.SendTypedChatMessage("hello friend");
             Assert.True(_world.BobGets("uc", d => d[2] == me && d[3] == "hello friend" && d[4] == ((int)ChatType.Safe).ToString()));
             Assert.True(_world.Wait(() => typed.Contains("hello friend")));
+        }
+
+        [Fact]
+        public void ATypingAccountsChatWindowLinesAndBobsLandInTheChatHistory()
+        {
+            // A moderator lets Alice type; it holds from her next login.
+            _world.Server.SetChatType("Alice", (int)AccountChatType.Typed);
+            DenShop.DenShopWorld.Relogin();
+            DenShop.DenShopWorld.CloseTheLoginWindows();
+            Assert.True(UserInfo.Me.CanTypeChat);
+            BobJoinsAlice();
+            UI_HUD.instance.BtnClicked_Chat();
+            UI_Window_Chat chat = null;
+            Assert.True(_world.Wait(() => (chat = AJPWWindowManager.GetWindow<UI_Window_Chat>("UI_Window_Chat")) != null && chat.IsOpen));
+
+            // A word the chat does not know is answered, and the line stays to be mended.
+            chat.chatInput.value = "hi zqxjv";
+            chat.Chat();
+            FENSANOR.NGUI.UIPopup unknown = null;
+            Assert.True(_world.Wait(() => (unknown = AJPWWindowManager.GetWindow<FENSANOR.NGUI.UIPopup>("UI_Popup_OK")) != null && unknown.IsOpen));
+            Assert.Equal("The chat does not know a word in red. Please change it.", unknown.Message);
+            Screens.ScreenWorld.Click(unknown, "btn_ok");
+            Assert.True(chat.IsOpen);
+
+            // A known line reaches Bob, and the server's echo her history, as hers, and her repost list.
+            chat.chatInput.value = "hello friend";
+            chat.Chat();
+            Assert.True(_world.BobGets("uc", d => d[2] == UserInfo.Me.User.sfsUserId.ToString() && d[3] == "hello friend"));
+            UI_Item_ChatHistory mine = null;
+            Assert.True(_world.Wait(() => (mine = UI_ChatHistory.instance.historyLog.Find(r => r.labelMessage.text == "hello friend")) != null));
+            Assert.True(mine.IsMe);
+            Assert.Equal("hello friend", UI_ChatHistory.instance.repostChatList[0].message);
+            // Bob's line lands there too, as his.
+            _world.BobSays("friend", ChatType.Safe);
+            UI_Item_ChatHistory his = null;
+            Assert.True(_world.Wait(() => (his = UI_ChatHistory.instance.historyLog.Find(r => r.labelMessage.text == "friend")) != null));
+            Assert.False(his.IsMe);
+
+            // A banned word closes the chat, and the moderators hear the line.
+            Assert.True(_world.Wait(() => !chat.IsOpenOrOpening));
+            UI_HUD.instance.BtnClicked_Chat();
+            Assert.True(_world.Wait(() => (chat = AJPWWindowManager.GetWindow<UI_Window_Chat>("UI_Window_Chat")) != null && chat.IsOpen));
+            chat.chatInput.value = "hi badword";
+            chat.Chat();
+            Assert.True(_world.ServerGot("fsnw", r => r[2] == "hi badword"));
+            Assert.True(_world.Wait(() => !chat.IsOpen));
+            Assert.False(_world.BobGot.Exists(d => d[0] == "uc" && d[3].Contains("badword")));
         }
 
         [Fact]

@@ -80,6 +80,42 @@ namespace Game.Tests.Social
         }
     }
 
+    /// <summary>
+    /// A moderator's gift pushed ("gp") just as the login reaches the hub, while its first popups are
+    /// still to come: the player closes them one by one and takes each gift the gift popup shows.
+    /// </summary>
+    public class FirstLoginGiftTests : System.IDisposable
+    {
+        readonly GameServerStandIn.GameServer _server = Screens.ScreenWorld.BootOnline("Alice");
+
+        public void Dispose()
+        {
+            if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
+            _server.Dispose();
+            Screens.ScreenWorld.Leave();
+        }
+
+        [Fact]
+        public void AGiftPushedBeforeTheFirstPopupsIsShownAndTakenOnce()
+        {
+            _server.GiveGift("Alice", (int)InventoryType.AvatarAccessory, "24201", (int)GiftFromType.Moderator);
+            int taken = 0, quiet = 0;
+            while (quiet < 3)
+            {
+                UI_Popup_Gift gift = AJPWWindowManager.GetWindow<UI_Popup_Gift>("UI_Popup_Gift");
+                FENSANOR.NGUI.AJPWWindow first = System.Array.Find(new[] { "UI_Window_JamaaJournal", "UI_Window_DailySpin", "UI_Window_DailyGifts" },
+                    id => AJPWWindowManager.GetWindow(id) != null && AJPWWindowManager.GetWindow(id).IsOpen) is string open ? AJPWWindowManager.GetWindow(open) : null;
+                if (gift != null && gift.IsOpen) { taken++; gift.BtnClicked_OK(); }
+                else if (first != null) first.Close();
+                quiet = gift != null && gift.IsOpen || first != null ? 0 : quiet + 1;
+                Network.ServerStandIn.RunUntil(() => false, 500);
+            }
+            Assert.Equal(1, taken);
+            Assert.Single(_server.Received.FindAll(r => r[0] == "Alice" && r[1] == "gr"));
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.avatarAccessories.Exists(c => c.def.defID == "24201")));
+        }
+    }
+
     /// <summary>The daily gift asked of the fake server ("gd"), which has none to give.</summary>
     public class DailyGiftTests : System.IDisposable
     {

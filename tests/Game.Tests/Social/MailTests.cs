@@ -54,6 +54,22 @@ namespace Game.Tests.Social
         }
 
         [Fact]
+        public void TheInboxOpenedFromTheHudReadsTheNewestCardOnce()
+        {
+            _world.BobLogsIn();
+            _world.Bob("es", "Alice", "17388", "17387", ((int)JagInfo.JagMessageType.LIMITED).ToString(), "Hello there");
+            _world.Bob("es", "Alice", "17388", "17387", ((int)JagInfo.JagMessageType.LIMITED).ToString(), "Again");
+            Assert.True(_world.Wait(() => _world.Jags.JagList.Count == 2));
+            int newest = _world.Jags.JagList.Max(j => j.MessageID);
+            bool listed = false;
+            CoreMessageManager.AddListener("OnJagListUpdated", m => listed = true);
+            UI_HUD.instance.BtnClicked_JagInbox();
+            Assert.True(_world.Wait(() => listed && _world.Jags.GetJagByID(newest).IsRead && AJPWWindowManager.GetWindow<UI_Inbox>("UI_Window_Mail").IsOpen));
+            Network.ServerStandIn.RunUntil(() => false, 300);
+            Assert.Equal(new[] { newest.ToString() }, _world.Server.Received.FindAll(r => r[0] == "Alice" && r[1] == "er").Select(r => r[2]));
+        }
+
+        [Fact]
         public void MailIsWrittenToABuddyFromTheBuddyCard()
         {
             _world.BobLogsIn();

@@ -58,9 +58,14 @@ namespace Game.Tests.Social
         [Fact]
         public void AForcedReloginAnnouncementReachesThePlayer()
         {
-            NetworkManager.DisconnectReason = DisconnectReason.Lost;
+            // The program's connection counts a drop as lost until something says otherwise.
+            Assert.Equal(DisconnectReason.Lost, NetworkManager.DisconnectReason);
             _world.Server.Announce("__FORCE_RELOGIN__", "5");
             Assert.True(_world.Wait(() => NetworkManager.DisconnectReason == DisconnectReason.Manual));
+            // The server's drop while its popup is up counts as the manual one.
+            _world.Server.Kick("Alice");
+            Assert.True(_world.Wait(() => !NetworkManager.IsConnected));
+            Assert.Equal(DisconnectReason.Manual, NetworkManager.DisconnectReason);
         }
     }
 }

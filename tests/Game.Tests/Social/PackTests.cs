@@ -6,10 +6,13 @@ using Xunit;
 namespace Game.Tests.Social
 {
     /// <summary>
-    /// Packs on the server stand-in, through PackXtHandler, PackManager and PackEventManager: the
-    /// name check ("#pcn"), create ("#pc"), search ("#ps"), and Bob joining ("#pj"); invites and their
-    /// answers ("#i", "#ia", "#ir"), promoting and kicking ("#prc", "#pk"), pack chat ("#cc"), the
-    /// gem tree ("#pgt") and leaving ("#pl"), whose results come back as pack feed entries ("#fi").
+    /// Packs on the server stand-in, through PackXtHandler, PackManager and PackEventManager: a pack
+    /// started as a member starts one (the packs window, a tap on a hideout statue, the allegiance,
+    /// name and crest windows: "#pcn", "#pc"), search ("#ps"), and Bob joining ("#pj"); Bob's pack
+    /// found in the search window, reported and joined from its info window; a buddy invited from the
+    /// invite window and the answers ("#i", "#ia", "#ir"), promoting and kicking ("#prc", "#pk"),
+    /// pack chat ("#cc"), the gem tree tapped ("#pgt") and leaving ("#pl"), whose results come back as
+    /// pack feed entries ("#fi").
     /// </summary>
     public class PackTests : System.IDisposable
     {
@@ -32,15 +35,52 @@ namespace Game.Tests.Social
             return check.PackResponse;
         }
 
-        [Fact]
-        public void CreatedPackIsFoundJoinedAndItsNameTaken()
+        T Opened<T>(string inId) where T : FENSANOR.NGUI.AJPWWindow
         {
-            Assert.Equal(PackResponse.SUCCESS, CheckName("Wolves"));
-            PackInfo created = null;
-            PackManager.CreatePack(new PackInfo(0, PackAlpha.COSMO, false, "Alice", UserNameStatus.Moderated, LanguageId.English, "Wolves", false, false, 1, 0,
-                "1", "2", "3", "4", "5", "6", "7", "8", "9"), p => created = p);
-            Assert.True(_world.Wait(() => created != null));
-            Assert.Equal(created.packId, PackManager.myPackInfo.packId);
+            T window = null;
+            Assert.True(_world.Wait(() => (window = AJPWWindowManager.GetWindow<T>(inId)) != null && window.IsOpen), inId + " did not open");
+            return window;
+        }
+
+        /// <summary>
+        /// The player, a member (the try sets the account type), starts a pack: the packs window's start
+        /// button takes him to the hideout, a tap on the allegiance's statue opens it, Create, the name
+        /// (once the server's check said yes), Next, a random crest, Done; then the certificate and the
+        /// hideout's tutorial are closed. His pack.
+        /// </summary>
+        PackInfo Create(string inName, PackAlpha inAllegiance = PackAlpha.GRAHAM)
+        {
+            UserInfo.Me.User.accountType = AccountType.Member;
+            UI_HUD.instance.BtnClicked_Packs();
+            Assert.True(_world.Wait(() => UI_Window_Packs.instance != null && UI_Window_Packs.instance.IsOpen));
+            UI_Window_Packs.instance.BtnClicked_StartAPack();
+            Assert.True(_world.Wait(() => RoomManager.instance.CurrentLevelID == "45959" && !CoreLoadingManager.IsLoading));
+            Touchable_PackAllegiance statue = Object.FindObjectsOfType<Touchable_PackAllegiance>().First(t => t.packAllegiance == inAllegiance);
+            Assert.True(_world.Wait(() => statue.GetComponent<Touchable>().UsesTouchLayerID == "34330" && Avatar_Local.instance != null));
+            World.InteractiveTests.TapAt(statue.transform.position);
+            Opened<UI_Window_PackAllegiance>("UI_Window_PackAllegiance").BtnClicked_Create();
+            UI_Window_PackName name = Opened<UI_Window_PackName>("UI_Window_PackName");
+            name.userInput.input.value = inName;
+            Assert.True(_world.Wait(() => name.userInput.CurrentState == UI_UserInput.STATE.YES));
+            name.BtnClicked_Next();
+            UI_Window_Pack_CrestCreator crest = Opened<UI_Window_Pack_CrestCreator>("UI_Window_Pack_CrestCreator");
+            crest.BtnClicked_Randomize();
+            Player.Run(5);
+            crest.BtnClicked_Done();
+            // Closing the certificate leads a player with buddies on to the invite window.
+            Opened<UI_Window_PackCertificate>("UI_Window_PackCertificate").BtnClicked_Close();
+            if (_world.Buddies.Buddies.Count > 0) Opened<UI_Window_PackInviteBuddies>("UI_Window_PackInviteBuddies");
+            Opened<UI_Window_HideoutTutorial>("UI_Window_HideoutTutorial").Close();
+            Assert.Equal(inName, PackManager.myPackInfo.NameNotForDisplay);
+            Assert.Equal(inAllegiance, PackManager.myPackInfo.packAllegiance);
+            return PackManager.myPackInfo;
+        }
+
+        [Fact]
+        public void APackStartedAtTheHideoutsStatueIsFoundJoinedAndItsNameTaken()
+        {
+            PackInfo created = Create("Wolves");
+            Assert.Equal("45959", RoomManager.instance.CurrentLevelID);
             Assert.Equal(PackRole.OWNER, UserInfo.Me.User.packMemberInfo.role);
             Assert.Equal(PackResponse.ERROR_NAME_TAKEN, CheckName("wolves"));
 
@@ -59,22 +99,55 @@ namespace Game.Tests.Social
             Assert.Null(joined.Pack);
         }
 
-        PackInfo Create(string inName)
+        /// <summary>
+        /// The invite window's rows, once listed: the window that founding a pack opens (closing its
+        /// certificate, for a player with buddies), else the packs window's invite button's.
+        /// </summary>
+        UI_Btn_PackInviteBuddy[] InviteRows()
         {
-            PackInfo created = null;
-            PackManager.CreatePack(new PackInfo(0, PackAlpha.COSMO, false, "Alice", UserNameStatus.Moderated, LanguageId.English, inName, false, false, 1, 0,
-                "1", "2", "3", "4", "5", "6", "7", "8", "9"), p => created = p);
-            Assert.True(_world.Wait(() => created != null));
-            return PackManager.myPackInfo;
+            UI_Window_PackInviteBuddies invite = AJPWWindowManager.GetWindow<UI_Window_PackInviteBuddies>("UI_Window_PackInviteBuddies");
+            if (invite == null || !invite.IsOpen)
+            {
+                UI_HUD.instance.BtnClicked_Packs();
+                Opened<UI_Window_Packs>("UI_Window_Packs").BtnClicked_Invite();
+                invite = Opened<UI_Window_PackInviteBuddies>("UI_Window_PackInviteBuddies");
+            }
+            UI_Btn_PackInviteBuddy[] rows = null;
+            Assert.True(_world.Wait(() => (rows = invite.buddyGrid.GetComponentsInChildren<UI_Btn_PackInviteBuddy>()).Length > 0));
+            return rows;
         }
 
         [Fact]
-        public void AnInvitedBuddyJoinsIsPromotedAndKicked()
+        public void ABuddyInvitedFromTheInviteWindowJoinsIsPromotedAndKicked()
         {
-            PackInfo pack = Create("Wolves");
+            // Bob asks Alice to be her buddy; she accepts in the popup.
             _world.BobLogsIn();
-            PackManager.InviteBuddies(new List<BuddyInfo> { new BuddyInfo(UserInfo.Create("Bob", UserNameStatus.Moderated), OnlineStatus.ONLINE) });
+            _world.Bob("ba", "Alice");
+            UI_ConfirmBuddy confirm = Opened<UI_ConfirmBuddy>("UI_Popup_ConfirmBuddy");
+            Screens.ScreenWorld.Click(confirm, "btn_accept");
+            Assert.True(_world.Wait(() => _world.Buddies.IsBuddy("Bob")));
+
+            // Bob has a pack of his own: in the invite window that founding Alice's opens, his row is
+            // there, greyed, and adds nothing.
+            _world.Bob("#pc", "1", "Bobcats", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9");
+            Assert.True(_world.BobGets("#pc", d => d[2] == "1"));
+            PackInfo pack = Create("Wolves");
+            UI_Btn_PackInviteBuddy row = Assert.Single(InviteRows());
+            Assert.Equal("Bob", row.buddyInfo.UserName);
+            Assert.True(row.inPack);
+            Assert.False(row.GetComponent<UIButton>().isEnabled);
+            row.BtnClicked_Add();
+            AJPWWindowManager.GetWindow<UI_Window_PackInviteBuddies>("UI_Window_PackInviteBuddies").BtnClicked_Send();
+
+            // He leaves it: now he is invited.
+            _world.Bob("#pl");
+            Assert.True(_world.BobGets("#fi", d => d[2] == "packLeave"));
+            row = Assert.Single(InviteRows());
+            Assert.False(row.inPack);
+            row.BtnClicked_Add();
+            AJPWWindowManager.GetWindow<UI_Window_PackInviteBuddies>("UI_Window_PackInviteBuddies").BtnClicked_Send();
             Assert.True(_world.BobGets("#ii", d => d[2] == pack.packId.ToString() && d[4] == "Alice"));
+            Assert.Single(_world.BobGot.FindAll(d => d[0] == "#ii"));
             Assert.True(_world.Wait(() => pack.joinRequests.ContainsKey("Bob")));
 
             _world.Bob("#ia", pack.packId.ToString());
@@ -84,6 +157,42 @@ namespace Game.Tests.Social
             PackXtHandler.RequestKickPack("Bob");
             Assert.True(_world.Wait(() => pack.GetMemberByName("Bob") == null));
             Assert.True(_world.BobGets("#fi", d => d[2] == "packKick" && d[3] == "Bob"));
+        }
+
+        [Fact]
+        public void BobsPackIsFoundInTheSearchWindowReportedAndJoined()
+        {
+            _world.BobLogsIn();
+            _world.Bob("#pc", "1", "Bobcats", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9");
+            Assert.True(_world.BobGets("#pc", d => d[2] == "1"));
+            UI_HUD.instance.BtnClicked_Packs();
+            Opened<UI_Window_Packs>("UI_Window_Packs").BtnClicked_JoinAPack();
+            UI_Window_PackSearch search = Opened<UI_Window_PackSearch>("UI_Window_PackSearch");
+            search.inputSearch.Text = "bob";
+            search.BtnClicked_OnInputSubmit();
+            UI_Btn_PackAvailable found = null;
+            Assert.True(_world.Wait(() => (found = search.packAvailableGrid.GetComponentInChildren<UI_Btn_PackAvailable>()) != null && found._packInfo.ownerUsername == "Bob"));
+            found.BtnClicked_OpenPackInfo();
+            UI_Window_PackInfo info = Opened<UI_Window_PackInfo>("UI_Window_PackInfo");
+            UI_PackInfo_PackMember member = null;
+            Assert.True(_world.Wait(() => (member = info.packMembersScroll.GetComponentInChildren<UI_PackInfo_PackMember>()) != null));
+            Assert.Equal("Bob", member.memberInfo.username);
+
+            // Reported for its name: the window names the pack, the report its owner.
+            info.BtnCLicked_ReportPack();
+            UI_Window_Report report = Opened<UI_Window_Report>("UI_Window_Report");
+            Assert.True(_world.Wait(() => report.labelReview.text == "Report Bob's pack"));
+            report.BtnClicked_SelectReason();
+            Object.FindObjectsOfType<UI_Btn_ReportReason>().First(r => r.Rule == ReportPlayerRule.PackName).BtnClicked();
+            report.BtnClicked_Report();
+            Assert.True(_world.ServerGot("fr", r => r[2] == "Bob" && r[3] == ((int)ReportPlayerRule.PackName).ToString()));
+
+            // A member joins it.
+            UserInfo.Me.User.accountType = AccountType.Member;
+            info.BtnClicked_Join();
+            Assert.True(_world.Wait(() => PackManager.myPackInfo != null && PackManager.myPackInfo.ownerUsername == "Bob"));
+            Assert.True(_world.BobGets("#pj", d => d[3] == "Alice"));
+            Assert.Empty(_world.Exceptions);
         }
 
         [Fact]
@@ -115,15 +224,18 @@ namespace Game.Tests.Social
             Assert.True(_world.Wait(() => _packs.feed != null && _packs.feed.Any(f => f is PackFeedChat && f.ToString() == "hello pack")));
             Assert.True(_world.BobGets("#fi", d => d[2] == "packChat" && d[3] == "Alice" && d[6] == "hello pack"));
 
-            // the gem tree gives once an hour
+            // the hideout's gem tree, tapped, gives once an hour; tapped again it has no gems yet
+            HideoutGemTree tree = null;
+            Assert.True(_world.Wait(() => (tree = Object.FindObjectOfType<HideoutGemTree>()) != null && tree.GetComponent<Touchable>() != null));
             int gems = UserInfo.Me.Gems;
-            _packs.RedeemGemTree();
+            World.InteractiveTests.TapAt(tree.transform.position);
             Assert.True(_world.Wait(() => UserInfo.Me.Gems > gems));
             Assert.Equal(UserInfo.Me.Gems, _world.Server.GetAccount("Alice").Gems);
-            gems = UserInfo.Me.Gems;
-            _packs.RedeemGemTree();
-            Assert.True(_world.Wait(() => _world.Server.Received.FindAll(r => r[1] == "#pgt").Count == 2));
-            Assert.Equal(gems, _world.Server.GetAccount("Alice").Gems);
+            Opened<UI_Popup_CurrencyGift>("UI_Popup_CurrencyGift").Close();
+            World.InteractiveTests.TapAt(tree.transform.position);
+            FENSANOR.NGUI.UIPopup noGems = Opened<FENSANOR.NGUI.UIPopup>("UI_Popup_OK");
+            Assert.Equal("The gem tree has no gems yet. Come back later!", noGems.Message);
+            Assert.Single(_world.Server.Received.FindAll(r => r[1] == "#pgt"));
 
             // the owner leaves: the pack is Bob's
             bool left = false;
@@ -167,9 +279,8 @@ namespace Game.Tests.Social
         [Fact]
         public void TheHideoutsLoyaltyChestGivesOnceADay()
         {
+            // The new pack's hideout (hj); the server tells its loyalty chest is ready (#pla).
             Create("Wolves");
-            // hj: the pack's hideout; the server tells its loyalty chest is ready (#pla)
-            RoomManager.instance.LoadHideoutLevel();
             Assert.True(_world.Wait(() => RoomManager.instance.CurrentLevelID == "45959" && !CoreLoadingManager.IsLoading && _packs.packLootAvailable));
             // The hideout spawns the chest and gem tree, which set themselves up to be touched.
             Assert.True(_world.Wait(() => Object.FindObjectsOfType<HideoutItem>().Count(i => i.GetComponent<Touchable>() != null) == 2));

@@ -44,10 +44,20 @@ namespace Game.Tests.Social
             Assert.True(Wait(() => !calendar.IsOpen));
             Buddies = BuddyManager.instance;
             Jags = JagManager.instance;
+            Application.logMessageReceived += OnLog;
+        }
+
+        /// <summary>The exceptions the program logged since the boot (a message handler's is caught and logged where it is dispatched).</summary>
+        public readonly List<string> Exceptions = new List<string>();
+
+        void OnLog(string inText, string inStack, LogType inType)
+        {
+            if (inType == LogType.Exception) Exceptions.Add(inText + "\n" + inStack);
         }
 
         public void Dispose()
         {
+            Application.logMessageReceived -= OnLog;
             if (_bob != null) _bob.Disconnect();
             if (RealServerManager.instance != null) RealServerManager.instance.Disconnect();
             Server.Dispose();
