@@ -29,6 +29,11 @@ public class RoomManager : LevelManager
 	private bool _firstWorldInitSent;
 	private bool _loadingLevel;
 
+	/// <summary>
+	/// Seconds a game's level waits for the game's manager to start once the level is in.
+	/// </summary>
+	public static float MiniGameStartTimeout = 10f;
+
 	public LevelDef CurrentLevelDef
 	{
 		get { return _currentLevelDef; }
@@ -207,10 +212,14 @@ public class RoomManager : LevelManager
 		}
 	}
 
+	/// <summary>
+	/// Back to the level before this one; from a menu level, to the hub, unless nobody is logged in
+	/// (a game from the offline menu goes back to the login level and its menu).
+	/// </summary>
 	public void LoadPreviousLevel()
 	{
 		LevelDef def = _previousLevelDef;
-		if (def == null || def.levelType == ELevelType.MAIN_MENU)
+		if (def == null || def.levelType == ELevelType.MAIN_MENU && NetworkManager.IsLoggedIn)
 		{
 			def = FindLevelDef("1446") ?? def;
 		}
@@ -357,9 +366,30 @@ public class RoomManager : LevelManager
 		{
 			yield return null;
 		}
+		// A game's level, however it was loaded (a join, a server's start, a menu's teleport), sets
+		// its game going once the game's manager has started, before the held replies (its start
+		// "ms") reach it.
+		MiniGames.MiniGameBase game = null;
+		if (inLevelDef.levelType == ELevelType.MINIGAME)
+		{
+			float giveUpAt = Time.realtimeSinceStartup + MiniGameStartTimeout;
+			while ((game = MiniGames.MiniGameBase.baseInstance) == null || !game.IsManagedStarted)
+			{
+				if (Time.realtimeSinceStartup > giveUpAt)
+				{
+					Dbg.LogError("No minigame started in level " + inLevelDef.defID);
+					break;
+				}
+				yield return null;
+			}
+		}
 		CoreLoadingManager.IsLoading = false;
 		IsLoading = false;
 		_loadingLevel = false;
+		if (game != null && game.IsManagedStarted)
+		{
+			game.MiniGameInit();
+		}
 	}
 
 	private IEnumerator LoadScene(string inSceneName)

@@ -12,20 +12,15 @@ public partial class SharedUtils
 
 	private static MiniGameDef _joiningMiniGame;
 
-	/// <summary>
-	/// Seconds LoadMiniGame waits for the game's manager to start after its level has loaded.
-	/// </summary>
-	public static float MiniGameStartTimeout = 10f;
-
 	public static void LoadMiniGame(string inMiniGameDefID)
 	{
 		LoadMiniGame(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID(inMiniGameDefID, true));
 	}
 
 	/// <summary>
-	/// Asks the server to join the minigame ("mj"). On its yes the game's level loads and, once
-	/// the game's manager has started, the game is set up (MiniGameInit, which starts it) and the
-	/// server is asked to start it ("ms"); on its no the reason is shown. One join at a time.
+	/// Asks the server to join the minigame ("mj"). On its yes the game's level loads (which sets
+	/// the game going) and the server is asked to start it ("ms"); on its no the reason is shown.
+	/// One join at a time.
 	/// </summary>
 	public static void LoadMiniGame(MiniGameDef inDef, List<string> inJoinParams = null)
 	{
@@ -73,41 +68,13 @@ public partial class SharedUtils
 
 	private static IEnumerator LoadMiniGameLevel(MiniGameDef inDef)
 	{
+		// The level's load sets the game going (RoomManager.ActuallyLoadLevel).
 		yield return GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel(inDef.levelRef));
-
-		float giveUpAt = Time.realtimeSinceStartup + MiniGameStartTimeout;
-		while (CoreLoadingManager.IsLoading || LevelManager.IsLoading || MiniGames.MiniGameBase.baseInstance == null
-			|| !MiniGames.MiniGameBase.baseInstance.IsManagedStarted)
-		{
-			if (Time.realtimeSinceStartup > giveUpAt)
-			{
-				Dbg.LogError("Minigame " + inDef.defID + " did not start in level " + inDef.levelRef);
-				yield break;
-			}
-			yield return null;
-		}
-
-		_initialisedGame = MiniGames.MiniGameBase.baseInstance;
-		_initialisedGame.MiniGameInit();
 		// The game is ready for its start message: a game the server runs answers with it ("ms").
-		MinigameXtHandler.Start(inDef.defID);
-	}
-
-	private static MiniGames.MiniGameBase _initialisedGame;
-
-	/// <summary>
-	/// A game that the server started without this client's join (an accepted PVP invite, a joined
-	/// hosted game: the server's room join "rj", then its start "ms") is set up like a launched one
-	/// (MiniGameInit) once its level is in, before the start reaches it; a game set up already is
-	/// left alone.
-	/// </summary>
-	public static void InitServerStartedMiniGame()
-	{
 		MiniGames.MiniGameBase game = MiniGames.MiniGameBase.baseInstance;
-		if (game != null && game != _initialisedGame && game.IsManagedStarted && _joiningMiniGame == null)
+		if (game != null && game.IsManagedStarted)
 		{
-			_initialisedGame = game;
-			game.MiniGameInit();
+			MinigameXtHandler.Start(inDef.defID);
 		}
 	}
 

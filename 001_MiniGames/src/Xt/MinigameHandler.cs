@@ -87,7 +87,6 @@ namespace Xt
         public static void HandleStart(string[] inData)
         {
             MinigameXtHandler.waitingForMp = false;
-            SharedUtils.InitServerStartedMiniGame();
             CoreMessageManager.SendMessageOld("Network.ms", new object[] { "message", inData });
         }
 
