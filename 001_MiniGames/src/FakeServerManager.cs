@@ -147,9 +147,18 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		Reply(products.ToArray());
 	}
 
+	/// <summary>
+	/// A room message (the text, "%", the chat type): nobody else is in an offline room, so it
+	/// comes back to its sender alone, as room chat from the sender ("uc": the sender's user id 1,
+	/// the text, the type), which is how an emote is worn.
+	/// </summary>
 	public void SendMessage(string inMessage, int inRoomId)
 	{
-		// Nobody else is in an offline room: a public message has no one to reach.
+		int cut = inMessage.LastIndexOf('%');
+		if (_loggedIn && cut >= 0)
+		{
+			Reply("uc", FROM_SERVER, "1", inMessage.Substring(0, cut), inMessage.Substring(cut + 1));
+		}
 	}
 
 	/// <summary>
