@@ -567,9 +567,9 @@ namespace GameStart
 		#region TouchPool
 
 		/// <summary>
-		/// The pool under a camera looking down (the touch input is on the camera), one creature of
-		/// each kind in its spawn places, the gems a logged creature spills, and the UI (its point
-		/// bursts and the creatures' pictures on the fact popup).
+		/// The pool under a camera looking down (the touch input is on the camera), five creatures of
+		/// each kind (one a kind out at a time), the gems a logged creature spills, and the UI (its
+		/// point bursts and the creatures' pictures on the fact popup).
 		/// </summary>
 		private static void FillTouchPool(TouchPoolGame inGame)
 		{
@@ -618,12 +618,14 @@ namespace GameStart
 				creature.creatureID = id;
 				return creature;
 			};
-			creatures.crabs = new[] { kind(CreatureType.HermitCrab, 0) };
-			creatures.horseShoeCrabs = new[] { kind(CreatureType.HorseshoeCrab, 0) };
-			creatures.seaRays = new[] { kind(CreatureType.Ray, 0) };
-			creatures.slugs = new[] { kind(CreatureType.SeaSlug, 0) };
-			creatures.seaStars = new[] { kind(CreatureType.SeaStar, 0) };
-			creatures.seaUrchins = new[] { kind(CreatureType.SeaUrchin, 0) };
+			// Five creatures a kind (ids 0-4, a fact each); the golden ray comes once all are logged.
+			Func<CreatureType, Creature[]> five = type => new[] { kind(type, 0), kind(type, 1), kind(type, 2), kind(type, 3), kind(type, 4) };
+			creatures.crabs = five(CreatureType.HermitCrab);
+			creatures.horseShoeCrabs = five(CreatureType.HorseshoeCrab);
+			creatures.seaRays = five(CreatureType.Ray);
+			creatures.slugs = five(CreatureType.SeaSlug);
+			creatures.seaStars = five(CreatureType.SeaStar);
+			creatures.seaUrchins = five(CreatureType.SeaUrchin);
 			creatures.goldenRay = kind(CreatureType.Ray, 5);
 			creatures.spawnLocation = new GameObject[12];
 			for (int i = 0; i < creatures.spawnLocation.Length; i++)
