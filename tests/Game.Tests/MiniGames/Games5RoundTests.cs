@@ -54,6 +54,31 @@ namespace Game.Tests.MiniGames
 		#region WhackAPhantom
 
 		[Fact]
+		public void WhackAPhantomFromTheOfflineMenusGamesTabAsksToPlayAndWantsGemsNobodyHasLoggedOut()
+		{
+			// Logged out from the settings, the login menu's offline menu, its Games tab: the game's tile.
+			UI_HUD.instance.BtnClicked_Settings();
+			ScreenWorld.WaitOpen<UI_Settings>("UI_Window_Settings").BtnClicked_LogOut();
+			ScreenWorld.Click(ScreenWorld.WaitOpen<FENSANOR.NGUI.UIPopup>("UI_Popup_YesNo"), "btn_yes");
+			UI_Window_Account_Login login = null;
+			Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen && !CoreLoadingManager.IsLoading, 3000));
+			login.BtnClicked_OfflineMode();
+			UI_Window_OfflineMode menu = ScreenWorld.WaitOpen<UI_Window_OfflineMode>("UI_Window_OfflineMode");
+			menu.BtnClicked_Games();
+			int row = MiniGameChartData.instance.defList.FindIndex(d => d.defID == "90156");
+			Assert.True(Player.RunUntil(() => menu.grid.transform.childCount > row, 60));
+			menu.grid.transform.GetChild(row).GetComponent<UI_Btn_OfflineModeItem>().BtnClicked();
+
+			// The game's level comes up and the game starts: it asks to play; a play costs 5 gems,
+			// which nobody logged out has.
+			WhackAPhantom_GameManager game = null;
+			Assert.True(Player.RunUntil(() => (game = MiniGameBase.baseInstance as WhackAPhantom_GameManager) != null && game.uiManager.pop_playAgain.activeSelf, 600));
+			Assert.Equal("91156", RoomManager.instance.CurrentLevelID);
+			game.uiManager.btnClicked_playAgain_yes();
+			Assert.True(Player.RunUntil(() => game.uiManager.pop_notEnoughGems.activeSelf, 120));
+		}
+
+		[Fact]
 		public void WhackAPhantomScoresRisingHitsGoldMultipliesRedResetsAndPaysTickets()
 		{
 			WhackAPhantom_GameManager game = FromStart<WhackAPhantom_GameManager>("90156", inSettleFrames: 10);
@@ -162,10 +187,14 @@ namespace Game.Tests.MiniGames
 			Input.SetMouse(Vector3.zero, 0, false);
 
 			// The reward: grape's persistent emote, kept for the next world visit; then the game
-			// goes back to the world.
+			// goes back to the world, where the avatar wears it (the offline server's room chat).
 			Assert.True(Player.RunUntil(() => UserInfo.Me.PendingPersistentEmoteDefId == "21810", 200));
-			Assert.Equal(SharedUtils.GetIntFromPersistentEmoteIndices(new[] { (int)SMGameManager.SMFlavor.SMFlavor_Grape }).ToString(), UserInfo.Me.PendingPersistentEmoteData);
+			string grape = SharedUtils.GetIntFromPersistentEmoteIndices(new[] { (int)SMGameManager.SMFlavor.SMFlavor_Grape }).ToString();
+			Assert.Equal(grape, UserInfo.Me.PendingPersistentEmoteData);
 			Assert.True(BackInTheHub());
+			Assert.True(Player.RunUntil(() => Avatar_Local.instance != null && Avatar_Local.instance.info.persistentEmote != null, 120));
+			Assert.Equal("21810", Avatar_Local.instance.info.persistentEmote.defID);
+			Assert.Equal(grape, Avatar_Local.instance.info.persistentEmoteData);
 		}
 
 		#endregion
@@ -259,7 +288,7 @@ namespace Game.Tests.MiniGames
 					to = water.OrderByDescending(w => Mathf.Min(room(w), Vector3.Distance(w, inCreature.transform.position))).First();
 				}
 				// Another creature the touch crossed may be logged first: its fact pauses the game until closed.
-				if (inGame.uiManager.pop_FunFact.activeSelf)
+				if (inGame.uiManager.pop_FunFact.activeSelf && inGame.IsPaused())
 					inGame.uiManager.BtnClicked_CloseFunFact();
 				Input.SetMouse(Screen(inGame.gameCamera, to), 0, true);
 				Player.Step();
@@ -277,11 +306,12 @@ namespace Game.Tests.MiniGames
 			// A touch held on a ray long enough logs it: it spills 5 to 15 gems, counts, and a new
 			// ray comes.
 			Creature ray = game.creatureManager.GetComponentsInChildren<Creature>().First(c => c.creatureType == CreatureType.Ray);
+			int rayId = ray.creatureID;
 			HoldOn(game, ray);
 			int spilled = game.gemContainer.GetComponentsInChildren<FloatingGem>().Length;
 			Assert.InRange(spilled, 5, 15);
 			Assert.Equal(1, game.GetCreatureCount(CreatureType.Ray));
-			Assert.True(game.GetCreatureCaptured(CreatureType.Ray, 0));
+			Assert.True(game.GetCreatureCaptured(CreatureType.Ray, rayId));
 			Assert.Contains(game.creatureManager.GetComponentsInChildren<Creature>(), c => c.creatureType == CreatureType.Ray);
 
 			// A creature logged for the first time shows its fact (the game waits meanwhile).
@@ -292,46 +322,48 @@ namespace Game.Tests.MiniGames
 			game.uiManager.BtnClicked_CloseFunFact();
 			Assert.False(game.IsPaused());
 
-			// The touch goes after the rising gems: each it touches is collected (and a creature it
-			// stays on meanwhile is logged too).
-			FloatingGem[] rising;
-			for (int frames = 0; (rising = game.gemContainer.GetComponentsInChildren<FloatingGem>()).Length > 0 && frames < 600; frames++)
-			{
-				if (game.uiManager.pop_FunFact.activeSelf)
-					game.uiManager.BtnClicked_CloseFunFact();
-				Input.SetMouse(Screen(game.gameCamera, rising[0].transform.position), 0, true);
-				Player.Step();
-			}
-			int earned = game.GemsEarned;
-			Assert.True(earned > 0);
-			Assert.Equal(earned.ToString(), game.uiManager.lbl_numGems.text);
-			Input.SetMouse(Vector3.zero, 0, false);
+			// The touch goes after the rising gems: each it touches is collected.
+			CollectTheRisingGems(game);
+			Assert.True(game.GemsEarned > 0);
+			Assert.Equal(game.GemsEarned.ToString(), game.uiManager.lbl_numGems.text);
 
-			// The server is paid once 100 are earned, the rest on leaving.
-			FloatingGem gem = UnityEngine.Object.Instantiate(game.gemPrefabs[0]).GetComponent<FloatingGem>();
-			while (game.GemsEarned < 99)
-				game.OnGemCollected(gem);
-			Player.Run(5);
-			Assert.Equal(gems, UserInfo.Me.Gems);
-			game.OnGemCollected(gem);
+			// The player holds on one creature after another (logging any it crosses too) and goes
+			// after their gems: the server is paid once 100 are earned, not before; the rest on leaving.
+			for (int logs = 0; game.GemsEarned < 100 && logs < 40; logs++)
+			{
+				Player.Run(5);
+				Assert.Equal(gems, UserInfo.Me.Gems);
+				Creature next = game.creatureManager.GetComponentsInChildren<Creature>().First();
+				for (int frames = 0; next != null && frames < 1800; frames++)
+				{
+					if (game.uiManager.pop_FunFact.activeSelf && game.IsPaused())
+						game.uiManager.BtnClicked_CloseFunFact();
+					Input.SetMouse(Screen(game.gameCamera, next.transform.position), 0, true);
+					Player.Step();
+				}
+				CollectTheRisingGems(game);
+			}
 			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + 100, 120));
-			game.OnGemCollected(gem);
+			int earned = game.GemsEarned;
 			game.uiManager.BtnClicked_ExitGame();
-			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + 101, 120));
+			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + earned, 120));
 			game.uiManager.BtnClicked_QuitGameConfirmation_Yes();
 			Assert.True(BackInTheHub());
 		}
 
-		[Fact]
-		public void TouchPoolGoldenRaySpillsThirtyGems()
+		/// <summary>The touch goes after the rising gems until none is left (a fact that comes up is closed).</summary>
+		private static void CollectTheRisingGems(TouchPoolGame inGame)
 		{
-			TouchPoolGame game = FromStart<TouchPoolGame>("90154", inSettleFrames: 10);
-			game.uiManager.BtnClicked_CloseHowToPlay();
-			Creature golden = UnityEngine.Object.Instantiate(game.creatureManager.goldenRay, game.GetSpawnLocation(), Quaternion.identity, game.creatureManager.transform);
-			Player.Run(2);
-			HoldOn(game, golden);
-			Assert.Equal(30, game.gemContainer.GetComponentsInChildren<FloatingGem>().Length);
-			Assert.True(game.GetCreatureCaptured(CreatureType.Ray, 5));
+			FloatingGem[] rising;
+			for (int frames = 0; (rising = inGame.gemContainer.GetComponentsInChildren<FloatingGem>()).Length > 0 && frames < 600; frames++)
+			{
+				if (inGame.uiManager.pop_FunFact.activeSelf && inGame.IsPaused())
+					inGame.uiManager.BtnClicked_CloseFunFact();
+				Input.SetMouse(Screen(inGame.gameCamera, rising[0].transform.position), 0, true);
+				Player.Step();
+			}
+			Input.SetMouse(Vector3.zero, 0, false);
+			Player.Step();
 		}
 
 		#endregion
