@@ -21,14 +21,12 @@ namespace Game.Tests.MiniGames
 		{
 			// The program as the start runs it (its windows and the avatar viewer), in the hub.
 			Boot();
-			// A hat bought in the shop: the contest dresses its AI players from the player's clothing.
-			// (the shop popup puts a bought item in the inventory).
-			int hat = -1;
-			CoreMessageManager.AddListener<ClothingBuyMessage>("Network.ib", m => hat = m.InventoryID);
-			AvatarAccessoryDef def = AvatarAccessoryChartData.GetDefWithDefID(Game.Tests.World.OutfitTests.Hat);
-			StoreManager.PurchaseItem(def, "1", 0);
-			Assert.True(Player.RunUntil(() => hat > 0, 300));
-			UserInfo.Me.AddItemToInventory(def, 0, hat);
+			// A hat bought at the hub's clothing store: the contest dresses its AI players from the
+			// player's clothing.
+			Game.Tests.DenShop.DenShopWorld.CloseTheLoginWindows();
+			Game.Tests.DenShop.DenShopWorld.BuyTheFirstItemAt("Store_Clothing/EnterClothingStore", () => UserInfo.Me.avatarAccessories.Count == 1);
+			UI_Popup_StoreItem.instance.Close();
+			UI_Shop.instance.Close();
 			int gems = UserInfo.Me.Gems;
 
 			// The games list's launch: the join, then the contest's level from the start's scenes.
