@@ -34,6 +34,13 @@ namespace Game.Tests.MiniGames
 		{
 			MatchingCubeGameManager game = InvitedByBob<MatchingCubeGameManager>("90124");
 			int gems = _server.GetAccount("Alice").Gems;
+			string dealtFrom = null;
+			CoreMessageManager.AddListener("Network.mm", m =>
+			{
+				string[] data = m.GetParam<string[]>("message");
+				if (data[2] == "round")
+					dealtFrom = data[3];
+			});
 
 			// Alice closes the how-to-play, Bob is ready: the server deals both the cube from one seed.
 			Assert.True(Wait(() => game.uiManager.groupHowToPlayPopup.activeSelf));
@@ -42,6 +49,8 @@ namespace Game.Tests.MiniGames
 			Assert.True(BobGets("mm", d => d[2] == "round"));
 			int seed = int.Parse(_bob.Got.Last(d => d[0] == "mm" && d[2] == "round")[3]);
 			Assert.True(Wait(() => game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Length == 64 && game.input.enabled));
+			// Her cube was dealt from the seed Bob's "round" brought him.
+			Assert.Equal(seed.ToString(), dealtFrom);
 			int[] dealt = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray();
 			Assert.All(Enumerable.Range(0, 32), t => Assert.Equal(2, dealt.Count(id => id == t)));
 
@@ -79,12 +88,6 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("30", game.uiManager.labelPlayer2Matches.text);
 			Assert.True(Wait(() => game.uiManager.groupEndGamePopup.activeSelf));
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 25));
-
-			// Bob's side deals its cube from the seed he was sent (the game's "round": CubeHolder.Init):
-			// the same 32 pairs in the same places.
-			Assert.Empty(game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true));
-			game.cubeHolder.Init(seed);
-			Assert.Equal(dealt, game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>(true).Select(c => c._textureID).ToArray());
 		}
 
 		[Theory]
