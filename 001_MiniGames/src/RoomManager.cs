@@ -361,18 +361,13 @@ public class RoomManager : LevelManager
 			CoreMessageManager.SendMessage("FirstWorldInit");
 		}
 
-		CoreLoadingManager.FadeOutFromLoadScreen();
-		while (CoreLoadingManager.IsFading)
-		{
-			yield return null;
-		}
 		// A game's level, however it was loaded (a join, a server's start, a menu's teleport), sets
-		// its game going once the game's manager has started, before the held replies (its start
-		// "ms") reach it.
-		MiniGames.MiniGameBase game = null;
+		// its game going once the game's manager has started, while the replies that follow (its
+		// start "ms") are still held.
 		if (inLevelDef.levelType == ELevelType.MINIGAME)
 		{
 			float giveUpAt = Time.realtimeSinceStartup + MiniGameStartTimeout;
+			MiniGames.MiniGameBase game;
 			while ((game = MiniGames.MiniGameBase.baseInstance) == null || !game.IsManagedStarted)
 			{
 				if (Time.realtimeSinceStartup > giveUpAt)
@@ -382,14 +377,20 @@ public class RoomManager : LevelManager
 				}
 				yield return null;
 			}
+			if (game != null && game.IsManagedStarted)
+			{
+				game.MiniGameInit();
+			}
+		}
+
+		CoreLoadingManager.FadeOutFromLoadScreen();
+		while (CoreLoadingManager.IsFading)
+		{
+			yield return null;
 		}
 		CoreLoadingManager.IsLoading = false;
 		IsLoading = false;
 		_loadingLevel = false;
-		if (game != null && game.IsManagedStarted)
-		{
-			game.MiniGameInit();
-		}
 	}
 
 	private IEnumerator LoadScene(string inSceneName)
