@@ -43,12 +43,19 @@ public partial class FakeServerManager
 
 	/// <summary>
 	/// "ag" user name, search flag: the player's profile (online, his current avatar's look and the
-	/// clothing it wears, no pet, his level, no pack); any other name is not found (3).
+	/// clothing it wears, no pet, his level, no pack); a showcase den's owner (the chart's) is found
+	/// offline with no avatar, as the server stand-in finds him; any other name is not found (3).
 	/// </summary>
 	private void HandleAvatarGet(string inUserName)
 	{
 		JsonData avatars = Avatars;
 		string userName = (string)Save["userName"];
+		if (!string.Equals(inUserName, userName, System.StringComparison.OrdinalIgnoreCase) && ShowcaseNames().Contains(inUserName))
+		{
+			Reply("ag", FROM_SERVER, inUserName, "0", ((int)AccountType.NonMember).ToString(), "0", ((int)UserNameStatus.Moderated).ToString(), "0",
+				"-1", "0", inUserName, "-1", "-1", "-1", "-1", "-1", "-1", "0", "0", "0", "0", "0");
+			return;
+		}
 		if (avatars.Count == 0 || !string.Equals(inUserName, userName, System.StringComparison.OrdinalIgnoreCase))
 		{
 			Reply("ag", FROM_SERVER, inUserName, "3");

@@ -191,6 +191,8 @@ namespace Game.Tests.DenShop
             rows.Single(r => r.uiLabel.text == inOwner).BtnClicked();
             Assert.True(Wait(() => RoomManager.instance.CurrentDenUserName == inOwner && RoomManager.instance.CurrentLevelID == "9800" && !CoreLoadingManager.IsLoading, 3000));
             Assert.False(RoomManager.instance.IsUsersDen);
+            // The HUD names the den after its owner, whose profile the server finds.
+            Assert.True(Wait(() => UI_HUD.instance.labelCurrentLevel.text == inOwner + "'s Den"));
             Assert.True(Wait(() => UnityEngine.Object.FindObjectsOfType<DenItem>().Length == 3, 600));
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<DenItem>(), i => i.transform.position == new Vector3(0f, 0f, 10f) && i.denAccessoryInfo.def.defID == "9501");
         }
