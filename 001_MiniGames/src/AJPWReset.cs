@@ -30,6 +30,9 @@ public class AJPWReset : CoreReset
 				roots.Add(objects[i]);
 			}
 		}
+		// Delete goes from the last object to the first: reversed, the oldest roots (the UI
+		// root with its open windows, whose OnClose still reads the world camera) go first.
+		roots.Reverse();
 		Delete(roots.ToArray());
 		yield return null;
 

@@ -1,5 +1,7 @@
 using FENSANOR.NGUI;
+using System.Linq;
 using Game.Tests.DenShop;
+using Game.Tests.Screens;
 using Xunit;
 
 namespace Game.Tests.Social
@@ -150,7 +152,12 @@ namespace Game.Tests.Social
 
             DenShopWorld.Relogin();
             Assert.Equal(today.denAccessoryDefId, Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
-            TodaysGiftInTheCalendar(UI_Btn_DailyGift.State.COLLECTED);
+            int logged = ScreenWorld.Logs.Count;
+            UI_Btn_DailyGift collected = TodaysGiftInTheCalendar(UI_Btn_DailyGift.State.COLLECTED);
+            // The collected cell shows the chair in its row's colours; a log out with the calendar open closes it.
+            Assert.True(DenShopWorld.Wait(() => collected.modelParent.childCount > 0, 600));
+            DenShopWorld.Relogin();
+            Assert.DoesNotContain(ScreenWorld.Logs.Skip(logged), l => l.Contains("Exception"));
         }
     }
 }
