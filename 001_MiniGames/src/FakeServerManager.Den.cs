@@ -416,8 +416,8 @@ public partial class FakeServerManager
 	}
 
 	/// <summary>
-	/// After a den join: the den as its owner left it, the placed items (ds), the pets put in the den (dda)
-	/// and the hotspot items on their spots (dos).
+	/// After a den join: the den as its owner left it, the placed items (ds), the pets put in the den (dda),
+	/// the hotspot items on their spots (dos) and its song (dms).
 	/// </summary>
 	private void PushDen()
 	{
@@ -454,6 +454,8 @@ public partial class FakeServerManager
 		}
 		spots[2] = ((spots.Count - 3) / 7).ToString();
 		Reply(spots.ToArray());
+		JsonData song = Save.Keys.Contains("denSong") ? FindItem((string)Save["denSong"]) : null;
+		Reply("dms", FROM_SERVER, song != null ? (string)song["defId"] : "0");
 	}
 
 	/// <summary>A pet in the den: inv id, in use, its record, x, y, z, packed rotation.</summary>
@@ -475,12 +477,15 @@ public partial class FakeServerManager
 	}
 
 	/// <summary>
-	/// dms: the den music's inventory id ("0" clears it); the answer names the music def.
+	/// dms: the den music's inventory id ("0" clears it), kept as the den's song; the answer names
+	/// the music def ("0": no music).
 	/// </summary>
 	private void HandleDenMusic(string[] inParams)
 	{
 		JsonData item = FindItem(Param(inParams, 0));
-		Reply("dms", FROM_SERVER, item != null ? (string)item["defId"] : "-1");
+		Save["denSong"] = item != null ? Param(inParams, 0) : "0";
+		Store();
+		Reply("dms", FROM_SERVER, item != null ? (string)item["defId"] : "0");
 	}
 
 	private JsonData FindItem(string inInvId)

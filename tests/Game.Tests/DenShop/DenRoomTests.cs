@@ -82,7 +82,7 @@ namespace Game.Tests.DenShop
     /// The home editor's tabs from the start (offline), with a chair bought at the hub's furniture store
     /// (its tile in the furniture list): a den room bought in the switch tab's den store and chosen from
     /// its list; a song bought in the music tab's store and played through the den's scene music, then
-    /// stopped by the default tune.
+    /// stopped by the default tune, and chosen again: it plays again when the den is left and entered again.
     /// </summary>
     public class DenTabsTests : IDisposable
     {
@@ -155,9 +155,22 @@ namespace Game.Tests.DenShop
             // The den's scene music plays the song's clip in place of the den's own tune.
             Assert.True(DenShopWorld.Wait(() => PlayingClips().SequenceEqual(new[] { "Song" }), 600));
 
-            // The default den tune (always listed) stops the song.
+            // The default den tune (always listed) stops the song: the server answers "0", no music.
+            switched = null;
             UnityEngine.Object.FindObjectsOfType<UI_DenMusicItem>().Single(i => i.denAudioDef.defID == "30209").OnMusicClicked();
+            Assert.True(DenShopWorld.Wait(() => switched != null));
+            Assert.Equal("0", switched.AudioDefID);
             Assert.True(DenShopWorld.Wait(() => PlayingClips().SequenceEqual(new[] { "DenMusicDefault" }), 600));
+
+            // Chosen again, the song is the den's: it plays again when the den is left and entered again.
+            UnityEngine.Object.FindObjectsOfType<UI_DenMusicItem>().Single(i => i.denAudioDef.defID != "30209").OnMusicClicked();
+            Assert.True(DenShopWorld.Wait(() => PlayingClips().SequenceEqual(new[] { "Song" }), 600));
+            music.Close();
+            UI_DenCustomize.instance.BtnClicked_Mode_CustomizeClose();
+            Game.Tests.World.WorldMapTests.TravelByMap("1446");
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
+            Assert.True(DenShopWorld.Wait(() => UnityEngine.Object.FindObjectOfType<CoreSceneMusic>() != null && PlayingClips().SequenceEqual(new[] { "Song" }), 600));
         }
 
         /// <summary>The clips the den's scene music is playing.</summary>
