@@ -28,6 +28,7 @@ public class RoomManager : LevelManager
 	private bool _firstLevelInitSent;
 	private bool _firstWorldInitSent;
 	private bool _loadingLevel;
+	private bool _offlineGame;
 
 	/// <summary>
 	/// Seconds a game's level waits for the game's manager to start once the level is in.
@@ -213,13 +214,13 @@ public class RoomManager : LevelManager
 	}
 
 	/// <summary>
-	/// Back to the level before this one; from a menu level, to the hub, unless nobody is logged in
+	/// Back to the level before this one; from a menu level, to the hub, unless nobody had logged in
 	/// (a game from the offline menu goes back to the login level and its menu).
 	/// </summary>
 	public void LoadPreviousLevel()
 	{
 		LevelDef def = _previousLevelDef;
-		if (def == null || def.levelType == ELevelType.MAIN_MENU && NetworkManager.IsLoggedIn)
+		if (def == null || def.levelType == ELevelType.MAIN_MENU && NetworkManager.IsLoggedIn && !_offlineGame)
 		{
 			def = FindLevelDef("1446") ?? def;
 		}
@@ -326,6 +327,24 @@ public class RoomManager : LevelManager
 			yield return null;
 		}
 		CoreLoadingManager.IsLoading = true;
+
+		// A game's level with nobody logged in (a game from the offline menu) first switches to
+		// fake-server mode and connects, as AvatarManager.CreateLocal does, so that the game can
+		// read UserInfo.Me.User; leaving it goes back to the login level (LoadPreviousLevel).
+		if (inLevelDef.levelType != ELevelType.MINIGAME)
+		{
+			_offlineGame = false;
+		}
+		else if (UserInfo.Me.User == null)
+		{
+			_offlineGame = true;
+			NetworkManager.SetServerMode(ServerMode.FakeServer);
+			NetworkManager.Connect();
+			while (UserInfo.Me.User == null && NetworkManager.IsConnected)
+			{
+				yield return null;
+			}
+		}
 
 		for (int i = 0; i < _loadedScenes.Count; i++)
 		{

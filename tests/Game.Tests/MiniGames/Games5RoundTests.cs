@@ -54,31 +54,6 @@ namespace Game.Tests.MiniGames
 		#region WhackAPhantom
 
 		[Fact]
-		public void WhackAPhantomFromTheOfflineMenusGamesTabAsksToPlayAndWantsGemsNobodyHasLoggedOut()
-		{
-			// Logged out from the settings, the login menu's offline menu, its Games tab: the game's tile.
-			UI_HUD.instance.BtnClicked_Settings();
-			ScreenWorld.WaitOpen<UI_Settings>("UI_Window_Settings").BtnClicked_LogOut();
-			ScreenWorld.Click(ScreenWorld.WaitOpen<FENSANOR.NGUI.UIPopup>("UI_Popup_YesNo"), "btn_yes");
-			UI_Window_Account_Login login = null;
-			Assert.True(Player.RunUntil(() => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen && !CoreLoadingManager.IsLoading, 3000));
-			login.BtnClicked_OfflineMode();
-			UI_Window_OfflineMode menu = ScreenWorld.WaitOpen<UI_Window_OfflineMode>("UI_Window_OfflineMode");
-			menu.BtnClicked_Games();
-			int row = MiniGameChartData.instance.defList.FindIndex(d => d.defID == "90156");
-			Assert.True(Player.RunUntil(() => menu.grid.transform.childCount > row, 60));
-			menu.grid.transform.GetChild(row).GetComponent<UI_Btn_OfflineModeItem>().BtnClicked();
-
-			// The game's level comes up and the game starts: it asks to play; a play costs 5 gems,
-			// which nobody logged out has.
-			WhackAPhantom_GameManager game = null;
-			Assert.True(Player.RunUntil(() => (game = MiniGameBase.baseInstance as WhackAPhantom_GameManager) != null && game.uiManager.pop_playAgain.activeSelf, 600));
-			Assert.Equal("91156", RoomManager.instance.CurrentLevelID);
-			game.uiManager.btnClicked_playAgain_yes();
-			Assert.True(Player.RunUntil(() => game.uiManager.pop_notEnoughGems.activeSelf, 120));
-		}
-
-		[Fact]
 		public void WhackAPhantomScoresRisingHitsGoldMultipliesRedResetsAndPaysTickets()
 		{
 			WhackAPhantom_GameManager game = FromStart<WhackAPhantom_GameManager>("90156", inSettleFrames: 10);
@@ -349,6 +324,53 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + earned, 120));
 			game.uiManager.BtnClicked_QuitGameConfirmation_Yes();
 			Assert.True(BackInTheHub());
+		}
+
+		[Fact]
+		public void TouchPoolFromTheOfflineMenusGamesTabPlaysOnTheOfflineAccountAndGoesBackToTheLoginMenu()
+		{
+			// Logged out from the settings, the login menu's offline menu, its Games tab: the game's tile.
+			int gems = UserInfo.Me.Gems;
+			UI_HUD.instance.BtnClicked_Settings();
+			ScreenWorld.WaitOpen<UI_Settings>("UI_Window_Settings").BtnClicked_LogOut();
+			ScreenWorld.Click(ScreenWorld.WaitOpen<FENSANOR.NGUI.UIPopup>("UI_Popup_YesNo"), "btn_yes");
+			UI_Window_Account_Login login = null;
+			Func<bool> atTheLoginMenu = () => (login = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && login.IsOpen && !CoreLoadingManager.IsLoading;
+			Assert.True(Player.RunUntil(atTheLoginMenu, 3000));
+			login.BtnClicked_OfflineMode();
+			UI_Window_OfflineMode menu = ScreenWorld.WaitOpen<UI_Window_OfflineMode>("UI_Window_OfflineMode");
+			menu.BtnClicked_Games();
+			int row = MiniGameChartData.instance.defList.FindIndex(d => d.defID == "90154");
+			Assert.True(Player.RunUntil(() => menu.grid.transform.childCount > row, 60));
+			menu.grid.transform.GetChild(row).GetComponent<UI_Btn_OfflineModeItem>().BtnClicked();
+
+			// Nobody had logged in: the game's level connects to the offline server first, and the game
+			// starts on its local account.
+			TouchPoolGame game = null;
+			Assert.True(Player.RunUntil(() => (game = MiniGameBase.baseInstance as TouchPoolGame) != null && game.uiManager.pop_howToPlay.activeSelf && !LevelManager.IsLoading, 600));
+			Assert.True(NetworkManager.IsFakeServerMode);
+			Assert.Equal(gems, UserInfo.Me.User.Gems);
+			game.uiManager.BtnClicked_CloseHowToPlay();
+
+			// A creature held on until it is logged, its gems touched; the exit pays them and asks to
+			// quit (no member check offline); yes goes back to the login level and its menu.
+			HoldOn(game, game.creatureManager.GetComponentsInChildren<Creature>().First());
+			CollectTheRisingGems(game);
+			int earned = game.GemsEarned;
+			Assert.True(earned > 0);
+			game.uiManager.BtnClicked_ExitGame();
+			Assert.Equal(earned.ToString(), game.uiManager.lbl_quitGameConfirmation_totalGemsEarned.text);
+			game.uiManager.BtnClicked_QuitGameConfirmation_Yes();
+			Assert.True(Player.RunUntil(() => atTheLoginMenu() && RoomManager.instance.CurrentLevelID == "1470", 600));
+			Assert.Null(Player.LastException);
+
+			// No game was joined, so the gems wait for a serial: the account has them once the
+			// player has logged in offline and joined a game.
+			login.BtnClicked_Skip();
+			Assert.True(BackInTheHub());
+			Assert.Equal(gems, UserInfo.Me.Gems);
+			SharedUtils.LoadMiniGame("90154");
+			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + earned, 600));
 		}
 
 		/// <summary>The touch goes after the rising gems until none is left (a fact that comes up is closed).</summary>
