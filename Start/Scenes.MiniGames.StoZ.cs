@@ -589,6 +589,17 @@ namespace GameStart
 			input.rippleFx = NewChild<ParticleSystem>(root, "RippleFX");
 			input.rippleDistortion = Template(root, "Ripple", typeof(MeshRenderer), typeof(RippleFade));
 			input.rippleDirectionDistortion = Template(root, "RippleDirection", typeof(MeshRenderer), typeof(RippleDirection));
+			// Each ripple fades for a second, then its clip switches it off, and the input destroys it.
+			input.rippleDistortion.GetComponent<RippleFade>().fadeDuration = 1f;
+			input.rippleDirectionDistortion.GetComponent<RippleDirection>().duration = 1f;
+			foreach (GameObject ripple in new[] { input.rippleDistortion, input.rippleDirectionDistortion })
+			{
+				AnimationClip fade = new AnimationClip { name = "RippleFade", legacy = true };
+				fade.SetLength(1f);
+				fade.AddEvent(new AnimationEvent { functionName = "Disable", time = 1f });
+				ripple.AddComponent<UI_Disable>();
+				ripple.AddComponent<Animation>().clip = fade;
+			}
 			input.distortionCamera = NewChild<Camera>(inGame.gameCamera.gameObject, "DistortionCamera");
 			input.distortionOverlay = Mesh(root, "DistortionOverlay");
 			input.distortionOverlayImage = NewChild<UnityEngine.UI.RawImage>(root, "DistortionOverlayImage");

@@ -255,7 +255,14 @@ namespace Game.Tests.MiniGames
 			{
 				Vector3[] others = inGame.creatureManager.GetComponentsInChildren<Creature>().Where(c => c != inCreature).Select(c => c.transform.position).ToArray();
 				Func<Vector3, float> room = at => others.Select(c => Vector3.Distance(c, at)).DefaultIfEmpty(99f).Min();
-				onIt = onIt || room(inCreature.transform.position) > 2.5f;
+				if (!onIt && room(inCreature.transform.position) > 2.5f)
+				{
+					// The finger is lifted off the open water (it may have come down on the game's
+					// buttons, which take no touch) and put down on the creature.
+					onIt = true;
+					Input.SetMouse(Screen(inGame.gameCamera, inCreature.transform.position), 0, false);
+					Player.Step();
+				}
 				Vector3 to = inCreature.transform.position;
 				if (!onIt)
 				{
