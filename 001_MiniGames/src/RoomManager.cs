@@ -328,9 +328,9 @@ public class RoomManager : LevelManager
 		}
 		CoreLoadingManager.IsLoading = true;
 
-		// A game's level with nobody logged in (a game from the offline menu) first switches to
-		// fake-server mode and connects, as AvatarManager.CreateLocal does, so that the game can
-		// read UserInfo.Me.User; leaving it goes back to the login level (LoadPreviousLevel).
+		// A game's level with nobody logged in (a game from the offline menu) first logs into the
+		// fake server, so that the game can read UserInfo.Me.User and its avatars (the current one
+		// wears a game's emote); leaving it goes back to the login level (LoadPreviousLevel).
 		if (inLevelDef.levelType != ELevelType.MINIGAME)
 		{
 			_offlineGame = false;
@@ -338,9 +338,8 @@ public class RoomManager : LevelManager
 		else if (UserInfo.Me.User == null)
 		{
 			_offlineGame = true;
-			NetworkManager.SetServerMode(ServerMode.FakeServer);
-			NetworkManager.Connect();
-			while (UserInfo.Me.User == null && NetworkManager.IsConnected)
+			NetworkManager.LoginToFakeServer();
+			while ((UserInfo.Me.User == null || UserInfo.Me.User.AvatarList.Count == 0) && NetworkManager.IsConnected)
 			{
 				yield return null;
 			}

@@ -351,12 +351,13 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => menu.grid.transform.childCount > row, 60));
 			menu.grid.transform.GetChild(row).GetComponent<UI_Btn_OfflineModeItem>().BtnClicked();
 
-			// Nobody had logged in: the game's level connects to the offline server first, and the game
-			// starts on its local account.
+			// Nobody had logged in: the game's level logs into the offline server first, and the game
+			// starts on its local account and avatar (the one a game's emote is put on).
 			TouchPoolGame game = null;
 			Assert.True(Player.RunUntil(() => (game = MiniGameBase.baseInstance as TouchPoolGame) != null && game.uiManager.pop_howToPlay.activeSelf && !LevelManager.IsLoading, 600));
 			Assert.True(NetworkManager.IsFakeServerMode);
 			Assert.Equal(gems, UserInfo.Me.User.Gems);
+			Assert.NotNull(UserInfo.Me.User.CurrentAvInfo);
 			game.uiManager.BtnClicked_CloseHowToPlay();
 
 			// A creature held on until it is logged, its gems touched; the exit pays them and asks to
