@@ -124,6 +124,16 @@ namespace Game.Tests.MiniGames
 			Player.Run(3);
 		}
 
+		/// <summary>The finger held on the cell for longer than a hold takes, then lifted.</summary>
+		private static void HoldCell(JourneysMineSweeperGameManager inGame, int inX, int inY)
+		{
+			Vector3 at = inGame.gameCamera.WorldToScreenPoint(new Vector3(inX, 0f, -inY));
+			Input.SetMouse(new Vector2(at.x, at.y), 0, true);
+			Player.RunSeconds(0.7f);
+			Input.SetMouse(new Vector2(at.x, at.y), 0, false);
+			Player.Run(3);
+		}
+
 		[Fact]
 		public void JourneysMineSweeperPaysEachTreasureWalkedOntoUntilAPhantomOrTheExitEndsTheWalk()
 		{
@@ -177,16 +187,16 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(0, open[row, 3]);
 
 			// A hold flags that fogged cell, a second takes the flag off; an open cell takes none.
-			game.HandleTouchTapHold(new Vector3(3f, 0f, -row));
+			HoldCell(game, 3, row);
 			Assert.Contains(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
-			game.HandleTouchTapHold(new Vector3(3f, 0f, -row));
+			HoldCell(game, 3, row);
 			Player.Step();
 			Assert.DoesNotContain(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
-			game.HandleTouchTapHold(new Vector3(1f, 0f, 0f));
+			HoldCell(game, 1, 0);
 			Assert.DoesNotContain(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
 
 			// A flagged fogged cell is not walked into.
-			game.HandleTouchTapHold(new Vector3(2f, 0f, 0f));
+			HoldCell(game, 2, 0);
 			TapCell(game, 2, 0);
 			Assert.Equal(0, open[0, 2]);
 			Assert.True(game.CanTouchTap());

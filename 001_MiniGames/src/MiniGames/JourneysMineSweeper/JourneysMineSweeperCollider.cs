@@ -12,6 +12,7 @@ namespace MiniGames.JourneysMineSweeper
 		private const float HOLD_SECONDS = 0.5f;
 
 		private JourneysMineSweeperGameManager _game;
+		private int _holdFrame = -1;
 
 		private void Start()
 		{
@@ -28,9 +29,13 @@ namespace MiniGames.JourneysMineSweeper
 		public void TouchHold(Touchable inTouchable)
 		{
 			Vector3 point;
+			// The touch manager may pass the hold twice in a frame: the flag is toggled once.
 			if (_game != null && _game.CanTouchTap() && inTouchable.downTime >= HOLD_SECONDS && inTouchable.downTime - Time.deltaTime < HOLD_SECONDS
-				&& GroundPoint(inTouchable.startTouchPos, out point))
+				&& _holdFrame != Time.frameCount && GroundPoint(inTouchable.startTouchPos, out point))
+			{
+				_holdFrame = Time.frameCount;
 				_game.HandleTouchTapHold(point);
+			}
 		}
 
 		public void TouchDragStart(Touchable inTouchable)
