@@ -501,7 +501,7 @@ public partial class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		JsonData avatars = Avatars;
 		string avatarInvId = avatars.Count > 0 ? avatars[0]["invId"].ToString() : "0";
 		Reply("rj", FROM_SERVER, "1", joinedName, def.defID, OFFLINE_ROOM_ID.ToString(),
-			LocalizationChartData.GetString(def.localizedNameID), def.localizedNameID, avatarInvId);
+			BaseDef.isValidDefID(def.localizedNameID) ? LocalizationChartData.GetString(def.localizedNameID) : levelName, def.localizedNameID, avatarInvId);
 	}
 
 	/// <summary>

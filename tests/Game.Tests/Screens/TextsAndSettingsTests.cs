@@ -44,6 +44,8 @@ namespace Game.Tests.Screens
 		public void TheParentGateSaysWhatToDoAndAWrongAnswerSaysSo()
 		{
 			ScreenWorld.Boot();
+			// The offline hub's name on the HUD (a level with no localized name) reads no id.
+			Assert.DoesNotContain("UNLOCALIZED", UI_HUD.instance.labelCurrentLevel.text);
 			ScreenWorld.Open<UI_Settings>("UI_Window_Settings").BtnClicked_PrivacyPolicy();
 			UI_Window_ParentChallenge gate = ScreenWorld.WaitOpen<UI_Window_ParentChallenge>("UI_Window_ParentChallenge");
 			Assert.Equal(Text("34875"), gate.labelChallengeReason.text);
