@@ -333,6 +333,11 @@ public class RoomManager : LevelManager
 		// wears a game's emote); leaving it goes back to the login level (LoadPreviousLevel).
 		if (inLevelDef.levelType != ELevelType.MINIGAME)
 		{
+			if (_offlineGame)
+			{
+				// The avatar the game made for itself goes with it (the login level has none).
+				Avatar_Local.DestroyInstance();
+			}
 			_offlineGame = false;
 		}
 		else if (UserInfo.Me.User == null)
@@ -398,6 +403,13 @@ public class RoomManager : LevelManager
 			if (game != null && game.IsManagedStarted)
 			{
 				game.MiniGameInit();
+				if (_offlineGame)
+				{
+					// Nothing joined it (the offline menu's teleport): joined, for its gems, and
+					// started, as SharedUtils.LoadMiniGame does.
+					MinigameXtHandler.Join(ChartDataObject<MiniGameDef, MiniGameChartData>.GetDefWithDefID(game.miniGameID, true));
+					MinigameXtHandler.Start(game.miniGameID);
+				}
 			}
 		}
 

@@ -360,8 +360,9 @@ namespace Game.Tests.MiniGames
 			Assert.NotNull(UserInfo.Me.User.CurrentAvInfo);
 			game.uiManager.BtnClicked_CloseHowToPlay();
 
-			// A creature held on until it is logged, its gems touched; the exit pays them and asks to
-			// quit (no member check offline); yes goes back to the login level and its menu.
+			// A creature held on until it is logged, its gems touched; the exit pays them (the level
+			// joined the game) and asks to quit (no member check offline); yes goes back to the login
+			// level and its menu.
 			HoldOn(game, game.creatureManager.GetComponentsInChildren<Creature>().First());
 			CollectTheRisingGems(game);
 			int earned = game.GemsEarned;
@@ -372,13 +373,10 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => atTheLoginMenu() && RoomManager.instance.CurrentLevelID == "1470", 600));
 			Assert.Null(Player.LastException);
 
-			// No game was joined, so the gems wait for a serial: the account has them once the
-			// player has logged in offline and joined a game.
+			// The offline account kept them: logged in offline, the hub shows them.
 			login.BtnClicked_Skip();
 			Assert.True(BackInTheHub());
-			Assert.Equal(gems, UserInfo.Me.Gems);
-			SharedUtils.LoadMiniGame("90154");
-			Assert.True(Player.RunUntil(() => UserInfo.Me.Gems == gems + earned, 600));
+			Assert.Equal(gems + earned, UserInfo.Me.Gems);
 		}
 
 		/// <summary>The touch goes after the rising gems until none is left (a fact that comes up is closed).</summary>
