@@ -349,7 +349,9 @@ namespace Game.Tests.MiniGames
 			menu.BtnClicked_Games();
 			int row = MiniGameChartData.instance.defList.FindIndex(d => d.defID == "90154");
 			Assert.True(Player.RunUntil(() => menu.grid.transform.childCount > row, 60));
-			menu.grid.transform.GetChild(row).GetComponent<UI_Btn_OfflineModeItem>().BtnClicked();
+			UI_Btn_OfflineModeItem tile = menu.grid.transform.GetChild(row).GetComponent<UI_Btn_OfflineModeItem>();
+			Assert.Equal("Touch Pool", tile.label.text);
+			tile.BtnClicked();
 
 			// Nobody had logged in: the game's level logs into the offline server first, and the game
 			// starts on its local account and avatar (the one a game's emote is put on).
