@@ -23,6 +23,14 @@ namespace GameStart
 				}
 			}));
 
+			// The input blocker, which each window's load opens and closes (twice when two load together), makes no sound.
+			ioLayouts.Add("ui_window_inputblocker", inName => NewWindow<UI_Window_InputBlocker>(inName, blocker =>
+			{
+				UnityEngine.Object.DestroyImmediate(blocker.openSoundSource.gameObject);
+				UnityEngine.Object.DestroyImmediate(blocker.closeSoundSource.gameObject);
+				blocker.openSoundSource = blocker.closeSoundSource = null;
+			}));
+
 			// The login menu's log-in and play buttons are masters with their own label.
 			ioLayouts.Add("ui_window_account_login", inName => NewWindow<UI_Window_Account_Login>(inName, login =>
 			{
