@@ -171,7 +171,7 @@ namespace GameServerStandIn
 
         string PackCrest(string[] inCrest)
         {
-            return inCrest.Length < 9 ? PACK_INVALID : _packs.Any(k => k.Crest.SequenceEqual(inCrest)) ? PACK_CREST_TAKEN : PACK_SUCCESS;
+            return inCrest.Length < 9 || inCrest.Any(string.IsNullOrEmpty) ? PACK_INVALID : _packs.Any(k => k.Crest.SequenceEqual(inCrest)) ? PACK_CREST_TAKEN : PACK_SUCCESS;
         }
 
         /// <summary>Name, name status, uuid, pack id, role, online, last online, level.</summary>
@@ -345,7 +345,7 @@ namespace GameServerStandIn
                     string[] crest = p.Skip(3).Take(9).ToArray();
                     string response = _packs.Any(k => k.Members.ContainsKey(a.Name)) ? PACK_ERROR : PackName(P(p, 1)) != PACK_SUCCESS ? PackName(P(p, 1)) : PackCrest(crest);
                     if (response != PACK_SUCCESS) { s.Send(Answer("#pc", "0", response)); return true; }
-                    var pack = new Pack { Id = _nextPackId++, Alpha = P(p, 0), Name = P(p, 1).Trim(), Locked = P(p, 2) == "1", Owner = a, Crest = crest, Created = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+                    var pack = new Pack { Id = _nextPackId++, Alpha = P(p, 0), Name = P(p, 1).Trim(), Locked = P(p, 2) == "1", Owner = a, Crest = crest, Created = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
                     pack.Members[a.Name] = 2;
                     _packs.Add(pack);
                     s.Send(Answer("#pc", new[] { "1" }.Concat(PackMember(pack, a.Name)).Concat(PackRecord(pack)).ToArray()));

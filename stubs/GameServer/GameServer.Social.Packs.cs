@@ -30,7 +30,7 @@ namespace GameServerStandIn
         /// <summary>A feed entry (type, user name, name status, time, the type's own fields) to every online member.</summary>
         void Feed(Pack inPack, string inType, Account inUser, params string[] inFields)
         {
-            var entry = new[] { inType, inUser.Name, NameStatus(inUser), DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString() }.Concat(inFields).ToArray();
+            var entry = new[] { inType, inUser.Name, NameStatus(inUser), DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString() }.Concat(inFields).ToArray();
             foreach (string name in inPack.Members.Keys)
             {
                 Session at = Online(GetAccount(name));
@@ -77,7 +77,7 @@ namespace GameServerStandIn
                         Account to = GetAccount(name);
                         if (to == null || PackOf(to) != null || pack.Invites.ContainsKey(to.Name)) continue;
                         pack.Invites[to.Name] = a.Name;
-                        string now = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+                        string now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
                         Session at = Online(to);
                         if (at != null) at.Send(Answer("#ii", pack.Id.ToString(), now, a.Name, NameStatus(a)));
                         Feed(pack, "packInvite", to, a.Name, NameStatus(a));
@@ -192,7 +192,7 @@ namespace GameServerStandIn
                     // a request to join a locked pack, shown to its members as an invite entry with no inviter
                     Pack asked = _packs.FirstOrDefault(k => k.Id.ToString() == P(p, 0));
                     if (asked == null || pack != null || !asked.Locked || asked.Requests.ContainsKey(a.Name)) return true;
-                    asked.Requests[a.Name] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                    asked.Requests[a.Name] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                     Feed(asked, "packInvite", a, string.Empty);
                     return true;
                 }

@@ -63,9 +63,9 @@ namespace Game.Tests.Social
             name.userInput.input.value = inName;
             Assert.True(_world.Wait(() => name.userInput.CurrentState == UI_UserInput.STATE.YES));
             name.BtnClicked_Next();
+            // Its first crest is a random one; Done is there once the server has accepted it.
             UI_Window_Pack_CrestCreator crest = Opened<UI_Window_Pack_CrestCreator>("UI_Window_Pack_CrestCreator");
-            crest.BtnClicked_Randomize();
-            Player.Run(5);
+            Assert.True(_world.Wait(() => !crest.groupLoadingOn.activeSelf && crest.buttonFinish.isEnabled));
             crest.BtnClicked_Done();
             // Closing the certificate leads a player with buddies on to the invite window.
             Opened<UI_Window_PackCertificate>("UI_Window_PackCertificate").BtnClicked_Close();
@@ -80,6 +80,7 @@ namespace Game.Tests.Social
         public void APackStartedAtTheHideoutsStatueIsFoundJoinedAndItsNameTaken()
         {
             PackInfo created = Create("Wolves");
+            Assert.Equal(System.DateTime.Now.Date, created.dateCreated.Date);
             Assert.Equal("45959", RoomManager.instance.CurrentLevelID);
             Assert.Equal(PackRole.OWNER, UserInfo.Me.User.packMemberInfo.role);
             Assert.Equal(PackResponse.ERROR_NAME_TAKEN, CheckName("wolves"));
