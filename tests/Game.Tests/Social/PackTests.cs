@@ -188,6 +188,16 @@ namespace Game.Tests.Social
             report.BtnClicked_Report();
             Assert.True(_world.ServerGot("fr", r => r[2] == "Bob" && r[3] == ((int)ReportPlayerRule.PackName).ToString()));
 
+            // A non-member's Join (once the report's thanks are closed) offers the membership
+            // (IAPChartData 45360), its message shown, for a month.
+            Screens.ScreenWorld.Click(Opened<FENSANOR.NGUI.UIPopup>("UI_Popup_OK"), "btn_ok");
+            info.BtnClicked_Join();
+            Opened<UI_Popup_PackUpsell>("UI_Popup_PackUpsell").Btn_Clicked_Join();
+            UI_Window_IAP_Details offer = Opened<UI_Window_IAP_Details>("UI_Window_IAP_Details");
+            Assert.True(_world.Wait(() => offer.labelName.text == LocalizationChartData.GetString("47767")));
+            Assert.Equal(LocalizationChartData.Format("38614", 1), offer.labelIncludesXMonthsOf.text);
+            offer.Close();
+
             // A member joins it.
             UserInfo.Me.User.accountType = AccountType.Member;
             info.BtnClicked_Join();
