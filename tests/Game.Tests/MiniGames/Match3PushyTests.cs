@@ -80,6 +80,12 @@ namespace Game.Tests.MiniGames
 			return popup;
 		}
 
+		/// <summary>Two tiles side by side or corner to corner.</summary>
+		private static bool Next(BoardTile inA, BoardTile inB)
+		{
+			return inA != inB && System.Math.Abs(inA.BoardPos.col - inB.BoardPos.col) <= 1 && System.Math.Abs(inA.BoardPos.row - inB.BoardPos.row) <= 1;
+		}
+
 		[Fact]
 		public void Match3DeathPaysNothingAndRetriesThenChainsDefeatThePhantomAndPayItsGemsBackToTheHub()
 		{
@@ -91,8 +97,8 @@ namespace Game.Tests.MiniGames
 			Assert.True(Player.RunUntil(() => BoardState(game) == GameBoardState.Ready, 600));
 			// A harmless mistake: a tile dragged onto one of another kind, let go: no chain, no turn.
 			List<BoardTile> tiles = game.gameBoard.GetComponentsInChildren<BoardTile>().ToList();
-			BoardTile first = tiles.First(t => t.BoardPos.col == 0 && t.BoardPos.row == 0);
-			Swipe(game, new[] { first, tiles.First(t => t.BoardPos.col <= 1 && t.BoardPos.row <= 1 && t.TileType != first.TileType) });
+			BoardTile first = tiles.First(a => tiles.Any(b => Next(a, b) && b.TileType != a.TileType));
+			Swipe(game, new[] { first, tiles.First(b => Next(first, b) && b.TileType != first.TileType) });
 			Assert.Empty(game.chainer.chain);
 			Assert.Equal(GameBoardState.Ready, BoardState(game));
 			MiniGamePopupUI retry = PlayUntilTheEnd(game, 3, MiniGamePopupType.AlertChoiceRetryMenu);
