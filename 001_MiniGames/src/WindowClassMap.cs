@@ -125,7 +125,7 @@ public static class WindowClassMap
 	/// gets a blank child with that part (a window's named after its class, the id it is looked up by), filled the same
 	/// way, and its parts once more (a window inside as a window of its own: a class met above is
 	/// linked, so this ends); a child window stays inactive until opened. A field named as a
-	/// prefab gets its part under an inactive holder, as a template to copy.
+	/// prefab or a template gets its part under an inactive holder, as a template to copy.
 	/// </summary>
 	public static void AddBlankParts(MonoBehaviour inWindow, int inDepth = 0)
 	{
@@ -230,7 +230,7 @@ public static class WindowClassMap
 				bool window = typeof(AJPWWindow).IsAssignableFrom(fieldType) || typeof(UIWindow).IsAssignableFrom(fieldType);
 				GameObject part = new GameObject(window && fieldType != typeof(AJPWWindow) && fieldType != typeof(UIPopup) ? fieldType.Name : field.Name);
 				part.transform.SetParent(inPart.transform, false);
-				if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+				if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || field.Name.IndexOf("template", StringComparison.OrdinalIgnoreCase) >= 0)
 				{
 					// A template stays active, as a prefab is, under an inactive holder: copies come up active.
 					GameObject holder = new GameObject(field.Name + " (template)");

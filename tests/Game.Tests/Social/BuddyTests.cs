@@ -102,6 +102,7 @@ namespace Game.Tests.Social
             Assert.True(_world.Wait(() => list.groupOnlineBuddies.activeInHierarchy && onlineRows() == 1));
             UI_BuddyRow row = list.gridOnlineBuddies.GetComponentInChildren<UI_BuddyRow>();
             Assert.Equal("Bob", row.buddyInfo.UserInfo.UserName);
+            Assert.All(list.GetComponentsInChildren<UI_BuddyRow>(), r => Assert.NotNull(r.buddyInfo)); // no blank row: the row template is not shown
 
             // His row opens his card (whose avatar the server sends, "ag"); the popups' requests are done.
             row.OnClick();
