@@ -23,6 +23,13 @@ namespace GameStart
 				}
 			}));
 
+			// The offline menu names its games and facts lists (the ids its prefab holds).
+			ioLayouts.Add("ui_window_offlinemode", inName => NewWindow<UI_Window_OfflineMode>(inName, menu =>
+			{
+				menu.sGames = "71105";
+				menu.sFacts = "47768";
+			}));
+
 			// The input blocker, which each window's load opens and closes (twice when two load together), makes no sound.
 			ioLayouts.Add("ui_window_inputblocker", inName => NewWindow<UI_Window_InputBlocker>(inName, blocker =>
 			{

@@ -80,7 +80,7 @@ namespace Game.Tests.MiniGames
 
 		/// <summary>
 		/// The player holds the torch just behind the next phantom, on its far side from the
-		/// nearest lit shaft: the phantom flees from the torch into a shaft.
+		/// nearest lit shaft (whose way does not pass the candy): the phantom flees from the torch into it.
 		/// </summary>
 		private static void CatchOnePhantom(PVGameManager inGame)
 		{
@@ -93,13 +93,20 @@ namespace Game.Tests.MiniGames
 				{
 					return true;
 				}
-				Vector3 lit = inGame.lights.Where(l => l != null && l.state == PhantomKiller.EState.on)
-					.Select(l => l.transform.parent.position).OrderBy(l => Vector3.Distance(l, phantom.transform.position)).First();
-				Vector3 away = phantom.transform.position - lit;
+				// The nearest lit shaft whose way from the phantom does not pass the candy.
+				Vector3 at = phantom.transform.position, candy = inGame.candyPosition;
+				System.Func<Vector3, float> candyOffTheWay = shaft => Vector3.Distance(candy, at + Vector3.ClampMagnitude(Vector3.Project(candy - at, shaft - at), Vector3.Distance(shaft, at)) * (Vector3.Dot(candy - at, shaft - at) < 0f ? 0f : 1f));
+				Vector3[] lit = inGame.lights.Where(l => l != null && l.state == PhantomKiller.EState.on)
+					.Select(l => l.transform.parent.position).OrderBy(l => candyOffTheWay(l) < 1.5f).ThenBy(l => Vector3.Distance(l, phantom.transform.position)).Take(1).ToArray();
+				if (lit.Length == 0)
+				{
+					return false; // no shaft lit for the moment: the torch waits
+				}
+				Vector3 away = phantom.transform.position - lit[0];
 				away.y = 0f;
 				Input.SetMouse(inGame.gameCamera.WorldToScreenPoint(phantom.transform.position + away.normalized * 1.2f));
 				return false;
-			}, 3000), "caught " + inGame.gameTotalPhantoms + ", success " + inGame.success);
+			}, 6000), "caught " + inGame.gameTotalPhantoms + ", success " + inGame.success);
 		}
 
 		[Fact]

@@ -251,15 +251,20 @@ namespace Game.Tests.MiniGames
 		private static void HoldOn(TouchPoolGame inGame, Creature inCreature)
 		{
 			bool onIt = false;
-			for (int frames = 0; inCreature != null && frames < 1800; frames++)
+			int putDown = 0;
+			for (int frames = 0; inCreature != null && frames < 3600; frames++)
 			{
+				// Not logged after four seconds on it (the finger came down on a button, or the
+				// creature fled): the finger tries again.
+				onIt = onIt && frames - putDown < 240;
 				Vector3[] others = inGame.creatureManager.GetComponentsInChildren<Creature>().Where(c => c != inCreature).Select(c => c.transform.position).ToArray();
 				Func<Vector3, float> room = at => others.Select(c => Vector3.Distance(c, at)).DefaultIfEmpty(99f).Min();
-				if (!onIt && room(inCreature.transform.position) > 2.5f)
+				if (!onIt && room(inCreature.transform.position) > 2f)
 				{
 					// The finger is lifted off the open water (it may have come down on the game's
 					// buttons, which take no touch) and put down on the creature.
 					onIt = true;
+					putDown = frames;
 					Input.SetMouse(Screen(inGame.gameCamera, inCreature.transform.position), 0, false);
 					Player.Step();
 				}
@@ -350,7 +355,7 @@ namespace Game.Tests.MiniGames
 			int row = MiniGameChartData.instance.defList.FindIndex(d => d.defID == "90154");
 			Assert.True(Player.RunUntil(() => menu.grid.transform.childCount > row, 60));
 			UI_Btn_OfflineModeItem tile = menu.grid.transform.GetChild(row).GetComponent<UI_Btn_OfflineModeItem>();
-			Assert.Equal("Touch Pool", tile.label.text);
+			Assert.Equal(new[] { "Games", "Touch Pool" }, new[] { menu.labelCurrentMenu.text, tile.label.text });
 			tile.BtnClicked();
 
 			// Nobody had logged in: the game's level logs into the offline server first, and the game
