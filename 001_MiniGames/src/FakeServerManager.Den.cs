@@ -39,7 +39,7 @@ public partial class FakeServerManager
 			case "dhj":
 				// a showcase den, by its owner's name: joined as the owner's den (offline only the player's own), or as
 				// the showcase's own den for another owner the chart names
-				if (!string.Equals(Param(inParams, 0), (string)Save["userName"], System.StringComparison.OrdinalIgnoreCase) && ShowcaseNames().Contains(Param(inParams, 0)))
+				if (IsShowcaseOwner(Param(inParams, 0)))
 				{
 					HandleShowcaseJoin(Param(inParams, 0));
 				}
@@ -304,6 +304,12 @@ public partial class FakeServerManager
 			names.AddRange(def.playerNamesEN);
 		}
 		return names;
+	}
+
+	/// <summary>A showcase den's owner that the chart names, other than the player himself.</summary>
+	private bool IsShowcaseOwner(string inName)
+	{
+		return !string.Equals(inName, (string)Save["userName"], System.StringComparison.OrdinalIgnoreCase) && ShowcaseNames().Contains(inName);
 	}
 
 	/// <summary>

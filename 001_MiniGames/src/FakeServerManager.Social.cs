@@ -50,7 +50,7 @@ public partial class FakeServerManager
 	{
 		JsonData avatars = Avatars;
 		string userName = (string)Save["userName"];
-		if (!string.Equals(inUserName, userName, System.StringComparison.OrdinalIgnoreCase) && ShowcaseNames().Contains(inUserName))
+		if (IsShowcaseOwner(inUserName))
 		{
 			Reply("ag", FROM_SERVER, inUserName, "0", ((int)AccountType.NonMember).ToString(), "0", ((int)UserNameStatus.Moderated).ToString(), "0",
 				"-1", "0", inUserName, "-1", "-1", "-1", "-1", "-1", "-1", "0", "0", "0", "0", "0");

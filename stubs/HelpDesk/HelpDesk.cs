@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -71,7 +70,7 @@ namespace HelpDeskStandIn
 			string path = request.Url.AbsolutePath.ToLowerInvariant();
 			if (request.HttpMethod == "GET" && (path.EndsWith(".png") || path.EndsWith(".jpg")))
 			{
-				byte[] image = BlankImage();
+				byte[] image = BlankImage;
 				inContext.Response.ContentType = "image/png";
 				inContext.Response.OutputStream.Write(image, 0, image.Length);
 				inContext.Response.Close();
@@ -113,39 +112,8 @@ namespace HelpDeskStandIn
 			inContext.Response.Close();
 		}
 
-		/// <summary>A blank (white) 1x1 PNG: signature, IHDR (8-bit RGB), IDAT (one unfiltered row), IEND.</summary>
-		static byte[] BlankImage()
-		{
-			MemoryStream row = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(row, CompressionLevel.Fastest, true)) { z.Write(new byte[] { 0, 255, 255, 255 }, 0, 4); }
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			Chunk(png, "IHDR", new byte[] { 0, 0, 0, 1, 0, 0, 0, 1, 8, 2, 0, 0, 0 });
-			Chunk(png, "IDAT", row.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		static void Chunk(Stream inPng, string inType, byte[] inData)
-		{
-			byte[] typed = new byte[4 + inData.Length];
-			Encoding.ASCII.GetBytes(inType, 0, 4, typed, 0);
-			Array.Copy(inData, 0, typed, 4, inData.Length);
-			uint crc = 0xFFFFFFFFu;
-			foreach (byte b in typed)
-			{
-				crc ^= b;
-				for (int k = 0; k < 8; k++) { crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1; }
-			}
-			WriteBigEndian(inPng, (uint)inData.Length);
-			inPng.Write(typed, 0, typed.Length);
-			WriteBigEndian(inPng, crc ^ 0xFFFFFFFFu);
-		}
-
-		static void WriteBigEndian(Stream inStream, uint inValue)
-		{
-			inStream.Write(new[] { (byte)(inValue >> 24), (byte)(inValue >> 16), (byte)(inValue >> 8), (byte)inValue }, 0, 4);
-		}
+		/// <summary>A blank (white) 1x1 PNG (8-bit RGB).</summary>
+		static readonly byte[] BlankImage = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
 
 		static string Escape(string inText)
 		{
