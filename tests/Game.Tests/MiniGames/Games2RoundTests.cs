@@ -114,22 +114,18 @@ namespace Game.Tests.MiniGames
 			return game;
 		}
 
-		/// <summary>A tap on the board's cell x, row y, where the game's camera sees it (the board's touchable passes it on).</summary>
-		private static void TapCell(JourneysMineSweeperGameManager inGame, int inX, int inY)
+		/// <summary>
+		/// A tap on the board's cell x, row y, where the game's camera sees it (the board's touchable
+		/// passes it on); held, the finger stays on it longer than a hold takes before it is lifted.
+		/// </summary>
+		private static void TapCell(JourneysMineSweeperGameManager inGame, int inX, int inY, bool inHeld = false)
 		{
 			Vector3 at = inGame.gameCamera.WorldToScreenPoint(new Vector3(inX, 0f, -inY));
 			Input.SetMouse(new Vector2(at.x, at.y), 0, true);
-			Player.Step();
-			Input.SetMouse(new Vector2(at.x, at.y), 0, false);
-			Player.Run(3);
-		}
-
-		/// <summary>The finger held on the cell for longer than a hold takes, then lifted.</summary>
-		private static void HoldCell(JourneysMineSweeperGameManager inGame, int inX, int inY)
-		{
-			Vector3 at = inGame.gameCamera.WorldToScreenPoint(new Vector3(inX, 0f, -inY));
-			Input.SetMouse(new Vector2(at.x, at.y), 0, true);
-			Player.RunSeconds(0.7f);
+			if (inHeld)
+				Player.RunSeconds(0.7f);
+			else
+				Player.Step();
 			Input.SetMouse(new Vector2(at.x, at.y), 0, false);
 			Player.Run(3);
 		}
@@ -187,16 +183,16 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(0, open[row, 3]);
 
 			// A hold flags that fogged cell, a second takes the flag off; an open cell takes none.
-			HoldCell(game, 3, row);
+			TapCell(game, 3, row, true);
 			Assert.Contains(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
-			HoldCell(game, 3, row);
+			TapCell(game, 3, row, true);
 			Player.Step();
 			Assert.DoesNotContain(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
-			HoldCell(game, 1, 0);
+			TapCell(game, 1, 0, true);
 			Assert.DoesNotContain(game._gameBoard.GetComponentsInChildren<Transform>(true), t => t.name == "Marker");
 
 			// A flagged fogged cell is not walked into.
-			HoldCell(game, 2, 0);
+			TapCell(game, 2, 0, true);
 			TapCell(game, 2, 0);
 			Assert.Equal(0, open[0, 2]);
 			Assert.True(game.CanTouchTap());
