@@ -7,9 +7,10 @@ namespace UnityEngine.Profiling
     {
         public static void BeginSample(string name) { }
         public static void EndSample() { }
-        // The managed heap of this process stands for the engine's memory figures.
-        public static long GetTotalAllocatedMemoryLong() { return GC.GetTotalMemory(false); }
-        public static long GetTotalReservedMemoryLong() { return GC.GetGCMemoryInfo().HeapSizeBytes; }
+        // The managed heap of this process stands for the engine's memory figures, which are sizes:
+        // the runtime's figures, read while a collection runs, can come out below zero.
+        public static long GetTotalAllocatedMemoryLong() { return Math.Max(0L, GC.GetTotalMemory(false)); }
+        public static long GetTotalReservedMemoryLong() { return Math.Max(0L, GC.GetGCMemoryInfo().HeapSizeBytes); }
     }
 }
 
