@@ -44,9 +44,10 @@ namespace GameStart
 
 		/// <summary>
 		/// Overflow: the game's settings (each tier a path of five pipes, no loops, extra pipes or
-		/// decorations, 3 gems a tile; the Master timer 60 s); a 9 x 6 board made from the tile
-		/// prefab (a pipe graphic a tap turns, its collider); the water; the shore above the top row
-		/// (the gate and a shore tile beside it in each other column); the gem pool.
+		/// decorations, 3 gems a tile; the Master timer 60 s); the camera looking down on the board,
+		/// carrying the UICamera (eventCamera) that a tap on a tile goes through; a 9 x 6 board made
+		/// from the tile prefab (a pipe graphic a tap turns, its collider); the water; the shore above
+		/// the top row (the gate and a shore tile beside it in each other column); the gem pool.
 		/// </summary>
 		private static void OverflowScene(GameObject inRoot, Component inManager)
 		{
@@ -59,6 +60,8 @@ namespace GameStart
 			TileAnimator turner = tile.gameObject.AddComponent<TileAnimator>();
 			turner.tileGFX = tile.tileGFXContainer;
 			turner.verticalMovementCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			game.gameCamera = GameCamera(inRoot, new Vector3(4f, 10f, 3f), new Vector3(90f, 0f, 0f));
+			game.eventCamera = game.gameCamera.gameObject.AddComponent<UICamera>();
 			game.grid = NewChild<OverflowGrid>(inRoot, "Grid");
 			game.grid.width = 9;
 			game.grid.height = 6;

@@ -41,17 +41,23 @@ namespace Game.Tests.MiniGames
 			return false;
 		}
 
-		/// <summary>The player taps each pipe (NGUI's OnClick) as often as it needs turning.</summary>
-		private static void LayPipes(OverflowGrid inGrid)
+		/// <summary>A tap on a pipe where the game's camera sees it; the pipe has turned before the next.</summary>
+		private static void TapPipe(OverflowGameManager inGame, OverflowTile inTile)
+		{
+			World.InteractiveTests.Tap(inGame.gameCamera.WorldToScreenPoint(inTile.transform.position));
+			Player.RunSeconds(0.6f);
+		}
+
+		/// <summary>The player taps each pipe as often as it needs turning.</summary>
+		private static void LayPipes(OverflowGameManager inGame)
 		{
 			Dictionary<OverflowTile, int> turns = new Dictionary<OverflowTile, int>();
-			Assert.True(FindTurns(inGrid, inGrid.StartTile, OverflowGrid.GridDirection.South, turns));
+			Assert.True(FindTurns(inGame.grid, inGame.grid.StartTile, OverflowGrid.GridDirection.South, turns));
 			foreach (KeyValuePair<OverflowTile, int> pipe in turns)
 			{
 				for (int i = 0; i < pipe.Value; i++)
 				{
-					UICamera.Click(pipe.Key.gameObject);
-					Player.RunSeconds(0.6f);
+					TapPipe(inGame, pipe.Key);
 				}
 			}
 		}
@@ -73,7 +79,7 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(5, game.GetCurrentLevelSolutionLength());
 
 			// The player turns the pipes until they lead into a goal.
-			LayPipes(game.grid);
+			LayPipes(game);
 			List<OverflowTile> path = game.grid.CreateWaterPath();
 			Assert.True(game.grid.IsGoalTile(path[path.Count - 1]));
 
@@ -82,8 +88,7 @@ namespace Game.Tests.MiniGames
 			OverflowTile turned = path.LastOrDefault(t => t.type == OverflowTile.TileType.Straight && t != game.grid.StartTile) ?? path.Last(t => t.type == OverflowTile.TileType.Turn && t != game.grid.StartTile);
 			for (int i = 0; i < 4; i++)
 			{
-				UICamera.Click(turned.gameObject);
-				Player.RunSeconds(0.6f);
+				TapPipe(game, turned);
 				if (i == 0)
 					Assert.DoesNotContain(game.grid.CreateWaterPath(), t => game.grid.IsGoalTile(t));
 			}
@@ -110,7 +115,7 @@ namespace Game.Tests.MiniGames
 			Assert.Equal(OverflowGameManager.Difficulty.Master, game.GetCurrentLevelDifficulty());
 
 			// The pipes are laid; nobody opens the valve.
-			LayPipes(game.grid);
+			LayPipes(game);
 			List<OverflowTile> path = game.grid.CreateWaterPath();
 			float left = (float)GetField(game, "_masterTimer");
 			Assert.InRange(left, 30f, 60f);
