@@ -7,8 +7,8 @@ namespace GameStart
 	/// <summary>
 	/// The screens part's window layouts: the XP window's phrase slideshow label, the daily spin
 	/// wheel's slots (one a prize chest, 60 degrees apart), the what-next popup's options (the games
-	/// window, the den) and their buttons, the parent gate's answer slot (a drop target) and the news
-	/// journal's tab colours.
+	/// window, the den) and their buttons, the parent gate's answer slot (a drop target), the parent
+	/// e-mail window's send (its input's button) and the news journal's tab colours.
 	/// </summary>
 	public static partial class Prefabs
 	{
@@ -62,6 +62,11 @@ namespace GameStart
 				gate.labelAnswer.gameObject.AddComponent<UIDragDropContainer>();
 				return gate.gameObject;
 			});
+			// The parent e-mail input's button, shown only while the address is valid, is the window's send.
+			ioLayouts.Add("ui_window_parentpermission", name => NewWindow<UI_Window_ParentPermission>(name, permission =>
+			{
+				EventDelegate.Add(permission.userinputEmail.button.AddComponent<UIButton>().onClick, new EventDelegate(permission, "BtnClicked_ResendEmail"));
+			}));
 			ioLayouts.Add("ui_window_jamaajournal", name =>
 			{
 				UI_Window_JamaaJournal journal = NewWindow<UI_Window_JamaaJournal>(name);

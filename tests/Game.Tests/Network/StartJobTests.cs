@@ -62,9 +62,18 @@ namespace Game.Tests.Network
             UI_Window_ParentPermission parent = ScreenWorld.WaitOpen<UI_Window_ParentPermission>("UI_Window_ParentPermission");
             Assert.Equal(GameStart.Program.ONLINE_EMAIL, parent.email);
 
-            // A new address goes to the account.
+            // The input's button sends: not shown for an address the chart's pattern refuses, so nothing
+            // goes; a right new address goes to the account.
+            parent.BtnClicked_OpenResendPanel();
+            GameObject send = parent.userinputEmail.button;
+            parent.email = "mum@example";
+            Player.Run(3);
+            ScreenWorld.Click(parent, "button");
+            Assert.False(send.activeSelf);
+            Assert.False(parent.groupLoading.activeSelf);
             parent.email = "mum@example.com";
-            parent.BtnClicked_ResendEmail();
+            Assert.True(RunUntil(() => send.activeSelf));
+            ScreenWorld.Click(parent, "button");
             Assert.Equal(LocalizationChartData.GetString("21175"), WaitPopup("UI_Popup_OK").Message);
             Assert.Equal("mum@example.com", _server.GetAccount(GameStart.Program.ONLINE_USER).Email);
         }
