@@ -33,6 +33,11 @@ public class AJPWReset : CoreReset
 		// Delete goes from the last object to the first: reversed, the oldest roots (the UI
 		// root with its open windows, whose OnClose still reads the world camera) go first.
 		roots.Reverse();
+		// The coroutine runner (GCR) goes last: what the others start on it as they go (the gift
+		// popup the sign-up window opens as it is destroyed) ends with it, not on a new runner that
+		// outlives the reset and its window manager.
+		roots.Remove(GCR.instance.gameObject);
+		roots.Insert(0, GCR.instance.gameObject);
 		Delete(roots.ToArray());
 		yield return null;
 

@@ -222,6 +222,8 @@ namespace Game.Tests.Network
             Assert.Same(guest, registered);
             Assert.Equal("moon1234", registered.Password);
             Assert.Equal("mum@example.com", registered.Email);
+            // Nothing threw: the gift popup the sign-up window opens as the reset destroys it ends with the reset.
+            Assert.Null(Player.LastException);
         }
 
         [Fact]
