@@ -5,7 +5,7 @@ using LitJson;
 /// achievement of the Achievements chart that the request's tags trigger) and collecting a
 /// completed one ("qc"), kept in the local save as def id → [progress, status]; a player's profile
 /// ("ag": only the local player is found offline); the daily gift ("gd") and the gifts waiting in the
-/// save ("gr" takes or declines one).
+/// save ("gr" takes one, or declines and recycles it).
 /// </summary>
 public partial class FakeServerManager
 {
@@ -155,7 +155,7 @@ public partial class FakeServerManager
 
 	/// <summary>
 	/// "gr" gift id, accept: the gift becomes an item of the save ("gr" gift id, item inv id), or is
-	/// dropped (the gifts left as "gl").
+	/// recycled (its recycle value in gems, "cu", then the gifts left as "gl").
 	/// </summary>
 	private void HandleGiftRedeem(string inGiftId, bool inAccept)
 	{
@@ -168,15 +168,19 @@ public partial class FakeServerManager
 			}
 			JsonData gift = gifts[k];
 			RemoveAt(gifts, k);
+			string kind = (int)gift["type"] == (int)InventoryType.AvatarAccessory ? "clothing" : "denItem";
 			if (!inAccept)
 			{
+				PurchasableDef def = ItemDef(kind, (string)gift["defId"]);
+				Save["gems"] = (int)Save["gems"] + (def != null ? def.RecycleValue : 0);
 				Store();
+				Reply("cu", FROM_SERVER, ((int)CurrencyType.Gems).ToString(), Save["gems"].ToString());
 				Reply(GiftList("gl", gifts));
 				return;
 			}
 			JsonData item = new JsonData();
 			item["invId"] = NextInvId();
-			item["kind"] = (int)gift["type"] == (int)InventoryType.AvatarAccessory ? "clothing" : "denItem";
+			item["kind"] = kind;
 			item["defId"] = (string)gift["defId"];
 			item["color"] = "0";
 			List("items").Add(item);

@@ -1,9 +1,9 @@
 // Stand-in for the game's server (social part, see GameServer.Social.cs): gifts and gift codes, and
 // trade between two players. A gift (given by GiveGift, the moderators' tool, or by a code that
 // AddGiftCode made, the code service) waits on the account until it is redeemed into an item of the
-// account's holdings (GameServer.DenShop.cs); the daily gift ("gd") is today's row of the program's
-// DailyGiftChartData.csv, once per its user var bit. Trade moves items between two accounts once
-// the owner and then the asker said yes ("tra" each). Packs:
+// account's holdings (GameServer.DenShop.cs), or declined and recycled for its recycle value in gems;
+// the daily gift ("gd") is today's row of the program's DailyGiftChartData.csv, once per its user var
+// bit. Trade moves items between two accounts once the owner and then the asker said yes ("tra" each). Packs:
 // the name and crest checks, create, search and join, kept in memory (the rest: GameServer.Social.Packs.cs).
 // The moderators' tools push an announcement, a discipline and a chat warning, and set what an account may say.
 using System;
@@ -206,12 +206,18 @@ namespace GameServerStandIn
                 }
                 case "gr":
                 {
-                    // gift id, accept: the gift becomes an item of the holdings, or is dropped
+                    // gift id, accept: the gift becomes an item of the holdings, or is recycled
                     Gift gift = Gifts(a).FirstOrDefault(g => g.Id.ToString() == P(p, 0));
                     if (gift == null) return true;
                     Gifts(a).Remove(gift);
-                    // declined: the gifts left, as the list the program replaces its own with
-                    if (P(p, 1) != "1") { s.Send(Answer("gl", GiftList(Gifts(a)))); return true; }
+                    // declined: its recycle value in gems, then the gifts left, as the list the program replaces its own with
+                    if (P(p, 1) != "1")
+                    {
+                        a.Gems += Int(Row(KindCharts[GiftKinds[gift.Type]], gift.DefId), "RecycleValue");
+                        s.Send(Answer("cu", "0", a.Gems.ToString()));
+                        s.Send(Answer("gl", GiftList(Gifts(a))));
+                        return true;
+                    }
                     var item = new Item { InvId = a.NextInvId++, Kind = GiftKinds[gift.Type], DefId = gift.DefId };
                     Hold(a).Items.Add(item);
                     s.Send(Answer("gr", gift.Id.ToString(), item.InvId.ToString()));

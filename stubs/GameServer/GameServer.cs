@@ -7,7 +7,7 @@
 // - Socket server (the line protocol of stubs/SmartFoxClientAPI Frame): zone logins, extension
 //   requests ("X" cmd room params...) answered as string arrays, a JSON "login" reply.
 // Accounts (name, password, tokens, avatars, currencies, user vars, flags, membership, chat type,
-// days left to activate) live in memory; a login
+// days left to activate, logins) live in memory; a login
 // is accepted for any account made on it (CreateAccount, or a guest made with "lcg" and then
 // registered with "uar"). Levels and user var types come from the program's chart CSVs when a
 // charts folder is given.
@@ -44,6 +44,8 @@ namespace GameServerStandIn
         public DateTime PasswordResetSent = DateTime.MinValue;
         public int Sapphires;
         public int Tickets;
+        // The socket logins so far, sent as the login's numLogins.
+        public int NumLogins;
         public int NextInvId = 1;
         public List<Avatar> Avatars = new List<Avatar>();
         public Dictionary<string, int> UserVars = new Dictionary<string, int>();
@@ -427,6 +429,7 @@ namespace GameServerStandIn
             p["accountType"] = a.AccountType;
             p["isGuest"] = a.IsGuest ? 1 : 0;
             p["userNameStatus"] = a.IsGuest ? 0 : 2;
+            p["numLogins"] = ++a.NumLogins;
             p["pendingFlags"] = a.PendingFlags;
             p["chatType"] = a.ChatType;
             p["gems"] = a.Gems;

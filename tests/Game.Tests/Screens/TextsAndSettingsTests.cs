@@ -15,9 +15,14 @@ namespace Game.Tests.Screens
 	public class TextsAndSettingsTests : IDisposable
 	{
 		bool _online;
+		/// <summary>What the program logged (online, where ScreenWorld does not listen).</summary>
+		readonly System.Collections.Generic.List<string> _logs = new System.Collections.Generic.List<string>();
+
+		void OnLog(string inText, string inStack, LogType inType) { _logs.Add(inText); }
 
 		public void Dispose()
 		{
+			Application.logMessageReceived -= OnLog;
 			if (_online)
 			{
 				StopTheProgram();
@@ -57,22 +62,23 @@ namespace Game.Tests.Screens
 			Assert.Equal(Text("20930"), wrong.Title);
 		}
 
-		[Fact]
-		public void TheThirdLoginAsksForARatingWhoseLinkOpensTheStoreAddress()
+		/// <summary>Offline the fake server counts the logins, online the server stand-in: the chart's login asks.</summary>
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void TheThirdLoginAsksForARatingWhoseLinkOpensTheStoreAddress(bool inOnline)
 		{
-			ScreenWorld.Boot();
+			Application.logMessageReceived += OnLog;
+			if (_online = inOnline) StartTheProgram(true); else ScreenWorld.Boot();
+			DenShop.DenShopWorld.CloseTheLoginWindows();
 			for (int login = 2; login <= 3; login++)
 			{
-				ScreenWorld.Open<UI_Settings>("UI_Window_Settings").BtnClicked_LogOut();
-				ScreenWorld.Click(ScreenWorld.WaitOpen<UIPopup>("UI_Popup_YesNo"), "btn_yes");
-				UI_Window_Account_Login menu = null;
-				Assert.True(Player.RunUntil(() => (menu = AJPWWindowManager.GetWindow<UI_Window_Account_Login>(UIWindowId.Login)) != null && menu.IsOpen && RoomManager.instance.CurrentLevelID == "1470", 3000));
-				menu.BtnClicked_Skip();
-				Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading, 3000));
+				DenShop.DenShopWorld.Relogin();
 				DenShop.DenShopWorld.CloseTheLoginWindows();
 			}
 
-			UI_Popup_RatePlayWild rate = ScreenWorld.WaitOpen<UI_Popup_RatePlayWild>("UI_Popup_RatePlayWild");
+			UI_Popup_RatePlayWild rate = null;
+			Assert.True(DenShop.DenShopWorld.Wait(() => (rate = AJPWWindowManager.GetWindow<UI_Popup_RatePlayWild>("UI_Popup_RatePlayWild")) != null && rate.IsOpen, 600));
 			rate.BtnCicked_Main_Yes();
 			rate.BtnClicked_Rate_GotoAppStore();
 			UI_Window_ParentChallenge gate = ScreenWorld.WaitOpen<UI_Window_ParentChallenge>("UI_Window_ParentChallenge");
@@ -83,7 +89,7 @@ namespace Game.Tests.Screens
 			// The store address follows the help desk's setting, as the other web rows do.
 			string url = URLChartData.GetUrlForCurrTierWithDefID("28262");
 			Assert.StartsWith(ServerSettings.helpDeskURL, url);
-			Assert.Contains("OpenURL: " + url, ScreenWorld.Logs);
+			Assert.Contains("OpenURL: " + url, _logs);
 		}
 
 		[Fact]

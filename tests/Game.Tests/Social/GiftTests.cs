@@ -9,7 +9,8 @@ namespace Game.Tests.Social
     /// <summary>
     /// Gifts on the server stand-in: a code redeemed as the code window does ("gc"), its gift pushed
     /// ("gp") and redeemed as the gift popup does ("gr" → the item in the inventory), then the same
-    /// code again and an unknown one; a gift declined in its popup ("gr" refused → "gl" without it);
+    /// code again and an unknown one; a gift recycled in its popup ("gr" refused → its recycle value in
+    /// gems, "gl" without it);
     /// the daily gift opened in the gift calendar ("gd"): today's gift of its chart, pushed as a
     /// gift and its user var bit set, only once.
     /// </summary>
@@ -69,16 +70,39 @@ namespace Game.Tests.Social
         }
 
         [Fact]
-        public void ADeclinedGiftIsGone()
+        public void ARecycledGiftPaysItsRecycleValue()
         {
             _world.Server.GiveGift("Alice", (int)InventoryType.DenAccessory, "9501", (int)GiftFromType.Moderator);
             UI_Popup_Gift popup = null;
             Assert.True(_world.Wait(() => (popup = AJPWWindowManager.GetWindow<UI_Popup_Gift>("UI_Popup_Gift")) != null && popup.IsOpen));
+            GiftInfo gift = Assert.Single(UserInfo.Me.gifts.Values);
+            int gems = UserInfo.Me.Gems;
+            // No to the question keeps the gift.
+            popup.BtnClicked_Recycle();
+            ScreenWorld.Click(Network.ServerStandIn.WaitPopup("UI_Popup_YesNo"), "btn_no");
+            Assert.True(_world.Wait(() => !AJPWWindowManager.GetWindow("UI_Popup_YesNo").IsOpen));
+            Assert.True(popup.IsOpen);
             Assert.Single(UserInfo.Me.gifts);
-            popup.OnCancelButton();
+
+            Recycle(popup, gems + ((PurchasableDef)gift.itemDef).RecycleValue);
             Assert.True(_world.ServerGot("gr", r => r[3] == "0"));
-            Assert.True(_world.Wait(() => UserInfo.Me.gifts.Count == 0));
             Assert.Empty(UserInfo.Me.User.denAccessories);
+        }
+
+        /// <summary>
+        /// The gift popup's Recycle, which asks "Recycle (name) for (value) gems?", and Yes: the gift is
+        /// declined, and the balance the HUD shows becomes inGems.
+        /// </summary>
+        internal static void Recycle(UI_Popup_Gift inPopup, int inGems)
+        {
+            PurchasableDef def = (PurchasableDef)Assert.Single(UserInfo.Me.gifts.Values).itemDef;
+            Assert.True(def.RecycleValue > 0);
+            inPopup.BtnClicked_Recycle();
+            FENSANOR.NGUI.UIPopup ask = Network.ServerStandIn.WaitPopup("UI_Popup_YesNo");
+            Assert.Contains(LocalizationChartData.GetString(def.localizedNameID) + " for " + def.RecycleValue, ask.Message);
+            ScreenWorld.Click(ask, "btn_yes");
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.gifts.Count == 0 && UserInfo.Me.Gems == inGems, 600));
+            Assert.True(DenShopWorld.Wait(() => UnityEngine.Object.FindObjectOfType<UI_Currency>().labelGemCount.text == SharedUtils.FormatNumber(inGems)));
         }
     }
 
@@ -120,7 +144,7 @@ namespace Game.Tests.Social
 
     /// <summary>
     /// The fake server's daily gift ("gd"): today's gift opened in the calendar is pushed as a gift, its
-    /// popup's redeem puts it in the inventory, and after a relogin the calendar shows it collected.
+    /// popup's redeem puts it in the inventory (its recycle pays its gems), and after a relogin the calendar shows it collected.
     /// </summary>
     public class DailyGiftTests : System.IDisposable
     {
@@ -136,8 +160,11 @@ namespace Game.Tests.Social
             return gift;
         }
 
-        [Fact]
-        public void TodaysGiftIsOpenedFromTheCalendarRedeemedAndCollectedOnce()
+        /// <summary>Redeemed, the chair is held; recycled, its recycle value is in the balance (and the save).</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TodaysGiftIsOpenedFromTheCalendarRedeemedOrRecycledAndCollectedOnce(bool inRecycle)
         {
             DailyGiftDef today = DailyGiftChartData.GetDailyGiftForToday();
             TodaysGiftInTheCalendar(UI_Btn_DailyGift.State.UNCOLLECTED).BtnCLicked();
@@ -146,12 +173,16 @@ namespace Game.Tests.Social
             Assert.True(UserInfo.Me.HasRedeemedDailyGift(today));
             GiftInfo given = Assert.Single(UserInfo.Me.gifts.Values);
             Assert.Equal(GiftFromType.DailyGift, given.fromType);
-            popup.OnRedeemButton();
+            int gems = UserInfo.Me.Gems + (inRecycle ? ((PurchasableDef)given.itemDef).RecycleValue : 0);
+            string[] held = inRecycle ? new string[0] : new[] { today.denAccessoryDefId };
+            if (inRecycle) GiftTests.Recycle(popup, gems);
+            else popup.OnRedeemButton();
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.gifts.Count == 0));
-            Assert.Equal(today.denAccessoryDefId, Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
+            Assert.Equal(held, UserInfo.Me.User.denAccessories.Select(d => d.def.defID));
 
             DenShopWorld.Relogin();
-            Assert.Equal(today.denAccessoryDefId, Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
+            Assert.Equal(held, UserInfo.Me.User.denAccessories.Select(d => d.def.defID));
+            Assert.Equal(gems, UserInfo.Me.Gems);
             int logged = ScreenWorld.Logs.Count;
             UI_Btn_DailyGift collected = TodaysGiftInTheCalendar(UI_Btn_DailyGift.State.COLLECTED);
             // The collected cell shows the chair in its row's colours; a log out with the calendar open closes it.
