@@ -381,14 +381,20 @@ public partial class SharedUtils
 	}
 
 	/// <summary>
-	/// Clothing usable in Best Dressed: the player's avatar clothing, sets excluded (a set piece
-	/// alone would give the set bonus away).
+	/// Clothing usable in Best Dressed: the contest's own, every avatar clothing the charts define in
+	/// place of the player's, sets excluded (a set piece alone would give the set bonus away).
 	/// </summary>
 	public static List<ClothingInfo> GetAvatarItemsBestDressed(string inSortID = null)
 	{
-		List<ClothingInfo> result = GetAvatarItems(inSortID);
-		result.RemoveAll(info => IsSetItem(info.def as PurchasableDef));
-		return result;
+		List<ClothingInfo> result = new List<ClothingInfo>();
+		foreach (AvatarAccessoryDef def in AvatarAccessoryChartData.instance.defList)
+		{
+			if (!IsSetItem(def))
+			{
+				result.Add(StoreManager.GetAvatarAccessoryInfo(def));
+			}
+		}
+		return FilterBySortTag(result, inSortID);
 	}
 
 	public static List<ClothingInfo> GetPetItems(string inSortID = null)

@@ -19,14 +19,10 @@ namespace Game.Tests.MiniGames
 		[Fact]
 		public void BestDressedServerCountsTheVotesAndThePlayerIsPaidByTheRankOfTheirVotes()
 		{
-			// The program as the start runs it (its windows and the avatar viewer), in the hub.
+			// The program as the start runs it (its windows and the avatar viewer), in the hub, for a
+			// new player with no clothes: the contest dresses its AI players from its own clothing.
 			Boot();
-			// A hat bought at the hub's clothing store: the contest dresses its AI players from the
-			// player's clothing.
-			Game.Tests.DenShop.DenShopWorld.CloseTheLoginWindows();
-			Game.Tests.DenShop.DenShopWorld.BuyTheFirstItemAt("Store_Clothing/EnterClothingStore", () => UserInfo.Me.avatarAccessories.Count == 1);
-			UI_Popup_StoreItem.instance.Close();
-			UI_Shop.instance.Close();
+			Assert.Empty(UserInfo.Me.avatarAccessories);
 			int gems = UserInfo.Me.Gems;
 
 			// The games list's launch: the join, then the contest's level from the start's scenes.
@@ -50,6 +46,9 @@ namespace Game.Tests.MiniGames
 			Player.Run(30);
 			game.voteForPlayer4();
 			Assert.True(Player.RunUntil(() => results != null, 120));
+			// Nothing thrown, and the nine AI players wear the contest's clothing.
+			Assert.DoesNotContain(ScreenWorld.Logs, l => l.Contains("Exception"));
+			Assert.True(UnityEngine.Object.FindObjectsOfType<ActorBase>().Count(a => a.Mesh != null && a.Mesh.GetAllAttachedAccessoryInfos().Count > 0) >= 9);
 
 			// The server's count: the player (seat 0) and the AI players in seats 1-9. The
 			// player voted, so they are paid by the rank of their votes: 200 for the most,
