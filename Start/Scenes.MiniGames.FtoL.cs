@@ -612,7 +612,7 @@ namespace GameStart
 		/// <summary>
 		/// GemBreaker: its settings (no prize levels, no score bursts, a launch speed); the camera
 		/// (orthographic, 7 half-height, centred at 4, -2, under a holder it shakes); the level
-		/// select's scroll view; the board's grid (the kinematic body its gems' springs hold to) of 3
+		/// select's scroll view and its button prefab; the board's grid (the kinematic body its gems' springs hold to) of 3
 		/// playable rows of 8 columns (cells made from the cell prefab, its trigger circle in the
 		/// middle of the cell on layer WorldCollision), its walls and ceiling; the launcher
 		/// below it (its click sound), its gem prefab and the two previews; two levels (a phantom hanging from two
@@ -627,6 +627,7 @@ namespace GameStart
 			GameObject levelSelect = NewChild(game.uiManager.gameObject, "LevelSelect");
 			levelSelect.AddComponent<UIPanel>();
 			game.uiManager.levelSelectScrollView = levelSelect.AddComponent<UIScrollView>();
+			game.uiManager.levelSelectButtonPrefab = ScenePrefab<GemBreakerLevelButton>("GemBreakerLevelButton");
 			GemBreakerGridCell cell = ScenePrefab<GemBreakerGridCell>("GemBreakerCell");
 			cell.gameObject.layer = LayerMask.NameToLayer("WorldCollision");
 			CircleCollider2D cellCircle = cell.gameObject.AddComponent<CircleCollider2D>();

@@ -21,6 +21,8 @@ namespace Game.Tests.MiniGames
 			Player.RunSeconds(1f);
 			Assert.Null(Player.LastException);
 			game.uiManager.BtnClicked_PlayGame();
+			// Only the built level buttons show, not their prefab.
+			Assert.All(Object.FindObjectsOfType<GemBreakerLevelButton>(), b => Assert.Same(game.uiManager.levelSelectScrollView.transform, b.transform.parent));
 			game.uiManager.levelSelectScrollView.GetComponentInChildren<GemBreakerLevelButton>().BtnClicked_LevelSelected();
 			game.uiManager.BtnClicked_HowToPlayClose();
 			Assert.True(Player.RunUntil(() => Ready(game), 600));
