@@ -9,7 +9,8 @@ namespace GameStart
 	/// item tagged interactive (the hotspot lamp, the portal) loads its data before it is placed. The
 	/// portal's data holds its two pieces, a tap button above it (which opens the portal window in my
 	/// den) and a trigger that a player walks into; the other items' data holds nothing. The tap
-	/// button's prefab ("/UI/PrefabTouch/") is a UI_Touch whose button calls it back.
+	/// button's prefab ("/UI/PrefabTouch/") is a UI_Touch whose button calls it back: a world button
+	/// on the 3D UI layer (as the store entrances' buttons), tapped through a collider its texture's size.
 	/// </summary>
 	public static partial class Prefabs
 	{
@@ -18,9 +19,13 @@ namespace GameStart
 			ioLayouts.Add("prefabtouch", inName =>
 			{
 				GameObject prefab = NewPrefab(inName);
+				prefab.layer = GetLayer.UI3D();
 				UI_Touch touch = prefab.AddComponent<UI_Touch>();
 				WindowClassMap.AddBlankParts(touch);
 				prefab.AddComponent<UIButton>().onClick.Add(new EventDelegate(touch, "BtnClicked_Callback"));
+				BoxCollider box = prefab.AddComponent<BoxCollider>();
+				box.size = new Vector3(touch.uiTexture.width, touch.uiTexture.height, 1f);
+				box.isTrigger = true;
 				return prefab;
 			});
 		}

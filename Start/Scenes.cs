@@ -70,7 +70,8 @@ namespace GameStart
 			NewChild(camera, "Windows");
 			GameObject nonWindows = NewChild(camera, "Non-Windows");
 			NewChild(camera, "Keyboard");
-			// The 3D UI camera (layer UI3D), which windows showing their own 3D view (the world map) switch off.
+			// The 3D UI camera (layer UI3D), which windows showing their own 3D view (the world map) switch off;
+			// it sees the world's 3D buttons from the player's camera (below), so a tap where one shows reaches it.
 			GameObject camera3D = NewChild(uiRoot, "Camera3D");
 			camera3D.AddComponent<Camera>().cullingMask = LayerMask.GetMask("UI3D");
 			camera3D.AddComponent<UICamera>();
@@ -92,6 +93,7 @@ namespace GameStart
 			// The world camera (it moves its parent) and the canvas the actors' UI goes on.
 			GameObject worldCamera = NewChild(new GameObject("CameraMain"), "Camera");
 			worldCamera.AddComponent<Camera>();
+			camera3D.transform.SetParent(worldCamera.transform, false);
 			PlayerCamera playerCamera = worldCamera.AddComponent<PlayerCamera>();
 			playerCamera.optionsWorld = worldCamera.AddComponent<PlayerCameraOptions>();
 			playerCamera.optionsWorldPhone = worldCamera.AddComponent<PlayerCameraOptions>();

@@ -49,6 +49,22 @@ namespace Game.Tests.DenShop
         }
 
         [Fact]
+        public void TheMembershipOfferReadsItsNameInItsListAndDetails()
+        {
+            // The HUD's membership button lists the offers (ListChartData 36782: IAPChartData 9402).
+            UI_HUD.instance.BtnClicked_Subscription();
+            UI_Window_Subscription list = null;
+            UI_Btn_Subscription offer = null;
+            Assert.True(DenShopWorld.Wait(() => (list = AJPWWindowManager.GetWindow<UI_Window_Subscription>("UI_Window_Subscription")) != null && (offer = list.grid.GetComponentInChildren<UI_Btn_Subscription>()) != null));
+            Assert.Equal("Membership for a Month", offer.labelName.text);
+
+            offer.BtnClicked();
+            UI_Window_Subscription_Details details = null;
+            Assert.True(DenShopWorld.Wait(() => (details = AJPWWindowManager.GetWindow<UI_Window_Subscription_Details>("UI_Window_Subscription_Details")) != null && details.IsOpen));
+            Assert.Equal("Membership for a Month", details.labelTitle.text);
+        }
+
+        [Fact]
         public void ADeferredPurchaseWaitsUnpaid()
         {
             FakeStore.SetDeferred("sapphires_small");

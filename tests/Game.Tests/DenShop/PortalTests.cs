@@ -57,8 +57,8 @@ namespace Game.Tests.DenShop
             Assert.True(RoomManager.instance.IsUsersDen);
             Assert.DoesNotContain(_world.Server.Received, r => r[0] == "Alice" && r[1] == "dj" && r[2] != "denAlice");
 
-            // Its button opens the portal window, which lists Bob; his row points the portal at his den.
-            button.BtnClicked_Callback();
+            // Its button, tapped where it shows, opens the portal window, which lists Bob; his row points the portal at his den.
+            InteractiveTests.TapAt(button.transform.position);
             UI_Window_Portal window = null;
             Assert.True(_world.Wait(() => (window = AJPWWindowManager.GetWindow<UI_Window_Portal>("UI_Window_Portal")) != null && window.IsOpen));
             UI_Btn_PortalItem row = window.GetComponentInChildren<UI_Btn_PortalItem>();
