@@ -503,7 +503,11 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
         LevelDef level = RoomManager.instance != null ? RoomManager.instance.CurrentLevelDef : null;
         UserInfo me = UserInfo.Me.User;
         if (me == null) return;
-        if (me.CurrentAvInfo == null) me.CurrentAvInfo = me.GetAvatarByInvId(me.AvatarInvId) ?? (me.AvatarList.Count > 0 ? me.AvatarList[0] : null);
+        if (me.CurrentAvInfo == null) {
+            me.CurrentAvInfo = me.GetAvatarByInvId(me.AvatarInvId) ?? (me.AvatarList.Count > 0 ? me.AvatarList[0] : null);
+            // The pet switch that came before the avatar was known (PetSwitchMessage kept its id).
+            me.CurrentPetInfo = me.GetPetWithInvId(me.PetInvId, true);
+        }
         if (level == null || LevelBase.instance == null || me.CurrentAvInfo == null) return;
         // A minigame level holds no world actors (a game puts its own players on its board).
         if (level.levelType == ELevelType.MINIGAME) { Clear(); return; }

@@ -90,10 +90,22 @@ public partial class FakeServerManager
 	/// <summary>
 	/// After the login: the account's clothing (ii), den items (dil), den music (dml), den rooms
 	/// (drl), hotspot items (dol), pet clothing (ipi) and pets (pl) from the save, as the server sends them;
-	/// without the pets' part when inWithPets is false (after a bundle buy).
+	/// without the pets' part when inWithPets is false (after a bundle buy). An account starts in the chart's
+	/// first den room: held, as its den's room, from its first login.
 	/// </summary>
 	private void PushInventory(bool inWithPets = true)
 	{
+		System.Collections.Generic.List<DenDef> dens = ChartDataObject<DenDef, DenChartData>.instance.defList;
+		if (!Save.Keys.Contains("activeDenRoom") && dens.Count > 0)
+		{
+			JsonData room = new JsonData();
+			room["invId"] = NextInvId();
+			room["kind"] = "denRoom";
+			room["defId"] = dens[0].defID;
+			List("items").Add(room);
+			Save["activeDenRoom"] = room["invId"].ToString();
+			Store();
+		}
 		System.Collections.Generic.List<string> clothing = new System.Collections.Generic.List<string> { "ii", FROM_SERVER, "0" };
 		System.Collections.Generic.List<string> denItems = new System.Collections.Generic.List<string> { "dil", FROM_SERVER, "0" };
 		System.Collections.Generic.List<string> music = new System.Collections.Generic.List<string> { "dml", FROM_SERVER, "0" };

@@ -20,6 +20,9 @@ public class PetSwitchMessage : XtMessage, ISuccessMessage, ITaggedMessage
             AvatarInfo currentAvInfo = bySfsUserId.CurrentAvInfo;
             if (currentAvInfo == null)
             {
+                // The local player's switch at the login comes before its avatar: the id is kept, and
+                // AvatarManager applies it once the avatar is known.
+                if (bySfsUserId == UserInfo.Me.User) UserInfo.Me.PetInvId = num2;
                 return;
             }
             if (num2 != 0)

@@ -81,7 +81,7 @@ namespace Game.Tests.DenShop
     /// <summary>
     /// The home editor's tabs from the start (offline), with a chair bought at the hub's furniture store
     /// (its tile in the furniture list): a den room bought in the switch tab's den store and chosen from
-    /// its list; a song bought in the music tab's store and played through the den's scene music, then
+    /// its list, then the first den room chosen again; a song bought in the music tab's store and played through the den's scene music, then
     /// stopped by the default tune, and chosen again: it plays again when the den is left and entered again.
     /// </summary>
     public class DenTabsTests : IDisposable
@@ -120,18 +120,29 @@ namespace Game.Tests.DenShop
             UI_DenCustomize.instance.BtnClicked_MenuSwitchDen();
             UI_Window_DenSelection rooms = ScreenWorld.WaitOpen<UI_Window_DenSelection>("UI_Window_DenSelection");
             Assert.True(DenShopWorld.Wait(() => rooms.pageSystemInfo.initialized, 600));
+            // The account holds the first den room (9810, level 9800) it started in; the store sells Cozy Den (9811, level 9801).
+            Assert.Equal("9810", Assert.Single(UserInfo.Me.User.denRooms).def.defID);
             rooms.BtnClicked_VisitDenStore();
-            BuyTheFirstItem(() => UserInfo.Me.User.denRooms.Count == 1);
+            BuyTheFirstItem(() => UserInfo.Me.User.denRooms.Count == 2);
 
-            UI_Btn_DenSelectItem room = null;
-            Assert.True(DenShopWorld.Wait(() => (room = UnityEngine.Object.FindObjectOfType<UI_Btn_DenSelectItem>()) != null, 600));
-            room.BtnClicked_DenSelectedItem();
-
-            string level = UserInfo.Me.User.denRooms[0].def is DenDef den ? den.levelRef : null;
-            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelID == level && !CoreLoadingManager.IsLoading, 3000));
+            ChooseFromTheSwitchList("9811", "9801");
             // The chair's tile waited, hidden, while no den stood between the two rooms.
             Assert.DoesNotContain(ScreenWorld.Logs, l => l.Contains("Exception"));
             Assert.True(UnityEngine.Object.FindObjectOfType<UI_DenItem>().gameObject.activeInHierarchy);
+
+            // Back to the first room from the switch tab's list.
+            Assert.True(DenShopWorld.Wait(() => UI_DenCustomize.instance != null && UI_DenCustomize.instance.IsOpen, 600));
+            UI_DenCustomize.instance.BtnClicked_MenuSwitchDen();
+            ChooseFromTheSwitchList("9810", "9800");
+        }
+
+        /// <summary>The den room's tile in the open switch list: its level loads.</summary>
+        static void ChooseFromTheSwitchList(string inRoom, string inLevel)
+        {
+            UI_Btn_DenSelectItem room = null;
+            Assert.True(DenShopWorld.Wait(() => (room = UnityEngine.Object.FindObjectsOfType<UI_Btn_DenSelectItem>().FirstOrDefault(b => b.GetComponentInChildren<UI_InventoryItem>() is UI_InventoryItem i && i.def.defID == inRoom)) != null, 600));
+            room.BtnClicked_DenSelectedItem();
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.CurrentLevelID == inLevel && !CoreLoadingManager.IsLoading, 3000));
         }
 
         [Fact]

@@ -11,8 +11,8 @@ namespace Game.Tests.DenShop
     /// The den jobs online, from the start (ScreenWorld.BootOnline: the server stand-in, logged in
     /// through the login menu): a chair bought at the hub's furniture store with the account's gems at
     /// the chart's price, placed in my den, there again after logging out and in (the stand-in's
-    /// ds after the den join), then recycled from the recycle window for its value; a pet renamed
-    /// after a new login, to another pet's name; a showcase den whose owner has no account visited.
+    /// ds after the den join), then recycled from the recycle window for its value; a pet that follows
+    /// again after a new login renamed to another pet's name; a showcase den whose owner has no account visited.
     /// </summary>
     public class OnlineShopTests : IDisposable
     {
@@ -78,11 +78,12 @@ namespace Game.Tests.DenShop
             customizer.BtnClicked_Close();
             Assert.True(DenShopWorld.Wait(() => AJPWWindowManager.GetWindow("UI_Window_AvatarCustomize") == null, 600));
 
-            // After a new login (another user id on the server), the second pet's name button, the first pet's name.
+            // After a new login (another user id on the server) the second pet, chosen as the customiser closed,
+            // follows; in the customiser's pet mode, its name button, the first pet's name.
             DenShopWorld.Relogin();
-            customizer = DenShopWorld.OpenTheCustomisersPetMode();
             PetInfo second = UserInfo.Me.User.Pets.Single(p => p.LocalizedName != first);
-            DenShopWorld.PetTile(second).BtnClicked_AvatarButton();
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.CurrentPetInfo == second && Avatar_Local.instance != null && Avatar_Local.instance.ActivePet != null, 600));
+            customizer = DenShopWorld.OpenTheCustomisersPetMode();
             Assert.True(DenShopWorld.Wait(() => UI_AvatarViewer.instance.spawnedPetAvatar != null && UI_AvatarViewer.instance.spawnedPetAvatar.petInfo.invId == second.invId, 600));
             customizer.GetComponentsInChildren<UI_AvatarName>().Single(n => n.type == UI_AvatarName.Type.PET).BtnClicked_ChangeAvatarName();
             UI_Window_PetShop_CreateName names = ScreenWorld.WaitOpen<UI_Window_PetShop_CreateName>("UI_Window_PetShop_CreateName");

@@ -8,7 +8,7 @@ namespace Game.Tests.DenShop
 {
     /// <summary>
     /// A pet after its adoption, from the start (offline): put in the den from the pets tab, chosen in
-    /// the customiser's pet mode (it follows the avatar), renamed from its name there (the same name is
+    /// the customiser's pet mode (it follows the avatar, also after a new login), renamed from its name there (the same name is
     /// refused), and recycled from the pets tab's recycle window; dressed from the pet clothing store and
     /// the clothing recycled from the pet clothing menu.
     /// </summary>
@@ -70,6 +70,12 @@ namespace Game.Tests.DenShop
             Input.SetMouse(new Vector3(200f, 150f, 0f), 0, false);
             Assert.True(DenShopWorld.Wait(() => Vector3.Distance(Avatar_Local.instance.transform.position, start) > 3f, 600));
             Assert.True(DenShopWorld.Wait(() => Vector3.Distance(follower.transform.position, Avatar_Local.instance.transform.position) < 2.5f, 600));
+
+            // After logging out and in from the settings, the chosen pet follows again.
+            DenShopWorld.Relogin();
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.User.CurrentPetInfo?.invId == pet.invId && Avatar_Local.instance != null && Avatar_Local.instance.ActivePet != null, 600));
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
 
             // Recycle from the pets tab: No keeps the pet, Yes recycles it for its value.
             UI_HUD.instance.BtnClicked_Mode_Customize();
