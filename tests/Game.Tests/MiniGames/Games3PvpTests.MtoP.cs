@@ -21,12 +21,18 @@ namespace Game.Tests.MiniGames
 			Player.Step();
 		}
 
+		/// <summary>The cube a tap where the camera sees a cube's centre reaches: that cube, or one in front of it.</summary>
+		private static MatchingCubeCube Reached(MatchingCubeGameManager inGame, MatchingCubeCube inCube)
+		{
+			RaycastHit hit;
+			Ray ray = inGame.gameCamera.ScreenPointToRay(inGame.gameCamera.WorldToScreenPoint(inCube.transform.position));
+			return Physics.Raycast(ray, out hit, 100f, LayerMask.GetMask("TouchCollision")) ? hit.transform.GetComponent<MatchingCubeCube>() : null;
+		}
+
 		/// <summary>Where the camera sees a cube, if a tap there reaches it (nothing in front).</summary>
 		private static Vector3? SeenAt(MatchingCubeGameManager inGame, MatchingCubeCube inCube)
 		{
-			Vector3 at = inGame.gameCamera.WorldToScreenPoint(inCube.transform.position);
-			RaycastHit hit;
-			return Physics.Raycast(inGame.gameCamera.ScreenPointToRay(at), out hit, 100f, LayerMask.GetMask("TouchCollision")) && hit.transform == inCube.transform ? at : (Vector3?)null;
+			return Reached(inGame, inCube) == inCube ? inGame.gameCamera.WorldToScreenPoint(inCube.transform.position) : (Vector3?)null;
 		}
 
 		[Fact]
@@ -55,7 +61,9 @@ namespace Game.Tests.MiniGames
 			Assert.All(Enumerable.Range(0, 32), t => Assert.Equal(2, dealt.Count(id => id == t)));
 
 			// Alice taps the two cubes of a picture she sees (a tap on another first only moves the
-			// selection) for two pairs; Bob matches a picture in front when she sees no pair.
+			// selection) for two pairs. When she sees no pair, Bob matches the picture in front of the
+			// other cube of one she sees: the turned cube shows her only a few centres, and matching a
+			// picture she sees used up the cube before she saw two pairs on some deals.
 			int found = 0;
 			for (int turn = 0; turn < 40 && found < 2; turn++)
 			{
@@ -63,8 +71,10 @@ namespace Game.Tests.MiniGames
 				MatchingCubeCube[] pair = seen.GroupBy(c => c._textureID).Where(g => g.Count() == 2).Select(g => g.ToArray()).FirstOrDefault();
 				if (pair == null)
 				{
-					Bob("mm", "90124", "match", seen[0]._textureID.ToString());
-					int t = seen[0]._textureID;
+					MatchingCubeCube[] all = game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>();
+					int t = seen.Select(s => Reached(game, all.First(c => c != s && c._textureID == s._textureID)))
+						.Where((f, i) => f._textureID != seen[i]._textureID).Select(f => f._textureID).DefaultIfEmpty(seen[0]._textureID).First();
+					Bob("mm", "90124", "match", t.ToString());
 					Assert.True(Wait(() => game.cubeHolder.GetComponentsInChildren<MatchingCubeCube>().All(c => c._textureID != t)));
 					continue;
 				}
