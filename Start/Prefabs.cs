@@ -13,7 +13,8 @@ namespace GameStart
 	/// pivot at the feet, the actor, its ActorMesh and Actor_Mover_World; an actor model
 	/// (".../Model/") and the actors' animator ("Avatars/Shared/Animators/World") its Animator; the
 	/// actor UI ("UI/Windows/UI_Actor") a UI_Actor with blank
-	/// parts; the paged list ("UI/Windows/UI_PageSystem") a UI_PageSystem with blank parts and page;
+	/// parts; the paged list ("UI/Windows/UI_PageSystem") a UI_PageSystem with blank parts and page,
+	/// its arrows turning the pages;
 	/// the games list ("UI_Window_Games") its page system's settings, a UI_Btn_MiniGame tile a game;
 	/// the e-book shelf ("UI_Window_EBook") the same, a UI_Btn_EBook button a book.
 	/// The avatar customiser ("UI_Window_AvatarCustomize") holds its clothing window and its menus.
@@ -95,6 +96,11 @@ namespace GameStart
 				UI_PageSystem pageSystem = pages.AddComponent<UI_PageSystem>();
 				WindowClassMap.AddBlankParts(pageSystem);
 				WindowClassMap.AddBlankParts(pageSystem.pageSystemItemPrefab);
+				// Its arrows turn the pages.
+				pageSystem.btnPageL.AddComponent<UIButton>().onClick.Add(new EventDelegate(pageSystem, "OnClick_PriorPage"));
+				pageSystem.btnPageU.AddComponent<UIButton>().onClick.Add(new EventDelegate(pageSystem, "OnClick_PriorPage"));
+				pageSystem.btnPageR.AddComponent<UIButton>().onClick.Add(new EventDelegate(pageSystem, "OnClick_NextPage"));
+				pageSystem.btnPageD.AddComponent<UIButton>().onClick.Add(new EventDelegate(pageSystem, "OnClick_NextPage"));
 				return pages;
 			}
 			if (name == "ui_window_games")

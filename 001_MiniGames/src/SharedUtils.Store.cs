@@ -383,6 +383,7 @@ public partial class SharedUtils
 	/// <summary>
 	/// Clothing usable in Best Dressed: the contest's own, every avatar clothing the charts define in
 	/// place of the player's, sets excluded (a set piece alone would give the set bonus away).
+	/// Each piece's invId is its place in the whole list, the index the players' "pi" messages send.
 	/// </summary>
 	public static List<ClothingInfo> GetAvatarItemsBestDressed(string inSortID = null)
 	{
@@ -391,7 +392,9 @@ public partial class SharedUtils
 		{
 			if (!IsSetItem(def))
 			{
-				result.Add(StoreManager.GetAvatarAccessoryInfo(def));
+				ClothingInfo info = StoreManager.GetAvatarAccessoryInfo(def);
+				info.invId = result.Count;
+				result.Add(info);
 			}
 		}
 		return FilterBySortTag(result, inSortID);

@@ -40,7 +40,32 @@ namespace Game.Tests.MiniGames
 			// once it starts the player dresses up and says so.
 			Assert.True(Player.RunUntil(() => game.customizerActive, 900));
 			Assert.True(Player.RunUntil(() => game.avatarCustomizer != null, 300));
+
+			// The wardrobe: the player turns its pages to the plain hat and wears it, then a scarf
+			// from the first page, each by its item's press: both are worn. The scarf's press again
+			// takes off the scarf alone; a third press wears it again.
+			UI_Window_AvatarClothing wardrobe = game.avatarCustomizer.windowClothing;
+			UI_PageSystem pages = wardrobe.GetComponentInChildren<UI_PageSystem>();
+			Player.Run(30);
+			for (int i = 0; i < 5 && Item(wardrobe, "Hat") == null; i++)
+				Press(pages.btnPageR);
+			ClothingInfo hat = Item(wardrobe, "Hat").AccessoryInfo;
+			Press(Item(wardrobe, "Hat").gameObject);
+			while (pages.btnPageL.activeInHierarchy)
+				Press(pages.btnPageL);
+			ClothingInfo scarf = Item(wardrobe, "Focused Scarf").AccessoryInfo;
+			Press(Item(wardrobe, "Focused Scarf").gameObject);
+			ActorInfo worn = UI_AvatarViewer.instance.spawnedAvatar.info;
+			Assert.True(worn.IsEquipped(hat.invId) && worn.IsEquipped(scarf.invId));
+			Assert.Equal(2, UI_AvatarViewer.instance.spawnedPlayer.AttachedAccessories.Count);
+			Press(Item(wardrobe, "Focused Scarf").gameObject);
+			Assert.True(worn.IsEquipped(hat.invId));
+			Assert.False(worn.IsEquipped(scarf.invId));
+			Press(Item(wardrobe, "Focused Scarf").gameObject);
 			game.uiManager.confirmDressedYourBest();
+			// On the stage the player's avatar wears both.
+			Player.Run(30);
+			Assert.Equal(new[] { hat.invId, scarf.invId }, game.bestDressedAvatar.overrideAccessories.Select(c => c.invId).OrderBy(id => id));
 
 			// The vote: the player votes for seat 4; the AI players' votes go with it.
 			Player.Run(30);
@@ -63,6 +88,19 @@ namespace Game.Tests.MiniGames
 			int[] gemsByRank = { 200, 150, 125, 100, 75, 50, 25 };
 			Player.RunSeconds(15f);
 			Assert.Equal(gemsByRank[Math.Min(rank, 6)], UserInfo.Me.Gems - gems);
+		}
+
+		/// <summary>The wardrobe's item of that name on the page shown, or null.</summary>
+		private static UI_AvatarAccessoryItem Item(UI_Window_AvatarClothing inWardrobe, string inName)
+		{
+			return inWardrobe.GetComponentsInChildren<UI_AvatarAccessoryItem>().FirstOrDefault(i => i.name == inName);
+		}
+
+		/// <summary>The player's press of a button or an item (the UI camera's click).</summary>
+		private static void Press(GameObject inButton)
+		{
+			UICamera.Click(inButton);
+			Player.Run(10);
 		}
 	}
 }
