@@ -49,19 +49,21 @@ namespace Game.Tests.MiniGames
 			Player.Run(30);
 			for (int i = 0; i < 5 && Item(wardrobe, "Hat") == null; i++)
 				Press(pages.btnPageR);
-			ClothingInfo hat = Item(wardrobe, "Hat").AccessoryInfo;
-			Press(Item(wardrobe, "Hat").gameObject);
+			UI_AvatarAccessoryItem hatItem = Item(wardrobe, "Hat");
+			ClothingInfo hat = hatItem.AccessoryInfo;
+			Press(hatItem.gameObject);
 			while (pages.btnPageL.activeInHierarchy)
 				Press(pages.btnPageL);
-			ClothingInfo scarf = Item(wardrobe, "Focused Scarf").AccessoryInfo;
-			Press(Item(wardrobe, "Focused Scarf").gameObject);
+			UI_AvatarAccessoryItem scarfItem = Item(wardrobe, "Focused Scarf");
+			ClothingInfo scarf = scarfItem.AccessoryInfo;
+			Press(scarfItem.gameObject);
 			ActorInfo worn = UI_AvatarViewer.instance.spawnedAvatar.info;
 			Assert.True(worn.IsEquipped(hat.invId) && worn.IsEquipped(scarf.invId));
 			Assert.Equal(2, UI_AvatarViewer.instance.spawnedPlayer.AttachedAccessories.Count);
-			Press(Item(wardrobe, "Focused Scarf").gameObject);
+			Press(scarfItem.gameObject);
 			Assert.True(worn.IsEquipped(hat.invId));
 			Assert.False(worn.IsEquipped(scarf.invId));
-			Press(Item(wardrobe, "Focused Scarf").gameObject);
+			Press(scarfItem.gameObject);
 			game.uiManager.confirmDressedYourBest();
 			// On the stage the player's avatar wears both.
 			Player.Run(30);
