@@ -431,7 +431,7 @@ public class AJPWWindowManager : SingletonManagerBase<AJPWWindowManager>
 	
 	static IEnumerator OpenBundledWindow<T>(string inWindowName, Action<T> inResultCallback = null) where T : AJPWWindow
 	{
-		if (Avatar_Local.instance != null && Avatar_Local.instance.Mover.State != ActorMoverState.WorldEnterTransition)
+		if (Avatar_Local.instance != null && Avatar_Local.instance.Mover != null && Avatar_Local.instance.Mover.State != ActorMoverState.WorldEnterTransition)
 		{
 			Avatar_Local.instance.Mover.NavigateStop(); //stop the avatar from walking when we open a window
 		}
@@ -779,7 +779,7 @@ public class AJPWWindowManager : SingletonManagerBase<AJPWWindowManager>
 
     public static QueuedPopup QueuePopupMessage(string message = "", string title = "", Action<string> callback = null, string okButtonText = null)
     {
-        return QueuePopup("UI_Popup_Message", message);
+        return okButtonText == null ? QueuePopup("UI_Popup_Message", title, message, callback) : QueuePopup("UI_Popup_Message", title, message, callback, okButtonText);
     }
 
     public static QueuedPopup QueuePopupYesNo(string message = null, string title = null, Action<string> callback = null, string yesButtonText = null, string noButtonText = null)
@@ -967,7 +967,7 @@ public class AJPWWindowManager : SingletonManagerBase<AJPWWindowManager>
 
     static AJPWWindow ShowPopup(QueuedPopup inPopup)
     {
-        inPopup.window = GetWindow<UIPopup>(inPopup.windowId);
+        inPopup.window = GetWindow<AJPWWindow>(inPopup.windowId);
         UIPopup popup = inPopup.window as UIPopup;
         
         // CurrentPopup is set even while the window is still downloading, so QueuePopup keeps
