@@ -352,7 +352,10 @@ public class ActorBase : ManagedBehaviour
 
 	public void ShowChat( string inChatString, ChatType inChatType )
 	{
-		ActorUI.ShowChat(inChatString, null);
+		if( ActorUI != null )
+		{
+			ActorUI.ShowChat(inChatString, null);
+		}
 	}
 
 
@@ -763,7 +766,7 @@ public class ActorBase : ManagedBehaviour
 		}
 		// Switching to a different inventory ID puts the mover in the Switch state and requests
 		// the switch FX. This overrides the Initializing state set just above.
-		if( info != null && info.invId != inInfo.invId )
+		if( info != null && inInfo != null && info.invId != inInfo.invId )
 		{
 			Mover.State = ActorMoverState.Switch;
 			needsFXToPlay = true;
