@@ -579,7 +579,7 @@ public sealed partial class ActorMesh : ManagedBehaviour
 				}
 
 				if (cAnimationClipsData.animationClips[j].name == animationName) {
-					cOverride.animationClips[i] = null;
+					cOverride[animationName] = null;
 					break;
 				}
 			}
