@@ -62,14 +62,16 @@ public sealed class ActorMesh_FootFX : MonoBehaviour
     {
         get
         {
-            // Built once; a foot whose node was missing at this point keeps a null controller even
-            // if RefreshFootFXNodes later finds it.
+            // A controller is created for any foot whose node exists but whose controller is
+            // missing or destroyed, so nodes found later by RefreshFootFXNodes also get one.
             if (_footAttachedFXControllers == null)
             {
                 _footAttachedFXControllers = new AttachedFXController[4];
+            }
+            {
                 for (int i = 0; i < 4; i++)
                 {
-                    if (FootFXNodes[i] == null)
+                    if (FootFXNodes[i] == null || _footAttachedFXControllers[i] != null)
                     {
                         continue;
                     }
