@@ -928,7 +928,7 @@ public sealed class Actor_Mover_World : ManagedBehaviour
 			//Retry from the end point offsets
 			cPlaneNavMeshHitLocal = new NavMeshHit();
 			cPlaneNavHitLocal = false;
-			cPlaneHitLocal = NavMesh.SamplePosition(cPlaneP, out cPlaneNavMeshHitLocal, 10.0f, 1);
+			cPlaneNavHitLocal = NavMesh.SamplePosition(cPlaneP, out cPlaneNavMeshHitLocal, 10.0f, 1);
 			cPlaneNavMeshPathLocal = new NavMeshPath();
 			cPlaneLengthLocal = 0;
 			if ( cPlaneNavHitLocal && NavMesh.CalculatePath(CachedTrans.position, cPlaneNavMeshHitLocal.position, NavMesh.AllAreas, cPlaneNavMeshPathLocal) && IsFullPath(cPlaneNavMeshPathLocal, cPlaneNavMeshHitLocal.position) )
