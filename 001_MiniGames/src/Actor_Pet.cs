@@ -12,7 +12,7 @@ public class Actor_Pet : ActorBase
 	{
 		get
 		{
-			return Info;
+			return info as PetInfo;
 		}
 	}
 	
