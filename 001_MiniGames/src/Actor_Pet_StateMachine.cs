@@ -205,11 +205,13 @@ public class Actor_Pet_StateMachine : MonsterLove.StateMachine.StateBehaviour {
       }
     }
     else if (_targetDenItemBeforeCustomize != null) {
-      // PerchOnDenItem sees _targetDenItemBeforeCustomize still set on this call, so the order of
-      // these three lines matters.
-      PerchOnDenItem(_targetDenItemBeforeCustomize, _targetPerchIndexBeforeCustomize, false);
+      // The saved values are cleared before PerchOnDenItem is called, so the order of these lines
+      // matters.
+      DenItem savedDenItem = _targetDenItemBeforeCustomize;
+      int savedPerchIndex = _targetPerchIndexBeforeCustomize;
       _targetDenItemBeforeCustomize = null;
       _targetPerchIndexBeforeCustomize = 0;
+      PerchOnDenItem(savedDenItem, savedPerchIndex, false);
     }
   }
 
@@ -286,9 +288,9 @@ public class Actor_Pet_StateMachine : MonsterLove.StateMachine.StateBehaviour {
       StopPlayingWithDenItem();
     }
 
-    // A pending pre-customize target makes this call only clear that target and return, so the
-    // incoming item is dropped. Customize restore relies on this call order.
-    if (_targetDenItemBeforeCustomize != null) {
+    // Outside room editing, a pending pre-customize target makes this call only clear that target
+    // and return, so the incoming item is dropped.
+    if (_targetDenItemBeforeCustomize != null && !_denCustomizeActive) {
       _targetDenItemBeforeCustomize = null;
       return;
     }
