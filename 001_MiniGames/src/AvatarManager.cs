@@ -197,9 +197,11 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
             actionDef = ChartDataObject<AvatarActionDef, AvatarActionChartData>.GetDefWithDefID(inMessage.ActionDefID);
         }
 
-        // CreateNetworked can return null when the prefab is missing; the calls on network below
-        // do not check for that.
+        // CreateNetworked can return null when the prefab is missing; nothing more is done then.
         Avatar_Network network = CreateNetworked(inMessage.AvatarInfo, inMessage.Position, inMessage.Rotation);
+        if (network == null) {
+            return;
+        }
 
         if (actionDef != null) {
             network.Action(actionDef);
