@@ -23,7 +23,12 @@ public class AvatarSwitchMessage : XtMessage, ISuccessMessage, ITaggedMessage {
 
       int invId = int.Parse(inData[startingIndex++]);
       UserInfo userInfo = UserInfo.GetBySfsUserId(SfsUserId);
-      // There is no null check on the user lookup, so a switch for an unknown user id throws here.
+      // A switch for an unknown user id, such as a player who just left, counts as a failed one:
+      // there is no avatar to switch, and listeners read AvatarInfo on success.
+      if ( userInfo == null ) {
+        Success = false;
+        return;
+      }
       AvatarInfo = userInfo.GetAvatarByInvId( invId );
       if ( AvatarInfo == null ) {
         AvatarInfo = AvatarInfo.CreateAvatar( userInfo, invId );
