@@ -63,6 +63,7 @@ public class AvatarPackUpdateMessage : XtMessage, ITaggedMessage {
 		int startingIndex = 2;
 		var sfsId = int.Parse( inData[ startingIndex++ ] );
 		var packId = int.Parse( inData[ startingIndex++ ] );
+		PackId = packId;
 		if( packId != -1 ) {
 			Crest = new PackCrestInfo( inData, ref startingIndex );
 		}
