@@ -411,7 +411,7 @@ public class BundleManager2 : SingletonManagerBase<BundleManager2> {
                         }
 
                         inResult(assetInstance);
-                    } else {
+                    } else if (inResult != null) {
                         inResult(loadedLocalAsset);
                     }
 
