@@ -40,13 +40,15 @@ public class BundlePackDef : PurchasableDef
 	}
 
 	/// <summary>
-	/// Picks one marketing message at random; an empty list makes the index 0 and the lookup then
-	/// throws.
+	/// Picks one marketing message at random; an empty list gives an empty string.
 	/// </summary>
 	public string GetRandomMarketingMessage
 	{
 		get
 		{
+			if( marketingMessages.Count == 0 )
+				return string.Empty;
+
 			int index = SharedUtils.Randomize( 0, marketingMessages.Count - 1 );
 			// Clamps the index when Count - 1 is negative, that is, when the list is empty.
 			index = (index < 0) ? 0 : index;
