@@ -89,12 +89,13 @@ public class BundleSpawnObject : ManagedBehaviour
 			if (Application.isPlaying)
 				return null;
 
-			if (_spawnedObject == null && transform.childCount == 1)
+			if (_spawnedObject == null && transform.childCount >= 1)
 				_spawnedObject = transform.GetChild( 0 );
 
 			if (_spawnedObject != null && defID != _spawnedDefID)
 			{
-				UnityEngine.Object.DestroyImmediate( _spawnedObject.gameObject );
+				while (transform.childCount > 0)
+					UnityEngine.Object.DestroyImmediate( transform.GetChild( 0 ).gameObject );
 				_spawnedObject = null;
 			}
 			return _spawnedObject;
@@ -136,6 +137,8 @@ public class BundleSpawnObject : ManagedBehaviour
 		if (SpawnedObject == null && ParentSpawner.preview)
 		{
 			BundleIDDef def = BundleIDChartData.EditorGetDefWithDefID( defID );
+			if (def == null)
+				return;
 			string outBundlePath = "BundledAssets/" + def.path + "/";
 			
 			GameObject[] objects = CoreBundleManager.GetLocalAssetsAtPath<GameObject>(outBundlePath);
