@@ -106,7 +106,7 @@ public class CacheManager : SingletonManagerBase<CacheManager>
 			_cachedInstanceGroups[i].pendingHashes.Clear();
 		}
 		
-		_cachedInstanceGroups.Clear();
+		Init();
 	}
 
 	public override void Init()
