@@ -32,10 +32,10 @@ public class CalendarChartBundleDownload : ManagedBehaviour
 		// Search through all calendar-specific calendars, and if found, download.
 		for (int i = 0; i < bundleInfos.Count; i++)
 		{
-			// Assumes every listed calendarID resolves to a def, because the result is used
-			// without a null check.
+			// Entries whose calendarID does not resolve to a def are skipped.
 			CalendarDef dDef = CalendarChartData.GetDefWithDefID(bundleInfos[i].calendarID);
-			if (dDef.IsAvailable)
+			if (dDef != null
+				&& dDef.IsAvailable)
 			{
 				downloadedSomething = true;
 				StartCoroutine(DownloadBundleInfo(bundleInfos[i]));
