@@ -70,7 +70,14 @@ public class CalendarDef : BaseDef
 			// Range case.
 			if(dateType == EDate.RANGE)
 			{
+				if(_rangeStart <= 0 && _rangeEnd <= 0)
+					return true;
+
 				var ticks = CoreDateUtils.Now.AddDays(1).Ticks;
+				if(_rangeStart <= 0)
+					return ticks < _rangeEnd;
+				if(_rangeEnd <= 0)
+					return ticks >= _rangeStart;
 				return CoreDateUtils.IsDateInRange(ticks, _rangeStart, _rangeEnd);
 			}
 
