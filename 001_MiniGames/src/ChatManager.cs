@@ -55,7 +55,7 @@ public class ChatManager : FENSANORMonoSingleton<ChatManager>
 							newText.Append(" ");
 							newColoredText.Append("[FF0000]");
 							newColoredText.Append("[b]");
-							newColoredText.Append(wordValidationData[i].text.Substring(0, wordValidationData[i].text.Length - diff));
+							newColoredText.Append(wordValidationData[i].text.Substring(0, Math.Max(0, wordValidationData[i].text.Length - diff)));
 							newColoredText.Append("[/b]");
 							newColoredText.Append("[-] ");
 						}
