@@ -86,7 +86,7 @@ public class ClippedMesh : MonoBehaviour
 			int draw = backdrop.drawCall.renderQueue + 1;
 			if(_queue != draw )
 			{
-				if(draw < _queue && _setInitialQueue)
+				if(draw < _queue && _setInitialQueue && _waitToChangeClip == 0)
 				{
 					_waitToChangeClip++;
 				}//in the special case where it went from a higher one down we need to delay
