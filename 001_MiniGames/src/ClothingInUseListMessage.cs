@@ -11,7 +11,9 @@ public class ClothingInUseListMessage : XtMessage, ITaggedMessage {
 		
 		// The avatar is looked up before the items are applied, and the items are written onto it.
 		AvatarInfo = global::AvatarInfo.GetByUserNameAndId(Username, slotId);
-		Xt.ClothingHandler.CreateAvatarItemsFromData(inData, numItems, i, AvatarInfo.userInfo, AvatarInfo);
+		if (AvatarInfo != null) {
+			Xt.ClothingHandler.CreateAvatarItemsFromData(inData, numItems, i, AvatarInfo.userInfo, AvatarInfo);
+		}
 
 		IssUserIdString = UserInfo.GetByUserName(Username).sfsUserId.ToString();
 	}
