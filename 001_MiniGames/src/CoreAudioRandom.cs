@@ -96,13 +96,17 @@ public class CoreAudioRandom : ManagedBehaviour
             clip.LoadData(gameObject);
         }
 
+        // Set on each call, so it follows the current avoidLast and sound list. Recent picks are
+        // cleared, as their indices may not match the current list.
+        _clampedAvoidLast = Mathf.Min(avoidLast, _sounds.Count - 1);
+
         if (_clipsToAvoid == null)
         {
-            // Set only when the queue is first created. Later changes to avoidLast or the sound
-            // list leave it as is.
-            _clampedAvoidLast = Mathf.Min(avoidLast, _sounds.Count - 1);
-
             _clipsToAvoid = new Queue<int>(_clampedAvoidLast);
+        }
+        else
+        {
+            _clipsToAvoid.Clear();
         }
 
         // A new clip path is chosen each time the source plays.
