@@ -634,6 +634,7 @@ using DG.DeInspektor.Attributes;
 		private AudioSourceState _curState = AudioSourceState.Stopped;
 		private bool _playAsOneShot = false;
 		public OnFinishCallback _onFinishCallback;
+		private int _stopCount = 0;
 
 		private AudioSource _audioSource;
 
@@ -691,7 +692,7 @@ using DG.DeInspektor.Attributes;
 		
 		public void PrepareToPlay(float inDelay, string inClipPath, float inVolume, float inPitch, OnFinishCallback inOnFinish, Vector3 inPosition, bool useLocalPosition, bool playAsOneShot)
 		{
-			_onFinishCallback = inOnFinish;
+			_onFinishCallback += inOnFinish;
 			if (useLocalPosition)
 			{
 				_audioSource.transform.localPosition = inPosition;
@@ -706,7 +707,14 @@ using DG.DeInspektor.Attributes;
 			// the state changes.
 			_curState = AudioSourceState.PlayPending;
 				
-			GCR.instance.StartCoroutine(LoadAssetCoroutine(inClipPath, ActuallyPlay, inDelay, inVolume, inPitch));
+			int stopCount = _stopCount;
+			GCR.instance.StartCoroutine(LoadAssetCoroutine(inClipPath, (clip, delay, volume, pitch) =>
+			{
+				if(stopCount == _stopCount)
+				{
+					ActuallyPlay(clip, delay, volume, pitch);
+				}
+			}, inDelay, inVolume, inPitch));
 		}
 
 		public void InternalUpdate() 
@@ -750,6 +758,7 @@ using DG.DeInspektor.Attributes;
 			}
 			
 			// Stop fires the finish callback even when nothing was playing.
+			_stopCount++;
 			_curState = AudioSourceState.Stopped;
 			CallOnFinish();
 		}
@@ -794,6 +803,7 @@ using DG.DeInspektor.Attributes;
 						if(_playAsOneShot)
 						{
 							// WTF isn't there a PlayOneShotDelayed or something?
+							_curState = AudioSourceState.PlayPending;
 							GCR.instance.StartCoroutine(DelayedPlayOneShot(inClip, inDelay));
 						}
 						else
@@ -817,13 +827,18 @@ using DG.DeInspektor.Attributes;
 		}
 
 		/// <summary>
-		/// This waits on GCR rather than the component, so Stop does not cancel the delayed
+		/// This waits on GCR rather than the component; a Stop during the wait skips the delayed
 		/// one-shot.
 		/// </summary>
 		private IEnumerator DelayedPlayOneShot(AudioClip inClip, float inDelay)
 		{
+			int stopCount = _stopCount;
 			yield return new WaitForSeconds(inDelay);
-			_audioSource.PlayOneShot(inClip);
+			if(stopCount == _stopCount && _audioSource != null)
+			{
+				_audioSource.PlayOneShot(inClip);
+				_curState = AudioSourceState.Playing;
+			}
 		}
 
 		private IEnumerator LoadAssetCoroutine (string inClipPath, OnLoadCallback inOnFinish = null, float inDelay = 0, float inVolume = 0, float inPitch = 0)
