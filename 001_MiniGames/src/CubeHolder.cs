@@ -102,15 +102,15 @@ public class CubeHolder : MonoBehaviour {
     }
 
     /// <summary>
-    /// Swaps each element with a random one in 0 to last minus one, so the last slot is chosen only
-    /// through earlier swaps.
+    /// Swaps each element with a random one from its own position to the last, so every slot
+    /// is chosen evenly.
     /// </summary>
     int[] randomizeArray(int[] array)
     {
         int last = array.Length - 1;
         for (int i = 0; i < last; i++)
         {
-            int target = (int)(Random.value * last);
+            int target = Random.Range(i, array.Length);
 
             int temp = array[i];
             array[i] = array[target];
