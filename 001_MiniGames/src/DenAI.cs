@@ -104,9 +104,9 @@ public class DenAI : ManagedBehaviour
         int nextIndex = 0;
         if (_currentPoint.nextPoints.Count > 1)
         {
-            // The int overload of Random.Range excludes its maximum, so the last linked point is
-            // never picked when there are two or more.
-            nextIndex = UnityEngine.Random.Range(0, _currentPoint.nextPoints.Count - 1);
+            // The int overload of Random.Range excludes its maximum, so passing the count lets
+            // any linked point be picked.
+            nextIndex = UnityEngine.Random.Range(0, _currentPoint.nextPoints.Count);
         }
         if (nextIndex < 0)
             nextIndex = 0;
