@@ -41,12 +41,12 @@ public class DenAssignedPetItemState
     }
 
     /// <summary>
-    /// Writes the pet info's inventory id rather than the invId field, and writes no pet info
-    /// fields.
+    /// Writes the pet info's inventory id rather than the invId field when pet info is present,
+    /// and writes no pet info fields.
     /// </summary>
     public void AddToServerResponse(ref List<string> request)
     {
-        request.Add(petInfo.invId.ToString());
+        request.Add(petInfo != null ? petInfo.invId.ToString() : invId.ToString());
         request.Add(inUse ? "1" : "0");
         if (inUse)
         {
