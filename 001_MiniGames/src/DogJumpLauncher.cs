@@ -39,11 +39,11 @@ public class DogJumpLauncher : MonoBehaviour
             float parabolaCenter = (_startPositionY + dogLaunchHeight) * 2f;
             if (progress < 0.5f)
             {
-                dogPos.y = Mathf.Lerp(_startPositionY, parabolaCenter, progress);
+                dogPos.y = Mathf.Lerp(_startPositionY, parabolaCenter, progress * 2f);
             }
             else
             {
-                dogPos.y = Mathf.Lerp(parabolaCenter, _endPositionY, progress);
+                dogPos.y = Mathf.Lerp(parabolaCenter, _endPositionY, (progress - 0.5f) * 2f);
             }
             dogObj.transform.position = dogPos;
         }
