@@ -76,7 +76,7 @@ public class EBookStickerGame : EBookObject
         {
             stickerCount++;
 
-            EBookSticker sticker = stickers[i].GetComponent<EBookSticker>();
+            EBookSticker sticker = stickers[i] != null ? stickers[i].GetComponent<EBookSticker>() : null;
 
             if (sticker == null)
             {
