@@ -102,8 +102,11 @@ namespace FENSANOR.NGUI
 
 			// The negative depth draws the indicator under the items, which Add sets to depth 2.
 			// OnUpdate anchoring lets it follow the item it is anchored to every frame.
-			SelectionIndicator.depth		= -10;
-			SelectionIndicator.updateAnchors = UIRect.AnchorUpdate.OnUpdate;
+			if (SelectionIndicator)
+			{
+				SelectionIndicator.depth		= -10;
+				SelectionIndicator.updateAnchors = UIRect.AnchorUpdate.OnUpdate;
+			}
 		}
 
 		public override void MUpdate()
@@ -222,7 +225,7 @@ namespace FENSANOR.NGUI
 
 				float   angle = GetAngle(ring);		// angle of element inside ring 
 
-				if (ring.items.Count > 0 && j > 0)
+				if (j > 0 && Rings[j - 1].items.Count > 0)
 				{
 					rad += GetRingRadius(j, true);
 				}
@@ -290,9 +293,9 @@ namespace FENSANOR.NGUI
 
 			// Uses the first ring with a free slot. forceLastRing checks only the outermost ring.
 			// If every ring checked is full, the object is not added at all.
-			for (int i = forceLastRing ? Rings.Count - 1 : 0; i < Rings.Count; i++)
+			for (int i = 0; i < Rings.Count; i++)
 			{
-				if (Rings[i].items.Count < Rings[i].maxItems)
+				if ((!forceLastRing || i == Rings.Count - 1) && Rings[i].items.Count < Rings[i].maxItems)
 				{
 					newRing		= Rings[i];
 					// A one-based ring number, passed on to SetDepth.
@@ -303,7 +306,7 @@ namespace FENSANOR.NGUI
 				{
 					if (Rings[i].items.Count > 0)
 					{
-						// Each full, non-empty ring passed pushes the target ring outward by its
+						// Each non-empty ring passed pushes the target ring outward by its
 						// gap.
 						rad += GetRingRadius(i, false);
 					}
@@ -359,7 +362,7 @@ namespace FENSANOR.NGUI
 						newRing.anchors[i].localPosition		= new Vector2(x, y);
 						newRing.items[i].transform.localPosition    = new Vector2(x, y);
 
-						UIColorWheelSpriteButton    spriteButton = widget.GetComponent<UIColorWheelSpriteButton>();
+						UIColorWheelSpriteButton    spriteButton = newRing.items[i].GetComponent<UIColorWheelSpriteButton>();
 						if (spriteButton)
 						{
 							spriteButton.SetDepth(i, idx);
@@ -485,12 +488,12 @@ namespace FENSANOR.NGUI
 				CoreAudioManager.PlayUISound(onCloseSound);
 				
 				// play closing animations
-				if (CloseTweenID != OpenTweenID)
+				if (CloseTweenID != OpenTweenID && CloseTweenID != "0")
 				{
 					// animate close differently from opening tween
 					UIUtils.PlayTweenGroup(CloseTweenID, true, false);
 				}
-				else if (OpenTweenID != "0")
+				else if (CloseTweenID == OpenTweenID && OpenTweenID != "0")
 				{
 					// play open tween in reverse order to close
 					UIUtils.PlayTweenGroup(CloseTweenID, false, false);
