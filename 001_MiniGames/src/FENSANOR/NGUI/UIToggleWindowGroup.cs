@@ -36,9 +36,11 @@ namespace FENSANOR.NGUI
 						mActive.Window.OnCloseCompleteEvent.AddListener(toggle.OpenAfterClose);
 					}
 				}
-                // Close calls back into OnClose, which clears mActive. mActive is set again on the
-                // next line.
-                mActive.Close();
+                // mActive is set to the new toggle before Close calls back into OnClose, so it is not
+                // cleared while the close completes.
+                UIToggleWindow previous = mActive;
+                mActive = toggle;
+                previous.Close();
 			}
 
 			mActive = toggle;
