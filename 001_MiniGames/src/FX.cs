@@ -56,6 +56,7 @@ public class FXItem
 	public void Start()
 	{
     stopping = false;
+    gameObject.SetActive(true);
 
     if(snapToGroundCollision == true)
     {
@@ -93,7 +94,8 @@ public class FXItem
       }
 		}
 
-		// Each Start adds another clone; Stop neither removes nor destroys the clones.
+		// The clone is made on the first Start only and kept for later starts.
+		if (_instances.Count > 0) { return; }
 		var newInstance = UnityEngine.Object.Instantiate(gameObject);
 		newInstance.transform.parent = transform;
 		newInstance.transform.localPosition = CoreSharedUtils.Zero;
