@@ -98,6 +98,7 @@ public class FancyListItem
 
             EditorGUI.LabelField(drawRect, new GUIContent(inLabel), labelStyle);
         }
+        drawRect.y += drawRect.height;
 #endif
     }
 
@@ -208,8 +209,7 @@ public class FancyListItem
     public void ListGUIFancyList<T>(string inLabel, T inFancyList)
     {
 #if UNITY_EDITOR
-        FancyList<FancyListItem> fancyList = (FancyList<FancyListItem>)(object)inFancyList;
-        fancyList._OnGUI();
+        inFancyList.GetType().GetMethod("_OnGUI").Invoke(inFancyList, null);
 #endif
     }
 
@@ -237,10 +237,11 @@ public class FancyListItem
         for (int index = 0; index < values.Length; index++)
             names[index] = ((T)values.GetValue(index)).ToString();
 
-        int input = (int)Convert.ToInt32(inEnum);
+        int input = Array.IndexOf(values, inEnum);
         int result = EditorGUI.Popup(drawRect, new GUIContent(inLabel), input, names);
 
-        inEnum = (T)values.GetValue(result);
+        if (result >= 0)
+            inEnum = (T)values.GetValue(result);
 
         drawRect.y += EditorGUIUtility.singleLineHeight;
 #endif
