@@ -273,8 +273,9 @@ public class GameObjectPoolManager : MonoBehaviour
 	public T Spawn<T>(string inObjectPoolName, Vector3 inPosition, Quaternion inRotation)
 	{
 		GameObject tSpawned = Spawn(inObjectPoolName, inPosition, inRotation);
-		// Returns null when the pool is exhausted and growth is off, or the name is unknown,
-		// because GetComponent on a null object throws.
+		// Returns null when the pool is exhausted and growth is off, or the name is unknown.
+		if (tSpawned == null)
+			return default(T);
 		T tObject = tSpawned.GetComponent<T>();
 		return tObject;
 	}
