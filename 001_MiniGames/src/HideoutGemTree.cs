@@ -154,8 +154,8 @@ public class HideoutGemTree : HideoutItem
 		switch (inState)
 		{
 			case EState.NOTREDEEMED:
-				// Each call spawns a new set of gems and replaces gemInfos, so repeated
-				// NOTREDEEMED checks (such as NewDay) add more gem objects.
+				// Each call spawns a new set of gems and replaces gemInfos; gems from an earlier
+				// NOTREDEEMED check (such as NewDay) are destroyed first.
 				StartCoroutine(SpawnGems());
 				break;
 		}
@@ -193,6 +193,16 @@ public class HideoutGemTree : HideoutItem
 		sGems.Add(sRed);
 		sGems.Add(sBlue);
 
+		if (gemInfos != null)
+		{
+			for (int a = 0; a < gemInfos.Count; a++)
+			{
+				if (gemInfos[a] != null && gemInfos[a].go != null)
+				{
+					Destroy(gemInfos[a].go);
+				}
+			}
+		}
 		gemInfos = new List<GemInfo>();
 
 		var gemObjects = new List<GameObject>();
