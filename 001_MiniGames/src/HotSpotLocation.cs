@@ -81,7 +81,17 @@ public class HotSpotLocation : ManagedBehaviour
 			return;
 		}
 
-		StartCoroutine(SingletonManagerBase<HotSpotManager>.instance.SpawnHotSpotItemInWorldCoroutine(hotspotItemInfo, hotSpotLocationDef));
+		StartCoroutine(SpawnEpicDenHotSpotItemWhenReady(hotspotItemInfo));
+	}
+
+	private IEnumerator SpawnEpicDenHotSpotItemWhenReady(HotspotItemInfo inHotspotItemInfo)
+	{
+		while (SingletonManagerBase<HotSpotManager>.instance == null)
+		{
+			yield return null;
+		}
+
+		yield return StartCoroutine(SingletonManagerBase<HotSpotManager>.instance.SpawnHotSpotItemInWorldCoroutine(inHotspotItemInfo, hotSpotLocationDef));
 	}
 	#endregion Setup
 
