@@ -212,7 +212,8 @@ public class HotSpotManager : SingletonManagerBase<HotSpotManager>
         {
             if (hotSpotItem != null)
             {
-                isDifferent = false;
+                ClearHotSpotLocation(hotSpotItem.hotSpotLocation);
+                isDifferent = true;
             }
             else
             {
@@ -503,7 +504,7 @@ public class HotSpotManager : SingletonManagerBase<HotSpotManager>
         // the item still goes to the spot that was selected when the purchase succeeded.
         SendHotSpotItemStateChange(hotSpotLocationDef.defID, inInvID);
 
-        if (UI_Window_HotspotMode.instance != null)
+        if (UI_Window_HotspotMode.instance != null && currentHotSpotLocation != null)
         {
             SetHotSpotLocation(currentHotSpotLocation);
         }
@@ -582,9 +583,7 @@ public class HotSpotManager : SingletonManagerBase<HotSpotManager>
         {
             if (Avatar_Local.instance != null && Avatar_Local.instance.Mover)
             {
-                // The state read before any change. The block below writes it back whenever the
-                // mover state changed, so the entering and leaving assignments above it are both
-                // undone within this same frame.
+                // The state read before any change, kept as the prior state when entering.
                 var restoreState = Avatar_Local.instance.Mover.State;
                 if (isCustomizing)
                 {
@@ -597,10 +596,6 @@ public class HotSpotManager : SingletonManagerBase<HotSpotManager>
                 else
                 {
                     Avatar_Local.instance.Mover.State = _priorMoverState;
-                }
-                if (Avatar_Local.instance.Mover.State != restoreState)
-                {
-                    Avatar_Local.instance.Mover.State = restoreState;
                 }
             }
             _wasCustomizing = isCustomizing;
