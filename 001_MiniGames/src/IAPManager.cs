@@ -279,6 +279,8 @@ public class IAPManager : SingletonManagerBase<IAPManager>, IStoreListener
         if ((CoreLoadingManager.IsLoading || !NetworkManager.IsLoggedIn) && product.definition.type == ProductType.Consumable)
         {
             unredeemedProducts.Add(product);
+            UI_Loading.instance.OnLoadingCompleteEvent.RemoveListener(ShowRedeemPopup);
+            UI_Loading.instance.OnLoadingCompleteEvent.AddListener(ShowRedeemPopup);
         }
         else
         {
