@@ -479,10 +479,11 @@ public class InteractableSpawnObject : ManagedBehaviour
                 case InteractableSpawnType.AvatarAcc:
                     GameObject loadedGameObject = null;
                     // loadedGameObject is set only if the callback runs before this call returns;
-                    // the code after it relies on that.
+                    // otherwise nothing is placed.
                     SharedUtils.GetDenAccessoryModel(avatarAccDefID, inLoadedGameObject => { loadedGameObject = inLoadedGameObject; }, null);
-                    if (loadedGameObject != null)
-                        loadedGameObject.transform.parent = transform;
+                    if (loadedGameObject == null)
+                        break;
+                    loadedGameObject.transform.SetParent(transform, false);
         
                     loadedGameObject.transform.SplitAllMaterials();
         
