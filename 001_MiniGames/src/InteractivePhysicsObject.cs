@@ -80,10 +80,9 @@ public class InteractivePhysicsObject : Interactive
         for (int i = 0; i < impactInfo.Length; i++)
         {
             ImpactInfo info = impactInfo[i];
-            // Each entry's mask is turned into a layer index through its string form and compared
-            // with the other object's layer.
-            int otherLayer = LayerMask.NameToLayer(info.layerImpact.ToString());
-            if (otherLayer == inCollision.gameObject.layer)
+            // Each entry's mask is tested for the bit of the other object's layer.
+            int otherLayer = inCollision.gameObject.layer;
+            if ((info.layerImpact.value & (1 << otherLayer)) != 0)
             {
                 impacted = true;
                 _rigidbody.AddForce(info.layerImpactForceDirection * info.layerImpactForceMultiplier, ForceMode.Acceleration);
