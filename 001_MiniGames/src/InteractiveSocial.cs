@@ -308,8 +308,8 @@ public class InteractiveSocial : Interactive
 			List <Animation> anims = obj.transform.GetAllComponentsOfType<Animation>(); 
 			List <Animator> animators = obj.transform.GetAllComponentsOfType<Animator>();
 
-            // Animator wait coroutines start only when there are two or more animators.
-            if (animators != null && animators.Count > 1)
+            // Animator wait coroutines start whenever there is at least one animator.
+            if (animators != null && animators.Count > 0)
             {
                 foreach (Animator animator in animators)
                 {
@@ -527,7 +527,7 @@ public class InteractiveSocial : Interactive
         else if (parentObject != null)
         {
             bool active = false;
-            CoreSharedUtils.SetActive(parentObject.transform, initialStateDictionary[obj]);
+            CoreSharedUtils.SetActive(parentObject.transform, initialStateDictionary[parentObject]);
            
             for (int i = 0; i < socialObjects.Length; i++)
             {
