@@ -16,7 +16,8 @@ public class InteractiveSocialCollider : ManagedBehaviour
 		ActorMesh actor = inCollider.gameObject.GetComponent<ActorMesh>();
         if (actor != null)
         {
-			_actors.Add(actor);
+			if (!_actors.Contains(actor))
+				_actors.Add(actor);
 		}
 	}
 	void OnTriggerExit(Collider inCollider)
