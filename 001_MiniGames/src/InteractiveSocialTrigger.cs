@@ -73,7 +73,8 @@ public class InteractiveSocialTrigger : ManagedBehaviour
 		if (currentEventState == EventState.STOPPED)
 		{
 			if (lastCountDoingAction < socialCount && 
-				countDoingAction >= socialCount)
+				countDoingAction >= socialCount &&
+				(!requiresExactSocialCount || countDoingAction == socialCount))
 			{
 				nextEventState = EventState.START;
 				ChangeEventState();
@@ -160,13 +161,17 @@ public class InteractiveSocialTrigger : ManagedBehaviour
 			System.Random rand = new System.Random();
 			int min = 0;
 			int max = _eventStateDict[currentEventState].Count;
+			if (max <= 0)
+			{
+				return;
+			}
 				
 			int index = rand.Next(min, max);
 			InteractiveSocialObject selectedObj = _eventStateDict[currentEventState][index];
 			
 			foreach (var obj in _eventStateDict[currentEventState])
 			{
-				if (obj == selectedObj)
+				if (obj == selectedObj || obj == null)
 				{
 					continue;
 				}
@@ -265,7 +270,7 @@ public class InteractiveSocialTrigger : ManagedBehaviour
 			}
 			else
 			{
-				if (countDoingAction != socialCount)
+				if (countDoingAction != socialCount && currentEventState != EventState.END)
 				{
 					nextEventState = EventState.END;
 					ChangeEventState();
