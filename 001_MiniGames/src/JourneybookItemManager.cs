@@ -44,6 +44,7 @@ public class JourneybookItemManager : ManagedBehaviour
 		// Shuffles the group's list in place, so the shared list in JourneybookItemGroups is
 		// reordered too; the order is fixed once and then repeated every cycle.
 		ShuffleGroup(ref itemGroup.items);
+		if (itemGroup.items.Count == 0) yield break;
 		while (this.gameObject != null)
 		{
 			for (int i = 0; i < itemGroup.items.Count; i++)
