@@ -138,6 +138,7 @@ public class LevelDef : BaseDef
         calendarRef = LoadString("CalendarRef");
         _bundleID = LoadString("BundleID");
         _unityLevelName = LoadString("UnityLevelName");
+        _musicTrackID = LoadString("MusicTrackID");
         levelType = (ELevelType)LoadInt("LevelType");
         tempImageBundleID = LoadString("TempImageBundleID");
         localizedNameID = LoadString("LocalizedName");
