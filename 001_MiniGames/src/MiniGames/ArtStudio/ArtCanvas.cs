@@ -255,6 +255,7 @@ namespace MiniGames.ArtStudio
 
 				if (doPan) {
 					HandlePanning (panPos, _lastPanPosInEditor);
+					_lastPanPosInEditor = panPos;
 				}
 			}
 		}
