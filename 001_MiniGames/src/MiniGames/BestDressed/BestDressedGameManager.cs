@@ -1441,7 +1441,7 @@ namespace MiniGames.BestDressed
 				// Seats with an active human hide any AI that was there.
 				for (i = 0; i < _players.Length; i++)
 				{
-					if (_players[i] == null || _players[i]._active == false)
+					if (_aiPlayers[i] != null && (_players[i] == null || _players[i]._active == false))
 					{
 						_aiPlayers[i].positionIndex = i;
 
@@ -1690,7 +1690,7 @@ namespace MiniGames.BestDressed
 
 							for (i = 0; i < _players.Length; i++)
 							{
-								if (_players[i] == null || _players[i]._active == false)
+								if (_aiPlayers[i] != null && (_players[i] == null || _players[i]._active == false))
 								{
 									_aiPlayers[i].positionIndex = i;
 
