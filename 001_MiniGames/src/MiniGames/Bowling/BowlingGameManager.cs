@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 namespace MiniGames.Bowling
@@ -376,8 +377,8 @@ namespace MiniGames.Bowling
 				"pins",
 				pinsDown.ToString(),
 				this._ballHasHitFirstPin ? "1" : "0",
-				this._ballPinCollisionPosition.x.ToString(),
-				this._ballPinCollisionPosition.z.ToString(),
+				this._ballPinCollisionPosition.x.ToString(CultureInfo.InvariantCulture),
+				this._ballPinCollisionPosition.z.ToString(CultureInfo.InvariantCulture),
 				this._pinsHit[0].ToString(),
 				this._pinsHit[1].ToString(),
 				this._pinsHit[2].ToString(),
@@ -450,8 +451,8 @@ namespace MiniGames.Bowling
 								// here come in as the force values for ThrowBall.
 								bool inUseForce = inParams[i++] == "1";
 								Vector3 inForceDir = Vector3.zero;
-								inForceDir.x = float.Parse(inParams[i++]);
-								inForceDir.z = float.Parse(inParams[i++]);
+								inForceDir.x = float.Parse(inParams[i++], CultureInfo.InvariantCulture);
+								inForceDir.z = float.Parse(inParams[i++], CultureInfo.InvariantCulture);
 								for (int j = 0; j < this._pins.transform.childCount; j++)
 								{
 									BowlingPin component = this._pins.transform.GetChild(j).gameObject.GetComponent<BowlingPin>();
