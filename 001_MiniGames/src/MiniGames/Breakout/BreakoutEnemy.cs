@@ -168,7 +168,7 @@ namespace MiniGames.Breakout
                 _floatTime -= Time.deltaTime;
                 // Flips vertical direction when the timer runs out or the enemy sinks to the
                 // middle, which keeps floaty enemies in the upper half.
-                if(_floatTime <= 0.0f || transform.position.y <= _game.levelManager.LevelMiddle)
+                if(_floatTime <= 0.0f || (transform.position.y <= _game.levelManager.LevelMiddle && _currentMoveDir.y < 0.0f))
                 {
                     _floatTime = Random.Range(_minFloatTime, _maxFloatTime);
                     _currentMoveDir = new Vector2(_currentMoveDir.x, -_currentMoveDir.y);
