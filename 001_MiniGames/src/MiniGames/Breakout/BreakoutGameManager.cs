@@ -289,9 +289,9 @@ namespace MiniGames.Breakout
             _powerupDelay = UnityEngine.Random.Range(minPowerupDelay, maxPowerupDelay);
 
             _enemySpawning = false;
-            // Reads as inverted: a level that already spawned waits secondsBeforeFirstEnemy and a
-            // fresh one waits secondsBetweenEnemies.
-            StartCoroutine(EnemySpawner(_firstEnemySpawned ? currentLevelData.secondsBeforeFirstEnemy : currentLevelData.secondsBetweenEnemies));
+            // A level that already spawned waits secondsBetweenEnemies and a fresh one waits
+            // secondsBeforeFirstEnemy.
+            StartCoroutine(EnemySpawner(_firstEnemySpawned ? currentLevelData.secondsBetweenEnemies : currentLevelData.secondsBeforeFirstEnemy));
 
             gameState = EgameState.gameRunning;
 
