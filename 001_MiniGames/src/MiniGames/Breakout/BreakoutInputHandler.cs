@@ -95,9 +95,9 @@ namespace MiniGames.Breakout
                 if ((Input.GetAxisRaw("Horizontal") != 0 && Input.touchCount == 0) && !Input.GetMouseButton(0))
                 {
                     _currentPos = paddle.transform.position;
-                    // Moves a fixed step each frame rather than scaling by deltaTime, so the speed
-                    // depends on the frame rate.
-                    paddle.transform.position = new Vector3(Mathf.Clamp(_currentPos.x + Input.GetAxisRaw("Horizontal") * _paddleKeyboardMoveSpeed, -MaxLeftRightPaddle, MaxLeftRightPaddle), _currentPos.y, _currentPos.z);
+                    // Scales the step by deltaTime, so the speed is in units per second and does not
+                    // depend on the frame rate.
+                    paddle.transform.position = new Vector3(Mathf.Clamp(_currentPos.x + Input.GetAxisRaw("Horizontal") * _paddleKeyboardMoveSpeed * Time.deltaTime, -MaxLeftRightPaddle, MaxLeftRightPaddle), _currentPos.y, _currentPos.z);
                     return;
                 }
             }
