@@ -145,9 +145,9 @@ namespace MiniGames.Breakout
             _game.currentLevelData = _game.allLevelsData.levels[currentLevelIndex];
             // First row centre sits half a row below the inner edge of the top wall.
             RowStart = levelTop.transform.position.y - levelTop.transform.localScale.y / 2 - rowHeight / 2;
-            // Left column centre. With 10 columns of width 20 this is -100, so even counts are
-            // offset half a column right of centre.
-            _columnStart = -(columnWidth * Mathf.FloorToInt(_game.currentLevelData.rowsInfo[0].columnsInfo.Length / 2));
+            // Left column centre. With 10 columns of width 20 this is -90, so the grid is
+            // centred between the walls for even and odd counts alike.
+            _columnStart = -(columnWidth * (_game.currentLevelData.rowsInfo[0].columnsInfo.Length - 1) / 2);
             PlaceObjects(_game.currentLevelData, CurrentLevel.transform);
             MiniGameAudioBase.PlayMusic(currentLevelIndex);
             CoreSceneMusic.Restart();
