@@ -71,6 +71,7 @@ namespace MiniGames.CarnivalDarts
 			
 			// Reported after base.Despawn, only for phantoms that actually started an attack.
 			if (_isAttacking) {
+				MiniGameBase<CarnivalDartsGameManager, CarnivalDartsGameData>.instance.OnGameplayEnded -= OnGameplayEnded;
 				MiniGameBase<CarnivalDartsGameManager, CarnivalDartsGameData>.instance.ReportAttackingPhantomDespawned();
 			}
 		}
