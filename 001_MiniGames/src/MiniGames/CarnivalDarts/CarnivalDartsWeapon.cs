@@ -80,9 +80,15 @@ namespace MiniGames.CarnivalDarts
             {
                 if (_currentAmmo > 0)
                 {
-                    // Ammo is checked before the wait but used after it, so a phantom hit during
-                    // the wait can leave the count at -1.
+                    // Ammo is checked again after the wait, since a phantom hit during the wait
+                    // can empty it.
                     yield return new WaitForSeconds(_preReloadWait);
+
+                    if (_currentAmmo <= 0)
+                    {
+                        CarnivalDartsGameManager.instance.ReportAmmoExpended();
+                        yield break;
+                    }
 
                     _isLoading = true;
                     _anim.SetTrigger(ANIMCONTROLLER_TRIGGER_LOAD);
@@ -199,9 +205,9 @@ namespace MiniGames.CarnivalDarts
             _currentAmmo += inAmmoToAdd;
             OnAmmoUpdated?.Invoke(_currentAmmo);
 
-            // True only when ammo was zero before this pickup. Then no reload is pending, so one
-            // is started.
-            if (_currentAmmo == inAmmoToAdd)
+            // True only when ammo was zero before this pickup and no load is in progress. Then no
+            // reload is pending, so one is started.
+            if (_currentAmmo == inAmmoToAdd && !_isLoading)
             {
                 GCR.instance.StartCoroutine(Reload());
             }
