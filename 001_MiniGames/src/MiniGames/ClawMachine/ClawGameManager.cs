@@ -259,11 +259,13 @@ namespace MiniGames.ClawMachine
 		public void SetClawPosition(float inX)
 		{
 			setToMove = true;
+			setMoveLeft = false;
+			setMoveRight = false;
 			moveToXPos = inX;
 
-			// The target is clamped to the crane bounds. Direction is chosen from the sign of the
-			// target itself, not from the crane's current position, and a target of exactly 0 sets
-			// neither flag.
+			// The target is clamped to the crane bounds. Direction is chosen from the target
+			// relative to the crane's current position, and a target equal to it sets neither
+			// flag.
 			if (moveToXPos > boundsX)
 			{
 				moveToXPos = boundsX;
@@ -273,11 +275,11 @@ namespace MiniGames.ClawMachine
 				moveToXPos = -boundsX;
 			}
 
-			if (moveToXPos > 0)
+			if (moveToXPos > _cachedCraneTransform.localPosition.x)
 			{
 				setMoveRight = true;
 			}
-			else if (moveToXPos < 0)
+			else if (moveToXPos < _cachedCraneTransform.localPosition.x)
 			{
 				setMoveLeft = true;
 			}
