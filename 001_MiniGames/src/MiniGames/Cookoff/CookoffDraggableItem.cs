@@ -112,6 +112,11 @@ namespace MiniGames.Cookoff
 
         public virtual void OnEndDrag(PointerEventData eventData)
         {
+            if (!_isBeingDragged)
+            {
+                return;
+            }
+
             if (_sendDragEventsForValidation)
             {
                 CookoffEventManager.instance.SendDropItemEvent(this);
