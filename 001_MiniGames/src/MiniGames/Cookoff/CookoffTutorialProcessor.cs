@@ -50,7 +50,7 @@ namespace MiniGames.Cookoff
 
                 yield return new WaitForSeconds(curStep.delay);
 
-                if (_tutorialStep == 0)
+                if (inStep == 0)
                 {
                     CookoffGameManager.instance.ItemDisabler.DisableItemsExcept(curStep.activeItemIDs);
                 }
@@ -79,6 +79,10 @@ namespace MiniGames.Cookoff
             // would advance several steps at once.
             CookoffEventManager.instance.GetAction(_data.tutorialSteps[_tutorialStep].completeEvent).RemoveListener(OnStepCompletionEvent);
 
+            if (_processRoutine != null)
+            {
+                GCR.instance.StopCoroutine(_processRoutine);
+            }
             _processRoutine = GCR.instance.StartCoroutine(DoTutorialStep(_tutorialStep+1));
         }
 
@@ -94,6 +98,10 @@ namespace MiniGames.Cookoff
             // destroy.
             if (_data != null)
             {
+                if (!_tutorialCompleted)
+                {
+                    CookoffEventManager.instance.GetAction(_data.tutorialSteps[_tutorialStep].completeEvent).RemoveListener(OnStepCompletionEvent);
+                }
                 CookoffGameManager.instance.UIManager.ClosePawTutorial();
                 CookoffGameManager.instance.ItemDisabler.ReEnableItems();
             }
