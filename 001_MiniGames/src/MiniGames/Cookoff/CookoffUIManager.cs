@@ -583,6 +583,7 @@ namespace MiniGames.Cookoff
             ResetScore();
             CloseHUD();
             ShowLevelSelect();
+            ShowCloseButton();
         }
         #endregion
         //---------------------------------------
@@ -786,6 +787,7 @@ namespace MiniGames.Cookoff
         public void BtnClicked_QuitGameConfirmation_No()
         {
             HideQuitConfirmation();
+            ShowCloseButton();
         }
 
         public void ShowQuitConfirmation()
