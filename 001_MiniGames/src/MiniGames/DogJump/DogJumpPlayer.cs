@@ -33,7 +33,7 @@ namespace MiniGames.DogJump
             {
                 if (avatar != null)
                 {
-                    UnityEngine.Object.Destroy(avatar);
+                    UnityEngine.Object.Destroy(avatar.gameObject);
                     avatar = null;
                 }
             }
