@@ -156,8 +156,8 @@ namespace MiniGames.FallingPhantoms
                 }
                 // Maps scale to a trail index across the min to max scale range. With 3 trails and
                 // a range of 1 to 2, a scale of 1.5 gives floor(1.5) = 1. A scale equal to
-                // maxPhantomScale gives an index of Length, which is past the end of the array.
-                int currentTrail = Mathf.FloorToInt((inScale - _gameManager.minPhantomScale) / (_gameManager.maxPhantomScale - _gameManager.minPhantomScale) * phantomTrailFX.Length);
+                // maxPhantomScale would give an index of Length, so it is capped at the last trail.
+                int currentTrail = Mathf.Min(Mathf.FloorToInt((inScale - _gameManager.minPhantomScale) / (_gameManager.maxPhantomScale - _gameManager.minPhantomScale) * phantomTrailFX.Length), phantomTrailFX.Length - 1);
                 phantomTrailFX[currentTrail].SetActive(true);
                 // Clearing removes particles left over from this trail's previous use in the pool.
                 phantomTrailFX[currentTrail].GetComponent<ParticleSystem>().Clear(true);
