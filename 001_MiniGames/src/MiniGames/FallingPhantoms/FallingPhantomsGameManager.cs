@@ -361,6 +361,11 @@ public class FallingPhantomsGameManager : MiniGameBase<FallingPhantomsGameManage
 			}
 		}
 
+		// let a pending hit on the local player finish so its rank is used
+		while(_player != null && _hitList.Contains(_player) && !_playerStatsHandled) {
+			yield return null;
+		}
+
 		// Guarded by _playerStatsHandled, so a player already paid in RemovePlayer is not paid
 		// twice.
 		HandlePlayerStats();
