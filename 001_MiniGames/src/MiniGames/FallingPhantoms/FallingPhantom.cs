@@ -56,6 +56,11 @@ namespace MiniGames.FallingPhantoms
         public static GameObject SpawnPhantom(Vector3 inPosition, Vector3 inVelocity, float inScale)
         {
             GameObject phantom = FallingPhantomsPool.instance.Spawn(inPosition);
+            // An empty pool that may not grow gives no phantom; nothing spawns this time.
+            if (phantom == null)
+            {
+                return null;
+            }
             FallingPhantom fp = phantom.GetComponent<FallingPhantom>();
             if (fp)
             {

@@ -124,6 +124,11 @@ namespace MiniGames.FallingPhantoms
                 poolSize++;
             }
             
+            if (_availablePhantoms.Count <= 0)
+            {
+                return null;
+            }
+            
             int index = _availablePhantoms.Count - 1;
             
             GameObject phantom = _availablePhantoms[index];
