@@ -188,7 +188,7 @@ namespace MiniGames.FingerDodge
 							}
 							
 							destReached = true;
-							startPos = beginPos;
+							startPos = (startPos != beginPos) ? beginPos : endPos;
 							totalDistance = totalDistanceDefault;
 							
 							PlayBounceSFX();
@@ -219,7 +219,7 @@ namespace MiniGames.FingerDodge
 							}
 
 							destReached = false;
-							startPos = endPos;
+							startPos = (startPos != endPos) ? endPos : beginPos;
 							totalDistance = totalDistanceDefault;
 							
 							PlayBounceSFX();
