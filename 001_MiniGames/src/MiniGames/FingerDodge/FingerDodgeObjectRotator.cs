@@ -52,11 +52,18 @@ namespace MiniGames.FingerDodge
 				for (int i = 0; i < rotateObjectList.Length; i++)
 				{
 					moveTrans = rotateObjectList[i];
-					moveTrans.RotateAround(pivot.position, new Vector3(0f, 0f, 1f), rand);
+					if (pivot == null)
+					{
+						moveTrans.Rotate(0f, 0f, rand);
+					}
+					else
+					{
+						moveTrans.RotateAround(pivot.position, new Vector3(0f, 0f, 1f), rand);
+					}
 					
 					// Resetting the angles makes objects orbit the pivot without spinning
 					// themselves.
-					if (!rotateObjectAround)
+					if (pivot != null && !rotateObjectAround)
 					{
 						moveTrans.eulerAngles = Vector3.zero;
 					}
