@@ -228,10 +228,14 @@ public class FingerDodgeObjectSpawner : MiniGameObject
 
 	public void SpawnNextSet()
 	{
-		// If the chosen tile entry is null, nothing spawns this call, so the active set shrinks by
-		// one when this runs from MUpdate.
+		// If the chosen tile entry is null, the next non-null entry is used; only when every entry
+		// is null does nothing spawn this call.
 		int newRandIndex = UnityEngine.Random.Range(0, spawnList[currentLevel].spawnTiles.Count);
 		var newBlock = spawnList[currentLevel].spawnTiles[newRandIndex];
+		for(int i = 1; newBlock == null && i < spawnList[currentLevel].spawnTiles.Count; i++)
+		{
+			newBlock = spawnList[currentLevel].spawnTiles[(newRandIndex + i) % spawnList[currentLevel].spawnTiles.Count];
+		}
 		if(newBlock == null)
 		{
 			return;
