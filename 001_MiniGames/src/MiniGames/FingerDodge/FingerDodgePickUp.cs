@@ -22,12 +22,11 @@ using MiniGames.LongShot;
 		}
 
 		/// <summary>
-		/// The gem is only hidden, not destroyed, and nothing here stops the trigger firing again
-		/// while the collider stays enabled.
+		/// The gem is only hidden, not destroyed; the trigger is ignored while the model is hidden.
 		/// </summary>
 		private void OnTriggerEnter2D(Collider2D col)
 		{
-			if(col.gameObject.tag == "Player")
+			if(col.gameObject.tag == "Player" && GemModel.activeSelf)
 			{
                 switch (pickUpSoundType)
                 {
