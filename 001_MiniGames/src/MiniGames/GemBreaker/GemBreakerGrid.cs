@@ -72,6 +72,7 @@ namespace MiniGames.GemBreaker
 			{
 				AddRowToGrid();
 			}
+			unAvailableRowCount = 0;
 
 			float height = (_grid.Count - 1) * _rowHeight + gridCellPrefab.size; 
 
@@ -479,7 +480,7 @@ namespace MiniGames.GemBreaker
 		{
 			// Scans upward from the death line, so the first hit is the lowest row holding a gem.
 			// Returns −1 if none is found.
-			for (int row = DeathLineRow; row < _grid.Count; ++ row)
+			for (int row = Mathf.Max(DeathLineRow, 0); row < _grid.Count; ++ row)
 			{
 				for (int col = 0; col < _grid[row].Count; ++col)
 				{
