@@ -169,9 +169,12 @@ namespace MiniGames.GemBreaker
 					// Inserting shifts the current row forward, so i is advanced to keep pointing
 					// at it.
 					layout.Insert(i,"O," + obI1.ToString() );
-					// Counts rows at the obstacles[] index, while the writing pass later reads the
-					// pattern at that value minus one.
-					rowCount+= obstaclePatterns[obI1].pattern.Split('\n').Length;
+					// Counts rows of the pattern at that value minus one, the same pattern the
+					// writing pass reads later.
+					if(obI1>=1 && obI1<=obstaclePatterns.Length)
+					{
+						rowCount+= obstaclePatterns[obI1-1].pattern.Split('\n').Length;
+					}
 					obstaclesLeft--;
 					obstacleIndex++;
 					parsPerobstacleCount--;
@@ -181,7 +184,10 @@ namespace MiniGames.GemBreaker
 				{
 					int obI2 = inLevel.obstacles[obstacleIndex];
 					layout.Insert(i,"O," + obI2.ToString() );
-					rowCount+= obstaclePatterns[obI2].pattern.Split('\n').Length;
+					if(obI2>=1 && obI2<=obstaclePatterns.Length)
+					{
+						rowCount+= obstaclePatterns[obI2-1].pattern.Split('\n').Length;
+					}
 					obstaclesLeft--;
 					i++;
 					obstacleIndex++;
