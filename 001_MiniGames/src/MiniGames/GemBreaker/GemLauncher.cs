@@ -191,8 +191,8 @@ namespace MiniGames.GemBreaker
 
             // Kills running tweens, including the endless bob loop, before new ones are started on
             // the same transforms.
-            gemPreview1.DOKill();
-            gemPreview2.DOKill();
+            gemPreview1.transform.DOKill();
+            gemPreview2.transform.DOKill();
             gemPreview1.transform.localPosition = Vector3.up;
             gemPreview1.transform.localScale = gemPreview2.transform.localScale;
             gemPreview1.transform.DOLocalMoveY(gemPreview2.transform.localPosition.y, tweenTime).From().SetEase(Ease.OutSine);
