@@ -831,8 +831,8 @@ namespace MiniGames.HiddenImage
 					}
 					else if (--_numObjectsInList <= 0)
 					{
-						// The refill always uses the round 3 count, even in round 1.
-						_numObjectsInList = data.Round3ItemsToFind[levelManager.currentLevelIndex];
+						// The refill uses the round 2 count in round 1, and the round 3 count otherwise.
+						_numObjectsInList = gameMode == 1 ? data.Round2ItemsToFind[levelManager.currentLevelIndex] : data.Round3ItemsToFind[levelManager.currentLevelIndex];
 						StartCoroutine(ShowNextObjective());
 					}
 					else if (gameMode == 1 || gameMode == 2)
