@@ -69,6 +69,8 @@ namespace MiniGames.HiddenImage
 			// pool.
 			chqHISOs();
 
+			if(_allHISOs.Length < uniqueObjectsToUse) uniqueObjectsToUse = _allHISOs.Length;
+
 			levelsProgress = new int[levelTemplates.Length];
 			levelsStarsEarned = new int[levelTemplates.Length];
 		}
