@@ -32,6 +32,7 @@ namespace MiniGames
             {
                 // From() jumps each material to the intensity alpha and tweens back to its current
                 // alpha, so the scrim flashes and fades out.
+                mat.DOKill(true);
                 mat.DOFade(intensity, hitDuration).From().SetEase(Ease.InSine);
             }
         }
