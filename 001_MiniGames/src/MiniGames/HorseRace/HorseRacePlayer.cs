@@ -1053,7 +1053,7 @@ namespace MiniGames.HorseRace
       {
         if (avatar != null)
         {
-          Object.Destroy(avatar);
+          Object.Destroy(avatar.gameObject);
           avatar = null;
         }
       }
