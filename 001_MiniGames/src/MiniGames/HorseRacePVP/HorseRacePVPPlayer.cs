@@ -202,7 +202,7 @@ namespace MiniGames.HorseRacePVP {
 			_serverTargetSpeed = MAX_SPEED_RUN;
 			_serverAcc = RUN_ACCELERATION;
 			_serverPositionX = _avatar.x;
-			_startX = _avatar.x / 0.025f;
+			_startX = _avatar.x;
 		}
 
 		public float percentComplete() {
