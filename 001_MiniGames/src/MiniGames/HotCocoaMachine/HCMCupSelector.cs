@@ -148,6 +148,8 @@ public class HCMCupSelector : MonoBehaviour {
                 col.enabled = true;
         }
 
+        _selectedCupColorIndex = 0;
+
         ChangeSelectMode(SelectMode.SelectCup);
     }
 
