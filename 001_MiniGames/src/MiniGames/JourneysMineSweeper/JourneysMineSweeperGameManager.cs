@@ -228,11 +228,13 @@ namespace MiniGames.JourneysMineSweeper
 										if (this._journeyDifficultyDef == null)
 										{
 											Dbg.LogError("No Journey Difficulty Def found, halting game");
+											break;
 										}
 									}
 									else
 									{
 										Dbg.LogError("No Journey Def found, halting game");
+										break;
 									}
 
 									this._origCameraX = this.gameCamera.transform.localPosition.x;
