@@ -206,11 +206,11 @@ namespace MiniGames.LongShot
 					swingSFXPlayed = false;
 				}
 
-				// The point moves only while it is at or beyond the current bound. Otherwise
+				// The point moves only while it is short of the current bound. Otherwise
 				// PickNewDestination counts down and then flips direction.
 				if (!reelOutward)
 				{
-					if (launcherPosY <= minPosX)
+					if (launcherPosY < maxPosX)
 					{
 						launchPoint.localPosition = new Vector3(0f, launchPoint.localPosition.y + (reelSpeed * Time.deltaTime), 0f);
 						pullHandle.localPosition = new Vector3(pullHandle.localPosition.x - (reelSpeed * Time.deltaTime), pullHandle.localPosition.y, pullHandle.localPosition.z);
@@ -223,7 +223,7 @@ namespace MiniGames.LongShot
 				}
 				else
 				{
-					if (launcherPosY >= maxPosX)
+					if (launcherPosY > minPosX)
 					{
 						launchPoint.localPosition = new Vector3(0f, launchPoint.localPosition.y - (reelSpeed * Time.deltaTime), 0f);
 						pullHandle.localPosition = new Vector3(pullHandle.localPosition.x + (reelSpeed * Time.deltaTime), pullHandle.localPosition.y, pullHandle.localPosition.z);
