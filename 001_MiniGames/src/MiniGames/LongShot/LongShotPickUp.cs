@@ -25,13 +25,13 @@ namespace MiniGames.LongShot
         }
 
         /// <summary>
-        /// The object is not disabled, only its model, so the trigger stays live and can award the
-        /// gems again on re-entry.
+        /// The object is not disabled, only its model, so the trigger stays live; re-entry is
+        /// ignored while the model is hidden.
         /// </summary>
         void OnTriggerEnter2D(Collider2D col)
         {
             // Check if the other is the player.
-            if (col.gameObject.tag == "Player")
+            if (col.gameObject.tag == "Player" && GemModel.activeSelf)
             {
                 PlayEffect();
                 AddGem();
