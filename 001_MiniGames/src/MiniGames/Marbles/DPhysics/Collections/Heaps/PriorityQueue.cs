@@ -76,6 +76,7 @@ namespace MiniGames.Marbles.DPhysics.Collections.Heaps
 			innerList[0] = innerList[innerList.Count-1];
 			setIndex(innerList[0],0);
 			innerList.RemoveAt(innerList.Count - 1);
+			clearIndex(result);
 
 			int parent = 0;
 			while (true)
@@ -202,6 +203,7 @@ namespace MiniGames.Marbles.DPhysics.Collections.Heaps
 		public void Clear()
 		{
 			innerList.Clear();
+			indexMap.Clear();
 		}
 		
 		#region Accessors
