@@ -38,5 +38,14 @@ namespace MiniGames.Marbles.DPhysics.Collections.Heaps
 		{
 			return set.Contains(entry);
 		}
+
+		/// <summary>
+		/// This hides the base Clear and empties the set as well.
+		/// </summary>
+		public new void Clear()
+		{
+			base.Clear();
+			set.Clear();
+		}
 	}
 }
