@@ -106,7 +106,7 @@ namespace MiniGames.Marbles
                         }
                     }
                 }
-                else if (_draggingArrow)
+                else if (_draggingArrow && hit.collider != null)
                 {
                     _arrowEndpoint = hit.point - shooterMarble.transform.position;
                     _arrowEndpoint.y = 0;
