@@ -15,6 +15,10 @@ namespace MiniGames.Marbles
             if (rBody == null)
             {
                 rBody = GetComponent<RBody>();
+                if (rBody == null)
+                {
+                    rBody = gameObject.AddComponent<RBody>();
+                }
             }
             rBody.Init(engine);
         }
