@@ -283,7 +283,7 @@ namespace MiniGames.Match3
 			{
 				// The acceleration is expected to be negative, since y falls toward the row. This
 				// step predicts one frame without changing the stored speed.
-				float speed = inFallAcceleration * Time.deltaTime;
+				float speed = _moveSpeed + inFallAcceleration * Time.deltaTime;
 				targetPos.y += speed * Time.deltaTime;
 			}
 			if(targetPos.y <= targetHeight)
