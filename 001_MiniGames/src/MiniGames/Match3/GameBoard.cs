@@ -790,10 +790,13 @@ namespace MiniGames.Match3
             string[] rows = inLayout.layout.Split('\n');
 
             int startChainLength = 0;
-            for (int r = 0; r < rows.Length; r++) {
+            for (int r = 0; r < gridSize; r++) {
                 // The first line of the layout text is the top row of the board, so lines are read
                 // in reverse. Characters not listed leave the cell empty for the falling pass to
                 // fill.
+                if (gridSize - 1 - r >= rows.Length) {
+                    continue;
+                }
                 string row = rows[gridSize - 1 - r];
 
                 for (int c = 0; c < row.Length; c++) {
@@ -1289,10 +1292,10 @@ namespace MiniGames.Match3
             int matchingIndex = -1;
             for (int i = 0; i < tiles.Count - 2; i++)
             {
-                matchingIndex = i;
                 if (tiles[i].TileType == tiles[i + 1].TileType &&
                     tiles[i].TileType == tiles[i + 2].TileType)
                 {
+                    matchingIndex = i;
                     break;
                 }
             }
