@@ -311,7 +311,7 @@ public class Match3GameManager : MiniGameBase<Match3GameManager, Match3Data>
             attackEffects.poundAttackSmall = attackManager.poundAttackSmallFX;
 
             Match3AttackSuperSMB   attackSuperSMB = _avatarAnimator.GetBehaviour<Match3AttackSuperSMB>();
-            if(attackSuperSMB) {
+            if(attackSuperSMB && superAttackFX) {
                 // superAttackFX is null here when the attach point was missing or instantiation
                 // failed.
                 attackSuperSMB.AddTrailFXToToggle(superAttackFX.GetComponent<ParticleSystem>());
@@ -421,7 +421,7 @@ public class Match3GameManager : MiniGameBase<Match3GameManager, Match3Data>
         _playerHealth = Mathf.Min(_playerHealth + heartTileHP, playerStartHealth);
 
         // Flashup text indicating the heal amount:
-        Vector3 flashUpPos = AvatarAttractPoint.position + new Vector3(0.0f, 0.5f, 0.0f);
+        Vector3 flashUpPos = (AvatarAttractPoint ? AvatarAttractPoint.position : _avatar.transform.position) + new Vector3(0.0f, 0.5f, 0.0f);
         uiManager.ShowHealthFlashUp(heartTileHP, flashUpPos, false);
 
         // Update the health bar amounts:
@@ -477,7 +477,7 @@ public class Match3GameManager : MiniGameBase<Match3GameManager, Match3Data>
 
     public void ShowPlayerAttacked() {
         // Reduce the player's health:
-        Vector3 flashUpPos = AvatarAttractPoint.position + new Vector3(0.0f, 0.5f, 0.0f);
+        Vector3 flashUpPos = (AvatarAttractPoint ? AvatarAttractPoint.position : _avatar.transform.position) + new Vector3(0.0f, 0.5f, 0.0f);
         // Health may go below zero here; the bar is clamped at 0 and OnPlayerDeath resets it to 0.
         _playerHealth -= _playerAccumulatedDamage;
 
