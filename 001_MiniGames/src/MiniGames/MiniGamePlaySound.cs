@@ -68,6 +68,11 @@ namespace MiniGames
 
 			if (startSoundIsLooped)
 			{
+				if (_startSoundObject != null)
+				{
+					_startSoundObject.Stop(false);
+				}
+
 				_startSoundObject = MiniGameAudioBase.PlayLoopingSound(startSoundID, Vector3.zero, transform, 0f, true, customAudioSource, null, cloneCustomAudioSource);
 			}
 			else
