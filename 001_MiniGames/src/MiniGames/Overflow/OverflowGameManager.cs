@@ -294,6 +294,7 @@ namespace MiniGames.Overflow
 					int masterBonus = levelGemsEarned;
 					levelGemsEarned *= currentDifficultySetting.gemsAwardedPerTile;
 					masterBonus = levelGemsEarned - masterBonus;
+					totalGemsEarned += masterBonus;
 
 					if( uiManager )
 					{
