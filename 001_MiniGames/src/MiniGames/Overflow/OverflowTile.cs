@@ -163,7 +163,7 @@ namespace MiniGames.Overflow
 				otherDecorations[i].SetActive( i == deco_idx );
 
 				// If this decoration is the bonus one, keep it from animating:
-				if (otherDecorations[i] == bonusDecoration.gameObject)
+				if (bonusDecoration && otherDecorations[i] == bonusDecoration.gameObject)
 				{
 					bonusDecoration.enabled = false;
 				}
