@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 using EWinCondition = MiniGames.EWinCondition;
 
@@ -199,9 +200,9 @@ namespace MiniGames.PVPHotAirBalloon
 
 		public void ReportPlayerPump( float inCurrentScale, float inCurrentSpeed )
 		{
-			// Values use ToString with the current culture, and the receiver parses with
-			// float.Parse the same way, so both ends must share a decimal format.
-			MinigameXtHandler.SendMessage( miniGameID, new string[] { "pump", inCurrentScale.ToString(), inCurrentSpeed.ToString() } );
+			// Values use ToString with the invariant culture, and the receiver parses with
+			// float.Parse the same way, so both ends share a decimal format.
+			MinigameXtHandler.SendMessage( miniGameID, new string[] { "pump", inCurrentScale.ToString( CultureInfo.InvariantCulture ), inCurrentSpeed.ToString( CultureInfo.InvariantCulture ) } );
 		}
 
 		public void ReportPlayerCutRope( int inRopeIndex )
@@ -211,7 +212,7 @@ namespace MiniGames.PVPHotAirBalloon
 
 		public void ReportPlayerSwipe( float inSwipeSpeed )
 		{
-			MinigameXtHandler.SendMessage( miniGameID, new string[]{ "swipe", inSwipeSpeed.ToString() } );
+			MinigameXtHandler.SendMessage( miniGameID, new string[]{ "swipe", inSwipeSpeed.ToString( CultureInfo.InvariantCulture ) } );
 		}
 
 		[MinigameMessage("start")]
@@ -235,8 +236,8 @@ namespace MiniGames.PVPHotAirBalloon
 			// Payload fields start at index 3, after the message header fields.
 			int inParamIter = 3;
 
-			float currentScale = float.Parse(data[inParamIter++]);
-			float currentSpeed = float.Parse(data[inParamIter++]);
+			float currentScale = float.Parse(data[inParamIter++], CultureInfo.InvariantCulture);
+			float currentSpeed = float.Parse(data[inParamIter++], CultureInfo.InvariantCulture);
 
 			if ( OnOpponentPump != null )
 				OnOpponentPump( currentScale, currentSpeed );
@@ -291,7 +292,7 @@ namespace MiniGames.PVPHotAirBalloon
 		{
 			int inParamIter = 3;
 
-			float swipeSpeed = float.Parse(data[inParamIter++]);
+			float swipeSpeed = float.Parse(data[inParamIter++], CultureInfo.InvariantCulture);
 
 			if ( OnOpponentSwipe != null )
 				OnOpponentSwipe( swipeSpeed );
@@ -300,7 +301,7 @@ namespace MiniGames.PVPHotAirBalloon
 		[MGConsoleCommand("testswipe")]
 		void TestReceiveSwipeMessage( float swipeSpeed )
 		{
-			ReceiveSwipeMessage( new string[] { string.Empty, string.Empty, string.Empty, swipeSpeed.ToString() } );
+			ReceiveSwipeMessage( new string[] { string.Empty, string.Empty, string.Empty, swipeSpeed.ToString( CultureInfo.InvariantCulture ) } );
 		}
 
 		IEnumerator HandleEndGame( EWinCondition inWinCondition )
