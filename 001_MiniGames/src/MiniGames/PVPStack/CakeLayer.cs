@@ -65,6 +65,8 @@ public class CakeLayer : MonoBehaviour {
     // them to this  object.
     private void CopyMaterials() {
         // Copy materials
+        var prevCakeMat = _cakeMatCopy;
+        var prevFrostingMat = _frostingMatCopy;
         _cakeMatCopy = new Material(sharedCakeMat);
         // Each layer gets its own material instances so tinting one layer leaves other layers
         // using the shared materials unchanged.
@@ -79,9 +81,9 @@ public class CakeLayer : MonoBehaviour {
         foreach(var renderer in renderers) {
             var mats = renderer.sharedMaterials;
             for(int i = 0; i < mats.Length; ++i) {
-                if(mats[i] == sharedCakeMat) {
+                if(mats[i] == sharedCakeMat || (prevCakeMat != null && mats[i] == prevCakeMat)) {
                     mats[i] = _cakeMatCopy;
-                } else if(mats[i] == sharedFrostingMat) {
+                } else if(mats[i] == sharedFrostingMat || (prevFrostingMat != null && mats[i] == prevFrostingMat)) {
                     mats[i] = _frostingMatCopy;
                 }
             }
