@@ -2,6 +2,7 @@ using DG.DeInspektor.Attributes;
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -214,10 +215,9 @@ namespace MiniGames.PVPStack
             _me = player1;
             _opponent = player2;
             // player1 is always the local view and player2 the opponent's. Only the server index
-            // order is swapped when the local user is listed second. playerInfoIndex here is still
-            // the value left from before, 0 on the first game, so this compares against entry 0 on
-            // the first game.
-            if (_storedPlayerInfo[player1.playerInfoIndex].userName == UserInfo.Me.UserName)
+            // order is swapped when the local user is listed second. The local user is found by
+            // comparing against entry 0.
+            if (_storedPlayerInfo[0].userName == UserInfo.Me.UserName)
             {
                 _me.playerId = playerID1;
                 _me.playerInfoIndex = 0;
@@ -371,7 +371,7 @@ namespace MiniGames.PVPStack
             // The opponent's offset is read from index 4, meaning base fields 0 to 1, then
             // "stacked", then the height at 3 and the offset at 4. The height is sent but ignored
             // here.
-            float stackOffset = float.Parse(data[4]);
+            float stackOffset = float.Parse(data[4], CultureInfo.InvariantCulture);
 
             _opponent.stacker.QueueStackPosition(stackOffset);
         }
@@ -384,7 +384,7 @@ namespace MiniGames.PVPStack
 
         private void SendStackedMessage(int inStackHeight, float inStackOffset)
         {
-            MinigameXtHandler.SendMessage(miniGameID, new string[] { "stacked", inStackHeight.ToString(), inStackOffset.ToString() });
+            MinigameXtHandler.SendMessage(miniGameID, new string[] { "stacked", inStackHeight.ToString(), inStackOffset.ToString(CultureInfo.InvariantCulture) });
         }
 
         private void SendDroppedMessage()
