@@ -148,6 +148,7 @@ namespace MiniGames.PVPWoodChop
 			_opponentScore = 0;
 
             _playerGemPickups = 0;
+            _opponentGemPickups = 0;
 
 			if (OnResetGame != null)
 				OnResetGame();
