@@ -166,13 +166,12 @@ namespace MiniGames.PVPWoodChop
             }
             else
             {
-                // These picks use the seeded generator, but the retry loop draws from a different
-                // source, so the two trees can differ whenever a retry happens.
+                // These picks and any retries use the seeded generator, so both trees stay identical.
                 prefabAtCurrentIndex = _tilePrefabs[_random.Next(0, _tilePrefabs.Count)];
                 // Two obstacle tiles are never adjacent, which keeps every climb passable.
                 while ( !prefabAtCurrentIndex.CanBeAdjacentTo( _tiles[_tiles.Count - 1] ) )
                 {
-                    prefabAtCurrentIndex = SharedUtils.Random( _tilePrefabs );
+                    prefabAtCurrentIndex = _tilePrefabs[_random.Next(0, _tilePrefabs.Count)];
                 }
             }
 
