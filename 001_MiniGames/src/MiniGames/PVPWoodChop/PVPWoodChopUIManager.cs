@@ -296,14 +296,15 @@ namespace MiniGames.PVPWoodChop
             HideRoundTimer();
             HideCloseBtn();
 
-            // This listener is never removed, so every popup opening adds another call to
-            // ReportResultsClosed.
+            // The listener removes itself on close, so each popup opening adds exactly one
+            // call to ReportResultsClosed.
             _resultsGroup.OnCloseCompleteEvent.AddListener( OnResultsClosed );
             _resultsGroup.Open( inGemAmount, inBonusGemAmount );
         }
 
         public void OnResultsClosed ( MGUIGroup inResultsGroup )
         {
+            _resultsGroup.OnCloseCompleteEvent.RemoveListener( OnResultsClosed );
             _game.ReportResultsClosed();
         }
     }
