@@ -288,8 +288,13 @@ namespace MiniGames.Painting
 						        // Adds evenly spaced points every minMoveDistance toward the
 						        // mouse; the leftover under one step stays for the next frame
 						        // because _prevMousePos only moves to the last added point. A zero
-						        // minMoveDistance would never end this loop.
-						        while(deltaLength >= minMoveDistance)
+						        // minMoveDistance adds the mouse position directly instead.
+						        if(minMoveDistance <= 0.0f && deltaLength > 0.0f)
+						        {
+						            currentPaintAction.points.Add(currentMousePos);
+						            _prevMousePos = currentMousePos;
+						        }
+						        while(minMoveDistance > 0.0f && deltaLength >= minMoveDistance)
 						        {
 						            //Blend amount.
 									float blend = minMoveDistance / deltaLength;
