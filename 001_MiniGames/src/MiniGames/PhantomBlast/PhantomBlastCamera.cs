@@ -58,7 +58,7 @@ namespace MiniGames.PhantomBlast {
 			
 			// Tilt as a fraction of the allowed rig angle, clamped to -1..1; with a 10 degree
 			// limit and -5 degrees of tilt it gives -0.5.
-			float cameraLerpLevel = Mathf.Clamp(xAng / this.maxCameraRigAngle, -1f, 1f);
+			float cameraLerpLevel = this.maxCameraRigAngle != 0f ? Mathf.Clamp(xAng / this.maxCameraRigAngle, -1f, 1f) : 0f;
 			Vector3 cameraPosition = transform.position;
 			cameraPosition.y += maxOffset * cameraLerpLevel;
 			transform.position = cameraPosition;
