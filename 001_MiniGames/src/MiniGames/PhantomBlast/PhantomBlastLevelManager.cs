@@ -67,6 +67,8 @@ public class PhantomBlastLevelManager : MonoBehaviour {
         // Otherwise the nonzero one, or 0, is returned.
         if ((time > 0) && (_bestTimes[inLevel] > 0)) {
             time = Mathf.Min(time, _bestTimes[inLevel]);
+        } else {
+            time = Mathf.Max(time, _bestTimes[inLevel]);
         }
 
         return time;
@@ -164,7 +166,7 @@ public class PhantomBlastLevelManager : MonoBehaviour {
             // Save stars as "Mutations" for stat tracking
             int totalStars = 0;
             for (int i=0; i < _bestStarsEarned.Length; i++) {
-                if (_bestStarsEarned[i] >= 3) {
+                if (GetEarnedStarCount(i) >= 3) {
                     totalStars++;
                 }
             }
@@ -172,7 +174,7 @@ public class PhantomBlastLevelManager : MonoBehaviour {
 
             // The record is only saved when a best improved.
             if (isNewTimeBest || isNewStarBest) {
-                MiniGameUserData.PhantomBlast.SetBestLevelValues(inLevel, _bestTimes[inLevel], _bestStarsEarned[inLevel]);
+                MiniGameUserData.PhantomBlast.SetBestLevelValues(inLevel, GetBestTime(inLevel), _bestStarsEarned[inLevel]);
             }
         }
     }
