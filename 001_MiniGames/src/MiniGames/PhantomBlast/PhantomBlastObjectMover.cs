@@ -120,8 +120,8 @@ public class PhantomBlastObjectMover : MonoBehaviour {
 				}
 
 				destReached = true;
-				// After reaching begin, the next leg runs from the end point back toward begin.
-				startPos = beginPos;
+				// The next leg runs from the point just reached back the other way.
+				startPos = (beginPos != startPos) ? beginPos : endPos;
 				totalDistance = totalDistanceDefault;
                 PlayBounceSFX();
 			}
@@ -140,7 +140,7 @@ public class PhantomBlastObjectMover : MonoBehaviour {
 				}
 
 				destReached = false;
-				startPos = endPos;
+				startPos = (endPos != startPos) ? endPos : beginPos;
 				totalDistance = totalDistanceDefault;
                 PlayBounceSFX();
 			}
