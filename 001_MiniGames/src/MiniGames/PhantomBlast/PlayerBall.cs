@@ -85,7 +85,7 @@ namespace MiniGames.PhantomBlast {
 				// turned off for that frame to avoid a trail across the gap.
 				if (distToColPoint > 1.5f && currentFX != null) {
 					currentFX.SetEmissionEnabled(false);
-				} else {
+				} else if (currentFX != null) {
 					currentFX.SetEmissionEnabled(true);
 				}
 
