@@ -124,14 +124,16 @@ namespace MiniGames.PhantomPhrenzy
             Debug.Log("Processing Gesture!");
             // Recognition runs off the main thread; the event, clearing the points and setting
             // isRecognized are passed back to the main thread through Dispatcher.
+            List<Vector2> gesturePoints = new List<Vector2>(points);
+            points.Clear();
             ThreadPool.QueueUserWorkItem(x => {
                 // Only the first entry of the result list is used.
-                latestResult = _recognizer.recognize(points)[0];
+                latestResult = _recognizer.recognize(gesturePoints)[0];
                 Dispatcher.InvokeAsync(() =>
                 {
                     if (OnContinuousGestureRecognition != null && latestResult != null)
                         OnContinuousGestureRecognition.Invoke(latestResult);
-                    points.Clear();
+                    gesturePoints.Clear();
                     isRecognized = true;
                     latestResult = null;
                     Debug.Log("Finished Processing Gesture!");
