@@ -316,6 +316,7 @@ namespace MiniGames.PhantomPhrenzy
 
 		public void Restart()
 		{
+			StopAllCoroutines();
 			_levelIndex = -1;
 			_levelWaves = null;
 
