@@ -555,7 +555,8 @@ namespace MiniGames.PhantomPhrenzy
                         break;
                     }
                 }
-                Destroy(source);
+                if (source != null)
+                    Destroy(source.gameObject);
             }
         }
 
