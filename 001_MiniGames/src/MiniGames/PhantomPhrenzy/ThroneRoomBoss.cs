@@ -68,6 +68,7 @@ namespace MiniGames.PhantomPhrenzy
         public override void OnGameRestart()
         {
             StopAllCoroutines();
+            _inAttackMotion = false;
 
             gameObject.SetActive(true);
             _state = ThroneBossState.ThroneIdle;
