@@ -59,9 +59,9 @@ namespace MiniGames.PhantomRunner
                         var go = h.collider.gameObject;
 
                         // We always use rigidbody, if there is one
-                        if (h.collider.GetComponent<Rigidbody> ())
+                        if (h.collider.attachedRigidbody)
                         {
-                            go = h.collider.GetComponent<Rigidbody> ().gameObject;
+                            go = h.collider.attachedRigidbody.gameObject;
                         }
 
                         // Reposition to platform
