@@ -246,6 +246,11 @@ namespace MiniGames.PhantomRunner
         ================================================*/
         public void HitBySeed()
         {
+            if (_collider)
+            {
+                _collider.enabled = false;
+            }
+            _swiped = true;
             FlingDone(true);
         }
 
