@@ -24,14 +24,14 @@ namespace MiniGames.PhantomRunner
         {
             _pathPoints = new List<Transform>();
             // Every transform under each matched group is collected in hierarchy order; only the
-            // tile's own transform is left out.
+            // group's own transform is left out.
             List<Transform> pathParentList = transform.FindChildrenByName("Path_");
             for (int i=0; i<pathParentList.Count; i++)
             {
                 Transform[] newPoints = pathParentList[i].GetComponentsInChildren<Transform>();
                 for (int j = 0; j < newPoints.Length; j++)
                 {
-                    if (newPoints[j] != transform)
+                    if (newPoints[j] != pathParentList[i])
                     {
                         _pathPoints.Add(newPoints[j]);
                     }
