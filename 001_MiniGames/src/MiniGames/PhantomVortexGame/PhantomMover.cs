@@ -140,7 +140,10 @@ namespace MiniGames.PhantomVortexGame
             }
             else
             {
-                PhantomVortexAudio.StopTorchActiveLP();
+                if (_wasTouching)
+                {
+                    PhantomVortexAudio.StopTorchActiveLP();
+                }
 
                 _wasTouching = false;
             }
