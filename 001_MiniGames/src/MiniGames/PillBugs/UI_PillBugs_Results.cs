@@ -41,6 +41,7 @@ namespace MiniGames.PillBugs
 				_gameManager.sessionUnlockedLevelCount = Mathf.Max(_gameManager.sessionUnlockedLevelCount, unlockedCount);
 
 				MiniGameUserData.PillBugs.SetLevelUnLockedCount(unlockedCount);
+				bool isHighScore = score > MiniGameUserData.PillBugs.GetHighScore(_gameManager.levelOrder);
 				MiniGameUserData.PillBugs.SetHighScore(_gameManager.levelOrder, score);
 				MiniGameUserData.PillBugs.IncrementBugsHitCount(_gameManager.pegsHit);
 				int GoldTracker = MiniGameUserData.PillBugs.CountThreeGoldBugLevels();
@@ -77,13 +78,13 @@ namespace MiniGames.PillBugs
 
 				if(levelReward >= 0)
 				{
-					// The high-score flag reads the stored best after SetHighScore above has
-					// already written it.
-					StartCoroutine(WaitForGiftPopup(levelReward, gems, score, (score > MiniGameUserData.PillBugs.GetHighScore(_gameManager.levelOrder)), string.Format(LocalizationChartData.GetString("27081"), _gameManager.levelName)));
+					// The high-score flag compares against the stored best read before
+					// SetHighScore above wrote it.
+					StartCoroutine(WaitForGiftPopup(levelReward, gems, score, isHighScore, string.Format(LocalizationChartData.GetString("27081"), _gameManager.levelName)));
 				}
 				else
 				{
-					StartCoroutine(ShowRoundResultsPopupDelayed(0.5f, gems, score, (score > MiniGameUserData.PillBugs.GetHighScore(_gameManager.levelOrder)), string.Format(LocalizationChartData.GetString("27081"), _gameManager.levelName)));
+					StartCoroutine(ShowRoundResultsPopupDelayed(0.5f, gems, score, isHighScore, string.Format(LocalizationChartData.GetString("27081"), _gameManager.levelName)));
 				}
 			}
 		}
