@@ -104,6 +104,7 @@ namespace MiniGames.PopN
         public void StopBalloons()
         {
             balloonsActive = false;
+            StopAllCoroutines();
         }
 
         /// <summary>
@@ -130,6 +131,7 @@ namespace MiniGames.PopN
 			for (int i = 0; i < spawnPointsBonus.Length; ++i)
 				shuffledSpawnPointsBonus.SetValue(spawnPointsBonus[i], i);
 
+            StopAllCoroutines();
             StartCoroutine(SpawnBadBalloons());
             StartCoroutine(SpawnBalloons());
 			StartCoroutine(BonusBalloons());
