@@ -467,8 +467,8 @@ namespace MiniGames.Pushy
         protected override void HandleLeaveMessage(string[] inParams)
         {
             base.HandleLeaveMessage(inParams);
-            // A leave after the results are shown does not end the round a second time.
-            if(gameState != EgameState.levelOver)
+            // A leave once the round is ending or over does not end it a second time.
+            if(gameState != EgameState.levelOver && gameState != EgameState.halting)
             {
                 StartCoroutine(HandleOtherPlayerLeft());
             }
