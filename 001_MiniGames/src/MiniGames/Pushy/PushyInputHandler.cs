@@ -119,6 +119,7 @@ namespace MiniGames.Pushy
 
             if (inSendPosition)
             {
+                _lastNetworkPosition = mTransform.position;
                 SendPosition();
             }
         }
