@@ -112,7 +112,7 @@ namespace MiniGames.Pushy
 			_game = MiniGameBase<PushyGameManager, PushyGameData>.instance;
 
 			_startSpawnTimeSmallMin = MiniGameBase<PushyGameManager, PushyGameData>.data.startSpawnTimeSmallMin;
-			_startSpawnTimeSmallMax = MiniGameBase<PushyGameManager, PushyGameData>.data.startSpawnTimeSmallMin;
+			_startSpawnTimeSmallMax = MiniGameBase<PushyGameManager, PushyGameData>.data.startSpawnTimeSmallMax;
 			_startSpawnTimeLargeMin = MiniGameBase<PushyGameManager, PushyGameData>.data.startSpawnTimeLargeMin;
 			_startSpawnTimeLargeMax = MiniGameBase<PushyGameManager, PushyGameData>.data.startSpawnTimeLargeMax;
 			_endSpawnTimeSmallMin = MiniGameBase<PushyGameManager, PushyGameData>.data.endSpawnTimeSmallMin;
@@ -454,8 +454,8 @@ namespace MiniGames.Pushy
 							{
 								foreach (PushyData.Obstacle potentialPreyObstacle in obstacles)
 								{
-									// This compares the GameObject name, not mName.
-									if (crushedObstacle.name == "Small:" + potentialPreyObstacle.spawnTime)
+									// This compares mName, not the GameObject name.
+									if (crushedObstacle.mName == "Small:" + potentialPreyObstacle.spawnTime)
 									{
 										obstacles.Remove(potentialPreyObstacle);
 										break;
