@@ -827,7 +827,6 @@ namespace MiniGames.PvpTrivia
                         player1ChatGroups[i].SetActive(i == chatIndex);
                     }
 
-                    MinigameXtHandler.SendMessage(_game.miniGameID, "chat", chatIndex.ToString());
                     break;
                 case 1:
                     if (_chat2Timer <= 0)
