@@ -94,7 +94,7 @@ namespace MiniGames.SkeeBall {
                 }
                 // Charge goes back and forth between 1 and 100, and a step that crosses a limit is
                 // undone straight away.
-                if (this.chargeAmmount < 1 || this.chargeAmmount > 100) {
+                if ((this.chargeAmmount < 1 && this._chargeDir < 0) || (this.chargeAmmount > 100 && this._chargeDir > 0)) {
                     this._chargeDir *= -1;
                     this.chargeAmmount += this._chargeDir * this.chargeSpeed * this._frameTime;
                 }
