@@ -170,6 +170,7 @@ namespace MiniGames.Sorting
                 // When the item is over more than one receptacle, the first one entered gets it.
                 _inSortingReceptacles[0].OnItemReleasedInReceptacle(this);
             }
+            pickedUp = false;
         }
     }
 }
