@@ -160,8 +160,8 @@ namespace MiniGames.TouchPool
             int randomIndex = -1;
             if (spawnOffScreen)
             {
-                // Spawn points are tried at random until one is outside the viewport on all three
-                // axes, capped at 10000 tries. If the cap is hit, the last point tried is used
+                // Spawn points are tried at random until one is outside the viewport or behind the
+                // camera, capped at 10000 tries. If the cap is hit, the last point tried is used
                 // anyway.
                 for (int safetyCheck = 0; !isOffScreen && safetyCheck < 10000; safetyCheck++)
                 {
@@ -170,9 +170,9 @@ namespace MiniGames.TouchPool
                     Vector3 viewPos = spawnLocation[_vacant[randomIndex]].transform.position;
                     Vector3 viewportPos = TouchPoolGame.instance.gameCamera.WorldToViewportPoint(viewPos);
 
-                    if ((viewportPos.x < 0 || viewportPos.x > 1) &&
-                        (viewportPos.y < 0 || viewportPos.y > 1) &&
-                        (viewportPos.z < 0 || viewportPos.z > 1))
+                    if ((viewportPos.x < 0 || viewportPos.x > 1) ||
+                        (viewportPos.y < 0 || viewportPos.y > 1) ||
+                        viewportPos.z < 0)
                     {
                         isOffScreen = true;
                     }
