@@ -90,6 +90,7 @@ namespace MiniGames.TouchPool
 			base.StartGame();
 			
 			_gemsEarned = 0;
+			_gemsAwarded = 0;
 
 			// init user variables
 			InitCreatureUserVars();
@@ -162,7 +163,7 @@ namespace MiniGames.TouchPool
 			IncrementCreatureCount(creatureType);
 
 			// if this creature had not been captured before, show the fact popup
-			bool isNewCreature = GetCreatureCaptured(creatureType, curCreature.creatureID);
+			bool isNewCreature = !GetCreatureCaptured(creatureType, curCreature.creatureID);
 			SetCreatureCaptured(creatureType, curCreature.creatureID);
 
 			if(uiManager)
@@ -182,7 +183,7 @@ namespace MiniGames.TouchPool
 				// Unlike the other calls, creatureManager is not null-checked here.
 				creatureManager.OnGoldenRayCaptured(data.goldenRaySpawnTimeout);
 			}
-			else if (!isNewCreature)
+			else if (isNewCreature)
 			{
 				StartCoroutine(ShowFactDelayed(creatureType, curCreature.creatureID));
 			}
