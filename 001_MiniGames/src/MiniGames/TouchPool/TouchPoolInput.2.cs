@@ -232,6 +232,7 @@ namespace MiniGames.TouchPool
 				if (_currentTouches.Count > 0) {
 					TouchInfo tempTouch = FindCurrentTouchWithId(inFingerId);
 					if (tempTouch != null) {
+						EndObjectHover(tempTouch);
 						_currentTouches.Remove(tempTouch);
 					}
 				}
@@ -536,13 +537,11 @@ namespace MiniGames.TouchPool
 		void DoRippleDirection(TouchInfo inTouch)
 		{
 			Vector3 pos = inTouch.worldPos;
-			if (inTouch.lastRippleTime > 0.0f) {
-				// Only re-create ripple if we've moved a certain distance away
-				const float rippleDirectionStepSize = 0.33f;
-				float posDelta = Vector3.Distance(pos, inTouch.lastRippleDirPos);
-				if (posDelta <= rippleDirectionStepSize) {
-					return;
-				}
+			// Only re-create ripple if we've moved a certain distance away
+			const float rippleDirectionStepSize = 0.33f;
+			float posDelta = Vector3.Distance(pos, inTouch.lastRippleDirPos);
+			if (posDelta <= rippleDirectionStepSize) {
+				return;
 			}
 			if (rippleDirectionDistortion) {
 				Vector3 delta = pos - inTouch.lastRippleDirPos;
