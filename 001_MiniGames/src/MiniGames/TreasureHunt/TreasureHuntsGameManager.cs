@@ -337,9 +337,9 @@ namespace MiniGames.TreasureHunt
                     }
 
                     // Hints at the one avatar allowed only when exactly one is allowed;
-                    // _treasureHuntDef is used here without a null check.
-                    SharedUtils.SetActiveUI(uiManager.moreInfo.gameObject, _treasureHuntDef.allowedAvatars.Count == 1);
-                    if (_treasureHuntDef.allowedAvatars.Count == 1)
+                    // a missing _treasureHuntDef shows no hint.
+                    SharedUtils.SetActiveUI(uiManager.moreInfo.gameObject, _treasureHuntDef != null && _treasureHuntDef.allowedAvatars.Count == 1);
+                    if (_treasureHuntDef != null && _treasureHuntDef.allowedAvatars.Count == 1)
                     {
                         AvatarDef def = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(_treasureHuntDef.allowedAvatars[0], true);
                         uiManager.moreInfo.label.text = LocalizationChartData.Format("36665", new object[] { LocalizationChartData.GetString(def.localizedNameID) });
@@ -356,7 +356,7 @@ namespace MiniGames.TreasureHunt
                     // Falls back to the first owned avatar the hunt allows; if none is found, the
                     // current avatar stays.
                     int myAvInvId = UserInfo.Me.User.CurrentAvInfo.invId; //start with the av the player is currently wearing
-                    if (!_treasureHuntDef.allowedAvatars.Contains(UserInfo.Me.User.CurrentAvInfo.defID))
+                    if (_treasureHuntDef != null && !_treasureHuntDef.allowedAvatars.Contains(UserInfo.Me.User.CurrentAvInfo.defID))
                     { //it's not a valid av, so use the first of their av inv that is valid
                         for (int count = 0; count < UserInfo.Me.User.AvatarList.Count; count++)
                         {
