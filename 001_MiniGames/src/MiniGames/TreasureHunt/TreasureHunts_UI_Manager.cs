@@ -201,10 +201,6 @@ namespace MiniGames.TreasureHunt
 			List<TreasureHuntDef> huntsAvailable = new List<TreasureHuntDef>();
 			huntsAvailable = UI_HUD.instance.GetTreasureHuntsAvailableToday(false);
 			
-			// The empty notice depends on the raw count, before the availability, avatar and
-			// completion filters are applied.
-			SharedUtils.SetActiveUI(groupNoHuntsAvailable, huntsAvailable.Count == 0);
-
 			// SHOW HUNTS THAT THE USER CAN GO ON
 
 			for (int i = 0; i < huntsAvailable.Count; i++)
@@ -260,6 +256,10 @@ namespace MiniGames.TreasureHunt
 			// to the top of the new content.
 			this.gridSelection.Reposition();
 			this.scrollViewSelection.ResetPosition();
+			
+			// The empty notice depends on the items spawned, after the availability, avatar and
+			// completion filters are applied.
+			SharedUtils.SetActiveUI(groupNoHuntsAvailable, _selectionItems.Count == 0);
 			
 			// PLAY AUDIO WHEN NEW TREASURE HUNTS SPAWN
 			TreasureHuntsAudio.PlaySpawnAvailableTreasureHunts();
