@@ -37,6 +37,7 @@ namespace MiniGames.UI
                     //create graphic if it doesn't already exist
                     if (gemBonusGraphic == null)
                         gemBonusGraphic = Instantiate(gemBonusPrefab, transform);
+                    gemBonusGraphic.SetActive(true);
 
                     //find which components are what
                     UILabel[] labels = gemBonusGraphic.GetComponentsInChildren<UILabel>(true);
@@ -80,6 +81,8 @@ namespace MiniGames.UI
                         item.SetActive(false);
                     }
                 }
+                else if (gemBonusGraphic != null)
+                    gemBonusGraphic.SetActive(false);
             }
 
             // The design placeholder is hidden on every enable, even when no badge is shown or
