@@ -52,7 +52,11 @@ public class NPC : ManagedBehaviour
     {
         List<NPCDialogueDef> dialogueList = inNpcDef.AvailableDialogueApproach;
         // Range with int bounds excludes the upper one, so this picks 0..Count-1; an empty
-        // dialogue or localization list makes the indexing throw.
+        // localization list makes the indexing throw.
+        if( dialogueList.Count == 0 )
+        {
+            return ( null );
+        }
         _lastDialogueIdx = UnityEngine.Random.Range( 0, dialogueList.Count );
         NPCDialogueDef dialogue = dialogueList[ _lastDialogueIdx ];
         List<LocalizationDef> localizationList = dialogue.LocalizationRefArray;
@@ -67,6 +71,10 @@ public class NPC : ManagedBehaviour
     public static string GetRandomLeaveSpeech( NPCDef inNpcDef )
     {
         List<NPCDialogueDef> dialogueList = inNpcDef.AvailableDialogueLeave;
+        if( dialogueList.Count == 0 )
+        {
+            return ( null );
+        }
         int rand = UnityEngine.Random.Range( 0, dialogueList.Count );
         NPCDialogueDef dialogue = dialogueList[ rand ];
         List<LocalizationDef> localizationList = dialogue.LocalizationRefArray;
@@ -102,6 +110,10 @@ public class NPC : ManagedBehaviour
     public static string GetRandomChatSpeech( NPCDef inNpcDef )
     {
         List<NPCDialogueDef> dialogueList = inNpcDef.AvailableDialogueChat;
+        if( dialogueList.Count == 0 )
+        {
+            return ( null );
+        }
         int rand = UnityEngine.Random.Range( 0, dialogueList.Count );
         NPCDialogueDef dialogue = dialogueList[ rand ];
         List<LocalizationDef> localizationList = dialogue.LocalizationRefArray;
