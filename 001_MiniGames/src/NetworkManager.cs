@@ -596,7 +596,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
                 status = LoginStatus.Success;
                 JsonData json = JsonMapper.ToObject(www.text);
 
-                JsonData gameServerResponse = json["game_server"];
+                JsonData gameServerResponse = json.Contains("game_server") ? json["game_server"] : null;
 
                 // A missing game_server entry or one carrying "err" is treated as maintenance by
                 // forcing status 412, which the switch below turns into Error_ServerMaintenance,
@@ -632,7 +632,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
                 }
 
 	            JsonData user = json.Contains("user") ? json["user"] : null;
-	            if (user != null)
+	            if (user != null && user.Contains("email") && user["email"] != null)
 	            {
 	                UserInfo.Me.ParentEmail = (string) user["email"];
 	            }
@@ -745,7 +745,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
                 status = LoginStatus.Success;
                 JsonData json = JsonMapper.ToObject(www.text);
 
-                JsonData gameServerResponse = json["game_server"];
+                JsonData gameServerResponse = json.Contains("game_server") ? json["game_server"] : null;
 
                 if (gameServerResponse == null || gameServerResponse.Contains("err"))
                 {
@@ -770,7 +770,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 					RealServerManager.instance.SetServerConfig(ServerEnvironment);
 
                     JsonData user = json.Contains("user") ? json["user"] : null;
-                    if (user != null && user["email"] != null)
+                    if (user != null && user.Contains("email") && user["email"] != null)
                     {
                         UserInfo.Me.ParentEmail = (string)user["email"];
                     }
@@ -842,7 +842,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 				status = LoginStatus.Success;
 				JsonData json = JsonMapper.ToObject(www.text);
 				
-				JsonData gameServer = json["game_server"];
+				JsonData gameServer = json.Contains("game_server") ? json["game_server"] : null;
 				
 				if(gameServer == null || gameServer.Contains("err"))
 				{
