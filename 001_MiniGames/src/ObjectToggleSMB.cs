@@ -28,12 +28,13 @@ public class ObjectToggleSMB : StateMachineBehaviour
 	}
 
 	/// <summary>
-	/// Toggles back on exit when the off time was never reached, or is 1 or more and so never fires
-	/// in update, keeping objects paired on and off.
+	/// Toggles back on exit when the objects were toggled on and the off time was never reached, or is
+	/// 1 or more and so never fires in update, keeping objects paired on and off.
 	/// </summary>
 	public override void OnStateExit( Animator animator, AnimatorStateInfo stateInfo, int layerIndex )
 	{	
-		if (toggleOffTime >= 1 || stateInfo.normalizedTime < toggleOffTime)
+		bool toggledOn = toggleOnTime <= 0 || _prevNormalizedTime >= toggleOnTime;
+		if (toggledOn && (toggleOffTime >= 1 || stateInfo.normalizedTime < toggleOffTime))
 		{
 			ToggleObjects();
 		}
