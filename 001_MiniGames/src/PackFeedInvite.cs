@@ -13,10 +13,14 @@ public class PackFeedInvite : PackFeedInfo
 	public PackFeedInvite(string feedType, string[] data, ref int index)
 		: base(feedType, string.Empty, data, ref index)
 	{
-		// Without a loaded pack the invite fields are not read, so index stays after the base
-		// fields and info stays null.
+		// Without a loaded pack the invite fields (a name, and its status when the name is not
+		// empty, as ParseFromFeed reads them) are skipped, and info stays null.
 		if(PackManager.myPackInfo == null)
 		{
+			if(data[index++] != string.Empty)
+			{
+				index++;
+			}
 			return;
 		}
 
