@@ -10,6 +10,7 @@ public class PackManager : SingletonManagerBase<PackManager>
 
     // Data for the pack.
     private float gemTreeCountdown;
+    private Coroutine gemTreeCoroutine;
 
     public const float MinimumTimeBetweenChats = 1F;
 
@@ -123,7 +124,7 @@ public class PackManager : SingletonManagerBase<PackManager>
     /// <summary>
     /// Counts down in whole minutes, one per 60-second wait. When it reaches zero, it marks the gem
     /// tree available, broadcasts OnGemTreeAvailable and restarts itself for another 60 minutes.
-    /// The loop never stops once started, and each call to OnPackLootAvailable starts another one.
+    /// The loop never stops once started, and each call to OnPackLootAvailable replaces the running one.
     /// </summary>
     private IEnumerator GemTreeCountdown(float countdownMinutes)
     {
@@ -138,7 +139,7 @@ public class PackManager : SingletonManagerBase<PackManager>
         CoreMessageManager.SendMessage("OnGemTreeAvailable");
         // Restarts on the shared coroutine host rather than this object, so the timer is tied to
         // GCR's lifetime and not to this manager's.
-        GCR.instance.StartCoroutine(GemTreeCountdown(60));
+        gemTreeCoroutine = GCR.instance.StartCoroutine(GemTreeCountdown(60));
     }
 
     void OnPackLootAvailable(PackLootAvailableMessage inMessage)
@@ -156,7 +157,9 @@ public class PackManager : SingletonManagerBase<PackManager>
         // The first countdown only runs to the top of the next clock hour. At 14:20 it is 60 - 20
         // = 40 minutes, and after that each cycle is a full 60 minutes.
         float countdown = 60 - DateUtils.Now.Minute;
-        GCR.instance.StartCoroutine(GemTreeCountdown(countdown));
+        if (gemTreeCoroutine != null)
+            GCR.instance.StopCoroutine(gemTreeCoroutine);
+        gemTreeCoroutine = GCR.instance.StartCoroutine(GemTreeCountdown(countdown));
     }
 
     void OnPackStatusBuy(PackStatusBuyMessage inMessage)
@@ -807,7 +810,7 @@ public class PackManager : SingletonManagerBase<PackManager>
 
         if (SingletonManagerBase<PackManager>.instance != null && myPackInfo != null)
         {
-            SingletonManagerBase<PackManager>.instance.SetPackCrest(myPackInfo, SingletonManagerBase<PackManager>.instance.myPackCrestMaterial);
+            SingletonManagerBase<PackManager>.instance.SetPackCrestMatCallback(myPackInfo.crestInfo, (Material m) => SingletonManagerBase<PackManager>.instance.myPackCrestMaterial = m);
         }
     }
 
