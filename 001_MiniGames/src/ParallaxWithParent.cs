@@ -38,8 +38,8 @@ public class ParallaxWithParent : MonoBehaviour
 				
 		_lastParentPosition = parent.position;
 
-		// Snaps back to the start once drift reaches loopDistance, regardless of the loop flag.
-		if (Vector3.Distance(transform.localPosition, _startingLocalPos) >= loopDistance)
+		// Snaps back to the start once drift reaches loopDistance, when loop is set.
+		if (loop && Vector3.Distance(transform.localPosition, _startingLocalPos) >= loopDistance)
 		{
 			transform.localPosition = _startingLocalPos;
 		}
