@@ -141,6 +141,7 @@ public class PeckTracker : ManagedBehaviour
 		if(tracking == false && _visibleLastFrame == false)
 		{
 			HideTracker();
+			_visibleLastFrame = true;
 		}
 	}
 }
