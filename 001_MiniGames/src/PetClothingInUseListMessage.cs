@@ -13,7 +13,10 @@ public class PetClothingInUseListMessage : XtMessage, ITaggedMessage
 		PetInfo = global::PetInfo.GetByUserNameAndId(Username, petSlotId);
 
 		// Items are applied to the looked-up pet and its owner.
-		Xt.ClothingHandler.CreatePetItemsFromData(inData, numItems, i, PetInfo.userInfo, PetInfo);
+		if (PetInfo != null)
+		{
+			Xt.ClothingHandler.CreatePetItemsFromData(inData, numItems, i, PetInfo.userInfo, PetInfo);
+		}
 
 		IssUserIdString = UserInfo.GetByUserName(Username).sfsUserId.ToString();
 	}
