@@ -25,9 +25,8 @@ public class PetInfo : ActorInfo
         invId = inPetInvId;
         defID = inPetDefId;
         LocalizedName = inPetName;
-        // createdTs is read as Windows file time (100 ns ticks since 1601 UTC). Load instead reads
-        // a Unix timestamp.
-        dateCreated = DateTime.FromFileTimeUtc(createdTs);
+        // createdTs is read as a Unix timestamp, the same as in Load.
+        dateCreated = EpochUtils.UnixTimeStampToDateTime(createdTs);
 
         colorBody1DefID = inColorBody1DefId;
         colorBody2DefID = inColorBody2DefId;
