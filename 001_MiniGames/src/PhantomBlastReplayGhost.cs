@@ -13,8 +13,8 @@ public class PhantomBlastReplayGhost : ManagedBehaviour {
     Rigidbody _ghostBody;
 
     /// <summary>
-    /// Builds a legacy clip that replays the logged localPosition, with one key per sample. The log
-    /// needs at least two entries, because the finish event uses the second-to-last sample time.
+    /// Builds a legacy clip that replays the logged localPosition, with one key per sample. The
+    /// finish event uses the second-to-last sample time, or time zero when fewer than two entries exist.
     /// </summary>
     public void CreateAnimation(List<PhantomBlastRunRecorder.PositionAtTime> positionLog) {
         replayAnim = GetComponent<Animation>();
@@ -39,7 +39,7 @@ public class PhantomBlastReplayGhost : ManagedBehaviour {
         finishedEvent.functionName = "OnReplayFinished";
         // The finish event fires at the second-to-last sample, so the ghost is removed before the
         // last key plays out.
-        finishedEvent.time = Mathf.Max(new float[]{ positionLog[positionLog.Count-2].time });
+        finishedEvent.time = Mathf.Max(new float[]{ positionLog.Count >= 2 ? positionLog[positionLog.Count-2].time : 0f });
         replayClip.AddEvent(finishedEvent);
 
         replayAnim.AddClip(replayClip, "RunReplay");
