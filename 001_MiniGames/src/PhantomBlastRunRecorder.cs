@@ -99,6 +99,7 @@ public class PhantomBlastRunRecorder : ManagedBehaviour
         _sampleTimer = 0;
         _runTimer = 0;
         _positionLog = new List<PositionAtTime>();
+        _recordingCanceled = false;
         _runStarted = true;
     }
 
