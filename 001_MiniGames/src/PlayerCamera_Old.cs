@@ -561,6 +561,7 @@ public class PlayerCamera_Old : ManagedBehaviour
         // Clears any previous effect first so that SetCameraFX, which refuses to replace an
         // existing one, can place a new one.
         Destroy(_cameraFX);
+        _cameraFX = null;
 
         LevelDef jamaaliCenter = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID("1446", true);
         if (jamaaliCenter != null && SingletonManagerBase<RoomManager>.instance.CurrentLevelID == jamaaliCenter.defID)
