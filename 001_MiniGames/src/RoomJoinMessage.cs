@@ -7,9 +7,9 @@ public class RoomJoinMessage : XtMessage
 	public string ErrorMessage { get; private set; }
 
 	/// <summary>
-	/// True whenever an error message was parsed, so a successful reply reports false here.
+	/// True when no error message was parsed, so a failed reply reports false here.
 	/// </summary>
-	public bool Success => ErrorMessage != null;
+	public bool Success => ErrorMessage == null;
 
 	public string RoomName { get; private set; }
 
