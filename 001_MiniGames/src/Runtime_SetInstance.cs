@@ -32,7 +32,7 @@ public static class Runtime_SetInstance
             }
         }
 
-        _methodForceSetInstances.Invoke(null, null);
+        _methodForceSetInstances?.Invoke(null, null);
     }
 
     private static MethodInfo _methodForceSetInstances = null;
