@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 public class SBPROP {
 
@@ -45,12 +46,12 @@ public class SBPROP {
 		}else if(this._value is int){
 			return (int)this._value+"";
 		}else if(this._value is float){
-			return  (float)this._value+"";
+			return  ((float)this._value).ToString(CultureInfo.InvariantCulture);
 		}else if(this._value is Vector3){
 			string str = "\"";
-				str += ((Vector3)this._value).x + ",";
-				str += ((Vector3)this._value).y + ",";
-				str += ((Vector3)this._value).z;
+				str += ((Vector3)this._value).x.ToString(CultureInfo.InvariantCulture) + ",";
+				str += ((Vector3)this._value).y.ToString(CultureInfo.InvariantCulture) + ",";
+				str += ((Vector3)this._value).z.ToString(CultureInfo.InvariantCulture);
 			str += "\"";
 			return str;
 		}else if(this._value is List<int>){
