@@ -149,11 +149,25 @@ public static class TextureExtensions
 		int startSourceX = Math.Max(0, srcCX - w2);
 		int endSourceX = Math.Min(sourceWidth, srcCX + w2);
 
+		// When clipped at the left edge, the source start shifts so the right edges stay aligned.
+		if (cX < w2)
+		{
+			int diff = endDestX - startDestX;
+			startSourceX = endSourceX - diff;
+		}
+
 		int h2 = (int)Math.Min(sourceHeight, destHeight) / 2;
 		int startDestY = Math.Max(0, cY - h2);
 		int endDestY = Math.Min(destHeight, cY + h2);
 		int startSourceY = Math.Max(0, srcCY - h2);
 		int endSourceY = Math.Min(sourceHeight, srcCY + h2);
+
+		// Same right-edge alignment vertically when clipped at row 0.
+		if (cY < h2)
+		{
+			int diff = endDestY - startDestY;
+			startSourceY = endSourceY - diff;
+		}
 
 		// The mask is used only when its size equals the source exactly. It replaces source alpha,
 		// which the plain copy also writes into the destination.
