@@ -330,7 +330,7 @@ public class TouchManager : SingletonManagerBase<TouchManager>
         {
             Touch touch = Input.GetTouch( i );
 
-            int touchID = touch.fingerId;
+            int touchID = i;
 
             if( touchID >= MAX_TOUCHES )
             {
@@ -577,6 +577,10 @@ public class TouchManager : SingletonManagerBase<TouchManager>
                 if( Mathf.Abs( zoomChange ) > 1f )
                 {
                     zoomDelta = ( zoomChange * 0.02f );
+                }
+                else if( zoomDelta != null )
+                {
+                    zoomDelta = 0f;
                 }
 
                 if( rotateDelta == null )
