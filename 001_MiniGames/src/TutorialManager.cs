@@ -80,6 +80,7 @@ public class TutorialManager : ManagedBehaviour
         base.MOnDestroy();
         instance = null;
 
+        CoreMessageManager.RemoveListener("Network.rj.requested", OnTutorialCompleted);
         BackButtonHandler.Pop(OnBackButton);
     }
 
