@@ -13,6 +13,7 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 
 	private Vector3? _lastNameBarPos;
 	private float _lastNameBarSqrDistance;
+	private float _nameBarTargetAlpha;
 	private float _updateTimer;
 
 	public CoreAudioSource clickSound;
@@ -169,10 +170,10 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 		get { return _currentBubbleState; }
 		private set
 		{
-			// Setting the same state again is normally a no-op, but HostPVP is let through so a
-			// repeated host offer re-runs the setup below and refreshes the title, the game name
-			// and the buttons.
-			if( _currentBubbleState == value && CurrentBubbleState != BubbleState.HostPVP ) { return; }
+			// Setting the same state again is normally a no-op, but HostPVP and HostTrade are let
+			// through so a repeated host offer re-runs the setup below and refreshes the title, the
+			// offered name and the buttons.
+			if( _currentBubbleState == value && CurrentBubbleState != BubbleState.HostPVP && CurrentBubbleState != BubbleState.HostTrade ) { return; }
 
 			// Every transition clears the timer first; only the states that set it again below
 			// expire on their own. HostPVP and HostTrade keep a null timer, so they stay up until
@@ -1423,7 +1424,10 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 				AssetQualityLevel.None,
 				string.Empty ) );
 
-			_currentPersistentEmoteObject = (GameObject)loadedObject.Instance();
+			if( loadedObject != null )
+			{
+				_currentPersistentEmoteObject = (GameObject)loadedObject.Instance();
+			}
 		}
 		else
 		{
@@ -1435,6 +1439,7 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 			_actorMesh == null || _actorMesh.PersistentEmoteNode == null )
 		{
 			GameObject.Destroy( _currentPersistentEmoteObject );
+			_loadPersistentEmoteCoroutine = null;
 
 			yield break;
 		}
@@ -1565,8 +1570,8 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 			tOut.UsesTouchLayerID = "34325";
 			_currentPersistentEmoteObject.AddComponent<EdibleEmote>();
 		}
-		// Cleared only on full success. Early exits leave the handle set, so ShowEmote keeps
-		// rejecting persistent emotes.
+		// Cleared on full success and by the unload check above. Earlier exits leave the handle
+		// set, so ShowEmote keeps rejecting persistent emotes.
 		_loadPersistentEmoteCoroutine = null;
 	}
 
@@ -1785,7 +1790,7 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 				Vector3 localUserPos = Avatar_Local.instance.Mesh.OffsetBase.position;
 				float fSqrMag = (cameraPos - actorPos).sqrMagnitude;
 				// Alpha is recalculated only when the camera distance changes. The fade lerp and
-				// the selection timer below therefore stop while nothing moves.
+				// the selection timer below still run every frame.
 				if(!Mathf.Approximately(fSqrMag, _lastNameBarSqrDistance))
 				{
 					_lastNameBarSqrDistance = fSqrMag;
@@ -1818,6 +1823,8 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 					{
 						namebarAlpha = 0.0f;
 					}
+					_nameBarTargetAlpha = namebarAlpha;
+				}
 
 					// A bar that has faded to 0 is deactivated and deselected, so a stale
 					// selection never reappears.
@@ -1836,7 +1843,7 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 
 					if( (int)CorePlatformManager.DeviceQuality <= (int)DeviceQuality.Low )
 					{
-						if( namebarAlpha == 0.0f )
+						if( _nameBarTargetAlpha == 0.0f )
 						{
 							nameBarCanvasGroup.gameObject.SetActive( false );
 							nameBarCanvasGroup.alpha = 0;
@@ -1847,10 +1854,10 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 							nameBarCanvasGroup.alpha = 1;
 						}
 					}
-					else if( nameBarCanvasGroup.alpha != namebarAlpha * 1.0f )
+					else if( nameBarCanvasGroup.alpha != _nameBarTargetAlpha * 1.0f )
 					{
 						nameBarCanvasGroup.alpha =
-							Mathf.Lerp( nameBarCanvasGroup.alpha, namebarAlpha * 1.0f, Time.deltaTime * 4.0f );
+							Mathf.Lerp( nameBarCanvasGroup.alpha, _nameBarTargetAlpha * 1.0f, Time.deltaTime * 4.0f );
 						// Snaps to 0 below 0.01, because the lerp alone never reaches exactly 0
 						// and the bar would never deactivate.
 						if( nameBarCanvasGroup.alpha < 0.01f )
@@ -1866,7 +1873,6 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 							SetNameBarSelected( false );
 						}
 					}
-				}
 			}
 
 			UpdateNameBarPosition();
