@@ -158,7 +158,7 @@ public class UI_AnimalIcon : ManagedBehaviour
 			_petInfoToCheck = UserInfo.Me.User.CurrentPetInfo;
 		}
 		
-		// When the pet is unchanged or missing, a fixed image is shown.
+		// When the pet is missing, a fixed image is shown.
 		if (_petInfoToCheck != null && _petInfoToCheck != _priorPetInfo)
 		{
 			string id = _petInfoToCheck.defID;
@@ -168,7 +168,7 @@ public class UI_AnimalIcon : ManagedBehaviour
 
 			SharedUtils.SetPetTypeIcon(types, _texture);
 		}
-		else
+		else if (_petInfoToCheck == null)
 		{
 			ImageDef def = ImageChartData.GetDefWithDefID("29565", true);
 			SharedUtils.SetIconUsingImageDef(def, _texture, null, true);
@@ -181,8 +181,8 @@ public class UI_AnimalIcon : ManagedBehaviour
 	public void UpdateWithMode(Mode inMode)
 	{
 		mode = inMode;
-		// The returned enumerator is never run, so this call does not refresh the icon.
-		UpdateAvatarIcon();
+		// Refreshes the icon that matches the new mode.
+		GCR.instance.StartCoroutine(mode == Mode.Avatar ? UpdateAvatarIcon() : UpdatePetIcon());
 	}
 
 	IEnumerator SetWidth()
