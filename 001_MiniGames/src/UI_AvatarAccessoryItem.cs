@@ -286,11 +286,14 @@ public class UI_AvatarAccessoryItem : ManagedBehaviour
 
         Texture asset = null;
 
-        // The loaded texture is only held in a local and is not assigned to the icon here.
+        // The loaded texture is assigned to the icon once loading finishes.
         yield return GCR.instance.StartCoroutine(ObjectCacheManager.instance.GetCachedObject<Texture>(imageDef.bundleID, gameObject, BundleLoadType.LoadAsset, BundleQueue.UI, loadedTexture =>
         {
             asset = loadedTexture;
         }));
+
+        if (icon != null)
+            icon.mainTexture = asset;
     }
 
     private IEnumerator SpawnModel()
