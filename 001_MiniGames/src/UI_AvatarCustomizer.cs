@@ -239,8 +239,8 @@ public class UI_AvatarCustomizer : AJPWWindow, IWheelCustomizer
    
    public void RecordPetColorChange()
    {
-      // The key is the avatar inventory id, not a pet id, even though this records a pet change.
-      _petColorChanges.Add(avatarInfo.invId);
+      // The key is the pet inventory id of the pet shown in the viewer.
+      _petColorChanges.Add(UI_AvatarViewer.instance.spawnedPetAvatar.petInfo.invId);
       UI_AvatarViewer.instance.spawnedPetAvatar.info.ApplyChangesToRegisteredActors();
    }
 
@@ -1196,8 +1196,8 @@ public class UI_AvatarCustomizer : AJPWWindow, IWheelCustomizer
             // stored pet only.
             List<int> addedItems = GetInvIdsfromChangedClothingInfos(currentClothingInfos, copyClothingInfos);
             List<int> removedItems = GetInvIdsfromChangedClothingInfos(copyClothingInfos, currentClothingInfos);
-            // The pet change set is filled in RecordPetColorChange with the avatar inventory id,
-            // so this lookup matches only when a pet shares that id.
+            // The pet change set is filled in RecordPetColorChange with the pet inventory id,
+            // so this lookup matches the pet that was edited.
             bool appearanceChanged = _petColorChanges.Contains(copy.invId);
             
             if (appearanceChanged)
