@@ -362,6 +362,10 @@ public class UI_AvatarViewer : ManagedBehaviour {
         {
             _desiredFOV = _initialFOV;
         }
+        else
+        {
+            GCR.instance.StartCoroutine(SetupBounds());
+        }
 
         SharedUtils.AdjustCameraForAvatarSize(avatarDef, avatarCamera, true);
         CoreAudioManager.PlayUISound(avatarSpawnSound);
