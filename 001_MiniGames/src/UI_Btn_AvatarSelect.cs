@@ -334,6 +334,7 @@ public class UI_Btn_AvatarSelect : ManagedBehaviour
 		}
 
 		// The tile works on a copy made by the customizer, so the shared info is not edited here.
+		bool wasCurrent = this.isCurrent;
 		this.actorInfo = UI_AvatarCustomizer.instance.CreateAvatarInfoCopy((AvatarInfo)this.actorInfo);
 
 		this.label.text = this.actorInfo.LocalizedName;
@@ -345,9 +346,9 @@ public class UI_Btn_AvatarSelect : ManagedBehaviour
 			name = name + " (" + this.actorInfo.LocalizedName + ")";
 		}
 
-		SharedUtils.SetActiveUI(this.groupIsCurrent, this.isCurrent);
+		SharedUtils.SetActiveUI(this.groupIsCurrent, wasCurrent);
 
-		if (this.isCurrent == true)
+		if (wasCurrent == true)
 		{
 			this.gameObject.name = "0A" + name;
 		}
@@ -533,8 +534,8 @@ public class UI_Btn_AvatarSelect : ManagedBehaviour
 			// finishes.
 			this.spawnedAvatar.transform.parent = this.avatarParent.transform;
 
-			// Reads Mesh with no null check, unlike the avatar itself.
-			while (this.spawnedAvatar == null || this.spawnedAvatar.Mesh.finishedBuilding == false)
+			// Waits for the avatar, its mesh and the finished build.
+			while (this.spawnedAvatar == null || this.spawnedAvatar.Mesh == null || this.spawnedAvatar.Mesh.finishedBuilding == false)
 			{
 				yield return null;
 			}
