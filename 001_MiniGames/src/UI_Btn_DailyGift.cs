@@ -327,7 +327,7 @@ public class UI_Btn_DailyGift : ManagedBehaviour
 
 	public void BtnCLicked()
 	{
-		if (!_isMissed)
+		if (_isMissed)
 		{
 			_dailyGiftWindow.PlayMissedGiftClicked();
 		}
