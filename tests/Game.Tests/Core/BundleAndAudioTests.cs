@@ -77,6 +77,14 @@ namespace Game.Tests.Core
             Assert.True(Player.RunUntil(() => !CoreAudioManager.IsSoundPlaying(source), 120));
             Assert.InRange(Time.time - started, 0.45f, 0.55f);
 
+            // Played again while it sounds, it takes over its one source: both callers hear the end.
+            int ended = 0;
+            CoreAudioManager.PlaySound(source, 0f, () => ended++);
+            Assert.True(Player.RunUntil(() => CoreAudioManager.IsSoundPlaying(source), 60));
+            Player.Run(5);
+            CoreAudioManager.PlaySound(source, 0f, () => ended++);
+            Assert.True(Player.RunUntil(() => ended == 2, 120));
+
             // The same through a sound def of the shipped audio chart: its object goes when the clip ends.
             RuntimeAudioObject sound = AudioManager.instance.PlaySound("1979");
             Assert.NotNull(sound);
