@@ -407,7 +407,12 @@ namespace Game.Tests.MiniGames
 			Swipe(new Vector2(100f, 100f), new Vector2(300f, 110f));
 			Assert.Equal(Vector3.zero, dog.position);
 			Swipe(new Vector2(100f, 100f), new Vector2(110f, 300f));
-			Player.RunSeconds(21f);
+			// Past the middle of the jump the dog comes down from the arc's top (the start's
+			// height, with no launch height) to the landing: 15 units along it is 0.35 below.
+			Player.RunSeconds(15f);
+			Assert.InRange(dog.position.x, 10.5f, 19.5f);
+			Assert.Equal(-0.07f * (dog.position.x - 10f), dog.position.y, 3);
+			Player.RunSeconds(6f);
 			Assert.Equal(new Vector3(20f, -0.7f, 0f), dog.position);
 
 			QuitToTheWorld();
