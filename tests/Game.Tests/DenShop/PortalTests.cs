@@ -97,6 +97,8 @@ namespace Game.Tests.DenShop
             spotButton.BtnClicked();
             HotSpotLocation spot = HotSpotManager.instance.currentHotSpotLocation;
             Assert.True(DenShopWorld.Wait(() => UI_Window_HotspotMode.instance != null && HotSpotManager.instance.currentHotSpotState == HotSpotManager.EHotSpotState.HOTSPOT_LOCATION));
+            // While a spot is being dressed the avatar stays out of walking.
+            Assert.Equal(ActorMoverState.HotSpot, Avatar_Local.instance.Mover.State);
 
             UI_Window_HotspotMode.instance.BtnClicked_Store();
             UI_ShopItem lamp = null;
