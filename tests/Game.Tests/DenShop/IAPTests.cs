@@ -94,5 +94,20 @@ namespace Game.Tests.DenShop
             Assert.True(response.Success);
             Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Sapphires == 50));
         }
+
+        [Fact]
+        public void APurchaseMadeWhileTheDenLoadsIsOfferedWhenTheLoadingEnds()
+        {
+            // Bought while the HUD's den button loads the den: held back; once the den is up, the
+            // question to redeem it, answered yes, sends it to the receipt check.
+            FakeStore.SetPurchase("sapphires_small", "{\"receipt\":\"test\"}");
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(DenShopWorld.Wait(() => CoreLoadingManager.IsLoading));
+            _iap.Purchase("sapphires_small");
+            Assert.True(DenShopWorld.Wait(() => _iap.HasUnredeemedPurchases));
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
+            ScreenWorld.Click(ScreenWorld.WaitOpen<FENSANOR.NGUI.UIPopup>("UI_Popup_YesNo"), "btn_yes");
+            Assert.True(DenShopWorld.Wait(() => UserInfo.Me.Sapphires == 50));
+        }
     }
 }
