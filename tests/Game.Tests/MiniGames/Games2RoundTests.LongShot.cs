@@ -23,6 +23,10 @@ namespace Game.Tests.MiniGames
 			Assert.False(game.gameStart);
 			Assert.True(Player.RunUntil(() => game.touchControls.activeSelf, 600));
 
+			// The launcher swings and reels its bucket in: the shorter rope spins it faster, and a
+			// faster spin launches harder.
+			Assert.True(Player.RunUntil(() => game.launcher.rotateXSpeed > game.launcher.maxRotateXSpeed / 3, 180));
+
 			// The launch tap: the armadillo flies, lands on the course, bounces and rolls over
 			// rocks and springs until it stops; the round ends there.
 			Finger(400f, 300f, true);
