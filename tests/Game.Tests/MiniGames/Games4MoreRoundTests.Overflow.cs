@@ -129,6 +129,7 @@ namespace Game.Tests.MiniGames
 			Player.RunSeconds(10f);
 			Assert.Equal(EWinCondition.SUCCESS, game.winCondition);
 			Assert.Equal((path.Count - 1) * 3, GemsEarned());
+			Assert.Equal((path.Count - 1) * 3, MiniGameUserData.Overflow.GetGemCount());
 		}
 	}
 }
