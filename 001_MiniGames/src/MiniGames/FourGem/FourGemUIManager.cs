@@ -573,8 +573,6 @@ namespace MiniGames.FourGem
             {
                 ToggleChatChoices();
                 SetChat(0, chatIndex);
-                // SetChat(0, ...) also sends a "chat" message, so every local chat sends the same
-                // message twice.
                 MinigameXtHandler.SendMessage(_game.miniGameID, new string[] { "chat", chatIndex.ToString() });
             }
         }
@@ -598,8 +596,6 @@ namespace MiniGames.FourGem
                     {
                         player1ChatGroups[i].SetActive(i == chatIndex);
                     }
-
-                    MinigameXtHandler.SendMessage(_game.miniGameID, new string[] { "chat", chatIndex.ToString() });
 
                     break;
                 case 1:
