@@ -751,7 +751,6 @@ namespace MiniGames.Bowling
 					{
 						player1ChatGroups[i].SetActive(i == chatIndex);
 					}
-					MinigameXtHandler.SendMessage(_game.miniGameID, new string[]{ "chat", chatIndex.ToString() });
 					break;
 				case 1:
 					
