@@ -589,9 +589,6 @@ namespace MiniGames.PVPCheckers
 					{
 						player1ChatGroups[i].SetActive(i == chatIndex);
 					}
-					// SendChat also sends this same message, so a local chat goes to the server
-					// twice.
-					MinigameXtHandler.SendMessage(_game.miniGameID, new[] {"chat", chatIndex.ToString()});
 					break;
 					
 				case 1:
