@@ -49,6 +49,9 @@ namespace Game.Tests.MiniGames
 			AliceHolds(game, 1f, -3f, 0.5f);
 			Assert.True(game.localPlayer.mTransform.position.x < me.x - 1f);
 			Assert.True(BobGets("mm", d => d[2] == "move" && float.Parse(d[3], CultureInfo.InvariantCulture) < me.x - 1f && d.Length == 6));
+			// The last move, sent as she stops, is where she stands.
+			float stopX = game.localPlayer.mTransform.position.x;
+			Assert.True(Wait(() => Mathf.Abs(float.Parse(_bob.Got.Last(d => d[0] == "mm" && d[2] == "move")[3], CultureInfo.InvariantCulture) - stopX) < 0.01f));
 
 			// Bob runs off the edge and falls: Alice sees him fall, and wins. Time gems run from 100
 			// (nobody left) down to 25 (all 30 s left), from the seconds the timer showed.
