@@ -435,6 +435,8 @@ namespace Game.Tests.MiniGames
 				Assert.True(Player.RunUntil(() => Mathf.Abs(Mathf.DeltaAngle(game.launcher.transform.localEulerAngles.y, aim)) < 1f, 600));
 				Tap(Vector3.zero);
 				Player.Step();
+				// The charge climbs from 0 even though a frame's step (35 a second) is below 1.
+				Assert.True(game.launcher.chargeAmmount > 0f);
 				Tap(Vector3.zero);
 				Assert.Equal(SkeeBall_GameBall.EBallState.Launched, ball.ballState);
 				multiplier += ring == lit ? 1 : 0;
