@@ -143,6 +143,9 @@ namespace Game.Tests.World
             Assert.True(Player.RunUntil(() => UI_AvatarCustomizer.instance != null && UI_AvatarCustomizer.instance.IsOpen
                 && UI_AvatarViewer.instance.finishedSpawning, 600));
             UI_Window_AvatarClothing clothing = UI_AvatarCustomizer.instance.windowClothing;
+            // The wardrobe's cell for the hat shows its kind's icon.
+            UI_AvatarAccessoryItem hatCell = null;
+            Assert.True(Player.RunUntil(() => (hatCell = clothing.GetComponentsInChildren<UI_AvatarAccessoryItem>().FirstOrDefault(c => c.AccessoryInfo.invId == bought)) != null && hatCell.icon.mainTexture != null, 120));
             clothing.BtnClicked_Outfits();
             Assert.True(Player.RunUntil(() => clothing.menuAvatarOutfits.IsOpen, 60));
             UI_Btn_Outfit add = clothing.menuAvatarOutfits.table.GetComponentsInChildren<UI_Btn_Outfit>(true)[0];
