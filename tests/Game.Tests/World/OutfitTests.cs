@@ -106,7 +106,8 @@ namespace Game.Tests.World
 
     /// <summary>
     /// The clothes windows of the started program in the hub: the avatar customiser from the HUD's
-    /// button with its outfits menu, and the fitting room from a shop slot's item popup.
+    /// button with its outfits menu, its animals menu from the switch button, and the fitting room
+    /// from a shop slot's item popup.
     /// </summary>
     public class ClothesWindowTests : IDisposable
     {
@@ -132,6 +133,16 @@ namespace Game.Tests.World
 
             UI_AvatarCustomizer.instance.BtnClicked_Close();
             Assert.True(Player.RunUntil(() => PlayerPrefs.GetString(FakeServerManager.SAVE_KEY, "").Contains("\"c1\":\"3004\""), 300));
+        }
+
+        [Fact]
+        public void TheHudsSwitchButtonListsTheAvatarsWithTheCurrentOneMarked()
+        {
+            int mine = UserInfo.Me.CurrentAvInfo.invId;
+            UI_HUD.instance.BtnClicked_SwitchAvatar();
+            UI_Btn_AvatarSelect tile = null;
+            Assert.True(Player.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<UI_Btn_AvatarSelect>().FirstOrDefault(b => b.actorInfo is AvatarInfo a && a.invId == mine)) != null, 600));
+            Assert.True(tile.groupIsCurrent.activeSelf);
         }
 
         [Fact]
