@@ -10,7 +10,8 @@ namespace Game.Tests.World
 {
     /// <summary>
     /// The hub's interactives from the start (ScreenWorld.Boot, or BootOnline where the server hears
-    /// the move): the player taps the ground to walk there (or taps the thing itself), as on a phone.
+    /// the move): the player taps the ground to walk there (or taps the thing itself) and spreads two
+    /// fingers to zoom, as on a phone.
     /// </summary>
     public class InteractiveTests : IDisposable
     {
@@ -91,6 +92,22 @@ namespace Game.Tests.World
             Vector3 spot = new Vector3(-3f, 0f, 3f);
             TapAt(spot);
             Assert.True(Player.RunUntil(() => Near(spot), 1200), "at " + Avatar.position);
+        }
+
+        [Fact]
+        public void TwoFingersSpreadApartZoomTheCameraAndHeldStillStopIt()
+        {
+            Boot();
+            Input.SetTouches(new Touch(0, new Vector2(900f, 540f), TouchPhase.Began), new Touch(1, new Vector2(1020f, 540f), TouchPhase.Began));
+            Player.Run(5);
+            float before = PlayerCamera.instance.ZoomLevel;
+            Input.SetTouches(new Touch(0, new Vector2(890f, 540f), TouchPhase.Moved), new Touch(1, new Vector2(1030f, 540f), TouchPhase.Moved));
+            Player.Run(1);
+            float zoomed = PlayerCamera.instance.ZoomLevel;
+            Assert.NotEqual(before, zoomed);
+            Player.Run(10);
+            Assert.Equal(zoomed, PlayerCamera.instance.ZoomLevel);
+            Input.SetTouches();
         }
 
         [Fact]
