@@ -118,7 +118,7 @@ namespace MiniGames.PhantomBlast {
 					maxOffset *= 1f;
 				}
 
-				float cameraLerpLevel = Mathf.Clamp(xAng / this.maxCameraRigAngle, -1f, 1f);
+				float cameraLerpLevel = this.maxCameraRigAngle != 0f ? Mathf.Clamp(xAng / this.maxCameraRigAngle, -1f, 1f) : 0f;
 				Vector3 cameraPosition = Vector3.zero;
 				cameraPosition.y += maxOffset * cameraLerpLevel;
 
