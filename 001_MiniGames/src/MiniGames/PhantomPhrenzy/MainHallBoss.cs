@@ -43,6 +43,7 @@ namespace MiniGames.PhantomPhrenzy
 		public override void OnGameRestart()
 		{
 			this.transform.DOKill(false);
+			_inAttackMotion = false;
 			this.gameObject.SetActive(true);
 			_animator.SetTrigger("Reset");
 			_currentHealth = bossHealth;
