@@ -141,7 +141,7 @@ namespace MiniGames.Marbles
 					_sendRotationTimer = 0.0f;
 					// Sends the actual current yaw rather than the target, so the opponent sees
 					// the smoothed heading.
-					MinigameXtHandler.SendMessage( gameManager.miniGameID, "updatePlacePosition", transform.rotation.eulerAngles.y.ToString() );
+					MinigameXtHandler.SendMessage( gameManager.miniGameID, "updatePlacePosition", transform.rotation.eulerAngles.y.ToString(System.Globalization.CultureInfo.InvariantCulture) );
 				}
 			}
 
