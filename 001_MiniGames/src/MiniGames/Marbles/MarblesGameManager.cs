@@ -212,7 +212,7 @@ namespace MiniGames.Marbles
                     // after their shot are dropped.
                     if (_curState == MarbleGameState.WaitForOpponentsShot)
                     {
-                        Placer.TargetRotation = float.Parse(inParams[index++]);
+                        Placer.TargetRotation = float.Parse(inParams[index++], System.Globalization.CultureInfo.InvariantCulture);
                     }
                     break;
                 }
