@@ -22,8 +22,10 @@ namespace Game.Tests.MiniGames
 			Player.Step();
 		}
 
-		[Fact]
-		public void PushyBobFallingOffTheDeckIsAlicesWinPaidMoreTheLessTimeWasLeftAndTheRematchNoLeavesForTheHub()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void PushyBobFallingOffTheDeckIsAlicesWinPaidMoreTheLessTimeWasLeftAndTheRematchNoLeavesForTheHub(bool inBobLeaves)
 		{
 			PushyGameManager game = InvitedByBob<PushyGameManager>("90138");
 			int gems = _server.GetAccount("Alice").Gems;
@@ -58,14 +60,27 @@ namespace Game.Tests.MiniGames
 			Bob("mm", "90138", "move", "-10", "3");
 			Bob("mm", "90138", "fell");
 			Assert.True(Wait(() => game.otherPlayer.opponentFell));
+			// Bob leaving in the second while the round halts after his fall ends it no second time.
+			if (inBobLeaves)
+			{
+				Assert.True(Wait(() => game.gameState == PushyGameManager.EgameState.halting));
+				Bob("ml");
+			}
 			Assert.True(Wait(() => game.winCondition == EWinCondition.SUCCESS));
 			int secondsLeft = int.Parse(game.uiManager.lbl_timerUI.text);
 			int paid = (int)Mathf.Lerp(100, 25, secondsLeft / 30f) + game.bonusGems;
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + paid));
 			Assert.True(Wait(() => game.uiManager.lbl_resultsPop_gemsEarned.GetComponent<UI_Tick>().m_max == paid));
 
-			// The results close to the rematch question; No leaves for the hub.
+			// The results close to the rematch question; No leaves for the hub. With Bob gone they
+			// close to the hub.
 			game.uiManager.btnClicked_closeResultsPopup();
+			if (inBobLeaves)
+			{
+				Assert.True(Wait(() => RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading));
+				Assert.Equal(gems + paid, _server.GetAccount("Alice").Gems);
+				return;
+			}
 			MiniGamePopupUI rematch = null;
 			Assert.True(Wait(() => (rematch = Object.FindObjectsOfType<MiniGamePopupUI>().FirstOrDefault(p => p.type == MiniGamePopupType.AlertChoiceRematch && p.gameObject.activeInHierarchy)) != null));
 			rematch.BtnClicked_Red();
