@@ -850,9 +850,9 @@ namespace MiniGames.HorseRacePVP
 			int index = 3;
 
 			float inX, inY, inA;
-			inX = float.Parse(data[index++]);
-			inY = float.Parse(data[index++]);
-			inA = float.Parse(data[index++]);
+			inX = float.Parse(data[index++], System.Globalization.CultureInfo.InvariantCulture);
+			inY = float.Parse(data[index++], System.Globalization.CultureInfo.InvariantCulture);
+			inA = float.Parse(data[index++], System.Globalization.CultureInfo.InvariantCulture);
 			_opponent.receivePositionData(inX, inY, inA);
 		}
 		

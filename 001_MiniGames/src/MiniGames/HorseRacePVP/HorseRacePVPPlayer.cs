@@ -610,7 +610,7 @@ namespace MiniGames.HorseRacePVP {
 				// The payload is the average velocity since the start, which receivePositionData
 				// multiplies back by race time.
 				if(_forceSendPOS || _lastFrameAcc != _acc || _lastFrameTargetSpeed != _targetSpeed) {
-					this._game.messageServer(new string[4] {"position", ((_avatar.x - _startX) / _game.RaceTime).ToString(), _targetSpeed.ToString(), _acc.ToString()});
+					this._game.messageServer(new string[4] {"position", ((_avatar.x - _startX) / _game.RaceTime).ToString(System.Globalization.CultureInfo.InvariantCulture), _targetSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture), _acc.ToString(System.Globalization.CultureInfo.InvariantCulture)});
 				}
 			}
 			

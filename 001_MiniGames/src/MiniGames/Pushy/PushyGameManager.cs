@@ -189,9 +189,9 @@ namespace MiniGames.Pushy
                     gameState = EgameState.gameRunning;
                     break;
                 case "move":
-                    otherPlayer.OpponentGoHere(new Vector3(float.Parse(inParams[3]),
+                    otherPlayer.OpponentGoHere(new Vector3(float.Parse(inParams[3], System.Globalization.CultureInfo.InvariantCulture),
                                                                 0,
-                                                                float.Parse(inParams[4])));
+                                                                float.Parse(inParams[4], System.Globalization.CultureInfo.InvariantCulture)));
                     // Elapsed time comes from the opponent's move timestamps, so the timer and
                     // spawns follow server time; with 7500 ms since start, elapsed is 7.5 s and
                     // 22.5 s remain of 30.

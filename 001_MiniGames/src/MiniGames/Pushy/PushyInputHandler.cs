@@ -176,8 +176,8 @@ namespace MiniGames.Pushy
             {
                 // Only x and z are sent, rounded to two decimals; y never goes over the wire.
                 MinigameXtHandler.SendMessage(_game.miniGameID, "move",
-                    _lastNetworkPosition.x.ToString("0.##"),
-                    _lastNetworkPosition.z.ToString("0.##"));
+                    _lastNetworkPosition.x.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture),
+                    _lastNetworkPosition.z.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
             }
         }
 
