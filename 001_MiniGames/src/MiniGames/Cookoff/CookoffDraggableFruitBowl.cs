@@ -96,10 +96,15 @@ namespace MiniGames.Cookoff
 
         public override void OnEndDrag(PointerEventData eventData)
         {
+            // Only a bowl that was lifted is placed; the base takes it off the dragged list.
+            bool wasLifted = CookoffGameManager.instance.currentlyDraggedItems.Contains(this);
             // Base handling runs first so the placed sound follows the return or drop logic.
             base.OnEndDrag(eventData);
             
-            CookoffAudio.PlayFruitBowlPlaced(this.FruitBowlType);
+            if (wasLifted)
+            {
+                CookoffAudio.PlayFruitBowlPlaced(this.FruitBowlType);
+            }
         }
 
         protected override void PlayBeginDragSound()
