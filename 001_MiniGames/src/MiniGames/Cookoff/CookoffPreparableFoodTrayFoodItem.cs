@@ -25,9 +25,9 @@ namespace MiniGames.Cookoff
 
         public override void OnEndDrag(PointerEventData eventData)
         {
-            // Only a prepared item modifies anything; unprepared or overprepared drops fall
-            // through to the base drag handling.
-            if (_state == CookoffItemState.Prepared)
+            // Only a prepared item that was lifted modifies anything; other drops fall through
+            // to the base drag handling.
+            if (_state == CookoffItemState.Prepared && CookoffGameManager.instance.currentlyDraggedItems.Contains(this))
             {
                 GameObject pointerOverTarget = eventData.pointerCurrentRaycast.gameObject;
                 if (pointerOverTarget != null)
