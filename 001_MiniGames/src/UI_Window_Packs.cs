@@ -1405,7 +1405,7 @@ public class UI_Window_Packs : AJPWWindow
         // Stops any tween still running on these objects, so opening and closing quickly don't
         // fight over the same values.
         packInfo.widgetInviteBG.DOKill();
-        packInfo.tableMembers.DOKill();
+        packInfo.tableMembers.transform.DOKill();
 
         if (inValue)
         {
