@@ -52,6 +52,23 @@ namespace Game.Tests.MiniGames
 		}
 
 		[Fact]
+		public void FingerDodgeAGemLeftAndTouchedAgainIsNotPickedUpTwice()
+		{
+			FingerDodgeGameManager game = NewFingerDodge();
+
+			// The finger goes down in the middle and the first gem is picked up; the finger slides
+			// off it to the right and back onto the hidden gem, then lifts: the count stays at one.
+			Finger(960f, 420f, true);
+			Assert.True(Player.RunUntil(() => game.gemCountLabel.text == "1", 600));
+			Finger(1160f, 420f, true);
+			Player.Run(2);
+			Finger(960f, 420f, true);
+			Player.Run(2);
+			Finger(960f, 420f, false);
+			Assert.Equal("1", game.gemCountLabel.text);
+		}
+
+		[Fact]
 		public void FingerDodgeFirstLiftInTheFirstTwoMetresOnlyPausesTheRun()
 		{
 			FingerDodgeGameManager game = NewFingerDodge();
