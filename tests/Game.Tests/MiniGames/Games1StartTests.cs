@@ -320,8 +320,14 @@ namespace Game.Tests.MiniGames
 			Assert.Equal("15", ui.lbl_levelComplete_gemsThisRound.text);
 			Assert.Equal(15, GemsEarned());
 
-			// The results' menu, the close button, yes: back to the town.
+			// The results' menu shows the close button; pressed, no keeps it there; pressed again,
+			// yes: back to the town.
+			GameObject close = (GameObject)Games3Scene.GetField(ui, "_closeButton");
 			ui.btnClicked_levelComplete_toMenu();
+			Assert.True(close.activeSelf);
+			ui.BtnClicked_TryClose();
+			ui.BtnClicked_QuitGameConfirmation_No();
+			Assert.True(close.activeSelf);
 			ui.BtnClicked_TryClose();
 			ui.BtnClicked_QuitGameConfirmation_Yes();
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
