@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using MiniGames;
 using MiniGames.Bowling;
@@ -23,26 +25,42 @@ namespace Game.Tests.MiniGames
 			string[] knocked = { "1", "1", "1", "1", "1", "1", "1", "1", "1", "0" };
 			int seen = 0, aliceBalls = 0;
 			bool replayed = false;
-			while (!game.GameHasEnded && Wait(() => game.GameHasEnded || game.PlayerTurnState() == 1 || _bob.Got.Count > seen, 30000))
+
+			// Alice's device writes decimals with a comma: the contact points she sends Bob still
+			// use a point.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			List<string> contacts = new List<string>();
+			try
 			{
-				for (; seen < _bob.Got.Count; seen++)
+				while (!game.GameHasEnded && Wait(() => game.GameHasEnded || game.PlayerTurnState() == 1 || _bob.Got.Count > seen, 30000))
 				{
-					string[] d = _bob.Got[seen];
-					if (d[0] == "mm" && d[2] == "ball" && d[3] == "0")
-						Bob("mm", new[] { "90104", "pins", d[5] == "0" ? "9" : "0", "1", "-0.3", "4.5" }.Concat(knocked).ToArray());
-					else if (d[0] == "mm" && d[2] == "pins")
+					for (; seen < _bob.Got.Count; seen++)
 					{
-						Bob("mm", new[] { "90104", "pins", "0", "0", "0", "0" }.Concat(Enumerable.Repeat("0", 10)).ToArray());
-						replayed = true;
+						string[] d = _bob.Got[seen];
+						if (d[0] == "mm" && d[2] == "ball" && d[3] == "0")
+							Bob("mm", new[] { "90104", "pins", d[5] == "0" ? "9" : "0", "1", "-0.3", "4.5" }.Concat(knocked).ToArray());
+						else if (d[0] == "mm" && d[2] == "pins")
+						{
+							contacts.AddRange(d.Skip(5).Take(2));
+							Bob("mm", new[] { "90104", "pins", "0", "0", "0", "0" }.Concat(Enumerable.Repeat("0", 10)).ToArray());
+							replayed = true;
+						}
 					}
+					if (game.PlayerTurnState() == 1)
+						BowlingTests.Bowl(game, aliceBalls++ == 0 ? new Vector2(960f, 600f) : new Vector2(1700f, 400f));
 				}
-				if (game.PlayerTurnState() == 1)
-					BowlingTests.Bowl(game, aliceBalls++ == 0 ? new Vector2(960f, 600f) : new Vector2(1700f, 400f));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
 			}
 
 			// Bob's balls came in on Alice's board (his row: 9 and 0 a frame, 27); hers went to Bob
 			// (her row: the first ball's pins, then gutter balls).
 			Assert.True(replayed);
+			Assert.Contains(contacts, c => c.Contains("."));
+			Assert.DoesNotContain(contacts, c => c.Contains(","));
 			Assert.Equal("27", game.uiManager.lbl_player2_round3_totalScore_active.text);
 			Assert.InRange(int.Parse(game.uiManager.lbl_player1_round3_totalScore_active.text), 1, 10);
 			Assert.Equal("0", game.uiManager.lbl_player1_round3_2_active.text);
