@@ -32,9 +32,12 @@ public class PhantomBlastObjectRotator : MonoBehaviour {
 
             for (int i=0; i < rotateObjectList.Length; i++) {
                 moveTrans = rotateObjectList[i];
-                // The random start uses the pivot, so a null pivot throws there even though Update
-                // handles a null pivot.
-                moveTrans.RotateAround(pivot.position, new Vector3(0f, 1f, 0f), randAngle);
+                // Like Update, an object with no pivot turns in place.
+                if (pivot == null) {
+                    moveTrans.Rotate(0f, 0f, randAngle);
+                } else {
+                    moveTrans.RotateAround(pivot.position, new Vector3(0f, 1f, 0f), randAngle);
+                }
             }
         }
     }
