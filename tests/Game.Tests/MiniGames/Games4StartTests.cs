@@ -102,7 +102,15 @@ namespace Game.Tests.MiniGames
 				{
 					return false; // no shaft lit for the moment: the torch waits
 				}
-				Vector3 away = phantom.transform.position - lit[0];
+				// When even that way passes the candy, the phantom is led round the candy first: to a
+				// point beside it, across that way from it.
+				Vector3 to = lit[0];
+				if (candyOffTheWay(to) < 1.5f)
+				{
+					Vector3 across = Vector3.Cross(to - at, Vector3.up).normalized;
+					to = candy + across * (Vector3.Dot(candy - at, across) > 0f ? -2.5f : 2.5f);
+				}
+				Vector3 away = phantom.transform.position - to;
 				away.y = 0f;
 				Input.SetMouse(inGame.gameCamera.WorldToScreenPoint(phantom.transform.position + away.normalized * 1.2f));
 				return false;
