@@ -128,7 +128,7 @@ namespace MiniGames.Match3
 
 		private void UpdateBuildUp()
 		{
-			Vector3 target = _game.AvatarAttractPoint ? _game.AvatarAttractPoint.position : _game.Avatar.transform.position;
+			Vector3 target = _game.AvatarAttractPoint.position;
 			bool doAttack = true;
 			for(int i = 0; i < tiles.Count; ++i)
 			{

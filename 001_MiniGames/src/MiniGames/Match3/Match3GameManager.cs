@@ -53,7 +53,8 @@ public class Match3GameManager : MiniGameBase<Match3GameManager, Match3Data>
     private Transform _avatarAttractPoint = null;   // The transform that acts as a target for the avatar's effects
     public Transform AvatarAttractPoint {
         get {
-            return _avatarAttractPoint;
+            // An avatar without the waist node is its own target.
+            return _avatarAttractPoint ? _avatarAttractPoint : _avatar.transform;
         }
     }
     public float playerStartHealth = 200.0f;
@@ -421,7 +422,7 @@ public class Match3GameManager : MiniGameBase<Match3GameManager, Match3Data>
         _playerHealth = Mathf.Min(_playerHealth + heartTileHP, playerStartHealth);
 
         // Flashup text indicating the heal amount:
-        Vector3 flashUpPos = (AvatarAttractPoint ? AvatarAttractPoint.position : _avatar.transform.position) + new Vector3(0.0f, 0.5f, 0.0f);
+        Vector3 flashUpPos = AvatarAttractPoint.position + new Vector3(0.0f, 0.5f, 0.0f);
         uiManager.ShowHealthFlashUp(heartTileHP, flashUpPos, false);
 
         // Update the health bar amounts:
@@ -477,7 +478,7 @@ public class Match3GameManager : MiniGameBase<Match3GameManager, Match3Data>
 
     public void ShowPlayerAttacked() {
         // Reduce the player's health:
-        Vector3 flashUpPos = (AvatarAttractPoint ? AvatarAttractPoint.position : _avatar.transform.position) + new Vector3(0.0f, 0.5f, 0.0f);
+        Vector3 flashUpPos = AvatarAttractPoint.position + new Vector3(0.0f, 0.5f, 0.0f);
         // Health may go below zero here; the bar is clamped at 0 and OnPlayerDeath resets it to 0.
         _playerHealth -= _playerAccumulatedDamage;
 
