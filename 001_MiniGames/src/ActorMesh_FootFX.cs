@@ -68,26 +68,24 @@ public sealed class ActorMesh_FootFX : MonoBehaviour
             {
                 _footAttachedFXControllers = new AttachedFXController[4];
             }
+            for (int i = 0; i < 4; i++)
             {
-                for (int i = 0; i < 4; i++)
+                if (FootFXNodes[i] == null || _footAttachedFXControllers[i] != null)
                 {
-                    if (FootFXNodes[i] == null || _footAttachedFXControllers[i] != null)
-                    {
-                        continue;
-                    }
-                    Transform transform = FootFXNodes[i];
-                    // Snaps the foot node's height to the actor root, so the node's later height
-                    // is measured from the same base as cHeight.
-                    transform.position = new Vector3(transform.position.x, base.transform.position.y, transform.position.z);
-                    var golocal = new GameObject("FootAttachedFXController");
-                    var attachedFXController = golocal.AddComponent<AttachedFXController>();
-                    golocal.transform.parent = FootFXNodes[i];
-                    golocal.transform.localPosition = CoreSharedUtils.Zero;
-                    golocal.transform.localRotation = CoreSharedUtils.Identity;
-                    golocal.transform.localScale = CoreSharedUtils.One;
-                    golocal.SetActive(true);
-                    _footAttachedFXControllers[i] = attachedFXController;
+                    continue;
                 }
+                Transform transform = FootFXNodes[i];
+                // Snaps the foot node's height to the actor root, so the node's later height
+                // is measured from the same base as cHeight.
+                transform.position = new Vector3(transform.position.x, base.transform.position.y, transform.position.z);
+                var golocal = new GameObject("FootAttachedFXController");
+                var attachedFXController = golocal.AddComponent<AttachedFXController>();
+                golocal.transform.parent = FootFXNodes[i];
+                golocal.transform.localPosition = CoreSharedUtils.Zero;
+                golocal.transform.localRotation = CoreSharedUtils.Identity;
+                golocal.transform.localScale = CoreSharedUtils.One;
+                golocal.SetActive(true);
+                _footAttachedFXControllers[i] = attachedFXController;
             }
             return _footAttachedFXControllers;
         }
