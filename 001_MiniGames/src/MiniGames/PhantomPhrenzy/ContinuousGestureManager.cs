@@ -122,8 +122,9 @@ namespace MiniGames.PhantomPhrenzy
         private void Recognize()
         {
             Debug.Log("Processing Gesture!");
-            // Recognition runs off the main thread; the event, clearing the points and setting
-            // isRecognized are passed back to the main thread through Dispatcher.
+            // Recognition runs off the main thread on a copy of the points, which are cleared at
+            // once; the event and setting isRecognized are passed back to the main thread through
+            // Dispatcher.
             List<Vector2> gesturePoints = new List<Vector2>(points);
             points.Clear();
             ThreadPool.QueueUserWorkItem(x => {
@@ -133,7 +134,6 @@ namespace MiniGames.PhantomPhrenzy
                 {
                     if (OnContinuousGestureRecognition != null && latestResult != null)
                         OnContinuousGestureRecognition.Invoke(latestResult);
-                    gesturePoints.Clear();
                     isRecognized = true;
                     latestResult = null;
                     Debug.Log("Finished Processing Gesture!");
