@@ -510,8 +510,7 @@ namespace MiniGames.LongShot
             //decelerate towards a new speed
             float tempXDeccel = rbody.velocity.x - gameManager.crashDecelerateX;
             // Y speed is scaled toward zero by the decel amount while keeping its sign. Example:
-            // vy -10, decel 4 gives -10 * 0.6 = -6. If vy is 0 the Y speed stays
-            // 0.
+            // vy -10, decel 4 gives -10 * 0.6 = -6. If vy is 0 the Y speed stays 0.
             float tempYaccel = rbody.velocity.y == 0 ? 0 : Mathf.Clamp01((Mathf.Abs(rbody.velocity.y) - gameManager.crashDecelerateY) / Mathf.Abs(rbody.velocity.y));
             float tempYDeccel = rbody.velocity.y * tempYaccel;
 
