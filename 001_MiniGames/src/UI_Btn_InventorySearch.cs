@@ -232,8 +232,9 @@ public class UI_Btn_InventorySearch : ManagedBehaviour
         _isSearching = true;
 
         // Waits frame by frame until pageSystemInfo or onSearchManual is set, and gives up if the
-        // object goes inactive during the wait.
-        while (pageSystemInfo == null && onSearchManual == null)
+        // object goes inactive during the wait. A forced search of the string already searched
+        // (queued on awake) does not wait: a list built later starts with every item shown.
+        while (pageSystemInfo == null && (onSearchManual == null || onSearchManual.Count == 0) && !(inForceSearch && inString == _lastSearchString))
         {
             if (this == null || gameObject == null || !gameObject.activeInHierarchy)
             {
