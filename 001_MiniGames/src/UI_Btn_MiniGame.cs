@@ -38,7 +38,7 @@ public class UI_Btn_MiniGame : ManagedBehaviour
 
 		// Setup label
 		string defLangContry = LocalizationChartData.GetCurrentLanguageAbbreviation();
-		defLangContry.ToLower();
+		defLangContry = defLangContry.ToLower();
 
 		// The name label is shown only for non-English languages, and the icon is then moved up 25
 		// units to make room for it.
