@@ -79,6 +79,7 @@ public class UI_Btn_PhotoAlbum_Item : ManagedBehaviour
 		if( _index == -1 )
 		{
 			// Placeholders keep no texture, so BtnClicked ignores them.
+			texturePhoto.mainTexture = null;
 			return;
 		}
 		
