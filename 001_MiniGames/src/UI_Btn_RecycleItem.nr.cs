@@ -409,12 +409,17 @@ public class UI_Btn_RecycleItem : ManagedBehaviour
 				// spawn the avatar
 				avatarSpawned = AvatarManager.CreateAvatarNow( "26494", actorInfo, Vector3.zero, Quaternion.identity, null );
 			
-				// wait if it wasnt spawned instantly ( dont just poll the index )
-				while( avatarSpawned == null )
+				// stop here if it wasnt spawned instantly ( dont just poll the index )
+				if( avatarSpawned == null )
 				{
-					// If the avatar is not created instantly, this loop waits for the local
-					// variable, which nothing else assigns.
-					yield return null;
+					// If the avatar is not created instantly, the tile is finished without a preview.
+					if( UI_Window_RecycleItem.instance != null )
+					{
+						UI_Window_RecycleItem.instance.IncreaseRecycleItemsCycled();
+					}
+					Loading( false );
+					_pageSystemItem.itemReady = true;
+					yield break;
 				}
 
 				// sometimes the avatars are getting destroyed while they are spawning in so put a check in
