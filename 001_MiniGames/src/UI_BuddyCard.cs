@@ -416,19 +416,21 @@ public class UI_BuddyCard : AJPWWindow
         _avatarNameBG.ResetAndUpdateAnchors();
 
         // Both callbacks are declared before they are assigned so each one can remove the other.
-        // Whichever of "Network.ag" or "Network.v" arrives first cancels both listeners, so only
-        // one of them is ever acted on.
+        // Whichever of a "Network.ag" not for someone else or any "Network.v" arrives first
+        // cancels both listeners, so only one of them is ever acted on.
         Action<FacilitatorVersionMessage> vCallback = null;
         Action<AvatarGetMessage> agCallback = null;
 
         agCallback = inMessage =>
         {
-            // "Network.ag" replies can be for any user. A reply for someone else still removes
-            // both listeners, and this card then gets no avatar.
-            if (inMessage.AvatarInfo != null && inMessage.AvatarInfo.userName == inUserName)
+            // "Network.ag" replies can be for any user. A reply for someone else is ignored and
+            // both listeners stay in place; a not-found reply names no one and ends the wait.
+            if (inMessage.AvatarInfo != null && inMessage.AvatarInfo.userName != inUserName)
             {
-                OnAvatarGet(inMessage);
+                return;
             }
+
+            OnAvatarGet(inMessage);
 
             CoreMessageManager.RemoveListener<AvatarGetMessage>("Network.ag", agCallback, string.Empty);
             CoreMessageManager.RemoveListener<FacilitatorVersionMessage>("Network.v", vCallback, string.Empty);
@@ -1143,7 +1145,7 @@ public class UI_BuddyCard : AJPWWindow
         {
             // Important note, we don't check the server IP here, we assume worlds are always in our server. If this assumption is wrong, this will break.
 
-            string[] dataSplit = _buddyRoomName.Split('#', '|')[1].Split(',');
+            string[] dataSplit = roomNameAndIP[0].Split('#', '|')[1].Split(',');
 
             // Index is off by one because we include the minigame name for the split
             string userName = dataSplit[1];
