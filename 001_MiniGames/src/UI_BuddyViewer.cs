@@ -261,6 +261,7 @@ public class UI_BuddyViewer : ManagedBehaviour {
         if (UI_AvatarViewer.instance) {
             SharedUtils.SetActiveUI(UI_AvatarViewer.instance.groupOnOff, true);
         }
+        if (spawnedBuddyCardPlayer == null || spawnedBuddyCardAvatar == null) { return; }
         if (inBool) {
             if (!isFinished) {
                 spawnedBuddyCardPlayer.IsMovementAnimation = true;
