@@ -53,7 +53,7 @@ public class UI_CategoryLabelController : ManagedBehaviour {
 
         // An inactive selected button hides the title.
         if (allButtons.Length == 0 || !inButton.gameObject.activeSelf) {
-            SharedUtils.SetActiveUI(_spawnedMenuTitle.gameObject, false);
+            if (_spawnedMenuTitle != null) { SharedUtils.SetActiveUI(_spawnedMenuTitle.gameObject, false); }
             return;
         }
 
