@@ -49,6 +49,7 @@ public class UI_DOTweenRandomize : ManagedBehaviour
     /// </summary>
     void Randomize(List<Tween> tweens)
     {
+        if(tweens == null) return;
         for(int i = 0; i < tweens.Count; ++i)
         {
             if(tweens[i] != null)
