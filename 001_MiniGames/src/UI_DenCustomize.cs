@@ -325,7 +325,10 @@ public class UI_DenCustomize : AJPWWindow
 
         SharedUtils.SetActiveUI(m_groupAll, denManagerAndUILoaded);
         SharedUtils.SetActiveUI(groupOnOff, denManagerAndUILoaded);
-        SharedUtils.SetActiveUI(UI_HUD.instance.groupBR_DEN, denManagerAndUILoaded);
+        if ((bool)UI_HUD.instance)
+        {
+            SharedUtils.SetActiveUI(UI_HUD.instance.groupBR_DEN, denManagerAndUILoaded);
+        }
 
         // Skip rendering if den not loaded yet.
         if (!denManagerAndUILoaded)
