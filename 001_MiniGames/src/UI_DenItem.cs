@@ -390,8 +390,8 @@ public class UI_DenItem : ManagedBehaviour
 		}
 
 		// Flooring and wallpaper are not in denItems, so they are matched against the manager's
-		// own slots. If the manager is null, the checks below will throw.
-		if(spawnedInWorld == false)
+		// own slots. If the manager is null, these checks are skipped.
+		if(spawnedInWorld == false && SingletonManagerBase<DenItemManager>.instance)
 		{
 			//check flooring and wallpaper
 			if ((SingletonManagerBase<DenItemManager>.instance.flooring != null && denAccessoryInfo.invId == SingletonManagerBase<DenItemManager>.instance.flooring.invId)
