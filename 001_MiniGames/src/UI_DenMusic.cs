@@ -26,6 +26,12 @@ public class UI_DenMusic : ManagedBehaviour
 
         instance = null;
     }
+    public override void MOnEnable()
+    {
+        base.MOnEnable();
+
+        instance = this;
+    }
     public override void MOnDisable()
     {
         base.MOnDisable();
