@@ -116,8 +116,7 @@ public class UI_HUD : FENSANOR.NGUI.AJPWWindow
 
         _colliderButtonMap = buttonMap.GetComponent<BoxCollider>();
 
-        // Only some of these listeners are removed in MOnDestroy. Login, currency, HUD button,
-        // jag, avatar kill, discipline and touch-hold subscriptions stay attached after destroy.
+        // These listeners and the touch-hold subscription are removed in MOnDestroy.
         CoreMessageManager.AddListener("OnLogin", OnLoginEvent);
         CoreMessageManager.AddListener<FacilitatorCurrencyUpdateMessage>("OnCurrencyGifted", OnCurrencyGifted);
         CoreMessageManager.AddListener("OnHUDButtonPress", OnHudButtonPress);
@@ -145,6 +144,17 @@ public class UI_HUD : FENSANOR.NGUI.AJPWWindow
         CoreMessageManager.RemoveListener("OnMiniGameRewardUpdate", UpdateMiniGameRewardAlert);
         CoreMessageManager.RemoveListener("Network.zg", OnUserVarGet);
         CoreMessageManager.RemoveListener("LevelLoaded", OnLevelLoaded);
+        CoreMessageManager.RemoveListener("OnLogin", OnLoginEvent);
+        CoreMessageManager.RemoveListener<FacilitatorCurrencyUpdateMessage>("OnCurrencyGifted", OnCurrencyGifted);
+        CoreMessageManager.RemoveListener("OnHUDButtonPress", OnHudButtonPress);
+        CoreMessageManager.RemoveListener<JagPushXtMessage>("Network.ep", OnJagPush);
+        CoreMessageManager.RemoveListener<JagReadXtMessage>("Network.er", OnJagRead);
+        CoreMessageManager.RemoveListener<AvatarKillMessage>("Network.ak", OnAvatarKill);
+        CoreMessageManager.RemoveListener<FacilitatorDisciplineMessage>("Network.fd", OnDisciplined);
+        if (SingletonManagerBase<TouchManager>.instance != null)
+        {
+            SingletonManagerBase<TouchManager>.instance.OnTouchHold -= OnTouchHold;
+        }
 
         _instance = null;
     }
@@ -1070,10 +1080,11 @@ public class UI_HUD : FENSANOR.NGUI.AJPWWindow
     public void BtnClicked_OpenTradeWindow()
     {
         Loading(true);
-        // Loading(true) has already been shown when trade is suspended, and this early return does
-        // not clear it.
+        // Loading(true) has already been shown when trade is suspended, so this early return
+        // clears it.
         if (UserInfo.Me.IsTradeAndGiftingSuspended)
         {
+            Loading(false);
             AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("20349"));
             return;
         }
