@@ -88,6 +88,7 @@ public class UI_InteractiveButton : ManagedBehaviour
             // Without a camera or local avatar, the button is hidden by its scale rather than
             // deactivated.
             button.transform.localScale = CoreSharedUtils.Zero;
+            _isShown = false;
             return;
         }
 
