@@ -216,10 +216,9 @@ public class UI_Item_ChatHistory : ManagedBehaviour
     }
 
 	private void OffsetMessageToUsername() {
-		// Reads labelUsername.width before the null check, so a null label throws here before the
-		// else branch can run.
-		float offsetX = labelUsername.width + 20;
+		// Reads labelUsername.width only when the label exists; otherwise the else branch runs.
 		bool exists = labelUsername != null;
+		float offsetX = exists ? labelUsername.width + 20 : 0;
 		
 		if(exists)
 		{
