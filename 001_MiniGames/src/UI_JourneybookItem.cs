@@ -14,6 +14,7 @@ public class UI_JourneybookItem : ManagedBehaviour
 	public GameObject groupLoading;
 
 	private GameObject _model;
+	private int _loadVersion;
 
 	private bool _isInitialized;
 	private bool _isFound;
@@ -72,10 +73,12 @@ public class UI_JourneybookItem : ManagedBehaviour
 	{
 		Destroy(_model);
 		_model = null;
+		_loadVersion++;
 	}
 
 	private IEnumerator LoadModel()
 	{
+		int version = _loadVersion;
 		while (!_isInitialized) { yield return null; }
 		Loading(true);
 
@@ -86,6 +89,7 @@ public class UI_JourneybookItem : ManagedBehaviour
 		// Waits for the cached asset; loadedObject stays null if the callback never sets it.
 		yield return GCR.instance.StartCoroutine(ObjectCacheManager.instance.GetCachedObject<GameObject>(bundleDef.path, gameObject, BundleLoadType.LoadAsset, BundleQueue.UI, delegate(GameObject loadedObj) { loadedObject = loadedObj; }));
 
+		if (version != _loadVersion) { yield break; }
 		_model = SharedUtils.Instance(loadedObject, foundModelParent.transform.position, foundModelParent.transform.rotation) as GameObject;
 		_model.transform.parent = foundModelParent.transform;
 		_model.transform.localScale = Vector3.one;
