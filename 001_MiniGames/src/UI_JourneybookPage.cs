@@ -66,7 +66,7 @@ public class UI_JourneybookPage : ManagedBehaviour
 	protected virtual void PageShown()
 	{
 		//If we're tweening off, stop tweening off.
-		if (_turnOffRoutine != null){ StopCoroutine(_turnOffRoutine);}
+		if (_turnOffRoutine != null){ GCR.instance.StopCoroutine(_turnOffRoutine);}
 		contentGroup.SetActive(true);
 		if (OnPageShown != null)
 		{
@@ -76,12 +76,12 @@ public class UI_JourneybookPage : ManagedBehaviour
 
 	protected virtual void PageHidden()
 	{
-		if (_turnOffRoutine != null){StopCoroutine(_turnOffRoutine);}
+		if (_turnOffRoutine != null){GCR.instance.StopCoroutine(_turnOffRoutine);}
 		if (OnPageHidden != null)
 		{
 			OnPageHidden();
 		}
-		// Started on GCR's shared runner but stopped with this object's StopCoroutine.
+		// Started and stopped on GCR's shared runner.
 		_turnOffRoutine = GCR.instance.StartCoroutine(WaitAndFinish());
 	}
 
