@@ -197,11 +197,10 @@ public class UI_Journeybook_PhotoAlbum : UI_JourneybookPage
 
 	private void ClearPages()
 	{
-		for (int i = 0; i < _albumPages.Count; i++)
+		for (int i = _albumPages.Count - 1; i >= 0; i--)
 		{
 			UIGrid oldPage = _albumPages[i];
-			// Removing while counting up skips every other page; with two pages only the first is
-			// destroyed.
+			// Removing while counting down reaches every page, so all of them are destroyed.
 			_albumPages.RemoveAt(i);
 			Destroy(oldPage.gameObject);
 		}
