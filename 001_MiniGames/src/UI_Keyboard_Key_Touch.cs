@@ -111,7 +111,8 @@ public class UI_Keyboard_Key_Touch : MonoBehaviour
 			}
 
 			// A released pointer, or one pressing off any key, drops its lock.
-			if( GetTouch( touchID ).pressStarted == false || ( GetTouch( touchID ).pressStarted == true && touchedKey == null ) )
+			var touch = GetTouch( touchID );
+			if( touch == null || touch.pressStarted == false || ( touch.pressStarted == true && touchedKey == null ) )
 			{
 				_lockedKeys[ touchID ] = null; // Release the finger upon release of the mouse or when you release a grid press
 				_lockedKeyCommand[ touchID ] = null;
@@ -143,7 +144,7 @@ public class UI_Keyboard_Key_Touch : MonoBehaviour
 	
 					// Letters fire on release, not on press, so sliding across keys types only the
 					// last one.
-					if( GetTouch( touchID ).pressStarted == false || ( GetTouch( touchID ).pressStarted == true && touchedKey == null ) )
+					if( touch == null || touch.pressStarted == false || ( touch.pressStarted == true && touchedKey == null ) )
 					{
 						if( _hoverKeys[ touchID ].keyInfo.IsHoldable == false && _hoverKeys[ touchID ].keyInfo.IsShift == false )
 							_hoverKeys[ touchID ].OnClick();
