@@ -36,6 +36,8 @@ public class UI_NotificationItem : ManagedBehaviour
 
     private List<ClothingInfo> _lastCheckedAccessories = new List<ClothingInfo>();
 
+    private List<ClothingInfo> _lastCheckedPetAccessories = new List<ClothingInfo>();
+
     private List<DenRoomItemInfo> _lastCheckedDens = new List<DenRoomItemInfo>();
 
     /// <summary>
@@ -44,8 +46,8 @@ public class UI_NotificationItem : ManagedBehaviour
     /// </summary>
     private void SaveInventory(string inInventoryType)
     {
-        // Avatar and pet accessories share one snapshot, so opening one menu resets the baseline
-        // used for the other.
+        // Avatar and pet accessories keep separate snapshots, so opening one menu leaves the other's
+        // baseline alone.
         if (inInventoryType == "avatarAccessory" && notificationType == NotificationType.ACCESSORIES)
         {
             _lastCheckedAccessories.Clear();
@@ -56,10 +58,10 @@ public class UI_NotificationItem : ManagedBehaviour
         }
         else if (inInventoryType == "petAccessory" && notificationType == NotificationType.ACCESSORIES)
         {
-            _lastCheckedAccessories.Clear();
+            _lastCheckedPetAccessories.Clear();
             if (UserInfo.Me.User != null && UserInfo.Me.User.petClothing != null)
             {
-                _lastCheckedAccessories.AddRange(UserInfo.Me.User.petClothing);
+                _lastCheckedPetAccessories.AddRange(UserInfo.Me.User.petClothing);
             }
         }
         else if (inInventoryType == "denItem" && notificationType == NotificationType.DENITEMS)
@@ -158,9 +160,9 @@ public class UI_NotificationItem : ManagedBehaviour
             {
                 _newValue = 0;
                 // Unlike the den branches there is no User null check here.
-                if (UserInfo.Me.User.petClothing.Count > _lastCheckedAccessories.Count)
+                if (UserInfo.Me.User.petClothing.Count > _lastCheckedPetAccessories.Count)
                 {
-                    for (int j = _lastCheckedAccessories.Count; j < UserInfo.Me.User.petClothing.Count; j++)
+                    for (int j = _lastCheckedPetAccessories.Count; j < UserInfo.Me.User.petClothing.Count; j++)
                     {
                         UI_HUD.instance.newPetAccessoryInfos.Add(UserInfo.Me.User.petClothing[j]);
                         _newValue++;
