@@ -87,8 +87,8 @@ public class UI_PageSystem : ManagedBehaviour
 		{
 			get
 			{
-                if (builtPages != null && currentPageIndex < builtPages.Count) {
-                    return builtPages[currentPageIndex];
+                if (builtPages != null) {
+                    return builtPages.Find(page => page != null && page.pageIndex == currentPageIndex);
                 }
                 return null;
 			}
@@ -758,6 +758,9 @@ public class UI_PageSystem : ManagedBehaviour
             
 			ClearAccessories();
             itemCount = searchedSearchItems.Count;
+            if (firstObjectInList != null) {
+                itemCount++;
+            }
             
             for (int i = 0; i < uiPageSystemPageIndexes.Count; i++) {
                 SpawnPage(uiPageSystemPageIndexes[i]);
@@ -930,7 +933,7 @@ public class UI_PageSystem : ManagedBehaviour
 		{
 			spawningPage = true;
 			
-			if (inPageNumber >= 0 && inPageNumber <= totalPageCount)
+			if (inPageNumber >= 0 && inPageNumber < totalPageCount)
 			{
 				// Spawned far below the view so the page is not seen before the grid places it.
 				Vector3 offScreenPos = new Vector3 (0.0f, -10000.0f, 0.0f);
