@@ -437,7 +437,7 @@ public class UI_PageSystemPage : ManagedBehaviour
 				foundItem = true;
 			}	
 		}
-		else if(_pageSystemInfo.tradeWindow != null)
+		else if(_pageSystemInfo.tradeWindow != null || _pageSystemInfo.tradeListMineWindow != null)
 		{
 			UI_Trade_Item itemUseController = realComponent as UI_Trade_Item;
 
