@@ -21,7 +21,7 @@ public class UI_ParentChallengeItem : UIDragDropItem
 
     protected override void OnDragDropRelease(GameObject surface)
     {
-        UIDragDropContainer container = surface.GetComponent<UIDragDropContainer>();
+        UIDragDropContainer container = (surface != null) ? surface.GetComponent<UIDragDropContainer>() : null;
         if ((bool)container)
         {
             _windowParentChallenge.SubmitAnswer(label.text);
