@@ -65,6 +65,14 @@ public class UI_Popup_EpicDens : AJPWWindow
   /// </summary>
   private void SetPlayerNames(string[] playerNames)
   {
+    for (int childIndex = this.grid.transform.childCount - 1; childIndex >= 0; --childIndex)
+    {
+      Transform child = this.grid.transform.GetChild(childIndex);
+      if (child.GetComponent<UI_Btn_EpicDenSelection>() == null)
+        continue;
+      child.parent = null;
+      UnityEngine.Object.Destroy(child.gameObject);
+    }
     for (int index = 0; index < playerNames.Length; ++index)
     {
       UI_Btn_EpicDenSelection denSelection = (UI_Btn_EpicDenSelection) SharedUtils.Instance(this.btnEpicDenSelection);
