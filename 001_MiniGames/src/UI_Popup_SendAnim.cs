@@ -200,6 +200,7 @@ public class UI_Popup_SendAnim : UIPopup {
         // the message does not match, the icon is hidden.
         if (_message.text == LocalizationChartData.GetString("2531")) {
             type = EType.BuddyRequest;
+            SharedUtils.SetActiveUI(textureIcon.gameObject, true);
         } else {
             SharedUtils.SetActiveUI(textureIcon.gameObject, false);
         }
