@@ -92,9 +92,9 @@ public class UI_TouchableSpinWithMouse : ManagedBehaviour
     {
         Vector3 rotate = axis == EAxis.Y ? Vector3.up : Vector3.back;
         inTarget.Rotate(rotate, inRotateBy);
-        // _rotation is shared and increased once per target, so with two targets it moves twice as
-        // fast as the models do.
-        _rotation += inRotateBy;
+        // _rotation is shared, so each target adds only its share and the total matches the
+        // rotation of one model.
+        _rotation += inRotateBy / Targets.Count;
 
         if (_rotation > 360)
             _rotation -= 360;
