@@ -122,12 +122,12 @@ public class UI_Trade_Item : ManagedBehaviour{
 	}
 
 	/// <summary>
-	/// Untradeable items show a notice and stop here, before any server check, so def must already
-	/// be set by an assigned item.
+	/// Untradeable items show a notice and stop here, before any server check; an empty slot has
+	/// no def and skips this check.
 	/// </summary>
 	public void BtnClicked_Item()
 	{
-		if (!def.canTrade)
+		if (def != null && !def.canTrade)
 		{
 			AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("26657"), LocalizationChartData.GetString("17640"));
 			return;
@@ -169,12 +169,19 @@ public class UI_Trade_Item : ManagedBehaviour{
 	}
 	
 	/// <summary>
-	/// Passing null clears the slot; def and the created inventory item are only replaced when an
-	/// item is assigned.
+	/// Passing null clears the slot, its def and the created inventory item; any previous inventory
+	/// item is destroyed before a new one is created.
 	/// </summary>
 	public void SetAssigned(TradeItem inTradeItem)
 	{
 		item = inTradeItem;
+		if (_invItem != null)
+		{
+			Destroy(_invItem.gameObject);
+			_invItem = null;
+		}
+		if (!assigned)
+			def = null;
 		if (assigned)
 		{
 			// A type outside these four leaves def at its previous value.
