@@ -311,7 +311,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		// waits for it; it gives up if the player is gone.
 		while ((UnityEngine.Object)UI_AvatarViewer.instance == (UnityEngine.Object)null || ((UnityEngine.Object)UI_AvatarViewer.instance.spawnedPlayer == (UnityEngine.Object)null || !UI_AvatarViewer.instance.spawnedPlayer.finishedBuilding))
 		{
-			if ((UnityEngine.Object)UI_AvatarViewer.instance.spawnedPlayer == (UnityEngine.Object)null)
+			if ((UnityEngine.Object)UI_AvatarViewer.instance != (UnityEngine.Object)null && (UnityEngine.Object)UI_AvatarViewer.instance.spawnedPlayer == (UnityEngine.Object)null)
 			{
 				yield break;
 			}
