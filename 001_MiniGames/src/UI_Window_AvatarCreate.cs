@@ -694,11 +694,15 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 				}
 			}
 		}
-		// If nothing passed the filters, no page system is created. The waits below then only end
-		// if the page system is initialized from elsewhere.
+		// If nothing passed the filters, no page system is created and the build ends here.
 		if (avInfos.Count > 0)
 		{
 			UI_PageSystem.PageSystemInfo.CreatePageSystem(pageSystemInfo, avInfos, buttonPrefab.gameObject);
+		}
+		else
+		{
+			_buildButtonsCoroutine = null;
+			yield break;
 		}
 		while (!pageSystemInfo.initialized)
 		{
