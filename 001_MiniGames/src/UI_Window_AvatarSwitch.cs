@@ -128,6 +128,7 @@ public class UI_Window_AvatarSwitch : FENSANOR.NGUI.AJPWWindow
     /// </summary>
     void OnRecycle(AvatarKillMessage inMessage)
     {
+        SharedUtils.SetActiveUI(groupRecycleButton, UserInfo.Me.User.AvatarList.Count > 1);
         BuildButtons();
     }
 
@@ -241,10 +242,10 @@ public class UI_Window_AvatarSwitch : FENSANOR.NGUI.AJPWWindow
             Close();
             return;
         }
-        else if (!SingletonManagerBase<RoomManager>.instance.CurrentLevelDef.IsAvatarAllowed(avInfo.defID) ||
+        else if ((SingletonManagerBase<RoomManager>.instance.CurrentLevelDef != null && !SingletonManagerBase<RoomManager>.instance.CurrentLevelDef.IsAvatarAllowed(avInfo.defID)) ||
                  (Avatar_Local.instance.isInNoSwitchTrigger && avInfo.defID != Avatar_Local.instance.Mesh.AvatarDef.defID))
         {
-            bool _isAvatarNotAllowed = !SingletonManagerBase<RoomManager>.instance.CurrentLevelDef.IsAvatarAllowed(avInfo.defID);
+            bool _isAvatarNotAllowed = SingletonManagerBase<RoomManager>.instance.CurrentLevelDef != null && !SingletonManagerBase<RoomManager>.instance.CurrentLevelDef.IsAvatarAllowed(avInfo.defID);
             bool _isInNoSwitchTrigger = (Avatar_Local.instance.isInNoSwitchTrigger && avInfo.defID != Avatar_Local.instance.Mesh.AvatarDef.defID);
 
             AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("18824"), string.Empty, null, null);
