@@ -359,8 +359,8 @@ public class UI_Window_CreateUsername : AJPWWindow
 				CoreSharedUtils.SetActive(dataInput.dropDownBirthdayDay.spawnedButtons[i].gameObject, false);
 			}
 		}
-		// Unlike the loop above, this block guards against an empty button list; num - 1 and
-		// birthdayDay - 1 assume a day of at least 1.
+		// Unlike the loop above, this block guards against an empty button list; a stored day
+		// below 1 centers on the first button.
 		if (dataInput.dropDownBirthdayDay.spawnedButtons != null && dataInput.dropDownBirthdayDay.spawnedButtons.Count > 0)
 		{
 			if (num < dataInput.birthdayDay)
@@ -369,7 +369,7 @@ public class UI_Window_CreateUsername : AJPWWindow
 			}
 			else
 			{
-				dataInput.dropDownBirthdayDay.centerOnChild.CenterOn(dataInput.dropDownBirthdayDay.spawnedButtons[dataInput.birthdayDay - 1].transform);
+				dataInput.dropDownBirthdayDay.centerOnChild.CenterOn(dataInput.dropDownBirthdayDay.spawnedButtons[Mathf.Max(dataInput.birthdayDay - 1, 0)].transform);
 			}
 		}
 	}
