@@ -41,8 +41,11 @@ public class UI_Window_DenSelection : AJPWWindow
 			
 		ClearButtons();	
 		
-		// Assumes UI_ChatHistory.instance exists on close, unlike OnOpen which checks it for null.
-		SharedUtils.SetActiveUI(UI_ChatHistory.instance.chatHistory.panelChatHistoryPanel.gameObject, true);
+		// Checks UI_ChatHistory.instance for null on close, as OnOpen does.
+		if(UI_ChatHistory.instance != null)
+		{
+			SharedUtils.SetActiveUI(UI_ChatHistory.instance.chatHistory.panelChatHistoryPanel.gameObject, true);
+		}
 		
 
 		CoreMessageManager.SendMessageOld("OnInventoryMenuOpened", new object[]{"message", "den"});
