@@ -181,7 +181,7 @@ public class UI_Window_Facts : AJPWWindow
     {
         base.MUpdate();
 
-        if (_factImages.Count > 0)
+        if (factsList != null && factsList.Count > 0)
             if (facts != null)
             {
                 if (paused)
@@ -191,7 +191,7 @@ public class UI_Window_Facts : AJPWWindow
 
                 // Re-enables swipe input only when a press ends with more than one image and no
                 // tween running.
-                if (_factImages.Count > 1 && !inAnimation && Input.GetMouseButtonUp(0))
+                if (factsList.Count > 1 && !inAnimation && Input.GetMouseButtonUp(0))
                 {
                     SetImageBlockAnimationsEnabled(true);
                 }
@@ -360,8 +360,8 @@ public class UI_Window_Facts : AJPWWindow
         if (_factImages.Count > 1)
         {
             factsList = new LinkedList<Texture2D>(_factImages);
-            // Once the linked list owns the images, _factImages is emptied, so later checks of
-            // _factImages.Count see zero.
+            // Once the linked list owns the images, _factImages is emptied; later checks count
+            // factsList.
             _factImages.Clear();
             currentNode = factsList.First;
             if (instructions != null)
@@ -478,7 +478,7 @@ public class UI_Window_Facts : AJPWWindow
         if (carouselItemPic1 != null &&
             carouselItemPic2 != null)
         {
-            if (_factImages.Count > 1)
+            if (factsList != null && factsList.Count > 1)
             {
                 carouselItemPic1.enabled = b;
                 carouselItemPic2.enabled = b;
