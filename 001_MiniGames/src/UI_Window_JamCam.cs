@@ -526,7 +526,9 @@ public class UI_Window_JamCam : AJPWWindow
 					{
 						int width = Mathf.RoundToInt(UI_Window_JamCam.pictureW);
 						int height = Mathf.RoundToInt(UI_Window_JamCam.pictureH);
-						Texture2D savedTexture = new Texture2D(width, height, TextureFormat.RGB24, false);
+						// A slot that already holds a texture is loaded into it again, as the album's tiles
+						// show that same texture.
+						Texture2D savedTexture = pictureRoll[i] != null ? pictureRoll[i] : new Texture2D(width, height, TextureFormat.RGB24, false);
 						if (savedTexture.LoadImage(data))
 						{
 							pictureRoll[i] = savedTexture;
