@@ -267,7 +267,7 @@ public class UI_Window_JamaaJournal : FENSANOR.NGUI.AJPWWindow
 					//Looks like this page number has country code specific sub pages, delete the most generic of the two
 					if (pageInfo.countryCode != pageInfo2.countryCode)
 					{
-						if (string.IsNullOrEmpty(pageInfo.countryCode) && !string.IsNullOrEmpty(pageInfo2.countryCode) && pageInfo2.countryCode.ToLower() != currentRegion.ToLower())
+						if (string.IsNullOrEmpty(pageInfo.countryCode) && !string.IsNullOrEmpty(pageInfo2.countryCode) && pageInfo2.countryCode == currentRegion)
 						{
 							delete = true;
 						}
@@ -276,7 +276,7 @@ public class UI_Window_JamaaJournal : FENSANOR.NGUI.AJPWWindow
 					//Android-specific sub page, delete the generic one
 					if (pageInfo.platformAndroid != pageInfo2.platformAndroid)
 					{
-						if (!pageInfo.platformAndroid && pageInfo2.platformAndroid)
+						if (!pageInfo.platformAndroid && pageInfo2.platformAndroid && hasAndroid)
 						{
 							delete = true;
 						}
@@ -285,7 +285,7 @@ public class UI_Window_JamaaJournal : FENSANOR.NGUI.AJPWWindow
 					//IOS-specific sub page, delete the generic one
 					if (pageInfo.platformIOS != pageInfo2.platformIOS)
 					{
-						if (!pageInfo.platformIOS && pageInfo2.platformIOS)
+						if (!pageInfo.platformIOS && pageInfo2.platformIOS && hasIOS)
 						{
 							delete = true;
 						}
