@@ -58,14 +58,16 @@ public class UI_Window_JourneybookFact : AJPWWindow
 
 		GameObject loadedObject = null;
 		
-		GCR.instance.StartCoroutine(BundleManager.instance.LoadBundledAsset<GameObject>(bundleDef.path, (GameObject loadedAsset) =>{ loadedObject = loadedAsset; }, BundleLoadType.LoadAsset, BundleQueue.UI, AssetQualityLevel.Low, false, false));
+		GCR.instance.StartCoroutine(BundleManager.instance.LoadBundledAsset<GameObject>(bundleDef.path, (GameObject loadedAsset) =>
+		{
+			loadedObject = loadedAsset;
 
-		// loadedObject is read right after the load coroutine starts, so it holds a value only if
-		// the callback has already run.
-		GameObject modelObj = (GameObject)SharedUtils.Instance(loadedObject, modelParent.transform.position, modelParent.transform.rotation);
-		modelObj.transform.parent = modelParent.transform;
-		modelObj.transform.localScale = Vector3.one;
-		modelObj.SetLayerRecursively(modelParent.layer);
+			// loadedObject is read inside the load callback, once the asset has been supplied.
+			GameObject modelObj = (GameObject)SharedUtils.Instance(loadedObject, modelParent.transform.position, modelParent.transform.rotation);
+			modelObj.transform.parent = modelParent.transform;
+			modelObj.transform.localScale = Vector3.one;
+			modelObj.SetLayerRecursively(modelParent.layer);
+		}, BundleLoadType.LoadAsset, BundleQueue.UI, AssetQualityLevel.Low, false, false));
 	}
 
 	private void ShowFirstPhoto()
