@@ -294,7 +294,8 @@ public class UI_Window_PackSearch : AJPWWindow
     {
         if (inputSearch != null && inputSearch.Text.Length > 0)
         {
-            SingletonManagerBase<PackManager>.instance.SearchForPacks(_currentAllegiance, inputSearch.Text);
+            inputSearch.Text = string.Empty;
+            SingletonManagerBase<PackManager>.instance.SearchForPacks(_currentAllegiance, string.Empty);
         }
         else
         {
