@@ -206,9 +206,9 @@ public class UI_Window_Pack_CrestCreator_Selector : ManagedBehaviour
         _buttons[i].Disable(false);
       }
     }
-    else
+    else if(inSelector.SelectedButton != null)
     {
-      CheckForDuplicates();
+      inSelector.CheckForDuplicates();
     }
   }
 
