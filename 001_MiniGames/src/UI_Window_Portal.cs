@@ -47,6 +47,7 @@ public class UI_Window_Portal : AJPWWindow
 
 		//Destroy children of table
 		SharedUtils.DestroyChildren(table.transform);
+		_portalItems.Clear();
 		scrollView.ResetPosition();
 		// The label stays hidden while the list is rebuilt and shows only once the default or
 		// assigned text is in place.
