@@ -215,8 +215,8 @@ public class UI_Window_Trade : AJPWWindow
 
     /// <summary>
     /// In Edit mode hideThese becomes the very list object held in UserInfo.Me.User.tradeItems, not
-    /// a copy. InTradeList then adds entries to that user list. In other modes it is cleared, so
-    /// this must run before a list is built.
+    /// a copy. InTradeList then adds entries to that user list. In other modes it is a new empty
+    /// list, so this must run before a list is built.
     /// </summary>
     public void SetMode(Mode inMode)
     {
@@ -233,9 +233,8 @@ public class UI_Window_Trade : AJPWWindow
         }
         else
         {
-            // After Edit mode this clears the user's tradeItems list itself, since hideThese still
-            // refers to it.
-            hideThese.Clear();
+            // A fresh list is used so the user's tradeItems list, shared in Edit mode, is left intact.
+            hideThese = new List<TradeItem>();
         }
     }
 
@@ -743,8 +742,7 @@ public class UI_Window_Trade : AJPWWindow
 
     /// <summary>
     /// In Host mode the item is only passed to the host window. Otherwise it is taken from the grid
-    /// if either trade list has room, and the trade list add is then tried anyway. A failed add
-    /// after removal leaves the item in neither place until the grid is rebuilt.
+    /// if the trade list for the current mode has room, and the trade list add is then tried anyway.
     /// </summary>
     public void OnItemSelected(UI_Trade_Item inUITradeItem)
     {
@@ -756,11 +754,11 @@ public class UI_Window_Trade : AJPWWindow
         }
         else
         {
-            if (myTradeList != null && !myTradeList.TradeListFull)
+            if (mode == Mode.Edit && myTradeList != null && !myTradeList.TradeListFull)
             {
                 RemoveItem(inUITradeItem);
             }
-            else if (myTradeRequestList != null && !myTradeRequestList.TradeListFull)
+            else if (mode != Mode.Edit && myTradeRequestList != null && !myTradeRequestList.TradeListFull)
             {
                 RemoveItem(inUITradeItem);
             }
