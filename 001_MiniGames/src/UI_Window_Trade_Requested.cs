@@ -69,6 +69,8 @@ public class UI_Window_Trade_Requested : AJPWWindow
             return;
         }
 
+        _reqAccepted = false;
+
         UserInfo backUser = UserInfo.GetByUserName(tx.otherUsername);
 
         if (backUser == null || backUser.CurrentAvInfo == null || !backUser.CurrentAvInfo.HasData)
