@@ -110,6 +110,7 @@ public class UI_Window_TreasureHuntMap : UIWindow
     public override void MOnDestroy()
     {
         base.MOnDestroy();
+        MessageDispatcher.RemoveListener("Network.jerr", this.OnError);
         instance = null;
     }
 
@@ -124,6 +125,12 @@ public class UI_Window_TreasureHuntMap : UIWindow
     /// </summary>
     private void PlaceCreateButtons()
     {
+        foreach (UI_Btn_TreasureHunt_Create oldButton in treasureHuntCreateButtons)
+        {
+            if (oldButton != null)
+                UnityEngine.Object.Destroy(oldButton.gameObject);
+        }
+        treasureHuntCreateButtons.Clear();
         totalSeconds = new List<double>();
         avatarInfos = new List<ActorInfo>();
         animationSplines = new List<UnityEngine.GameObject>();
@@ -238,7 +245,8 @@ public class UI_Window_TreasureHuntMap : UIWindow
         base.OnClose();
         instance = null;
         SharedUtils.ClearAssets();
-        // The "Network.jerr" listener added in MStart is not removed here.
+        // The "Network.jerr" listener is removed in MOnDestroy, since only MStart adds it and a
+        // closed window can open again.
         MessageDispatcher.RemoveListener("Nework.js", StartTreasureHunthandler);
         PlayerCamera.instance.cachedCamera.enabled = true;
         if (avatarTreasureHuntMusicObject != null)
@@ -279,8 +287,8 @@ public class UI_Window_TreasureHuntMap : UIWindow
         // Cubing the factor makes small inputs count for more: 1.5 becomes 3.375. Each axis is
         // then clamped to the range 1 to 3.
         zoomAmount = Mathf.Pow(zoomAmount, 3);
-        pivot.transform.localScale = new Vector2(Mathf.Clamp(pivot.transform.localScale.x * zoomAmount, 1, 3),
-            Mathf.Clamp(pivot.transform.localScale.y * zoomAmount, 1, 3));
+        pivot.transform.localScale = new Vector3(Mathf.Clamp(pivot.transform.localScale.x * zoomAmount, 1, 3),
+            Mathf.Clamp(pivot.transform.localScale.y * zoomAmount, 1, 3), pivot.transform.localScale.z);
     }
 
     private void OnError(IMessage inMsg)
