@@ -26,6 +26,7 @@ public class UI_Window_Upsell : AJPWWindow
 	private string			_windowToOpen;
 	private ImageDef		_imageDef;
 	public GameObject		groupMessage;
+	private Vector3?		_textureDefaultPosition;
 
 
 #region UI_Window_Upsell
@@ -116,6 +117,13 @@ public class UI_Window_Upsell : AJPWWindow
 	{
 		Loading(true);
 		createAccountFocus = inCreateAccountFocus;
+
+		// Restore the layout a previous focus may have changed on this reused window.
+		if (_textureDefaultPosition == null)
+			_textureDefaultPosition = texture.transform.localPosition;
+		texture.transform.localPosition = _textureDefaultPosition.Value;
+		SharedUtils.SetActiveUI(groupMessage, true);
+		SharedUtils.SetActiveUI(groupFocusLabels, true);
 
 		// SetImageDef reads createAccountFocus, so that field must be assigned before this call.
 		SetImageDef(inType);
