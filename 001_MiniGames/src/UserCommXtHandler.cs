@@ -463,8 +463,8 @@ public class UserCommXtHandler : XtHandlerBase
 					middle = SetCaseType(_specialWords[j], caseType);
 					words[i] = prefix + middle + suffix;
 
-					// Dictionary.Add throws if the same adjusted word occurs twice in one message.
-					_replacedWords.Add(words[i], orig);
+					// The same adjusted word occurring twice in one message keeps a single entry.
+					_replacedWords[words[i]] = orig;
 				}
 			} // End of for-loop
 		} //End of for-loop
