@@ -205,6 +205,8 @@ namespace Xt
           else
             avatarInfo.SetEquipped(inInfo, true);
         }
+        else if (isLocalUser)
+          ++inOffset;
       }
       if (!isLocalUser)
         return;
@@ -262,6 +264,8 @@ namespace Xt
           else
             petInfo.SetEquipped(inInfo, true);
         }
+        else if (isLocalUser)
+          ++inOffset;
       }
       if (!isLocalUser)
         return;
