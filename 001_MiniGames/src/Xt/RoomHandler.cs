@@ -31,8 +31,10 @@ namespace Xt
 				if (levelDef == null)
 				{
 					// An unknown room def is reported as a failed join with the generic "17102"
-					// text, and this early return leaves the pending join state in place.
+					// text, and the pending join state is cleared before the early return.
 					CoreMessageManager.SendMessage<RoomJoinFailedMessage>(NetworkManager.NETWORK_MESSAGE + "rj.fail", new RoomJoinFailedMessage(null, "17102", null, LanguageId.English));
+					RoomXtHandler.joinRoomName = string.Empty;
+					RoomXtHandler.roomJoinType = RoomJoinType.None;
 					return;
 				}
 
