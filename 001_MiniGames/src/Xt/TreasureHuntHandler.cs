@@ -69,9 +69,9 @@ namespace Xt
 
 			if (success)
 			{
-				if (UserInfo.Me.treasureHuntDefIdsCompletedToday.Contains(defID))
+				if (!UserInfo.Me.treasureHuntDefIdsCompletedToday.Contains(defID))
 				{
-					UserInfo.Me.treasureHuntDefIdsCompletedToday.Remove(defID);
+					UserInfo.Me.treasureHuntDefIdsCompletedToday.Add(defID);
 				}
 
 				foreach (AvatarInfo avatar in UserInfo.Me.User.AvatarList)
@@ -92,7 +92,7 @@ namespace Xt
 					prizeInfo.chestType = int.Parse(inData[index++]);
 					prizeInfo.chestContents = inData[index++];
 				}
-				CoreMessageManager.SendMessageOld("Nework.jf", "success", success, "defID", defID);
+				CoreMessageManager.SendMessageOld("Nework.jf", "success", success, "defID", defID, "prizeInfo", prizeInfo);
 			}
 			else
 			{
