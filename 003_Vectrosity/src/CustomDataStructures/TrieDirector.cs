@@ -71,8 +71,8 @@ namespace CustomDataStructures
         public TrieNode root = new TrieNode();
 
         /// <summary>
-        /// Only a newly created last node becomes a word: a duplicate keeps its first weight, and
-        /// inserting "cat" after "cats" leaves "cat" unmarked.
+        /// The last node becomes a word unless it already is one: a duplicate keeps its first weight,
+        /// and inserting "cat" after "cats" marks "cat" while keeping "cats" below it.
         /// </summary>
         public void Insert(string word, int weight, bool chatOnly)
         {
@@ -95,6 +95,13 @@ namespace CustomDataStructures
                     {
                         child = EndWord(value, word, current, weight, chatOnly);
                     }
+                }
+                else if (i == word.Length - 1 && !(child is TrieWord))
+                {
+                    TrieWord wordNode = new TrieWord(word, weight, chatOnly);
+                    wordNode.nextNodes = child.nextNodes;
+                    current.nextNodes[value] = wordNode;
+                    child = wordNode;
                 }
                 current = child;
             }
