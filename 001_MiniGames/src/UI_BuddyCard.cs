@@ -1173,18 +1173,17 @@ public class UI_BuddyCard : AJPWWindow
                 else
                 {
                     // agCallback refers to itself, so it is declared first and assigned after. The
-                    // listener is removed on the first "Network.ag" reply whether or not that
-                    // reply is for this den owner. A reply about another user leaves the label
-                    // empty.
+                    // listener is removed on the "Network.ag" reply for this den owner; a reply
+                    // about another user is ignored.
                     Action<AvatarGetMessage> agCallback = null;
                     agCallback = agMessage =>
                     {
                         if (agMessage.AvatarInfo.userName == roomDisplayName)
                         {
                             currentLoc.label.text = LocalizationChartData.Format("28956", new object[] { agMessage.AvatarInfo.userInfo.GetUserName(true) });
-                        }
 
-                        CoreMessageManager.RemoveListener<AvatarGetMessage>("Network.ag", agCallback, string.Empty);
+                            CoreMessageManager.RemoveListener<AvatarGetMessage>("Network.ag", agCallback, string.Empty);
+                        }
                     };
 
                     CoreMessageManager.AddListener<AvatarGetMessage>("Network.ag", agCallback, string.Empty);
