@@ -577,7 +577,7 @@ public class UI_BuddyList : AJPWWindow
 	}
 
 	/// <summary>
-	/// Finds the nearby row by user name; for a buddy, if none matches, Destroy on the null row throws.
+	/// Finds the nearby row by user name; if none matches, nothing is removed.
 	/// </summary>
 	private void OnAvatarDestroyed(Message inMessage)
 	{
@@ -589,8 +589,11 @@ public class UI_BuddyList : AJPWWindow
 			UpdateRow (avInfo.userName);
 			
 			UI_BuddyRow row = _nearbyUsersRowList.Find((UI_BuddyRow buddyRow)=> buddyRow.userInfo.GetUserName(false) == avInfo.userName);
-			_nearbyUsersRowList.Remove(row);
-			Destroy(row.gameObject);
+			if (row)
+			{
+				_nearbyUsersRowList.Remove(row);
+				Destroy(row.gameObject);
+			}
 			Reposition(gridNearbyBuddies, scrollNearbyBuddies);
 		}
 		
