@@ -63,10 +63,14 @@ public class UI_Window_Search_User : AJPWWindow
         {
             AvatarXtHandler.RequestAvatarGet(searchUserName, true);
             Action<AvatarGetMessage> callback = null;
-            // The listener removes itself after the first "Network.ag" reply, whatever that reply
-            // says. The name check ignores case and ensures the reply is for this search.
+            // The listener removes itself after the first "Network.ag" reply that is not for
+            // another user. The name check ignores case and ensures the reply is for this search.
             callback = (AvatarGetMessage inMessage) =>
             {
+                if (inMessage.AvatarInfo != null && string.Compare(inMessage.AvatarInfo.userName, searchUserName, true) != 0)
+                {
+                    return;
+                }
                 if (inMessage.AvatarInfo != null && string.Compare(inMessage.AvatarInfo.userName, searchUserName, true) == 0)
                 {
                     OnAvatarGet(inMessage.AvatarInfo);
