@@ -173,6 +173,15 @@ namespace Game.Tests.Social
             search.BtnClicked_OnInputSubmit();
             UI_Btn_PackAvailable found = null;
             Assert.True(_world.Wait(() => (found = search.packAvailableGrid.GetComponentInChildren<UI_Btn_PackAvailable>()) != null && found._packInfo.ownerUsername == "Bob"));
+            // A name that no pack has finds none; the clear button then empties the field and finds the packs again.
+            search.inputSearch.Text = "zzz";
+            search.BtnClicked_OnInputSubmit();
+            Assert.True(_world.Wait(() => search.packAvailableGrid.GetComponentInChildren<UI_Btn_PackAvailable>() == null));
+            int shown = Time.frameCount;
+            Assert.True(_world.Wait(() => Time.frameCount > shown + 2));
+            search.BtnClicked_ClearSearch();
+            Assert.True(_world.Wait(() => (found = search.packAvailableGrid.GetComponentInChildren<UI_Btn_PackAvailable>()) != null && found._packInfo.ownerUsername == "Bob"));
+            Assert.Equal(string.Empty, search.inputSearch.Text);
             found.BtnClicked_OpenPackInfo();
             UI_Window_PackInfo info = Opened<UI_Window_PackInfo>("UI_Window_PackInfo");
             UI_PackInfo_PackMember member = null;
