@@ -61,6 +61,14 @@ namespace Game.Tests.Social
             UI_BuddyCard card = null;
             Assert.True(_world.Wait(() => (card = UI_BuddyCard.instance) != null && card.IsOpen && UI_BuddyViewer.instance.spawnedBuddyCardAvatar != null));
             Assert.Equal("Bob", card.userInfo.UserName);
+            // Her own card and then his again are tapped at once: the answer about her comes first,
+            // and the card still ends with his avatar.
+            bool bobAnswered = false;
+            CoreMessageManager.AddListener<AvatarGetMessage>("Network.ag", m => bobAnswered |= m.AvatarInfo != null && m.AvatarInfo.userName == "Bob");
+            UI_BuddyCard.Open("Alice");
+            UI_BuddyCard.Open("Bob");
+            Assert.True(_world.Wait(() => bobAnswered));
+            Assert.True(_world.Wait(() => card.userInfo.UserName == "Bob" && UI_BuddyViewer.instance.spawnedBuddyCardAvatar != null && UI_BuddyViewer.instance.spawnedBuddyCardAvatar.info.userName == "Bob"));
             card.BtnClicked_AddOrRemoveBuddy();
             Assert.True(_world.BobGets("bar", d => d[2] == "Alice"));
             _world.Bob("bac", "Alice", "1");
