@@ -34,7 +34,8 @@ namespace Game.Tests.DenShop
     /// <summary>
     /// Den from the start (offline): a chair bought at the hub's furniture store, placed from the home
     /// editor's furniture list, dragged with the finger and turned with its button; the server keeps it
-    /// (ds) and it stands there again on the next visit.
+    /// (ds) and it stands there again on the next visit. A word typed into the editor's search while its
+    /// list loads filters the list once it is built.
     /// </summary>
     public class DenPlacingTests : IDisposable
     {
@@ -79,6 +80,27 @@ namespace Game.Tests.DenShop
             Assert.Equal(placed.x, chair.transform.position.x, 1);
             Assert.Equal(placed.z, chair.transform.position.z, 1);
             Assert.Equal((turn + 45f) % 360f, chair.transform.eulerAngles.y, 1);
+        }
+
+        [Fact]
+        public void AWordTypedInTheHomeEditorsSearchWhileItsListLoadsFiltersTheList()
+        {
+            DenShopWorld.BuyTheChairAtTheHubsFurnitureStore();
+            UI_HUD.instance.BtnClicked_Den();
+            Assert.True(DenShopWorld.Wait(() => RoomManager.instance.IsUsersDen && !CoreLoadingManager.IsLoading, 3000));
+            UI_HUD.instance.BtnClicked_Mode_Customize();
+
+            // The editor is open, its furniture list not built yet: "lamp" is typed into its search.
+            Assert.True(DenShopWorld.Wait(() => UI_DenCustomize.instance != null && UI_DenCustomize.instance.IsOpen, 600));
+            Assert.False(UI_DenCustomize.instance.pageSystemInfo.initialized);
+            UI_Btn_InventorySearch search = UI_DenCustomize.instance.pageSystemInfo.uiBtnInventorySearch;
+            search.GetComponent<UIInput>().value = "lamp";
+            search.OnSearchChanged();
+
+            // Built, the list does not show the chair.
+            Assert.True(DenShopWorld.Wait(() => UI_DenCustomize.instance.pageSystemInfo.initialized, 600));
+            Player.Run(60);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<UI_DenItem>());
         }
     }
 
