@@ -126,19 +126,18 @@ public class StoreManager2D : ManagedBehaviour
             ActorBase cActorBase = null;
             cActorBase = AvatarManager.CreateAvatarNow("29427", cAvatarInfo, mannequinAttachPoint.transform.position, mannequinAttachPoint.transform.rotation, null);
             
-            while (cActorBase == null) {
-                yield return null;
+            // Without its actor prefab no mannequin is made, and the store is set up without one.
+            if (cActorBase != null) {
+                // The actor is reparented with unit scale and a zero local offset, so it sits exactly
+                // on the attach point. It also takes the attach point's layer so the same cameras
+                // render it.
+                cActorBase.transform.parent = mannequinAttachPoint.transform;
+                cActorBase.transform.localScale = CoreSharedUtils.One;
+                cActorBase.transform.localPosition = CoreSharedUtils.Zero;
+
+                cActorBase.gameObject.SetLayerRecursively(mannequinAttachPoint.layer);
+                _spawnedMannequin = cActorBase;
             }
-
-            // The actor is reparented with unit scale and a zero local offset, so it sits exactly
-            // on the attach point. It also takes the attach point's layer so the same cameras
-            // render it.
-            cActorBase.transform.parent = mannequinAttachPoint.transform;
-            cActorBase.transform.localScale = CoreSharedUtils.One;
-            cActorBase.transform.localPosition = CoreSharedUtils.Zero;
-
-            cActorBase.gameObject.SetLayerRecursively(mannequinAttachPoint.layer);
-            _spawnedMannequin = cActorBase;
         }
 
         storeType = StoreManager.GetStoreType(storeChartDefID);
