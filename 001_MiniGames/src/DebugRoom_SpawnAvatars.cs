@@ -69,10 +69,10 @@ public class DebugRoom_SpawnAvatars : ManagedBehaviour
 
             ActorBase cActorBase = AvatarManager.CreateAvatarNow("29427", cAvatarInfo, grid.transform.position, grid.transform.rotation);
 
-            // Waits until the avatar object exists before it is reparented under the grid.
-            while (cActorBase == null)
+            // An avatar that was not created (its actor prefab missing) is left out.
+            if (cActorBase == null)
             {
-                yield return null;
+                continue;
             }
 
             // Reparenting and zeroing the local transform leaves placement to grid.Reposition,
