@@ -86,7 +86,7 @@ public class UI_CategoryLabelController : ManagedBehaviour {
     IEnumerator AnimateToPos(UI_Btn_Master_02 inButton, bool inSnapToPos = false) {
         // Waits one frame so the button's world position is settled before it is read.
         yield return null;
-        if (inButton == null) { yield break; }
+        if (inButton == null || _spawnedMenuTitle == null) { yield break; }
         _spawnedMenuTitle.AnimateToPosition(inButton.transform.position.x, inButton.displayName, inSnapToPos);
     }
 }
