@@ -214,8 +214,21 @@ namespace Game.Tests.World
             Assert.NotNull(ScreenWorld.WaitOpen<UI_Window_PhotoAlbum>("UI_Window_PhotoAlbum"));
             Assert.Equal(2, UI_Window_PhotoAlbum.activePhotos);
 
-            // Delete mode, select all, delete: the album and the camera's saved slots are empty.
+            // Delete mode, the first photo picked and deleted: the other photo's tile still opens it,
+            // the one texture the camera keeps for it.
             UI_Window_PhotoAlbum album = AJPWWindowManager.GetWindow("UI_Window_PhotoAlbum") as UI_Window_PhotoAlbum;
+            UI_Btn_PhotoAlbum_Item[] tiles = album.GetComponentsInChildren<UI_Btn_PhotoAlbum_Item>().OrderBy(t => t.index).ToArray();
+            album.BtnClicked_DeletePhotos();
+            tiles[0].BtnClicked();
+            album.BtnClicked_DeletePhotos();
+            Assert.True(Player.RunUntil(() => UI_Window_PhotoAlbum.activePhotos == 1, 120));
+            tiles[1].BtnClicked();
+            UI_Window_PhotoFocus focus = ScreenWorld.WaitOpen<UI_Window_PhotoFocus>("UI_Window_PhotoFocus");
+            Assert.NotNull(focus.textureFocus.mainTexture);
+            Assert.Same(UI_Window_JamCam.pictureRoll[1], focus.textureFocus.mainTexture);
+            focus.Close();
+
+            // Delete mode, select all, delete: the album and the camera's saved slots are empty.
             album.BtnClicked_DeletePhotos();
             album.BtnClicked_SelectAll();
             album.BtnClicked_DeletePhotos();
