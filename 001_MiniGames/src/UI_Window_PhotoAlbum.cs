@@ -155,7 +155,7 @@ public class UI_Window_PhotoAlbum : AJPWWindow
 
     private void ClearPages()
     {
-        for (int i = 0; i < _albumPages.Count; i++)
+        for (int i = _albumPages.Count - 1; i >= 0; i--)
         {
             var grid = _albumPages[i];
             _albumPages.RemoveAt(i);
