@@ -55,6 +55,22 @@ namespace Game.Tests.Social
             Assert.False(UserInfo.Me.IsTradeAndGiftingSuspended);
         }
 
+        /// <summary>With trading suspended, the HUD's trade button says so and shows no loading once the popup is up.</summary>
+        [Fact]
+        public void ASuspendedPlayersTradeButtonSaysSoAndLeavesNoLoadingShown()
+        {
+            _world.Server.Discipline("Alice", "fg", true, 600, (int)DisciplineReason.Scamming);
+            Assert.True(_world.Wait(() => UserInfo.Me.IsTradeAndGiftingSuspended));
+            // The discipline's own notice first, then the trade button.
+            Screens.ScreenWorld.Click(Network.ServerStandIn.WaitPopup("UI_Popup_OK"), "btn_ok");
+            Assert.True(_world.Wait(() => !AJPWWindowManager.GetWindow<FENSANOR.NGUI.UIPopup>("UI_Popup_OK").IsOpen));
+            UI_HUD.instance.BtnClicked_OpenTradeWindow();
+            FENSANOR.NGUI.UIPopup refused = Network.ServerStandIn.WaitPopup("UI_Popup_OK");
+            Assert.Equal(LocalizationChartData.GetString("20349"), refused.Message);
+            Assert.False(UI_HUD.instance.groupLoading.activeSelf);
+            Assert.Null(AJPWWindowManager.GetWindow<UI_Window_Trade>(UIWindowId.Trade));
+        }
+
         [Fact]
         public void AForcedReloginAnnouncementReachesThePlayer()
         {
