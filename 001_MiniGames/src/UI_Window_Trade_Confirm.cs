@@ -33,6 +33,8 @@ public class UI_Window_Trade_Confirm : AJPWWindow {
 	{
 		base.OnOpen();
 
+		_wasAccepted = false;
+
 		TradeItem wantTradeItem = TradeManager.currentTrade.requestedItem;
 		List<TradeItem> allOffered = TradeManager.currentTrade.offeredItems;
 
