@@ -77,8 +77,8 @@ namespace Game.Tests.Social
             Assert.True(_world.BobGets("tc", d => d.Contains("9502")));
         }
 
-        [Fact]
-        public void AliceAsksForBobsChairFromHisBuddyCardAndConfirmsHisYes()
+        /// <summary>Bob lists his chair and joins Alice's room; she asks for it from his buddy card.</summary>
+        UI_Window_Trade AskForBobsChair(out UI_Window_Trade_Request outRequest)
         {
             _world.Bob("ts", "0", "1", ((int)TradeItemType.DenAccessory).ToString(), _bobItem);
             _world.Bob("rj", RoomManager.instance.CurrentRoomName, "0");
@@ -90,8 +90,15 @@ namespace Game.Tests.Social
             UI_Trade_Item bobs = null;
             Assert.True(_world.Wait(() => (bobs = card.GetComponentInChildren<UI_Trade_Item>()) != null && bobs.assigned));
             bobs.BtnClicked_Item();
-            UI_Window_Trade_Request request = Open<UI_Window_Trade_Request>("UI_Window_Trade_Request");
-            UI_Window_Trade window = Open<UI_Window_Trade>(UIWindowId.Trade);
+            outRequest = Open<UI_Window_Trade_Request>("UI_Window_Trade_Request");
+            return Open<UI_Window_Trade>(UIWindowId.Trade);
+        }
+
+        [Fact]
+        public void AliceAsksForBobsChairFromHisBuddyCardAndConfirmsHisYes()
+        {
+            UI_Window_Trade_Request request;
+            UI_Window_Trade window = AskForBobsChair(out request);
 
             // Nothing offered yet: the request window says so and sends nothing.
             request.BtnClicked_Trade();
@@ -107,6 +114,29 @@ namespace Game.Tests.Social
             Assert.Null(TradeManager.currentTrade);
             Assert.Equal("9501", Assert.Single(UserInfo.Me.User.denAccessories).def.defID);
             Assert.True(_world.BobGets("tc", d => d.Contains("9502")));
+        }
+
+        [Fact]
+        public void ASeventhItemOfferedForBobsChairIsRefusedAndStaysInAlicesGrid()
+        {
+            for (int i = 0; i < 6; i++) _world.Server.GiveGift("Alice", (int)InventoryType.DenAccessory, "9502", (int)GiftFromType.Moderator);
+            Assert.True(_world.Wait(() => UserInfo.Me.gifts.Count == 6));
+            foreach (GiftInfo g in UserInfo.Me.gifts.Values.ToList()) GiftXtHandler.RedeemGift(g.id, true);
+            Assert.True(_world.Wait(() => UserInfo.Me.User.denAccessories.Count == 7));
+            UI_Window_Trade window = AskForBobsChair(out _);
+            for (int left = 7; left > 1; left--)
+            {
+                Assert.True(_world.Wait(() => DenItemsInGrid(window).Length == left));
+                DenItemsInGrid(window)[0].BtnClicked_Item();
+            }
+            Assert.Equal(6, window.myTradeRequestList.tradeItems.Count);
+
+            // The offer is full (GlobalChartData 45811): the seventh is refused and stays where it was.
+            Assert.True(_world.Wait(() => DenItemsInGrid(window).Length == 1));
+            DenItemsInGrid(window)[0].BtnClicked_Item();
+            Assert.True(_world.Wait(() => AJPWWindowManager.GetWindow<FENSANOR.NGUI.UIPopup>("UI_Popup_OK") != null));
+            Assert.Equal(6, window.myTradeRequestList.tradeItems.Count);
+            Assert.False(_world.Wait(() => window.GetComponentsInChildren<UI_Trade_Item>().All(i => i.GetComponentInParent<UI_PageSystemItem>() == null), 1000));
         }
     }
 }
