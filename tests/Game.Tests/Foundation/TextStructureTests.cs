@@ -36,6 +36,10 @@ namespace Game.Tests.Foundation
             Assert.Equal("catnip", trie.GetBestMatch("ca", trie.root).Word);
             Assert.Equal(new[] { "catnip", "cats" }, trie.GetBestMatches("c", trie.root, 5).Select(w => w.Word));
             Assert.Empty(trie.FindAllWords("x", trie.root));
+
+            // A word that longer words already pass through becomes a word, and keeps them below it.
+            trie.Insert("cat", 3, false);
+            Assert.Equal(new[] { "catnip", "cats", "cat" }, trie.GetBestMatches("ca", trie.root, 5).Select(w => w.Word));
         }
     }
 }
