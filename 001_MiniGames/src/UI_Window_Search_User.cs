@@ -71,7 +71,7 @@ public class UI_Window_Search_User : AJPWWindow
                 {
                     return;
                 }
-                if (inMessage.AvatarInfo != null && string.Compare(inMessage.AvatarInfo.userName, searchUserName, true) == 0)
+                if (inMessage.AvatarInfo != null)
                 {
                     OnAvatarGet(inMessage.AvatarInfo);
                 }
