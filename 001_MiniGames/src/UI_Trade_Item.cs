@@ -180,8 +180,6 @@ public class UI_Trade_Item : ManagedBehaviour{
 			Destroy(_invItem.gameObject);
 			_invItem = null;
 		}
-		if (!assigned)
-			def = null;
 		if (assigned)
 		{
 			// A type outside these four leaves def at its previous value.
@@ -198,6 +196,8 @@ public class UI_Trade_Item : ManagedBehaviour{
 			_invItem = UI_InventoryItem.Create(def, UI_InventoryItem.Mode.Trade, inTradeItem.color1DefID, inTradeItem.color2DefID, inTradeItem.color3DefID, inTradeItem.color4DefID, transform, inventoryItemScale);
 			_invItem.SetWidgetSize();
 		}
+		else
+			def = null;
 		
 		SharedUtils.SetActiveUI(groupAssigned, assigned);
 		SharedUtils.SetActiveUI(groupUnasssigned, !assigned && mode == Mode.Request);
