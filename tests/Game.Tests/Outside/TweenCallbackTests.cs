@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests.Outside
 {
 	/// <summary>
-	/// The 002 part's callback extensions on running tweens, and part-001 routines that finish
+	/// The DGTweening part's callback extensions on running tweens, and MiniGames routines that finish
 	/// through a tween's callbacks.
 	/// </summary>
 	public class TweenCallbackTests
@@ -63,7 +63,7 @@ namespace Game.Tests.Outside
 
 		/// <summary>
 		/// A minigame UI group opens and closes with the scene's tween of its id: the group hooks
-		/// the tween's step completion (002's AddOnStepComplete) and is open once it ends, closed
+		/// the tween's step completion (DGTweening's AddOnStepComplete) and is open once it ends, closed
 		/// once the tween has played back to its start.
 		/// </summary>
 		[Fact]
