@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace GameStart
 {
-	/// <summary>Bowling's level (issue 29).</summary>
+	/// <summary>Bowling's level.</summary>
 	public static partial class Scenes
 	{
 		static partial void AddMiniGameScenesBowling(Dictionary<string, Action<GameObject, Component>> ioScenes)

@@ -15,7 +15,7 @@ using UnityEngine;
 namespace GameStart
 {
 	/// <summary>
-	/// The levels of the minigames FallingPhantoms to LongShot (issue 29): each game's own scene part
+	/// The levels of the minigames FallingPhantoms to LongShot: each game's own scene part
 	/// (see Scenes.MiniGames.cs for the order a minigame level is built in). Blank art; real objects
 	/// where the code reads them.
 	/// </summary>

@@ -34,7 +34,7 @@ namespace GameStart
 	/// </summary>
 	public static partial class Scenes
 	{
-		/// <summary>The levels of the games that play a full round from here (issue 28).</summary>
+		/// <summary>The levels of the games that play a full round from here.</summary>
 		static partial void AddMiniGameScenes(Dictionary<string, Action<GameObject, Component>> ioScenes)
 		{
 			ioScenes.Add("MG_FourGem", FourGemScene);
@@ -80,7 +80,7 @@ namespace GameStart
 		}
 
 		/// <summary>
-		/// The claw machine (its pay step, issue 28 item 8): the scene's parts, each button light a
+		/// The claw machine (its pay step): the scene's parts, each button light a
 		/// lit/unlit texture on its renderer.
 		/// </summary>
 		private static void ClawMachineScene(GameObject inRoot, Component inManager)

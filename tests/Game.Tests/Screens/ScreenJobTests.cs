@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests.Screens
 {
 	/// <summary>
-	/// The screens of issue 17 through the program's own code: each opens through the window
+	/// The screens through the program's own code: each opens through the window
 	/// manager by its prefab id, on a blank root when its prefab is missing.
 	/// </summary>
 	public class ScreenJobTests : IDisposable
