@@ -29,7 +29,7 @@ namespace GameStart
 	///     fills what is null;
 	///  5. the popups' uiActions: the game's own MiniGameUIActions (the class in the manager's
 	///     namespace), the object under the root if there is one.
-	/// A test loads a level through this with Games3Scene.Level&lt;T&gt;("MG_Game") (or the whole
+	/// A test loads a level through this with MiniGameScene.Level&lt;T&gt;("MG_Game") (or the whole
 	/// program's SharedUtils.LoadMiniGame with SceneManager.SceneLoader = Scenes.Load).
 	/// </summary>
 	public static partial class Scenes

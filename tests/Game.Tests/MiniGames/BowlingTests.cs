@@ -50,7 +50,7 @@ namespace Game.Tests.MiniGames
 
 			// The second swiped sideways runs into the gutter: no pin more, the frame's total.
 			Bowl(game, new Vector2(1700f, 400f));
-			Assert.True(Player.RunUntil(() => (bool)Games3Scene.GetField(game, "_ballHasHitGutter"), 300));
+			Assert.True(Player.RunUntil(() => (bool)MiniGameScene.GetField(game, "_ballHasHitGutter"), 300));
 			Assert.True(Player.RunUntil(() => ui.lbl_player1_round1_totalScore_active.text.Length > 0, 1800));
 			Assert.Equal("0", ui.lbl_player1_round1_3_active.text);
 			Assert.Equal(first.ToString(), ui.lbl_player1_round1_totalScore_active.text);

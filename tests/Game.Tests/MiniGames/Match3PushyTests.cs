@@ -10,7 +10,7 @@ namespace Game.Tests.MiniGames
 	/// <summary>
 	/// Match3 from the start: launched from the hub as the games list launches it, its level made by
 	/// the start's scene loader (Start/Scenes.MiniGames.Match3Pushy.cs), played with the player's
-	/// swipes to its result. (Pushy, a PVP game, plays by invite in Games3PvpTests.Pushy.cs.)
+	/// swipes to its result. (Pushy, a PVP game, plays by invite in PvpRoundsMtoPTests.Pushy.cs.)
 	/// </summary>
 	public class Match3PushyTests : MiniGameTestBase
 	{

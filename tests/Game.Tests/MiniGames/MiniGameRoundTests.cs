@@ -140,7 +140,7 @@ namespace Game.Tests.MiniGames
 		{
 			CottonCandy_GM game = NewCottonCandy();
 			Player.RunSeconds(1.5f);
-			Games1StartTests.MakeCottonCandy(game, ConeType.Plain, (SugarColor)inF1, (SugarColor)inF2, (SugarColor)inF3);
+			RoundsAtoLTests.MakeCottonCandy(game, ConeType.Plain, (SugarColor)inF1, (SugarColor)inF2, (SugarColor)inF3);
 			Assert.Equal(inStyle, game.sugarStyle);
 		}
 	}

@@ -16,7 +16,7 @@ namespace Game.Tests.MiniGames
 	/// invite (Bob is a bare client of the server stand-in), the game's level comes from the start's
 	/// scene loader, and the moves go between the two through the server stand-in.
 	/// </summary>
-	public partial class Games3PvpTests : PvpTestBase
+	public partial class PvpRoundsMtoPTests : PvpTestBase
 	{
 		#region PVPCheckers
 

@@ -13,7 +13,7 @@ namespace Game.Tests.MiniGames
 	/// offline in the hub (its first popups closed), the game launched from the games list's call,
 	/// the avatar walked with the keyboard's axes.
 	/// </summary>
-	public class Games3StartTests : MiniGameTestBase
+	public class MadLibsAndMazeRunnerTests : MiniGameTestBase
 	{
 		public override void Dispose()
 		{
@@ -37,8 +37,8 @@ namespace Game.Tests.MiniGames
 		/// <summary>The word that the sign of that choice shows.</summary>
 		private static string SignText(int inChoice)
 		{
-			MadLibsWordSign sign = UnityEngine.Object.FindObjectsOfType<MadLibsWordSign>().Single(s => (int)Games3Scene.GetField(s, "_wordOptionIndex") == inChoice);
-			return ((UILabel)Games3Scene.GetField(sign, "_wordLabel")).text;
+			MadLibsWordSign sign = UnityEngine.Object.FindObjectsOfType<MadLibsWordSign>().Single(s => (int)MiniGameScene.GetField(s, "_wordOptionIndex") == inChoice);
+			return ((UILabel)MiniGameScene.GetField(sign, "_wordLabel")).text;
 		}
 
 		[Fact]

@@ -11,7 +11,7 @@ namespace Game.Tests.MiniGames
 	/// PopN and PvpTrivia by Bob's invite: Alice's taps and clicks come through the engine, Bob's
 	/// moves through the server stand-in, which counts the scores and gives the questions.
 	/// </summary>
-	public partial class Games3PvpTests
+	public partial class PvpRoundsMtoPTests
 	{
 		/// <summary>A press of Alice's on a rising balloon of that colour that the game's camera sees (nothing in front); it pops.</summary>
 		private void AliceTapsA(PopNGameManager inGame, BalloonType inType)

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.MiniGames
 {
-	public partial class Games3PvpTests
+	public partial class PvpRoundsMtoPTests
 	{
 		#region Pushy
 

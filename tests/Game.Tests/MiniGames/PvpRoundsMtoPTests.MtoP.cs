@@ -12,7 +12,7 @@ namespace Game.Tests.MiniGames
 	/// MatchingCube, PVPWoodChop and PVPHotAirBalloon by Bob's invite: Alice's taps, keys and
 	/// strokes come through the engine, Bob's moves through the server stand-in.
 	/// </summary>
-	public partial class Games3PvpTests
+	public partial class PvpRoundsMtoPTests
 	{
 		/// <summary>Alice's finger at a screen point, held or lifted, for a frame.</summary>
 		private static void Finger(Vector3 inAt, bool inHeld)
@@ -196,7 +196,7 @@ namespace Game.Tests.MiniGames
 			Bob("ml");
 			Assert.True(Wait(() => game.winCondition == EWinCondition.SUCCESS));
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems == gems + 250));
-			PostPVPManager.PostPVPResult result = (PostPVPManager.PostPVPResult)Games3Scene.GetField(PostPVPManager.instance, "_postPVPResult");
+			PostPVPManager.PostPVPResult result = (PostPVPManager.PostPVPResult)MiniGameScene.GetField(PostPVPManager.instance, "_postPVPResult");
 			Assert.Equal(PostPVPManager.PostPVPResult.PVPResult.WON_BY_QUIT, result.result);
 		}
 	}

@@ -13,9 +13,9 @@ namespace Game.Tests.MiniGames
 	/// Scooped, the PVP ice-cream race, on the server stand-in: the program logged in as the
 	/// scooper, a rival on a socket client of its own who invites the scooper.
 	/// </summary>
-	public class Games5ScoopedTests : PvpTestBase
+	public class ScoopedTests : PvpTestBase
 	{
-		public Games5ScoopedTests() : base("scooper")
+		public ScoopedTests() : base("scooper")
 		{
 		}
 

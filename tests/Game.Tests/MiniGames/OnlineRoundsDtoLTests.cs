@@ -15,9 +15,9 @@ namespace Game.Tests.MiniGames
 	/// The server-run games D–L played online: the program logged in to the server stand-in, the
 	/// game launched the way the program launches it.
 	/// </summary>
-	public class Games2OnlineTests : PvpTestBase
+	public class OnlineRoundsDtoLTests : PvpTestBase
 	{
-		public Games2OnlineTests() : base("rider")
+		public OnlineRoundsDtoLTests() : base("rider")
 		{
 		}
 
@@ -36,7 +36,7 @@ namespace Game.Tests.MiniGames
 			Assert.InRange(game._myPlayer._finishPlace, 1, 6);
 			int place = game._myPlayer._finishPlace;
 			Assert.True(Wait(() => _server.GetAccount("rider").Gems != gems));
-			Assert.Equal(Games2RoundTests.HORSE_RACE_PLACE_GEMS[place - 1], _server.GetAccount("rider").Gems - gems);
+			Assert.Equal(RoundsDtoOTests.HORSE_RACE_PLACE_GEMS[place - 1], _server.GetAccount("rider").Gems - gems);
 		}
 
 		#region HorseRacePVP

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.MiniGames
 {
-	public partial class Games5RoundTests
+	public partial class RoundsStoZTests
 	{
 		#region TreasureHunt
 

@@ -4,7 +4,7 @@ using MiniGames;
 using MiniGames.PhantomRunner;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.MiniGames.Games3Scene;
+using static Game.Tests.MiniGames.MiniGameScene;
 
 namespace Game.Tests.MiniGames
 {
@@ -13,7 +13,7 @@ namespace Game.Tests.MiniGames
 	/// the player's input goes to the game's own handlers, and the rule that decides the result is
 	/// checked with the gems paid. Each game is launched from the start (FromStart).
 	/// </summary>
-	public partial class Games4MoreRoundTests : MiniGameTestBase
+	public partial class RoundsOtoPTests : MiniGameTestBase
 	{
 		public override void Dispose()
 		{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.MiniGames
 {
-	public partial class Games2RoundTests
+	public partial class RoundsDtoOTests
 	{
 		/// <summary>
 		/// The level select leads to level 1, a 3-row playfield (the row below it is the death line)

@@ -8,7 +8,7 @@ namespace Game.Tests.MiniGames
 	/// Marbles' own fixed-point physics (the engine both players step the same way): a flicked
 	/// marble knocks another one on, and bodies meet the ring's walls.
 	/// </summary>
-	public class Games2PhysicsTests
+	public class MarblesPhysicsTests
 	{
 		private static PhysicsObject Marble(PhysicsEngine inEngine, int inX, int inY)
 		{

@@ -14,7 +14,7 @@ namespace Game.Tests.MiniGames
 	/// server's AI players, dresses up, votes, and is paid by the rank of the votes the server
 	/// counted.
 	/// </summary>
-	public class Games1BestDressedTests : MiniGameTestBase
+	public class BestDressedTests : MiniGameTestBase
 	{
 		[Fact]
 		public void BestDressedServerCountsTheVotesAndThePlayerIsPaidByTheRankOfTheirVotes()

@@ -8,7 +8,7 @@ namespace Game.Tests.MiniGames
 	/// Score and gem rules of the games P where a fault would be real, on the games launched from
 	/// the start: PhantomRunner's gem batches, PhantomPhrenzy's combo score.
 	/// </summary>
-	public class Games4RuleTests : MiniGameTestBase
+	public class ScoreAndGemRuleTests : MiniGameTestBase
 	{
 		[Fact]
 		public void PhantomRunnerPaysGemsInBatchesOf250()

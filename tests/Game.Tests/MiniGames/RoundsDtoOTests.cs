@@ -18,7 +18,7 @@ namespace Game.Tests.MiniGames
 	/// Rounds of the minigames D–O as the program plays them: launched from the start (FromStart),
 	/// the player's input, the rule that decides the result and the gems the server paid.
 	/// </summary>
-	public partial class Games2RoundTests : MiniGameTestBase
+	public partial class RoundsDtoOTests : MiniGameTestBase
 	{
 		#region FallingPhantoms
 
@@ -33,7 +33,7 @@ namespace Game.Tests.MiniGames
 			// The eight avatars are built, the countdown runs, then the phantoms fall; the player
 			// runs to the right.
 			Assert.True(Player.RunUntil(() => game.input.enabled, 1200));
-			Assert.Equal(7, ((GameObject[])Games3Scene.GetField(game, "_opponents")).Length);
+			Assert.Equal(7, ((GameObject[])MiniGameScene.GetField(game, "_opponents")).Length);
 			Input.SetAxis("Horizontal", 1f);
 			Player.RunSeconds(1f);
 			Input.SetAxis("Horizontal", 0f);
@@ -41,12 +41,12 @@ namespace Game.Tests.MiniGames
 			// The phantoms hit the avatars (the ground takes the others) until all are hit or the
 			// minute is up; the player's place is counted from the hits and paid by the rank
 			// table, with the bags picked up; the fun fact comes up.
-			Assert.True(Player.RunUntil(() => (bool)Games3Scene.GetField(game, "_roundFinished"), 60 * 90));
+			Assert.True(Player.RunUntil(() => (bool)MiniGameScene.GetField(game, "_roundFinished"), 60 * 90));
 			Player.RunSeconds(1f);
 			Assert.Null(Player.LastException);
-			int rank = (int)Games3Scene.GetField(game, "_playerRank");
+			int rank = (int)MiniGameScene.GetField(game, "_playerRank");
 			Assert.InRange(rank, 1, 8);
-			Assert.Equal(FALLING_PHANTOMS_RANK_GEMS[rank - 1] + (int)Games3Scene.GetField(game, "_bonusGems"), GemsEarned());
+			Assert.Equal(FALLING_PHANTOMS_RANK_GEMS[rank - 1] + (int)MiniGameScene.GetField(game, "_bonusGems"), GemsEarned());
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<MiniGamePopupUI>(), p => p.type == MiniGamePopupType.ResultSingleRoundFunFact);
 		}
 
@@ -67,7 +67,7 @@ namespace Game.Tests.MiniGames
 			Player.RunUntil(() => game._gameState == HorseRaceGameManager.GameState.RACING, 60 * 40);
 			Assert.Null(Player.LastException);
 			Assert.Equal(HorseRaceGameManager.GameState.RACING, game._gameState);
-			HorseRacePlayer[] ai = (HorseRacePlayer[])Games3Scene.GetField(game, "_aiplayers");
+			HorseRacePlayer[] ai = (HorseRacePlayer[])MiniGameScene.GetField(game, "_aiplayers");
 			List<HorseRacePlayer> riders = new List<HorseRacePlayer> { game._myPlayer };
 			riders.AddRange(ai.Skip(1));
 
@@ -78,7 +78,7 @@ namespace Game.Tests.MiniGames
 				Player.Step();
 				foreach (HorseRacePlayer rider in riders)
 				{
-					if (!crossed.ContainsKey(rider) && (int)Games3Scene.GetField(rider, "_raceCompleteState") > 0)
+					if (!crossed.ContainsKey(rider) && (int)MiniGameScene.GetField(rider, "_raceCompleteState") > 0)
 						crossed[rider] = frame;
 				}
 			}
@@ -134,7 +134,7 @@ namespace Game.Tests.MiniGames
 		public void JourneysMineSweeperPaysEachTreasureWalkedOntoUntilAPhantomOrTheExitEndsTheWalk()
 		{
 			JourneysMineSweeperGameManager game = NewJourney();
-			int[,] open = (int[,])Games3Scene.GetField(game, "_revealedStatus");
+			int[,] open = (int[,])MiniGameScene.GetField(game, "_revealedStatus");
 			Assert.Equal(new[] { 2, 5 }, new[] { open.GetLength(0), open.GetLength(1) });
 			Assert.Equal(4f, game._objExit.transform.localPosition.x);
 
@@ -152,12 +152,12 @@ namespace Game.Tests.MiniGames
 			// A phantom ends the walk (the board holds one), or the exit is reached: taps go unanswered.
 			Assert.False(game.CanTouchTap());
 			GameObject phantom = game._gameBoard.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(o => o.name == "Phantom");
-			Assert.True(phantom != null || (int)Games3Scene.GetField(game, "_gameState") == 3);
+			Assert.True(phantom != null || (int)MiniGameScene.GetField(game, "_gameState") == 3);
 
 			// Each treasure walked onto was paid as the counter shows, and at the exit the journey's prize
 			// (PrizeChartData 5401: two chests, so the prize wheel, spun, pays one); the close button leaves.
 			int[] prizes = { 0 };
-			if ((int)Games3Scene.GetField(game, "_gameState") == 3)
+			if ((int)MiniGameScene.GetField(game, "_gameState") == 3)
 			{
 				prizes = PrizeChartData.GetDefWithDefID("5401").prizeChestRefArray.Select(c => PrizeChestChartData.GetDefWithDefID(c).gems).ToArray();
 				UI_Window_SpinWheel wheel = Screens.ScreenWorld.WaitOpen<UI_Window_SpinWheel>(UIWindowId.SpinWheel);
@@ -174,7 +174,7 @@ namespace Game.Tests.MiniGames
 		public void JourneysMineSweeperMovesOnlyNextToOpenCellsAndFlagsOnlyFog()
 		{
 			JourneysMineSweeperGameManager game = NewJourney();
-			int[,] open = (int[,])Games3Scene.GetField(game, "_revealedStatus");
+			int[,] open = (int[,])MiniGameScene.GetField(game, "_revealedStatus");
 
 			// Column 3 lies two cells from the open start area: a tap there asks nothing.
 			int row = open[0, 4] == 1 ? 0 : 1;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.MiniGames
 {
-	public partial class Games2RoundTests
+	public partial class RoundsDtoOTests
 	{
 		#region FingerDodge
 

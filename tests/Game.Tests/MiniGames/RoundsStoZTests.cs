@@ -20,9 +20,9 @@ namespace Game.Tests.MiniGames
 	/// start's scene loader, Start/Scenes.MiniGames.StoZ.cs), the player's input and the engine's
 	/// physics fed, the result read from the game, the server's gems and the world it goes back to.
 	/// </summary>
-	public partial class Games5RoundTests : MiniGameTestBase
+	public partial class RoundsStoZTests : MiniGameTestBase
 	{
-		public Games5RoundTests()
+		public RoundsStoZTests()
 		{
 			Boot();
 		}

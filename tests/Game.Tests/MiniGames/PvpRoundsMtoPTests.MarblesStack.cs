@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests.MiniGames
 {
 	/// <summary>Marbles and PVPStack played by Alice (the program) against Bob (a bare client) from his invite.</summary>
-	public partial class Games3PvpTests
+	public partial class PvpRoundsMtoPTests
 	{
 		/// <summary>Alice's finger on the ground of the ring: down at one point, moved to another over four frames, up there (as the game's camera sees them).</summary>
 		private static void AliceDrags(Vector3 inFrom, Vector3 inTo)

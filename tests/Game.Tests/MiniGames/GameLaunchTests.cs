@@ -9,7 +9,7 @@ namespace Game.Tests.MiniGames
 	/// Each game launched as the program launches them: the join, then the game's level, whose
 	/// scene root (made by the start) holds the game.
 	/// </summary>
-	public class Games4LaunchTests : MiniGameTestBase
+	public class GameLaunchTests : MiniGameTestBase
 	{
 		[Theory]
 		[InlineData("90101", "MiniGames.ArtStudio.PaintingGameManager")]

@@ -4,11 +4,11 @@ using MiniGames;
 using MiniGames.Overflow;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.MiniGames.Games3Scene;
+using static Game.Tests.MiniGames.MiniGameScene;
 
 namespace Game.Tests.MiniGames
 {
-	public partial class Games4MoreRoundTests
+	public partial class RoundsOtoPTests
 	{
 		/// <summary>
 		/// The quarter turns each pipe needs so that the water runs from the start tile to tile

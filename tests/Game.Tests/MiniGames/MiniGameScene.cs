@@ -8,7 +8,7 @@ namespace Game.Tests.MiniGames
 	/// <summary>
 	/// GemsSent reads the gems a game queued for the server; GetField reads a game's private state.
 	/// </summary>
-	internal static class Games3Scene
+	internal static class MiniGameScene
 	{
 		/// <summary>The gems the game gave, queued for the server's "mg" (no gem serial offline yet).</summary>
 		internal static int[] GemsSent()

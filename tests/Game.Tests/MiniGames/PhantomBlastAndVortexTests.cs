@@ -11,7 +11,7 @@ namespace Game.Tests.MiniGames
 	/// (the level from Start/Scenes.MiniGames.PhantomToTrivia.cs), the player's buttons, touches
 	/// and mouse, the gems paid by the server.
 	/// </summary>
-	public class Games4StartTests : MiniGameTestBase
+	public class PhantomBlastAndVortexTests : MiniGameTestBase
 	{
 		public override void Dispose()
 		{
@@ -158,7 +158,7 @@ namespace Game.Tests.MiniGames
 				game.NextLevel();
 			}
 			Assert.Equal(2f + 8 * 0.2f, game.currentPhantomSpeed, 3);
-			Assert.Equal(0.75f, (float)Games3Scene.GetField(game, "_currentDelayTime"), 3);
+			Assert.Equal(0.75f, (float)MiniGameScene.GetField(game, "_currentDelayTime"), 3);
 		}
 
 		#endregion

@@ -23,7 +23,7 @@ namespace Game.Tests.MiniGames
 	/// SharedUtils.LoadMiniGame (a games list tile's call), the level made by the start's scene
 	/// loader, the game fed the input it reads, to its result and back to the world.
 	/// </summary>
-	public class Games1StartTests : MiniGameTestBase
+	public class RoundsAtoLTests : MiniGameTestBase
 	{
 		/// <summary>The mouse pressed at one point and let go at another, a few frames apart.</summary>
 		private static void Swipe(Vector2 inFrom, Vector2 inTo)
@@ -97,13 +97,13 @@ namespace Game.Tests.MiniGames
 			int[] paid = { 10, 30, 30 };
 			for (int question = 0; question < 3; question++)
 			{
-				Assert.True(Player.RunUntil(() => Games3Scene.GetField(game, "_gameState").ToString() == "GameState_ShowQuestion" && game.uiManager.lbl_question.text.Length > 0, 600));
-				bool isTrue = ((string)Games3Scene.GetField(game, "_answer")).Length == 0, walkTrue = question < 2 ? isTrue : !isTrue;
+				Assert.True(Player.RunUntil(() => MiniGameScene.GetField(game, "_gameState").ToString() == "GameState_ShowQuestion" && game.uiManager.lbl_question.text.Length > 0, 600));
+				bool isTrue = ((string)MiniGameScene.GetField(game, "_answer")).Length == 0, walkTrue = question < 2 ? isTrue : !isTrue;
 				Player.RunSeconds(1f);
 				World.InteractiveTests.TapAt(walkTrue ? trueSide : falseSide);
 				Player.RunSeconds(3f);
 				Assert.Equal(walkTrue, game._playerAnsweredTrue);
-				Assert.True(Player.RunUntil(() => Games3Scene.GetField(game, "_gameState").ToString() == "GameState_ShowAnswer", 600));
+				Assert.True(Player.RunUntil(() => MiniGameScene.GetField(game, "_gameState").ToString() == "GameState_ShowAnswer", 600));
 				Player.Run(2);
 				Assert.Equal(paid[question], game._earnedGems);
 				Assert.Equal(question < 2 ? (isTrue ? game._trueFX : game._falseFX).activeSelf : false, game._trueFX.activeSelf || game._falseFX.activeSelf);
@@ -158,10 +158,10 @@ namespace Game.Tests.MiniGames
 			Assert.True(confirm.IsOpen);
 			confirm.BtnClicked_Confirm();
 			Player.Run(6);
-			MGUIGroup howToPlay = (MGUIGroup)Games3Scene.GetField(Games3Scene.GetField(inGame, "_uiManager"), "_group_HowToPlay");
+			MGUIGroup howToPlay = (MGUIGroup)MiniGameScene.GetField(MiniGameScene.GetField(inGame, "_uiManager"), "_group_HowToPlay");
 			Assert.True(howToPlay.IsOpen);
 			howToPlay.Close();
-			return (CarnivalDartsWeapon)Games3Scene.GetField(inGame, "_weapon");
+			return (CarnivalDartsWeapon)MiniGameScene.GetField(inGame, "_weapon");
 		}
 
 		/// <summary>
@@ -174,7 +174,7 @@ namespace Game.Tests.MiniGames
 		{
 			Func<CarnivalDartsBalloonTarget, float> ahead = b => b.transform.position.x - inWeapon.transform.position.x;
 			Func<Func<CarnivalDartsBalloonTarget, bool>, bool> any = which => UnityEngine.Object.FindObjectsOfType<CarnivalDartsBalloonTarget>().Any(b => b.IsHittable() && which(b));
-			Assert.True(Player.RunUntil(() => (bool)Games3Scene.GetField(inWeapon, "_isLoaded")
+			Assert.True(Player.RunUntil(() => (bool)MiniGameScene.GetField(inWeapon, "_isLoaded")
 				&& (inHit ? any(b => (inWhich == null || inWhich(b)) && ahead(b) >= 0.8f && ahead(b) <= 1.3f) : !any(b => ahead(b) > -0.2f && ahead(b) < 2.3f)), 1800));
 			Input.TapKey(KeyCode.Space);
 			Player.Run(2);
@@ -209,7 +209,7 @@ namespace Game.Tests.MiniGames
 			// The last dart gone, the round ends: 200 / 200 = 1 gem, and the results show it.
 			Player.RunSeconds(12f);
 			Assert.Equal(1, UserInfo.Me.Gems - (gems - 5));
-			Assert.True(((MGUIGroup)Games3Scene.GetField(Games3Scene.GetField(game, "_uiManager"), "_group_results")).IsOpen);
+			Assert.True(((MGUIGroup)MiniGameScene.GetField(MiniGameScene.GetField(game, "_uiManager"), "_group_results")).IsOpen);
 		}
 
 		[Fact]
@@ -218,7 +218,7 @@ namespace Game.Tests.MiniGames
 			CarnivalDartsGameManager game = FromStart<CarnivalDartsGameManager>("90106");
 			CarnivalDartsWeapon weapon = StartDarts(game);
 			Func<char, bool> shown = letter => GameObject.Find("Letter" + letter) != null;
-			Func<string> available = () => new string(((System.Collections.Generic.List<char>)Games3Scene.GetField(game, "_availableLetters")).ToArray());
+			Func<string> available = () => new string(((System.Collections.Generic.List<char>)MiniGameScene.GetField(game, "_availableLetters")).ToArray());
 
 			// Letters come on balloons in order, the first after 10 to 20 s of play: P. Left to
 			// drift past the row's end, its balloon gives the letter back, to the end of the list.
@@ -322,7 +322,7 @@ namespace Game.Tests.MiniGames
 
 			// The results' menu shows the close button; pressed, no keeps it there; pressed again,
 			// yes: back to the town.
-			GameObject close = (GameObject)Games3Scene.GetField(ui, "_closeButton");
+			GameObject close = (GameObject)MiniGameScene.GetField(ui, "_closeButton");
 			ui.btnClicked_levelComplete_toMenu();
 			Assert.True(close.activeSelf);
 			ui.BtnClicked_TryClose();

@@ -3,11 +3,11 @@ using MiniGames;
 using MiniGames.PillBugs;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.MiniGames.Games3Scene;
+using static Game.Tests.MiniGames.MiniGameScene;
 
 namespace Game.Tests.MiniGames
 {
-	public partial class Games4MoreRoundTests
+	public partial class RoundsOtoPTests
 	{
 		[Fact]
 		public void PillBugsClearingTheBluePegsWinsAndPaysScorePlusBugsLeftTimesTheChartFactor()

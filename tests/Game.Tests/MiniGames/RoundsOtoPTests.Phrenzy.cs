@@ -2,11 +2,11 @@ using System.Linq;
 using MiniGames.PhantomPhrenzy;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.MiniGames.Games3Scene;
+using static Game.Tests.MiniGames.MiniGameScene;
 
 namespace Game.Tests.MiniGames
 {
-	public partial class Games4MoreRoundTests
+	public partial class RoundsOtoPTests
 	{
 		/// <summary>The player's finger draws a stroke through the points (down, moves, up).</summary>
 		private static void Stroke(params Vector2[] inPoints)
