@@ -46,19 +46,19 @@ namespace MiniGames.Marbles.DPhysics.Collections.Heaps
 		
 		public virtual void Push(T entry)
 		{
-			int num = innerList.Count;
+			int childIndex = innerList.Count;
 			innerList.Add(entry);
 			// The position is recorded before sifting up, because SwitchElements keeps it current
 			// as elements move.
-			setIndex(entry,num);
+			setIndex(entry,childIndex);
 			
-			while (num != 0)
+			while (childIndex != 0)
 			{
-				// The parent index is (num-1)/2; for example, 5 and 6 both have parent 2.
-				int num2 = (num - 1) / 2;
-				if (Compare(num,num2) >= 0) break;
-				SwitchElements(num,num2);
-				num = num2;
+				// The parent index is (childIndex-1)/2; for example, 5 and 6 both have parent 2.
+				int parentIndex = (childIndex - 1) / 2;
+				if (Compare(childIndex,parentIndex) >= 0) break;
+				SwitchElements(childIndex,parentIndex);
+				childIndex = parentIndex;
 			}
 		}
 
@@ -126,11 +126,11 @@ namespace MiniGames.Marbles.DPhysics.Collections.Heaps
 		private void Update(int index)
 		{
 
-			int key2 = this.heapUp(index);
+			int newIndex = this.heapUp(index);
 
 			// An element that did not move up may need to move down.
-			if(key2 == index) { // the node did not move up, so it might need to move down past the nodes after it
-				this.heapDown(key2);
+			if(newIndex == index) { // the node did not move up, so it might need to move down past the nodes after it
+				this.heapDown(newIndex);
 			}
 		}
 		
@@ -142,7 +142,7 @@ namespace MiniGames.Marbles.DPhysics.Collections.Heaps
 					break;
 				}
 				
-				int parentIndex = (int) ((childIndex - 1) / 2);
+				int parentIndex = (childIndex - 1) / 2;
 				
 				if(Compare(childIndex,parentIndex) < 0) {
 					// we have higher priority than our parent node and need to move up the heap
