@@ -456,7 +456,7 @@ namespace MiniGames.Match3
 
 		public void SetupAttackManager()
 		{
-			_game = (Match3GameManager)MiniGameBase<Match3GameManager, Match3Data>.instance;
+			_game = MiniGameBase<Match3GameManager, Match3Data>.instance;
 			if(_game)
 			{
 				_waveManager = _game.waveManager;

@@ -15,7 +15,7 @@ namespace MiniGames.Match3
 
 		private void Start()
 		{
-			_game = (Match3GameManager)MiniGameBase<Match3GameManager, Match3Data>.instance;
+			_game = MiniGameBase<Match3GameManager, Match3Data>.instance;
 
 			Vectrosity.VectorLine.SetCamera3D(_game.gameCamera);
 			_chain = new List<BoardTile>();

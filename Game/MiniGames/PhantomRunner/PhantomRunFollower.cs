@@ -27,7 +27,7 @@ namespace MiniGames.PhantomRunner
         // Use this for initialization
         void Start()
         {
-            _game = MiniGameBase<PhantomRunGameManager, PhantomRunData>.instance as PhantomRunGameManager;
+            _game = MiniGameBase<PhantomRunGameManager, PhantomRunData>.instance;
             // Reparenting makes the offset relative to the anchor, so the phantom scrolls with the
             // camera and only the offset itself needs animating.
             this.transform.parent = cameraAnchor.transform;

@@ -104,7 +104,7 @@ namespace MiniGames.Scooped
 		{
 			// Cached once at Start. If no game instance exists then, the methods that call _game
 			// unguarded will throw.
-			_game = MiniGameBase<ScoopedGameManager, ScoopedData>.instance as ScoopedGameManager;
+			_game = MiniGameBase<ScoopedGameManager, ScoopedData>.instance;
 		}
 
 		/// <summary>

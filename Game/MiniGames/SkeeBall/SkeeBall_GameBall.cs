@@ -84,7 +84,7 @@ namespace MiniGames.SkeeBall
 		{
 			// Must run before Update, since Update reads _gameManager and mTransform without
 			// checks.
-			_gameManager = MiniGameBase<SkeeBall_GameManager, SkeeBall_ChartData>.instance as SkeeBall_GameManager;
+			_gameManager = MiniGameBase<SkeeBall_GameManager, SkeeBall_ChartData>.instance;
 
 			// Saves the normal gravity, because the jump sets Physics.gravity to zero and ramps it
 			// back.
