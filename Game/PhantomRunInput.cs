@@ -39,7 +39,7 @@ public class PhantomRunInput : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        _game = MiniGameBase<PhantomRunGameManager,PhantomRunData>.instance as PhantomRunGameManager;
+        _game = MiniGameBase<PhantomRunGameManager,PhantomRunData>.instance;
 
         if(_game && _game.gameCamera) 
         {
@@ -194,9 +194,9 @@ public class PhantomRunInput : MonoBehaviour
 
                                 //Create joint
                                 _pickUpJoint                  = currentPickup.AddComponent<HingeJoint>();
-                                (_pickUpJoint as Joint).connectedBody = _touchPointRB;
-                                (_pickUpJoint as Joint).anchor        = localHitPoint;
-                                (_pickUpJoint as Joint).axis          = rb.transform.forward;
+                                _pickUpJoint.connectedBody = _touchPointRB;
+                                _pickUpJoint.anchor        = localHitPoint;
+                                _pickUpJoint.axis          = rb.transform.forward;
                             }
                         }
                     }
@@ -347,9 +347,9 @@ public class PhantomRunInput : MonoBehaviour
 
         //Create joint
         _pickUpJoint                  = inBoomseed.AddComponent<HingeJoint>();
-        (_pickUpJoint as Joint).connectedBody = _touchPointRB;
-        (_pickUpJoint as Joint).anchor        = Vector3.zero;
-        (_pickUpJoint as Joint).axis          = inBoomseed.transform.forward;
+        _pickUpJoint.connectedBody = _touchPointRB;
+        _pickUpJoint.anchor        = Vector3.zero;
+        _pickUpJoint.axis          = inBoomseed.transform.forward;
     }
 
     private void SetOnFire(bool onFire)
