@@ -120,12 +120,12 @@ namespace MiniGames.Sorting
             // OnTriggerEnter.
             if (inItem.sortingType != receivingType)
             {
-                if ((bool)(Object)anim)
+                if ((bool)anim)
                 {
                     anim.Play();
                 }
 
-                if ((bool)(Object)_game)
+                if ((bool)_game)
                 {
                     _game.OnSortingMismatch(inItem.transform.position);
                     _game.poolManager.Despawn(inItem.gameObject);

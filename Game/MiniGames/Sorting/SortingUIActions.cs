@@ -25,7 +25,7 @@ namespace MiniGames.Sorting
 		/// </summary>
 		private void PopupClosed()
 		{
-			if((bool)(Object)_game)
+			if((bool)_game)
 			{
 				_game.UnPause();
 			}
