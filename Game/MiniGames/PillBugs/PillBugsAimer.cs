@@ -269,7 +269,7 @@ namespace MiniGames.PillBugs
 							newtime = _segmentLength / df.magnitude;
 						
 						// draw the new marker
-						df += (Vector2)Physics2D.gravity * newtime;
+						df += Physics2D.gravity * newtime;
 						
 						Vector2 prev 			= (Vector2)((i == 0) ? _launchPoint.position : markers[i - 1].transform.position);
 						// The circle cast uses roughly the bug's radius and only the MiniGame

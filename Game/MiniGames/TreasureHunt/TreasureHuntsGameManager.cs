@@ -387,8 +387,8 @@ namespace MiniGames.TreasureHunt
                         // Position is row-major with 5 columns, so the quotient is the row and the
                         // remainder the column (13 gives row 2, column 3); these names hold row
                         // and column, not x and y.
-                        int indexX = (int)chestIndex / 5;
-                        int indexY = (int)chestIndex % 5;
+                        int indexX = chestIndex / 5;
+                        int indexY = chestIndex % 5;
                         _chestPositions[indexX, indexY] = (EChestType)int.Parse(inParams[index++]);
                     }
 
