@@ -67,11 +67,11 @@ namespace MiniGames.PhantomRunner
             // Aims at endPoint's current position, so the ray follows whatever rotation
             // WatcherRotator applied this frame.
             Ray ray = new Ray(this.transform.position, (endPoint.transform.position - this.transform.position));
-            int layermask = LayerMask.GetMask("MiniGame");
+            int layerMask = LayerMask.GetMask("MiniGame");
             RaycastHit[] hits;
             // Always casts the full max length rather than the current beamLength, so the ground
             // is found even while the beam is still short.
-            hits = Physics.RaycastAll(ray, _maxBeamLength, layermask);
+            hits = Physics.RaycastAll(ray, _maxBeamLength, layerMask);
             bool hitGround = false;
             for (int i = 0; i < hits.Length; i++)
             {
@@ -181,11 +181,11 @@ namespace MiniGames.PhantomRunner
             if (!_hitPlayer)
             {
                 Ray ray = new Ray(this.transform.position, (endPoint.transform.position - this.transform.position));
-                int layermask = LayerMask.GetMask("Player");
+                int layerMask = LayerMask.GetMask("Player");
                 RaycastHit[] hits;
                 // Uses the current beamLength, so a finger-shortened beam cannot reach a player
                 // beyond the touch.
-                hits = Physics.RaycastAll(ray, beamLength, layermask);
+                hits = Physics.RaycastAll(ray, beamLength, layerMask);
 
                 for (int i = 0; i < hits.Length; i++)
                 {

@@ -23,10 +23,10 @@ namespace MiniGames.PillBugs
 			score *= _gameManager.pillBugs;
 			score = score + _gameManager.score;
 
-			var balance2 = ChartDataObject<MiniGameBalanceDef, MiniGameBalanceChartData>.GetDefWithDefID("17975");
+			var gemBalance = ChartDataObject<MiniGameBalanceDef, MiniGameBalanceChartData>.GetDefWithDefID("17975");
 			// Gems are the total score times a balance factor, rounded to nearest; at 0.01, 800
 			// gives 8.
-			var gems = Mathf.RoundToInt(score * balance2.Float);
+			var gems = Mathf.RoundToInt(score * gemBalance.Float);
 			// Gems are granted before the win check, so a failed level pays too.
 			_gameManager.GiveGems(gems);
 
