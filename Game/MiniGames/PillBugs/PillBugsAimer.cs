@@ -239,7 +239,7 @@ namespace MiniGames.PillBugs
 		
 		public void UpdateTrajectory()
 		{
-			Vector2 df = _launchPoint.forward * _launchVelocity;
+			Vector2 velocity = _launchPoint.forward * _launchVelocity;
 			Collider2D prevCollider = null;
 			
 			int collisionCount = 0;
@@ -265,16 +265,16 @@ namespace MiniGames.PillBugs
 						float newtime 			= 0.0f;
 						
 						// This guard avoids dividing by zero when the launch velocity is zero.
-						if(df.sqrMagnitude != 0.0f) 
-							newtime = _segmentLength / df.magnitude;
+						if(velocity.sqrMagnitude != 0.0f) 
+							newtime = _segmentLength / velocity.magnitude;
 						
 						// draw the new marker
-						df += Physics2D.gravity * newtime;
+						velocity += Physics2D.gravity * newtime;
 						
 						Vector2 prev 			= (Vector2)((i == 0) ? _launchPoint.position : markers[i - 1].transform.position);
 						// The circle cast uses roughly the bug's radius and only the MiniGame
 						// layer, so hits match what a real bug would touch.
-						RaycastHit2D castHit 	= Physics2D.CircleCast(prev, projectRadius, df, _segmentLength, 1 << LayerMask.NameToLayer("MiniGame"));
+						RaycastHit2D castHit 	= Physics2D.CircleCast(prev, projectRadius, velocity, _segmentLength, 1 << LayerMask.NameToLayer("MiniGame"));
 						
 						if(castHit && castHit.collider != null && castHit.collider != prevCollider)
 						{
@@ -301,7 +301,7 @@ namespace MiniGames.PillBugs
 						}
 						else
 						{
-							markers[i].transform.position = prev + df * newtime;
+							markers[i].transform.position = prev + velocity * newtime;
 						}
 					}
 					

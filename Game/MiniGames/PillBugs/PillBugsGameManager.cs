@@ -563,11 +563,11 @@ namespace MiniGames.PillBugs
                 g.transform.localScale = pegobject.transform.localScale;
 
                 Rigidbody rb = g.AddComponent<Rigidbody>();
-                Vector3 tv = Vector3.forward;
-                rb.AddTorque(tv * 5.0f, ForceMode.Impulse);
-                Vector3 fv = -Vector3.forward;
-                fv += Vector3.up * 0.5f;
-                rb.AddForce(fv * 5.0f, ForceMode.Impulse);
+                Vector3 torque = Vector3.forward;
+                rb.AddTorque(torque * 5.0f, ForceMode.Impulse);
+                Vector3 force = -Vector3.forward;
+                force += Vector3.up * 0.5f;
+                rb.AddForce(force * 5.0f, ForceMode.Impulse);
 
                 Destroy(g, 2.0f);
             }
