@@ -248,9 +248,9 @@ namespace MiniGames.Overflow
                     // The main module is a struct view onto the system. The curve must be copied
                     // out, changed and assigned back, or the change is lost.
                     var main = waterFrontFX.main;
-                    var ss = main.startSpeed;
-                    ss.constant = newSpeed;
-                    main.startSpeed = ss;
+                    var startSpeed = main.startSpeed;
+                    startSpeed.constant = newSpeed;
+                    main.startSpeed = startSpeed;
 
                     _lastShowWaterFront = showWaterFront;
                 }
@@ -258,10 +258,10 @@ namespace MiniGames.Overflow
             else if (waterFrontFX)
             {
                 var main = waterFrontFX.main;
-                var ss = main.startSpeed;
+                var startSpeed = main.startSpeed;
                 // Once the path ends, a negative start speed pulls the splash particles back.
-                ss.constant = -0.2f;
-                main.startSpeed = ss;
+                startSpeed.constant = -0.2f;
+                main.startSpeed = startSpeed;
             }
 
             if (waterFrontFX)
@@ -338,25 +338,25 @@ namespace MiniGames.Overflow
 
             _trailPoints.Add(transform.position);
 
-            float dop1 = 1;
-            float dop2 = 1;
+            float leftStepScale = 1;
+            float rightStepScale = 1;
             // The edge paths can be longer or shorter than half a tile, as on the outer and inner
             // sides of a turn. Their step is scaled by that ratio so the left and right edges stay
             // level with the centre.
             if (CurrentPathIndex < _path.Count - 1)
             {
-                dop1 = Vector3.Distance(_path1[CurrentPathIndex], _path1[CurrentPathIndex + 1]) / (tileLength * 0.5f);
-                dop2 = Vector3.Distance(_path2[CurrentPathIndex], _path2[CurrentPathIndex + 1]) / (tileLength * 0.5f);
+                leftStepScale = Vector3.Distance(_path1[CurrentPathIndex], _path1[CurrentPathIndex + 1]) / (tileLength * 0.5f);
+                rightStepScale = Vector3.Distance(_path2[CurrentPathIndex], _path2[CurrentPathIndex + 1]) / (tileLength * 0.5f);
             }
 
             dir = _trailPointsLeft[trailIndex] - _trailPointsLeft[trailIndex - 1];
-            var posL = _trailPointsLeft[trailIndex - 1] + (dir.normalized * (_segmentWidth * dop1));
+            var posL = _trailPointsLeft[trailIndex - 1] + (dir.normalized * (_segmentWidth * leftStepScale));
             _trailPointsLeft[trailIndex] = posL; //set the real position
 
             _trailPointsLeft.Add(leftPath.transform.position);
 
             dir = _trailPointsRight[trailIndex] - _trailPointsRight[trailIndex - 1];
-            var posR = _trailPointsRight[trailIndex - 1] + (dir.normalized * (_segmentWidth * dop2));
+            var posR = _trailPointsRight[trailIndex - 1] + (dir.normalized * (_segmentWidth * rightStepScale));
             _trailPointsRight[trailIndex] = posR; //set the real position
             
             _trailPointsRight.Add(rightPath.transform.position);
@@ -1077,14 +1077,14 @@ namespace MiniGames.Overflow
                 // head point has none and uses the branch below.
                 if (i < _trailPointHeights.Count)
                 {
-                    var waveom = _trailPointHeights[i].x;
+                    var heightTime = _trailPointHeights[i].x;
 
                     float prevPointY1 = point1.y;
                     float prevPointY2 = point2.y;
 
                     if (doWave)
                     {
-                        var ymod = 0.05f * wave.Evaluate(Mathf.Repeat(waveom, 1));
+                        var ymod = 0.05f * wave.Evaluate(Mathf.Repeat(heightTime, 1));
 
                         if (fallenToBottom)
                         {
@@ -1098,7 +1098,7 @@ namespace MiniGames.Overflow
 
                     // Within a quarter unit of age the leading edge sinks. The curve is sampled
                     // over 0..1 by scaling the age ×4, and the dip shrinks as 1 - curve grows.
-                    if (doWaterFront && waveom <= 0.25f)
+                    if (doWaterFront && heightTime <= 0.25f)
                     {
                         var waterFrontMod = 0.125f;
                         if (fallenToBottom)
@@ -1117,7 +1117,7 @@ namespace MiniGames.Overflow
                             }
                         }
 
-                        float waterFrontY = 1 - (waterFront.Evaluate(waveom * 4));
+                        float waterFrontY = 1 - (waterFront.Evaluate(heightTime * 4));
 
                         point1.y -= (waterFrontMod * waterFrontY);
                         point2.y -= (waterFrontMod * waterFrontY);
