@@ -397,8 +397,8 @@ namespace MiniGames.Match3
             bool movedTiles = false;
 
             for (int r = 0; r < gridSize; r++) {
-                BoardTile bt1 = _gameBoardGrid[inCol, r].tile;
-                if (bt1 != null) {
+                BoardTile slotTile = _gameBoardGrid[inCol, r].tile;
+                if (slotTile != null) {
                     // tile already in slot
                     continue;
                 }
@@ -443,8 +443,8 @@ namespace MiniGames.Match3
                     continue;
                 }
 
-                BoardTile bt1 = _gameBoardGrid[inCol, r].tile;
-                if (bt1 == null) {
+                BoardTile slotTile = _gameBoardGrid[inCol, r].tile;
+                if (slotTile == null) {
                     // spawnRowCount stacks new tiles one unit apart above the board, so a column
                     // missing three tiles spawns them at heights gridSize, gridSize + 1 and
                     // gridSize + 2.
