@@ -878,9 +878,9 @@ namespace MiniGames.ArtStudio
 					objName = objName.Substring (lastDotIndex + 1);
 				}
 
-				GameObject obj = new GameObject (objName + " - " + type.ToString (), strokeType);
-				obj.transform.parent = strokeContainer;
-				ArtStroke stroke = obj.GetComponent<ArtStroke> ();
+				GameObject strokeObject = new GameObject (objName + " - " + type.ToString (), strokeType);
+				strokeObject.transform.parent = strokeContainer;
+				ArtStroke stroke = strokeObject.GetComponent<ArtStroke> ();
 				stroke.brush = brushes [i];
 				// Each stroke pre-creates its brush instances up front so painting does not spawn
 				// objects mid-stroke.
@@ -893,7 +893,7 @@ namespace MiniGames.ArtStudio
 				}
 
 				_cachedStrokes.Add (stroke);
-				obj.SetActive (false);
+				strokeObject.SetActive (false);
 			}
 		}
 		ArtStroke GetStroke(BrushType inType)

@@ -42,26 +42,26 @@ namespace MiniGames.ArtStudio
 			{
 				return;
 			}
-			float num = Vector3.Distance(inPosition, _lastDrawPos);
+			float remainingDistance = Vector3.Distance(inPosition, _lastDrawPos);
 			float minDrawDistance = _brush.minDrawDistance;
 			// Steps exactly minDrawDistance at a time; any leftover distance shorter than one step
 			// waits for the next move.
-			while (num >= minDrawDistance)
+			while (remainingDistance >= minDrawDistance)
 			{
-				num -= minDrawDistance;
-				bool flag = false;
-				// Only the final step of this move plays the sound and gets flag true, so one
+				remainingDistance -= minDrawDistance;
+				bool isLastStep = false;
+				// Only the final step of this move plays the sound and gets isLastStep true, so one
 				// sound per call however far the finger jumped.
-				if (num < minDrawDistance)
+				if (remainingDistance < minDrawDistance)
 				{
 					PaintingGameAudio.PlaySmudgeApplied();
-					flag = true;
+					isLastStep = true;
 				}
 				// Strength drops by one step length per step but never below 0.5.
 				_smudgeStrength = Mathf.Max(0.5f, _smudgeStrength - minDrawDistance);
-				Vector3 vector = Vector3.MoveTowards(_lastDrawPos, inPosition, minDrawDistance);
-				_canvas.SmudgePutDown(vector, _brushPixels, _brushSize, _brushSize, _brushSmudgeMaskPixels, flag, _smudgeStrength);
-				_lastDrawPos = vector;
+				Vector3 stepPosition = Vector3.MoveTowards(_lastDrawPos, inPosition, minDrawDistance);
+				_canvas.SmudgePutDown(stepPosition, _brushPixels, _brushSize, _brushSize, _brushSmudgeMaskPixels, isLastStep, _smudgeStrength);
+				_lastDrawPos = stepPosition;
 			}
 		}
 
@@ -79,27 +79,27 @@ namespace MiniGames.ArtStudio
 				_brushPixels = new Color32[_brushSize * _brushSize];
 				_brushSmudgeMaskPixels = _brush.GetSmudgeMask(inSize).GetPixels32();
 			}
-			int num = 1;
+			int stepPixels = 1;
 			switch (inSize)
 			{
 			case BrushSize.Size1:
 			case BrushSize.Size2:
 			case BrushSize.Size3:
 			case BrushSize.Size4:
-				num = 1;
+				stepPixels = 1;
 				break;
 			case BrushSize.Size5:
 			case BrushSize.Size6:
-				num = 2;
+				stepPixels = 2;
 				break;
 			case BrushSize.Size7:
 			case BrushSize.Size8:
-				num = 3;
+				stepPixels = 3;
 				break;
 			}
 			// Step is 1 to 3 canvas pixels in normalised units, e.g. size 5 on a 512-high canvas
 			// gives 2/512 ≈ 0.0039.
-			_brush.minDrawDistance = (float)num * (1f / (float)inCanvasHeight);
+			_brush.minDrawDistance = (float)stepPixels * (1f / (float)inCanvasHeight);
 			// Setting max equal to min keeps every put-down one fixed step apart.
 			_brush.maxDrawDistance = _brush.minDrawDistance;
 		}

@@ -69,8 +69,7 @@ namespace MiniGames.ArtStudio
 			{
 				if (isDown)
 				{
-					bool flag = UpdateThumbPosition(UICamera.currentTouch.pos);
-					if (!flag && onInvalidInitialPick != null)
+					if (!UpdateThumbPosition(UICamera.currentTouch.pos) && onInvalidInitialPick != null)
 					{
 						onInvalidInitialPick.Invoke();
 					}
@@ -117,8 +116,8 @@ namespace MiniGames.ArtStudio
 			float t2 = Mathf.InverseLerp(0f - (float)colorSelection.height, 0f, colorThumb.transform.localPosition.y);
 			int y = (int)Mathf.Lerp(0f, _colorSelectHeight, t2);
 			Color32 inColor;
-			bool flag = PickColor(x, y, out inColor);
-			if (flag)
+			bool isPicked = PickColor(x, y, out inColor);
+			if (isPicked)
 			{
 				SetCurrentColor(inColor);
 				_pickedColorPos = colorThumb.transform.position;
@@ -128,7 +127,7 @@ namespace MiniGames.ArtStudio
 			{
 				colorThumb.transform.position = _pickedColorPos;
 			}
-			return flag;
+			return isPicked;
 		}
 
 		private void SetCurrentColor(Color32 inColor)

@@ -662,12 +662,12 @@ namespace MiniGames.ArtStudio
             // current sprite count are ignored.
             for (int i = 0; i < colorHistory.Count; i++)
             {
-                string val = (string)CoreLocalSaveManager.instance.GetString(colorHistoryKey + i, true);
-                if (!string.IsNullOrEmpty(val)) // successfully loaded
+                string colorJson = CoreLocalSaveManager.instance.GetString(colorHistoryKey + i, true);
+                if (!string.IsNullOrEmpty(colorJson)) // successfully loaded
                 {
                     // Any non-empty value replaces that slot, even when other slots keep their
                     // defaults.
-                    colorHistory[i] = JsonUtility.FromJson<ColorHistoryInfo>(val);
+                    colorHistory[i] = JsonUtility.FromJson<ColorHistoryInfo>(colorJson);
                     didLoad = true; //<- something was loaded, so return true at the end
                 }
             }
