@@ -129,8 +129,8 @@ namespace MiniGames.Bowling
 				this._pinOriginalPositions = new Vector3[this._pins.transform.childCount];
 				for (int k = 0; k < this._pins.transform.childCount; k++)
 				{
-					BowlingPin component = this._pins.transform.GetChild(k).gameObject.GetComponent<BowlingPin>();
-					this._pinOriginalPositions[k] = component.body.position;
+					BowlingPin pin = this._pins.transform.GetChild(k).gameObject.GetComponent<BowlingPin>();
+					this._pinOriginalPositions[k] = pin.body.position;
 				}
 			}
 			if (!inRematch)
@@ -225,8 +225,8 @@ namespace MiniGames.Bowling
 					{
 						for (int i = 0; i < this._pins.transform.childCount; i++)
 						{
-							BowlingPin component = this._pins.transform.GetChild(i).gameObject.GetComponent<BowlingPin>();
-							if (component.body.transform.position.y > -5f && !component.body.IsSleeping())
+							BowlingPin pin = this._pins.transform.GetChild(i).gameObject.GetComponent<BowlingPin>();
+							if (pin.body.transform.position.y > -5f && !pin.body.IsSleeping())
 							{
 								ballDone = false;
 								break;
@@ -317,11 +317,11 @@ namespace MiniGames.Bowling
 			int pinsDown = 0;
 			for (int i = 0; i < this._pins.transform.childCount; i++)
 			{
-				GameObject gameObject = this._pins.transform.GetChild(i).gameObject;
-				BowlingPin component = gameObject.GetComponent<BowlingPin>();
+				GameObject pinObject = this._pins.transform.GetChild(i).gameObject;
+				BowlingPin pin = pinObject.GetComponent<BowlingPin>();
 				// A pin counts as down if it has dropped below y = -0.5, or if it is tilted so far
 				// that its up vector's y is under 0.8, which is roughly 37 degrees from upright.
-				if (component.body.position.y < -0.5 || component.body.transform.up.y < 0.8)
+				if (pin.body.position.y < -0.5 || pin.body.transform.up.y < 0.8)
 				{
 					pinsDown++;
 					// These counters keep adding up over every ball until ResetPins clears them,
@@ -455,19 +455,19 @@ namespace MiniGames.Bowling
 								inForceDir.z = float.Parse(inParams[i++], CultureInfo.InvariantCulture);
 								for (int j = 0; j < this._pins.transform.childCount; j++)
 								{
-									BowlingPin component = this._pins.transform.GetChild(j).gameObject.GetComponent<BowlingPin>();
+									BowlingPin pin = this._pins.transform.GetChild(j).gameObject.GetComponent<BowlingPin>();
 									// A pin whose counter is 0 is frozen and made to ignore
 									// collisions, so only the pins the opponent knocked down can
 									// move during the replay.
 									if (int.Parse(inParams[i++]) == 0)
 									{
-										component.body.isKinematic = true;
-										component.body.detectCollisions = false;
+										pin.body.isKinematic = true;
+										pin.body.detectCollisions = false;
 									}
 									else
 									{
-										component.body.isKinematic = false;
-										component.body.detectCollisions = true;
+										pin.body.isKinematic = false;
+										pin.body.detectCollisions = true;
 									}
 								}
 								this._ball.enabled = true;
@@ -711,14 +711,14 @@ namespace MiniGames.Bowling
 				{
 					for (int i = 0; i < this._pins.transform.childCount; i++)
 					{
-						BowlingPin component = this._pins.transform.GetChild(i).gameObject.GetComponent<BowlingPin>();
-						if (!component.body.isKinematic)
+						BowlingPin pin = this._pins.transform.GetChild(i).gameObject.GetComponent<BowlingPin>();
+						if (!pin.body.isKinematic)
 						{
-							Vector3 vector;
-							vector.x = 500f + UnityEngine.Random.value * 250f;
-							vector.y = 500f + UnityEngine.Random.value * 50f;
-							vector.z = 500f + UnityEngine.Random.value * 250f;
-							component.body.AddForce(vector);
+							Vector3 scatterForce;
+							scatterForce.x = 500f + UnityEngine.Random.value * 250f;
+							scatterForce.y = 500f + UnityEngine.Random.value * 50f;
+							scatterForce.z = 500f + UnityEngine.Random.value * 250f;
+							pin.body.AddForce(scatterForce);
 						}
 					}
 				}
@@ -736,23 +736,23 @@ namespace MiniGames.Bowling
 			this._frameBall = 0;
 			for (int i = 0; i < this._pins.transform.childCount; i++)
 			{
-				BowlingPin component = this._pins.transform.GetChild(i).gameObject.GetComponent<BowlingPin>();
-				component.bowlingPinBody._collisionSoundAlreadyHandled = false;
+				BowlingPin pin = this._pins.transform.GetChild(i).gameObject.GetComponent<BowlingPin>();
+				pin.bowlingPinBody._collisionSoundAlreadyHandled = false;
 				// The pin is made non-kinematic before its pose is written, so the reset applies
 				// to a live body again after a replay may have frozen it.
-				component.body.isKinematic = false;
-				component.body.detectCollisions = true;
-				component.body.position = this._pinOriginalPositions[i];
-				component.body.rotation = Quaternion.identity;
-				component.body.velocity = Vector3.zero;
-				component.body.angularVelocity = Vector3.zero;
-				component.body.Sleep();
-				Vector3 position = component.body.position;
+				pin.body.isKinematic = false;
+				pin.body.detectCollisions = true;
+				pin.body.position = this._pinOriginalPositions[i];
+				pin.body.rotation = Quaternion.identity;
+				pin.body.velocity = Vector3.zero;
+				pin.body.angularVelocity = Vector3.zero;
+				pin.body.Sleep();
+				Vector3 position = pin.body.position;
 				position.x += 0.001f;
-				component.body.position = position;
-				component.mesh.SetActive(true);
-				component.meshCollider.enabled = true;
-				component.destroyFX.SetActive(false);
+				pin.body.position = position;
+				pin.mesh.SetActive(true);
+				pin.meshCollider.enabled = true;
+				pin.destroyFX.SetActive(false);
 			}
 			for (int j = 0; j < 10; j++)
 			{
@@ -805,13 +805,13 @@ namespace MiniGames.Bowling
 		{
 			for (int i = 0; i < this._pins.transform.childCount; i++)
 			{
-				GameObject gameObject = this._pins.transform.GetChild(i).gameObject;
-				BowlingPin component = gameObject.GetComponent<BowlingPin>();
-				if (bAll || component.body.position.y < -0.5 || component.body.transform.up.y < 0.8)
+				GameObject pinObject = this._pins.transform.GetChild(i).gameObject;
+				BowlingPin pin = pinObject.GetComponent<BowlingPin>();
+				if (bAll || pin.body.position.y < -0.5 || pin.body.transform.up.y < 0.8)
 				{
-					component.mesh.SetActive(false);
-					component.meshCollider.enabled = false;
-					component.destroyFX.SetActive(true);
+					pin.mesh.SetActive(false);
+					pin.meshCollider.enabled = false;
+					pin.destroyFX.SetActive(true);
 				}
 			}
 			BowlingAudio.PlayPinPoofSound();
