@@ -107,20 +107,20 @@ namespace MiniGames.Cookoff
 			{
 				return false;
 			}
-			bool flag = CanReceiveDrop() && ItemIsAllowed(inItem);
+			bool isValid = CanReceiveDrop() && ItemIsAllowed(inItem);
 			// If the zone cannot take the item itself, it may still be valid because the held item
 			// can be modified by it. This applies only when _forwardDrags is set and something is
 			// held.
-			if (!flag && _forwardDrags && _heldItem != null)
+			if (!isValid && _forwardDrags && _heldItem != null)
 			{
-				ICookoffModifiable component = _heldItem.GetComponent<ICookoffModifiable>();
-				CookoffDraggableModifier component2 = inItem.GetComponent<CookoffDraggableModifier>();
-				CookoffPreparableFoodTrayFoodItem component3 = inItem.GetComponent<CookoffPreparableFoodTrayFoodItem>();
+				ICookoffModifiable heldModifiable = _heldItem.GetComponent<ICookoffModifiable>();
+				CookoffDraggableModifier modifier = inItem.GetComponent<CookoffDraggableModifier>();
+				CookoffPreparableFoodTrayFoodItem trayFoodItem = inItem.GetComponent<CookoffPreparableFoodTrayFoodItem>();
 				// The modifier component wins when both exist; the food-tray item is used only
 				// when there is no modifier.
-				flag = (component != null && (component2 != null || component3 != null) && component.CanBeModifiedBy((component2 != null) ? component2.ModificationType : component3.ModificationType, (component2 != null) ? component2.gameObject : component3.gameObject));
+				isValid = (heldModifiable != null && (modifier != null || trayFoodItem != null) && heldModifiable.CanBeModifiedBy((modifier != null) ? modifier.ModificationType : trayFoodItem.ModificationType, (modifier != null) ? modifier.gameObject : trayFoodItem.gameObject));
 			}
-			return flag;
+			return isValid;
 		}
 
 		private void OnItemDragged(CookoffDraggableModifier inItem)
@@ -145,13 +145,13 @@ namespace MiniGames.Cookoff
 			{
 				return false;
 			}
-			bool flag = false;
+			bool isValid = false;
 			if (_forwardDrags && _heldItem != null)
 			{
-				ICookoffModifiable component = _heldItem.GetComponent<ICookoffModifiable>();
-				flag = (component != null && component.CanBeModifiedBy(inItem.ModificationType, inItem.gameObject));
+				ICookoffModifiable heldModifiable = _heldItem.GetComponent<ICookoffModifiable>();
+				isValid = (heldModifiable != null && heldModifiable.CanBeModifiedBy(inItem.ModificationType, inItem.gameObject));
 			}
-			return flag;
+			return isValid;
 		}
 
 		private void OnItemDropped(CookoffDraggableItem inItem)
@@ -187,20 +187,20 @@ namespace MiniGames.Cookoff
 
 		public void OnDrop(PointerEventData eventData)
 		{
-			CookoffDraggableItem component = eventData.pointerDrag.GetComponent<CookoffDraggableItem>();
+			CookoffDraggableItem draggedItem = eventData.pointerDrag.GetComponent<CookoffDraggableItem>();
 			// Take the item if this zone is free and allows it; otherwise offer the drop to the
 			// held item's own IDropHandler.
-			if (component != null && CanReceiveDrop() && ItemIsAllowed(component))
+			if (draggedItem != null && CanReceiveDrop() && ItemIsAllowed(draggedItem))
 			{
-				ReceiveDrop(component);
+				ReceiveDrop(draggedItem);
 				return;
 			}
 			if (_heldItem != null)
 			{
-				IDropHandler component2 = _heldItem.GetComponent<IDropHandler>();
-				if (component2 != null)
+				IDropHandler heldDropHandler = _heldItem.GetComponent<IDropHandler>();
+				if (heldDropHandler != null)
 				{
-					component2.OnDrop(eventData);
+					heldDropHandler.OnDrop(eventData);
 				}
 			}
 		}
@@ -229,8 +229,8 @@ namespace MiniGames.Cookoff
 				_heldItem = inItem;
 				_heldItem.OnLifted = (Action)Delegate.Combine(_heldItem.OnLifted, new Action(HeldItemLifted));
 				_heldItem.OnDropped = (Action<CookoffDropZone>)Delegate.Combine(_heldItem.OnDropped, new Action<CookoffDropZone>(HeldItemDropped));
-				CookoffDraggableFruitBowl component = inItem.GetComponent<CookoffDraggableFruitBowl>();
-				if (component != null && component.FruitBowlType == FruitBowlType.Pineapple)
+				CookoffDraggableFruitBowl fruitBowl = inItem.GetComponent<CookoffDraggableFruitBowl>();
+				if (fruitBowl != null && fruitBowl.FruitBowlType == FruitBowlType.Pineapple)
 				{
 					SingletonManagedBehaviour<CookoffEventManager>.instance.SendPineappleBowlDraggedToMatEvent();
 				}

@@ -10,13 +10,13 @@ namespace MiniGames.Cookoff
 		public override bool MatchesOrder(CookoffDraggableItem inItem)
 		{
 			// Plays the fruit-giving sound as a side effect whenever the check succeeds.
-			CookoffDraggableModifier component = inItem.GetComponent<CookoffDraggableModifier>();
-			bool flag = component != null && component.ModificationType == _modificationType;
-			if (flag)
+			CookoffDraggableModifier modifier = inItem.GetComponent<CookoffDraggableModifier>();
+			bool isMatch = modifier != null && modifier.ModificationType == _modificationType;
+			if (isMatch)
 			{
 				CookoffAudio.PlayGiveCustomerFruit();
 			}
-			return flag;
+			return isMatch;
 		}
 	}
 }
