@@ -159,13 +159,13 @@ namespace MiniGames.HiddenImage
 			uiManager.obj_TitleScreen.SetActive(true);
 		    _titleScreenPrefab = Instantiate(titleScreenPrefab);
 
-			var temp = uiManager.obj_findNextImage.GetComponentInChildren<UISprite>();
-			if (temp)
-				temp.enabled = false;
+			var sprite = uiManager.obj_findNextImage.GetComponentInChildren<UISprite>();
+			if (sprite)
+				sprite.enabled = false;
 		    
-			temp = uiManager.obj_objectiveImage.GetComponentInChildren<UISprite>();
-			if (temp)
-				temp.enabled = false;
+			sprite = uiManager.obj_objectiveImage.GetComponentInChildren<UISprite>();
+			if (sprite)
+				sprite.enabled = false;
 		}
 
 		public void titleScreenDone () {
@@ -927,9 +927,9 @@ namespace MiniGames.HiddenImage
 			HiddenImageAudio.PlayHintButton();
 			UIUtils.PlayTweenGroup(uiManager.obj_IngameUI_HintButton, 3001, true, true, -1, false, -1, -1);
 			
-			HiddenImageSelectableObject  temp = levelManager.HiddenHISOs[0];
-			temp.inHintMode = true;
-			_hintMask.StartHint(temp.transform.parent);
+			HiddenImageSelectableObject  hintObject = levelManager.HiddenHISOs[0];
+			hintObject.inHintMode = true;
+			_hintMask.StartHint(hintObject.transform.parent);
 		}
 
 		#endregion //Button Callbacks

@@ -387,17 +387,17 @@ namespace MiniGames.HiddenImage
 
 		private Vector3 dragIt()
 		{
-			float num = getCameraClamp();
-			_clamp = Mathf.Lerp(minOffset_soft, maxOffset_soft, num);
-			_screenDragClamp = Mathf.Lerp(minOffset_hard, maxOffset_hard, num);
-			float num2 = Mathf.Lerp(nearDragSpeed, farDragSpeed, num);
+			float zoomFraction = getCameraClamp();
+			_clamp = Mathf.Lerp(minOffset_soft, maxOffset_soft, zoomFraction);
+			_screenDragClamp = Mathf.Lerp(minOffset_hard, maxOffset_hard, zoomFraction);
+			float dragSpeed = Mathf.Lerp(nearDragSpeed, farDragSpeed, zoomFraction);
 			// 0 at the soft offset and 1 at the hard offset; this picks how much the drag speed is
 			// damped.
-			float num3 = (Mathf.Abs(gameCamera.transform.position.x) - _clamp) / (_screenDragClamp - _clamp);
-			float num4 = (Mathf.Abs(gameCamera.transform.position.y) - _clamp) / (_screenDragClamp - _clamp);
+			float overshootX = (Mathf.Abs(gameCamera.transform.position.x) - _clamp) / (_screenDragClamp - _clamp);
+			float overshootY = (Mathf.Abs(gameCamera.transform.position.y) - _clamp) / (_screenDragClamp - _clamp);
 			// Screen movement is turned into viewport units so drag speed does not depend on
 			// resolution.
-			_dir = _oldCamPosition - gameCamera.ScreenToViewportPoint(_panCurrent - _panOrigin) * Mathf.Lerp(num2, num2 * newMoveDamp, (num3 > num4) ? num3 : num4);
+			_dir = _oldCamPosition - gameCamera.ScreenToViewportPoint(_panCurrent - _panOrigin) * Mathf.Lerp(dragSpeed, dragSpeed * newMoveDamp, (overshootX > overshootY) ? overshootX : overshootY);
 			return new Vector3(Mathf.Clamp(_dir.x, 0f - _screenDragClamp, _screenDragClamp), Mathf.Clamp(_dir.y, 0f - _screenDragClamp, _screenDragClamp), gameCamera.transform.position.z);
 		}
 
