@@ -1480,18 +1480,18 @@ namespace MiniGames.BestDressed
 				
 			case "sr": //show_results
 				List<BestDressedResultObject> results = new List<BestDressedResultObject>();
-				BestDressedResultObject temp;
+				BestDressedResultObject resultObject;
 				int total = int.Parse(inParams[offset++]);
 				
 				for (i = 0; i < total; i++)
 				{
-					temp = new BestDressedResultObject();
-					temp.isAI = false;
-					temp.pID = int.Parse(inParams[offset++]);
-					temp.votes = int.Parse(inParams[offset++]);
-					temp.votedCount = int.Parse(inParams[offset++]);
+					resultObject = new BestDressedResultObject();
+					resultObject.isAI = false;
+					resultObject.pID = int.Parse(inParams[offset++]);
+					resultObject.votes = int.Parse(inParams[offset++]);
+					resultObject.votedCount = int.Parse(inParams[offset++]);
 					
-					results.Add(temp);
+					results.Add(resultObject);
 				}
 				
 				// Drops human results whose pID cannot index _players or a seat. Later code
@@ -1506,16 +1506,16 @@ namespace MiniGames.BestDressed
 				{
 					if (i < _aiPlayers.Length && _aiPlayers[i] != null && _aiPlayers[i].positionIndex >= 0)
 					{
-						temp = new BestDressedResultObject();
-						temp.isAI = true;
-						temp.aiIndex = i;
+						resultObject = new BestDressedResultObject();
+						resultObject.isAI = true;
+						resultObject.aiIndex = i;
 						// An AI result stores its seat as pID, which is the same index space as
 						// human pIds. aiIndex keeps the _aiPlayers slot for looking up the name.
-						temp.pID = _aiPlayers[i].positionIndex;
-						temp.votes = int.Parse(inParams[offset]);
-						temp.votedCount = int.Parse(inParams[offset + 1]);
+						resultObject.pID = _aiPlayers[i].positionIndex;
+						resultObject.votes = int.Parse(inParams[offset]);
+						resultObject.votedCount = int.Parse(inParams[offset + 1]);
 						
-						results.Add(temp);
+						results.Add(resultObject);
 					}
 					
 					offset += 2;
@@ -1727,18 +1727,18 @@ namespace MiniGames.BestDressed
 
 						case "sr": //show_results
 							List<BestDressedResultObject> results = new List<BestDressedResultObject>();
-							BestDressedResultObject temp;
+							BestDressedResultObject resultObject;
 							int total = int.Parse(xtStrings[index++]);
 
 							for (i = 0; i < total; i++)
 							{
-								temp = new BestDressedResultObject();
-								temp.isAI = false;
-								temp.pID = int.Parse(xtStrings[index++]);
-								temp.votes = int.Parse(xtStrings[index++]);
-								temp.votedCount = int.Parse(xtStrings[index++]);
+								resultObject = new BestDressedResultObject();
+								resultObject.isAI = false;
+								resultObject.pID = int.Parse(xtStrings[index++]);
+								resultObject.votes = int.Parse(xtStrings[index++]);
+								resultObject.votedCount = int.Parse(xtStrings[index++]);
 
-								results.Add(temp);
+								results.Add(resultObject);
 							}
 
 							results.RemoveAll(r => r.pID < 0 || r.pID >= MAX_PLAYERS);
@@ -1748,14 +1748,14 @@ namespace MiniGames.BestDressed
 							{
 								if (i < _aiPlayers.Length && _aiPlayers[i] != null && _aiPlayers[i].positionIndex >= 0)
 								{
-									temp = new BestDressedResultObject();
-									temp.isAI = true;
-									temp.aiIndex = i;
-									temp.pID = _aiPlayers[i].positionIndex;
-									temp.votes = int.Parse(xtStrings[index]);
-									temp.votedCount = int.Parse(xtStrings[index + 1]);
+									resultObject = new BestDressedResultObject();
+									resultObject.isAI = true;
+									resultObject.aiIndex = i;
+									resultObject.pID = _aiPlayers[i].positionIndex;
+									resultObject.votes = int.Parse(xtStrings[index]);
+									resultObject.votedCount = int.Parse(xtStrings[index + 1]);
 
-									results.Add(temp);
+									results.Add(resultObject);
 								}
 
 								index += 2;
