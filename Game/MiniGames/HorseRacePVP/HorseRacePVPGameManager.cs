@@ -459,7 +459,7 @@ namespace MiniGames.HorseRacePVP
 						optionsIndex = UnityEngine.Random.Range(0, _hurdlePrefabs[_selectedStageIndex].objectList.Count/3);
 						stageIndex = tTile[j] + (optionsIndex * 3);
 						
-						GameObject hurdlePrefab = (GameObject)_hurdlePrefabs[_selectedStageIndex].objectList[stageIndex];
+						GameObject hurdlePrefab = _hurdlePrefabs[_selectedStageIndex].objectList[stageIndex];
 						child = SharedUtils.Instance(hurdlePrefab) as GameObject;
 						child.SetActive(false);
 						BoxCollider collider = child.transform.GetChild(0).GetComponent<BoxCollider>();
@@ -679,12 +679,12 @@ namespace MiniGames.HorseRacePVP
 			{
 				if (_theHurdles[_nextHurdleIndex]._x + _layerHurdles.transform.localPosition.x/SCALE_FACTOR < 1000)
 				{
-					GameObject gameObject = _theHurdles[_nextHurdleIndex]._mc;
-					CoreSharedUtils.SetActive(gameObject, true);
-					gameObject.transform.parent = _layerHurdles.transform;
-					newPosition = gameObject.transform.localPosition;
+					GameObject hurdleObject = _theHurdles[_nextHurdleIndex]._mc;
+					CoreSharedUtils.SetActive(hurdleObject, true);
+					hurdleObject.transform.parent = _layerHurdles.transform;
+					newPosition = hurdleObject.transform.localPosition;
 					newPosition.x = _theHurdles[_nextHurdleIndex]._x * SCALE_FACTOR;
-					gameObject.transform.localPosition = newPosition;
+					hurdleObject.transform.localPosition = newPosition;
 					_nextHurdleIndex++;
 				}
 				else
