@@ -20,7 +20,7 @@ namespace MiniGames {
                 // Null when no instance of this exact mini-game type is live, so callers must
                 // check before use.
                 if(instance != null)
-                    return ((MiniGameBase<T, U>)instance)._miniGameData; 
+                    return instance._miniGameData; 
                     
                 return null;
             }

@@ -224,7 +224,7 @@ namespace MiniGames.ClawMachine
         public override void MStart()
         {
             base.MStart();
-            _cachedCraneTransform = (Transform)crane.transform;
+            _cachedCraneTransform = crane.transform;
 
             // Must be read before any drop moves the claw, since it is the height the claw returns
             // to.
