@@ -60,7 +60,7 @@ namespace MiniGames.FingerDodge
 			// startPosY 0 put set 3 at y 30.
 			currentSpawnPosY = groundTileHeight * spawnCountTotal + startPosY;
 
-			GameObject obj = (GameObject)Instantiate(terrainTypes[0], new Vector3(0f, currentSpawnPosY, zOffset), Quaternion.identity);
+			GameObject groundSet = (GameObject)Instantiate(terrainTypes[0], new Vector3(0f, currentSpawnPosY, zOffset), Quaternion.identity);
 			
 			if (terrainElements != null && terrainElements.Count > 0 && terrainElements[0] != null)
 			{
@@ -72,26 +72,26 @@ namespace MiniGames.FingerDodge
 				if (rand == 2)
 				{
 					GameObject terrainObj = (GameObject)Instantiate(terrainElements[terrainElementIndex], new Vector3(xPosition, currentSpawnPosY + 0.1f, zOffset), Quaternion.identity);
-					terrainObj.transform.parent = obj.transform;
+					terrainObj.transform.parent = groundSet.transform;
 				}
 				else
 				{
 					// The pair is spread a quarter tile before and after the tile along z.
 					float offset = groundTileHeight / 4f;
 					GameObject terrainObj = (GameObject)Instantiate(terrainElements[terrainElementIndex], new Vector3(xPosition, currentSpawnPosY + 0.1f, zOffset + offset), Quaternion.identity);
-					terrainObj.transform.parent = obj.transform;
+					terrainObj.transform.parent = groundSet.transform;
 					
 					terrainElementIndex = Random.Range(0, terrainElements.Count);
 					xPosition = Random.Range(-5, 5);
-					GameObject terrainObj1 = (GameObject)Instantiate(terrainElements[terrainElementIndex], new Vector3(xPosition, currentSpawnPosY + 0.1f, zOffset - offset), Quaternion.identity);
-					terrainObj1.transform.parent = obj.transform;
+					GameObject secondTerrainObj = (GameObject)Instantiate(terrainElements[terrainElementIndex], new Vector3(xPosition, currentSpawnPosY + 0.1f, zOffset - offset), Quaternion.identity);
+					secondTerrainObj.transform.parent = groundSet.transform;
 				}
 			}
 			
 			// Rotated -90 about X after the children are placed, so children turn with the tile.
-			obj.transform.eulerAngles = new Vector3(-90f, 0f, 0f);
-			obj.transform.parent = transform;
-			spawnedGroundSets.Add(obj);
+			groundSet.transform.eulerAngles = new Vector3(-90f, 0f, 0f);
+			groundSet.transform.parent = transform;
+			spawnedGroundSets.Add(groundSet);
 			
 			// Holds at most four sets by dropping the oldest when a fifth is added.
 			if (spawnedGroundSets.Count == 5)
