@@ -370,9 +370,9 @@ namespace MiniGames.ClawMachine
             if(def != null)
             {
                 _costToPlay = def.Int;
-                string text = LocalizationChartData.GetString("27785");
+                string costFormat = LocalizationChartData.GetString("27785");
                 // Abs is applied for the text only; the cost value can be negative.
-                string insert = System.String.Format(text, Mathf.Abs(_costToPlay));
+                string insert = System.String.Format(costFormat, Mathf.Abs(_costToPlay));
                 menuPopLabel.text = insert;
             }
 
