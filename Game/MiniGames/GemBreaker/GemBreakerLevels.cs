@@ -165,15 +165,15 @@ namespace MiniGames.GemBreaker
 				float parsPerobstacleCount = (float)(obstaclesLeft)/(float)((layout.Count-i));
 				while(parsPerobstacleCount >= 1.0f && obstacleIndex<inLevel.obstacles.Length)
 				{
-					int obI1 = inLevel.obstacles[obstacleIndex];
+					int obstacleId = inLevel.obstacles[obstacleIndex];
 					// Inserting shifts the current row forward, so i is advanced to keep pointing
 					// at it.
-					layout.Insert(i,"O," + obI1.ToString() );
+					layout.Insert(i,"O," + obstacleId.ToString() );
 					// Counts rows of the pattern at that value minus one, the same pattern the
 					// writing pass reads later.
-					if(obI1>=1 && obI1<=obstaclePatterns.Length)
+					if(obstacleId>=1 && obstacleId<=obstaclePatterns.Length)
 					{
-						rowCount+= obstaclePatterns[obI1-1].pattern.Split('\n').Length;
+						rowCount+= obstaclePatterns[obstacleId-1].pattern.Split('\n').Length;
 					}
 					obstaclesLeft--;
 					obstacleIndex++;
@@ -182,11 +182,11 @@ namespace MiniGames.GemBreaker
 				}
 				if(Random.value<=parsPerobstacleCount && obstacleIndex<inLevel.obstacles.Length)
 				{
-					int obI2 = inLevel.obstacles[obstacleIndex];
-					layout.Insert(i,"O," + obI2.ToString() );
-					if(obI2>=1 && obI2<=obstaclePatterns.Length)
+					int obstacleId = inLevel.obstacles[obstacleIndex];
+					layout.Insert(i,"O," + obstacleId.ToString() );
+					if(obstacleId>=1 && obstacleId<=obstaclePatterns.Length)
 					{
-						rowCount+= obstaclePatterns[obI2-1].pattern.Split('\n').Length;
+						rowCount+= obstaclePatterns[obstacleId-1].pattern.Split('\n').Length;
 					}
 					obstaclesLeft--;
 					i++;
