@@ -419,7 +419,7 @@ public class HorseRaceGameManager : MiniGameBase<HorseRaceGameManager, HorseDerb
 		int availableBoosts;
 		Vector3 v;
 		int seed;
-		int hc;
+		int nextLaneMarker;
 		int place;
 		switch(inCmd)
 		{
@@ -524,7 +524,7 @@ public class HorseRaceGameManager : MiniGameBase<HorseRaceGameManager, HorseDerb
 				_aiplayers[i].setAIRaceRandomizer(_raceRandomizer.Next(9999999));
 				CoreSharedUtils.SetActive(_aiplayers[i]._avatar.avatar.gameObject, false);
 			}
-			hc = 2;
+			nextLaneMarker = 2;
 			for(int i = 0; i < numPlayers; i++)
 			{
 				playerPositionId = int.Parse(inParams[iter++]);
@@ -535,8 +535,8 @@ public class HorseRaceGameManager : MiniGameBase<HorseRaceGameManager, HorseDerb
 						_players[playerPositionId].prepareForStart(_startingLineX);
 					}
 					// The local player always gets marker 1 and the other humans get 2, 3 and so
-					// on. hc then carries on numbering the AI lanes.
-					_players[playerPositionId]._laneMarkerIndex = (_players[playerPositionId] == _myPlayer ? 1 : hc++);
+					// on. nextLaneMarker then carries on numbering the AI lanes.
+					_players[playerPositionId]._laneMarkerIndex = (_players[playerPositionId] == _myPlayer ? 1 : nextLaneMarker++);
 				}
 			}
 			for(int i = 0; i < _aiplayers.Length; i++)
@@ -546,7 +546,7 @@ public class HorseRaceGameManager : MiniGameBase<HorseRaceGameManager, HorseDerb
 				if(_players[i] == null || _players[i]._avatar == null)
 				{
 					_aiplayers[i].prepareForStart(_startingLineX);
-					_aiplayers[i]._laneMarkerIndex = hc++;
+					_aiplayers[i]._laneMarkerIndex = nextLaneMarker++;
 				}
 			}
 			
