@@ -588,16 +588,16 @@ namespace MiniGames.ClawMachine
                 if (randomPrizeObjects.Length > 0)
                 {
                     int rand = UnityEngine.Random.Range(0, randomPrizeObjects.Length);
-                    GameObject tempObj = null;
+                    GameObject prizePrefab = null;
                     if (randomPrizeObjects[rand] != null)
                     {
-                        tempObj = randomPrizeObjects[rand];
+                        prizePrefab = randomPrizeObjects[rand];
                     }
                     else
                     {
-                        tempObj = defaultPrize;
+                        prizePrefab = defaultPrize;
                     }
-                    prize = (GameObject)SharedUtils.Instance(tempObj, Vector3.zero, Quaternion.identity);
+                    prize = (GameObject)SharedUtils.Instance(prizePrefab, Vector3.zero, Quaternion.identity);
                 }
             }
             // Both branches above must have set prize, or these lines fail.
