@@ -582,9 +582,9 @@ namespace MiniGames.Bowling
 			lbl_numGemsEarned.text			= inGemsWon.ToString();						//number of gems earned
 			// Requires a UI_Tick on the gems label; its maximum is set to the gems won before
 			// Reset so the count restarts for this result.
-			UI_Tick ti = lbl_numGemsEarned.GetComponent<UI_Tick>();
-			ti.m_max = inGemsWon;
-			ti.Reset();
+			UI_Tick gemTick = lbl_numGemsEarned.GetComponent<UI_Tick>();
+			gemTick.m_max = inGemsWon;
+			gemTick.Reset();
 
 			SharedUtils.SetActiveUI(obj_endGamePopup, true);
 			UIUtils.PlayTweenGroup(gameObject,	111, true, true);
@@ -824,13 +824,13 @@ namespace MiniGames.Bowling
 				SharedUtils.SetActiveUI(obj_player1_timer, false);
 
 				//kill any timers that were active
-				UITweener[] uts= obj_player1_timer.GetComponents<UITweener>();
-				foreach (UITweener ut in uts){
+				UITweener[] tweeners= obj_player1_timer.GetComponents<UITweener>();
+				foreach (UITweener tweener in tweeners){
 					// Group 70 is the hurry-up tween; it is disabled and rewound so it does not
 					// carry into the next turn.
-					if(ut.tweenGroup == 70){	//check to see if this is the tween to kill
-						ut.enabled = false;
-						ut.ResetToBeginning();
+					if(tweener.tweenGroup == 70){	//check to see if this is the tween to kill
+						tweener.enabled = false;
+						tweener.ResetToBeginning();
 					}
 				}
 			}
