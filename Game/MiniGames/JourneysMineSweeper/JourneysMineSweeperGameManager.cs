@@ -535,7 +535,7 @@ namespace MiniGames.JourneysMineSweeper
 		/// </summary>
 		public void PlaceGroundCover(int x, int y, int phantomCount)
 		{
-			GameObject gc = null;
+			GameObject groundCover = null;
 
 			// Show groundcover
 			//  - Random Chance - For Phantoms,
@@ -544,21 +544,21 @@ namespace MiniGames.JourneysMineSweeper
 			{
 				// Counts larger than the number of warning prefabs use the last one; a count of 1
 				// uses index 0.
-				gc = SharedUtils.Instance(this._objWarning[Mathf.Min(this._objWarning.Length - 1, phantomCount - 1)]) as GameObject;
-				gc.name = "WarningGroundCover";
+				groundCover = SharedUtils.Instance(this._objWarning[Mathf.Min(this._objWarning.Length - 1, phantomCount - 1)]) as GameObject;
+				groundCover.name = "WarningGroundCover";
 			}
 			else if (UnityEngine.Random.Range(0, 100) < 20)
 			{
-				gc = SharedUtils.Instance(this._objGroundcover[UnityEngine.Random.Range(0, this._objGroundcover.Length)]) as GameObject;
-				gc.name = "GroundCover";
+				groundCover = SharedUtils.Instance(this._objGroundcover[UnityEngine.Random.Range(0, this._objGroundcover.Length)]) as GameObject;
+				groundCover.name = "GroundCover";
 			}
 
-			if (gc != null)
+			if (groundCover != null)
 			{
 				Vector3 pos = new Vector3(x, 0f, -y);
-				gc.transform.parent = this._gamePieces[y, x].transform;
-				gc.transform.localPosition = pos;
-				gc.SetActive(true);
+				groundCover.transform.parent = this._gamePieces[y, x].transform;
+				groundCover.transform.localPosition = pos;
+				groundCover.SetActive(true);
 			}
 		}
 
