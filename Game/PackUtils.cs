@@ -75,10 +75,10 @@ public static class PackUtils
 				}
 				else
 				{
-					string @string = LocalizationChartData.GetString("45243");
-					@string = string.Format(@string, packInfo.NameForDisplay);
-					string string2 = LocalizationChartData.GetString("45192");
-					AJPWWindowManager.QueuePopupOK(@string, string2);
+					string message = LocalizationChartData.GetString("45243");
+					message = string.Format(message, packInfo.NameForDisplay);
+					string title = LocalizationChartData.GetString("45192");
+					AJPWWindowManager.QueuePopupOK(message, title);
 				}
 			}
 		});
@@ -132,71 +132,71 @@ public static class PackUtils
 
 	public static string GetPackName(string inName = null)
 	{
-		string text = LocalizationChartData.GetString("41981");
+		string format = LocalizationChartData.GetString("41981");
 		string result = string.Empty;
 		// A null name falls back to the literal "TEST" so the format string always has an
 		// argument.
 		if (inName != null)
 		{
-			result = string.Format(text, inName);
+			result = string.Format(format, inName);
 		}
 		else
 		{
-			result = string.Format(text, "TEST");
+			result = string.Format(format, "TEST");
 		}
 		return result;
 	}
 
 	public static Color GetAllegianceColor(PackAlpha inAllegiance, bool returnHighlightVersion = false, bool returnShadowVersion = false)
 	{
-		string text = "#eb70bd";
-		string text2 = "#734696";
-		string text3 = "#4561a8";
-		string text4 = "#58a838";
-		string text5 = "#9E7F65FF";
-		string text6 = "#C72525FF";
-		string text7 = "#B65EBFFF";
+		string peckHex = "#eb70bd";
+		string lizaHex = "#734696";
+		string greelyHex = "#4561a8";
+		string cosmoHex = "#58a838";
+		string grahamHex = "#9E7F65FF";
+		string gilbertHex = "#C72525FF";
+		string defaultHex = "#B65EBFFF";
 		// Starts as white; TryParseHtmlString writes the out value even when it fails, so the
 		// literal strings above must remain valid hex.
 		Color color = Color.white;
 		switch (inAllegiance)
 		{
 		case PackAlpha.COSMO:
-			ColorUtility.TryParseHtmlString(text4, out color);
+			ColorUtility.TryParseHtmlString(cosmoHex, out color);
 			break;
 		case PackAlpha.GILBERT:
-			ColorUtility.TryParseHtmlString(text6, out color);
+			ColorUtility.TryParseHtmlString(gilbertHex, out color);
 			break;
 		case PackAlpha.GRAHAM:
-			ColorUtility.TryParseHtmlString(text5, out color);
+			ColorUtility.TryParseHtmlString(grahamHex, out color);
 			break;
 		case PackAlpha.GREELY:
-			ColorUtility.TryParseHtmlString(text3, out color);
+			ColorUtility.TryParseHtmlString(greelyHex, out color);
 			break;
 		case PackAlpha.LIZA:
-			ColorUtility.TryParseHtmlString(text2, out color);
+			ColorUtility.TryParseHtmlString(lizaHex, out color);
 			break;
 		case PackAlpha.PECK:
-			ColorUtility.TryParseHtmlString(text, out color);
+			ColorUtility.TryParseHtmlString(peckHex, out color);
 			break;
 		// Any value outside the six named allegiances falls back to this colour rather than white.
 		default:
-			ColorUtility.TryParseHtmlString(text7, out color);
+			ColorUtility.TryParseHtmlString(defaultHex, out color);
 			break;
 		}
 		// Passed to SharedUtils.SetColor for both variants; the shadow variant passes 0 as a
 		// fourth argument, so the amount subtracted there differs from the highlight in that
 		// component.
-		float num = 80f;
+		float shadeAmount = 80f;
 		if (returnHighlightVersion)
 		{
 			// Unity Color addition does not clamp, so channels may go above 1 and are left for the
 			// renderer to handle.
-			return color + SharedUtils.SetColor(num, num, num);
+			return color + SharedUtils.SetColor(shadeAmount, shadeAmount, shadeAmount);
 		}
 		if (returnShadowVersion)
 		{
-			return color - SharedUtils.SetColor(num, num, num, 0f);
+			return color - SharedUtils.SetColor(shadeAmount, shadeAmount, shadeAmount, 0f);
 		}
 		return color;
 	}
@@ -227,8 +227,7 @@ public static class PackUtils
 			defID = "45145";
 			break;
 		}
-		ImageDef defWithDefID = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(defID);
-		SharedUtils.SetIconUsingImageDef(defWithDefID, inUITexture);
+		SharedUtils.SetIconUsingImageDef(ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(defID), inUITexture);
 	}
 
 	public static void SetAllegianceIcon(PackAlpha inAllegiance, UITexture inUITexture)
@@ -255,8 +254,7 @@ public static class PackUtils
 			defID = "45143";
 			break;
 		}
-		ImageDef defWithDefID = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(defID);
-		SharedUtils.SetIconUsingImageDef(defWithDefID, inUITexture);
+		SharedUtils.SetIconUsingImageDef(ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(defID), inUITexture);
 	}
 
 	public static void SetAllegianceImage(PackAlpha inAllegiance, UITexture inUITexture)
@@ -283,8 +281,7 @@ public static class PackUtils
 			defID = "45154";
 			break;
 		}
-		ImageDef defWithDefID = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(defID);
-		SharedUtils.SetIconUsingImageDef(defWithDefID, inUITexture);
+		SharedUtils.SetIconUsingImageDef(ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(defID), inUITexture);
 	}
 
 	public static void SetAllegianceImage2(PackAlpha inAllegiance, UITexture inUITexture)
@@ -311,8 +308,7 @@ public static class PackUtils
 			defID = "45295";
 			break;
 		}
-		ImageDef defWithDefID = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(defID);
-		SharedUtils.SetIconUsingImageDef(defWithDefID, inUITexture);
+		SharedUtils.SetIconUsingImageDef(ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(defID), inUITexture);
 	}
 
 	public static void SetPackCrest(PackCrestInfo inPackCrestInfo, UITexture inUITexture)
@@ -443,19 +439,18 @@ public static class PackUtils
 
 	public static void SetChildAllegianceColorWidgets(GameObject inGameObject, PackAlpha inAllegiance)
 	{
-		UI_MyPackWidgetAllegiance[] componentsInChildren = inGameObject.GetComponentsInChildren<UI_MyPackWidgetAllegiance>(true);
+		UI_MyPackWidgetAllegiance[] widgets = inGameObject.GetComponentsInChildren<UI_MyPackWidgetAllegiance>(true);
 		// Includes inactive children because of the true argument; an empty result returns early.
-		if (componentsInChildren.Length <= 0)
+		if (widgets.Length <= 0)
 		{
 			return;
 		}
-		UI_MyPackWidgetAllegiance[] array = componentsInChildren;
-		foreach (UI_MyPackWidgetAllegiance uI_MyPackWidgetAllegiance in array)
+		foreach (UI_MyPackWidgetAllegiance widget in widgets)
 		{
 			// Only widgets of COLOR type are updated, each with its own lighter and darker flags.
-			if (uI_MyPackWidgetAllegiance.type == UI_MyPackWidgetAllegiance.Type.COLOR)
+			if (widget.type == UI_MyPackWidgetAllegiance.Type.COLOR)
 			{
-				uI_MyPackWidgetAllegiance.SetColor(inAllegiance, uI_MyPackWidgetAllegiance.useLighterColor, uI_MyPackWidgetAllegiance.useDarkerColor);
+				widget.SetColor(inAllegiance, widget.useLighterColor, widget.useDarkerColor);
 			}
 		}
 	}
