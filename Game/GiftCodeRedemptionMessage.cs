@@ -6,10 +6,10 @@ public class GiftCodeRedemptionMessage : XtMessage
     public GiftCodeRedemptionMessage(string[] inData)
         : base(inData, true)
     {
-        int num = 3;
-        this.Response = inData[num++];
+        int index = 3;
+        this.Response = inData[index++];
         // Any value other than "0" counts as true.
-        this.MoreGifts = (inData[num++] != "0");
+        this.MoreGifts = (inData[index++] != "0");
     }
 
     public string Response { get; private set; }

@@ -10,8 +10,8 @@ public class GiftListMessage : XtMessage
     {
         this.Gifts = new List<GiftInfo>();
         int i = 2;
-        int num = int.Parse(inData[i++]);
-        for (int j = 0; j < num; j++)
+        int count = int.Parse(inData[i++]);
+        for (int j = 0; j < count; j++)
         {
             // GiftInfo.Create moves the shared index past each record, so records must be read in
             // order.

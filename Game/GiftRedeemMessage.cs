@@ -3,9 +3,9 @@ public class GiftRedeemMessage : XtMessage
     public GiftRedeemMessage(string[] inData)
         : base(inData, true)
     {
-        int num = 2;
-        this.GiftInvId = int.Parse(inData[num++]);
-        this.NewItemInvId = int.Parse(inData[num++]);
+        int index = 2;
+        this.GiftInvId = int.Parse(inData[index++]);
+        this.NewItemInvId = int.Parse(inData[index++]);
     }
 
     public int GiftInvId { get; private set; }

@@ -5,9 +5,9 @@ public class JagDeleteXtMessage : XtMessage
     {
         int i = 2;
         // Every field after index 1 is a deleted id.
-        int num = inData.Length - i;
-        this.DeletedMessageIDs = new int[num];
-        for (int j = 0; j < num; j++)
+        int count = inData.Length - i;
+        this.DeletedMessageIDs = new int[count];
+        for (int j = 0; j < count; j++)
         {
             this.DeletedMessageIDs[j] = int.Parse(inData[i++]);
         }

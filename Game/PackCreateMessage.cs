@@ -3,18 +3,18 @@ public class PackCreateMessage : XtMessage, ISuccessMessage
     public PackCreateMessage(string[] data)
         : base(data, true)
     {
-        int num = 2;
+        int index = 2;
         // On success the member record comes first, then the pack record. On failure only a
         // response code follows.
-        this.Success = (data[num++] == "1");
+        this.Success = (data[index++] == "1");
         if (this.Success)
         {
-            this.Member = new PackMemberInfo(data, ref num);
-            this.Pack = new PackInfo(data, ref num);
+            this.Member = new PackMemberInfo(data, ref index);
+            this.Pack = new PackInfo(data, ref index);
         }
         else
         {
-            this.PackResponse = (PackResponse)int.Parse(data[num++]);
+            this.PackResponse = (PackResponse)int.Parse(data[index++]);
         }
     }
 

@@ -5,12 +5,12 @@ public class PackFeedListMessage : XtMessage
     public PackFeedListMessage(string[] data)
         : base(data, true)
     {
-        int num = 2;
-        int num2 = int.Parse(data[num++]);
+        int index = 2;
+        int count = int.Parse(data[index++]);
         this.feed = new List<PackFeedInfo>();
-        for (int i = 0; i < num2; i++)
+        for (int i = 0; i < count; i++)
         {
-            PackFeedInfo packFeedInfo = PackFeedInfo.Parse(data, ref num);
+            PackFeedInfo packFeedInfo = PackFeedInfo.Parse(data, ref index);
             // Null results from parsing are skipped, so the list can be shorter than the count.
             if (packFeedInfo != null)
             {

@@ -3,15 +3,15 @@ public class PackJoinMessage : XtMessage, ISuccessMessage
     public PackJoinMessage(string[] data)
         : base(data, true)
     {
-        int num = 2;
-        this.Success = (data[num++] == "1");
+        int index = 2;
+        this.Success = (data[index++] == "1");
         if (this.Success)
         {
-            this.Member = new PackMemberInfo(data, ref num);
+            this.Member = new PackMemberInfo(data, ref index);
             // A "0" in place of the pack record means no pack follows.
-            if (data[num] != "0")
+            if (data[index] != "0")
             {
-                this.Pack = new PackInfo(data, ref num);
+                this.Pack = new PackInfo(data, ref index);
             }
         }
     }

@@ -3,19 +3,19 @@ public class PackPointUpdateMessage : XtMessage
     public PackPointUpdateMessage(string[] data)
         : base(data, true)
     {
-        int num = 2;
-        this.Level = int.Parse(data[num++]);
-        this.TotalPoints = int.Parse(data[num++]);
-        this.PointsTowardNext = int.Parse(data[num++]);
-        this.PointsNeeded = int.Parse(data[num++]);
+        int index = 2;
+        this.Level = int.Parse(data[index++]);
+        this.TotalPoints = int.Parse(data[index++]);
+        this.PointsTowardNext = int.Parse(data[index++]);
+        this.PointsNeeded = int.Parse(data[index++]);
         // The count is followed by pairs of a def id and earned points.
-        int num2 = int.Parse(data[num++]);
-        this.PointDefs = new PackPointsDef[num2];
-        this.EarnedXp = new int[num2];
-        for (int i = 0; i < num2; i++)
+        int count = int.Parse(data[index++]);
+        this.PointDefs = new PackPointsDef[count];
+        this.EarnedXp = new int[count];
+        for (int i = 0; i < count; i++)
         {
-            this.PointDefs[i] = PackPointsChartData.GetDefWithDefID(data[num++], true);
-            this.EarnedXp[i] = int.Parse(data[num++]);
+            this.PointDefs[i] = PackPointsChartData.GetDefWithDefID(data[index++], true);
+            this.EarnedXp[i] = int.Parse(data[index++]);
         }
         // The previous values are read from the local player and are not updated here.
         this.PreviousLevel = UserInfo.Me.User.level;

@@ -3,12 +3,12 @@ public class PackSearchMessage : XtMessage
     public PackSearchMessage(string[] data)
         : base(data, true)
     {
-        int num = 2;
+        int index = 2;
         // The count at index 2 sets the array size. Records share the moving index.
-        this.Packs = new PackInfo[int.Parse(data[num++])];
+        this.Packs = new PackInfo[int.Parse(data[index++])];
         for (int i = 0; i < this.Packs.Length; i++)
         {
-            this.Packs[i] = new PackInfo(data, ref num);
+            this.Packs[i] = new PackInfo(data, ref index);
         }
     }
 
