@@ -208,7 +208,7 @@ public class PackManager : SingletonManagerBase<PackManager>
 
         AJPWWindowManager.CloseWindow(UIWindowId.Packs, true);
         AJPWWindowManager.CloseWindow(UIWindowId.PackSearch, true);
-        UserInfo userInfo = UserInfo.GetByUserName(msg.Member.username) as UserInfo;
+        UserInfo userInfo = UserInfo.GetByUserName(msg.Member.username);
         if (userInfo != null)
         {
             userInfo.packMemberInfo = msg.Member;
@@ -249,7 +249,7 @@ public class PackManager : SingletonManagerBase<PackManager>
         {
             packInfo.SetMemberByUUID(member.UUID, member);
 
-            UserInfo userInfo = UserInfo.GetByUserName(member.username) as UserInfo;
+            UserInfo userInfo = UserInfo.GetByUserName(member.username);
             if (userInfo != null)
             {
                 userInfo.packMemberInfo = member;
@@ -361,11 +361,11 @@ public class PackManager : SingletonManagerBase<PackManager>
                 break;
 
             case "packLeave":
-                OnPackFeedLeave((PackFeedInfo)msg.feed);
+                OnPackFeedLeave(msg.feed);
                 break;
 
             case "packKick":
-                OnPackFeedKick((PackFeedInfo)msg.feed);
+                OnPackFeedKick(msg.feed);
                 break;
 
             case "packInvite":
@@ -377,11 +377,11 @@ public class PackManager : SingletonManagerBase<PackManager>
                 break;
 
             case "packInviteReject":
-                RemoveInvite(((PackFeedInfo)msg.feed).username);
+                RemoveInvite(msg.feed.username);
                 break;
 
             case "packInviteCancel":
-                RemoveInvite(((PackFeedInfo)msg.feed).username);
+                RemoveInvite(msg.feed.username);
                 break;
         }
 
@@ -709,7 +709,7 @@ public class PackManager : SingletonManagerBase<PackManager>
 
     public void OnPackFeedJoin(PackFeedJoin msg)
     {
-        UserInfo userInfo = UserInfo.GetByUserName(msg.username) as UserInfo;
+        UserInfo userInfo = UserInfo.GetByUserName(msg.username);
 
         // The guard.
         if (userInfo == null)

@@ -228,7 +228,7 @@ public class UI_Btn_Party : ManagedBehaviour
 		LevelDef party = LevelChartData.GetDefWithDefID( _partyInfo.partyDef.levelRef );
 		// Only the first allowed avatar type is looked up; this runs only after the click path
 		// found a non-empty list.
-		AvatarDef avatarDef = AvatarChartData.GetDefWithDefID( party.allowedAvatars[ 0 ] ) as AvatarDef;
+		AvatarDef avatarDef = AvatarChartData.GetDefWithDefID( party.allowedAvatars[ 0 ] );
 		string avatarNameStr = LocalizationChartData.GetString( avatarDef.localizedNameID );
 		
 		// multiple avatar types can visit this party, so don't make it specific to one type

@@ -247,7 +247,7 @@ public class UI_BuddyList : AJPWWindow
 	/// </summary>
 	protected virtual UI_BuddyRow CreateRow(Transform parent, BuddyInfo buddyInfo, BuddyList_Tabs tab)
 	{
-		UI_BuddyRow buddy = Instantiate (buddyTemplate as UI_BuddyRow);
+		UI_BuddyRow buddy = Instantiate (buddyTemplate);
 		Transform buddyTransform = buddy.transform;
 		buddyTransform.SetParent (parent.transform, false);
 		buddy.gameObject.layer = parent.gameObject.layer;
@@ -291,7 +291,7 @@ public class UI_BuddyList : AJPWWindow
 
 	protected virtual UI_BuddyRow CreateRow(Transform parent, UserInfo userInfo)
 	{
-		UI_BuddyRow buddy = Instantiate (buddyTemplate as UI_BuddyRow);
+		UI_BuddyRow buddy = Instantiate (buddyTemplate);
 		Transform buddyTransform = buddy.transform;
 		buddyTransform.SetParent (parent.transform, false);
 		buddy.gameObject.layer = parent.gameObject.layer;
