@@ -224,7 +224,7 @@ public class UI_Window_Packs : AJPWWindow
                 _desiredTab = ETab.PACKSETTINGS;
             }
             // A value of 0 is ETab.NONE, meaning no tab has been chosen yet.
-            if ((int)_desiredTab == 0)
+            if (_desiredTab == ETab.NONE)
             {
                 _desiredTab = ETab.PACKCHAT;
             }
@@ -1577,11 +1577,11 @@ public class UI_Window_Packs : AJPWWindow
     {
         if (PackManager.myPackInfo.language != UserInfo.Me.AccountLanguageId)
         {
-            string packL = LanguageIDUtil.GetLanguageString( PackManager.myPackInfo.language);
+            string packLanguage = LanguageIDUtil.GetLanguageString( PackManager.myPackInfo.language);
             string title = LocalizationChartData.GetString("45191");
             string message = LocalizationChartData.GetString("45192");
 
-            title = string.Format(title, packL);
+            title = string.Format(title, packLanguage);
 
             AJPWWindowManager.QueuePopupOK(title, message);
 
@@ -1620,7 +1620,7 @@ public class UI_Window_Packs : AJPWWindow
             }
 
             // Go to the chat tab if nothing else
-            if ((int)_desiredTab == 0)
+            if (_desiredTab == ETab.NONE)
             {
                 _desiredTab = ETab.PACKCHAT;
             }
