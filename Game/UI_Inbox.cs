@@ -290,12 +290,12 @@ public class UI_Inbox : AJPWWindow
 		{
             // Find returns null when an ID has no matching item, and the next lines then
             // dereference it.
-            var antToDelete = _inboxItemList.Find((item) => item.jagInfo.MessageID == inMessage.DeletedMessageIDs[i]); 
-			_inboxItemList.Remove(antToDelete);
+            var itemToDelete = _inboxItemList.Find((item) => item.jagInfo.MessageID == inMessage.DeletedMessageIDs[i]); 
+			_inboxItemList.Remove(itemToDelete);
 			// An item deleted while queued for bulk deletion must leave the queue too, or a later
 			// bulk request would resend its ID.
-			_toDelete.Remove(antToDelete);	// in case is already selected to delete in bulk deletion mode
-			Destroy(antToDelete.gameObject);
+			_toDelete.Remove(itemToDelete);	// in case is already selected to delete in bulk deletion mode
+			Destroy(itemToDelete.gameObject);
         }				
 		
 		if (_inboxItemList.Count == 0)

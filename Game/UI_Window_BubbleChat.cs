@@ -465,10 +465,10 @@ public class UI_Window_BubbleChat : FENSANOR.NGUI.AJPWWindow
         _allSpawnedMessagesOrIds.Add(inMessageDefID);
 
         // Colors wrap by index; with 4 colors, category 99 uses color 3.
-        int inCatIndex2 = inCatIndex % categoryColors.Length;
-        BubbleColors inColors = categoryColors[inCatIndex2];
+        int colorIndex = inCatIndex % categoryColors.Length;
+        BubbleColors colors = categoryColors[colorIndex];
 
-        newButtonFromPrefab.Setup(inMessageDefID, inIsCat, inCatIndex, UI_BubbleChat.BubbleButtonType.Chat, inColors, inChatType);
+        newButtonFromPrefab.Setup(inMessageDefID, inIsCat, inCatIndex, UI_BubbleChat.BubbleButtonType.Chat, colors, inChatType);
 
         if (UI_ChatHistory.instance.repostChatList.Count > 0)
         {
