@@ -110,18 +110,18 @@ public class UI_Btn_ChatBubble02 : ManagedBehaviour
 		{
 			// Category icons come from list def "37686", indexed by category number, so
 			// inCatNumber must be within that list's refs.
-			ListDef defWithDefID = ChartDataObject<ListDef, ListChartData>.GetDefWithDefID("37686", true);
-			ImageDef inDef = null;
+			ListDef iconList = ChartDataObject<ListDef, ListChartData>.GetDefWithDefID("37686", true);
+			ImageDef iconDef = null;
 			if (inCatNumber == 99)
 			{
 				base.gameObject.name = "** REPOST";
-				inDef = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID("38567", true);
+				iconDef = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID("38567", true);
 			}
 			else
 			{
-				inDef = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(defWithDefID.refs[inCatNumber], true);
+				iconDef = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(iconList.refs[inCatNumber], true);
 			}
-			SharedUtils.SetIconUsingImageDef(inDef, textureCategoryIcon, SharedUtils.EImageQuality.DeviceHigh, null, true);
+			SharedUtils.SetIconUsingImageDef(iconDef, textureCategoryIcon, SharedUtils.EImageQuality.DeviceHigh, null, true);
 			// Only the group matching the button kind survives; the other is destroyed, so Setup
 			// cannot switch kinds afterwards.
 			Object.Destroy(groupIsButton);
@@ -183,19 +183,19 @@ public class UI_Btn_ChatBubble02 : ManagedBehaviour
 	public void Loading(bool inValue)
 	{
 		// Showing loading squashes the label height to 0 over 0.2 s; hiding restores it to 1.
-		float inEndValue;
+		float endScaleY;
 		Ease ease;
 		if (inValue)
 		{
 			ease = Ease.OutCubic;
-			inEndValue = 0f;
+			endScaleY = 0f;
 		}
 		else
 		{
-			inEndValue = 1f;
+			endScaleY = 1f;
 			ease = Ease.InBack;
 		}
-		label.transform.DOScaleY(inEndValue, 0.2f).SetEase(ease);
+		label.transform.DOScaleY(endScaleY, 0.2f).SetEase(ease);
 	}
 
 	public void OnClicked_Repost()
