@@ -243,9 +243,9 @@ public class UI_BubbleChat : ManagedBehaviour
 
   private void ClearAll()
   {
-    foreach (KeyValuePair<int, List<UI_Btn_ChatBubble>> item in this.chatBubblesListDict)
+    foreach (KeyValuePair<int, List<UI_Btn_ChatBubble>> entry in this.chatBubblesListDict)
     {
-      foreach (UI_Btn_ChatBubble bubble in item.Value)
+      foreach (UI_Btn_ChatBubble bubble in entry.Value)
       {
         UnityEngine.Object.Destroy(bubble.gameObject);
       }
@@ -256,9 +256,9 @@ public class UI_BubbleChat : ManagedBehaviour
 
   public void DeselectAll()
   {
-    foreach (KeyValuePair<int, List<UI_Btn_ChatBubble>> item in this.chatBubblesListDict)
+    foreach (KeyValuePair<int, List<UI_Btn_ChatBubble>> entry in this.chatBubblesListDict)
     {
-      foreach (UI_Btn_ChatBubble bubble in item.Value)
+      foreach (UI_Btn_ChatBubble bubble in entry.Value)
       {
         if (bubble.groupSelected.activeSelf)
         {
