@@ -154,8 +154,8 @@ public abstract class PurchasableDef : BundledDef
 		membersOnly = LoadBool("MembersOnly");
 		cantTrade = LoadBool("CantTrade");
 		cantRecycle = LoadBool("CantRecycle");
-		int s = LoadInt("Status");
-		status = s < 0 ? PurchasableDefStatus.Normal : (PurchasableDefStatus)s;
+		int statusValue = LoadInt("Status");
+		status = statusValue < 0 ? PurchasableDefStatus.Normal : (PurchasableDefStatus)statusValue;
 		storeCalendarRef = LoadString("StoreCalendarRef");
 		isRare = LoadBool("IsRare");
 		uiPosition = LoadVector3("UIPosition");
