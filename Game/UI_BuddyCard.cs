@@ -864,11 +864,11 @@ public class UI_BuddyCard : AJPWWindow
                 item.transform.localRotation = Quaternion.identity;
                 item.inventoryItemScale = 0.5f;
                 item.mode = UI_Trade_Item.Mode.Edit;
-                UI_DragItem d = item.gameObject.GetComponent<UI_DragItem>();
+                UI_DragItem dragItem = item.gameObject.GetComponent<UI_DragItem>();
                 // The trade rows here are view-only, so the drag component is removed.
-                if ((bool) d)
+                if ((bool) dragItem)
                 {
-                    Destroy(d);
+                    Destroy(dragItem);
                 }
 
                 SharedUtils.SetActiveUI(item.spriteCloseIcon.gameObject, false);
@@ -911,10 +911,10 @@ public class UI_BuddyCard : AJPWWindow
 
         for (int i = 0; i < ChartDataObject<MiniGameDef, MiniGameChartData>.instance.PVPList.Count; i++)
         {
-            LevelDef ld = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(ChartDataObject<MiniGameDef, MiniGameChartData>.instance.PVPList[i].levelRef);
+            LevelDef levelDef = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(ChartDataObject<MiniGameDef, MiniGameChartData>.instance.PVPList[i].levelRef);
 
             // Games whose level is missing or not available are skipped.
-            if (ld == null || !ld.IsAvailable)
+            if (levelDef == null || !levelDef.IsAvailable)
                 continue;
 
             UI_GameItem item = SharedUtils.Instance(gameList.itemPrefab) as UI_GameItem;
