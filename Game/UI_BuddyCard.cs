@@ -1343,8 +1343,7 @@ public class UI_BuddyCard : AJPWWindow
     {
         // The listener is removed after the first "Network.tl" reply, even when that reply is for
         // another user. A later reply for this user will then not rebuild the list.
-        UserInfo inInfo = inMessage.GetParam<UserInfo>("userInfo");
-        if (inInfo == userInfo)
+        if (inMessage.GetParam<UserInfo>("userInfo") == userInfo)
         {
             LoadingTradeList(false);
             BuildTradeList();

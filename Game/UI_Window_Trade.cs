@@ -854,8 +854,7 @@ public class UI_Window_Trade : AJPWWindow
     /// </summary>
     public bool AddItemToTradeList(UI_Trade_Item inUITradeItem)
     {
-        PurchasedItemInfo purchasedItemInfo = GetPurchasedItemInfo(inUITradeItem);
-        if (AddItemToTradeList(purchasedItemInfo))
+        if (AddItemToTradeList(GetPurchasedItemInfo(inUITradeItem)))
         {
             RemoveItem(inUITradeItem);
             return true;
