@@ -76,8 +76,8 @@ public class UI_Btn_Party : ManagedBehaviour
 		_partyInfo = inPartyInfo;
 
 		// just set the name until the background loads
-		string tempString = LocalizationChartData.GetString( _partyInfo.partyDef.localizedName );
-		labelPartyName.text = tempString;
+		string partyName = LocalizationChartData.GetString( _partyInfo.partyDef.localizedName );
+		labelPartyName.text = partyName;
 
 		// load the background
 		SharedUtils.SetIconUsingImageDefID( _partyInfo.partyDef.imageRef, background, SharedUtils.EImageQuality.DeviceHigh, BackgroundDownloaded );
@@ -235,10 +235,10 @@ public class UI_Btn_Party : ManagedBehaviour
 		if( party.allowedAvatars.Count > 1 )
 		{
 			// get the preset string for bear in the chart data
-			string tempString = LocalizationChartData.GetString( "27583" );
+			string bearName = LocalizationChartData.GetString( "27583" );
 			// The avatar name worked out here is not passed to the popup, which is set up from the
 			// party def alone.
-			if( avatarNameStr == tempString )
+			if( avatarNameStr == bearName )
 			{
 				// Team is Bear
 				avatarNameStr = LocalizationChartData.GetString( "2806" );
