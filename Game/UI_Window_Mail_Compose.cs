@@ -249,8 +249,8 @@ public class UI_Window_Mail_Compose : AJPWWindow
             List<ImageDef> Stamps_AJ = new List<ImageDef>();
             for (int i = 0; i < ListJagAJStampIDs.Count; ++i)
             {
-                string backgroundID = ListJagAJStampIDs[i].ToLower();
-                ImageDef imageDef = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(backgroundID);
+                string stampID = ListJagAJStampIDs[i].ToLower();
+                ImageDef imageDef = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(stampID);
 
                 if (imageDef == null)
                 {
