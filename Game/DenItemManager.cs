@@ -247,39 +247,39 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 		}
 		// Portal id priority: an explicit inPortalInvID, then the value already on the info,
 		// otherwise -1.
-		int num = -1;
+		int portalDbUserId = -1;
 		if (inPortalInvID != -1)
 		{
-			num = inPortalInvID;
+			portalDbUserId = inPortalInvID;
 		}
 		else if (inInfo != null)
 		{
-			num = inInfo.portalDbUserId;
+			portalDbUserId = inInfo.portalDbUserId;
 		}
-		string text = string.Empty;
+		string portalUsername = string.Empty;
 		if (inPortalUserName.Length > 0)
 		{
-			text = inPortalUserName;
+			portalUsername = inPortalUserName;
 		}
 		else if (inInfo != null)
 		{
-			text = inInfo.portalUsername;
+			portalUsername = inInfo.portalUsername;
 		}
 		// Removing an item, or passing the "null" name, clears the portal to id 0 and an empty
 		// name.
 		if (!inUse || inPortalUserName == "null")
 		{
-			num = 0;
-			text = string.Empty;
+			portalDbUserId = 0;
+			portalUsername = string.Empty;
 		}
 		// The item's own info is updated in place so the portal label shows the new name before
 		// the server answers.
-		if (inDenItem != null && text != null)
+		if (inDenItem != null && portalUsername != null)
 		{
 			if (inDenItem.denAccessoryInfo != null)
 			{
-				inDenItem.denAccessoryInfo.portalUsername = text;
-				inDenItem.denAccessoryInfo.portalDbUserId = num;
+				inDenItem.denAccessoryInfo.portalUsername = portalUsername;
+				inDenItem.denAccessoryInfo.portalDbUserId = portalDbUserId;
 			}
 			if (inDenItem.portal != null)
 			{
@@ -296,15 +296,15 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 					denItemState.position = position;
 					denItemState.rotation = eulerAngles;
 					denItemState.inUse = inUse;
-					denItemState.portalDbUserId = num;
-					denItemState.portalUsername = text;
+					denItemState.portalDbUserId = portalDbUserId;
+					denItemState.portalUsername = portalUsername;
 					break;
 				}
 			}
 		}
 		if (denItemState == null && inInfo != null)
 		{
-			denItemState = new DenItemState(inInfo.invId, inUse, inInfo.def.defID, inInfo.color1DefID, inInfo.color2DefID, inInfo.color3DefID, inInfo.color4DefID, position, eulerAngles, num, text);
+			denItemState = new DenItemState(inInfo.invId, inUse, inInfo.def.defID, inInfo.color1DefID, inInfo.color2DefID, inInfo.color3DefID, inInfo.color4DefID, position, eulerAngles, portalDbUserId, portalUsername);
 			this._changedStates.Add(denItemState);
 		}
 		CoreMessageManager.SendMessageOld("OnDenModified", new object[0]);
@@ -643,7 +643,7 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 		}
 		if (this.denAudio == null || text != this.denAudio.defID)
 		{
-			this.denAudio = (ChartDataObject<DenAudioDef, DenAudioChartData>.GetDefWithDefID(text, true) as DenAudioDef);
+			this.denAudio = ChartDataObject<DenAudioDef, DenAudioChartData>.GetDefWithDefID(text, true);
 			DenMusicSwitcher.SetDenMusic(text);
 		}
 	}
@@ -813,8 +813,7 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 		for (int i = this._denItems.Count - 1; i >= 0; i--)
 		{
 			DenItem denItem = this._denItems[i];
-			bool flag = this.ItemIsOwned(denAccessories, denItem.denAccessoryInfo);
-			if (!flag)
+			if (!this.ItemIsOwned(denAccessories, denItem.denAccessoryInfo))
 			{
 				this.RemoveFromStateChange(denItem.denAccessoryInfo);
 				this.RemoveDenItem(denItem);
@@ -898,10 +897,10 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 		int denPetsRoomMax = SharedUtils.DenPetsRoomMax;
 		if (count >= denPetsRoomMax)
 		{
-			string localizedString = LocalizationChartData.GetString("34427");
-			string content = string.Format(localizedString, denPetsRoomMax);
-			string localizedString2 = LocalizationChartData.GetString("17386");
-			this._roomForPetPopup = AJPWWindowManager.QueuePopupOK(content, localizedString2, new Action<string>(this.OnRoomForPetPopupClosed), null).window;
+			string contentFormat = LocalizationChartData.GetString("34427");
+			string content = string.Format(contentFormat, denPetsRoomMax);
+			string title = LocalizationChartData.GetString("17386");
+			this._roomForPetPopup = AJPWWindowManager.QueuePopupOK(content, title, new Action<string>(this.OnRoomForPetPopupClosed), null).window;
 			return false;
 		}
 		return true;
@@ -931,10 +930,10 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 		}
 		if (count >= denAccessoriesRoomMax)
 		{
-			string localizedString = LocalizationChartData.GetString("17385");
-			string content = string.Format(localizedString, denAccessoriesRoomMax);
-			string localizedString2 = LocalizationChartData.GetString("17386");
-			this._roomInDenPopup = AJPWWindowManager.QueuePopupOK(content, localizedString2, new Action<string>(this.OnRoomInDenPopupClosed), null).window;
+			string contentFormat = LocalizationChartData.GetString("17385");
+			string content = string.Format(contentFormat, denAccessoriesRoomMax);
+			string title = LocalizationChartData.GetString("17386");
+			this._roomInDenPopup = AJPWWindowManager.QueuePopupOK(content, title, new Action<string>(this.OnRoomInDenPopupClosed), null).window;
 			return false;
 		}
 		return true;
@@ -960,25 +959,25 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 		Ray ray;
 		if (inVector != Vector2.zero)
 		{
-			Vector2 zero = CoreSharedUtils.Zero;
-			zero.x = (float)Screen.width * 0.5f;
-			zero.y = (float)Screen.height * 0.5f;
-			ray = PlayerCamera.instance.CachedCamera.ScreenPointToRay(zero);
+			Vector2 screenCentre = CoreSharedUtils.Zero;
+			screenCentre.x = (float)Screen.width * 0.5f;
+			screenCentre.y = (float)Screen.height * 0.5f;
+			ray = PlayerCamera.instance.CachedCamera.ScreenPointToRay(screenCentre);
 		}
 		else
 		{
 			ray = PlayerCamera.instance.CachedCamera.ScreenPointToRay(TouchManager.instance.CurrentTouchPos);
 		}
 		float maxDistance = 200f;
-		int num = 0;
-		num |= 1 << GetLayer.DenCollision(false);
-		num |= 1 << GetLayer.InteractableCollision(false);
-		int num2 = -1;
-		int num3 = -1;
-		RaycastHit[] array = Physics.RaycastAll(ray, maxDistance, num);
-		for (int i = 0; i < array.Length; i++)
+		int layerMask = 0;
+		layerMask |= 1 << GetLayer.DenCollision(false);
+		layerMask |= 1 << GetLayer.InteractableCollision(false);
+		int groundHitIndex = -1;
+		int stackHitIndex = -1;
+		RaycastHit[] hits = Physics.RaycastAll(ray, maxDistance, layerMask);
+		for (int i = 0; i < hits.Length; i++)
 		{
-			RaycastHit raycastHit = array[i];
+			RaycastHit raycastHit = hits[i];
 			if (raycastHit.collider.gameObject.layer == GetLayer.DenCollision(false))
 			{
 				DenItemManager.groundHeight = raycastHit.point;
@@ -986,35 +985,35 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 			DenItem denItem = DenItemManager.FindDenItem(raycastHit.collider.transform);
 			if (denItem == null)
 			{
-				num2 = i;
+				groundHitIndex = i;
 			}
 			else if (denAccessoryInfo != null && denItem.denAccessoryInfo != null)
 			{
 				DenAccessoryDef denAccessoryDef = denItem.denAccessoryInfo.def as DenAccessoryDef;
-				DenAccessoryDef denAccessoryDef2 = denAccessoryInfo.def as DenAccessoryDef;
-				bool flag = false;
-				if (denAccessoryDef2 != null && denAccessoryDef2.canStack)
+				DenAccessoryDef movingDef = denAccessoryInfo.def as DenAccessoryDef;
+				bool canStack = false;
+				if (movingDef != null && movingDef.canStack)
 				{
-					flag = true;
+					canStack = true;
 				}
-				if (denAccessoryDef.canStackOn && flag && !raycastHit.collider.isTrigger)
+				if (denAccessoryDef.canStackOn && canStack && !raycastHit.collider.isTrigger)
 				{
-					num3 = i;
+					stackHitIndex = i;
 					break;
 				}
 			}
 		}
-		if (num3 != -1)
+		if (stackHitIndex != -1)
 		{
-			hit = array[num3];
+			hit = hits[stackHitIndex];
 			return true;
 		}
-		if (num2 != -1)
+		if (groundHitIndex != -1)
 		{
-			hit = array[num2];
+			hit = hits[groundHitIndex];
 			return true;
 		}
-		Physics.Raycast(ray, out hit, maxDistance, num);
+		Physics.Raycast(ray, out hit, maxDistance, layerMask);
 		return false;
 	}
 
@@ -1077,18 +1076,18 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 		Vector3 hitNormal = CoreSharedUtils.Zero;
 		if (!byPassRayCast && inUseCameraSpawn)
 		{
-			Vector2 maxResolution = CoreSharedUtils.Zero;
+			Vector2 screenPoint = CoreSharedUtils.Zero;
 			if (isDrag)
 			{
-				maxResolution = TouchManager.instance.CurrentTouchPos;
+				screenPoint = TouchManager.instance.CurrentTouchPos;
 			}
 			else
 			{
-				maxResolution.x = (float)Screen.width * 0.5f;
-				maxResolution.y = (float)Screen.height * 0.5f;
+				screenPoint.x = (float)Screen.width * 0.5f;
+				screenPoint.y = (float)Screen.height * 0.5f;
 			}
 			RaycastHit hit;
-			if (this.DenItemRayAll(inInfo, out hit, maxResolution))
+			if (this.DenItemRayAll(inInfo, out hit, screenPoint))
 			{
 				newPosition = hit.point;
 				hitNormal = hit.normal;
@@ -1097,38 +1096,38 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 			}
 			else
 			{
-				Vector2 vector = CoreSharedUtils.Zero;
-				vector.x = (float)Screen.width * 0.5f;
-				vector.y = (float)Screen.height * 0.5f;
-				Ray ray = PlayerCamera.instance.CachedCamera.ScreenPointToRay(vector);
-				int num = 0;
-				bool flag = false;
-				num = 0;
-				num |= 1 << GetLayer.InteractableCollision(false);
-				flag = Physics.Raycast(ray, out hit, 500f, num);
-				if (flag)
+				Vector2 screenCentre = CoreSharedUtils.Zero;
+				screenCentre.x = (float)Screen.width * 0.5f;
+				screenCentre.y = (float)Screen.height * 0.5f;
+				Ray ray = PlayerCamera.instance.CachedCamera.ScreenPointToRay(screenCentre);
+				int layerMask = 0;
+				bool isHit = false;
+				layerMask = 0;
+				layerMask |= 1 << GetLayer.InteractableCollision(false);
+				isHit = Physics.Raycast(ray, out hit, 500f, layerMask);
+				if (isHit)
 				{
-					DenItem component = hit.collider.gameObject.GetComponent<DenItem>();
-					if (component == null || component.denAccDef == null || !component.denAccDef.canStackOn)
+					DenItem hitDenItem = hit.collider.gameObject.GetComponent<DenItem>();
+					if (hitDenItem == null || hitDenItem.denAccDef == null || !hitDenItem.denAccDef.canStackOn)
 					{
-						flag = false;
+						isHit = false;
 					}
 				}
-				if (!flag)
+				if (!isHit)
 				{
-					num = 0;
-					num |= 1 << GetLayer.DenCollision(false);
-					flag = Physics.Raycast(ray, out hit, 500f, num);
+					layerMask = 0;
+					layerMask |= 1 << GetLayer.DenCollision(false);
+					isHit = Physics.Raycast(ray, out hit, 500f, layerMask);
 				}
 				// If neither ray hits, sphere casts of radius 5, 10, 15, 20 and 25 widen the
 				// search. They use the den collision mask when the interactable pass failed.
-				if (!flag)
+				if (!isHit)
 				{
 					for (int i = 0; i < 5; i++)
 					{
 						float radius = (float)i * 5f + 5f;
-						flag = Physics.SphereCast(ray, radius, out hit, 500f, num);
-						if (flag)
+						isHit = Physics.SphereCast(ray, radius, out hit, 500f, layerMask);
+						if (isHit)
 						{
 							break;
 						}
@@ -1136,15 +1135,15 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 				}
 				// Last fallback: a short downward ray from just above the avatar. If that misses
 				// as well, nothing spawns.
-				if (!flag)
+				if (!isHit)
 				{
-					num = 0;
-					num |= 1 << GetLayer.DenCollision(false);
+					layerMask = 0;
+					layerMask |= 1 << GetLayer.DenCollision(false);
 					Vector3 origin = Avatar_Local.instance.transform.position + Vector3.up * 0.5f;
 					ray = new Ray(origin, Vector3.down);
-					flag = Physics.Raycast(ray, out hit, 2f, num);
+					isHit = Physics.Raycast(ray, out hit, 2f, layerMask);
 				}
-				if (flag)
+				if (isHit)
 				{
 					newPosition = hit.point;
 					hitNormal = hit.normal;
@@ -1345,7 +1344,7 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 		{
 			this._placementObjectRenderer.material.SetColor("_Color", activeColor);
 		}
-		Vector3 vector = boxCollider.transform.position;
+		Vector3 position = boxCollider.transform.position;
 		Quaternion rotation = boxCollider.transform.rotation;
 		Vector3 center = boxCollider.center;
 		Vector3 localScale = boxCollider.transform.localScale;
@@ -1359,10 +1358,10 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 		}
 		// The collider centre is local, so it is added along the item's axes to reach its world
 		// position.
-		vector += center.x * DenItemManager.denItem.transform.right;
-		vector += center.y * DenItemManager.denItem.transform.up;
-		vector += center.z * DenItemManager.denItem.transform.forward;
-		this.PlacementObject.transform.position = vector;
+		position += center.x * DenItemManager.denItem.transform.right;
+		position += center.y * DenItemManager.denItem.transform.up;
+		position += center.z * DenItemManager.denItem.transform.forward;
+		this.PlacementObject.transform.position = position;
 		this.PlacementObject.transform.rotation = rotation;
 		this.PlacementObject.transform.localScale = size;
 	}
@@ -1447,10 +1446,10 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 	{
 		if (inTransform != null)
 		{
-			DenItem component = inTransform.GetComponent<DenItem>();
-			if (component != null)
+			DenItem foundDenItem = inTransform.GetComponent<DenItem>();
+			if (foundDenItem != null)
 			{
-				return component;
+				return foundDenItem;
 			}
 			return DenItemManager.FindDenItem(inTransform.parent);
 		}
@@ -1491,33 +1490,33 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 
 	public static bool DenItemGetMovement(DenItem inDenItem, out Vector3 outPosition, out Quaternion outRotation)
 	{
-		Vector3 vector = CoreSharedUtils.Zero;
-		Quaternion identity = Quaternion.identity;
+		Vector3 position = CoreSharedUtils.Zero;
+		Quaternion rotation = Quaternion.identity;
 		if (inDenItem == null)
 		{
-			outPosition = vector;
-			outRotation = identity;
+			outPosition = position;
+			outRotation = rotation;
 			return false;
 		}
-		vector = inDenItem.gameObject.transform.position;
-		identity = inDenItem.gameObject.transform.rotation;
+		position = inDenItem.gameObject.transform.position;
+		rotation = inDenItem.gameObject.transform.rotation;
 		// Movement is only computed while customizing with exactly one touch; two touches are
 		// handled as rotation in MUpdate.
 		if (!DenManager.instance.isCustomizing || TouchManager.TouchCount != 1)
 		{
-			outPosition = vector;
-			outRotation = identity;
+			outPosition = position;
+			outRotation = rotation;
 			return false;
 		}
 		RaycastHit raycastHit;
-		bool flag = DenItemManager.DenItemRayAll(inDenItem, out raycastHit, Vector2.zero);
-		bool flag2 = false;
-		if (flag)
+		bool isHit = DenItemManager.DenItemRayAll(inDenItem, out raycastHit, Vector2.zero);
+		bool canMove = false;
+		if (isHit)
 		{
-			flag2 = true;
+			canMove = true;
 			Vector3 point = raycastHit.point;
 			Vector3 normal = raycastHit.normal;
-			Quaternion quaternion = inDenItem.gameObject.transform.rotation;
+			Quaternion newRotation = inDenItem.gameObject.transform.rotation;
 			DenAccessoryDef denAccessoryDef = null;
 			if (inDenItem.denAccessoryInfo != null)
 			{
@@ -1526,41 +1525,40 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 			BoxCollider boxCollider = inDenItem.boxCollider;
 			if (boxCollider == null)
 			{
-				outPosition = vector;
-				outRotation = identity;
+				outPosition = position;
+				outRotation = rotation;
 				return false;
 			}
 			// FromToRotation turns the item's up axis onto the surface normal and keeps its
 			// existing heading, so a floor item moved onto a wall tips over onto the wall.
-			quaternion = DenItemManager.AllAccessoryRotation(inDenItem, normal);
-			Vector3 eulerAngles = inDenItem.gameObject.transform.eulerAngles;
-			Vector3 eulerAngles2 = quaternion.eulerAngles;
+			newRotation = DenItemManager.AllAccessoryRotation(inDenItem, normal);
+			Vector3 currentEuler = inDenItem.gameObject.transform.eulerAngles;
+			Vector3 newEuler = newRotation.eulerAngles;
 			// A jump of more than 50 degrees in x or z counts as a switch between floor and wall;
 			// yaw changes alone never trigger the realignment below.
-			bool flag3 = DenItemManager.MovingBetweenGroundAndWall(eulerAngles, eulerAngles2);
-			if (flag3)
+			if (DenItemManager.MovingBetweenGroundAndWall(currentEuler, newEuler))
 			{
-				Vector3 eulerAngles3 = quaternion.eulerAngles;
+				Vector3 alignedEuler = newRotation.eulerAngles;
 				// A normal with y below 0.5 counts as wall, matching IsOnGround. Example: a normal
 				// of (1, 0, 0) is wall, (0, 1, 0) is ground.
 				if (normal.y < 0.5f)
 				{
 					if (denAccessoryDef != null && denAccessoryDef.flipWallAlignment)
 					{
-						eulerAngles3 = Quaternion.LookRotation(normal).eulerAngles;
+						alignedEuler = Quaternion.LookRotation(normal).eulerAngles;
 					}
 					else
 					{
-						eulerAngles3.x = 90f;
+						alignedEuler.x = 90f;
 					}
 				}
 				else
 				{
 					// On returning to the floor the heading snaps back to the spawn yaw of 180
 					// degrees.
-					eulerAngles3.y = DenItemManager.spawnEuler.y;
+					alignedEuler.y = DenItemManager.spawnEuler.y;
 				}
-				quaternion.eulerAngles = eulerAngles3;
+				newRotation.eulerAngles = alignedEuler;
 			}
 			if (denAccessoryDef != null && (denAccessoryDef.itemLocation == DenAccessoryDef.EItemLocation.WALL || denAccessoryDef.itemLocation == DenAccessoryDef.EItemLocation.ALL) && inDenItem.storePivot != null)
 			{
@@ -1570,34 +1568,34 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 			}
 			bool isOnGround = DenItemManager.IsOnGround(normal);
 			float y = inDenItem.gameObject.transform.position.y;
-			float num = DenItemManager.groundHeight.y;
-			float num2 = y - num;
+			float groundY = DenItemManager.groundHeight.y;
+			float heightAboveGround = y - groundY;
 			// The item's current height above the last ground hit must be within maxStackDistance;
 			// beyond that the move is rejected and the item keeps its old position and rotation.
-			bool flag4 = num2 <= DenItemManager.maxStackDistance;
+			bool withinStackDistance = heightAboveGround <= DenItemManager.maxStackDistance;
 			if (!isOnGround && denAccessoryDef != null && denAccessoryDef.flipWallAlignment)
 			{
 				// flipWallAlignment items on a wall are offset by half their collider depth along
 				// the normal, so their back face sits on the surface.
 				point += normal * inDenItem.boxCollider.size.z * 0.5f;
 			}
-			if (flag4)
+			if (withinStackDistance)
 			{
-				vector = point;
-				identity = quaternion;
+				position = point;
+				rotation = newRotation;
 			}
 			else
 			{
-				flag2 = false;
+				canMove = false;
 			}
 		}
 		else
 		{
-			flag2 = false;
+			canMove = false;
 		}
-		outPosition = vector;
-		outRotation = identity;
-		return flag2;
+		outPosition = position;
+		outRotation = rotation;
+		return canMove;
 	}
 
 	/// <summary>
@@ -1608,81 +1606,81 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 	public static bool DenItemRayAll(DenItem inDenItem, out RaycastHit hit, Vector2 inVector)
 	{
 		Ray ray;
-		// Any non-zero vector casts from the screen centre; its value is ignored. Zero casts from
+		// Any non-screenCentre vector casts from the screen centre; its value is ignored. Zero casts from
 		// the current touch.
 		if (inVector != Vector2.zero)
 		{
-			Vector2 zero = CoreSharedUtils.Zero;
-			zero.x = (float)Screen.width * 0.5f;
-			zero.y = (float)Screen.height * 0.5f;
-			ray = PlayerCamera.instance.CachedCamera.ScreenPointToRay(zero);
+			Vector2 screenCentre = CoreSharedUtils.Zero;
+			screenCentre.x = (float)Screen.width * 0.5f;
+			screenCentre.y = (float)Screen.height * 0.5f;
+			ray = PlayerCamera.instance.CachedCamera.ScreenPointToRay(screenCentre);
 		}
 		else
 		{
 			ray = PlayerCamera.instance.CachedCamera.ScreenPointToRay(TouchManager.instance.CurrentTouchPos);
 		}
 		float maxDistance = 200f;
-		int num = 0;
-		num |= 1 << GetLayer.DenCollision(false);
-		num |= 1 << GetLayer.InteractableCollision(false);
-		int num2 = -1;
-		int num3 = -1;
-		RaycastHit[] array = Physics.RaycastAll(ray, maxDistance, num);
-		for (int i = 0; i < array.Length; i++)
+		int layerMask = 0;
+		layerMask |= 1 << GetLayer.DenCollision(false);
+		layerMask |= 1 << GetLayer.InteractableCollision(false);
+		int groundHitIndex = -1;
+		int stackHitIndex = -1;
+		RaycastHit[] hits = Physics.RaycastAll(ray, maxDistance, layerMask);
+		for (int i = 0; i < hits.Length; i++)
 		{
-			RaycastHit raycastHit = array[i];
+			RaycastHit raycastHit = hits[i];
 			if (raycastHit.collider.gameObject.layer == GetLayer.DenCollision(false))
 			{
 				// Every hit on the den collision layer updates groundHeight, so after the loop it
-				// holds the last such hit in array order, which RaycastAll does not sort by
+				// holds the last such hit in hits order, which RaycastAll does not sort by
 				// distance.
 				DenItemManager.groundHeight = raycastHit.point;
 			}
 			DenItem denItem = DenItemManager.FindDenItem(raycastHit.collider.transform);
 			if (denItem == null)
 			{
-				num2 = i;
+				groundHitIndex = i;
 			}
 			else
 			{
-				bool flag = false;
-				bool flag2 = false;
+				bool canStackOn = false;
+				bool canStack = false;
 				if (denItem.denAccessoryInfo != null)
 				{
 					DenAccessoryDef denAccessoryDef = denItem.denAccessoryInfo.def as DenAccessoryDef;
-					flag = denAccessoryDef.canStackOn;
+					canStackOn = denAccessoryDef.canStackOn;
 				}
-				DenAccessoryDef denAccessoryDef2;
+				DenAccessoryDef movingDef;
 				if (inDenItem.denAccessoryInfo != null)
 				{
-					denAccessoryDef2 = (inDenItem.denAccessoryInfo.def as DenAccessoryDef);
-					flag2 = denAccessoryDef2.canStack;
+					movingDef = (inDenItem.denAccessoryInfo.def as DenAccessoryDef);
+					canStack = movingDef.canStack;
 				}
 				// Pets can always stack onto items that allow stacking on.
 				if (inDenItem.petInfo != null)
 				{
-					flag2 = true;
+					canStack = true;
 				}
-				if (flag && flag2 && !raycastHit.collider.isTrigger)
+				if (canStackOn && canStack && !raycastHit.collider.isTrigger)
 				{
-					num3 = i;
+					stackHitIndex = i;
 					// The break stops the scan, so groundHeight may not be updated by hits later
-					// in the array.
+					// in the hits.
 					break;
 				}
 			}
 		}
-		if (num3 != -1)
+		if (stackHitIndex != -1)
 		{
-			hit = array[num3];
+			hit = hits[stackHitIndex];
 			return true;
 		}
-		if (num2 != -1)
+		if (groundHitIndex != -1)
 		{
-			hit = array[num2];
+			hit = hits[groundHitIndex];
 			return true;
 		}
-		Physics.Raycast(ray, out hit, maxDistance, num);
+		Physics.Raycast(ray, out hit, maxDistance, layerMask);
 		return false;
 	}
 
@@ -1708,13 +1706,13 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 
 	public static bool MovingBetweenGroundAndWall(Vector3 inCurrentEuler, Vector3 inDesiredEuler)
 	{
-		Vector3 vector = inDesiredEuler - inCurrentEuler;
-		vector.x = Mathf.Abs(vector.x);
-		vector.y = Mathf.Abs(vector.y);
-		vector.z = Mathf.Abs(vector.z);
+		Vector3 eulerDelta = inDesiredEuler - inCurrentEuler;
+		eulerDelta.x = Mathf.Abs(eulerDelta.x);
+		eulerDelta.y = Mathf.Abs(eulerDelta.y);
+		eulerDelta.z = Mathf.Abs(eulerDelta.z);
 		// Euler differences are taken without wrapping, so 359 versus 1 degree counts as a 358
 		// degree change.
-		return vector.x > 50f || vector.z > 50f;
+		return eulerDelta.x > 50f || eulerDelta.z > 50f;
 	}
 
 	public static void SetMoving(bool inMoving)
