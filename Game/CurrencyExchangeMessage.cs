@@ -17,15 +17,15 @@ public class CurrencyExchangeMessage : XtMessage, ISuccessMessage
 	public CurrencyExchangeMessage(string[] inData)
 		: base(inData)
 	{
-		int num = 2;
+		int index = 2;
 		// On failure the balances and types keep their defaults of zero.
-		Success = inData[num++] == "1";
+		Success = inData[index++] == "1";
 		if (Success)
 		{
-			CurrencyBalanceOne = int.Parse(inData[num++]);
-			CurrencyTypeOne = (CurrencyType)int.Parse(inData[num++]);
-			CurrencyBalanceTwo = int.Parse(inData[num++]);
-			CurrencyTypeTwo = (CurrencyType)int.Parse(inData[num++]);
+			CurrencyBalanceOne = int.Parse(inData[index++]);
+			CurrencyTypeOne = (CurrencyType)int.Parse(inData[index++]);
+			CurrencyBalanceTwo = int.Parse(inData[index++]);
+			CurrencyTypeTwo = (CurrencyType)int.Parse(inData[index++]);
 		}
 	}
 }

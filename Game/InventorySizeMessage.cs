@@ -10,8 +10,8 @@ public class InventorySizeMessage : XtMessage
 	public InventorySizeMessage(string[] inData)
 		: base(inData)
 	{
-		int num = 2;
-		InventoryType = (InventoryType)int.Parse(inData[num++]);
-		NewInventorySize = int.Parse(inData[num++]);
+		int index = 2;
+		InventoryType = (InventoryType)int.Parse(inData[index++]);
+		NewInventorySize = int.Parse(inData[index++]);
 	}
 }

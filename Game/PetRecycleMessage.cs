@@ -5,12 +5,12 @@ public class PetRecycleMessage : XtMessage, ICurrencyMessage, ISuccessMessage
     {
         this.Success = (inData[2] == "1");
         // The pet id is read even on failure.
-        int num = int.Parse(inData[3]);
+        int petInvId = int.Parse(inData[3]);
         if (this.Success)
         {
             // The active pet is captured before removal so they can be compared.
             this.ActivePet = UserInfo.Me.User.CurrentPetInfo;
-            this.RemovedPet = UserInfo.Me.User.RemovePet(num);
+            this.RemovedPet = UserInfo.Me.User.RemovePet(petInvId);
             // Reference comparison. Removing the active pet clears the current selection.
             if (this.ActivePet == this.RemovedPet)
             {

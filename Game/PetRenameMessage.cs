@@ -9,14 +9,14 @@ public class PetRenameMessage : XtMessage, ISuccessMessage, ITaggedMessage
             // Index 2 serves as both the success flag and the user id, so an id of 0 means
             // failure.
             int sfsUserId = int.Parse(inData[2]);
-            int num = int.Parse(inData[3]);
-            UserInfo bySfsUserId = UserInfo.GetBySfsUserId(sfsUserId);
-            if (bySfsUserId == null)
+            int petInvId = int.Parse(inData[3]);
+            UserInfo user = UserInfo.GetBySfsUserId(sfsUserId);
+            if (user == null)
             {
                 return;
             }
-            this.Username = bySfsUserId.GetUserName(false);
-            this.PetInfo = bySfsUserId.GetPetWithInvId(num, true);
+            this.Username = user.GetUserName(false);
+            this.PetInfo = user.GetPetWithInvId(petInvId, true);
             if (this.PetInfo == null)
             {
                 return;

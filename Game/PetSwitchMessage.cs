@@ -3,55 +3,55 @@ public class PetSwitchMessage : XtMessage, ISuccessMessage, ITaggedMessage
     public PetSwitchMessage(string[] inData)
         : base(inData, true)
     {
-        int num = 2;
-        this.Success = (inData[num++] == "1");
+        int index = 2;
+        this.Success = (inData[index++] == "1");
         if (this.Success)
         {
             this.PetInfo = null;
-            this.UserID = inData[num++];
+            this.UserID = inData[index++];
             // The index is not advanced here, so a later PetInfo parse starts at this id field.
-            int num2 = int.Parse(inData[num]);
-            UserInfo bySfsUserId = UserInfo.GetBySfsUserId(int.Parse(this.UserID));
-            if (bySfsUserId == null)
+            int petInvId = int.Parse(inData[index]);
+            UserInfo user = UserInfo.GetBySfsUserId(int.Parse(this.UserID));
+            if (user == null)
             {
                 // Returns early if the user or avatar is unknown, leaving PetInfo null.
                 return;
             }
-            AvatarInfo currentAvInfo = bySfsUserId.CurrentAvInfo;
+            AvatarInfo currentAvInfo = user.CurrentAvInfo;
             if (currentAvInfo == null)
             {
                 // The local player's switch at the login comes before its avatar: the id is kept, and
                 // AvatarManager applies it once the avatar is known.
-                if (bySfsUserId == UserInfo.Me.User) UserInfo.Me.PetInvId = num2;
+                if (user == UserInfo.Me.User) UserInfo.Me.PetInvId = petInvId;
                 return;
             }
-            if (num2 != 0)
+            if (petInvId != 0)
             {
-                this.PetInfo = bySfsUserId.GetPetWithInvId(num2, false);
+                this.PetInfo = user.GetPetWithInvId(petInvId, false);
             }
             // For other users the pet record is parsed or refreshed. For the local player only the
             // id is stored.
-            if (bySfsUserId != UserInfo.Me.User)
+            if (user != UserInfo.Me.User)
             {
-                if (num2 != 0)
+                if (petInvId != 0)
                 {
                     if (this.PetInfo == null)
                     {
-                        this.PetInfo = new PetInfo(inData, ref num);
-                        bySfsUserId.AddPet(this.PetInfo);
+                        this.PetInfo = new PetInfo(inData, ref index);
+                        user.AddPet(this.PetInfo);
                     }
                     else
                     {
-                        this.PetInfo.Load(inData, ref num);
+                        this.PetInfo.Load(inData, ref index);
                     }
                 }
             }
             else
             {
-                UserInfo.Me.PetInvId = num2;
+                UserInfo.Me.PetInvId = petInvId;
             }
             // A pet id of 0 leaves PetInfo null, which clears the current pet.
-            bySfsUserId.CurrentPetInfo = this.PetInfo;
+            user.CurrentPetInfo = this.PetInfo;
         }
     }
 
