@@ -59,29 +59,29 @@ public class UI_HotSpotItem : ManagedBehaviour
 		// An inventory id of zero or more means the player owns the item; a negative id marks a
 		// shop entry.
 		purchased = hotSpotItemInfo.invId >= 0;
-		string text = "-1";
-		string text2 = "-1";
-		string text3 = "-1";
-		string text4 = "-1";
-		text = hotSpotItemInfo.color1DefID;
-		text2 = hotSpotItemInfo.color2DefID;
-		text3 = hotSpotItemInfo.color3DefID;
-		text4 = hotSpotItemInfo.color4DefID;
+		string color1DefID = "-1";
+		string color2DefID = "-1";
+		string color3DefID = "-1";
+		string color4DefID = "-1";
+		color1DefID = hotSpotItemInfo.color1DefID;
+		color2DefID = hotSpotItemInfo.color2DefID;
+		color3DefID = hotSpotItemInfo.color3DefID;
+		color4DefID = hotSpotItemInfo.color4DefID;
 		UI_Window_HotspotMode hotspotWindow = _pageSystemItem.pageSystemPage.pageSystemInfo.hotspotWindow;
 		List<string> userItemDefIDs = hotspotWindow.userItemDefIDs;
 		if (purchased)
 		{
-			_invItem = UI_InventoryItem.Create(_purchasableDef, UI_InventoryItem.Mode.Inventory, text, text2, text3, text4, base.transform, inventoryItemScale);
+			_invItem = UI_InventoryItem.Create(_purchasableDef, UI_InventoryItem.Mode.Inventory, color1DefID, color2DefID, color3DefID, color4DefID, base.transform, inventoryItemScale);
 		}
 		else
 		{
 			// Shop tiles also receive the user's owned def IDs, which only this mode is given.
-			_invItem = UI_InventoryItem.Create(_purchasableDef, UI_InventoryItem.Mode.Shop, text, text2, text3, text4, base.transform, inventoryItemScale, userItemDefIDs);
+			_invItem = UI_InventoryItem.Create(_purchasableDef, UI_InventoryItem.Mode.Shop, color1DefID, color2DefID, color3DefID, color4DefID, base.transform, inventoryItemScale, userItemDefIDs);
 		}
-		UIButton component = base.gameObject.GetComponent<UIButton>();
-		if ((bool)component)
+		UIButton button = base.gameObject.GetComponent<UIButton>();
+		if ((bool)button)
 		{
-			component.tweenTarget = _invItem.spriteOverlay.gameObject;
+			button.tweenTarget = _invItem.spriteOverlay.gameObject;
 		}
 	}
 
@@ -94,13 +94,13 @@ public class UI_HotSpotItem : ManagedBehaviour
 		_priorHotSpotItemLocation = null;
 		// True when the currently selected hotspot already holds this same inventory item, in
 		// which case no prior location is searched for and the item is spawned directly.
-		bool flag = SingletonManagerBase<HotSpotManager>.instance.currentHotSpotLocation.currentHotspotItemInfo != null && SingletonManagerBase<HotSpotManager>.instance.currentHotSpotLocation.currentHotspotItemInfo.invId == hotSpotItemInfo.invId;
+		bool isInSelectedHotspot = SingletonManagerBase<HotSpotManager>.instance.currentHotSpotLocation.currentHotspotItemInfo != null && SingletonManagerBase<HotSpotManager>.instance.currentHotSpotLocation.currentHotspotItemInfo.invId == hotSpotItemInfo.invId;
 		for (int i = 0; i < SingletonManagerBase<HotSpotManager>.instance.hotSpotLocations.Count; i++)
 		{
 			HotSpotLocation hotSpotLocation = SingletonManagerBase<HotSpotManager>.instance.hotSpotLocations[i];
 			// Finds the first other hotspot already holding this inventory item; the loop stops at
 			// the first match, so only one prior location is ever recorded.
-			if (!flag && hotSpotLocation.currentHotspotItemInfo != null && !flag && hotSpotItemInfo.invId == hotSpotLocation.currentHotspotItemInfo.invId)
+			if (!isInSelectedHotspot && hotSpotLocation.currentHotspotItemInfo != null && !isInSelectedHotspot && hotSpotItemInfo.invId == hotSpotLocation.currentHotspotItemInfo.invId)
 			{
 				_priorHotSpotItemLocation = hotSpotLocation;
 				break;
@@ -117,11 +117,11 @@ public class UI_HotSpotItem : ManagedBehaviour
 				{
 					return;
 				}
-				string @string = LocalizationChartData.GetString(denAccessoryDef.localizedNameID);
-				string string2 = LocalizationChartData.GetString("34590");
+				string itemName = LocalizationChartData.GetString(denAccessoryDef.localizedNameID);
+				string title = LocalizationChartData.GetString("34590");
 				string text = LocalizationChartData.GetString("34591");
-				text = string.Format(text, @string);
-				AJPWWindowManager.QueuePopupYesNo(text, string2, ReplaceHotSpotItemCallback);
+				text = string.Format(text, itemName);
+				AJPWWindowManager.QueuePopupYesNo(text, title, ReplaceHotSpotItemCallback);
 			}
 			else
 			{
