@@ -100,7 +100,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 	{
 		get
 		{
-			if ((UnityEngine.Object)UI_AvatarViewer.instance == (UnityEngine.Object)null)
+			if (UI_AvatarViewer.instance == null)
 			{
 				return null;
 			}
@@ -135,7 +135,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 	{
 		base.MAwake();
 		// The save-accessory group is shown only when running in the editor.
-		SharedUtils.SetActiveUI(groupSaveAccessory, (bool)CorePlatformUtils.IsEditor);
+		SharedUtils.SetActiveUI(groupSaveAccessory, CorePlatformUtils.IsEditor);
 		_customizer = GetComponentInParent<UI_AvatarCustomizer>();
 	}
 
@@ -173,13 +173,13 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		}
 		// Keeps the first search button found so it can be restored after being cleared during the
 		// animal switch.
-		if ((UnityEngine.Object)_refHolderForSearch == (UnityEngine.Object)null && (UnityEngine.Object)pageSystemInfo.uiBtnInventorySearch != (UnityEngine.Object)null)
+		if (_refHolderForSearch == null && pageSystemInfo.uiBtnInventorySearch != null)
 		{
 			_refHolderForSearch = pageSystemInfo.uiBtnInventorySearch;
 		}
 		// The search button is detached while the animal switch window is open and given back
 		// afterwards from the held reference.
-		if ((UnityEngine.Object)UI_Window_AnimalSwitch.instance != (UnityEngine.Object)null && UI_Window_AnimalSwitch.instance.IsOpenOrOpening)
+		if (UI_Window_AnimalSwitch.instance != null && UI_Window_AnimalSwitch.instance.IsOpenOrOpening)
 		{
 			pageSystemInfo.uiBtnInventorySearch = null;
 		}
@@ -194,7 +194,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		bool a = false;
 		if (_customizer.CurrentMode == UI_AvatarCustomizer.Mode.Avatar)
 		{
-			if ((UnityEngine.Object)UI_AvatarViewer.instance != (UnityEngine.Object)null)
+			if (UI_AvatarViewer.instance != null)
 			{
 				if ((bool)UI_AvatarViewer.instance.spawnedPlayer)
 				{
@@ -291,7 +291,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		List<ClothingInfo> cClothingInfos = new List<ClothingInfo>();
 		// On this level the list comes from GetAvatarItemsBestDressed instead of the user's own
 		// accessories or pet clothing, whatever the mode.
-		if ((UnityEngine.Object)SingletonManagerBase<RoomManager>.instance != (UnityEngine.Object)null && SingletonManagerBase<RoomManager>.instance.CurrentLevelID == "21886")
+		if (SingletonManagerBase<RoomManager>.instance != null && SingletonManagerBase<RoomManager>.instance.CurrentLevelID == "21886")
 		{
 			cClothingInfos = SharedUtils.GetAvatarItemsBestDressed();
 		}
@@ -309,9 +309,9 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		}
 		// Accessory visuals depend on the spawned player having finished building, so population
 		// waits for it; it gives up if the player is gone.
-		while ((UnityEngine.Object)UI_AvatarViewer.instance == (UnityEngine.Object)null || ((UnityEngine.Object)UI_AvatarViewer.instance.spawnedPlayer == (UnityEngine.Object)null || !UI_AvatarViewer.instance.spawnedPlayer.finishedBuilding))
+		while (UI_AvatarViewer.instance == null || (UI_AvatarViewer.instance.spawnedPlayer == null || !UI_AvatarViewer.instance.spawnedPlayer.finishedBuilding))
 		{
-			if ((UnityEngine.Object)UI_AvatarViewer.instance != (UnityEngine.Object)null && (UnityEngine.Object)UI_AvatarViewer.instance.spawnedPlayer == (UnityEngine.Object)null)
+			if (UI_AvatarViewer.instance != null && UI_AvatarViewer.instance.spawnedPlayer == null)
 			{
 				yield break;
 			}
@@ -351,9 +351,9 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		// Waits until the page system has built its clone and the viewer has spawned, so item
 		// visuals are refreshed against real page items; stops if this window was destroyed or the
 		// clone vanished meanwhile.
-		while (!pageSystemInfo.initialized || ((UnityEngine.Object)pageSystemInfo.pageSystemCloned == (UnityEngine.Object)null || !UI_AvatarViewer.instance.finishedSpawning || _avatarAccessoryItems == null))
+		while (!pageSystemInfo.initialized || (pageSystemInfo.pageSystemCloned == null || !UI_AvatarViewer.instance.finishedSpawning || _avatarAccessoryItems == null))
 		{
-			if ((UnityEngine.Object)this == (UnityEngine.Object)null || (UnityEngine.Object)pageSystemInfo.pageSystemCloned == (UnityEngine.Object)null)
+			if (this == null || pageSystemInfo.pageSystemCloned == null)
 			{
 				yield break;
 			}
@@ -379,9 +379,9 @@ public class UI_Window_AvatarClothing : AJPWWindow
 	{
 		// Each wait ends early if this window has been destroyed, so the coroutine does not touch
 		// a dead object.
-		while ((UnityEngine.Object)UI_AvatarViewer.instance == (UnityEngine.Object)null)
+		while (UI_AvatarViewer.instance == null)
 		{
-			if ((UnityEngine.Object)this == (UnityEngine.Object)null)
+			if (this == null)
 			{
 				yield break;
 			}
@@ -389,7 +389,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		}
 		while (!UI_AvatarViewer.instance.finishedSpawning)
 		{
-			if ((UnityEngine.Object)this == (UnityEngine.Object)null)
+			if (this == null)
 			{
 				yield break;
 			}
@@ -413,7 +413,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 				}
 				// The texture load yields, and the pet or its set may change meanwhile, so this is
 				// checked again before the result is applied.
-				if ((UnityEngine.Object)UI_AvatarViewer.instance.spawnedPetMesh == (UnityEngine.Object)null || UI_AvatarViewer.instance.spawnedPetMesh.ActiveAccessorySetDef == null)
+				if (UI_AvatarViewer.instance.spawnedPetMesh == null || UI_AvatarViewer.instance.spawnedPetMesh.ActiveAccessorySetDef == null)
 				{
 					SharedUtils.SetActiveUI(groupIsPartOfSet, false);
 					yield break;
@@ -444,7 +444,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 				SharedUtils.SetActiveUI(groupIsPartOfSet, false);
 			}
 		}
-		else if ((UnityEngine.Object)UI_AvatarViewer.instance.spawnedPlayer != (UnityEngine.Object)null && UI_AvatarViewer.instance.spawnedPlayer.ActiveAccessorySetDef != null)
+		else if (UI_AvatarViewer.instance.spawnedPlayer != null && UI_AvatarViewer.instance.spawnedPlayer.ActiveAccessorySetDef != null)
 		{
 			SharedUtils.SetActiveUI(groupIsPartOfSet, true);
 			ImageDef setImageDef = ImageChartData.GetDefWithDefID(UI_AvatarViewer.instance.spawnedPlayer.ActiveAccessorySetDef.iconDefID);
@@ -458,7 +458,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 			}
 			// The texture load yields, and the player or its set may change meanwhile, so this is
 			// checked again before the result is applied.
-			if ((UnityEngine.Object)UI_AvatarViewer.instance.spawnedPlayer == (UnityEngine.Object)null || UI_AvatarViewer.instance.spawnedPlayer.ActiveAccessorySetDef == null)
+			if (UI_AvatarViewer.instance.spawnedPlayer == null || UI_AvatarViewer.instance.spawnedPlayer.ActiveAccessorySetDef == null)
 			{
 				SharedUtils.SetActiveUI(groupIsPartOfSet, false);
 				yield break;
@@ -501,7 +501,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		{
 			CoreWindowManager.CloseWindow("UI_Window_Outfits");
 		}
-		while ((UnityEngine.Object)UI_Window_RecycleItem.instance == (UnityEngine.Object)null)
+		while (UI_Window_RecycleItem.instance == null)
 		{
 			yield return null;
 		}
@@ -552,7 +552,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 
 	public void BtnClicked_GoShopping()
 	{
-		if ((UnityEngine.Object)UI_AvatarCustomizer.instance == (UnityEngine.Object)null)
+		if (UI_AvatarCustomizer.instance == null)
 		{
 			return;
 		}
@@ -669,7 +669,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 				AJPWWindowManager.QueuePopup("UI_Popup_NeedPet", null, LocalizationChartData.GetString("43897"), null);
 				return;
 			}
-			if ((UnityEngine.Object)UI_AvatarViewer.instance != (UnityEngine.Object)null && (UnityEngine.Object)UI_AvatarViewer.instance.spawnedPetMesh == (UnityEngine.Object)null)
+			if (UI_AvatarViewer.instance != null && UI_AvatarViewer.instance.spawnedPetMesh == null)
 			{
 				buttonClothing.SetSelected(false);
 				buttonSwitchAnimal.SetSelected(true);
@@ -763,7 +763,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		yield return null;
 		yield return null;
 		yield return null;
-		if ((UnityEngine.Object)this == (UnityEngine.Object)null || (UnityEngine.Object)base.gameObject == (UnityEngine.Object)null || (UnityEngine.Object)UI_AvatarViewer.instance == (UnityEngine.Object)null || (UnityEngine.Object)_customizer == (UnityEngine.Object)null)
+		if (this == null || base.gameObject == null || UI_AvatarViewer.instance == null || _customizer == null)
 		{
 			yield break;
 		}
@@ -789,8 +789,8 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		yield return null;
 		if (_customizer.CurrentMode == UI_AvatarCustomizer.Mode.Pet)
 		{
-			bool flag = (bool)UI_AvatarViewer.instance.spawnedPetMesh;
-			if (!flag)
+			bool hasPetMesh = (bool)UI_AvatarViewer.instance.spawnedPetMesh;
+			if (!hasPetMesh)
 			{
 				BtnCLicked_Animals();
 				buttonSwitchAnimal.OnClick();
@@ -810,13 +810,13 @@ public class UI_Window_AvatarClothing : AJPWWindow
 	{
 		if (_customizer.CurrentMode == UI_AvatarCustomizer.Mode.Pet)
 		{
-			if ((UnityEngine.Object)UI_AvatarViewer.instance.spawnedPetMesh != (UnityEngine.Object)null)
+			if (UI_AvatarViewer.instance.spawnedPetMesh != null)
 			{
 				UI_AvatarViewer.instance.spawnedPetMesh.ClearAccessories(ActorMeshAccessoryAttachPoint.All);
 				UI_AvatarViewer.instance.spawnedPetMesh.UpdateAttachedAccessoriesForCurrentMesh();
 			}
 		}
-		else if ((UnityEngine.Object)UI_AvatarViewer.instance.spawnedPlayer != (UnityEngine.Object)null)
+		else if (UI_AvatarViewer.instance.spawnedPlayer != null)
 		{
 			UI_AvatarViewer.instance.spawnedPlayer.ClearAccessories(ActorMeshAccessoryAttachPoint.All);
 			UI_AvatarViewer.instance.spawnedPlayer.UpdateAttachedAccessoriesForCurrentMesh();
@@ -864,7 +864,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		if (_customizer.CurrentMode == UI_AvatarCustomizer.Mode.Pet)
 		{
 			mesh = UI_AvatarViewer.instance.spawnedPetMesh;
-			if ((UnityEngine.Object)mesh != (UnityEngine.Object)null)
+			if (mesh != null)
 			{
 				info = UI_AvatarViewer.instance.spawnedPetAvatar.petInfo;
 			}
@@ -872,14 +872,14 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		else
 		{
 			mesh = UI_AvatarViewer.instance.spawnedPlayer;
-			if ((UnityEngine.Object)mesh != (UnityEngine.Object)null)
+			if (mesh != null)
 			{
 				info = UI_AvatarViewer.instance.spawnedAvatar.avatarInfo;
 			}
 		}
 		// Without a mesh and its info nothing is equipped, but visuals, buttons and set state are
 		// still refreshed.
-		if ((UnityEngine.Object)mesh != (UnityEngine.Object)null && info != null)
+		if (mesh != null && info != null)
 		{
 			// Equipped data is cleared here as well, so only the random picks remain equipped.
 			info.EquippedAccessories.Clear();
