@@ -77,23 +77,23 @@ public class UI_SearchItem
         }
         // With inFlipList false the input list itself is walked, not a copy, so it must not change
         // during the loop.
-        List<T> list = new List<T>();
+        List<T> orderedInfos = new List<T>();
         if (inFlipList)
         {
             // Copies in reverse so the newest item added last shows first. For example, [a, b, c]
             // becomes [c, b, a].
             for (int i = inInfos.Count - 1; i >= 0; i--)
             {
-                list.Add(inInfos[i]);
+                orderedInfos.Add(inInfos[i]);
             }
         }
         else
         {
-            list = inInfos;
+            orderedInfos = inInfos;
         }
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < orderedInfos.Count; i++)
         {
-            SearchItem newItem = UI_SearchItem.GetNewSearchItem(list[i]);
+            SearchItem newItem = UI_SearchItem.GetNewSearchItem(orderedInfos[i]);
             if (newItem != null)
             {
                 temp.Add(newItem);

@@ -688,23 +688,23 @@ public class UI_Window_ItemEditor : AJPWWindow
     /// </summary>
     void UpdateSlidersFromCurrentDef()
     {
-        float val = SharedUtils.Map(CurrentDef.uiScale, 0f, 500f, 0f, 1f);
-        item.sliderScale.value = val;
+        float sliderValue = SharedUtils.Map(CurrentDef.uiScale, 0f, 500f, 0f, 1f);
+        item.sliderScale.value = sliderValue;
 
-        val = SharedUtils.Map(CurrentDef.uiPosition.x, -60f, 60f, 0f, 1f);
-        item.sliderPosX.value = val;
+        sliderValue = SharedUtils.Map(CurrentDef.uiPosition.x, -60f, 60f, 0f, 1f);
+        item.sliderPosX.value = sliderValue;
 
-        val = SharedUtils.Map(CurrentDef.uiPosition.y, -80f, 80f, 0f, 1f);
-        item.sliderPosY.value = val;
+        sliderValue = SharedUtils.Map(CurrentDef.uiPosition.y, -80f, 80f, 0f, 1f);
+        item.sliderPosY.value = sliderValue;
 
-        val = SharedUtils.Map(CurrentDef.uiRotation.x, 0f, 360f, 0f, 1f);
-        item.sliderRotX.value = val;
+        sliderValue = SharedUtils.Map(CurrentDef.uiRotation.x, 0f, 360f, 0f, 1f);
+        item.sliderRotX.value = sliderValue;
 
-        val = SharedUtils.Map(CurrentDef.uiRotation.y, 0f, 360f, 0f, 1f);
-        item.sliderRotY.value = val;
+        sliderValue = SharedUtils.Map(CurrentDef.uiRotation.y, 0f, 360f, 0f, 1f);
+        item.sliderRotY.value = sliderValue;
 
-        val = SharedUtils.Map(CurrentDef.uiRotation.z, 0f, 360f, 0f, 1f);
-        item.sliderRotZ.value = val;
+        sliderValue = SharedUtils.Map(CurrentDef.uiRotation.z, 0f, 360f, 0f, 1f);
+        item.sliderRotZ.value = sliderValue;
     }
     void UpdateInfoFromCurrentDef()
     {
