@@ -281,7 +281,7 @@ public class UI_AvatarAccessoryItem : ManagedBehaviour
 
     private IEnumerator SetIcon(ActorMeshAccessoryAttachPoint inAttachpoint)
     {
-        AvatarAccessorySortDef sortDef = AvatarAccessorySortChartData.GetDefWithAttachPoint(inAttachpoint) as AvatarAccessorySortDef;
+        AvatarAccessorySortDef sortDef = AvatarAccessorySortChartData.GetDefWithAttachPoint(inAttachpoint);
         ImageDef imageDef = ChartDataObject<ImageDef, ImageChartData>.GetDefWithDefID(sortDef.imageRef, true);
 
         Texture asset = null;

@@ -621,7 +621,7 @@ public class UI_Btn_RecycleItem : ManagedBehaviour
 			}
 			
 			// set texture
-			UITexture setTexture = groupIsSet.GetComponentInChildren< UITexture >() as UITexture;
+			UITexture setTexture = groupIsSet.GetComponentInChildren< UITexture >();
 			if( setTexture != null )
 			{
 				// update texture

@@ -102,14 +102,14 @@ public class UI_Window_DenSelection : AJPWWindow
 		//Add the active den
 		for(int i=0; i<UserInfo.Me.User.denRooms.Count; i++)
 		{
-			 DenRoomItemInfo denInfo = UserInfo.Me.User.denRooms[i] as DenRoomItemInfo;
+			 DenRoomItemInfo denInfo = UserInfo.Me.User.denRooms[i];
 			 //Only add the active den
 			 if(denInfo.invId != UserInfo.Me.ActiveDenRoomInvId)
 			 {
 				continue;
 			 }
 			
-			denRoomInfos.Add(denInfo as DenRoomItemInfo);
+			denRoomInfos.Add(denInfo);
 		}
 				
 		//Make sure search panel is visible
