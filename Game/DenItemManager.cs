@@ -124,9 +124,9 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 			this.ModifyDenState(this.flooring, null, false, false, -1, string.Empty);
 		}
 		DenAccessoryInfo denAccessoryInfo = new DenAccessoryInfo();
-		DenAccessoryDef defWithDefID = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(this.defaultFlooring, true);
-		denAccessoryInfo.def = defWithDefID;
-		denAccessoryInfo.color1DefID = defWithDefID.colorDefIDs[0][0];
+		DenAccessoryDef flooringDef = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(this.defaultFlooring, true);
+		denAccessoryInfo.def = flooringDef;
+		denAccessoryInfo.color1DefID = flooringDef.colorDefIDs[0][0];
 		this._defaultFlooringInfo = denAccessoryInfo;
 		DenManager.instance.ChangeFlooring(this.defaultFlooringTexture, denAccessoryInfo);
 		this.flooring = null;
@@ -139,9 +139,9 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 			this.ModifyDenState(this.wallPaper, null, false, false, -1, string.Empty);
 		}
 		DenAccessoryInfo denAccessoryInfo = new DenAccessoryInfo();
-		DenAccessoryDef defWithDefID = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(this.defaultWallpaper, true);
-		denAccessoryInfo.def = defWithDefID;
-		denAccessoryInfo.color1DefID = defWithDefID.colorDefIDs[0][0];
+		DenAccessoryDef wallpaperDef = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(this.defaultWallpaper, true);
+		denAccessoryInfo.def = wallpaperDef;
+		denAccessoryInfo.color1DefID = wallpaperDef.colorDefIDs[0][0];
 		this._defaultWallpaperInfo = denAccessoryInfo;
 		DenManager.instance.ChangeWallpaper(this.defaultWallpaperTexture, denAccessoryInfo);
 		this.wallPaper = null;
@@ -445,10 +445,10 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 				}
 				else if (denItemState.inUse)
 				{
-					DenAccessoryDef defWithDefID = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(denItemState.defID, true);
+					DenAccessoryDef denAccessoryDef = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(denItemState.defID, true);
 					DenAccessoryInfo denAccessoryInfo = new DenAccessoryInfo();
 					denAccessoryInfo.invId = denItemState.invID;
-					denAccessoryInfo.def = defWithDefID;
+					denAccessoryInfo.def = denAccessoryDef;
 					denAccessoryInfo.color1DefID = denItemState.color1DefID;
 					denAccessoryInfo.color2DefID = denItemState.color2DefID;
 					denAccessoryInfo.color3DefID = denItemState.color3DefID;

@@ -181,14 +181,14 @@ public class StoreManager2D : ManagedBehaviour
 				avatarDefs.Add(ad);
 			}
 			// We want to add these because these are for our special case avatars where we are only showing special case avatars in the primary store
-			ListDef defWithDefID = ChartDataObject<ListDef, ListChartData>.GetDefWithDefID("18723", true);
+			ListDef specialAvatarList = ChartDataObject<ListDef, ListChartData>.GetDefWithDefID("18723", true);
 
 			// The extra avatars are appended after the store's own ones, and duplicates are
 			// skipped. A ref that does not resolve adds null once; after that the Contains check
 			// skips it.
-			for (int i = 0; i < defWithDefID.refs.Count; i++)
+			for (int i = 0; i < specialAvatarList.refs.Count; i++)
 			{
-				AvatarDef ad = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(defWithDefID.refs[i], true);
+				AvatarDef ad = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(specialAvatarList.refs[i], true);
 				if (!avatarDefs.Contains(ad))
 				{
 					avatarDefs.Add(ad);
