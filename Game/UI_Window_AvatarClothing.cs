@@ -191,7 +191,7 @@ public class UI_Window_AvatarClothing : AJPWWindow
 		_avatarAccessoryItems = pageSystemInfo.GetPageItemAssets<UI_AvatarAccessoryItem>();
 		// True when the shown avatar or pet wears at least one accessory; drives the clear-all
 		// button.
-		bool a = false;
+		bool hasAccessories = false;
 		if (_customizer.CurrentMode == UI_AvatarCustomizer.Mode.Avatar)
 		{
 			if (UI_AvatarViewer.instance != null)
@@ -200,20 +200,20 @@ public class UI_Window_AvatarClothing : AJPWWindow
 				{
 					if ((bool)UI_AvatarViewer.instance.spawnedPlayer && UI_AvatarViewer.instance.spawnedPlayer.AttachedAccessories != null && UI_AvatarViewer.instance.spawnedPlayer.AttachedAccessories.Count > 0)
 					{
-						a = true;
+						hasAccessories = true;
 					}
 				}
 				else if (UserInfo.Me.User != null && (bool)UserInfo.Me.User.CurrentAvatar && (bool)UserInfo.Me.User.CurrentAvatar.Mesh && UserInfo.Me.User.CurrentAvatar.Mesh.AttachedAccessories != null && UserInfo.Me.User.CurrentAvatar.Mesh.AttachedAccessories.Count > 0)
 				{
-					a = true;
+					hasAccessories = true;
 				}
 			}
 		}
 		else if ((bool)UI_AvatarViewer.instance && (bool)UI_AvatarViewer.instance.spawnedPetMesh && (bool)UI_AvatarViewer.instance.spawnedPetMesh && UI_AvatarViewer.instance.spawnedPetMesh.AttachedAccessories != null && UI_AvatarViewer.instance.spawnedPetMesh.AttachedAccessories.Count > 0)
 		{
-			a = true;
+			hasAccessories = true;
 		}
-		SharedUtils.SetActiveUI(_customizer.groupClearAccessories, a);
+		SharedUtils.SetActiveUI(_customizer.groupClearAccessories, hasAccessories);
 		if ((bool)buttonOutfitButton)
 		{
 			SharedUtils.SetActiveUI(buttonOutfitButton.gameObject, _customizer.CurrentMode == UI_AvatarCustomizer.Mode.Avatar);
