@@ -472,23 +472,23 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 	/// </summary>
 	public void OnDenAssignedPets(DenAssignedPetsMessage inMsg)
 	{
-		foreach (DenAssignedPetItemState current in inMsg.States)
+		foreach (DenAssignedPetItemState state in inMsg.States)
 		{
-			if (current.inUse)
+			if (state.inUse)
 			{
-				DenAssignedPetItemState denAssignedPetItemState;
-				if (this._assignedPetStates.TryGetValue(current.invId, out denAssignedPetItemState))
+				DenAssignedPetItemState existingState;
+				if (this._assignedPetStates.TryGetValue(state.invId, out existingState))
 				{
-					denAssignedPetItemState.Update(current);
+					existingState.Update(state);
 				}
 				else
 				{
-					this._assignedPetStates[current.invId] = current;
+					this._assignedPetStates[state.invId] = state;
 				}
 			}
 			else
 			{
-				this._assignedPetStates.Remove(current.invId);
+				this._assignedPetStates.Remove(state.invId);
 			}
 		}
 		this.SpawnPetsInDen();
@@ -498,21 +498,21 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 	{
 		for (int i = 0; i < this._activePets.Count; i++)
 		{
-			Actor_Pet actor_Pet = this._activePets[i];
+			Actor_Pet pet = this._activePets[i];
 			// i is decremented after each removal so the next pet, now shifted into this slot, is
 			// still checked.
-			if (!this.AssignedPetInvIds.Contains(actor_Pet.info.invId))
+			if (!this.AssignedPetInvIds.Contains(pet.info.invId))
 			{
-				this.RemoveActivePet(actor_Pet);
+				this.RemoveActivePet(pet);
 				i--;
 			}
 		}
-		foreach (DenAssignedPetItemState current in this.AssignedPetStates)
+		foreach (DenAssignedPetItemState petState in this.AssignedPetStates)
 		{
-			PetInfo petInfo = current.petInfo;
+			PetInfo petInfo = petState.petInfo;
 			DenItem denItem = null;
-			Vector3 pos = current.position;
-			Vector3 rot = current.rotation;
+			Vector3 pos = petState.position;
+			Vector3 rot = petState.rotation;
 			for (int j = 0; j < this._activePets.Count; j++)
 			{
 				if (!(this._activePets[j] == null))
@@ -526,7 +526,7 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 							denItem = this._activePets[j].transform.parent.GetComponent<DenItem>();
 							if (!(denItem == null))
 							{
-								if (!current.inUse)
+								if (!petState.inUse)
 								{
 									UnityEngine.Object.Destroy(denItem.gameObject);
 								}
@@ -541,9 +541,9 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 				}
 			}
 			// A pet with no live actor is spawned fresh; pets do not count toward _denItems.
-			if (denItem == null && current.inUse)
+			if (denItem == null && petState.inUse)
 			{
-				base.StartCoroutine(this.SpawnDenItemInWorld(petInfo, current.position, current.rotation, false, false, false, false));
+				base.StartCoroutine(this.SpawnDenItemInWorld(petInfo, petState.position, petState.rotation, false, false, false, false));
 			}
 		}
 	}
@@ -617,12 +617,12 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 	{
 		for (int i = 0; i < this.activePets.Count; i++)
 		{
-			Actor_Pet actor_Pet = this.activePets[i];
-			if (!(actor_Pet == null))
+			Actor_Pet pet = this.activePets[i];
+			if (!(pet == null))
 			{
-				if (inInvID == actor_Pet.petInfo.invId)
+				if (inInvID == pet.petInfo.invId)
 				{
-					this.RemoveActivePet(actor_Pet);
+					this.RemoveActivePet(pet);
 				}
 			}
 		}
