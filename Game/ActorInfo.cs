@@ -134,7 +134,7 @@ public class ActorInfo : PurchasedItemInfo
 		set
 		{
 			// Both body colors share the BodyColor flag.
-			_dirtyTypes[0] = true;
+			_dirtyTypes[(int)ActorDirtyType.BodyColor] = true;
 			_colorBody1DefID = value;
 		}
 	}
@@ -147,7 +147,7 @@ public class ActorInfo : PurchasedItemInfo
 		}
 		set
 		{
-			_dirtyTypes[0] = true;
+			_dirtyTypes[(int)ActorDirtyType.BodyColor] = true;
 			_colorBody2DefID = value;
 		}
 	}
@@ -160,7 +160,7 @@ public class ActorInfo : PurchasedItemInfo
 		}
 		set
 		{
-			_dirtyTypes[3] = true;
+			_dirtyTypes[(int)ActorDirtyType.PatternColor] = true;
 			_colorPatternDefID = value;
 		}
 	}
@@ -173,7 +173,7 @@ public class ActorInfo : PurchasedItemInfo
 		}
 		set
 		{
-			_dirtyTypes[1] = true;
+			_dirtyTypes[(int)ActorDirtyType.EyeColor] = true;
 			_colorEyeDefID = value;
 		}
 	}
@@ -186,7 +186,7 @@ public class ActorInfo : PurchasedItemInfo
 		}
 		set
 		{
-			_dirtyTypes[4] = true;
+			_dirtyTypes[(int)ActorDirtyType.PatternTexture] = true;
 			_patternDefID = value;
 		}
 	}
@@ -199,7 +199,7 @@ public class ActorInfo : PurchasedItemInfo
 		}
 		set
 		{
-			_dirtyTypes[2] = true;
+			_dirtyTypes[(int)ActorDirtyType.EyeTexture] = true;
 			_eyeDefID = value;
 		}
 	}
@@ -212,7 +212,7 @@ public class ActorInfo : PurchasedItemInfo
 		}
 		set
 		{
-			_dirtyTypes[5] = true;
+			_dirtyTypes[(int)ActorDirtyType.EyeLashes] = true;
 			_hasEyelashes = value;
 		}
 	}
@@ -232,16 +232,16 @@ public class ActorInfo : PurchasedItemInfo
 	{
 		if (on)
 		{
-			bool flag = false;
+			bool isAlreadyEquipped = false;
 			foreach (ClothingInfo equippedAccessory in EquippedAccessories)
 			{
 				if (equippedAccessory.invId == c.invId)
 				{
-					flag = true;
+					isAlreadyEquipped = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!isAlreadyEquipped)
 			{
 				EquippedAccessories.Add(c);
 			}
@@ -250,7 +250,7 @@ public class ActorInfo : PurchasedItemInfo
 		{
 			EquippedAccessories.Remove(c);
 		}
-		_dirtyTypes[6] = true;
+		_dirtyTypes[(int)ActorDirtyType.Accessory] = true;
 	}
 
 	public bool IsEquipped(int invId)
@@ -315,13 +315,13 @@ public class ActorInfo : PurchasedItemInfo
 	/// </summary>
 	public bool EquipAccessoryWithInfo(ClothingInfo inInfo)
 	{
-		_dirtyTypes[6] = true;
+		_dirtyTypes[(int)ActorDirtyType.Accessory] = true;
 		return true;
 	}
 
 	public bool UnequipAccessoryWithInfo(ClothingInfo inInfo)
 	{
-		_dirtyTypes[6] = true;
+		_dirtyTypes[(int)ActorDirtyType.Accessory] = true;
 		return true;
 	}
 
@@ -345,13 +345,13 @@ public class ActorInfo : PurchasedItemInfo
 				_localizedName = value;
 				return;
 			}
-			string[] array = value.Split('|');
-			if (array.Length == 3)
+			string[] nameParts = value.Split('|');
+			if (nameParts.Length == 3)
 			{
-				string @string = LocalizationChartData.GetString(array[0]);
-				string string2 = LocalizationChartData.GetString(array[1]);
-				string string3 = LocalizationChartData.GetString(array[2]);
-				_localizedName = @string + " ";
+				string firstPart = LocalizationChartData.GetString(nameParts[0]);
+				string secondPart = LocalizationChartData.GetString(nameParts[1]);
+				string thirdPart = LocalizationChartData.GetString(nameParts[2]);
+				_localizedName = firstPart + " ";
 				switch (GlobalSettingsManager.instance.language)
 				{
 				case SystemLanguage.French:
@@ -361,21 +361,21 @@ public class ActorInfo : PurchasedItemInfo
 					// In these languages parts may hold a "$" second form; the form after '$' in
 					// the second part is used when the third part's suffix starts with 'f', and
 					// the third part comes first.
-					string[] array2 = string2.Split('$');
-					string[] array3 = string3.Split('$');
-					_localizedName += array3[0];
-					if (array2.Length > 1 && array3.Length > 1 && array3[1][0] == 'f')
+					string[] secondPartForms = secondPart.Split('$');
+					string[] thirdPartForms = thirdPart.Split('$');
+					_localizedName += thirdPartForms[0];
+					if (secondPartForms.Length > 1 && thirdPartForms.Length > 1 && thirdPartForms[1][0] == 'f')
 					{
-						_localizedName += array2[1];
+						_localizedName += secondPartForms[1];
 					}
 					else
 					{
-						_localizedName += array2[0];
+						_localizedName += secondPartForms[0];
 					}
 					break;
 				}
 				default:
-					_localizedName = _localizedName + string2 + string3;
+					_localizedName = _localizedName + secondPart + thirdPart;
 					break;
 				}
 			}
