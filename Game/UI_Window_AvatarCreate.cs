@@ -172,21 +172,21 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 
 	public static void Open(List<AvatarDef> inAvatars, SelectionMode.Mode inMode, string inLevelDefID = null, PartyDef inPartyDef = null, TreasureHuntDef inTreasureHuntDef = null)
 	{
-		Action<FENSANOR.NGUI.AJPWWindow> inCallback = delegate(FENSANOR.NGUI.AJPWWindow window)
+		Action<FENSANOR.NGUI.AJPWWindow> onWindowLoaded = delegate(FENSANOR.NGUI.AJPWWindow window)
 		{
-			UI_Window_AvatarCreate uI_Window_AvatarCreate = AJPWWindowManager.GetWindow("UI_Window_AvatarCreate") as UI_Window_AvatarCreate;
+			UI_Window_AvatarCreate avatarCreateWindow = AJPWWindowManager.GetWindow("UI_Window_AvatarCreate") as UI_Window_AvatarCreate;
 			// These fields are set in the window-open callback, once the bundled window has
 			// loaded, and before the buttons are built.
-			uI_Window_AvatarCreate.selectionMode.mode = inMode;
-			uI_Window_AvatarCreate._postBuyLevelDefID = inLevelDefID;
-			uI_Window_AvatarCreate._postBuyPartyDef = inPartyDef;
-			uI_Window_AvatarCreate._postBuyTreasureHuntDef = inTreasureHuntDef;
-			uI_Window_AvatarCreate.ApplyModeBasedSettings();
-			uI_Window_AvatarCreate.BuildButtons(inAvatars);
+			avatarCreateWindow.selectionMode.mode = inMode;
+			avatarCreateWindow._postBuyLevelDefID = inLevelDefID;
+			avatarCreateWindow._postBuyPartyDef = inPartyDef;
+			avatarCreateWindow._postBuyTreasureHuntDef = inTreasureHuntDef;
+			avatarCreateWindow.ApplyModeBasedSettings();
+			avatarCreateWindow.BuildButtons(inAvatars);
 		};
 		// All other windows are closed first, so this window opens on its own.
 		AJPWWindowManager.CloseAll(false);
-		GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_AvatarCreate", inCallback));
+		GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_AvatarCreate", onWindowLoaded));
 	}
 
 	public void OpenLoginWindow()
@@ -196,12 +196,12 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 
 	private void OnLoginWindowOpened(FENSANOR.NGUI.AJPWWindow inWindow)
 	{
-		UI_Window_Account_Login uI_Window_Account_Login = inWindow as UI_Window_Account_Login;
-		if (uI_Window_Account_Login != null)
+		UI_Window_Account_Login loginWindow = inWindow as UI_Window_Account_Login;
+		if (loginWindow != null)
 		{
-			SharedUtils.SetActiveUI(uI_Window_Account_Login.groupLoggedIn, false);
-			SharedUtils.SetActiveUI(uI_Window_Account_Login.groupFirstPlay, false);
-			SharedUtils.SetActiveUI(uI_Window_Account_Login.groupLoggedOut, true);
+			SharedUtils.SetActiveUI(loginWindow.groupLoggedIn, false);
+			SharedUtils.SetActiveUI(loginWindow.groupFirstPlay, false);
+			SharedUtils.SetActiveUI(loginWindow.groupLoggedOut, true);
 		}
 		Close(true);
 	}
@@ -303,8 +303,8 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 					// 100 with 2 owned shows 100 * (1 + 2) = 300. The owned count is read from the
 					// spawned avatar's def, not from the button's def, so _spawnedAvatar must
 					// already be set here.
-					int num = ad.GetCost() * (1 + UserInfo.Me.GetNumAvatarsWithDefID(_spawnedAvatar.Mesh.AvatarDefID));
-					bundleItemPrice.text = SharedUtils.FormatNumber(num);
+					int gemsPrice = ad.GetCost() * (1 + UserInfo.Me.GetNumAvatarsWithDefID(_spawnedAvatar.Mesh.AvatarDefID));
+					bundleItemPrice.text = SharedUtils.FormatNumber(gemsPrice);
 					break;
 				}
 				case CurrencyType.Sapphires:
@@ -402,8 +402,8 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		{
 			inActor.PlayAnim("Selection_Chosen", true);
 			CoreAudioManager.StopSound(_currentSelectSound);
-			AvatarDef adef1 = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(_spawnedAvatar.info.defID);
-			_currentSelectSound = AJPWAudioManager.instance.avatarSelectSoundMapping.GetAudioSource(adef1.bundleID);
+			AvatarDef avatarDef = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(_spawnedAvatar.info.defID);
+			_currentSelectSound = AJPWAudioManager.instance.avatarSelectSoundMapping.GetAudioSource(avatarDef.bundleID);
 			CoreAudioManager.PlayUISound(_currentSelectSound);
 		}
 	}
@@ -415,10 +415,10 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 
 	public void BtnClicked_Switch()
 	{
-		string inTitle = LocalizationChartData.GetString("17697");
+		string title = LocalizationChartData.GetString("17697");
 		string localizedOkBtn = LocalizationChartData.GetString("17520");
 		string localizedCancelBtn = LocalizationChartData.GetString("2561");
-		AJPWWindowManager.QueuePopupYesNo(inTitle, string.Empty, OnConfirmLogOut, localizedOkBtn, localizedCancelBtn);
+		AJPWWindowManager.QueuePopupYesNo(title, string.Empty, OnConfirmLogOut, localizedOkBtn, localizedCancelBtn);
 	}
 
 	public void BtnClicked_CreateAvatar()
@@ -427,20 +427,20 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		// max-avatars popup even when the player could pay.
 		if (selectionMode.mode == SelectionMode.Mode.Purchase && !UserInfo.Me.CanFitInInventory(_thisAvatarDef))
 		{
-			string inMessage = LocalizationChartData.GetString("20927");
-			string inTitle = LocalizationChartData.GetString("17386");
-			string inMessage2 = string.Format(inMessage, UserInfo.Me.MaxAvatars);
-			AJPWWindowManager.QueuePopupOK(inMessage2, inTitle, null, null);
+			string messageFormat = LocalizationChartData.GetString("20927");
+			string title = LocalizationChartData.GetString("17386");
+			string message = string.Format(messageFormat, UserInfo.Me.MaxAvatars);
+			AJPWWindowManager.QueuePopupOK(message, title, null, null);
 			return;
 		}
 		else if (_thisAvatarDef != null && UserInfo.Me.User != null && UserInfo.Me.User.AvatarList != null)
 		{
-			bool flag = UserInfo.Me.CanAfford(_thisAvatarDef);
-			string inMessage3 = LocalizationChartData.GetString("17393");
-			string inTitle2 = string.Empty;
-			if (!flag)
+			bool canAfford = UserInfo.Me.CanAfford(_thisAvatarDef);
+			string messageFormat = LocalizationChartData.GetString("17393");
+			string title = string.Empty;
+			if (!canAfford)
 			{
-				int inQuantity = 0;
+				int amountShort = 0;
 				int numAvatarsWithDefID = UserInfo.Me.GetNumAvatarsWithDefID(_thisAvatarDef.defID);
 				switch (_thisAvatarDef.CurrencyType)
 				{
@@ -448,19 +448,19 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 					// Shortfall uses the same scaled gems price as the tag: cost 100, 1 owned, 150
 					// gems held gives (1 + 1) * 100 - 150 = 50 more needed. Sapphires and tickets
 					// use the flat cost.
-					inQuantity = (1 + numAvatarsWithDefID) * _thisAvatarDef.GetCost() - UserInfo.Me.Gems;
-					inTitle2 = LocalizationChartData.GetString("26500");
+					amountShort = (1 + numAvatarsWithDefID) * _thisAvatarDef.GetCost() - UserInfo.Me.Gems;
+					title = LocalizationChartData.GetString("26500");
 					break;
 				case CurrencyType.Sapphires:
-					inQuantity = _thisAvatarDef.GetCost() - UserInfo.Me.Sapphires;
-					inTitle2 = LocalizationChartData.GetString("28960");
+					amountShort = _thisAvatarDef.GetCost() - UserInfo.Me.Sapphires;
+					title = LocalizationChartData.GetString("28960");
 					break;
 				case CurrencyType.Tickets:
-					inQuantity = _thisAvatarDef.GetCost() - UserInfo.Me.Tickets;
-					inTitle2 = LocalizationChartData.GetString("38738");
+					amountShort = _thisAvatarDef.GetCost() - UserInfo.Me.Tickets;
+					title = LocalizationChartData.GetString("38738");
 					break;
 				}
-				string inMessage4 = string.Format(inMessage3, LocalizationChartData.GetString(_thisAvatarDef.localizedNameID), SharedUtils.FormatNumber(inQuantity), _thisAvatarDef.CurrencyType.ToString());
+				string message = string.Format(messageFormat, LocalizationChartData.GetString(_thisAvatarDef.localizedNameID), SharedUtils.FormatNumber(amountShort), _thisAvatarDef.CurrencyType.ToString());
 				if (_thisAvatarDef.CurrencyType != CurrencyType.Sapphires)
 				{
 					if (UserInfo.Me.IsGuest)
@@ -469,16 +469,16 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 					}
 					else
 					{
-						AJPWWindowManager.QueuePopupNeedGems(inMessage4, inTitle2);
+						AJPWWindowManager.QueuePopupNeedGems(message, title);
 					}
 				}
 				else if (!_cameFromTreasureHunts)
 				{
-					AJPWWindowManager.QueuePopupNeedSapphires(inMessage4, inTitle2, null, null);
+					AJPWWindowManager.QueuePopupNeedSapphires(message, title, null, null);
 				}
 				else
 				{
-					AJPWWindowManager.QueuePopupOK(inMessage4, inTitle2, null, null);
+					AJPWWindowManager.QueuePopupOK(message, title, null, null);
 				}
 				return;
 			}
@@ -492,10 +492,10 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 
 	private void OnCreateNameDownloaded(FENSANOR.NGUI.AJPWWindow inWindow)
 	{
-		UI_Window_CreateAName uI_Window_CreateAName = inWindow as UI_Window_CreateAName;
-		if (uI_Window_CreateAName != null)
+		UI_Window_CreateAName createANameWindow = inWindow as UI_Window_CreateAName;
+		if (createANameWindow != null)
 		{
-			uI_Window_CreateAName.OnNameSelected += OnAvatarNameCreated;
+			createANameWindow.OnNameSelected += OnAvatarNameCreated;
 			Loading(false);
 		}
 	}
@@ -567,29 +567,29 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 
 	private void SpawnAvatar(ActorBase inAvatar)
 	{
-		Quaternion identity = Quaternion.identity;
-		identity.eulerAngles = new Vector3(0f, 150f, 0f);
-		avatarParent.transform.rotation = identity;
-		bool flag = true;
+		Quaternion daisRotation = Quaternion.identity;
+		daisRotation.eulerAngles = new Vector3(0f, 150f, 0f);
+		avatarParent.transform.rotation = daisRotation;
+		bool needsNewAvatar = true;
 		for (int i = 0; i < avatarParent.childCount; i++)
 		{
-			ActorMesh component = avatarParent.GetChild(i).GetComponent<ActorMesh>();
+			ActorMesh childMesh = avatarParent.GetChild(i).GetComponent<ActorMesh>();
 			// An avatar already kept under avatarParent with the same def is shown again instead
 			// of being built anew.
-			if (!(component.AvatarDef.defID != inAvatar.info.defID))
+			if (!(childMesh.AvatarDef.defID != inAvatar.info.defID))
 			{
-				_spawnedAvatar = component.gameObject.GetComponent<ActorBase>();
+				_spawnedAvatar = childMesh.gameObject.GetComponent<ActorBase>();
 				if (_spawnedAvatar != null && _spawnedAvatar.gameObject != null)
 				{
 					CoreSharedUtils.SetActive(_spawnedAvatar.gameObject, true);
 					StartCoroutine(PlayChosen(_spawnedAvatar.Mesh));
-					flag = false;
+					needsNewAvatar = false;
 				}
 				break;
 			}
 		}
 		CoreAudioManager.StopSound(_currentSelectSound);
-		if (flag)
+		if (needsNewAvatar)
 		{
 			// A new avatar is built only when no matching child was found. It is parented to the
 			// dais, given the dais layer, and turned by the def's uiDaisRotation.
@@ -651,46 +651,46 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		{
 			for (int j = 0; j < CurrentAvatarList.Count; j++)
 			{
-				AvatarDef item1 = CurrentAvatarList[j];
-				if (item1 == null || !item1.IsAvailableToBuy)
+				AvatarDef avatarDef = CurrentAvatarList[j];
+				if (avatarDef == null || !avatarDef.IsAvailableToBuy)
 				{
 					continue;
 				}
-				AvatarInfo avatarInfo = AvatarInfo.CreateDefault(item1);
+				AvatarInfo avatarInfo = AvatarInfo.CreateDefault(avatarDef);
 				if (avatarInfo != null)
 				{
-					avatarInfo.LocalizedName = LocalizationChartData.GetString(item1.localizedNameID);
+					avatarInfo.LocalizedName = LocalizationChartData.GetString(avatarDef.localizedNameID);
 					// The string "-1" marks a missing localization, so the def's own name is shown
 					// instead.
 					if (avatarInfo.LocalizedName == "-1")
 					{
-						avatarInfo.LocalizedName = item1.defName;
+						avatarInfo.LocalizedName = avatarDef.defName;
 					}
-					avatarInfo.defID = item1.defID;
+					avatarInfo.defID = avatarDef.defID;
 					avInfos.Add(avatarInfo);
 				}
 			}
 		}
 		else
 		{
-			ListDef defWithDefID = ChartDataObject<ListDef, ListChartData>.GetDefWithDefID("18723");
+			ListDef chartAvatarList = ChartDataObject<ListDef, ListChartData>.GetDefWithDefID("18723");
 			for (int k = 0; k < avatars.Count; k++)
 			{
-				AvatarDef inDef = avatars[k];
-				if (inDef == null || !inDef.IsAvailableToBuy || !defWithDefID.refs.Contains(inDef.defID))
+				AvatarDef avatarDef = avatars[k];
+				if (avatarDef == null || !avatarDef.IsAvailableToBuy || !chartAvatarList.refs.Contains(avatarDef.defID))
 				{
 					continue;
 				}
-				AvatarInfo avatarInfo2 = AvatarInfo.CreateDefault(inDef);
-				if (avatarInfo2 != null)
+				AvatarInfo avatarInfo = AvatarInfo.CreateDefault(avatarDef);
+				if (avatarInfo != null)
 				{
-					avatarInfo2.LocalizedName = LocalizationChartData.GetString(inDef.localizedNameID);
-					if (avatarInfo2.LocalizedName == "-1")
+					avatarInfo.LocalizedName = LocalizationChartData.GetString(avatarDef.localizedNameID);
+					if (avatarInfo.LocalizedName == "-1")
 					{
-						avatarInfo2.LocalizedName = inDef.defName;
+						avatarInfo.LocalizedName = avatarDef.defName;
 					}
-					avatarInfo2.defID = inDef.defID;
-					avInfos.Add(avatarInfo2);
+					avatarInfo.defID = avatarDef.defID;
+					avInfos.Add(avatarInfo);
 				}
 			}
 		}
@@ -755,10 +755,10 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		// int.MinValue so later plays skip this step.
 		if (avInfo.invId == _createdAvatarId)
 		{
-			AvatarDef defWithDefID = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(avInfo.defID);
-			if (defWithDefID != null)
+			AvatarDef avatarDef = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(avInfo.defID);
+			if (avatarDef != null)
 			{
-				avInfo.DefaultLook(defWithDefID);
+				avInfo.DefaultLook(avatarDef);
 				AvatarXtHandler.RequestPaint();
 			}
 			_createdAvatarId = int.MinValue;
@@ -775,8 +775,8 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 
 	private void OnLoadScreen()
 	{
-		LevelDef defWithDefID = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID("1446");
-		RoomXtHandler.RequestJoinRoom(defWithDefID, false);
+		LevelDef levelDef = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID("1446");
+		RoomXtHandler.RequestJoinRoom(levelDef, false);
 	}
 
 	private void OnConfirmLogOut(string inButton)
@@ -817,10 +817,10 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 			}
 			else if (_postBuyTreasureHuntDef != null)
 			{
-				TreasureHunts_UI_Manager treasureHunts_UI_Manager = UnityEngine.Object.FindObjectOfType<TreasureHunts_UI_Manager>();
-				if (treasureHunts_UI_Manager != null)
+				TreasureHunts_UI_Manager treasureHuntsManager = UnityEngine.Object.FindObjectOfType<TreasureHunts_UI_Manager>();
+				if (treasureHuntsManager != null)
 				{
-					treasureHunts_UI_Manager.HandleBtnClicked_StartHunt(_postBuyTreasureHuntDef);
+					treasureHuntsManager.HandleBtnClicked_StartHunt(_postBuyTreasureHuntDef);
 				}
 			}
 		}
@@ -841,12 +841,12 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		{
 			yield return null;
 		}
-		UI_Window_CreateAName uI_Window_CreateAName = AJPWWindowManager.GetWindow("UI_Window_CreateAName") as UI_Window_CreateAName;
-		if ((bool)uI_Window_CreateAName)
+		UI_Window_CreateAName createANameWindow = AJPWWindowManager.GetWindow("UI_Window_CreateAName") as UI_Window_CreateAName;
+		if ((bool)createANameWindow)
 		{
 			// The handler is taken off before any request goes out, so one name choice sends only
 			// one request.
-			uI_Window_CreateAName.OnNameSelected -= OnAvatarNameCreated;
+			createANameWindow.OnNameSelected -= OnAvatarNameCreated;
 		}
 		if (SingletonManagerBase<AnalyticsManager>.instance != null)
 		{
@@ -933,10 +933,10 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		{
 			return;
 		}
-		bool param = inMessage.GetParam<bool>("success");
+		bool success = inMessage.GetParam<bool>("success");
 		CoreMessageManager.RemoveListener("Network.OnSfsLogin", OnLoginToCreateAccount);
 		CancelTimeout();
-		if (param)
+		if (success)
 		{
 			// The login timeout was cancelled above; a fresh timeout now covers the guest-account
 			// request.
@@ -951,12 +951,12 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 
 	private void OnLogin(Message inMessage)
 	{
-		LoginStatus param = inMessage.GetParam<LoginStatus>("status");
+		LoginStatus status = inMessage.GetParam<LoginStatus>("status");
 		// The listener removes itself on the first status, so each login attempt is handled only
 		// once.
 		CoreMessageManager.RemoveListener("OnLogin", OnLogin);
 		CancelTimeout();
-		if (param == LoginStatus.Success)
+		if (status == LoginStatus.Success)
 		{
 			NetworkManager.SaveLoginInfo();
 			// After a successful login, play waits for this avatar data message, not for the login
@@ -964,36 +964,36 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 			CoreMessageManager.AddListener<AvatarDataMessage>("Network.ad", OnAvatarData);
 			return;
 		}
-		string inErrorLocDefId = null;
-		switch (param)
+		string errorLocDefId = null;
+		switch (status)
 		{
 			case LoginStatus.Error_UserNameInvalid:
-				inErrorLocDefId = "32957";
+				errorLocDefId = "32957";
 				break;
 			case LoginStatus.Error_PasswordInvalid:
-				inErrorLocDefId = "32959";
+				errorLocDefId = "32959";
 				break;
 			case LoginStatus.Error_InUse:
-				inErrorLocDefId = "32960";
+				errorLocDefId = "32960";
 				break;
 			case LoginStatus.Error_AccountMaintenance:
-				inErrorLocDefId = "32966";
+				errorLocDefId = "32966";
 				break;
 			case LoginStatus.Error_Suspended:
-				inErrorLocDefId = "32936";
+				errorLocDefId = "32936";
 				break;
 			case LoginStatus.Error_Connection:
-				inErrorLocDefId = "32958";
+				errorLocDefId = "32958";
 				break;
 			case LoginStatus.Error_ServerMaintenance:
-				inErrorLocDefId = "32967";
+				errorLocDefId = "32967";
 				break;
 			default:
-				inErrorLocDefId = "32961";
+				errorLocDefId = "32961";
 				break;
 		}
 		SharedUtils.SetActiveUI(groupLoading, false);
-		ErrorLoading(inErrorLocDefId);
+		ErrorLoading(errorLocDefId);
 	}
 
 	private IEnumerator Timeout()
@@ -1033,23 +1033,23 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 			GCR.instance.StartCoroutine(LoginAfterCreation(inMessage.Username, inMessage.AuthToken));
 			return;
 		}
-		string inErrorLocDefId = null;
+		string errorLocDefId = null;
 		switch (inMessage.Status)
 		{
 			case CreateGuestAccountStatus.LoginZoneFull:
-				inErrorLocDefId = "17094";
+				errorLocDefId = "17094";
 				break;
 			case CreateGuestAccountStatus.ServerError:
-				inErrorLocDefId = "3579";
+				errorLocDefId = "3579";
 				break;
 			case CreateGuestAccountStatus.ClientMismatch:
-				inErrorLocDefId = "21017";
+				errorLocDefId = "21017";
 				break;
 			default:
-				inErrorLocDefId = "3579";
+				errorLocDefId = "3579";
 				break;
 		}
-		ErrorLoading(inErrorLocDefId, delegate
+		ErrorLoading(errorLocDefId, delegate
 		{
 			Loading(false);
 			_isCreatingAccount = false;
@@ -1088,16 +1088,16 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 
 	public void RecreateAvatarName()
 	{
-		UI_Window_CreateAName uI_Window_CreateAName = AJPWWindowManager.GetWindow("UI_Window_CreateAName") as UI_Window_CreateAName;
-		uI_Window_CreateAName.OnNameSelected += OnAvatarNameCreated;
+		UI_Window_CreateAName createANameWindow = AJPWWindowManager.GetWindow("UI_Window_CreateAName") as UI_Window_CreateAName;
+		createANameWindow.OnNameSelected += OnAvatarNameCreated;
 	}
 
 	private void OnErrorPopupClosed(string button)
 	{
-		UI_Window_CreateAName uI_Window_CreateAName = AJPWWindowManager.GetWindow("UI_Window_CreateAName") as UI_Window_CreateAName;
-		if ((bool)uI_Window_CreateAName)
+		UI_Window_CreateAName createANameWindow = AJPWWindowManager.GetWindow("UI_Window_CreateAName") as UI_Window_CreateAName;
+		if ((bool)createANameWindow)
 		{
-			uI_Window_CreateAName.Close();
+			createANameWindow.Close();
 			TweenLogInOut(true);
 		}
 	}
@@ -1118,10 +1118,10 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		// time.
 		for (int i = 0; i < avatarParent.childCount; i++)
 		{
-			ActorMesh component = avatarParent.GetChild(i).GetComponent<ActorMesh>();
-			if (component != null)
+			ActorMesh childMesh = avatarParent.GetChild(i).GetComponent<ActorMesh>();
+			if (childMesh != null)
 			{
-				UnityEngine.Object.Destroy(component.gameObject);
+				UnityEngine.Object.Destroy(childMesh.gameObject);
 			}
 		}
 		pageSystemInfo.ForceDestroy();
@@ -1147,17 +1147,17 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		SharedUtils.SetActiveUI(groupLogIn, !UserInfo.Me.NeedsFastPass);
 		if (_spawnedAvatar != null)
 		{
-			bool flag = false;
+			bool buttonsEnabled = false;
 			// && binds tighter than ||, so whenever the window is not opening the buttons stay
 			// enabled, whatever the loading spiral shows.
 			if (_spawnedAvatar.ActorUILoadingSpiral != null && !_spawnedAvatar.ActorUILoadingSpiral.groupLoadingSpiral.activeSelf && !base.IsClosing || !base.IsOpening)
 			{
-				flag = true;
+				buttonsEnabled = true;
 			}
-			buttonBuy.isEnabled = flag;
-			playButton.isEnabled = flag;
-			buttonLoginExisting.isEnabled = flag;
-			SharedUtils.SetActiveUI(groupPriceTag, flag);
+			buttonBuy.isEnabled = buttonsEnabled;
+			playButton.isEnabled = buttonsEnabled;
+			buttonLoginExisting.isEnabled = buttonsEnabled;
+			SharedUtils.SetActiveUI(groupPriceTag, buttonsEnabled);
 		}
 	}
 
