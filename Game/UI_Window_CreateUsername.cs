@@ -235,10 +235,10 @@ public class UI_Window_CreateUsername : AJPWWindow
 
     private void HideRadioButton()
     {
-        UI_Btn_Radio[] componentsInChildren = dataInput.radioButtonGender.transform.GetComponentsInChildren<UI_Btn_Radio>();
+        UI_Btn_Radio[] radioButtons = dataInput.radioButtonGender.transform.GetComponentsInChildren<UI_Btn_Radio>();
         // Only the radio with index 1 is hidden; radioButtonHidden makes this run once, after the
         // first frame.
-        foreach (UI_Btn_Radio radio in componentsInChildren)
+        foreach (UI_Btn_Radio radio in radioButtons)
         {
             if (radio.index == 1)
             {
@@ -346,11 +346,11 @@ public class UI_Window_CreateUsername : AJPWWindow
 		// Day buttons past the month's length are hidden, and the centering below uses a 1-based
 		// day as a 0-based index. If the stored day is past the month's end, the last valid day is
 		// centered, so Feb 30 lands on Feb 28 or 29.
-		int num = DateTime.DaysInMonth(dataInput.birthdayYear, monthSelected);
+		int daysInMonth = DateTime.DaysInMonth(dataInput.birthdayYear, monthSelected);
 		for (int i = 0; i < dataInput.dropDownBirthdayDay.spawnedButtons.Count; i++)
 		{
 			dataInput.dropDownBirthdayDay.spawnedButtons[i].isSelected = false;
-			if (i < num)
+			if (i < daysInMonth)
 			{
 				CoreSharedUtils.SetActive(dataInput.dropDownBirthdayDay.spawnedButtons[i].gameObject, true);
 			}
@@ -363,9 +363,9 @@ public class UI_Window_CreateUsername : AJPWWindow
 		// below 1 centers on the first button.
 		if (dataInput.dropDownBirthdayDay.spawnedButtons != null && dataInput.dropDownBirthdayDay.spawnedButtons.Count > 0)
 		{
-			if (num < dataInput.birthdayDay)
+			if (daysInMonth < dataInput.birthdayDay)
 			{
-				dataInput.dropDownBirthdayDay.centerOnChild.CenterOn(dataInput.dropDownBirthdayDay.spawnedButtons[num - 1].transform);
+				dataInput.dropDownBirthdayDay.centerOnChild.CenterOn(dataInput.dropDownBirthdayDay.spawnedButtons[daysInMonth - 1].transform);
 			}
 			else
 			{
@@ -428,22 +428,22 @@ public class UI_Window_CreateUsername : AJPWWindow
 
 			if (registerWindow)
 			{
-				int num = dataInput.birthdayMonth;
-				int num2 = dataInput.birthdayDay;
-				int num3 = dataInput.birthdayYear;
-                int num4 = dataInput.gender;
+				int birthdayMonth = dataInput.birthdayMonth;
+				int birthdayDay = dataInput.birthdayDay;
+				int birthdayYear = dataInput.birthdayYear;
+                int gender = dataInput.gender;
                 // Gender and birthday are copied only when chosen; otherwise RegisterInfo keeps
                 // its earlier values.
                 if (dataInput.radioButtonGender.selectedRadioButton != 0)
                 {
-                    registerWindow.RegisterInfo.gender = (RegisterAccountInfo.Gender)num4;
+                    registerWindow.RegisterInfo.gender = (RegisterAccountInfo.Gender)gender;
                 }
                 // Age must be chosen too, because birthdayYear is taken from the age dropdown.
                 if (dataInput.dropDownBirthdayDay.selectionMade && dataInput.dropDownBirthdayMonth.selectionMade && dataInput.dropDownAge.selectionMade)
 				{
-					registerWindow.RegisterInfo.birthdayMonth = num;
-					registerWindow.RegisterInfo.birthdayDay = num2;
-					registerWindow.RegisterInfo.birthdayYear = num3;
+					registerWindow.RegisterInfo.birthdayMonth = birthdayMonth;
+					registerWindow.RegisterInfo.birthdayDay = birthdayDay;
+					registerWindow.RegisterInfo.birthdayYear = birthdayYear;
 				}
 				registerWindow.RegisterInfo.password = Password;
 				registerWindow.RegisterInfo.userName = UserName;
@@ -550,24 +550,24 @@ public class UI_Window_CreateUsername : AJPWWindow
 
 	private void UpdateUserNameError()
 	{
-		string inErrorText = null;
+		string errorLocDefId = null;
 		switch (_userNameError)
 		{
 		case UserNameAvailableStatus.Unknown:
 			break;
 		case UserNameAvailableStatus.Taken:
-			inErrorText = "3183";
+			errorLocDefId = "3183";
 			break;
 		case UserNameAvailableStatus.Inappropriate:
-			inErrorText = "3181";
+			errorLocDefId = "3181";
 			break;
 		default:
-			inErrorText = "3181";
+			errorLocDefId = "3181";
 			break;
 		}
-		if (inErrorText != null)
+		if (errorLocDefId != null)
 		{
-			userinputUsername.SetState(UI_UserInput.STATE.NO, inErrorText);
+			userinputUsername.SetState(UI_UserInput.STATE.NO, errorLocDefId);
 		}
 		else
 		{
@@ -577,26 +577,26 @@ public class UI_Window_CreateUsername : AJPWWindow
 
 	private void SetPasswordState(State inStatus, PasswordError error)
 	{
-		string inErrorText = null;
+		string errorLocDefId = null;
 		switch (error)
 		{
 		case PasswordError.ContainsUserName:
 		{
-			inErrorText = "3180";
+			errorLocDefId = "3180";
 			break;
 		}
 		case PasswordError.UserNameContainsPassword:
 		{
-			inErrorText = "19923";
+			errorLocDefId = "19923";
 			break;
 		}
 		case PasswordError.Invalid:
 		{
-			inErrorText = "3568";
+			errorLocDefId = "3568";
 			break;
 		}
 		}
-		if (inErrorText == null)
+		if (errorLocDefId == null)
 		{
 			userinputPassword.ToggleError(false);
 		}
@@ -612,13 +612,13 @@ public class UI_Window_CreateUsername : AJPWWindow
 		}
 		else if (inStatus == State.No)
 		{
-			if (string.IsNullOrEmpty(inErrorText))
+			if (string.IsNullOrEmpty(errorLocDefId))
 			{
 				userinputPassword.SetState(UI_UserInput.STATE.NO);
 			}
 			else
 			{
-				userinputPassword.SetState(UI_UserInput.STATE.NO, inErrorText);
+				userinputPassword.SetState(UI_UserInput.STATE.NO, errorLocDefId);
 			}
 		}
 		else
@@ -634,22 +634,22 @@ public class UI_Window_CreateUsername : AJPWWindow
 		int currentSelection = dataInput.dropDownAge.currentSelection;
 		// Month times 100 plus day gives a sortable MMDD number, so March 15 becomes 315 and June
 		// 20 becomes 620.
-		int num = DateTime.Today.Month * 100;
+		int todayMonthHundreds = DateTime.Today.Month * 100;
 		int day = DateTime.Today.Day;
-		int num2 = num + day;
-		int num3 = dataInput.birthdayMonth * 100;
-		int num4 = dataInput.birthdayDay;
-		int num5 = num3 + num4;
+		int todayMonthDay = todayMonthHundreds + day;
+		int birthdayMonthHundreds = dataInput.birthdayMonth * 100;
+		int birthdayDay = dataInput.birthdayDay;
+		int birthdayMonthDay = birthdayMonthHundreds + birthdayDay;
 		// Age is the whole years from the dropdown; if this year's birthday is still ahead
 		// (birthday MMDD greater than today's MMDD), one more year is added. Example: today is
 		// 0315 and the birthday is 0620, so age 7 gives 8 and birthdayYear is today's year minus
 		// 8.
-		int num6 = currentSelection;
-		if (num5 > num2)
+		int age = currentSelection;
+		if (birthdayMonthDay > todayMonthDay)
 		{
-			num6++;
+			age++;
 		}
-		dataInput.birthdayYear = DateTime.Today.Year - num6;
+		dataInput.birthdayYear = DateTime.Today.Year - age;
 
         // Gender
         if (dataInput.radioButtonGender.selectedRadioButton == 2)
@@ -704,10 +704,10 @@ public class UI_Window_CreateUsername : AJPWWindow
 		{
 			suggestionButtons[i].gameObject.SetActive(false);
 		}
-		UITable component = groupSuggestions.GetComponent<UITable>();
-		if ((bool)component)
+		UITable table = groupSuggestions.GetComponent<UITable>();
+		if ((bool)table)
 		{
-			component.Reposition();
+			table.Reposition();
 		}
 	}
 
@@ -773,29 +773,29 @@ public class UI_Window_CreateUsername : AJPWWindow
 
 	public void CheckUserName(bool checkServer = true)
 	{
-		string text = UserName;
-		if (string.IsNullOrEmpty(text))
+		string userName = UserName;
+		if (string.IsNullOrEmpty(userName))
 		{
 			SetUserNameState(State.None, UserNameAvailableStatus.Unknown);
 			return;
 		}
 		_sendLaTimer = 2f;
 		// Names shorter than the minimum are rejected locally and never reach the server.
-		if (text.Length < SharedUtils.UserNameLengthMin && text.Length > 0)
+		if (userName.Length < SharedUtils.UserNameLengthMin && userName.Length > 0)
 		{
 			userinputUsername.SetState(UI_UserInput.STATE.NO);
 		}
-		else if (checkServer && !(text == _lastCheckedUserName))
+		else if (checkServer && !(userName == _lastCheckedUserName))
 		{
 			SetUserNameState(State.Loading, UserNameAvailableStatus.Unknown);
-			_lastCheckedUserName = text;
+			_lastCheckedUserName = userName;
 			RequestAvailability();
 		}
 	}
 
 	public void CheckPassword()
 	{
-		string text = Password;
+		string password = Password;
 		// If the password is already accepted and the confirmation matches exactly, only the
 		// confirm field is updated and the rules are not run again.
 		if (userinputPassword.CurrentState == UI_UserInput.STATE.YES && userinputPasswordConfirm.Text == userinputPassword.Text)
@@ -804,19 +804,19 @@ public class UI_Window_CreateUsername : AJPWWindow
 		}
 		else
 		{
-			if (string.IsNullOrEmpty(text) || text.Length <= 0)
+			if (string.IsNullOrEmpty(password) || password.Length <= 0)
 			{
 				SetPasswordState(State.None, PasswordError.None);
 			}
-			else if (text.Length < SharedUtils.PasswordLengthMin || text.Length > SharedUtils.PasswordLengthMax)
+			else if (password.Length < SharedUtils.PasswordLengthMin || password.Length > SharedUtils.PasswordLengthMax)
 			{
 				SetPasswordState(State.No, PasswordError.Length);
 			}
-			else if (UserName != string.Empty && CoreSharedUtils.CaseInsensitiveContains(text, UserName))
+			else if (UserName != string.Empty && CoreSharedUtils.CaseInsensitiveContains(password, UserName))
 			{
 				SetPasswordState(State.No, PasswordError.ContainsUserName);
 			}
-			else if (UserName != string.Empty && CoreSharedUtils.CaseInsensitiveContains(UserName, text))
+			else if (UserName != string.Empty && CoreSharedUtils.CaseInsensitiveContains(UserName, password))
 			{
 				SetPasswordState(State.No, PasswordError.UserNameContainsPassword);
 			}
@@ -864,13 +864,12 @@ public class UI_Window_CreateUsername : AJPWWindow
 		// Matching ignores case, using the current culture.
 		if (_invalidPasswords == null)
 		{
-			string stringWithDefID = GlobalChartData.GetStringWithDefID("19936");
-			_invalidPasswords = stringWithDefID.Split(',');
+			_invalidPasswords = GlobalChartData.GetStringWithDefID("19936").Split(',');
 		}
-		string text = Password;
+		string password = Password;
 		for (int i = 0; i < _invalidPasswords.Length; i++)
 		{
-			if (text.Equals(_invalidPasswords[i], StringComparison.CurrentCultureIgnoreCase))
+			if (password.Equals(_invalidPasswords[i], StringComparison.CurrentCultureIgnoreCase))
 			{
 				return true;
 			}
