@@ -20,9 +20,9 @@ public class UI_Btn_Bundle : MonoBehaviour
 		SetSelected(inSetSelected);
 		// Marketing messages show only when the list is non-empty and its first entry is not the
 		// "-1" marker; an empty list hides the group.
-		bool flag = _bundlePackDef.marketingMessages.Count > 0 && _bundlePackDef.marketingMessages[0] != "-1";
-		SharedUtils.SetActiveUI(groupMarketingMessage, flag);
-		if (flag)
+		bool showMarketingMessage = _bundlePackDef.marketingMessages.Count > 0 && _bundlePackDef.marketingMessages[0] != "-1";
+		SharedUtils.SetActiveUI(groupMarketingMessage, showMarketingMessage);
+		if (showMarketingMessage)
 		{
 			// Assumes a UI_StringSlideshow exists under this button whenever the group is shown.
 			GetComponentInChildren<UI_StringSlideshow>().Setup(_bundlePackDef.marketingMessages);

@@ -10,15 +10,15 @@ public class UI_Window_Bundles : FENSANOR.NGUI.AJPWWindow
     public UI_Btn_Bundle bundlePrefab;
     public static void Open(ListDef inListDef)
     {
-        System.Action<FENSANOR.NGUI.AJPWWindow> inCallback = (FENSANOR.NGUI.AJPWWindow window) =>
+        System.Action<FENSANOR.NGUI.AJPWWindow> onWindowLoaded = (FENSANOR.NGUI.AJPWWindow window) =>
         {
             // The window is looked up by name in the callback, so Setup runs only after the bundle
             // has loaded.
-            UI_Window_Bundles uI_Window_Bundles = AJPWWindowManager.GetWindow("UI_Window_Bundles") as UI_Window_Bundles;
-            uI_Window_Bundles.Setup(inListDef);
+            UI_Window_Bundles bundlesWindow = AJPWWindowManager.GetWindow("UI_Window_Bundles") as UI_Window_Bundles;
+            bundlesWindow.Setup(inListDef);
         };
 
-        GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_Bundles", inCallback));
+        GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_Bundles", onWindowLoaded));
     }
     public void Setup(ListDef inBundlePackList)
     {
