@@ -56,11 +56,11 @@ public class UI_ActionCode : ManagedBehaviour
 			return;
 		}
 
-		List<string> list = ListChartData.GetListWithDefID(actionCode);
-		// Each list entry is an action def ID and is resolved to its def here.
-		for (int i = 0; i < list.Count; i++)
+		List<string> actionDefIDs = ListChartData.GetListWithDefID(actionCode);
+		// Each actionDefIDs entry is an action def ID and is resolved to its def here.
+		for (int i = 0; i < actionDefIDs.Count; i++)
 		{
-			AvatarActionDef def = AvatarActionChartData.GetDefWithDefID(list[i], true);
+			AvatarActionDef def = AvatarActionChartData.GetDefWithDefID(actionDefIDs[i], true);
 			_actionList.Add(def);
 		}
 	}

@@ -374,7 +374,7 @@ public class UI_AvatarViewer : ManagedBehaviour {
     public void SpawnPet(PetInfo inPetInfo, bool inZoomToFit, DeviceQualityLevel inTextureQuality = DeviceQualityLevel.High, DeviceQualityLevel inShaderQuality = DeviceQualityLevel.High, int inLayer = -1)
     {
         //bail
-        if (spawnedPetAvatar != null && (object)inPetInfo == (object)spawnedPetAvatar.info) return;
+        if (spawnedPetAvatar != null && inPetInfo == spawnedPetAvatar.info) return;
         if (RoomManager.instance.CurrentLevelID == "21886") return;
             
         if (spawnedPetAvatar != null)
@@ -661,15 +661,15 @@ public class UI_AvatarViewer : ManagedBehaviour {
 
     public void FadeNoPetSignIn(bool inValue)
     {
-        float val;
+        float targetAlpha;
         if(inValue)
         {
-            val = 1;
+            targetAlpha = 1;
         } else {
-            val = 0;
+            targetAlpha = 0;
         }
 
-        widgetNoPetAssigned.DOFade(val, 0.5F);
+        widgetNoPetAssigned.DOFade(targetAlpha, 0.5F);
     }
 
 	void DizzyUpdate()

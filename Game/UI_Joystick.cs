@@ -24,8 +24,7 @@ public class UI_Joystick : MonoBehaviour
 
 			// Only the direction is returned, so a thumb barely off centre gives a full-length
 			// axis, e.g. offset (3,4) yields (0.6,0.8).
-			Vector2 vector = (joystickThumb.transform.position - transform.position).normalized;
-			return vector;
+			return (joystickThumb.transform.position - transform.position).normalized;
 		}
 	}
 
@@ -90,11 +89,11 @@ public class UI_Joystick : MonoBehaviour
 			float min = _root.manualHeight;
 			// Root width in UI units derived from height and aspect, e.g. height 720 at 16:9 gives
 			// 1280.
-			float num = _camera.aspect * _root.manualHeight;
+			float rootWidth = _camera.aspect * _root.manualHeight;
 			// Pixels-to-UI scale, e.g. 720 / 1080 screen pixels gives 0.667.
-			float num2 = min / Screen.height;
-			position.x = inTouchPosition.x * num2 - num * 0.5f;
-			position.y = inTouchPosition.y * num2 - min * 0.5f;
+			float pixelToUIScale = min / Screen.height;
+			position.x = inTouchPosition.x * pixelToUIScale - rootWidth * 0.5f;
+			position.y = inTouchPosition.y * pixelToUIScale - min * 0.5f;
 			position.z = transform.position.z;
 		}
 		return position;

@@ -241,8 +241,8 @@ public class UI_PageSystemPage : ManagedBehaviour
 		// The prefab is checked for T before instancing. Where SpawnItems calls SpawnItem twice
 		// for one index with two different types, only the call whose type the prefab carries
 		// creates anything.
-		T component = inPrefab.GetComponent<T>();
-		if(component == null)
+		T prefabComponent = inPrefab.GetComponent<T>();
+		if(prefabComponent == null)
 			return;	
 		
 		GameObject go = SharedUtils.Instance(inPrefab) as GameObject;
