@@ -108,12 +108,12 @@ public class InteractivePrizeWheel : MonoBehaviour
         float numberOfPegsFactor = (numberOfPegs / 4);
 		for (int i = 0; i < numberOfPegs; i++)
 		{
-			var obj = SharedUtils.Instance(prefabDivider) as GameObject;
-			obj.transform.parent = wheel.transform;
-			obj.transform.localPosition = new Vector3(0f, 0f, 0.065f);
-			obj.transform.localScale = CoreSharedUtils.One;
-			obj.transform.localRotation = Quaternion.identity;
-			obj.transform.Rotate(new Vector3(0f, 0f, accumulateAngle));
+			var divider = SharedUtils.Instance(prefabDivider) as GameObject;
+			divider.transform.parent = wheel.transform;
+			divider.transform.localPosition = new Vector3(0f, 0f, 0.065f);
+			divider.transform.localScale = CoreSharedUtils.One;
+			divider.transform.localRotation = Quaternion.identity;
+			divider.transform.Rotate(new Vector3(0f, 0f, accumulateAngle));
             Prize prize = new Prize();
             prize.name = "prize" + i;
             prizes.Add(prize, accumulateAngle + offset);
@@ -129,37 +129,37 @@ public class InteractivePrizeWheel : MonoBehaviour
         accumulateAngle = 0;
 		for (int i = 0; i < numberOfPegs; i++)
 		{
-			var obj = SharedUtils.Instance(prefabIcon) as GameObject;
-			obj.transform.parent = wheel.transform;
-			obj.transform.localPosition = CoreSharedUtils.Zero;
-			obj.transform.localScale = CoreSharedUtils.One;
+			var icon = SharedUtils.Instance(prefabIcon) as GameObject;
+			icon.transform.parent = wheel.transform;
+			icon.transform.localPosition = CoreSharedUtils.Zero;
+			icon.transform.localScale = CoreSharedUtils.One;
 			PrizeChestDef chestDef = ChartDataObject<PrizeChestDef, PrizeChestChartData>.GetDefWithDefID(prizeDef.prizeChestRefArray[i]);
 			if (chestDef != null)
 			{
 				// Scale π/(n/2): with 8 chests it is about 0.785.
-				GCR.instance.StartCoroutine(DownloadPrizeWheelObject(chestDef.bundleID, (GameObject)obj.transform.FindChildByName("ImagePosition").gameObject, Mathf.PI / (numberOfPegs / 2)));
+				GCR.instance.StartCoroutine(DownloadPrizeWheelObject(chestDef.bundleID, icon.transform.FindChildByName("ImagePosition").gameObject, Mathf.PI / (numberOfPegs / 2)));
 			}
 			
             GameObject GUIDeco = null;
             if (numberOfPegs > 6)
             {
-                GUIDeco = (GameObject)obj.transform.FindChildByName("ImagePosition").gameObject;
+                GUIDeco = icon.transform.FindChildByName("ImagePosition").gameObject;
                 // Above 6 sectors the image moves inward: 10 chests give -0.7, and 12 or fewer is
                 // capped at -0.75.
                 GUIDeco.transform.localPosition = new Vector3(Mathf.Max((-1 + (3 / numberOfPegs)), -0.75f), 0, 0);
             }
 
-			GameObject GUIIcon = (GameObject)obj.transform.FindChildByName("Icon").gameObject;
+			GameObject GUIIcon = icon.transform.FindChildByName("Icon").gameObject;
 			GUIIcon.name += i;
             if (numberOfPegs > 6)
             {
                 GUIIcon.transform.localScale = new Vector3(GUIIcon.transform.localScale.x / (numberOfPegsFactor), GUIIcon.transform.localScale.y / (numberOfPegsFactor), GUIIcon.transform.localScale.z / (numberOfPegsFactor));
             }
-            GameObject locator = (GameObject)obj.transform.FindChildByName("locator").gameObject;
+            GameObject locator = icon.transform.FindChildByName("locator").gameObject;
 			locator.name += i;
 
-			obj.transform.localRotation = Quaternion.identity;
-			obj.transform.Rotate(new Vector3(0f, 0f, accumulateAngle + offset));
+			icon.transform.localRotation = Quaternion.identity;
+			icon.transform.Rotate(new Vector3(0f, 0f, accumulateAngle + offset));
 			accumulateAngle += dividerDegrees;
 		}
 

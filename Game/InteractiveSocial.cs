@@ -78,9 +78,9 @@ public class InteractiveSocial : Interactive
         
         for (int i = 0; i < socialObjects.Length; i++)
         {
-            GameObject obj = socialObjects[i] as GameObject;
-            if(obj != null)
-                initialStateDictionary.Add(obj, obj.activeInHierarchy);
+            GameObject socialObject = socialObjects[i] as GameObject;
+            if(socialObject != null)
+                initialStateDictionary.Add(socialObject, socialObject.activeInHierarchy);
         }
         
 		for (int i = 0; i < socialActions.Length; i++)
@@ -166,7 +166,7 @@ public class InteractiveSocial : Interactive
 							// The local player's first matching action reports achievement
 							// progress once per component lifetime; the "movement" action is
 							// excluded. The cast to object makes this a reference comparison.
-							if (!_hasSentAchievement && actionAnim[i] != "movement" && (object)actor.ActorBase.userInfo == (object)UserInfo.Me.User)
+							if (!_hasSentAchievement && actionAnim[i] != "movement" && actor.ActorBase.userInfo == UserInfo.Me.User)
 							{	
 								AchievementXtHandler.RequestAchievementProgress(new string[]{"43782", "44094"}, "-1", 1);
 								_hasSentAchievement = true;
@@ -231,9 +231,9 @@ public class InteractiveSocial : Interactive
                 // one shows.
                 for (int i = 0; i < socialObjects.Length; i++)
                 {
-                    GameObject obj = socialObjects[i] as GameObject;
+                    GameObject socialObject = socialObjects[i] as GameObject;
 					objectsWithTimer = 0;
-                    CoreSharedUtils.SetActive(obj.transform, false);
+                    CoreSharedUtils.SetActive(socialObject.transform, false);
                 }
             }
 
@@ -270,7 +270,7 @@ public class InteractiveSocial : Interactive
     /// </summary>
     void StopEvent(Object inObject)
     {
-        GameObject obj = inObject as GameObject;
+        GameObject eventObject = inObject as GameObject;
 
         if (eventState == EventState.LOOP)
         {
@@ -303,17 +303,17 @@ public class InteractiveSocial : Interactive
             return;
         }
 
-		if (obj != null)
+		if (eventObject != null)
 		{
-			List <Animation> anims = obj.transform.GetAllComponentsOfType<Animation>(); 
-			List <Animator> animators = obj.transform.GetAllComponentsOfType<Animator>();
+			List <Animation> anims = eventObject.transform.GetAllComponentsOfType<Animation>(); 
+			List <Animator> animators = eventObject.transform.GetAllComponentsOfType<Animator>();
 
             // Animator wait coroutines start whenever there is at least one animator.
             if (animators != null && animators.Count > 0)
             {
                 foreach (Animator animator in animators)
                 {
-                    StartCoroutine(WaitForAnimatorTime(animator, obj));
+                    StartCoroutine(WaitForAnimatorTime(animator, eventObject));
                 }
             }
 
@@ -321,7 +321,7 @@ public class InteractiveSocial : Interactive
             // after the longest particle lifetime, so emitted particles are not cut off.
             if (animators.Count < 1 && anims.Count < 1)   
             {
-                ParticleSystem particles = obj.GetComponent<ParticleSystem>();
+                ParticleSystem particles = eventObject.GetComponent<ParticleSystem>();
                 if (particles != null)
                 {
                     particles.Stop();
@@ -332,9 +332,9 @@ public class InteractiveSocial : Interactive
                     // lifetime 2, duration 1 gives 2.5 s.
                     float t = Mathf.Max(particles.main.startDelay.constant + particles.main.startLifetime.constant, particles.main.duration);
                     if (t > 0)
-                        StartCoroutine(WaitForParticleTime(t, particles.gameObject, obj));
+                        StartCoroutine(WaitForParticleTime(t, particles.gameObject, eventObject));
                 }
-                ParticleSystem[] childParticles = obj.GetComponentsInChildren<ParticleSystem>();
+                ParticleSystem[] childParticles = eventObject.GetComponentsInChildren<ParticleSystem>();
                 if (childParticles != null)
                 {
                     foreach(ParticleSystem p in childParticles)
@@ -342,7 +342,7 @@ public class InteractiveSocial : Interactive
                         p.Stop();
                         float t = Mathf.Max(p.main.startDelay.constant + p.main.startLifetime.constant, p.main.duration);
                         if (t > 0)
-                            StartCoroutine(WaitForParticleTime(t, p.gameObject, obj));
+                            StartCoroutine(WaitForParticleTime(t, p.gameObject, eventObject));
                     }
                 }
             }
@@ -355,21 +355,21 @@ public class InteractiveSocial : Interactive
     /// </summary>
     void StartEvent(Object inObject)
     {
-        GameObject obj = inObject as GameObject;
-        if (obj != null)
+        GameObject eventObject = inObject as GameObject;
+        if (eventObject != null)
         {
             if (toggleObjects)
-                CoreSharedUtils.SetActive(obj.transform, !initialStateDictionary[obj]);
+                CoreSharedUtils.SetActive(eventObject.transform, !initialStateDictionary[eventObject]);
 
-            if (initialStateDictionary[obj] && toggleObjects)
+            if (initialStateDictionary[eventObject] && toggleObjects)
                 return;
 
             eventState = EventState.START;
 
-            List<Animation> anims = obj.transform.GetAllComponentsOfType<Animation>();
-            List<Animator> animators = obj.transform.GetAllComponentsOfType<Animator>();
-            ParticleSystem particles = obj.GetComponent<ParticleSystem>();
-            ParticleSystem[] childParticles = obj.GetComponentsInChildren<ParticleSystem>();
+            List<Animation> anims = eventObject.transform.GetAllComponentsOfType<Animation>();
+            List<Animator> animators = eventObject.transform.GetAllComponentsOfType<Animator>();
+            ParticleSystem particles = eventObject.GetComponent<ParticleSystem>();
+            ParticleSystem[] childParticles = eventObject.GetComponentsInChildren<ParticleSystem>();
 
             foreach (Animation anim in anims)
             {
@@ -400,7 +400,7 @@ public class InteractiveSocial : Interactive
 					anim[animName].time = 0;
 					anim.Play();
 					// Waits one clip length before the next phase (loop, end or restore).
-					StartCoroutine(WaitForAnimationTime(timeout, anim.gameObject, obj));
+					StartCoroutine(WaitForAnimationTime(timeout, anim.gameObject, eventObject));
                 }
             }
 
@@ -644,10 +644,10 @@ public class InteractiveSocial : Interactive
 
             for (int i = 0; i < socialObjects.Length; i++)
             {
-                GameObject obj = socialObjects[i] as GameObject;
-                if (obj == null)
+                GameObject socialObject = socialObjects[i] as GameObject;
+                if (socialObject == null)
                     continue;
-                List<Animation> anims = obj.transform.GetAllComponentsOfType<Animation>();
+                List<Animation> anims = socialObject.transform.GetAllComponentsOfType<Animation>();
                 foreach (Animation anim in anims)
                 {
                     anim[anim.clip.name].time = 0;
@@ -655,9 +655,9 @@ public class InteractiveSocial : Interactive
                     anim.Play();
                 }
 
-                if (obj != null)
+                if (socialObject != null)
                 {
-                    CoreSharedUtils.SetActive(obj.transform, initialStateDictionary[obj]);
+                    CoreSharedUtils.SetActive(socialObject.transform, initialStateDictionary[socialObject]);
                 }
             }
             eventState = EventState.STOPPED;
