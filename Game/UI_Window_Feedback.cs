@@ -335,10 +335,10 @@ public class UI_Window_Feedback : AJPWWindow
             {
                 if (AJPWWindowManager.instance.DebugVerbose)
                 {
-                    string message2 = "Headers: \n";
+                    string headersMessage = "Headers: \n";
                     foreach (System.Collections.Generic.KeyValuePair<string, string> kvp in www.responseHeaders)
                     {
-                        message2 = message2 + kvp.Key + ": " + kvp.Value + "\n";
+                        headersMessage = headersMessage + kvp.Key + ": " + kvp.Value + "\n";
                     }
                 }
             }         
