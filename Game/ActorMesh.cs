@@ -1303,7 +1303,7 @@ public sealed partial class ActorMesh : ManagedBehaviour
 			ActorMeshAttachedAccessory cActorMeshAttachedAccessory = this._attachedAccessories[i];
 			// Matches by reference, not by value: only the exact ClothingInfo object that was
 			// attached will be found.
-			if ((object)cActorMeshAttachedAccessory.info == (object)inAvatarAccessoryInfo)
+			if (cActorMeshAttachedAccessory.info == inAvatarAccessoryInfo)
 			{
 				return cActorMeshAttachedAccessory;
 			}

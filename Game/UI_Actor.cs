@@ -210,12 +210,12 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 			// The six chat-style states share chatBubbleTrans, so moving between them must not
 			// toggle the object off and on. Deactivate and activate only when the transform really
 			// changes.
-			if( prevBubbleTrans != null && ( (Object)nextBubbleTrans != prevBubbleTrans ) )
+			if( prevBubbleTrans != null && ( nextBubbleTrans != prevBubbleTrans ) )
 			{
 				prevBubbleTrans.gameObject.SetActive( false );
 			}
 			_currentBubbleState = value;
-			if( nextBubbleTrans != null && ( (Object)nextBubbleTrans != prevBubbleTrans ) )
+			if( nextBubbleTrans != null && ( nextBubbleTrans != prevBubbleTrans ) )
 			{
 				nextBubbleTrans.gameObject.SetActive( true );
 			}
@@ -396,7 +396,7 @@ public class UI_Actor : ManagedBehaviour, System.IComparable
 		{
 			if( _actor == null || _actor.avatarInfo == null ) { return false; }
 			// NPC is decided purely by the avatar def matching one fixed def ID.
-			return _actor.avatarInfo.def == (BaseDef)ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID( "41070" );
+			return _actor.avatarInfo.def == ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID( "41070" );
 		}
 	}
 

@@ -61,8 +61,8 @@ public class UI_Btn_AvatarSelect : ManagedBehaviour
 		get
 		{
 			// Compared by reference, so an equal copy does not count as current.
-			bool current = (object)this.actorInfo == (object)UserInfo.Me.User.CurrentAvInfo
-				|| (object)this.actorInfo == (object)UserInfo.Me.User.CurrentPetInfo;
+			bool current = this.actorInfo == UserInfo.Me.User.CurrentAvInfo
+				|| this.actorInfo == UserInfo.Me.User.CurrentPetInfo;
 
 			return current;
 		}

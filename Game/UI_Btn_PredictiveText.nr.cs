@@ -33,7 +33,7 @@ public class UI_Btn_PredictiveText : ManagedBehaviour
 		_text = inString;
 
 		// set output string
-		( GetComponentInChildren<UILabel >() as UILabel ).text = inString;
+		GetComponentInChildren<UILabel >().text = inString;
 	}
 
 	/// <summary>

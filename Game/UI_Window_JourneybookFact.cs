@@ -159,8 +159,7 @@ public class UI_Window_JourneybookFact : AJPWWindow
 	{
 		AJPWWindowManager.OpenWindow<UI_Window_PhotoFocus>("UI_Window_PhotoFocus", (UI_Window_PhotoFocus window) =>
 			{
-				UI_Window_PhotoFocus thisWindow = window as UI_Window_PhotoFocus;
-				thisWindow.SetupPhoto(inTexture);
+				window.SetupPhoto(inTexture);
 			});
 	}
 }

@@ -149,7 +149,7 @@ public class UI_Window_ParentChallenge : AJPWWindow
         // unused value, so the list ends with 5 distinct numbers.
         if (!_choiceList.Contains(inChoice))
         {
-            UI_ParentChallengeItem clone = SharedUtils.Instantiate(choicePrefab) as UI_ParentChallengeItem;
+            UI_ParentChallengeItem clone = SharedUtils.Instantiate(choicePrefab);
             clone.transform.parent = gridChoices.transform;
             clone.transform.localPosition = CoreSharedUtils.Zero;
             clone.transform.localRotation = CoreSharedUtils.Identity;

@@ -60,7 +60,7 @@ public class UI_Window_SoundMixer : ManagedBehaviour {
 			AudioMusicDef musicDef = AudioMusicChartData.GetDefWithDefID(SingletonManagerBase<LevelManager>.instance.currentLevelDef.MusicTrackID);
 			if(musicDef != null)
 			{
-				UI_SoundSlider newSlider = SharedUtils.Instance(soundSliderPrefab as Component) as UI_SoundSlider;
+				UI_SoundSlider newSlider = SharedUtils.Instance(soundSliderPrefab) as UI_SoundSlider;
 				
 				newSlider.transform.parent = sliderTable.transform;
 				newSlider.transform.localPosition = SharedUtils.Zero;
@@ -81,7 +81,7 @@ public class UI_Window_SoundMixer : ManagedBehaviour {
 			//if category state is All, or the category state matches the category of the audio def, add this to the sliders collection
 			if(string.IsNullOrEmpty(selectedCategory) || selectedCategory == "All" || def.runtimeCategoryDef.defName == selectedCategory)
 			{
-				UI_SoundSlider newSlider = SharedUtils.Instance(soundSliderPrefab as Component) as UI_SoundSlider;
+				UI_SoundSlider newSlider = SharedUtils.Instance(soundSliderPrefab) as UI_SoundSlider;
 				
 				newSlider.transform.parent = sliderTable.transform;
 				newSlider.transform.localPosition = SharedUtils.Zero;

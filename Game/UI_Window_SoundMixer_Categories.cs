@@ -48,7 +48,7 @@ public class UI_Window_SoundMixer_Categories : ManagedBehaviour
 		// category.
 		for(int i = -1; i < SingletonManagerBase<ChartDataManager>.instance.audioCategoryChartData.defList.Count; i++)
 		{
-			UI_Btn_MixerCat newSortButton = SharedUtils.Instance(sortButtonPrefab as Component) as UI_Btn_MixerCat;
+			UI_Btn_MixerCat newSortButton = SharedUtils.Instance(sortButtonPrefab) as UI_Btn_MixerCat;
 			
 			newSortButton.transform.parent = table.transform;
 			newSortButton.transform.localPosition = SharedUtils.Zero;

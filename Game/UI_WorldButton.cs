@@ -54,23 +54,23 @@ public class UI_WorldButton : UI_InteractiveButton
 		{
 			case WorldButton.Type.FEEDBACK:
 				_windowToOpen = "UI_Window_Feedback";
-				_imageDef = (ImageDef)ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "28089", true );
+				_imageDef = ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "28089", true );
 				break;
 			case WorldButton.Type.JAMAAJOURNAL:
 				_windowToOpen = "UI_Window_JamaaJournal";
-				_imageDef = (ImageDef)ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "28090", true );
+				_imageDef = ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "28090", true );
 				break;
 			case WorldButton.Type.DAILYGIFTS:
 				_windowToOpen = "UI_Window_DailyGifts";
-				_imageDef = (ImageDef)ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "28088", true );
+				_imageDef = ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "28088", true );
 				break;
 			case WorldButton.Type.SAPPHIREINFO:
 				_windowToOpen = "UI_Popup_SapphireShopInfo";
-				_imageDef = (ImageDef)ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "30002", true );
+				_imageDef = ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "30002", true );
 				break;
 			case WorldButton.Type.AD_PREMIUM:
 				_windowToOpen = "UI_Popup_Advert";
-				_imageDef = (ImageDef)ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "29498", true );
+				_imageDef = ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( "29498", true );
 				break;
 			case WorldButton.Type.GOTOLEVEL:
 				{
@@ -78,8 +78,8 @@ public class UI_WorldButton : UI_InteractiveButton
 					// opens this window.
 					_windowToOpen = "UI_Window_Facts";
 
-					_imageDef = (ImageDef)ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( iconImageID, true );
-					_levelDef = (LevelDef)ChartDataObject<LevelDef,LevelChartData>.GetDefWithDefID( toLevelID, true );
+					_imageDef = ChartDataObject<ImageDef,ImageChartData>.GetDefWithDefID( iconImageID, true );
+					_levelDef = ChartDataObject<LevelDef,LevelChartData>.GetDefWithDefID( toLevelID, true );
 
 					// A missing or unavailable level removes the button. Destroy is deferred to
 					// the end of the frame, so the icon request below still runs this frame.
