@@ -365,17 +365,17 @@ public class UI_HUD : FENSANOR.NGUI.AJPWWindow
             {
                 for (int z = 0; z < tshDef.treasureHuntRefArray.Count; z++)
                 {
-                    TreasureHuntDef inTreasureHuntDef = ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID(tshDef.treasureHuntRefArray[z]);
-                    if (inTreasureHuntDef == null)
+                    TreasureHuntDef treasureHuntDef = ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID(tshDef.treasureHuntRefArray[z]);
+                    if (treasureHuntDef == null)
                     {
                         continue;
                     }
 
-                    bool available = TreasureHuntAvailable(inTreasureHuntDef, includeOnlyPlayable);
+                    bool available = TreasureHuntAvailable(treasureHuntDef, includeOnlyPlayable);
 
                     if (available)
                     {
-                        resultRange.Add(inTreasureHuntDef);
+                        resultRange.Add(treasureHuntDef);
                     }
                 }
             }
@@ -383,17 +383,17 @@ public class UI_HUD : FENSANOR.NGUI.AJPWWindow
             {
                 for (int z = 0; z < tshDef.treasureHuntRefArray.Count; z++)
                 {
-                    TreasureHuntDef inTreasureHuntDef = ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID(tshDef.treasureHuntRefArray[z]);
-                    if (inTreasureHuntDef == null)
+                    TreasureHuntDef treasureHuntDef = ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID(tshDef.treasureHuntRefArray[z]);
+                    if (treasureHuntDef == null)
                     {
                         continue;
                     }
 
-                    bool available = TreasureHuntAvailable(inTreasureHuntDef, includeOnlyPlayable);
+                    bool available = TreasureHuntAvailable(treasureHuntDef, includeOnlyPlayable);
 
                     if (available)
                     {
-                        resultEveryday.Add(inTreasureHuntDef);
+                        resultEveryday.Add(treasureHuntDef);
                     }
                 }
             }
@@ -402,17 +402,17 @@ public class UI_HUD : FENSANOR.NGUI.AJPWWindow
             {
                 for (int z = 0; z < tshDef.treasureHuntRefArray.Count; z++)
                 {
-                    TreasureHuntDef inTreasureHuntDef = ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID(tshDef.treasureHuntRefArray[z]);
-                    if (inTreasureHuntDef == null)
+                    TreasureHuntDef treasureHuntDef = ChartDataObject<TreasureHuntDef, TreasureHuntChartData>.GetDefWithDefID(tshDef.treasureHuntRefArray[z]);
+                    if (treasureHuntDef == null)
                     {
                         continue;
                     }
 
-                    bool available = TreasureHuntAvailable(inTreasureHuntDef, includeOnlyPlayable);
+                    bool available = TreasureHuntAvailable(treasureHuntDef, includeOnlyPlayable);
 
                     if (available)
                     {
-                        resultFallback.Add(inTreasureHuntDef);
+                        resultFallback.Add(treasureHuntDef);
                     }
                 }
             }

@@ -56,10 +56,10 @@ public class UI_SelectName : ManagedBehaviour
 
         for (int i = 0; i < nameList.Count; i++)
         {
-            LocalizationDef inDef = ChartDataObject<LocalizationDef, LocalizationChartData>.GetDefWithDefID(nameList[i], true);
+            LocalizationDef nameDef = ChartDataObject<LocalizationDef, LocalizationChartData>.GetDefWithDefID(nameList[i], true);
             // Name ids with no localisation def are skipped, so the barrel can hold fewer labels
             // than the list has ids.
-            if (inDef != null)
+            if (nameDef != null)
             {
                 UI_SelectNameLabel item = SharedUtils.Instance(labelName) as UI_SelectNameLabel;
                 item.transform.parent = grid.gameObject.transform;
@@ -67,7 +67,7 @@ public class UI_SelectName : ManagedBehaviour
                 item.transform.localRotation = CoreSharedUtils.Identity;
                 item.transform.localScale = CoreSharedUtils.One;
 
-                item.Setup(inDef, defaultColor, selectedColor, selectedSize, this);
+                item.Setup(nameDef, defaultColor, selectedColor, selectedSize, this);
                 item.transform.SetLayer(grid.gameObject.layer);
 
                 _spawnedStrings.Add(item.gameObject);

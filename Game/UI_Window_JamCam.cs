@@ -454,9 +454,9 @@ public class UI_Window_JamCam : AJPWWindow
 	private static bool GetBool(string inName)
 	{
 		// A stored 0 means the slot is saved, and a missing key reads as -1 and counts as empty.
-		int inNumber = CoreLocalSaveManager.instance.GetInt(inName, -1, true);
+		int storedValue = CoreLocalSaveManager.instance.GetInt(inName, -1, true);
 
-		if (inNumber == 0)
+		if (storedValue == 0)
 			return true;
 
 		return false;
@@ -464,14 +464,14 @@ public class UI_Window_JamCam : AJPWWindow
 
 	private static void SetBool(string inName, bool inValue)
 	{
-		int inNumber = -1;
+		int storedValue = -1;
 		if (inValue)
 		{
-			inNumber = 0;
+			storedValue = 0;
 		}
 
 		// And set out bit
-		CoreLocalSaveManager.instance.SetInt(inName, inNumber, true, true);
+		CoreLocalSaveManager.instance.SetInt(inName, storedValue, true, true);
 	}
 
 	// -----------------------------------------------------
