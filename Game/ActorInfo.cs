@@ -265,13 +265,13 @@ public class ActorInfo : PurchasedItemInfo
 
 	public List<AvatarAccessoryDef> GetEquippedAccessoryDefs()
 	{
-		List<AvatarAccessoryDef> list = new List<AvatarAccessoryDef>();
+		List<AvatarAccessoryDef> accessoryDefs = new List<AvatarAccessoryDef>();
 		foreach (ClothingInfo equippedAccessory in EquippedAccessories)
 		{
 			// Throws if an equipped item's def is not an AvatarAccessoryDef.
-			list.Add((AvatarAccessoryDef)equippedAccessory.def);
+			accessoryDefs.Add((AvatarAccessoryDef)equippedAccessory.def);
 		}
-		return list;
+		return accessoryDefs;
 	}
 
 	/// <summary>

@@ -506,8 +506,8 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		CreateAccountInfo.avDefID = _spawnedAvatar.Mesh.AvatarDef.defID;
 		if (SingletonManagerBase<AnalyticsManager>.instance != null)
 		{
-			AnalyticsDef ad = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17465");
-			SingletonManagerBase<AnalyticsManager>.instance.AJEventTimedEnd(ad, "avatar selection");
+			AnalyticsDef analyticsDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17465");
+			SingletonManagerBase<AnalyticsManager>.instance.AJEventTimedEnd(analyticsDef, "avatar selection");
 		}
 		BtnClicked_CreateAvatar();
 	}
@@ -850,8 +850,8 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 		}
 		if (SingletonManagerBase<AnalyticsManager>.instance != null)
 		{
-			AnalyticsDef ad = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17465");
-			SingletonManagerBase<AnalyticsManager>.instance.AJEventTimedEnd(ad, "avatar name created");
+			AnalyticsDef analyticsDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17465");
+			SingletonManagerBase<AnalyticsManager>.instance.AJEventTimedEnd(analyticsDef, "avatar name created");
 		}
 		switch (selectionMode.mode)
 		{
@@ -1027,8 +1027,8 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 			// Cleared only after a server reply; on failure it is cleared when the error popup's
 			// callback runs.
 			_isCreatingAccount = false;
-			AnalyticsDef ad = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17465");
-			SingletonManagerBase<AnalyticsManager>.instance.AJEventTimedEnd(ad, "account creation server response");
+			AnalyticsDef analyticsDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17465");
+			SingletonManagerBase<AnalyticsManager>.instance.AJEventTimedEnd(analyticsDef, "account creation server response");
 			NetworkManager.SetAndSaveLoginInfo(inMessage.Username, inMessage.AuthToken);
 			GCR.instance.StartCoroutine(LoginAfterCreation(inMessage.Username, inMessage.AuthToken));
 			return;
@@ -1261,8 +1261,7 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 	{
 		if (_thisAvatarDef != null)
 		{
-			PurchasableDef purchasableDef = _thisAvatarDef;
-			StoreManager.UpdatePriceTagColor(purchasableDef, spritePriceTagBG, bundleItemPrice, base.gameObject);
+			StoreManager.UpdatePriceTagColor(_thisAvatarDef, spritePriceTagBG, bundleItemPrice, base.gameObject);
 		}
 	}
 
