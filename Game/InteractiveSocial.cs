@@ -285,10 +285,10 @@ public class InteractiveSocial : Interactive
             eventState = EventState.STOPPED;
             for (int i = 0; i < socialObjects.Length; i++)
             {
-                GameObject sobj = socialObjects[i] as GameObject;
+                GameObject socialObject = socialObjects[i] as GameObject;
                 
 				// toggle animated objects back to initial state
-				List <Animation> anims = sobj.transform.GetAllComponentsOfType<Animation>();
+				List <Animation> anims = socialObject.transform.GetAllComponentsOfType<Animation>();
 				foreach (Animation anim in anims)
 				{
 					anim[anim.clip.name].time = 0;
@@ -298,7 +298,7 @@ public class InteractiveSocial : Interactive
 				
 				// Throws if an entry was not a GameObject at start, since only GameObjects were
 				// recorded.
-				CoreSharedUtils.SetActive(sobj.transform, initialStateDictionary[sobj]);
+				CoreSharedUtils.SetActive(socialObject.transform, initialStateDictionary[socialObject]);
             }
             return;
         }
@@ -531,8 +531,8 @@ public class InteractiveSocial : Interactive
            
             for (int i = 0; i < socialObjects.Length; i++)
             {
-                GameObject cobj = socialObjects[i] as GameObject;
-                if (cobj.activeInHierarchy)
+                GameObject socialObject = socialObjects[i] as GameObject;
+                if (socialObject.activeInHierarchy)
                     active = true;
             }
 

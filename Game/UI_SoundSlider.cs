@@ -94,8 +94,8 @@ public class UI_SoundSlider : ManagedBehaviour
         {
             // The sound plays at the centre of the camera view, so it should not be attenuated by
             // distance from the listener.
-            var vec = PlayerCamera.instance.cachedCamera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 0.0f));
-            AudioManager.instance.PlaySound(audioDef.defID, vec, null, 0.0f, true, null, null, true);
+            var viewCenter = PlayerCamera.instance.cachedCamera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 0.0f));
+            AudioManager.instance.PlaySound(audioDef.defID, viewCenter, null, 0.0f, true, null, null, true);
         }
         else
         {

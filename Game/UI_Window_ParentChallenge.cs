@@ -131,8 +131,8 @@ public class UI_Window_ParentChallenge : AJPWWindow
         SpawnChoiceItem(_answer);
 
         // Five choices in all: the correct answer plus 4 random distractors.
-        int a = 5;
-        for (int i = 0; i < a - 1; i++)
+        int choiceCount = 5;
+        for (int i = 0; i < choiceCount - 1; i++)
         {
             // Unity's int Range excludes its maximum, so distractors fall between 10 and 98. One
             // may equal the answer. SpawnChoiceItem then draws again.
