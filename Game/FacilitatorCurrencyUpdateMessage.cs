@@ -15,28 +15,28 @@ public class FacilitatorCurrencyUpdateMessage : XtMessage, ICurrencyMessage
         {
             this.CurrencyGiftType = (CurrencyGiftType)int.Parse(inData[4]);
         }
-        int num = -1;
+        int previousBalance = -1;
         this.CurrencyChange = 0;
         // Only these three currencies update the local player. Any other type leaves
         // CurrencyChange at 0 and the stored balances untouched.
         switch (this.CurrencyType)
         {
             case CurrencyType.Tickets:
-                num = UserInfo.Me.Tickets;
+                previousBalance = UserInfo.Me.Tickets;
                 UserInfo.Me.Tickets = this.CurrencyBalance;
                 // The change is the new balance minus the old one. For example, holding 100 and
                 // receiving 150 gives +50, and a drop gives a negative change.
-                this.CurrencyChange = this.CurrencyBalance - num;
+                this.CurrencyChange = this.CurrencyBalance - previousBalance;
                 break;
             case CurrencyType.Sapphires:
-                num = UserInfo.Me.Sapphires;
+                previousBalance = UserInfo.Me.Sapphires;
                 UserInfo.Me.Sapphires = this.CurrencyBalance;
-                this.CurrencyChange = this.CurrencyBalance - num;
+                this.CurrencyChange = this.CurrencyBalance - previousBalance;
                 break;
             case CurrencyType.Gems:
-                num = UserInfo.Me.Gems;
+                previousBalance = UserInfo.Me.Gems;
                 UserInfo.Me.Gems = this.CurrencyBalance;
-                this.CurrencyChange = this.CurrencyBalance - num;
+                this.CurrencyChange = this.CurrencyBalance - previousBalance;
                 break;
         }
     }

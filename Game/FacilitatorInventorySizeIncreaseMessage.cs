@@ -6,23 +6,23 @@ public class FacilitatorInventorySizeIncreaseMessage : XtMessage
     public FacilitatorInventorySizeIncreaseMessage(string[] inData)
         : base(inData, true)
     {
-        int num = int.Parse(inData[3]);
-        string text = inData[2];
+        int sizeIncrease = int.Parse(inData[3]);
+        string inventoryType = inData[2];
         // An unrecognised inventory type string is ignored silently.
-        switch (text)
+        switch (inventoryType)
         {
             case InventoryType.Avatar:
                 // The limit is added to, so a repeated message grows the limit again.
-                UserInfo.Me.MaxAvatars += num;
+                UserInfo.Me.MaxAvatars += sizeIncrease;
                 break;
             case InventoryType.Clothing:
-                UserInfo.Me.MaxClothingItems += num;
+                UserInfo.Me.MaxClothingItems += sizeIncrease;
                 break;
             case InventoryType.Den:
-                UserInfo.Me.MaxDenRooms += num;
+                UserInfo.Me.MaxDenRooms += sizeIncrease;
                 break;
             case InventoryType.DenItem:
-                UserInfo.Me.MaxDenItems += num;
+                UserInfo.Me.MaxDenItems += sizeIncrease;
                 break;
         }
     }

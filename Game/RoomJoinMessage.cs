@@ -32,37 +32,36 @@ public class RoomJoinMessage : XtMessage
 	public RoomJoinMessage(string[] inData)
 		: base(inData)
 	{
-		int num = 2;
-		bool num2 = inData[num++] == "1";
-		if (num2)
+		int offset = 2;
+		if (inData[offset++] == "1")
 		{
-			RoomName = inData[num++];
-			RoomDefId = inData[num++];
-			IssRoomId = int.Parse(inData[num++]);
-			DisplayName = inData[num++];
-			DisplayNameDefId = inData[num++];
-			AvatarInvId = int.Parse(inData[num++]);
+			RoomName = inData[offset++];
+			RoomDefId = inData[offset++];
+			IssRoomId = int.Parse(inData[offset++]);
+			DisplayName = inData[offset++];
+			DisplayNameDefId = inData[offset++];
+			AvatarInvId = int.Parse(inData[offset++]);
 			// A shard field is read only if at least two entries remain; otherwise it comes from
 			// the room name, e.g. "lobby#3" gives 3, and a name without '#' gives -1.
-			if (inData.Length > num + 1)
+			if (inData.Length > offset + 1)
 			{
-				Shard = int.Parse(inData[num++]);
+				Shard = int.Parse(inData[offset++]);
 				return;
 			}
-			string[] array = RoomName.Split('#');
-			Shard = ((array.Length > 1) ? int.Parse(array[1]) : (-1));
+			string[] roomNameParts = RoomName.Split('#');
+			Shard = ((roomNameParts.Length > 1) ? int.Parse(roomNameParts[1]) : (-1));
 		}
 		else
 		{
-			ErrorMessage = inData[num++];
+			ErrorMessage = inData[offset++];
 			// Error codes "N" and "LC" carry one extra field; other codes carry none.
 			switch (ErrorMessage)
 			{
 			case "N":
-				NewNodeIpOnNodeHop = inData[num++];
+				NewNodeIpOnNodeHop = inData[offset++];
 				break;
 			case "LC":
-				LanguageOnLanguageChange = (LanguageId)int.Parse(inData[num++]);
+				LanguageOnLanguageChange = (LanguageId)int.Parse(inData[offset++]);
 				break;
 			}
 		}

@@ -12,14 +12,14 @@ namespace Xt
 
         public static void HandleNodeHopDrainGo(string[] inData)
         {
-            int num = 2;
+            int offset = 2;
             // Adding to local variable instead of passing ref for the sake of anonymous type
-            string text = inData[num++];
+            string newServerIP = inData[offset++];
 
             CoreMessageManager.AddListener("Network.OnSwitchServer", OnSwitchServer);
             CoreLoadingManager.FadeToLoadScreen(delegate
                                                 {
-                                                    NetworkManager.SwitchServer(text);
+                                                    NetworkManager.SwitchServer(newServerIP);
                                                 });
         }
     }
