@@ -28,10 +28,10 @@ public class BoxDrop : MonoBehaviour
 		// order equal odds.
 		for (int j = 0; j < cc.sugarBoxes.Length; j++)
 		{
-			int num = UnityEngine.Random.Range(j, cc.sugarBoxes.Length);
-			GameObject gameObject = cc.sugarBoxes[j];
-			cc.sugarBoxes[j] = cc.sugarBoxes[num];
-			cc.sugarBoxes[num] = gameObject;
+			int swapIndex = UnityEngine.Random.Range(j, cc.sugarBoxes.Length);
+			GameObject box = cc.sugarBoxes[j];
+			cc.sugarBoxes[j] = cc.sugarBoxes[swapIndex];
+			cc.sugarBoxes[swapIndex] = box;
 		}
 		for (int i = 0; i < cc.sugarBoxes.Length; i++)
 		{
