@@ -23,35 +23,35 @@ public class SetRenderQueue : MonoBehaviour
 	/// </summary>
 	protected void Apply()
 	{
-		Renderer component = GetComponent<Renderer>();
-		if (!component || queues == null)
+		Renderer targetRenderer = GetComponent<Renderer>();
+		if (!targetRenderer || queues == null)
 		{
 			return;
 		}
 		// Outside shared mode, reading material gives this renderer its own copy, so edits stay
 		// local.
-		bool flag = ((!useSharedMaterial) ? component.material : component.sharedMaterial);
-		if (!flag)
+		bool hasMaterial = ((!useSharedMaterial) ? targetRenderer.material : targetRenderer.sharedMaterial);
+		if (!hasMaterial)
 		{
 			return;
 		}
 		if (useSharedMaterial)
 		{
-			component.sharedMaterial.renderQueue = queue;
+			targetRenderer.sharedMaterial.renderQueue = queue;
 		}
 		else
 		{
-			component.material.renderQueue = queue;
+			targetRenderer.material.renderQueue = queue;
 		}
-		for (int i = 0; i < queues.Length && i < component.sharedMaterials.Length; i++)
+		for (int i = 0; i < queues.Length && i < targetRenderer.sharedMaterials.Length; i++)
 		{
 			if (useSharedMaterial)
 			{
-				component.sharedMaterials[i].renderQueue = queues[i];
+				targetRenderer.sharedMaterials[i].renderQueue = queues[i];
 			}
 			else
 			{
-				component.materials[i].renderQueue = queues[i];
+				targetRenderer.materials[i].renderQueue = queues[i];
 			}
 		}
 	}

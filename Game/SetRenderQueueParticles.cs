@@ -41,27 +41,27 @@ public class SetRenderQueueParticles : MonoBehaviour
 	/// </summary>
 	private void ApplyForRenderer(ParticleSystemRenderer inParticleRenderer)
 	{
-		bool flag = (useSharedMaterial ? inParticleRenderer.sharedMaterial : inParticleRenderer.material);
-		if (!flag)
+		bool hasMaterial = (useSharedMaterial ? inParticleRenderer.sharedMaterial : inParticleRenderer.material);
+		if (!hasMaterial)
 		{
 			return;
 		}
 		if (queues.Length != 0)
 		{
-			Material[] array = ((!useSharedMaterial) ? inParticleRenderer.materials : inParticleRenderer.sharedMaterials);
+			Material[] materials = ((!useSharedMaterial) ? inParticleRenderer.materials : inParticleRenderer.sharedMaterials);
 			// Stops at the shorter of queues and the slots; extra entries on either side are
 			// ignored.
-			for (int i = 0; i < queues.Length && i < array.Length; i++)
+			for (int i = 0; i < queues.Length && i < materials.Length; i++)
 			{
-				array[i].renderQueue = queues[i];
+				materials[i].renderQueue = queues[i];
 			}
 			if (useSharedMaterial)
 			{
-				inParticleRenderer.sharedMaterials = array;
+				inParticleRenderer.sharedMaterials = materials;
 			}
 			else
 			{
-				inParticleRenderer.materials = array;
+				inParticleRenderer.materials = materials;
 			}
 		}
 		else if (useSharedMaterial)
