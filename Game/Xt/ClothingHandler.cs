@@ -18,21 +18,21 @@ namespace Xt
     {
       // Listeners hear the buy reply whether or not it succeeded. The currency update goes out
       // only on success.
-      CoreMessageManager.SendMessage<ClothingBuyMessage>("Network.ib", inMsg, (string) null);
+      CoreMessageManager.SendMessage<ClothingBuyMessage>("Network.ib", inMsg, null);
       if (!inMsg.Success)
         return;
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
     public static void HandleInventory(ClothingInventoryMessage inMsg)
     {
-      CoreMessageManager.SendMessage<ClothingInventoryMessage>("Network.ii", inMsg, (string) null);
+      CoreMessageManager.SendMessage<ClothingInventoryMessage>("Network.ii", inMsg, null);
     }
 
     public static void HandleClothingChangedList(ClothingChangedListMessage inMsg)
@@ -56,19 +56,19 @@ namespace Xt
 
     public static void HandleOutfitList(ClothingOutfitListMessage inMsg)
     {
-      CoreMessageManager.SendMessage<ClothingOutfitListMessage>("Network.iol", inMsg, (string) null);
+      CoreMessageManager.SendMessage<ClothingOutfitListMessage>("Network.iol", inMsg, null);
     }
 
     public static void HandleClothingRecycle(ClothingRecycleMessage inMsg)
     {
       // No success check here: the currency update is always sent after the recycle reply.
-      CoreMessageManager.SendMessage<ClothingRecycleMessage>("Network.ir", inMsg, (string) null);
+      CoreMessageManager.SendMessage<ClothingRecycleMessage>("Network.ir", inMsg, null);
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
@@ -81,28 +81,28 @@ namespace Xt
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
     public static void HandleClothingUse(ClothingUseMessage inMsg)
     {
-      CoreMessageManager.SendMessage<ClothingUseMessage>("Network.iu", inMsg, (string) null);
+      CoreMessageManager.SendMessage<ClothingUseMessage>("Network.iu", inMsg, null);
     }
 
     public static void HandlePetClothingBuy(PetClothingBuyMessage inMsg)
     {
-      CoreMessageManager.SendMessage<PetClothingBuyMessage>("Network.ipb", inMsg, (string) null);
+      CoreMessageManager.SendMessage<PetClothingBuyMessage>("Network.ipb", inMsg, null);
       if (!inMsg.Success)
         return;
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
@@ -118,23 +118,23 @@ namespace Xt
 
     public static void HandlePetClothingInventory(PetClothingInventoryMessage inMsg)
     {
-      CoreMessageManager.SendMessage<PetClothingInventoryMessage>("Network.ipi", inMsg, (string) null);
+      CoreMessageManager.SendMessage<PetClothingInventoryMessage>("Network.ipi", inMsg, null);
     }
 
     public static void HandlePetClothingUse(PetClothingUseMessage inMsg)
     {
-      CoreMessageManager.SendMessage<PetClothingUseMessage>("Network.ipu", inMsg, (string) null);
+      CoreMessageManager.SendMessage<PetClothingUseMessage>("Network.ipu", inMsg, null);
     }
 
     public static void HandlePetClothingRecycle(PetClothingRecycleMessage inMsg)
     {
-      CoreMessageManager.SendMessage<PetClothingRecycleMessage>("Network.ipr", inMsg, (string) null);
+      CoreMessageManager.SendMessage<PetClothingRecycleMessage>("Network.ipr", inMsg, null);
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
@@ -211,7 +211,7 @@ namespace Xt
       if (!isLocalUser)
         return;
       // Only the local user's list is sorted, ascending by inventory id.
-      userInfo.avatarAccessories.Sort((Comparison<ClothingInfo>) ((l, r) => l.invId.CompareTo(r.invId)));
+      userInfo.avatarAccessories.Sort((l, r) => l.invId.CompareTo(r.invId));
     }
 
     /// <summary>
@@ -269,7 +269,7 @@ namespace Xt
       }
       if (!isLocalUser)
         return;
-      userInfo.petClothing.Sort((Comparison<ClothingInfo>) ((l, r) => l.invId.CompareTo(r.invId)));
+      userInfo.petClothing.Sort((l, r) => l.invId.CompareTo(r.invId));
     }
   }
 }

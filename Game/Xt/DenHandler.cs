@@ -17,15 +17,15 @@ namespace Xt
 
     public static void HandleDenItemBuy(DenItemBuyMessage inMsg)
     {
-      CoreMessageManager.SendMessage<DenItemBuyMessage>("Network.dib", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenItemBuyMessage>("Network.dib", inMsg, null);
       if (!inMsg.Success)
         return;
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
@@ -36,17 +36,17 @@ namespace Xt
       foreach (int invId in inMsg.RecycledItemInvIds)
       {
         // Uses Unity's object comparison, so a destroyed manager also counts as null.
-        if ((UnityEngine.Object) SingletonManagerBase<DenItemManager>.instance != (UnityEngine.Object) null)
+        if (SingletonManagerBase<DenItemManager>.instance != null)
           SingletonManagerBase<DenItemManager>.instance.RecycleDenAccessory(invId);
         UserInfo.Me.RemoveDenAccessoryFromInventory(invId);
       }
-      CoreMessageManager.SendMessage<DenItemRecycleMessage>("Network.dir", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenItemRecycleMessage>("Network.dir", inMsg, null);
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
@@ -57,20 +57,20 @@ namespace Xt
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
     public static void HandleDenState(DenStateMessage inMsg)
     {
-      CoreMessageManager.SendMessage<DenStateMessage>("Network.ds", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenStateMessage>("Network.ds", inMsg, null);
     }
 
     public static void HandleDenStateError(DenStateErrorMessage inMsg)
     {
-      CoreMessageManager.SendMessage<DenStateErrorMessage>("Network.dsERR", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenStateErrorMessage>("Network.dsERR", inMsg, null);
     }
 
     public static void HandleDenRoomList(DenRoomListMessage inMsg)
@@ -80,15 +80,15 @@ namespace Xt
 
     public static void HandleDenRoomBuy(DenRoomBuyMessage inMsg)
     {
-      CoreMessageManager.SendMessage<DenRoomBuyMessage>("Network.drb", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenRoomBuyMessage>("Network.drb", inMsg, null);
       if (!inMsg.Success)
         return;
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
@@ -96,13 +96,13 @@ namespace Xt
     {
       foreach (int roomInvId in inMsg.RecycledRoomInvIds)
         UserInfo.Me.RemoveDenRoomFromInventory(roomInvId);
-      CoreMessageManager.SendMessage<DenRoomRecycleMessage>("Network.drr", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenRoomRecycleMessage>("Network.drr", inMsg, null);
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
@@ -112,13 +112,13 @@ namespace Xt
       if (DenManager.MyDen)
         UserInfo.Me.ActiveDenRoomInvId = inMsg.InventoryID;
       // Listeners are notified before the level switch starts.
-      CoreMessageManager.SendMessage<DenSwitchMessage>("Network.OnDenChanged", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenSwitchMessage>("Network.OnDenChanged", inMsg, null);
       SingletonManagerBase<RoomManager>.instance.SwitchCurrentLevel(inMsg.DenRoomDef.levelRef);
     }
 
     public static void HandleDenLockGet(DenLockGetMessage inMsg)
     {
-      CoreMessageManager.SendMessage<DenLockGetMessage>("Network.dpg", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenLockGetMessage>("Network.dpg", inMsg, null);
     }
 
     public static void HandleDenPrivacyKick(DenPrivacyKickMessage inMsg)
@@ -138,13 +138,13 @@ namespace Xt
       CoreMessageManager.SendMessageOld("OnInventoryUpdate", new object[2]
       {
         "message",
-        (object) "visitor"
+        "visitor"
       });
     }
 
     public static void HandleEpicDenList(EpicDenListMessage inMsg)
     {
-      CoreMessageManager.SendMessage<EpicDenListMessage>("Network.dh", inMsg, (string) null);
+      CoreMessageManager.SendMessage<EpicDenListMessage>("Network.dh", inMsg, null);
     }
 
     public static void HandleDenAudioList(DenAudioListMessage inMsg)
@@ -153,7 +153,7 @@ namespace Xt
       // DenAudioInvIds.
       for (int index = 0; index < inMsg.DenAudioInvIds.Length; ++index)
         UserInfo.Me.AddItemToInventory(inMsg.DenAudioDefs[index], -1, inMsg.DenAudioInvIds[index]);
-      CoreMessageManager.SendMessage<DenAudioListMessage>("Network.dml", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenAudioListMessage>("Network.dml", inMsg, null);
     }
 
     public static void HandleDenAudioBuy(DenAudioBuyMessage inMsg)
@@ -166,12 +166,12 @@ namespace Xt
         CoreMessageManager.SendMessageOld("Network.cu", new object[4]
         {
           "currencyBalance",
-          (object) inMsg.CurrencyBalance,
+          inMsg.CurrencyBalance,
           "currencyType",
-          (object) inMsg.CurrencyType
+          inMsg.CurrencyType
         });
       }
-      CoreMessageManager.SendMessage<DenAudioBuyMessage>("Network.dmb", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenAudioBuyMessage>("Network.dmb", inMsg, null);
     }
 
     public static void HandleDenAudioRecycle(DenAudioRecycleMessage inMsg)
@@ -179,19 +179,19 @@ namespace Xt
       // Inventory is updated before listeners are notified.
       foreach (int recycledAudioInvId in inMsg.RecycledAudioInvIds)
         UserInfo.Me.RemoveDenAudioFromInventory(recycledAudioInvId);
-      CoreMessageManager.SendMessage<DenAudioRecycleMessage>("Network.dmr", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenAudioRecycleMessage>("Network.dmr", inMsg, null);
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
     public static void HandleDenAudioSwitch(DenAudioSwitchMessage inMsg)
     {
-      CoreMessageManager.SendMessage<DenAudioSwitchMessage>("Network.dms", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenAudioSwitchMessage>("Network.dms", inMsg, null);
     }
 
     public static void HandleHotspotItemList(DenHotspotItemListMessage inMsg)
@@ -201,20 +201,20 @@ namespace Xt
 
     public static void HandleHotspotStates(DenHotspotStateMessage inMsg)
     {
-      CoreMessageManager.SendMessage<DenHotspotStateMessage>("Network.dos", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenHotspotStateMessage>("Network.dos", inMsg, null);
     }
 
     public static void HandleHotspotItemBuy(DenHotspotItemBuyMessage inMsg)
     {
-      CoreMessageManager.SendMessage<DenHotspotItemBuyMessage>("Network.dob", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenHotspotItemBuyMessage>("Network.dob", inMsg, null);
       if (!inMsg.Success)
         return;
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
@@ -222,13 +222,13 @@ namespace Xt
     {
       foreach (int invId in inMsg.InvIds)
         UserInfo.Me.User.RemoveHotspotItemByInvId(invId);
-      CoreMessageManager.SendMessage<DenHotspotItemRecycleMessage>("Network.dor", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenHotspotItemRecycleMessage>("Network.dor", inMsg, null);
       CoreMessageManager.SendMessageOld("Network.cu", new object[4]
       {
         "currencyBalance",
-        (object) inMsg.CurrencyBalance,
+        inMsg.CurrencyBalance,
         "currencyType",
-        (object) inMsg.CurrencyType
+        inMsg.CurrencyType
       });
     }
 
@@ -241,7 +241,7 @@ namespace Xt
 
     public static void HandleDenAssignedPets(DenAssignedPetsMessage inMsg)
     {
-      CoreMessageManager.SendMessage<DenAssignedPetsMessage>("Network.dpa", inMsg, (string) null);
+      CoreMessageManager.SendMessage<DenAssignedPetsMessage>("Network.dpa", inMsg, null);
     }
 
     /// <summary>
