@@ -45,11 +45,11 @@ public static class ClothingXtHandler
   {
     // All ids travel as one "%"-joined field, so {3,8} is sent as "2","3%8". An empty array sends
     // "0" and an empty string.
-    string inString2 = string.Join("%", Array.ConvertAll<int, string>(inInvIdArray, (Converter<int, string>) (i => i.ToString())));
+    string joinedInvIds = string.Join("%", Array.ConvertAll<int, string>(inInvIdArray, i => i.ToString()));
     NetworkManager.MakeRequest("ir", new string[2]
     {
       inInvIdArray.Length.ToString(),
-      inString2
+      joinedInvIds
     }, true, false, true);
   }
 
@@ -70,11 +70,11 @@ public static class ClothingXtHandler
 
   public static void RequestPetClothingRecycle(params int[] inInvIds)
   {
-    string inString2 = string.Join("%", Array.ConvertAll<int, string>(inInvIds, (Converter<int, string>) (i => i.ToString())));
+    string joinedInvIds = string.Join("%", Array.ConvertAll<int, string>(inInvIds, i => i.ToString()));
     NetworkManager.MakeRequest("ipr", new string[2]
     {
       inInvIds.Length.ToString(),
-      inString2
+      joinedInvIds
     }, true, false, true);
   }
 
@@ -96,10 +96,10 @@ public static class ClothingXtHandler
   public static void AddOutfit(int[] inInvIds)
   {
     // Unlike the recycle requests, no count field precedes the joined ids.
-    string inString2 = string.Join("%", Array.ConvertAll<int, string>(inInvIds, (Converter<int, string>) (i => i.ToString())));
+    string joinedInvIds = string.Join("%", Array.ConvertAll<int, string>(inInvIds, i => i.ToString()));
     NetworkManager.MakeRequest("ioa", new string[1]
     {
-      inString2
+      joinedInvIds
     }, true, false, true);
   }
 

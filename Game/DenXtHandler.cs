@@ -39,11 +39,11 @@ public static class DenXtHandler
   public static void RecycleDenAccessories(int[] inInvIdArray)
   {
     // For example, {4,6} sends "2" and "4%6".
-    string inString2 = string.Join("%", Array.ConvertAll<int, string>(inInvIdArray, (Converter<int, string>) (i => i.ToString())));
+    string joinedInvIds = string.Join("%", Array.ConvertAll<int, string>(inInvIdArray, i => i.ToString()));
     NetworkManager.MakeRequest("dir", new string[2]
     {
       inInvIdArray.Length.ToString(),
-      inString2
+      joinedInvIds
     }, true, false, true);
   }
 
@@ -63,27 +63,27 @@ public static class DenXtHandler
 
   public static void RecycleDenRooms(params int[] invIdArray)
   {
-    string inString2 = string.Join("%", Array.ConvertAll<int, string>(invIdArray, (Converter<int, string>) (i => i.ToString())));
+    string joinedInvIds = string.Join("%", Array.ConvertAll<int, string>(invIdArray, i => i.ToString()));
     NetworkManager.MakeRequest("drr", new string[2]
     {
       invIdArray.Length.ToString(),
-      inString2
+      joinedInvIds
     }, true, false, true);
   }
 
   public static void RequestDenRoomList()
   {
-    NetworkManager.MakeRequest("drl", (string[]) null, true, false, true);
+    NetworkManager.MakeRequest("drl", null, true, false, true);
   }
 
   public static void RequestDenItemList()
   {
-    NetworkManager.MakeRequest("dil", (string[]) null, true, false, true);
+    NetworkManager.MakeRequest("dil", null, true, false, true);
   }
 
   public static void RequestEpicDenList()
   {
-    NetworkManager.MakeRequest("dh", (string[]) null, true, false, true);
+    NetworkManager.MakeRequest("dh", null, true, false, true);
   }
 
   public static void RequestJoinEpicDen(string inDenUserName)
@@ -94,7 +94,7 @@ public static class DenXtHandler
     }, true, false, true);
     // Raised right after sending, before any reply. The room name is "epicDen" followed by the
     // owner's user name.
-    CoreMessageManager.SendMessage<DenJoinRequestedMessage>("Network.dj", new DenJoinRequestedMessage("epicDen" + inDenUserName), (string) null);
+    CoreMessageManager.SendMessage<DenJoinRequestedMessage>("Network.dj", new DenJoinRequestedMessage("epicDen" + inDenUserName), null);
   }
 
   public static void BuyHotspotItem(string inDefId, int inColorIndex, bool inDebug = false)
@@ -131,11 +131,11 @@ public static class DenXtHandler
 
   public static void RecycleHotspotItems(int[] inInvIdArray)
   {
-    string inString2 = string.Join("%", Array.ConvertAll<int, string>(inInvIdArray, (Converter<int, string>) (i => i.ToString())));
+    string joinedInvIds = string.Join("%", Array.ConvertAll<int, string>(inInvIdArray, i => i.ToString()));
     NetworkManager.MakeRequest("dor", new string[2]
     {
       inInvIdArray.Length.ToString(),
-      inString2
+      joinedInvIds
     }, true, false, true);
   }
 
@@ -168,14 +168,14 @@ public static class DenXtHandler
   public static void SetHotspotStates(Dictionary<string, int> inStates)
   {
     int inputIndex = 0;
-    string[] array = new string[inStates.Count * 2 + 1];
-    array[inputIndex++] = inStates.Count.ToString();
+    string[] requestParams = new string[inStates.Count * 2 + 1];
+    requestParams[inputIndex++] = inStates.Count.ToString();
     foreach (KeyValuePair<string, int> state in inStates)
     {
-      array[inputIndex++] = state.Key;
-      array[inputIndex++] = state.Value.ToString();
+      requestParams[inputIndex++] = state.Key;
+      requestParams[inputIndex++] = state.Value.ToString();
     }
-    NetworkManager.MakeRequest("dos", array, true, false, true);
+    NetworkManager.MakeRequest("dos", requestParams, true, false, true);
   }
 
   public static void RequestDenStateChanges(List<DenItemState> stateChanges)
@@ -209,13 +209,13 @@ public static class DenXtHandler
       inPortalInvId.ToString()
     }, true, false, true);
     // Raised immediately after sending, without waiting for the server.
-    CoreMessageManager.SendMessage<DenJoinRequestedMessage>("Network.dj", new DenJoinRequestedMessage(inRoomName), (string) null);
+    CoreMessageManager.SendMessage<DenJoinRequestedMessage>("Network.dj", new DenJoinRequestedMessage(inRoomName), null);
   }
 
   public static void RequestJoinPackHideout()
   {
-    NetworkManager.MakeRequest("hj", (string[]) null, true, false, true);
-    CoreMessageManager.SendMessage<HideoutJoinRequestedMessage>("Network.hj", new HideoutJoinRequestedMessage(), (string) null);
+    NetworkManager.MakeRequest("hj", null, true, false, true);
+    CoreMessageManager.SendMessage<HideoutJoinRequestedMessage>("Network.hj", new HideoutJoinRequestedMessage(), null);
   }
 
   public static void RequestChangeDen(int inInvId)
@@ -300,7 +300,7 @@ public static class DenXtHandler
     NetworkManager.MakeRequest("dmr", new string[2]
     {
       inAudioItemInvId.Length.ToString(),
-      string.Join("%", Array.ConvertAll<int, string>(inAudioItemInvId, (Converter<int, string>) (i => i.ToString())))
+      string.Join("%", Array.ConvertAll<int, string>(inAudioItemInvId, i => i.ToString()))
     }, true, false, true);
   }
 
