@@ -18,8 +18,8 @@ public static class RoomXtHandler
 
 	public static void Init()
 	{
-		CoreMessageManager.AddListener<DenJoinRequestedMessage>(NetworkManager.NETWORK_MESSAGE + "dj", (System.Action<DenJoinRequestedMessage>)OnDenJoinRequested);
-		CoreMessageManager.AddListener<HideoutJoinRequestedMessage>(NetworkManager.NETWORK_MESSAGE + "hj", (System.Action<HideoutJoinRequestedMessage>)OnHideoutJoinRequested);
+		CoreMessageManager.AddListener<DenJoinRequestedMessage>(NetworkManager.NETWORK_MESSAGE + "dj", OnDenJoinRequested);
+		CoreMessageManager.AddListener<HideoutJoinRequestedMessage>(NetworkManager.NETWORK_MESSAGE + "hj", OnHideoutJoinRequested);
 
 		// Set to empty rather than null; RequestJoinRoom treats the two the same.
 		joinRoomName = string.Empty; 

@@ -107,7 +107,7 @@ namespace Xt
 										}
 										CoreMessageManager.RemoveListener(NetworkManager.NETWORK_MESSAGE + "ag", agCallback);
 									};
-									CoreMessageManager.AddListener(NetworkManager.NETWORK_MESSAGE + "ag", (System.Action<AvatarGetMessage>)agCallback);
+									CoreMessageManager.AddListener(NetworkManager.NETWORK_MESSAGE + "ag", agCallback);
 									AvatarXtHandler.RequestAvatarGet(roomName, false);
 								}
 							}
