@@ -145,10 +145,10 @@ namespace Xt
     private static void OnAvatarCreate(AvatarCreateMessage inMessage)
     {
       CoreMessageManager.RemoveListener<AvatarCreateMessage>("Network.ac", new Action<AvatarCreateMessage>(ClothingHandler.OnAvatarCreate), inMessage.AvatarInfo.invId.ToString());
-      ClothingInUseListMessage inMsg;
-      if (!ClothingHandler._avatarClothingItemsInUseQueue.TryGetValue(inMessage.AvatarInfo.invId, out inMsg))
+      ClothingInUseListMessage queuedMsg;
+      if (!ClothingHandler._avatarClothingItemsInUseQueue.TryGetValue(inMessage.AvatarInfo.invId, out queuedMsg))
         return;
-      ClothingHandler.HandleClothingInUseList(inMsg);
+      ClothingHandler.HandleClothingInUseList(queuedMsg);
     }
 
     /// <summary>
@@ -174,36 +174,36 @@ namespace Xt
         string defId = inData[inOffset++];
         // int.Parse throws on a malformed id, which abandons the remaining records.
         int invId = int.Parse(inData[inOffset++]);
-        string inId1 = inData[inOffset++];
-        string inId2 = inData[inOffset++];
-        string inId3 = inData[inOffset++];
-        string inId4 = inData[inOffset++];
+        string color1DefId = inData[inOffset++];
+        string color2DefId = inData[inOffset++];
+        string color3DefId = inData[inOffset++];
+        string color4DefId = inData[inOffset++];
         AvatarAccessoryDef def = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(defId, true);
         // Records whose def id is not in the chart are not added or equipped.
         if (def != null)
         {
-          ClothingInfo inInfo = new ClothingInfo();
-          inInfo.def = def;
-          inInfo.invId = invId;
-          inInfo.color1DefID = inId1;
-          inInfo.color2DefID = inId2;
-          inInfo.color3DefID = inId3;
-          inInfo.color4DefID = inId4;
-          userInfo.avatarAccessories.Add(inInfo);
+          ClothingInfo clothingInfo = new ClothingInfo();
+          clothingInfo.def = def;
+          clothingInfo.invId = invId;
+          clothingInfo.color1DefID = color1DefId;
+          clothingInfo.color2DefID = color2DefId;
+          clothingInfo.color3DefID = color3DefId;
+          clothingInfo.color4DefID = color4DefId;
+          userInfo.avatarAccessories.Add(clothingInfo);
           if (isLocalUser)
           {
             // Seventh field, local user only: "|"-separated inventory ids of the avatars wearing
             // this item. Ids with no matching avatar are ignored.
-            HashSet<int> intSet = SharedUtils.StringToIntSet(inData[inOffset++], '|');
-            foreach (int avatarInvId in intSet)
+            HashSet<int> wearerAvatarInvIds = SharedUtils.StringToIntSet(inData[inOffset++], '|');
+            foreach (int avatarInvId in wearerAvatarInvIds)
             {
-              AvatarInfo avatarByInvId = userInfo.GetAvatarByInvId(avatarInvId);
-              if (avatarByInvId != null)
-                avatarByInvId.SetEquipped(inInfo, true);
+              AvatarInfo wearer = userInfo.GetAvatarByInvId(avatarInvId);
+              if (wearer != null)
+                wearer.SetEquipped(clothingInfo, true);
             }
           }
           else
-            avatarInfo.SetEquipped(inInfo, true);
+            avatarInfo.SetEquipped(clothingInfo, true);
         }
         else if (isLocalUser)
           ++inOffset;
@@ -235,34 +235,34 @@ namespace Xt
       {
         string defId = inData[inOffset++];
         int invId = int.Parse(inData[inOffset++]);
-        string inId1 = inData[inOffset++];
-        string inId2 = inData[inOffset++];
-        string inId3 = inData[inOffset++];
-        string inId4 = inData[inOffset++];
+        string color1DefId = inData[inOffset++];
+        string color2DefId = inData[inOffset++];
+        string color3DefId = inData[inOffset++];
+        string color4DefId = inData[inOffset++];
         AvatarAccessoryDef def = ChartDataObject<AvatarAccessoryDef, PetAccessoryChartData>.GetDefWithDefID(defId, true);
         if (def != null)
         {
-          ClothingInfo inInfo = new ClothingInfo();
-          inInfo.def = def;
-          inInfo.invId = invId;
-          inInfo.color1DefID = inId1;
-          inInfo.color2DefID = inId2;
-          inInfo.color3DefID = inId3;
-          inInfo.color4DefID = inId4;
+          ClothingInfo clothingInfo = new ClothingInfo();
+          clothingInfo.def = def;
+          clothingInfo.invId = invId;
+          clothingInfo.color1DefID = color1DefId;
+          clothingInfo.color2DefID = color2DefId;
+          clothingInfo.color3DefID = color3DefId;
+          clothingInfo.color4DefID = color4DefId;
           if (userInfo != null)
-            userInfo.petClothing.Add(inInfo);
+            userInfo.petClothing.Add(clothingInfo);
           if (isLocalUser)
           {
-            HashSet<int> intSet = SharedUtils.StringToIntSet(inData[inOffset++], '|');
-            foreach (int petInvId in intSet)
+            HashSet<int> wearerPetInvIds = SharedUtils.StringToIntSet(inData[inOffset++], '|');
+            foreach (int petInvId in wearerPetInvIds)
             {
-              PetInfo withInvId = userInfo.GetPetWithInvId(petInvId, true);
-              if (withInvId != null)
-                withInvId.SetEquipped(inInfo, true);
+              PetInfo wearer = userInfo.GetPetWithInvId(petInvId, true);
+              if (wearer != null)
+                wearer.SetEquipped(clothingInfo, true);
             }
           }
           else
-            petInfo.SetEquipped(inInfo, true);
+            petInfo.SetEquipped(clothingInfo, true);
         }
         else if (isLocalUser)
           ++inOffset;
