@@ -12,8 +12,7 @@ public class FacilitatorDisciplineMessage : XtMessage
         this.Reason = (DisciplineReason)int.Parse(inData[5]);
         // The interactions field is applied before the switch, whatever the discipline type.
         UserInfo.Me.ParseInteractions(int.Parse(inData[6]));
-        string disciplineType = this.DisciplineType;
-        switch (disciplineType)
+        switch (this.DisciplineType)
         {
             // An active chat restriction forces bubble chat. Lifting it restores the player's base
             // chat setting.

@@ -373,18 +373,18 @@ namespace Xt
 		private static void OnStringMessage(string[] inData, Queue<string[]> queue)
 		{
 			string cmd = inData[0];
-			MessageRouteInfo value;
-			if (_table.TryGetValue(cmd, out value))
+			MessageRouteInfo route;
+			if (_table.TryGetValue(cmd, out route))
 			{
 				// The predicate runs again on every arrival and every replay, so its result
 				// reflects the state at that moment and not at registration.
-				if (value.shouldQueue())
+				if (route.shouldQueue())
 				{
 					queue.Enqueue(inData);
 				}
-				else if (value.msgType == null)
+				else if (route.msgType == null)
 				{
-					value.handler(inData);
+					route.handler(inData);
 				}
 				else
 				{
@@ -392,7 +392,7 @@ namespace Xt
 					// type given to the generic AddRoute needs a public constructor that takes a
 					// single string[] argument. Otherwise this call fails at dispatch time, not at
 					// registration.
-					value.handlerMsg.Invoke((XtMessage)Activator.CreateInstance(value.msgType, new object[] { inData }));
+					route.handlerMsg.Invoke((XtMessage)Activator.CreateInstance(route.msgType, new object[] { inData }));
 				}
 			}
 		}
