@@ -37,52 +37,52 @@ public class CoreSplashProgressManager : CoreManagerBase<CoreSplashProgressManag
 		_currentItemText = "INIT";
 
 		{
-			FieldInfo[] types = typeof(SplashCore).GetFields(BindingFlags.Instance | BindingFlags.Public);
-			for (int i = 0; i < types.Length; ++i)
+			FieldInfo[] fields = typeof(SplashCore).GetFields(BindingFlags.Instance | BindingFlags.Public);
+			for (int i = 0; i < fields.Length; ++i)
 			{
-				if (!types[i].Name.Contains("Manager"))
+				if (!fields[i].Name.Contains("Manager"))
 				{
 					continue;
 				}
-				if (_initManagerNames.Contains(types[i].Name))
+				if (_initManagerNames.Contains(fields[i].Name))
 				{
 					continue;
 				}
-				_initManagerNames.Add(types[i].Name);
+				_initManagerNames.Add(fields[i].Name);
 				_totalItemNumber++;
 			}
 		}
 
 		{
-			FieldInfo[] types = typeof(Core).GetFields(BindingFlags.Instance | BindingFlags.Public);
-			for (int i = 0; i < types.Length; ++i)
+			FieldInfo[] fields = typeof(Core).GetFields(BindingFlags.Instance | BindingFlags.Public);
+			for (int i = 0; i < fields.Length; ++i)
 			{
-				if (!types[i].Name.Contains("Manager"))
+				if (!fields[i].Name.Contains("Manager"))
 				{
 					continue;
 				}
 				// A name already taken from SplashCore is not counted twice.
-				if (_initManagerNames.Contains(types[i].Name))
+				if (_initManagerNames.Contains(fields[i].Name))
 				{
 					continue;
 				}
 
 				// Core fields marked NonSerialized are left out of the total.
-				bool flag = true;
-				foreach(Attribute attr in types[i].GetCustomAttributes(true))
+				bool isCounted = true;
+				foreach(Attribute attr in fields[i].GetCustomAttributes(true))
 				{
 					if(attr is NonSerializedAttribute)
 					{
-						flag = false;
+						isCounted = false;
 						break;
 					}
 				}
-				if(flag == false)
+				if(isCounted == false)
 				{
 					continue;
 				}
 
-				_initManagerNames.Add(types[i].Name);
+				_initManagerNames.Add(fields[i].Name);
 				_totalItemNumber++;
 			}
 		}
