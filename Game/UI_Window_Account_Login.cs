@@ -215,7 +215,7 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 		this.Password = string.Empty;
 		List<ClothingInfo> overrideAccessories = null;
 		AvatarInfo avatarInfo = null;
-		List<ClothingInfo> overrideAccessories2 = null;
+		List<ClothingInfo> petOverrideAccessories = null;
 		PetInfo petInfo = null;
 		if (accountItem != null)
 		{
@@ -230,7 +230,7 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 				this._savedToken = null;
 			}
 			avatarInfo = accountItem.GetAvatarInfo(out overrideAccessories);
-			petInfo = accountItem.GetPetInfo(out overrideAccessories2);
+			petInfo = accountItem.GetPetInfo(out petOverrideAccessories);
 			this.labelLoggedInAs.text = accountItem.GetUsernameForDisplay();
 		}
 		else
@@ -243,22 +243,22 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 		this.labelLoggedInAs_NoSavedData.text = this.labelLoggedInAs.text;
 		// The saved-data view is chosen by whether an avatar exists. A pet without an avatar still
 		// shows the no-saved-data view.
-		bool flag = avatarInfo != null;
-		if (flag)
+		bool hasAvatar = avatarInfo != null;
+		if (hasAvatar)
 		{
 			this.SpawnAvatar(avatarInfo, overrideAccessories);
 		}
 		if (petInfo != null)
 		{
-			this.SpawnPet(petInfo, overrideAccessories2);
+			this.SpawnPet(petInfo, petOverrideAccessories);
 		}
 		else if (this._spawnedPet != null)
 		{
 			// The old pet is destroyed so a previous account's pet does not stay visible.
 			UnityEngine.Object.Destroy(this._spawnedPet.gameObject);
 		}
-		SharedUtils.SetActiveUI(this.groupSavedData, flag);
-		SharedUtils.SetActiveUI(this.groupNoSavedData, !flag);
+		SharedUtils.SetActiveUI(this.groupSavedData, hasAvatar);
+		SharedUtils.SetActiveUI(this.groupNoSavedData, !hasAvatar);
 		if (accountItem != null)
 		{
 			this.MarketingEvent(accountItem.Username);
@@ -289,7 +289,7 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 		{
 			UnityEngine.Object.Destroy(this._spawnedAvatar.gameObject);
 		}
-		Vector3 euler = new Vector3(0f, (float)inAvInfo.Def.uiDaisRotation, 0f);
+		Vector3 euler = new Vector3(0f, inAvInfo.Def.uiDaisRotation, 0f);
 		// The play button is enabled again once the avatar's creation callback runs.
 		this._spawnedAvatar = AvatarManager.CreateAvatarNow("22087", inAvInfo, Vector3.zero, Quaternion.identity, delegate(ActorInfo actorInfo)
 		{
@@ -337,8 +337,7 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 		}
 		// Accounts whose name contains this text lose the "not me" and create-account buttons.
 		// Nothing here turns them back on.
-		bool flag = inUserName.Contains("eventjammer");
-		if (flag)
+		if (inUserName.Contains("eventjammer"))
 		{
 			SharedUtils.SetActiveUI(this.buttonNotMe.gameObject, false);
 			SharedUtils.SetActiveUI(this.groupCreateAccountButton, false);
@@ -377,8 +376,7 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 	{
 		if (this.buttonLogin != null && this._buttonLoginMaster != null)
 		{
-			bool isEnabled = this.buttonLogin.isEnabled;
-			if (isEnabled)
+			if (this.buttonLogin.isEnabled)
 			{
 				this._buttonLoginMaster.SetType(UI_Btn_Master.EType.GREEN);
 			}
@@ -402,14 +400,14 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 
 	private void OnNetworkLogin(Message inMessage)
 	{
-		LoginStatus param = inMessage.GetParam<LoginStatus>("status");
-		LoginObj inLoginObj = null;
-		if (param == LoginStatus.Success)
+		LoginStatus status = inMessage.GetParam<LoginStatus>("status");
+		LoginObj loginObj = null;
+		if (status == LoginStatus.Success)
 		{
-			inLoginObj = inMessage.GetParam<LoginObj>("loginObj");
+			loginObj = inMessage.GetParam<LoginObj>("loginObj");
 		}
 		CoreMessageManager.RemoveListener("OnLogin", new Action<Message>(this.OnNetworkLogin), string.Empty);
-		this.OnLogin(param, inLoginObj, string.Empty);
+		this.OnLogin(status, loginObj, string.Empty);
 	}
 
 	private void OnLogin(LoginStatus status, LoginObj loginObj = null, string message = "")
@@ -432,8 +430,8 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 			}
 			if (SingletonManagerBase<AnalyticsManager>.instance != null)
 			{
-				AnalyticsDef defWithDefID = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("27364", true);
-				SingletonManagerBase<AnalyticsManager>.instance.AJEvent(defWithDefID, CorePlatformUtils.ModelName);
+				AnalyticsDef loginEventDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("27364", true);
+				SingletonManagerBase<AnalyticsManager>.instance.AJEvent(loginEventDef, CorePlatformUtils.ModelName);
 			}
 			if (UserInfo.Me.NeedsFastPass)
 			{
@@ -455,7 +453,7 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 	public void ShowError(LoginStatus inErrorStatus)
 	{
 		this.StopWaiting();
-		string inText = string.Empty;
+		string errorText = string.Empty;
 		if (inErrorStatus == LoginStatus.Error_TokenExpired)
 		{
 			AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("32963"), string.Empty, delegate(string btn)
@@ -488,16 +486,16 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 			switch (inErrorStatus)
 			{
 			case LoginStatus.Error_UserNameInvalid:
-				inText = LocalizationChartData.GetString("32957");
+				errorText = LocalizationChartData.GetString("32957");
 				break;
 			case LoginStatus.Error_PasswordInvalid:
-				inText = LocalizationChartData.GetString("32959");
+				errorText = LocalizationChartData.GetString("32959");
 				break;
 			case LoginStatus.Error_InUse:
-				inText = LocalizationChartData.GetString("32960");
+				errorText = LocalizationChartData.GetString("32960");
 				break;
 			case LoginStatus.Error_AccountMaintenance:
-				inText = LocalizationChartData.GetString("32966");
+				errorText = LocalizationChartData.GetString("32966");
 				break;
 			case LoginStatus.Error_ServerMaintenance:
 				AJPWWindowManager.QueuePopupOK(LocalizationChartData.GetString("32967"), string.Empty, null, null);
@@ -506,28 +504,28 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 				GCR.instance.StartCoroutine(this.CheckVersion());
 				break;
 			case LoginStatus.Error_Suspended:
-				inText = LocalizationChartData.GetString("32936");
+				errorText = LocalizationChartData.GetString("32936");
 				break;
 			case LoginStatus.Error_Connection:
-				inText = LocalizationChartData.GetString("32958");
+				errorText = LocalizationChartData.GetString("32958");
 				break;
 			case LoginStatus.Error_Banned:
-				inText = LocalizationChartData.GetString("39651");
+				errorText = LocalizationChartData.GetString("39651");
 				break;
 			case LoginStatus.Error_ClientVersionMismatch:
-				inText = LocalizationChartData.GetString("21017");
+				errorText = LocalizationChartData.GetString("21017");
 				break;
 			// This case is never reached, because AccountDisabled is handled before the switch.
 			case LoginStatus.Error_AccountDisabled:
-				inText = LocalizationChartData.GetString("32962");
+				errorText = LocalizationChartData.GetString("32962");
 				break;
 			default:
-				inText = LocalizationChartData.GetString("32961");
+				errorText = LocalizationChartData.GetString("32961");
 				break;
 			}
 			if (inErrorStatus != LoginStatus.Error_ServerMaintenance)
 			{
-				AJPWWindowManager.QueuePopupOK(inText, string.Empty, new Action<string>(this.OnPopupClosed_OpenLoginWindow), null);
+				AJPWWindowManager.QueuePopupOK(errorText, string.Empty, new Action<string>(this.OnPopupClosed_OpenLoginWindow), null);
 			}
 		}
 	}
@@ -684,10 +682,10 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 
 	private void OnCloseAutoRoomJoinErrorPopup(string button)
 	{
-		FENSANOR.NGUI.UIPopup uipopup = AJPWWindowManager.GetWindow("UI_Popup_OK") as FENSANOR.NGUI.UIPopup;
-		if (uipopup)
+		FENSANOR.NGUI.UIPopup okPopup = AJPWWindowManager.GetWindow("UI_Popup_OK") as FENSANOR.NGUI.UIPopup;
+		if (okPopup)
 		{
-			uipopup.OnConfirmEvent -= new Action<string>(this.OnCloseAutoRoomJoinErrorPopup);
+			okPopup.OnConfirmEvent -= new Action<string>(this.OnCloseAutoRoomJoinErrorPopup);
 		}
 		// The language is set from the account before the reset, so the reset starts in that
 		// language.
@@ -801,8 +799,8 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 			string savedUserName = NetworkManager.GetSavedUserName();
 			// Saved names containing "-" get an extra confirmation before the login info is
 			// cleared.
-			bool flag = (savedUserName != null) ? savedUserName.Contains("-") : false;
-			if (flag)
+			bool isDashedName = (savedUserName != null) ? savedUserName.Contains("-") : false;
+			if (isDashedName)
 			{
 				AJPWWindowManager.QueuePopupYesNo(LocalizationChartData.GetString("21025"), string.Empty, delegate(string button)
 				{
@@ -869,7 +867,7 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 		{
 			if (connected)
 			{
-				GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_Help", (Action<FENSANOR.NGUI.AJPWWindow>)null));
+				GCR.instance.StartCoroutine(AJPWWindowManager.OpenBundledWindow("UI_Window_Help", null));
 			}
 			this.buttonHelp.isEnabled = true;
 			this.Loading(false);
@@ -904,8 +902,8 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 		CoreMessageManager.RemoveListener<AvatarDataMessage>("Network.ad", new Action<AvatarDataMessage>(this.OnAvatarData), string.Empty);
 		if (inMessage.AvInfo.userInfo == UserInfo.Me.User)
 		{
-			bool boolWithDefID = DebugChartData.GetBoolWithDefID("19567", true);
-			if (boolWithDefID && !UserInfo.Me.HasCompletedTutorial)
+			bool doTutorial = DebugChartData.GetBoolWithDefID("19567", true);
+			if (doTutorial && !UserInfo.Me.HasCompletedTutorial)
 			{
 				RoomXtHandler.RequestRoomJoinTutorial();
 			}
@@ -954,20 +952,20 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 		if (this.SelectedAccount != inAccount)
 		{
 			AccountListItem firstAccount = SingletonManagerBase<AccountListManager>.instance.GetFirstAccount();
-			bool flag = false;
+			bool isFirstAccount = false;
 			if (firstAccount != null && inAccount != null)
 			{
-				flag = (firstAccount.Username == inAccount.Username);
+				isFirstAccount = (firstAccount.Username == inAccount.Username);
 			}
 			if (inAccount != null)
 			{
-				this.SetLoggedInAs(inAccount, !inAccount.IsGuest && !flag);
+				this.SetLoggedInAs(inAccount, !inAccount.IsGuest && !isFirstAccount);
 			}
 			else
 			{
 				this.SetLoggedInAs(null, true);
 			}
-			if (inAccount != null && !inAccount.IsGuest && !flag)
+			if (inAccount != null && !inAccount.IsGuest && !isFirstAccount)
 			{
 				this._buttonPlayMaster.labelButton.text = LocalizationChartData.GetString("17490");
 			}
