@@ -434,7 +434,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 			// that room skips the socket check.
 			bool isPlayerInDaycare = SingletonManagerBase<RoomManager>.instance != null && SingletonManagerBase<RoomManager>.instance.CurrentLevelDef != null && SingletonManagerBase<RoomManager>.instance.CurrentLevelDef.defID != "1470";
 
-			((MonoBehaviour)GCR.instance).StartCoroutine(CanReachAJPWServers((bool connected) =>
+			GCR.instance.StartCoroutine(CanReachAJPWServers((bool connected) =>
 			{
 				if(!connected)
 					NetworkManager.Disconnect(DisconnectReason.Focus);
@@ -453,7 +453,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 		
 		if(IsRealServerMode)
 		{
-			((MonoBehaviour)GCR.instance).StartCoroutine(DoWebAPILogin(inUserName, inPassword));
+			GCR.instance.StartCoroutine(DoWebAPILogin(inUserName, inPassword));
 		}
 		else
 		{
@@ -468,7 +468,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 		
 		if(IsRealServerMode)
 		{
-			((MonoBehaviour)GCR.instance).StartCoroutine(DoWebAPIGameAuthToken(inUserName, inToken));
+			GCR.instance.StartCoroutine(DoWebAPIGameAuthToken(inUserName, inToken));
 		}
 		else
 		{
@@ -483,12 +483,12 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 	
 	public static void DeveloperLogin(string inUserName, string inPassword)
 	{
-		((MonoBehaviour)GCR.instance).StartCoroutine(DoWebAPIDeveloperLogin(inUserName, inPassword));
+		GCR.instance.StartCoroutine(DoWebAPIDeveloperLogin(inUserName, inPassword));
 	}
 	
 	public static IEnumerator WebRequestPost(string inURL, WWWForm inFormData, Action<WWWResponse> inCallback = null)
 	{
-		yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequest(UnityWebRequest.Post(inURL, inFormData), inCallback));
+		yield return GCR.instance.StartCoroutine(WebRequest(UnityWebRequest.Post(inURL, inFormData), inCallback));
 	}
 
 	public static IEnumerator WebRequestPost(string inURL, byte[] inBodyData, Dictionary<string, string> inHeaders = null, Action<WWWResponse> inCallback = null)
@@ -505,17 +505,17 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 				request.SetRequestHeader(header.Key, header.Value);
 		}
 
-        yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequest(request, inCallback));
+        yield return GCR.instance.StartCoroutine(WebRequest(request, inCallback));
 	}
 	
 	private static IEnumerator WebRequestPut(string inURL, string inBodyData, Action<WWWResponse> inCallback = null)
 	{
-        yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequest(UnityWebRequest.Put(inURL, inBodyData), inCallback));
+        yield return GCR.instance.StartCoroutine(WebRequest(UnityWebRequest.Put(inURL, inBodyData), inCallback));
 	}
 	
 	public static IEnumerator WebRequestGet(string inURL, Action<WWWResponse> inCallback = null)
 	{
-        yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequest(UnityWebRequest.Get(inURL), inCallback));
+        yield return GCR.instance.StartCoroutine(WebRequest(UnityWebRequest.Get(inURL), inCallback));
 	}
 	
     private static IEnumerator WebRequest(UnityWebRequest inRequest, Action<WWWResponse> inCallback = null)
@@ -587,7 +587,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 	    var isRegistered = false;
 	    var statusCode = -1;
 
-	    yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequestPost(EndpointLoginUrl, form, www =>
+	    yield return GCR.instance.StartCoroutine(WebRequestPost(EndpointLoginUrl, form, www =>
 	    {
 	        statusCode = www.status;
 
@@ -712,7 +712,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
         if (statusCode == 200 && accountLang != GlobalSettingsManager.instance.language)
         {
             GlobalSettingsManager.instance.language = accountLang;
-            yield return ((MonoBehaviour)GCR.instance).StartCoroutine(ChartDataManager.instance.GetCurrentHashesAndDownloadDBsIfNeeded(false));
+            yield return GCR.instance.StartCoroutine(ChartDataManager.instance.GetCurrentHashesAndDownloadDBsIfNeeded(false));
         }
 		
 		CoreMessageManager.SendMessageOld("Network.OnApiLogin", "status", status, "loginIsFastPass", loginIsFastPass, "isRegistered", isRegistered);
@@ -736,7 +736,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
         var status = LoginStatus.Error_Unknown;
         var statusCode = -1;
 
-        yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequestGet(EndpointGameAuthTokenUrl + url, www =>
+        yield return GCR.instance.StartCoroutine(WebRequestGet(EndpointGameAuthTokenUrl + url, www =>
         {
             statusCode = www.status;
 
@@ -814,7 +814,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
         if (statusCode == 200 && accountLang != GlobalSettingsManager.instance.language)
         {
             GlobalSettingsManager.instance.language = accountLang;
-            yield return ((MonoBehaviour)GCR.instance).StartCoroutine(ChartDataManager.instance.GetCurrentHashesAndDownloadDBsIfNeeded(false));
+            yield return GCR.instance.StartCoroutine(ChartDataManager.instance.GetCurrentHashesAndDownloadDBsIfNeeded(false));
         }
 
 		CoreMessageManager.SendMessageOld("Network.OnApiLogin", "status", status);
@@ -831,7 +831,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 			args += "&rc_token=" + ReleaseCandidateToken;
 		}
 		
-		yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequestGet(EndpointAvailableGameServersUrl + args, (www) =>
+		yield return GCR.instance.StartCoroutine(WebRequestGet(EndpointAvailableGameServersUrl + args, (www) =>
 		{
 			int statusCode = www.status;
 			LoginStatus status = LoginStatus.Error_Unknown;
@@ -894,7 +894,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 		form.AddField("username", inDeveloperUserName);
 		form.AddField("password", adjustedPassword);
 		
-		yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequestPost(EndpointDeveloperLogin, form, (www) =>
+		yield return GCR.instance.StartCoroutine(WebRequestPost(EndpointDeveloperLogin, form, (www) =>
 		{
 			int statusCode = www.status;
 			
@@ -959,7 +959,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 		
 		instance._serverMode = ServerMode.RealServer;
 
-		((MonoBehaviour)GCR.instance).StartCoroutine(DoWebAPIGetServerForCreateAccount());
+		GCR.instance.StartCoroutine(DoWebAPIGetServerForCreateAccount());
 	}
 	
 	public static void Logout(bool inClearToken = false)
@@ -996,7 +996,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 	
 	public static void SendPasswordReset(string inUserName, string inParentEmail)
 	{
-		((MonoBehaviour)GCR.instance).StartCoroutine(DoSendPasswordReset(inUserName, inParentEmail));
+		GCR.instance.StartCoroutine(DoSendPasswordReset(inUserName, inParentEmail));
 	}
 	
 	private static IEnumerator DoSendPasswordReset(string inUserName, string inParentEmail)
@@ -1005,7 +1005,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 		form.AddField("screen_name", inUserName);
 		form.AddField("email", inParentEmail);
 
-		yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequestPost(EndpointPasswordResetUrl, form, wwwResponse =>
+		yield return GCR.instance.StartCoroutine(WebRequestPost(EndpointPasswordResetUrl, form, wwwResponse =>
 		{
 		    switch (wwwResponse.status)
 		    {
@@ -1030,7 +1030,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 
     public static void ResendParentEmail()
     {
-        ((MonoBehaviour)GCR.instance).StartCoroutine(DoResendParentEmail());
+        GCR.instance.StartCoroutine(DoResendParentEmail());
     }
 
     private static IEnumerator DoResendParentEmail()
@@ -1040,12 +1040,12 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 
         WWWForm pointlessFormThatIsRequiredByUnityButShouldntBeNeeded = new WWWForm();
         pointlessFormThatIsRequiredByUnityButShouldntBeNeeded.AddField("alex", "rocks");
-        yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequestPost(url, pointlessFormThatIsRequiredByUnityButShouldntBeNeeded, (wwwResponse) => { }));
+        yield return GCR.instance.StartCoroutine(WebRequestPost(url, pointlessFormThatIsRequiredByUnityButShouldntBeNeeded, (wwwResponse) => { }));
     }
 
     public static void UpdateParentEmail(string inParentEmail, Action<int, string> inCallback = null)
     {
-        ((MonoBehaviour)GCR.instance).StartCoroutine(DoUpdateParentEmail(inParentEmail, inCallback));
+        GCR.instance.StartCoroutine(DoUpdateParentEmail(inParentEmail, inCallback));
     }
 
     private static IEnumerator DoUpdateParentEmail(string inNewEmail, Action<int, string> inCallback)
@@ -1054,7 +1054,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
         string requestUrl = string.Format(EndpointUpdateParentEmail, UserName, inNewEmail) + "?domain=mobile&token=" + instance._webAuthToken;
         // The body "x" is sent because the update itself is carried entirely in the URL and its
         // token query.
-        yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequestPut(requestUrl, "x", (wwwResponse) =>
+        yield return GCR.instance.StartCoroutine(WebRequestPut(requestUrl, "x", (wwwResponse) =>
         {
             if(inCallback != null)
             {
@@ -1223,7 +1223,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 
 	private void OnSfsConnectionLostEvent(Message inMessage)
 	{
-		((MonoBehaviour)GCR.instance).StartCoroutine(ConnectionLostLogic());
+		GCR.instance.StartCoroutine(ConnectionLostLogic());
 	}
 	
 	IEnumerator ConnectionLostLogic()
@@ -1416,7 +1416,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 
         var url = EndpointAvailableGameServersUrl + ('/' + WebRegion + "?ip=" + WWW.EscapeURL(GetIPAddress()));
 
-        yield return ((MonoBehaviour)GCR.instance).StartCoroutine(WebRequestGet(url, www =>
+        yield return GCR.instance.StartCoroutine(WebRequestGet(url, www =>
         {
             // An unreachable result resets to the no-internet splash and the callback is never
             // called; the callback only ever receives true.
