@@ -28,9 +28,9 @@ public class ObjectPatternSpawner : MonoBehaviour
 
 	#region Private Fields
 	[HideInInspector]
-	public int[] gridSpawnPattern = new int[ (int)4 * 4 ];
+	public int[] gridSpawnPattern = new int[ 4 * 4 ];
 	[HideInInspector]
-	public string[] gridSpawnPatternGUID = new string[ (int)4 * 4 ];
+	public string[] gridSpawnPatternGUID = new string[ 4 * 4 ];
 	#endregion
 
 	#region Public Fields

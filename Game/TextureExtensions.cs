@@ -143,7 +143,7 @@ public static class TextureExtensions
 		int destHeight = destTex.height;
 		
 		//*** The Texture Blit
-		int w2 = (int)Math.Min(sourceWidth, destWidth) / 2;
+		int w2 = Math.Min(sourceWidth, destWidth) / 2;
 		int startDestX = Math.Max(0, cX - w2);
 		int endDestX = Math.Min(destWidth, cX + w2);
 		int startSourceX = Math.Max(0, srcCX - w2);
@@ -156,7 +156,7 @@ public static class TextureExtensions
 			startSourceX = endSourceX - diff;
 		}
 
-		int h2 = (int)Math.Min(sourceHeight, destHeight) / 2;
+		int h2 = Math.Min(sourceHeight, destHeight) / 2;
 		int startDestY = Math.Max(0, cY - h2);
 		int endDestY = Math.Min(destHeight, cY + h2);
 		int startSourceY = Math.Max(0, srcCY - h2);
@@ -221,7 +221,7 @@ public static class TextureExtensions
 		Color32[] srcPixels, int srcWidth, int srcHeight, int srcCX, int srcCY, Color32[] maskPixels = null, bool doBlend = false, float blendStrength = 1f)
 	{
 		//*** The Texture Blit
-		int w2 = (int)Math.Min(srcWidth, destWidth) / 2;
+		int w2 = Math.Min(srcWidth, destWidth) / 2;
 		int startDestX = Math.Max(0, cX - w2);
 		int endDestX = Math.Min(destWidth, cX + w2);
 		int startSourceX = Math.Max(0, srcCX - w2);
@@ -236,7 +236,7 @@ public static class TextureExtensions
 			startSourceX = endSourceX - diff;
 		}
 
-		int h2 = (int)Math.Min(srcHeight, destHeight) / 2;
+		int h2 = Math.Min(srcHeight, destHeight) / 2;
 		int startDestY = Math.Max(0, cY - h2);
 		int endDestY = Math.Min(destHeight, cY + h2);
 		int startSourceY = Math.Max(0, srcCY - h2);
