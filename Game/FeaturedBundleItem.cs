@@ -29,7 +29,7 @@ public class FeaturedBundleItem : ManagedBehaviour
     {
         base.MOnEnable();
         
-        _listDef = (ListDef)ListChartData.GetDefWithDefID(listDefID);
+        _listDef = ListChartData.GetDefWithDefID(listDefID);
         
         // Works on a copy of the list's refs rather than on _listDef.refs itself.
         List<string> bundlesList = new List<string>(_listDef.refs);
@@ -38,7 +38,7 @@ public class FeaturedBundleItem : ManagedBehaviour
         
         for (int i = 0; i < bundlesList.Count; i++)
         {
-            BundlePackDef bdef = (BundlePackDef)BundlePackChartData.GetDefWithDefID(bundlesList[i]);
+            BundlePackDef bdef = BundlePackChartData.GetDefWithDefID(bundlesList[i]);
 
             // Refs that resolve to no bundle, or to one not on sale, are skipped. The shown bundle
             // and the count checked in OpenBundleDetails therefore cover only buyable bundles.
@@ -58,7 +58,7 @@ public class FeaturedBundleItem : ManagedBehaviour
 
         _bundlePackDef = _availableBundleList[0];
         
-        _imageDef = (ImageDef)ImageChartData.GetDefWithDefID(_bundlePackDef.imageIconRef);
+        _imageDef = ImageChartData.GetDefWithDefID(_bundlePackDef.imageIconRef);
 
         if (signMesh != null)
         {
