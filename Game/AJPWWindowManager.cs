@@ -480,7 +480,7 @@ public class AJPWWindowManager : SingletonManagerBase<AJPWWindowManager>
 			// The caller's setup comes before the window opens, as it does for a window that opens on start.
 			if (inResultCallback != null)
 			{
-				inResultCallback(window as T);
+				inResultCallback(window);
 			}
 
 			if (window.IsManagedStarted && window.CanOpen)
