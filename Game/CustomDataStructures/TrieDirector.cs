@@ -80,27 +80,27 @@ namespace CustomDataStructures
             
             TrieNode current = root;
             TrieNode child = null;
-            char value;
+            char letter;
             for (int i = 0; i < word.Length; i++)
             {
-                value = word[i];
-                child = current.GetChild(value);
+                letter = word[i];
+                child = current.GetChild(letter);
                 if (child == null)
                 {
                     if (i < word.Length - 1)
                     {
-                        child = Insert(value, current);						
+                        child = Insert(letter, current);						
                     }
                     else
                     {
-                        child = EndWord(value, word, current, weight, chatOnly);
+                        child = EndWord(letter, word, current, weight, chatOnly);
                     }
                 }
                 else if (i == word.Length - 1 && !(child is TrieWord))
                 {
                     TrieWord wordNode = new TrieWord(word, weight, chatOnly);
                     wordNode.nextNodes = child.nextNodes;
-                    current.nextNodes[value] = wordNode;
+                    current.nextNodes[letter] = wordNode;
                     child = wordNode;
                 }
                 current = child;
