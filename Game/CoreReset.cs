@@ -118,7 +118,7 @@ public class CoreReset : MonoBehaviour
 	/// </summary>
 	protected List<T> GetDeleteList<T>(T[] inList) where T : class
 	{
-		List<T> tempGameObject = new List<T>();
+		List<T> deleteList = new List<T>();
 		for (int i = 0; i < inList.Length; i++)
 		{
 			Object tempObject = inList[i] as Object;
@@ -169,10 +169,10 @@ public class CoreReset : MonoBehaviour
 
 			T tempT = tempObject as T;
 			// Keeps duplicates out so nothing is destroyed twice.
-			if(!tempGameObject.Contains(tempT))
-				tempGameObject.Add(tempT);
+			if(!deleteList.Contains(tempT))
+				deleteList.Add(tempT);
 		}
-		return tempGameObject;
+		return deleteList;
 	}
 
 	protected void DeleteMaterial(Material inMaterial)
