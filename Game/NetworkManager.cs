@@ -520,8 +520,8 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 	
     private static IEnumerator WebRequest(UnityWebRequest inRequest, Action<WWWResponse> inCallback = null)
 	{
-        var Timer = new Stopwatch();
-        Timer.Start();
+        var stopwatch = new Stopwatch();
+        stopwatch.Start();
         inRequest.Send();
 
         // Without a callback the request is only started and this coroutine ends at once, so
@@ -533,7 +533,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
             // connection error.
             while (!inRequest.isDone)
             {
-				float timeElapsedInSeconds = (float)Timer.Elapsed.TotalSeconds;
+				float timeElapsedInSeconds = (float)stopwatch.Elapsed.TotalSeconds;
 
                 if (timeElapsedInSeconds < 10)
                 {
@@ -1459,18 +1459,18 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 		if(!hash)
 			return inPassword;
 		
-		StringBuilder s = new StringBuilder();
-		byte[] b;
+		StringBuilder hexDigest = new StringBuilder();
+		byte[] digest;
 		// The developer password is sent as the lowercase hex SHA-1 of its UTF-8 bytes, 40
 		// characters long.
 		HashAlgorithm sha1 = new SHA1CryptoServiceProvider();
-		b = sha1.ComputeHash(Encoding.UTF8.GetBytes(inPassword));
-		for (int i = 0; i < b.Length; i++)
+		digest = sha1.ComputeHash(Encoding.UTF8.GetBytes(inPassword));
+		for (int i = 0; i < digest.Length; i++)
 		{
-			s.Append(b[i].ToString("x2"));
+			hexDigest.Append(digest[i].ToString("x2"));
 		}
 		
-		return s.ToString();
+		return hexDigest.ToString();
 	}
 	
 	public static bool IsDev { get { return instance.serverTier != ServerTier.PROD && instance.serverTier != ServerTier.STAGE; } }
