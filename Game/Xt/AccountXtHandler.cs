@@ -67,13 +67,13 @@ public static class AccountXtHandler
     public static void RequestRegisterAccount(RegisterAccountInfo inRegisterInfo)
     {
         // Only the encrypted form of the password goes into the request.
-        var encyryptedPass = NetworkManager.EncryptPassword( inRegisterInfo.password, true );
+        var encryptedPass = NetworkManager.EncryptPassword( inRegisterInfo.password, true );
 
         var paramList = new List<string>();
 
         paramList.Add(inRegisterInfo.userName);
         paramList.Add(inRegisterInfo.email);
-        paramList.Add(encyryptedPass);
+        paramList.Add(encryptedPass);
 
         // An empty string keeps the slot, so gender always stays the fifth field.
         if (inRegisterInfo.birthdayMonth < 0)

@@ -336,8 +336,7 @@ public static class AvatarXtHandler
     /// <param name="inMsg">Customize request.</param>
     public static void RequestCustomize(AvatarCustomizeRequestMessage inMsg)
     {
-        string[] param = inMsg.ToXtRequest();
-        NetworkManager.MakeRequest("az", param, true, false, true);
+        NetworkManager.MakeRequest("az", inMsg.ToXtRequest(), true, false, true);
     }
 
     /// <summary>
