@@ -186,11 +186,11 @@ public class MessageListener
 
     public static MessageListener Allocate()
     {
-        MessageListener rEmitter = _pool.Allocate();
+        MessageListener rListener = _pool.Allocate();
         // Reset here because a reused pooled object keeps its last type and handler.
-        rEmitter.type = null;
-        rEmitter.handler = null;
-        return rEmitter;
+        rListener.type = null;
+        rListener.handler = null;
+        return rListener;
     }
 
     public void Release(MessageListener inListener)
