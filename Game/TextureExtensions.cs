@@ -302,7 +302,7 @@ public static class TextureExtensions
 
 	private static Color32 BlendPixels(Color32 source, Color32 dest)
 	{
-		Color32 p = dest;
+		Color32 blended = dest;
 		float newWeight = (float)source.a / 255;
 		float oldWeight = 1f - newWeight;
 
@@ -311,12 +311,12 @@ public static class TextureExtensions
 		float blue = source.b * newWeight + dest.b * oldWeight;
 
 		// Truncates rather than rounds, unlike the array overload: 127.9 becomes 127.
-		p.r = (byte)red;
-		p.g = (byte)green;
-		p.b = (byte)blue;
-		p.a = 255;
+		blended.r = (byte)red;
+		blended.g = (byte)green;
+		blended.b = (byte)blue;
+		blended.a = 255;
 
-		return p;
+		return blended;
 	}
 
 	#endregion
