@@ -121,6 +121,10 @@ namespace Game.Tests.MiniGames
 		public void PhantomVortexPaysPerCatchWhenTheLevelsPhantomsAreCaught()
 		{
 			PVGameManager game = NewVortex();
+			// The candy's place and the phantoms' sides come from the engine's random numbers: a fixed
+			// seed plays the same round each run (with some, a phantom the torch does not lead reaches
+			// the candy first).
+			Random.InitState(1);
 			game.uiManager.BtnClicked_titleScreenPlay();
 			game.uiManager.BtnClicked_infoScreenClose();
 
