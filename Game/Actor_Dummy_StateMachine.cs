@@ -50,8 +50,8 @@ public class Actor_Dummy_StateMachine : MonsterLove.StateMachine.StateBehaviour
                     // is picked at random. An empty list would throw here.
                     List<string> list = ListChartData.GetListWithDefID("2927");
                     string defID = list[Random.Range(0, list.Count)];
-                    string[] array = LocalizationChartData.GetString(defID).Split('|');
-                    string message = array[Random.Range(0, array.Length)];
+                    string[] messages = LocalizationChartData.GetString(defID).Split('|');
+                    string message = messages[Random.Range(0, messages.Length)];
                     avatar.Chat(message, ChatType.Safe);
                     ChangeState(DummyAIState.Idle);
                     break;

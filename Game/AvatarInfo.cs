@@ -97,10 +97,10 @@ public class AvatarInfo : ActorInfo
 	/// </summary>
 	public static AvatarInfo CreateDefault(string inAvatarDefID)
 	{
-		AvatarDef defWithDefID = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(inAvatarDefID);
-		if (defWithDefID != null)
+		AvatarDef avatarDef = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(inAvatarDefID);
+		if (avatarDef != null)
 		{
-			return CreateDefault(defWithDefID);
+			return CreateDefault(avatarDef);
 		}
 		return null;
 	}

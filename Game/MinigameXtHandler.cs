@@ -40,10 +40,10 @@ public static class MinigameXtHandler
 
     public static void SendMessage(string inMiniGameDefID, params string[] inMessageData)
     {
-        string[] array = new string[1 + inMessageData.Length];
-        array[0] = inMiniGameDefID;
-        inMessageData.CopyTo(array, 1);
-        NetworkManager.MakeRequest("mm", array);
+        string[] requestParams = new string[1 + inMessageData.Length];
+        requestParams[0] = inMiniGameDefID;
+        inMessageData.CopyTo(requestParams, 1);
+        NetworkManager.MakeRequest("mm", requestParams);
     }
 
     public static void Leave()

@@ -148,28 +148,28 @@ public class UI_Btn_ChatBubble : ManagedBehaviour
 		CoreAudioManager.PlayUISound(greenChatSelect);
 		string localizationDefId = BubbleChat.Chat.GetLocalizationDefId(Category, ID);
 		Avatar_Local.instance.Chat(localizationDefId, ChatType.Bubble);
-		UI_Window_BubbleChat uI_Window_BubbleChat = UI_Window_BubbleChat.instance;
-		UI_BubbleChat uI_BubbleChat = null;
-		if (uI_Window_BubbleChat != null)
+		UI_Window_BubbleChat bubbleChatWindow = UI_Window_BubbleChat.instance;
+		UI_BubbleChat windowBubbleChat = null;
+		if (bubbleChatWindow != null)
 		{
-			uI_BubbleChat = uI_Window_BubbleChat.gameObject.GetComponent<UI_BubbleChat>();
+			windowBubbleChat = bubbleChatWindow.gameObject.GetComponent<UI_BubbleChat>();
 		}
-		if (uI_BubbleChat != null)
+		if (windowBubbleChat != null)
 		{
-			uI_BubbleChat.DeselectAll();
+			windowBubbleChat.DeselectAll();
 		}
 		// Close runs even when no window instance was found, unlike the null-checked lookup above.
-		uI_Window_BubbleChat.Close();
+		bubbleChatWindow.Close();
 	}
 
 	public void OnClicked_Jag()
 	{
 		CoreAudioManager.PlayUISound(greenChatSelect);
-		UI_Window_Mail_Compose uI_Window_Mail_Compose = AJPWWindowManager.GetWindow("UI_Window_Mail_Compose") as UI_Window_Mail_Compose;
+		UI_Window_Mail_Compose mailCompose = AJPWWindowManager.GetWindow("UI_Window_Mail_Compose") as UI_Window_Mail_Compose;
 		// The chosen button is handed to mail compose before the bubble chat panel closes, so the
 		// phrase is picked for mail instead of sent.
-		uI_Window_Mail_Compose.SetSelectedBubbleButton(this);
-		uI_Window_Mail_Compose.BtnClicked_BubbleChatClose();
+		mailCompose.SetSelectedBubbleButton(this);
+		mailCompose.BtnClicked_BubbleChatClose();
 	}
 
 	public void OnClicked_Repost()
@@ -188,12 +188,12 @@ public class UI_Btn_ChatBubble : ManagedBehaviour
 
 	private void FindAndSetDuplicateLabel(UILabel inLabel)
 	{
-		UILabel[] componentsInChildren = base.gameObject.GetComponentsInChildren<UILabel>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		UILabel[] childLabels = base.gameObject.GetComponentsInChildren<UILabel>();
+		for (int i = 0; i < childLabels.Length; i++)
 		{
-			if (componentsInChildren[i].name == inLabel.name)
+			if (childLabels[i].name == inLabel.name)
 			{
-				componentsInChildren[i].text = inLabel.text;
+				childLabels[i].text = inLabel.text;
 			}
 		}
 	}

@@ -98,13 +98,13 @@ public class UI_Btn_DailyGift : ManagedBehaviour
 				return _giftInfo.dailyGiftDef.sapphires + " " + LocalizationChartData.GetString("20461");
 			case GiftType.AVATAR_ACCESSORY:
 			{
-				AvatarAccessoryDef defWithDefID = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(_giftInfo.dailyGiftDef.avatarAccessoryDefId);
-				return LocalizationChartData.GetString(defWithDefID.localizedNameID);
+				AvatarAccessoryDef accessoryDef = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(_giftInfo.dailyGiftDef.avatarAccessoryDefId);
+				return LocalizationChartData.GetString(accessoryDef.localizedNameID);
 			}
 			case GiftType.DEN_ACCESSORY:
 			{
-				DenAccessoryDef defWithDefID2 = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(_giftInfo.dailyGiftDef.denAccessoryDefId);
-				return LocalizationChartData.GetString(defWithDefID2.localizedNameID);
+				DenAccessoryDef denAccessoryDef = ChartDataObject<DenAccessoryDef, DenAccessoryChartData>.GetDefWithDefID(_giftInfo.dailyGiftDef.denAccessoryDefId);
+				return LocalizationChartData.GetString(denAccessoryDef.localizedNameID);
 			}
 			default:
 				return null;
@@ -348,10 +348,10 @@ public class UI_Btn_DailyGift : ManagedBehaviour
 	private void OnItemViewerDownloaded(AJPWWindow inWindow)
 	{
 		Loading(false);
-		UI_Popup_ItemViewer uI_Popup_ItemViewer = inWindow as UI_Popup_ItemViewer;
-		if (uI_Popup_ItemViewer != null)
+		UI_Popup_ItemViewer itemViewer = inWindow as UI_Popup_ItemViewer;
+		if (itemViewer != null)
 		{
-			uI_Popup_ItemViewer.Setup(_spinScript.target.gameObject, GiftName, _giftType != GiftType.GEMS);
+			itemViewer.Setup(_spinScript.target.gameObject, GiftName, _giftType != GiftType.GEMS);
 		}
 	}
 
@@ -431,10 +431,10 @@ public class UI_Btn_DailyGift : ManagedBehaviour
 
 	private void SetGiftColor()
 	{
-		Renderer[] componentsInChildren = giftParent.GetComponentsInChildren<Renderer>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Renderer[] renderers = giftParent.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			Material material = componentsInChildren[i].material;
+			Material material = renderers[i].material;
 			Color redColor = default(Color);
 			Color greenColor = default(Color);
 			Color blueColor = default(Color);

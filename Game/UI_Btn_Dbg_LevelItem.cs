@@ -18,8 +18,8 @@ public class UI_Btn_Dbg_LevelItem : ManagedBehaviour
 	public void Setup(string inLevelDefID)
 	{
 		levelDefID = inLevelDefID;
-		LevelDef defWithDefID = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(levelDefID);
+		LevelDef levelDef = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(levelDefID);
 		// Assumes the def exists; an unknown ID makes defWithDefID null here.
-		label.text = defWithDefID.defName;
+		label.text = levelDef.defName;
 	}
 }

@@ -54,10 +54,10 @@ public class UI_Btn_PackInviteBuddy : ManagedBehaviour {
         FENSANOR.NGUI.AJPWWindow window = AJPWWindowManager.GetWindow("UI_Window_PackInviteBuddies");
         if (window != null)
         {
-            UI_Window_PackInviteBuddies uI_Window_PackInviteBuddy = (UI_Window_PackInviteBuddies)window;
-            if (uI_Window_PackInviteBuddy != null)
+            UI_Window_PackInviteBuddies inviteWindow = (UI_Window_PackInviteBuddies)window;
+            if (inviteWindow != null)
             {
-                uI_Window_PackInviteBuddy.AddPackBuddy(this);
+                inviteWindow.AddPackBuddy(this);
             }
         }
     }
@@ -67,10 +67,10 @@ public class UI_Btn_PackInviteBuddy : ManagedBehaviour {
         FENSANOR.NGUI.AJPWWindow window = AJPWWindowManager.GetWindow("UI_Window_PackInviteBuddies");
         if (window != null)
         {
-            UI_Window_PackInviteBuddies uI_Window_PackInviteBuddy = (UI_Window_PackInviteBuddies)window;
-            if (uI_Window_PackInviteBuddy != null)
+            UI_Window_PackInviteBuddies inviteWindow = (UI_Window_PackInviteBuddies)window;
+            if (inviteWindow != null)
             {
-                uI_Window_PackInviteBuddy.RemovePackBuddy(this);
+                inviteWindow.RemovePackBuddy(this);
             }
         }
     }
