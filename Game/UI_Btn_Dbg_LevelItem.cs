@@ -19,7 +19,7 @@ public class UI_Btn_Dbg_LevelItem : ManagedBehaviour
 	{
 		levelDefID = inLevelDefID;
 		LevelDef levelDef = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(levelDefID);
-		// Assumes the def exists; an unknown ID makes defWithDefID null here.
+		// Assumes the def exists; an unknown ID makes levelDef null here.
 		label.text = levelDef.defName;
 	}
 }
