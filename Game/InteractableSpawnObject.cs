@@ -206,16 +206,16 @@ public class InteractableSpawnObject : ManagedBehaviour
                         Material newMat = new Material(r.sharedMaterial);
                         r.sharedMaterial = newMat;
 
-                        for (int i = 0; i < r.sharedMaterials.Length; i++)
+                        Material[] mats = r.sharedMaterials;
+                        for (int i = 0; i < mats.Length; i++)
                         {
-                            Material origMat = r.sharedMaterials[i];
+                            Material origMat = mats[i];
 
                             // Duplicate Material
                             newMat = new Material(origMat);
-                            // sharedMaterials returns a copy of the array, so this assignment does
-                            // not change the renderer's slots.
-                            r.sharedMaterials[i] = newMat;
+                            mats[i] = newMat;
                         }
+                        r.sharedMaterials = mats;
                     }
                 }
                 // Recorded only when assets loaded, so a failed load is retried on the next
@@ -328,14 +328,16 @@ public class InteractableSpawnObject : ManagedBehaviour
                         Material newMat = new Material(r.sharedMaterial);
                         r.sharedMaterial = newMat;
 
-                        for (int i = 0; i < r.sharedMaterials.Length; i++)
+                        Material[] mats = r.sharedMaterials;
+                        for (int i = 0; i < mats.Length; i++)
                         {
-                            Material origMat = r.sharedMaterials[i];
+                            Material origMat = mats[i];
 
                             // Duplicate Material
                             newMat = new Material(origMat);
-                            r.sharedMaterials[i] = newMat;
+                            mats[i] = newMat;
                         }
+                        r.sharedMaterials = mats;
                     }
                 }
                 _spawnedDefID = denAccDefID;
@@ -439,14 +441,16 @@ public class InteractableSpawnObject : ManagedBehaviour
                         Material newMat = new Material(r.sharedMaterial);
                         r.sharedMaterial = newMat;
 
-                        for (int i = 0; i < r.sharedMaterials.Length; i++)
+                        Material[] mats = r.sharedMaterials;
+                        for (int i = 0; i < mats.Length; i++)
                         {
-                            Material origMat = r.sharedMaterials[i];
+                            Material origMat = mats[i];
 
                             // Duplicate Material
                             newMat = new Material(origMat);
-                            r.sharedMaterials[i] = newMat;
+                            mats[i] = newMat;
                         }
+                        r.sharedMaterials = mats;
                     }
                 }
                 _spawnedDefID = avatarAccDefID;
