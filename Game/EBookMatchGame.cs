@@ -327,8 +327,8 @@ public class EBookMatchGame : EBookObject
                 GameObject matchCardBG = (GameObject)SharedUtils.Instance(matchCardBackground);
                 matchCardBG.transform.parent = parentObj.transform;
                 matchCardBG.transform.localScale = CoreSharedUtils.One;
-                // Background and face share an offset, with the background 1 unit farther back so
-                // the face draws in front.
+                // Background and face share an offset, with the background 1 unit nearer the camera so
+                // an unturned (face-down) card shows its back; turned half round, the face comes in front.
                 matchCardBG.transform.localPosition = new Vector3(-43f, 48f, -1f);
                 matchCardBG.transform.localRotation = CoreSharedUtils.Identity;
 
