@@ -115,11 +115,10 @@ namespace FENSANOR.NGUI
 		private void SetDef( int inIndex, bool inSelect )
 		{
 			mSelectedIndex = inIndex;
+			GCR.instance.StartCoroutine( SetDefRoutine() );
 
 			if( inSelect )
 			{
-				GCR.instance.StartCoroutine( SetDefRoutine() );
-
 				if( mButtons != null )
 				{
 					RingMenu.Select( mButtons[ inIndex ].gameObject );
