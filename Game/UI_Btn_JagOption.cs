@@ -66,8 +66,7 @@ public abstract class UI_Btn_JagOption : ManagedBehaviour
     {
         Loading(true);
 
-        // itemReady is set back to true right after the load starts, not when the texture callback
-        // fires.
+        // itemReady is set back to true when the texture callback fires.
         pageSystemItem.itemReady = false;
 
         SharedUtils.SetActiveUI(scaleTransform.gameObject, true);
@@ -79,12 +78,11 @@ public abstract class UI_Btn_JagOption : ManagedBehaviour
             textureJagImageSelected.color = textureSelectedColorTint;
 
             SetWidgetSize();
+
+            pageSystemItem.itemReady = true;
+
+            Loading(false);
         }), false, true);
-
-
-        pageSystemItem.itemReady = true;
-
-        Loading(false);
     }
 
     private void PixelPerfect()
