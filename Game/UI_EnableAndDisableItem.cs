@@ -25,17 +25,16 @@ public class UI_EnableAndDisableItem : ManagedBehaviour
 
         SharedUtils.SetActiveUI(objectToActivate, false);
         
+        _timer = activateFrequency;
+
         // Both bounds must be non-zero for the random start delay to apply.
         if(delayMin != 0 && delayMax != 0)
         {
             var delay = UnityEngine.Random.Range(delayMin, delayMax);
 
-            // The delay is added to activateFrequency itself, so each re-enable adds another
-            // delay; for example 5 plus 1.5 becomes 6.5, then grows again next time.
-            activateFrequency += delay;
+            // The delay lengthens the first hidden interval only; later ones last activateFrequency.
+            _timer += delay;
         }
-        
-        _timer = activateFrequency;
     }
 
     public override void MUpdate()
