@@ -39,12 +39,13 @@ public class UI_SelectionWindow : ManagedBehaviour
             m_selections.Add(ringButtonTextures[i].mainTexture);
 
         }
-        // Runs on a shared coroutine host, so the wait outlives this component being disabled.
-        GCR.instance.StartCoroutine(InitViewer());
 
         _patternDefs = ListChartData.GetGenericListWithDefID<AvatarPatternDef>((defID) => ChartDataObject<AvatarPatternDef, AvatarPatternChartData>.GetDefWithDefID(defID, true), "35303");
 
         _eyeDefs = ListChartData.GetGenericListWithDefID<AvatarEyeDef>((defID) => ChartDataObject<AvatarEyeDef, AvatarEyeChartData>.GetDefWithDefID(defID, true), "35304");
+
+        // Runs on a shared coroutine host, so the wait outlives this component being disabled.
+        GCR.instance.StartCoroutine(InitViewer());
     }
 
     IEnumerator InitViewer()
