@@ -327,8 +327,8 @@ public class UI_Window_AnimalSwitch : FENSANOR.NGUI.AJPWWindow
 	{
 		if (labelInventoryCount != null)
 		{
-			// Always counts the pet inventory, whatever the current mode.
-			labelInventoryCount.text = SharedUtils.GetInventoryCountString(SharedUtils.EInventoryType.PET);
+			// Counts the pets in the customizer's pet mode, else the avatars.
+			labelInventoryCount.text = SharedUtils.GetInventoryCountString(UI_AvatarCustomizer.instance != null && UI_AvatarCustomizer.instance.CurrentMode == UI_AvatarCustomizer.Mode.Pet ? SharedUtils.EInventoryType.PET : SharedUtils.EInventoryType.AVATAR);
 		}
 	}
 

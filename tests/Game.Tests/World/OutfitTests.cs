@@ -189,5 +189,15 @@ namespace Game.Tests.World
             Assert.Null(Avatar_Local.instance.Mesh.GetAttachedAccessoryOnAttachPoint(hat.attachPoint));
             Assert.Empty(UserInfo.Me.User.avatarAccessories);
         }
+
+        [Fact]
+        public void TheSwitchMenuInAvatarModeCountsTheAvatars()
+        {
+            UI_HUD.instance.BtnClicked_SwitchAvatar();
+            UI_Window_AnimalSwitch menu = null;
+            Assert.True(Player.RunUntil(() => (menu = UI_Window_AnimalSwitch.instance) != null && menu.IsOpen, 600));
+            // The avatars' count, not the pets'.
+            Assert.Equal(UserInfo.Me.User.AvatarList.Count + "/" + UserInfo.Me.User.MaxAvatars, menu.labelInventoryCount.text);
+        }
     }
 }
