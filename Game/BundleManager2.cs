@@ -629,9 +629,9 @@ public class BundleManager2 : SingletonManagerBase<BundleManager2> {
 
         retString = retString.Replace(".unity3d", string.Empty);
         retString = retString.Replace('_', '/');
+        retString = RepairBundleIDString(retString);
         retString = retString.Replace("/lq", "_lq");
         retString = retString.Replace("/hq", "_hq");
-        retString = RepairBundleIDString(retString);
         return retString;
     }
 

@@ -94,5 +94,11 @@ namespace Game.Tests.Core
             Assert.True(sound == null);
             Assert.Empty(AudioManager.instance.GetActiveAudioObjectsWithDefID("1979"));
         }
+
+        [Fact]
+        public void ABundleFileNameWithAQualitySuffixGivesTheIDWithItsSuffix()
+        {
+            Assert.Equal("/levels/beach_lq/", BundleManager2.GetBundleIDFromFileName("win32_levels_beach_lq.unity3d"));
+        }
     }
 }
