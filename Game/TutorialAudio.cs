@@ -60,8 +60,10 @@ public class TutorialAudio : MonoBehaviour
 		if (_instance)
 		{
 			// First waits for playback to begin, so a sound queued but not yet started is not
-			// taken as already finished.
-			while (!TutorialAudioSourceExists || !_instance.tutorialAudioSource.IsPlaying)
+			// taken as already finished; a sound that never starts (no clip, a failed load, stopped,
+			// or over before the first look) is waited for 4 seconds at most.
+			float waitUntil = Time.time + 4.0f;
+			while ((!TutorialAudioSourceExists || !_instance.tutorialAudioSource.IsPlaying) && Time.time < waitUntil)
 				yield return null;
 
 			while (_instance.tutorialAudioSource.IsPlaying)
@@ -72,7 +74,8 @@ public class TutorialAudio : MonoBehaviour
 	{
 		if (_instance)
 		{
-			while (!RepeatAudioSourceExists || !_instance.repeatAudioSource.IsPlaying)
+			float waitUntil = Time.time + 4.0f;
+			while ((!RepeatAudioSourceExists || !_instance.repeatAudioSource.IsPlaying) && Time.time < waitUntil)
 				yield return null;
 
 			while (_instance.repeatAudioSource.IsPlaying)
