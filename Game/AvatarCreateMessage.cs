@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -69,7 +70,7 @@ public class AvatarCreateMessage : XtMessage {
 		var user_name_status = (UserNameStatus)Int32.Parse( inData[ index++ ] );
 		int nextLvExp = Int32.Parse( inData[ index++ ] );
 
-		Position = new Vector3( float.Parse( inData[ index++ ] ), float.Parse( inData[ index++ ] ), float.Parse( inData[ index++ ] ) );
+		Position = new Vector3( float.Parse( inData[ index++ ], CultureInfo.InvariantCulture ), float.Parse( inData[ index++ ], CultureInfo.InvariantCulture ), float.Parse( inData[ index++ ], CultureInfo.InvariantCulture ) );
 		// Only the yaw arrives, as a whole number of degrees, so the rotation is always about the
 		// Y axis.
 		Rotation = Quaternion.Euler(0, Int32.Parse( inData[ index++ ] ), 0 );

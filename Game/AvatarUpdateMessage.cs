@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine; // Added for vector 3 calculations
 
 /// <summary>
@@ -108,9 +109,9 @@ public class AvatarUpdateNodeMessage : Message, ITaggedMessage {
 		IssUserIdString = issUserId;
 		UpdateType = ( AvatarUpdateType )int.Parse( inData[ inIndex++ ] );
 
-		float x = float.Parse( inData[ inIndex++ ] );
-		float y = float.Parse( inData[ inIndex++ ] );
-		Pos = new Vector3( x, y, float.Parse( inData[ inIndex++ ] ) );
+		float x = float.Parse( inData[ inIndex++ ], CultureInfo.InvariantCulture );
+		float y = float.Parse( inData[ inIndex++ ], CultureInfo.InvariantCulture );
+		Pos = new Vector3( x, y, float.Parse( inData[ inIndex++ ], CultureInfo.InvariantCulture ) );
 
 		Rot = int.Parse( inData[ inIndex++ ] );
 		// Id fields that do not apply to the type stay empty rather than null, so callers can

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// One queued avatar update. MessageParams turns it into the field list of an "au" request.
@@ -35,10 +36,10 @@ public class AvatarUpdateNode
 
             messageList.Add(((int)updateType).ToString());
             // "0.##" keeps at most two decimals, so 1.256 becomes "1.26" and 3.0 becomes "3". The
-            // current culture sets the decimal separator.
-            messageList.Add(pos.x.ToString("0.##"));
-            messageList.Add(pos.y.ToString("0.##"));
-            messageList.Add(pos.z.ToString("0.##"));
+            // decimal separator is always a point, whatever the current culture.
+            messageList.Add(pos.x.ToString("0.##", CultureInfo.InvariantCulture));
+            messageList.Add(pos.y.ToString("0.##", CultureInfo.InvariantCulture));
+            messageList.Add(pos.z.ToString("0.##", CultureInfo.InvariantCulture));
             messageList.Add(rot.ToString());
 
             // Every update starts with five fields: type, x, y, z, rot. Move, Rotate and
@@ -52,16 +53,16 @@ public class AvatarUpdateNode
                     messageList.Add(actionDefID);
                     break;
                 case AvatarUpdateType.Slide:
-                    messageList.Add(destPos.x.ToString("0.##"));
-                    messageList.Add(destPos.y.ToString("0.##"));
-                    messageList.Add(destPos.z.ToString("0.##"));
+                    messageList.Add(destPos.x.ToString("0.##", CultureInfo.InvariantCulture));
+                    messageList.Add(destPos.y.ToString("0.##", CultureInfo.InvariantCulture));
+                    messageList.Add(destPos.z.ToString("0.##", CultureInfo.InvariantCulture));
                     messageList.Add(destRot.ToString());
                     messageList.Add(slideID);
                     break;
                 case AvatarUpdateType.Teleporter:
-                    messageList.Add(destPos.x.ToString("0.##"));
-                    messageList.Add(destPos.y.ToString("0.##"));
-                    messageList.Add(destPos.z.ToString("0.##"));
+                    messageList.Add(destPos.x.ToString("0.##", CultureInfo.InvariantCulture));
+                    messageList.Add(destPos.y.ToString("0.##", CultureInfo.InvariantCulture));
+                    messageList.Add(destPos.z.ToString("0.##", CultureInfo.InvariantCulture));
                     messageList.Add(destRot.ToString());
                     messageList.Add(teleporterID);
                     break;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using FENSANOR.NGUI;
@@ -296,6 +297,40 @@ namespace Game.Tests.World
             bool reached = Network.ServerStandIn.RunUntil(inUntil, 15000);
             Input.SetAxis(inAxis, 0f);
             Assert.True(reached);
+        }
+
+        /// <summary>
+        /// Under a locale whose decimal separator is a comma, the player's moves go to the server with
+        /// a decimal point, and another player's moves sent with one are read as such.
+        /// </summary>
+        [Fact]
+        public void UnderACommaLocaleMovesGoAndComeWithADecimalPoint()
+        {
+            CultureInfo before = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                EnterTheHubOnline();
+                NewAccount("friend");
+                MiniGames.SecondClient friendClient = new MiniGames.SecondClient(_server, "friend", "secret");
+                friendClient.Send("rj", RoomManager.instance.CurrentRoomName, "0");
+                Assert.True(Network.ServerStandIn.RunUntil(() => AvatarManager.GetByUserName("friend") != null));
+                ActorBase friend = AvatarManager.GetByUserName("friend");
+                friendClient.Send("au", "1", "2.5", "0", "3.5", "0");
+                Vector3 spot = new Vector3(2.5f, 0f, 3.5f);
+                Network.ServerStandIn.RunUntil(() => Vector3.Distance(friend.transform.position, spot) < 0.1f || friend.transform.position.magnitude > 10f);
+                Player.RunSeconds(3f);
+                Assert.True(Vector3.Distance(friend.transform.position, spot) < 0.1f, "at " + friend.transform.position);
+
+                Transform avatar = Avatar_Local.instance.transform;
+                Walk("Horizontal", 1f, () => avatar.position.x > 0.5f);
+                Assert.True(Network.ServerStandIn.RunUntil(() => Sent("au").Exists(r => r[0] == "walker" && r[3] != "0")));
+                Assert.InRange(float.Parse(Sent("au").Find(r => r[0] == "walker" && r[3] != "0")[3], CultureInfo.InvariantCulture), 0.01f, avatar.position.x + 0.1f);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = before;
+            }
         }
     }
 }
