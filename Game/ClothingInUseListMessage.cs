@@ -8,6 +8,8 @@ public class ClothingInUseListMessage : XtMessage, ITaggedMessage {
 		Username = inData [i++];
 		int slotId = int.Parse (inData [i++]);
 		int numItems = int.Parse (inData [i++]);
+		AvatarInvId = slotId;
+		Data = inData;
 		
 		// The avatar is looked up before the items are applied, and the items are written onto it.
 		AvatarInfo = global::AvatarInfo.GetByUserNameAndId(Username, slotId);
@@ -15,7 +17,7 @@ public class ClothingInUseListMessage : XtMessage, ITaggedMessage {
 			Xt.ClothingHandler.CreateAvatarItemsFromData(inData, numItems, i, AvatarInfo.userInfo, AvatarInfo);
 		}
 
-		IssUserIdString = UserInfo.GetByUserName(Username).sfsUserId.ToString();
+		IssUserIdString = UserInfo.GetByUserName(Username)?.sfsUserId.ToString();
 	}
 	
 	public string GetTag() {
@@ -24,5 +26,7 @@ public class ClothingInUseListMessage : XtMessage, ITaggedMessage {
 	
 	public string Username { get; private set; }
 	public AvatarInfo AvatarInfo { get; private set; }
+	public int AvatarInvId { get; private set; }
+	public string[] Data { get; private set; }
 	public string IssUserIdString { get; private set; }
 }

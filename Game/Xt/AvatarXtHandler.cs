@@ -425,7 +425,7 @@ namespace Xt
         /// <param name="inMsg">The message.</param>
         public static void HandleCreate(AvatarCreateMessage inMsg)
         {   
-            CoreMessageManager.SendMessage<AvatarCreateMessage>("Network.ac", inMsg);
+            CoreMessageManager.SendMessage<AvatarCreateMessage>("Network.ac", inMsg, inMsg.AvatarInfo.invId.ToString());
         }
 
         /// <summary>

@@ -48,9 +48,9 @@ namespace Xt
       }
       else
       {
-        ClothingHandler._avatarClothingItemsInUseQueue[inMsg.AvatarInfo.invId] = inMsg;
-        CoreMessageManager.RemoveListener<AvatarCreateMessage>("Network.ac", new Action<AvatarCreateMessage>(ClothingHandler.OnAvatarCreate), inMsg.AvatarInfo.invId.ToString());
-        CoreMessageManager.AddListener<AvatarCreateMessage>("Network.ac", new Action<AvatarCreateMessage>(ClothingHandler.OnAvatarCreate), inMsg.AvatarInfo.invId.ToString());
+        ClothingHandler._avatarClothingItemsInUseQueue[inMsg.AvatarInvId] = inMsg;
+        CoreMessageManager.RemoveListener<AvatarCreateMessage>("Network.ac", new Action<AvatarCreateMessage>(ClothingHandler.OnAvatarCreate), inMsg.AvatarInvId.ToString());
+        CoreMessageManager.AddListener<AvatarCreateMessage>("Network.ac", new Action<AvatarCreateMessage>(ClothingHandler.OnAvatarCreate), inMsg.AvatarInvId.ToString());
       }
     }
 
@@ -148,7 +148,7 @@ namespace Xt
       ClothingInUseListMessage queuedMsg;
       if (!ClothingHandler._avatarClothingItemsInUseQueue.TryGetValue(inMessage.AvatarInfo.invId, out queuedMsg))
         return;
-      ClothingHandler.HandleClothingInUseList(queuedMsg);
+      ClothingHandler.HandleClothingInUseList(new ClothingInUseListMessage(queuedMsg.Data));
     }
 
     /// <summary>
