@@ -129,8 +129,9 @@ public static class LoginHelper
             else
             {
                 // Registered before the join request. If the deep-linked join fails,
-                // OnJoinRoomFailed loads the fallback level.
+                // OnJoinRoomFailed loads the fallback level; once it succeeds, both are removed.
                 CoreMessageManager.AddListener<RoomJoinFailedMessage>("Network.rj.fail", OnJoinRoomFailed);
+                CoreMessageManager.AddListener<RoomJoinSuccessMessage>("Network.rj.success", OnJoinRoomSucceeded);
                 // Names containing '#' are joined directly. Other names are looked up as level
                 // defs with '.' turned into '/', so "a.b" is looked up as "a/b".
                 if (roomName.Contains("#"))
@@ -150,9 +151,16 @@ public static class LoginHelper
         }
     }
 
+    private static void OnJoinRoomSucceeded(RoomJoinSuccessMessage inMessage)
+    {
+        CoreMessageManager.RemoveListener<RoomJoinSuccessMessage>("Network.rj.success", OnJoinRoomSucceeded);
+        CoreMessageManager.RemoveListener<RoomJoinFailedMessage>("Network.rj.fail", OnJoinRoomFailed);
+    }
+
     private static void OnJoinRoomFailed(RoomJoinFailedMessage inMessage)
     {
         //if we fail joining a room from the deep link, we take them somewhere else.
+        CoreMessageManager.RemoveListener<RoomJoinSuccessMessage>("Network.rj.success", OnJoinRoomSucceeded);
         CoreMessageManager.RemoveListener<RoomJoinFailedMessage>("Network.rj.fail", OnJoinRoomFailed);
         GCR.instance.StartCoroutine(RoomManager.instance.LoadLevel("1470"));
     }

@@ -244,5 +244,24 @@ namespace Game.Tests.Network
             Assert.True(NetworkManager.IsLoggedIn);
             Assert.Equal(1, _server.SessionCount);
         }
+
+        [Fact]
+        public void AfterTheDeepLinkedRoomIsJoinedALaterFailedJoinLeavesThePlayerThere()
+        {
+            _server = StartTheProgram(true);
+            // The HUD's language button starts the game again, which logs in by the saved token and joins the hub by its name.
+            UI_HUD.instance.BtnClicked_BackToOriginLanguage();
+            Assert.True(RunUntil(() => UI_HUD.instance == null || !UI_HUD.instance.IsOpen));
+            Assert.True(RunUntil(() => RoomManager.instance != null && RoomManager.instance.CurrentLevelID == "1446" && !CoreLoadingManager.IsLoading && UserInfo.Me.UserName == GameStart.Program.ONLINE_USER, 20000));
+            Assert.Null(NetworkManager.AutoLoginRoomName);
+
+            // A den that cannot be joined: the player stays in the hub.
+            bool refused = false;
+            CoreMessageManager.AddListener<RoomJoinFailedMessage>("Network.rj.fail", m => refused = true);
+            RoomManager.instance.LoadDenLevel("nobody");
+            Assert.True(RunUntil(() => refused));
+            Player.Run(120);
+            Assert.Equal("1446", RoomManager.instance.CurrentLevelID);
+        }
     }
 }
