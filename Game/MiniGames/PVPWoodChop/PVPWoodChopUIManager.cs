@@ -284,7 +284,7 @@ namespace MiniGames.PVPWoodChop
 
         public void ShowResultText ( EWinCondition inWinCondition )
         {
-            // A duration of -1 passes no timeout, so the text is left to other code to close.
+            // A duration of -1 passes no time, so the group shows the text for its own default time.
             _infoGroup.Open( inWinCondition, -1.0f );
         }
 

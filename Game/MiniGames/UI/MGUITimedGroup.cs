@@ -22,11 +22,12 @@ namespace MiniGames.UI
         }
 
         /// <summary>
-        /// A value of 0 or below closes the group on the first Update after it is fully open.
+        /// A negative value (no time given) uses the inspector default; 0 closes the group on the
+        /// first Update after it is fully open.
         /// </summary>
         public void Open(float inTimeToDisplay)
         {
-            _displayTimer = inTimeToDisplay;
+            _displayTimer = inTimeToDisplay < 0.0f ? _timeToDisplay : inTimeToDisplay;
             
             base.Open();
         }

@@ -3,6 +3,7 @@ using MiniGames;
 using MiniGames.MatchingCube;
 using MiniGames.PVPHotAirBalloon;
 using MiniGames.PVPWoodChop;
+using MiniGames.UI;
 using UnityEngine;
 using Xunit;
 
@@ -136,6 +137,8 @@ namespace Game.Tests.MiniGames
 			Assert.True(Wait(() => game.winCondition == EWinCondition.SUCCESS, 30000));
 			Assert.True(Wait(() => _server.GetAccount("Alice").Gems >= gems + 250));
 			Assert.InRange(_server.GetAccount("Alice").Gems - gems, 250, 300);
+			// The win text, opened with no time of its own, stays for its default time past the payout.
+			Assert.True(game.GetComponentInChildren<MGUIInfoGroup>(true).IsOpen);
 		}
 
 		[Fact]
