@@ -17,8 +17,8 @@ namespace MiniGames.Scooped
             {
                 ScoopedSelectionType selectionOne = ScoopedSelectionType.None;
                 ScoopedSelectionType selectionTwo = ScoopedSelectionType.None;
-                // Each scoop takes one selection, plus the next if its value is Scoop_Chocolate or
-                // higher. Slots past the end get None.
+                // Each scoop takes one selection, plus the next if it is a topping
+                // (Topping_ChocolateSyrup or higher). Slots past the end get None.
                 if (selectionsIndex < selections.Length)
                 {
                     selectionOne = selections[selectionsIndex++];
