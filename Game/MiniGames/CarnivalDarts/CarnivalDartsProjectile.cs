@@ -10,6 +10,7 @@ namespace MiniGames.CarnivalDarts
 		[SerializeField] private GameObject _trail = null;
         private bool _isFired = false;
         private float _distTraveled = 0.0f;
+        private Coroutine _despawnCoroutine = null;
 		#endregion
 
 		#region Public API
@@ -45,7 +46,7 @@ namespace MiniGames.CarnivalDarts
                 // Cleanup clears _isFired, so this runs only once per flight.
                 if (_distTraveled > CarnivalDartsGameManager.instance.maxDartTravelDistance)
                 {
-                    GCR.instance.StartCoroutine(WaitAndDespawn());
+                    _despawnCoroutine = GCR.instance.StartCoroutine(WaitAndDespawn());
                     Cleanup();
                 }
             }
@@ -67,7 +68,7 @@ namespace MiniGames.CarnivalDarts
                 }
                 else
                 {
-                    GCR.instance.StartCoroutine(WaitAndDespawn());
+                    _despawnCoroutine = GCR.instance.StartCoroutine(WaitAndDespawn());
                 }
 
                 Cleanup();
@@ -95,6 +96,8 @@ namespace MiniGames.CarnivalDarts
 
 		private void OnGameplayEnded()
 		{
+            if (_despawnCoroutine != null)
+                GCR.instance.StopCoroutine(_despawnCoroutine);
             CarnivalDartsGameManager.instance.ObjectPool.Despawn(gameObject);
             CarnivalDartsGameManager.instance.OnGameplayEnded -= OnGameplayEnded;
 		}

@@ -483,5 +483,38 @@ namespace Game.Tests.MiniGames
 			ui.BtnClicked_QuitConfirmationExit();
 			Assert.True(Player.RunUntil(() => RoomManager.instance.CurrentLevelDef.levelType != ELevelType.MINIGAME && !LevelManager.IsLoading, 600));
 		}
+
+		[Fact]
+		public void CarnivalDartsADartStillWaitingToGoWhenTheRoundEndsIsNotTakenFromThePlayAfter()
+		{
+			CarnivalDartsGameManager game = FromStart<CarnivalDartsGameManager>("90106");
+			CarnivalDartsWeapon weapon = StartDarts(game);
+			MGUIGroup results = (MGUIGroup)MiniGameScene.GetField(MiniGameScene.GetField(game, "_uiManager"), "_group_results");
+
+			// Nine darts pop balloons (none of ammo) and go back to the pool at once; the last
+			// misses, flies to its end and waits there four seconds to go: the round ends meanwhile
+			// and takes it away.
+			for (int dart = 0; dart < 10; dart++)
+			{
+				FireDart(weapon, dart < 9, b => MiniGameScene.GetField(b, "_type").ToString() != "Ammo");
+				Player.RunSeconds(1.5f);
+			}
+			Assert.True(Player.RunUntil(() => results.IsOpen, 1200));
+
+			// The results closed and the next play paid at once: its darts, fired as soon as each
+			// is loaded, come from the same pool (the missed one third, within those four
+			// seconds). None is taken away in flight, so once all are gone the round ends again.
+			results.Close();
+			Player.Run(2);
+			UnityEngine.Object.FindObjectOfType<MGUICancelConfirmGroup>().BtnClicked_Confirm();
+			do
+			{
+				Assert.True(Player.RunUntil(() => (bool)MiniGameScene.GetField(weapon, "_isLoaded"), 600));
+				Input.TapKey(KeyCode.Space);
+				Player.Run(2);
+			}
+			while (weapon.CurrentAmmo > 0 || weapon.IsLoadedOrLoading);
+			Assert.True(Player.RunUntil(() => results.IsOpen, 1800));
+		}
 	}
 }
