@@ -110,9 +110,6 @@ public class UI_Window_ZendeskHelp_Contact : AJPWWindow
 	    {
 	        if (connected)
 	        {
-	            // The success popup is queued before SendHelp runs, so it appears even when
-	            // SendHelp only opens the email panel.
-	            ShowHelpSuccess();
 	            SendHelp();
 	        }
 	        else
@@ -209,6 +206,7 @@ public class UI_Window_ZendeskHelp_Contact : AJPWWindow
 				zendeskEmailString = Email;
 			}
 
+			ShowHelpSuccess();
 			bool isSending = !GlobalSettingsManager.instance.IsDevMode;
 			if(isSending)
 			{

@@ -107,6 +107,32 @@ namespace Game.Tests.Screens
 			Assert.True(RunUntil(() => AJPWWindowManager.GetWindow<UI_Window_Games>("UI_Window_Games") != null && AJPWWindowManager.GetWindow<UI_Window_Games>("UI_Window_Games").IsOpen));
 			Assert.False(whatNext.IsOpen);
 		}
+
+		[Fact]
+		public void WithoutAParentsEmailTheContactFormThanksOnlyOnceItSendsTheTicket()
+		{
+			StartTheProgram(true, s => s.GetAccount(GameStart.Program.ONLINE_USER).Email = string.Empty);
+			HelpDesk helpDesk = GameStart.Program.HelpDesk;
+			UI_Window_Help help = ScreenWorld.Open<UI_Window_Help>("UI_Window_Help");
+			help.inputSearch.Text = "password";
+			help.OnSearchChanged();
+			help.BtnCLicked_Search();
+			// No article: the contact form opens; the first send asks for an e-mail and sends nothing.
+			UI_Window_ZendeskHelp_Contact contact = ScreenWorld.WaitOpen<UI_Window_ZendeskHelp_Contact>("UI_Window_ZendeskHelp_Contact");
+			contact.inputMessage.Text = "I cannot log in any more.";
+			contact.BtnClicked_Send();
+			Assert.True(RunUntil(() => contact.panelEmailRequired.gameObject.activeSelf));
+			// Past the form's one-second guard against a second tap.
+			Player.Run(90);
+			FENSANOR.NGUI.UIPopup thanks = AJPWWindowManager.GetWindow<FENSANOR.NGUI.UIPopup>("UI_Popup_OK");
+			Assert.False(thanks != null && thanks.IsOpen);
+			Assert.DoesNotContain(helpDesk.Posts, p => p.Path.Contains("requests"));
+
+			contact.inputEmail.Text = "mum@example.com";
+			contact.BtnClicked_Send();
+			Assert.Equal(LocalizationChartData.GetString("18978"), WaitPopup("UI_Popup_OK").Message);
+			Assert.True(RunUntil(() => helpDesk.Posts.Exists(p => p.Path.Contains("requests") && p.Body.Contains("mum@example.com"))));
+		}
 	}
 
 	/// <summary>
