@@ -147,7 +147,6 @@ public class UI_Window_ParentPermission : FENSANOR.NGUI.UIPopup
         else
         {
             //update parent email request
-            _parentEmail = email;
             LoadingResendWindow(true);
             NetworkManager.UpdateParentEmail(email, OnUpdateParentEmailResponse);
         }
@@ -179,6 +178,7 @@ public class UI_Window_ParentPermission : FENSANOR.NGUI.UIPopup
         // again.
         if (inStatusCode == 200)
         {
+            _parentEmail = email;
             AJPWWindowManager.ShowPopupNowOK(LocalizationChartData.GetString("21175"), string.Empty, (string button) => { Close(); });
         }
         else

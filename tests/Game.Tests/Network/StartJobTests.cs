@@ -263,5 +263,28 @@ namespace Game.Tests.Network
             Player.Run(120);
             Assert.Equal("1446", RoomManager.instance.CurrentLevelID);
         }
+
+        [Fact]
+        public void ANewParentsEmailTheServerRefusesIsSentAsAnUpdateAgainOnTheNextPress()
+        {
+            _server = StartTheProgram(true, s => s.GetAccount(GameStart.Program.ONLINE_USER).ExpiryDays = 14);
+            UI_HUD.instance.BtnClicked_Settings();
+            ScreenWorld.WaitOpen<UI_Settings>("UI_Window_Settings").BtnClicked_ParentEmail();
+            UI_Window_ParentPermission parent = ScreenWorld.WaitOpen<UI_Window_ParentPermission>("UI_Window_ParentPermission");
+            parent.BtnClicked_OpenResendPanel();
+            GameObject send = parent.userinputEmail.button;
+            // The pattern takes the slash; the server's address path does not, so it refuses the update.
+            parent.email = "mum/dad@example.com";
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.True(RunUntil(() => send.activeSelf));
+                ScreenWorld.Click(parent, "button");
+                FENSANOR.NGUI.UIPopup popup = WaitPopup("UI_Popup_OK");
+                Assert.Equal(LocalizationChartData.GetString("21551"), popup.Message);
+                ScreenWorld.Click(popup, "btn_ok");
+                Assert.True(RunUntil(() => !popup.IsOpen));
+            }
+            Assert.Equal(GameStart.Program.ONLINE_EMAIL, _server.GetAccount(GameStart.Program.ONLINE_USER).Email);
+        }
     }
 }
