@@ -487,19 +487,24 @@ public class UI_Window_Pack_CrestCreator : AJPWWindow
             {
                 PackManager.CreatePack(_packInfo, PackCreatedCallback);
                 AJPWWindowManager.CloseWindow("UI_Window_PackAllegiance");
+                Close();
             }
-
-            Close();
         }
     }
 
     /// <summary>
-    /// Ignored unless Success. On success the certificate opens with the updated group info and the
-    /// listener is removed.
+    /// A refusal clears the loading and removes the listener, leaving the window open to try again
+    /// or close. On success the certificate opens with the updated group info and the listener is
+    /// removed.
     /// </summary>
     public void OnPackCrestChange(PackCrestChangeMessage msg)
     {
-        if (!msg.Success) return;
+        if (!msg.Success)
+        {
+            Loading(false);
+            CoreMessageManager.RemoveListener<PackCrestChangeMessage>("Network.#pcc", OnPackCrestChange, string.Empty);
+            return;
+        }
 
         UI_Window_PackCertificate.OpenWindow(PackManager.myPackInfo, true);
         Loading(false);

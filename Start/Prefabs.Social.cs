@@ -89,6 +89,8 @@ namespace GameStart
 			// Its crest previews are textures.
 			inCreator.crestPreview.gameObject.AddComponent<UITexture>();
 			inCreator.crestPreview2.gameObject.AddComponent<UITexture>();
+			// Its finish button's label, which reads Save when a pack's crest is edited.
+			Scenes.NewChild<UILabel>(inCreator.groupFinishButton, "Label");
 			foreach (CrestCreatorButton button in new[] { inCreator.crestSpriteButtonPrefab, inCreator.crestColorButtonPrefab })
 			{
 				button.gameObject.AddComponent<UITexture>();

@@ -312,5 +312,29 @@ namespace Game.Tests.Social
             Assert.True(_world.Wait(() => _world.Server.Received.FindAll(r => r[1] == "#pcl").Count == 2));
             Assert.Equal(UserInfo.Me.Gems, _world.Server.GetAccount("Alice").Gems);
         }
+
+        /// <summary>
+        /// The owner edits his pack's crest from the packs window: a random one, checked by the server;
+        /// Done saves it ("#pcc") and the window waits for the answer, closing once the certificate opens.
+        /// </summary>
+        [Fact]
+        public void AnEditedCrestIsSavedWhileItsWindowWaitsForTheServer()
+        {
+            Create("Wolves");
+            UI_HUD.instance.BtnClicked_Packs();
+            Opened<UI_Window_Packs>("UI_Window_Packs").BtnClicked_EditCrest();
+            UI_Window_Pack_CrestCreator crest = Opened<UI_Window_Pack_CrestCreator>("UI_Window_Pack_CrestCreator");
+            // The saved crest's options are shown again for two seconds; then Randomize counts.
+            Player.Run(180);
+            int checks = _world.Server.Received.FindAll(r => r[1] == "#pcv").Count;
+            crest.BtnClicked_Randomize();
+            Assert.True(_world.Wait(() => _world.Server.Received.FindAll(r => r[1] == "#pcv").Count > checks && crest.buttonFinish.isEnabled, 20000), "checked: " + (_world.Server.Received.FindAll(r => r[1] == "#pcv").Count - checks) + " yes: " + crest.groupYes.activeSelf + " no: " + crest.groupNo.activeSelf);
+            crest.BtnClicked_Done();
+            Assert.True(crest.IsOpen);
+            Assert.False(crest.buttonClose.isEnabled);
+            Opened<UI_Window_PackCertificate>("UI_Window_PackCertificate");
+            Assert.False(crest.IsOpen);
+            Assert.True(_world.Server.Received.Exists(r => r[1] == "#pcc"));
+        }
     }
 }
