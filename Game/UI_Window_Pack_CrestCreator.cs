@@ -740,9 +740,9 @@ public class UI_Window_Pack_CrestCreator : AJPWWindow
             }
             else
             {
-                // Restore only if the secondary colour is still the placeholder first colour. A
-                // colour picked by the player since then is left alone.
-                if (selectorIconColor2.SelectedButton != null && _packInfo.crestInfo.iconPatternColor2DefId == _crestColors[0].defID)
+                // Restore only a colour kept above, and only if the secondary colour is still the
+                // placeholder first colour. A colour picked by the player since then is left alone.
+                if (_savedIconSecondaryColorDefID != null && selectorIconColor2.SelectedButton != null && _packInfo.crestInfo.iconPatternColor2DefId == _crestColors[0].defID)
                 {
                     _packInfo.crestInfo.iconPatternColor2DefId      = _savedIconSecondaryColorDefID;
                 }
@@ -815,7 +815,7 @@ public class UI_Window_Pack_CrestCreator : AJPWWindow
             }
             else
             {
-                if (selectorBackgroundColor1.SelectedButton != null && _packInfo.crestInfo.shapePatternColor2DefId == _crestColors[0].defID)
+                if (_savedBGSecondaryColorDefID != null && selectorBackgroundColor1.SelectedButton != null && _packInfo.crestInfo.shapePatternColor2DefId == _crestColors[0].defID)
                 {
                     _packInfo.crestInfo.shapePatternColor2DefId = _savedBGSecondaryColorDefID;
                 }
