@@ -253,8 +253,8 @@ public class UI_Window_CurrencyExchange : AJPWWindow
 		string sapsString = LocalizationChartData.GetString("20462");
 		string ticketsString = LocalizationChartData.GetString("38739");
 
-		// Requires _selected, which SetSelectedAmount sets. It stays null until a label has been
-		// clicked.
+		// Requires _selected, which SetSelectedAmount sets when an offer is centred (ToggleSelected)
+		// or clicked.
 		switch (_selected.ExchangeDef.CurrencyType)
 		{
 			case CurrencyType.Gems:
