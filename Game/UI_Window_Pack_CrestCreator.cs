@@ -493,22 +493,16 @@ public class UI_Window_Pack_CrestCreator : AJPWWindow
     }
 
     /// <summary>
-    /// A refusal clears the loading and removes the listener, leaving the window open to try again
-    /// or close. On success the certificate opens with the updated group info and the listener is
-    /// removed.
+    /// Either reply clears the loading and removes the listener; a refusal leaves the window open to
+    /// try again or close. On success the certificate opens with the updated group info.
     /// </summary>
     public void OnPackCrestChange(PackCrestChangeMessage msg)
     {
-        if (!msg.Success)
-        {
-            Loading(false);
-            CoreMessageManager.RemoveListener<PackCrestChangeMessage>("Network.#pcc", OnPackCrestChange, string.Empty);
-            return;
-        }
-
-        UI_Window_PackCertificate.OpenWindow(PackManager.myPackInfo, true);
         Loading(false);
         CoreMessageManager.RemoveListener<PackCrestChangeMessage>("Network.#pcc", OnPackCrestChange, string.Empty);
+        if (!msg.Success) return;
+
+        UI_Window_PackCertificate.OpenWindow(PackManager.myPackInfo, true);
         Close();
     }
 
