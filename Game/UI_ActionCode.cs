@@ -63,6 +63,9 @@ public class UI_ActionCode : ManagedBehaviour
 			AvatarActionDef def = AvatarActionChartData.GetDefWithDefID(actionDefIDs[i], true);
 			_actionList.Add(def);
 		}
+
+		// Once its actions are loaded the item is available, and a later enable does not load them again.
+		_isAvailable = true;
 	}
 
 	public virtual void OnCodeSuccess()
