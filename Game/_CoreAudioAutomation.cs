@@ -54,7 +54,7 @@ public class CoreAudioAutomation : ManagedBehaviour
     
     /// <summary>
     /// Dotted names walk nested properties. "a.b" reads public property a, then b on a's declared
-    /// type. Returns null if a name matches no public property.
+    /// type. Returns null if a name matches no public property or a property on the way is null.
     /// </summary>
     private object GetProperty(Type type, string propName, object inObj)
     {
@@ -75,7 +75,7 @@ public class CoreAudioAutomation : ManagedBehaviour
             if (prop.Name == checkPropName)
             {
                 _propValue = prop.GetValue(inObj, null);
-                if (invokeSubProp.Length > 0)
+                if (invokeSubProp.Length > 0 && _propValue != null)
                 {
                     return GetProperty(prop.PropertyType, invokeSubProp, _propValue);
                 }
