@@ -295,10 +295,10 @@ public class PerformanceManager : SingletonManagerBase<PerformanceManager> {
     }
     private void OnJoinRoomSuccess(RoomJoinSuccessMessage inMessage) {
         if (RoomManager.instance != null) {
-            // Set before sending, so the report flushed here carries the new room id instead of
-            // the room the samples came from.
-            _roomDefId = RoomManager.instance.CurrentLevelDef.defID;
+            // Sent before the new room id is set, so the report flushed here carries the room the
+            // samples came from.
             SendMetricsNowAndReset();
+            _roomDefId = RoomManager.instance.CurrentLevelDef.defID;
         }
     }
     /// <summary>
