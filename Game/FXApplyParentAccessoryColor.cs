@@ -48,9 +48,7 @@ public class FXApplyParentAccessoryColor : ManagedBehaviour
     MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
     if(meshRenderer != null && meshRenderer.sharedMaterial != null)
     {
-      // sharedMaterial is the material asset shared with other renderers, so they take this colour
-      // too.
-      meshRenderer.sharedMaterial.SetColor( "_Color", useColor );
+      meshRenderer.material.SetColor( "_Color", useColor );
     }
   }
 
@@ -96,7 +94,7 @@ public class FXApplyParentAccessoryColor : ManagedBehaviour
     MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
     if(meshRenderer != null && meshRenderer.sharedMaterial != null)
     {
-      meshRenderer.sharedMaterial.SetColor( "_Color", useColor );
+      meshRenderer.material.SetColor( "_Color", useColor );
     }
   }
 
