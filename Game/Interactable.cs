@@ -216,10 +216,21 @@ public class Interactable : ManagedBehaviour
             yield break;
         }
 
+        if (asset != null)
+        {
+            asset.name = denAccDef.bundleID;
+            asset.transform.parent = gameObject.transform;
+            asset.transform.localScale = SharedUtils.One;
+            asset.transform.localPosition = SharedUtils.Zero;
+            asset.transform.localRotation = SharedUtils.Identity;
+            // Splits shared materials first, so ChangeColor tints only this instance and not
+            // every user of the material.
+            asset.transform.SplitAllMaterials();
+        }
+
         // Get the Data Object
         _denAccessoryDataObject = null;
-        // Parenting, material splitting and coloring happen only for defs that have data. A def
-        // without data leaves the instance unparented at the root.
+        // Coloring happens only for defs that have data.
         if (SharedUtils.DenAccDefHasData(denAccDef))
         {
             string dataPath = denAccDef.fullBundleID + "Data";
@@ -227,21 +238,10 @@ public class Interactable : ManagedBehaviour
             {
                 _denAccessoryDataObject = loadedObject;
             }));
-            // A missing data object leaves the instantiated model unparented and uncolored.
+            // A missing data object leaves the model uncolored.
             if (_denAccessoryDataObject == null)
             {
                 yield break;
-            }
-            if (asset != null)
-            {
-                asset.name = denAccDef.bundleID;
-                asset.transform.parent = gameObject.transform;
-                asset.transform.localScale = SharedUtils.One;
-                asset.transform.localPosition = SharedUtils.Zero;
-                asset.transform.localRotation = SharedUtils.Identity;
-                // Splits shared materials first, so ChangeColor tints only this instance and not
-                // every user of the material.
-                asset.transform.SplitAllMaterials();
             }
 
             SharedUtils.ChangeColor(asset, denAccessoryInfo.color1DefID, denAccessoryInfo.color2DefID, denAccessoryInfo.color3DefID, denAccessoryInfo.color4DefID);
