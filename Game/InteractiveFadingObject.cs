@@ -178,11 +178,12 @@ public class InteractiveFadingObject : Interactive
 
     void OnTriggerStay(Collider inCollider)
     {
-        // At most one check per distinct Time.time value, however many stay callbacks arrive.
-        if (Time.time <= _stayTimeStep) return;
-        _stayTimeStep = Time.time;
         if (inCollider.gameObject.transform == PlayerCamera.instance.TargetPlayerCamPosCharacterController.transform)
         {
+            // At most one fade-out per distinct Time.time value, however many of the camera's stay
+            // callbacks arrive.
+            if (Time.time <= _stayTimeStep) return;
+            _stayTimeStep = Time.time;
             FadeOut();
         }
     }
