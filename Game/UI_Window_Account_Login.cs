@@ -899,9 +899,9 @@ public class UI_Window_Account_Login : FENSANOR.NGUI.AJPWWindow
 		if (SingletonManagerBase<NetworkManager>.instance.DebugVerbose)
 		{
 		}
-		CoreMessageManager.RemoveListener<AvatarDataMessage>("Network.ad", new Action<AvatarDataMessage>(this.OnAvatarData), string.Empty);
 		if (inMessage.AvInfo.userInfo == UserInfo.Me.User)
 		{
+			CoreMessageManager.RemoveListener<AvatarDataMessage>("Network.ad", new Action<AvatarDataMessage>(this.OnAvatarData), string.Empty);
 			bool doTutorial = DebugChartData.GetBoolWithDefID("19567", true);
 			if (doTutorial && !UserInfo.Me.HasCompletedTutorial)
 			{
