@@ -111,15 +111,19 @@ public class AvatarGetMessage : XtMessage, ITaggedMessage{
 				startingIndex--;
 				
 				PetInfo updatePetInfo = userInfo.GetPetWithInvId( petInvId );
+				int petIndex = startingIndex;
 				PetInfo newPetInfo = new PetInfo( inData, ref startingIndex );
 
-				// An already known pet is kept and re-equipped, but the freshly parsed copy is
-				// dropped. Only a new pet becomes the current pet.
+				// A new pet is added. An already known pet is kept, its clothing cleared as the
+				// avatar's is above, and it takes the freshly read fields. Either becomes the current pet.
 				if (updatePetInfo == null) {
 					updatePetInfo = newPetInfo;
 					userInfo.AddPet(updatePetInfo);
-					userInfo.CurrentPetInfo = updatePetInfo;
+				} else {
+					updatePetInfo.EquippedAccessories.Clear();
+					updatePetInfo.Load( inData, ref petIndex );
 				}
+				userInfo.CurrentPetInfo = updatePetInfo;
                 
 				// get pet clothing info
 				List<ClothingInfo> petClothingInfos = new List<ClothingInfo>();
@@ -143,7 +147,7 @@ public class AvatarGetMessage : XtMessage, ITaggedMessage{
 
 						petClothingInfos.Add( clothingInfo );
 						// Clothing is equipped onto the stored pet, which may be the older
-						// instance rather than newPetInfo.
+						// instance (updated above) rather than newPetInfo.
 						updatePetInfo.SetEquipped( clothingInfo, true );
 					}
 				}
