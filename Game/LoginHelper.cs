@@ -77,13 +77,10 @@ public static class LoginHelper
 
     private static void OnAvatarData(AvatarDataMessage inMessage)
     {
-        // Removed before the user check, so only the first avatar data message is looked at. If it
-        // belongs to another user, nothing further happens.
-        CoreMessageManager.RemoveListener<AvatarDataMessage>("Network.ad", OnAvatarData);
-
-
+        // Another user's avatar data is passed over; the wait ends with the player's own.
         if (inMessage.AvInfo.userInfo == UserInfo.Me.User)
         {
+            CoreMessageManager.RemoveListener<AvatarDataMessage>("Network.ad", OnAvatarData);
             // The tutorial runs only when this debug flag is on and the user has not finished it.
             // Every other case goes straight to Complete.
             bool doTutorial = DebugChartData.GetBoolWithDefID("19567", true);

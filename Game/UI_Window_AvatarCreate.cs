@@ -1267,10 +1267,10 @@ public class UI_Window_AvatarCreate : FENSANOR.NGUI.AJPWWindow
 
 	private void OnAvatarData(AvatarDataMessage inMessage)
 	{
-		CoreMessageManager.RemoveListener<AvatarDataMessage>("Network.ad", OnAvatarData);
-		// Ignores avatar data for any user other than the local one.
+		// Ignores avatar data for any user other than the local one, and waits on for the local one's.
 		if (!(inMessage.AvInfo.userInfo != UserInfo.Me.User))
 		{
+			CoreMessageManager.RemoveListener<AvatarDataMessage>("Network.ad", OnAvatarData);
 			if (NetworkManager.IsFakeServerMode || GlobalSettingsManager.instance.multipleAvatars)
 			{
 				BuildButtons();
