@@ -100,6 +100,7 @@ public class UI_Window_Report : AJPWWindow
     private void SetLabels()
     {
         labelReason.text = LocalizationChartData.GetString("2544");
+        selectedReason = null;
         // The pack name is used only when no user is set; SetLabels expects one of the two to be
         // non-null.
         if (userInfo != null)
