@@ -286,9 +286,9 @@ namespace MiniGames.PVPStack
 		/// <returns></returns>
 		private bool CheckForStackCombo()
 		{
-			// The combo test only reads the X offset from the stacker centre, so on the Z axis it
-			// judges the layer by an X that stays 0 while the layer moves along Z.
-			float stackOffset = Mathf.Abs(_currentCakeLayer.transform.localPosition.x);
+			// The combo test reads the offset from the stacker centre on the active axis.
+			Vector3 localPos = _currentCakeLayer.transform.localPosition;
+			float stackOffset = Mathf.Abs(_stackAxis == StackAxis.AxisX ? localPos.x : localPos.z);
 
 			return stackOffset <= MiniGameBase<PVPStackGame, PVPStackData>.data.comboDistance;
 		}
