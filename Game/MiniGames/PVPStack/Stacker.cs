@@ -133,7 +133,7 @@ namespace MiniGames.PVPStack
 		{
 			get
 			{
-				return _lastCakeLayer.transform.localPosition.x;
+				return _stackAxis == StackAxis.AxisX ? _lastCakeLayer.transform.localPosition.x : _lastCakeLayer.transform.localPosition.z;
 			}
 		}
 
@@ -385,17 +385,18 @@ namespace MiniGames.PVPStack
 				if (_queuedStackPositions.Count > 0 && _currentCakeLayer != null)
 				{
 					QueuedStack queuedStack = _queuedStackPositions.Peek();
-					float currentX = _currentCakeLayer.transform.localPosition.x;
+					Vector3 currentPos = _currentCakeLayer.transform.localPosition;
+					float currentOffset = _stackAxis == StackAxis.AxisX ? currentPos.x : currentPos.z;
 
-					// no need to match Z axis - they don't stack in diagonal directions
+					// match on the active axis only - they don't stack in diagonal directions
 
 					// stack
 					if (queuedStack.stackType == QueuedStackType.Stack)
 					{
 						// A queued stack waits until the local layer passes within 0.1 of the
-						// recorded X, so replayed moves land at the time the layer actually
-						// reaches that spot.
-						if (Mathf.Abs(queuedStack.stackPos - currentX) < 0.1f)
+						// recorded offset on the active axis, so replayed moves land at the time
+						// the layer actually reaches that spot.
+						if (Mathf.Abs(queuedStack.stackPos - currentOffset) < 0.1f)
 						{
 							// The height passed to ForceStack is never read.
 							ForceStack(0, queuedStack.stackPos);
@@ -690,9 +691,15 @@ namespace MiniGames.PVPStack
 
 			// force the layer to land and manually stack it, even if there's overhang
 			Vector3 currentLayerPos = _currentCakeLayer.transform.localPosition;
-			// A forced stack only sets X, so the opponent's recorded position is replayed on the X
-			// axis alone.
-			currentLayerPos.x = inOffset;
+			// The opponent's recorded offset is replayed on the active axis.
+			if (_stackAxis == StackAxis.AxisX)
+			{
+				currentLayerPos.x = inOffset;
+			}
+			else
+			{
+				currentLayerPos.z = inOffset;
+			}
 			_currentCakeLayer.transform.localPosition = currentLayerPos;
 
 			// check for combo streaks
@@ -730,7 +737,7 @@ namespace MiniGames.PVPStack
 		/// <summary>
 		/// queue a qued up stacker position. used when the opponent does a move before it's my turn
 		/// </summary>
-		/// <param name="inPos">the stacking position of the slice (how far along the stacker's X axis)</param>
+		/// <param name="inPos">the stacking position of the slice (how far along the stacker's active axis)</param>
 		public void QueueStackPosition(float inPos)
 		{
 			QueuedStack queuedStack = new QueuedStack(QueuedStackType.Stack, inPos);
