@@ -638,7 +638,7 @@ namespace GameServerStandIn
                     bool online = _sessions.Any(o => o.Open && o.Account == who);
                     var av = who.Avatars.FirstOrDefault() ?? new Avatar { InvId = 0, DefId = "-1", Name = who.Name };
                     s.Send(Answer("ag", new[] { who.Name, online ? "1" : "0", "0", "0", who.IsGuest ? "0" : "2", "0",
-                        av.DefId, av.InvId.ToString(), av.Name }.Concat(Look(av)).Concat(new[] { "0", "0", "1", "0" }).ToArray()));
+                        av.DefId, av.InvId.ToString(), av.Name }.Concat(Look(av)).Concat(new[] { "0" }).Concat(ProfilePet(who)).Concat(new[] { "1", "0" }).ToArray()));
                     return;
                 }
                 case "ab":

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests.Social
@@ -78,6 +79,42 @@ namespace Game.Tests.Social
             Assert.Equal("Bob is now your buddy!", accepted.Message);
             // It plays and closes by itself.
             Assert.True(_world.Wait(() => !accepted.IsOpen));
+        }
+
+        /// <summary>Alice opens Bob's card (his profile, "ag") and closes it: the pet it showed (inv id, first colour).</summary>
+        string PetOnBobsCard()
+        {
+            UI_BuddyCard.Open("Bob");
+            Assert.True(_world.Wait(() => UI_BuddyCard.instance != null && UI_BuddyCard.instance.IsOpen && UI_BuddyViewer.instance._spawnedPetAvatar != null));
+            var pet = (PetInfo)UI_BuddyViewer.instance._spawnedPetAvatar.info;
+            string shown = pet.invId + " " + pet.colorBody1DefID;
+            UI_BuddyCard.instance.Close();
+            Assert.True(_world.Wait(() => AJPWWindowManager.GetWindow<UI_BuddyCard>("UI_Window_BuddyCard") == null));
+            return shown;
+        }
+
+        [Fact]
+        public void BobsCardShowsThePetHeTookAlongLastAsHeLastColouredIt()
+        {
+            // Bob, away from her room, adopts a bunny and takes it along: his card shows it.
+            _world.BobLogsIn();
+            _world.Bob("pb", "1", "9201", "11", "12", "3001", "3002", "3004", "2956");
+            Assert.True(_world.BobGets("pb", d => d[2] == "1"));
+            string first = _world.BobGot.Last(d => d[0] == "pb")[5];
+            _world.Bob("ps", first);
+            Assert.True(_world.BobGets("ps"));
+            Assert.Equal(first + " 3001", PetOnBobsCard());
+            // A second bunny taken along instead is shown in its place.
+            _world.Bob("pb", "1", "9201", "21", "22", "3002", "3002", "3004", "2956");
+            Assert.True(_world.Wait(() => _world.BobGot.Count(d => d[0] == "pb") == 2));
+            string second = _world.BobGot.Last(d => d[0] == "pb")[5];
+            _world.Bob("ps", second);
+            Assert.True(_world.Wait(() => _world.BobGot.Count(d => d[0] == "ps") == 2));
+            Assert.Equal(second + " 3002", PetOnBobsCard());
+            // In the customiser he colours the first blue and takes it along again: the card shows it so.
+            _world.Bob("az", "1", first, "0", "1", first, "0", "0", "3004", "3001", "3001", "2956");
+            Assert.True(_world.Wait(() => _world.BobGot.Count(d => d[0] == "ps") == 3));
+            Assert.Equal(first + " 3004", PetOnBobsCard());
         }
 
         /// <summary>Bob asks Alice to be her buddy; her confirm popup's button of that name answers.</summary>
