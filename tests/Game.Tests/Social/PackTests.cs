@@ -188,10 +188,27 @@ namespace Game.Tests.Social
             Assert.True(_world.Wait(() => (member = info.packMembersScroll.GetComponentInChildren<UI_PackInfo_PackMember>()) != null));
             Assert.Equal("Bob", member.memberInfo.username);
 
-            // Reported for its name: the window names the pack, the report its owner.
-            info.BtnCLicked_ReportPack();
+            // Bob's card reports him, a reason picked; then the pack's Report opens the same window,
+            // which names the pack and asks for a reason again: Report without one sends nothing.
+            UI_BuddyCard.Open("Bob");
+            UI_BuddyCard card = Opened<UI_BuddyCard>("UI_Window_BuddyCard");
+            Assert.True(_world.Wait(() => card.userInfo != null && UI_BuddyViewer.instance.spawnedBuddyCardAvatar != null));
+            card.BtnClicked_Report();
             UI_Window_Report report = Opened<UI_Window_Report>("UI_Window_Report");
+            Assert.True(_world.Wait(() => report.labelReview.text == "Report Bob"));
+            report.BtnClicked_SelectReason();
+            Object.FindObjectsOfType<UI_Btn_ReportReason>().First(r => r.Rule == ReportPlayerRule.Bully).BtnClicked();
+            info.BtnCLicked_ReportPack();
             Assert.True(_world.Wait(() => report.labelReview.text == "Report Bob's pack"));
+            Assert.Equal("Pick a reason", report.labelReason.text);
+            report.BtnClicked_Report();
+            FENSANOR.NGUI.UIPopup pick = Opened<FENSANOR.NGUI.UIPopup>("UI_Popup_OK");
+            Assert.Equal("Please pick a reason first.", pick.Message);
+            Assert.True(report.IsOpen);
+            Assert.False(_world.Server.Received.Exists(r => r[1] == "fr"));
+            Screens.ScreenWorld.Click(pick, "btn_ok");
+
+            // Reported for its name: the window names the pack, the report its owner.
             report.BtnClicked_SelectReason();
             Object.FindObjectsOfType<UI_Btn_ReportReason>().First(r => r.Rule == ReportPlayerRule.PackName).BtnClicked();
             report.BtnClicked_Report();
@@ -212,43 +229,6 @@ namespace Game.Tests.Social
             info.BtnClicked_Join();
             Assert.True(_world.Wait(() => PackManager.myPackInfo != null && PackManager.myPackInfo.ownerUsername == "Bob"));
             Assert.True(_world.BobGets("#pj", d => d[3] == "Alice"));
-            Assert.Empty(_world.Exceptions);
-        }
-
-        [Fact]
-        public void TheReportWindowOpenAgainForAPackNamesItAndWaitsForAReason()
-        {
-            _world.BobLogsIn();
-            _world.Bob("#pc", "1", "Bobcats", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9");
-            Assert.True(_world.BobGets("#pc", d => d[2] == "1"));
-            UI_HUD.instance.BtnClicked_Packs();
-            Opened<UI_Window_Packs>("UI_Window_Packs").BtnClicked_JoinAPack();
-            UI_Window_PackSearch search = Opened<UI_Window_PackSearch>("UI_Window_PackSearch");
-            search.inputSearch.Text = "bob";
-            search.BtnClicked_OnInputSubmit();
-            UI_Btn_PackAvailable found = null;
-            Assert.True(_world.Wait(() => (found = search.packAvailableGrid.GetComponentInChildren<UI_Btn_PackAvailable>()) != null && found._packInfo.ownerUsername == "Bob"));
-            found.BtnClicked_OpenPackInfo();
-            UI_Window_PackInfo info = Opened<UI_Window_PackInfo>("UI_Window_PackInfo");
-
-            // Bob's card reports him, a reason picked; then the pack's Report opens the same window.
-            UI_BuddyCard.Open("Bob");
-            UI_BuddyCard card = Opened<UI_BuddyCard>("UI_Window_BuddyCard");
-            Assert.True(_world.Wait(() => card.userInfo != null && UI_BuddyViewer.instance.spawnedBuddyCardAvatar != null));
-            card.BtnClicked_Report();
-            UI_Window_Report report = Opened<UI_Window_Report>("UI_Window_Report");
-            Assert.True(_world.Wait(() => report.labelReview.text == "Report Bob"));
-            report.BtnClicked_SelectReason();
-            Object.FindObjectsOfType<UI_Btn_ReportReason>().First(r => r.Rule == ReportPlayerRule.Bully).BtnClicked();
-            info.BtnCLicked_ReportPack();
-            Assert.True(_world.Wait(() => report.labelReview.text == "Report Bob's pack"));
-            Assert.Equal("Pick a reason", report.labelReason.text);
-
-            // Report with no reason picked for the pack sends none and asks for one.
-            report.BtnClicked_Report();
-            Assert.Equal("Please pick a reason first.", Opened<FENSANOR.NGUI.UIPopup>("UI_Popup_OK").Message);
-            Assert.True(report.IsOpen);
-            Assert.False(_world.Server.Received.Exists(r => r[1] == "fr"));
             Assert.Empty(_world.Exceptions);
         }
 
